@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+
+namespace FileSystem
+{
+    public static class FileHelpers
+    {
+        /// <summary>
+        /// Replaces destination with source, keeping the previous destination as backup (default
+        /// destination + ".bak").
+        /// </summary>
+        public static void SafeCommitFile(string sourceFileName, string destinationFileName, string backupFileName = null)
+        {
+            if (string.IsNullOrEmpty(sourceFileName))
+            {
+                throw new ArgumentException("sourceFileName is null");
+            }
+
+            if (string.IsNullOrEmpty(destinationFileName))
+            {
+                throw new ArgumentException("destinationFileName is null");
+            }
+
+            if (backupFileName == null)
+            {
+                backupFileName = destinationFileName + ".bak";
+            }
+
+            // Cleared first because File.Move fails when the target already exists.
+            File.Delete(backupFileName);
+            if (File.Exists(destinationFileName))
+            {
+                File.Move(destinationFileName, backupFileName);
+            }
+
+            try
+            {
+                File.Move(sourceFileName, destinationFileName);
+            }
+            catch (Exception)
+            {
+                // If moving the source in fails, the old destination is restored from the backup
+                // and the error rethrown.
+                if (File.Exists(backupFileName))
+                {
+                    File.Move(backupFileName, destinationFileName);
+                }
+                throw;
+            }
+            
+        }
+    }
+}

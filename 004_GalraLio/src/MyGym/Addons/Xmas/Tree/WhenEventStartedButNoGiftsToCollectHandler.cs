@@ -1,0 +1,22 @@
+using GalraLio.MyGym.Addons.Xmas.UI.Windows;
+using GalraLio.MyGym.View.UI;
+using GalraLio.MyGym.View.UI.OverheadUI;
+using UnityEngine;
+
+namespace GalraLio.MyGym.Addons.Xmas.Tree {
+    /// <summary>
+    /// During the receive window with nothing left to collect, a tap shows a warning that unpacking
+    /// has not started yet.
+    /// </summary>
+    public class WhenEventStartedButNoGiftsToCollectHandler : TreeHandler {
+        public override void TapOnTree() {
+            Debug.LogWarning("WhenEventStartedButNoGiftsToCollectHandler");
+
+            WindowRequestSignal.Dispatch(WindowTypes.ChristmasGiftWarning, new ChristmasGiftWarningWindowOptions {
+                Reason = WarningReason.NotYetTimeToUnpack
+            });
+        }
+
+        public override XmasTreeIcon OverheadIconType => XmasTreeIcon.Simple;
+    }
+}

@@ -1,0 +1,20 @@
+using GalraLio.MyGym.Addons.Xmas.UI.Windows;
+using GalraLio.MyGym.View.UI;
+using GalraLio.MyGym.View.UI.OverheadUI;
+
+namespace GalraLio.MyGym.Addons.Xmas.Tree {
+    /// <summary>
+    /// During the unpack window while gifts remain, the tree jumps and a tap opens the unpack
+    /// window with the remaining count.
+    /// </summary>
+    public class WhenGiftsShouldBeUnpackedHandler : TreeHandler {
+        public override XmasTreeIcon OverheadIconType => XmasTreeIcon.GiftsReadyToBeUnpacked;
+        public override bool TreeShouldJump => true;
+
+        public override void TapOnTree() {
+            WindowRequestSignal.Dispatch(WindowTypes.ChristmasUnpackMyGifts, new ChristmasGiftWindowOptions {
+                GiftCount = XmasLogic.GiftsToUnpackRemaining
+            });
+        }
+    }
+}

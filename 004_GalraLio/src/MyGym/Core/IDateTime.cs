@@ -1,0 +1,14 @@
+using System;
+
+namespace GalraLio.MyGym.Core
+{
+	/// <summary>
+	/// Mirrors DateTime.Now and DateTime.UtcNow, so the current time can be supplied by an
+	/// implementation.
+	/// </summary>
+	public interface IDateTime
+	{
+		DateTime Now { get; }
+		DateTime UtcNow { get; }
+	}
+}

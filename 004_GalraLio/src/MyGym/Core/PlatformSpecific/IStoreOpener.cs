@@ -1,0 +1,11 @@
+using GalraLio.MyGym.Common.NullObject;
+namespace GalraLio.MyGym.Core.PlatformSpecific
+{
+	/// <summary>
+	/// Platform hook that opens the store. The call takes no arguments and returns nothing.
+	/// </summary>
+	public interface IStoreOpener
+	{
+		void OpenStore();
+	}
+}

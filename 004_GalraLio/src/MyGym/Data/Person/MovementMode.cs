@@ -1,0 +1,9 @@
+namespace GalraLio.MyGym.Data.Person
+{
+    public enum MovementMode
+    {
+        Walking,
+        WalkingFast,
+        Running
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalraLio.MyGym.Data.Quests
+{
+	public enum QuestStage
+	{
+		New,
+		InProgress,
+		Completed
+	}
+}

@@ -1,0 +1,7 @@
+namespace GalraLio.MyGym.Data.Quests.Visitor
+{
+    public enum VisitorQuestType
+    {
+        Exercise, Stats, None
+    }
+}

@@ -1,0 +1,11 @@
+namespace GalraLio.MyGym.Data.RemoteConfiguration
+{
+	/// <summary>
+	/// Remote is 0, so it is the default value of an unset field.
+	/// </summary>
+	public enum FetcherOrigin
+	{
+		Remote,
+		Local
+	}
+}

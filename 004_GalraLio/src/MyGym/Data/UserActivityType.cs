@@ -1,0 +1,7 @@
+namespace GalraLio.MyGym.Data
+{
+	public enum UserActivityType
+	{
+		RewardedVideo
+	}
+}

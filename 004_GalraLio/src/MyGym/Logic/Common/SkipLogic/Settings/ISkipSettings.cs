@@ -1,0 +1,17 @@
+using GalraLio.MyGym.Data;
+
+namespace GalraLio.MyGym.Logic.Common.SkipLogic.Settings
+{
+    /// <summary>
+    /// DefaultSkipStrategy treats a null result of CalculateCostForTime as a skip without charge.
+    /// </summary>
+    public interface ISkipSettings
+    {
+        float FreeSkipThreshold { get; }
+        float AdvertisementSkipThreshold { get; }
+        bool AllowSkipForAdvertisement { get; }
+        string AdvertisementPlacement { get; }
+        float SkipRatio { get; }
+        Cost CalculateCostForTime(float timeLeft);
+    }
+}

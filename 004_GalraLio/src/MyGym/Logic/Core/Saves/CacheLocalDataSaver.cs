@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace GalraLio.MyGym.Logic.Core.Saves
+{
+    public class CacheLocalDataSaver : FileLocalDataSaver
+    {
+        protected override string DataLocation
+        {
+            get { return Application.temporaryCachePath; }
+        }
+    }
+}

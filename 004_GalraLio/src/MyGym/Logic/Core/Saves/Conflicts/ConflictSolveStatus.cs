@@ -1,0 +1,12 @@
+namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
+{
+	/// <summary>
+	/// BothCorrupted is separate from NotSolved, so neither save can be used in that case.
+	/// </summary>
+	public enum ConflictSolveStatus
+	{
+		Solved,
+		NotSolved,
+		BothCorrupted
+	}
+}

@@ -1,0 +1,16 @@
+namespace GalraLio.MyGym.Logic.Currencies
+{
+	/// <summary>
+	/// Values are set explicitly. None = 0 is the value of an unset field, so new currencies need
+	/// new numbers.
+	/// </summary>
+	public enum CurrencyType
+	{
+		None = 0,
+		Coins = 1,
+		FitBucks = 2,
+		XmasCandies = 3,
+		XmasToys = 4,
+		XmasSnowflakes = 5
+	}
+}

@@ -1,0 +1,24 @@
+using JetBrains.Annotations;
+using strange.extensions.mediation.impl;
+using GalraLio.MyGym.Core.Strange.Signals;
+using UnityEngine;
+
+namespace Galralio.MyGym.View.Actions
+{
+    /// <summary>
+    /// Raises the cancel signal on the frame the Cancel button goes down.
+    /// </summary>
+    public class KeyListener : View
+    {
+        [Inject] public CancelButtonPressed CancelButtonPressed { get; set; }
+
+        [UsedImplicitly]
+        public void Update()
+        {
+            if (Input.GetButtonDown("Cancel"))
+            {
+                CancelButtonPressed.Dispatch();
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using GalraLio.MyGym.View.UI.Base;
+
+namespace GalraLio.MyGym.View.UI
+{
+    /// <summary>
+    /// A locked-feature window set up for the juice bar.
+    /// </summary>
+    public class JuiceBarLockedView : FeatureLockedView
+    {
+        public override WindowTypes Type => WindowTypes.JuiceBarLocked;
+    }
+}

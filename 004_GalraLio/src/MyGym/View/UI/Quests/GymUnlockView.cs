@@ -1,0 +1,140 @@
+using System;
+using GalraLio.MyGym.Advertising;
+using GalraLio.MyGym.Core.App;
+using GalraLio.MyGym.Core.Log;
+using GalraLio.MyGym.Core.Timer;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.View.Advertising;
+using GalraLio.MyGym.View.UI.Base;
+using UnityEngine;
+
+namespace GalraLio.MyGym.View.UI.Quests
+{
+    public class GymUnlockView : UIBaseView
+    {
+        private Action<string> onUnlockPressed;
+        public CostViewSubList costView { get; private set; }
+        private TimerFloat unlockTimer;
+        private string roomName;
+
+        protected void Awake()
+        {
+            base.Awake();
+            // The unlock callback is cleared before it runs, so repeated taps unlock at most once
+            // until UpdateView supplies a new one.
+            this.genericView.SetButtonCallback(
+                "unlockButton", () =>
+                {
+                    if (onUnlockPressed != null)
+                    {
+                        var callback = onUnlockPressed;
+                        onUnlockPressed = null;
+                        callback(roomName);
+                    }
+
+                    SetForceShowSkipAnimationState(false);
+                    ActivateDelayedSkipShowing();
+                });
+            // On each show, the skip button is forced visible. Pressing it clears that flag and
+            // plays the delayed show animation instead.
+            OnShowHandler.AddListener(() => { SetForceShowSkipAnimationState(true); });
+
+            costView = this.genericView.GetComponent<CostViewSubList>("costViewSubList");
+        }
+
+        public override WindowTypes Type
+        {
+            get { return WindowTypes.GymUnlock; }
+        }
+
+        /// <summary>
+        /// Timer mode shows the skip price, which is refreshed every frame. Resources mode uses the
+        /// visibility flags from viewData and stops the timer.
+        /// </summary>
+        public void UpdateView(GymUnlockViewData viewData, Action<string> onUnlockPressed)
+        {
+            this.onUnlockPressed = onUnlockPressed;
+            roomName = viewData.roomName;
+            switch (viewData.showType)
+            {
+                case GymUnlockViewData.GymUnlockViewDataType.Timer:
+                {
+                    genericView.SetText("titleText", viewData.title);
+                    genericView.SetText("descriptionText", viewData.messageText);
+
+                    genericView.SetActive("priceText", true);
+                    genericView.SetActive("buttonBucksIcon", true);
+                    genericView.SetActive("unlockText", false);
+                    genericView.SetActive("buttonCoinIcon", false);
+                    genericView.SetActive("skipLabel", true);
+
+                    costView.mediator.SetView(viewData.timerViewData);
+                    unlockTimer = viewData.timerViewData;
+                    UpdateTimerView();
+                }
+                    break;
+                case GymUnlockViewData.GymUnlockViewDataType.Resources:
+                {
+                    unlockTimer = null;
+                    genericView.SetText("titleText", viewData.title);
+                    genericView.SetText("descriptionText", viewData.messageText);
+                    genericView.SetText("priceText", viewData.priceText);
+
+                    genericView.SetActive("priceText", viewData.priceTextActive);
+                    genericView.SetActive("buttonBucksIcon", viewData.buttonBucksIconActive);
+                    genericView.SetActive("unlockText", viewData.unlockTextActive);
+                    genericView.SetActive("buttonCoinIcon", false);
+                    genericView.SetActive("skipLabel", false);
+
+                    costView.mediator.SetView(viewData.unlockCost, viewData.playerProfile);
+                }
+                    break;
+                default:
+                    // Any other show type throws, so new modes must be added here.
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+
+        void Update()
+        {
+            if (unlockTimer == null) return;
+
+            UpdateTimerView();
+
+            // Once the timer reaches zero, the last refresh has already shown the unlock text, and
+            // updates stop.
+            if (unlockTimer.secondsToFinish > 0) return;
+
+            unlockTimer = null;
+        }
+
+        private void UpdateTimerView()
+        {
+            // The skip price comes from the remaining seconds, truncated to an int. A cost of zero
+            // or less swaps the price for the unlock label.
+            int skipCost = DynamicPrice.GetSkipCost((int) unlockTimer.secondsToFinish);
+
+            genericView.SetActive("skipLabel", skipCost > 0);
+            genericView.SetActive("buttonBucksIcon", skipCost > 0);
+            genericView.SetActive("priceText", skipCost > 0);
+            genericView.SetActive("unlockText", skipCost <= 0);
+            genericView.SetText("priceText", skipCost.ToString());
+        }
+
+        public void ActivateDelayedSkipShowing()
+        {
+            Animator animator = this.genericView.GetComponent<Animator>("unlockButton");
+            // An animator that has not been initialized, for example while inactive, would ignore
+            // parameters, so these calls are skipped.
+            if (!animator.isInitialized) return;
+            animator.SetTrigger("animateShowing");
+        }
+
+        public void SetForceShowSkipAnimationState(bool isShown)
+        {
+            Animator animator = this.genericView.GetComponent<Animator>("unlockButton");
+            if (!animator.isInitialized) return;
+            animator.SetBool("forceShow", isShown);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace GalraLio.MyGym.View.UI
+{
+    /// <summary>
+    /// Locked screen shown in place of the sport agency.
+    /// </summary>
+    public class SportAgencyLockedView : FeatureLockedView
+    {
+        public override WindowTypes Type
+        {
+            get { return WindowTypes.SportAgencyLocked; }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace GalraLio.MyGym.View.UI
+{
+	/// <summary>
+	/// Locked-feature window that differs from its base only in window type.
+	/// </summary>
+	public class StadiumLockedView : FeatureLockedView
+	{
+		public override WindowTypes Type
+		{
+			get { return WindowTypes.StadiumLocked; }
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using GalraLio.MyGym.Core.Network.Requests;
+
+namespace GalraLio.MyGym.Core.Network.Friends
+{
+    public interface IFriendsManager
+    {
+        /// <summary>
+        /// UTC time of the next scheduled friends refresh.
+        /// </summary>
+        DateTime NextRefreshTime { get; }
+
+        List<Player> Friends { get; }
+
+        int TotalFollowers { get; }
+
+        void Initialize();
+        /// <summary>
+        /// Answers from cache when possible, else fetches.
+        /// </summary>
+        void FriendsRequested();
+
+        /// <summary>
+        /// Unfollow is not part of this interface.
+        /// </summary>
+        void Follow(Player player);
+
+        bool CanAddMoreFollowers { get; }
+    }
+}

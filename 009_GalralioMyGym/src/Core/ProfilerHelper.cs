@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Profiling;
+
+namespace GalraLio.MyGym.Core
+{
+    public class ProfilerHelper : MonoBehaviour
+    {
+        protected void Awake()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using strange.extensions.signal.impl;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.View.UI.Windows;
+
+namespace GalraLio.MyGym.Core.Strange.Signals
+{
+    /// <summary>
+    /// Request to skip a sport resource, using its shop view model.
+    /// </summary>
+    [Implements(typeof(StrangeSignalBinder))]
+    public class TryToSkipSportResourceSignal : Signal<SportResourcesShopItemViewModel> { }
+}

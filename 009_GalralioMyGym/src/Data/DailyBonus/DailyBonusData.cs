@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace GalraLio.MyGym.Data.DailyBonus
+{
+    [JsonObject]
+    public class DailyBonusData
+    {
+        public int dayIdx = 0;
+        public bool acceptedByUser = false;
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using GalraLio.MyGym.Core.Timer;
+using GalraLio.MyGym.Data.Sport;
+
+namespace GalraLio.MyGym.Logic.Core.Saves.Data.Components
+{
+    [SaveComponent("SportShopSaveData")]
+    public class SportShopSaveModel : IComponentSave
+    {
+        /// <summary>
+        /// Both dictionaries use an int key.
+        /// </summary>
+        public Dictionary<int, TimerFloat>          cooldownTimers = new Dictionary<int, TimerFloat>();
+        public Dictionary<int, CooldownStackInfo>   stackInfosData = new Dictionary<int, CooldownStackInfo>();
+    }
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+namespace GalraLio.MyGym.Logic.Core.Saves
+{
+	public class PlayerPrefsLocalDataSaver : ILocalDataSaver
+	{
+		private const string ClientIdKey = "local:cid";
+		private const string ProfileIdKey = "local:pid";
+
+		public bool TryRestore(LocallySavedData data)
+		{
+			// The client id key decides whether anything was saved; a profile id alone is not
+			// restored.
+			if (PlayerPrefs.HasKey(ClientIdKey))
+			{
+				Restore(data);
+				return true;
+			}
+			return false;
+		}
+
+		public void Save(LocallySavedData data)
+		{
+			PlayerPrefs.SetString(ClientIdKey, data.ClientId);
+			PlayerPrefs.SetString(ProfileIdKey, data.ProfileId);
+		}
+
+		private void Restore(LocallySavedData data)
+		{
+			var clientId = PlayerPrefs.GetString(ClientIdKey);
+			data.InitWithClientId(clientId);
+
+			// The profile id is optional; without it only the client id is set.
+			if (PlayerPrefs.HasKey(ProfileIdKey))
+			{
+				data.SetProfileId(PlayerPrefs.GetString(ProfileIdKey));
+			}
+		}
+	}
+}

@@ -1,0 +1,43 @@
+namespace GalraLio.MyGym.Logic.Currencies
+{
+	using GalraLio.MyGym.Data.Achievements.Model;
+	using GalraLio.MyGym.Data.PlayerProfile;
+    using GalraLio.MyGym.Logic.PlayerProfile;
+
+    /// <summary>
+    /// TSelf lets shared operators and Create build the concrete currency type.
+    /// </summary>
+    public abstract class Currency<TSelf> : ICurrency, IHasAmount where TSelf : Currency<TSelf>, new()
+	{
+		public int Amount { get; private set; }
+		public abstract CurrencyType Type { get; }
+		public abstract float BucksExchangeRate { get; }
+
+		protected Currency()
+		{
+		}
+
+		protected Currency(int amount) : this()
+		{
+			Amount = amount;
+		}
+
+		public static Currency<TSelf> operator +(Currency<TSelf> left, Currency<TSelf> right)
+		{
+			// Sum is not checked for overflow; both operands must be the same currency type.
+			var result = new TSelf { Amount = left.Amount + right.Amount };
+			return result;
+		}
+
+		public static TSelf Create(int amount)
+		{
+			var result = new TSelf { Amount = amount };
+			return result;
+		}
+
+		public override string ToString()
+		{
+			return Amount.ToString();
+		}
+	}
+}

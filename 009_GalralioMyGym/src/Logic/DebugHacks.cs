@@ -1,0 +1,29 @@
+using GalraLio.MyGym.Logic.Estate;
+
+namespace GalraLio.MyGym.Logic
+{
+    /// <summary>
+    /// Global debug switches that gameplay code reads and writes directly.
+    /// </summary>
+    public static class DebugHacks
+    {
+        public static bool visitorCanUseAnyEquipment = false;
+        public static bool gamePassedLoading = false;
+        public static bool tutorialRunning = false;
+        public static bool questsBooster = false;
+        public static bool fastEquipmentBreakage = false;
+        /// <summary>
+        /// Three ranges, one per entry, used while fastEquipmentBreakage is on; for example the
+        /// first costs 30 to 40 HP per use.
+        /// </summary>
+        public static EquipmentUseHPCosts[] fastEquipmentBreakageCosts = new EquipmentUseHPCosts[3]
+        {
+            new EquipmentUseHPCosts(minCost: 30, maxCost: 40), new EquipmentUseHPCosts(minCost: 40, maxCost: 50), new EquipmentUseHPCosts(minCost: 50, maxCost: 60)
+        };
+        public static float autoPlayRate = 2;
+        public static bool saveThisFrame = false;
+        public static bool disablePasserbys = false;
+        public static bool disableTrainers = false;
+        public static int forcedTrainerLevel = 0;
+    }
+}

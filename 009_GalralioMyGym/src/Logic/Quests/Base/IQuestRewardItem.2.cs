@@ -1,0 +1,28 @@
+using GalraLio.MyGym.Logic.Serialization;
+using GalraLio.MyGym.Logic.Serialization.Converters;
+
+namespace GalraLio.MyGym.Logic.Quests.Base
+{
+    
+    /// <summary>
+    /// Serialized with the alias strings, so the aliases must keep matching saved and config JSON
+    /// even where their spelling differs from the member names.
+    /// </summary>
+    [Newtonsoft.Json.JsonConverter(typeof(EnumAliasConverter))]
+    public enum QuestRewardType
+    {
+        [EnumAlias("coinsAndExpirience")]
+        CoinsAndExperience,
+        [EnumAlias("becameSportsmen")]
+        BecameSportsmen
+    }
+
+    /// <summary>
+    /// Items that merge: check MayBeCombinedWith before calling CombineWith.
+    /// </summary>
+    public interface IQuestRewardItem
+    {
+        bool MayBeCombinedWith(IQuestRewardItem another);
+        IQuestRewardItem CombineWith(IQuestRewardItem another);
+    }
+}

@@ -1,0 +1,10 @@
+namespace GalraLio.MyGym.Logic.Scenarios
+{
+    public interface IScenarioRunner
+    {
+        bool IsAnyScenarioRunning { get; }
+
+        T Run<T>(T prefab) where T : Scenario;
+        void Stop(string id);
+    }
+}

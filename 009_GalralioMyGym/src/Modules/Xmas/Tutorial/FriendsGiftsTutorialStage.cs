@@ -1,0 +1,9 @@
+namespace GalraLio.MyGym.Modules.Xmas.Tutorial
+{
+    public enum FriendsGiftsTutorialStage
+    {
+        Initial,
+        InitialPartComplete,
+        DemoModePartComplete
+    }
+}

@@ -1,0 +1,29 @@
+using HutongGames.PlayMaker;
+using GalraLio.MyGym.Logic.Persons;
+using GalraLio.MyGym.Logic.Persons.Events;
+
+namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
+{
+    /// <summary>
+    /// Sends FinishEvent on any visitor quest claim, whoever the visitor.
+    /// </summary>
+    public class WaitForQuestToClaimStep : TutorialStep
+    {
+        public FsmEvent FinishEvent;
+
+        protected override void Subscribe()
+        {
+            VisitorQuestClaimedRequest.Event += OnVisitorQuestClaimed;
+        }
+
+        private void OnVisitorQuestClaimed(Person person)
+        {
+            Fsm.Event(FinishEvent);
+        }
+
+        protected override void Unsubscribe()
+        {
+            VisitorQuestClaimedRequest.Event -= OnVisitorQuestClaimed;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using GalraLio.MyGym.View.UI.Base;
+using GalraLio.MyGym.View.UI.WindowTypes;
+using GalraLio.MyGym.ViewModel;
+
+namespace GalraLio.MyGym.View.UI
+{
+    /// <summary>
+    /// Locked-feature window whose only difference is its window type.
+    /// </summary>
+    public class BeachLockedWindow : FeatureLockedWindow
+    {
+        public override WindowType Type { get { return new BeachLocked(); } }
+    }
+}

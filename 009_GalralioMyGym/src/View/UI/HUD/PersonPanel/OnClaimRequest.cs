@@ -1,0 +1,3 @@
+namespace GalraLio.MyGym.View.UI.HUD.PersonPanel {
+	public delegate void OnClaimRequest();
+}

@@ -1,0 +1,18 @@
+using GalraLio.MyGym.Core.Assets;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Person;
+using GalraLio.MyGym.Model;
+using GalraLio.MyGym.Utility;
+using GalraLio.MyGym.View.UI.Base;
+using GalraLio.MyGym.View.UI.Util;
+using GalraLio.MyGym.ViewModel;
+
+namespace GalraLio.MyGym.View.UI
+{
+    /// <summary>
+    /// Item list for the agency's buy view; all behaviour comes from UIViewList.
+    /// </summary>
+    public class SportsmenAgencyViewListBuy : UIViewList<SportsmenAgencyViewItemBuy>
+    {
+    }
+}

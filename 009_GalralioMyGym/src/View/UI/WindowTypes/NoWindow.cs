@@ -1,0 +1,9 @@
+namespace GalraLio.MyGym.View.UI.WindowTypes
+{
+    /// <summary>
+    /// Window kind meaning no window.
+    /// </summary>
+    public class NoWindow : WindowType
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace GalraLio.MyGym.View.UI.Windows.Offers {
+	public interface IOffer {
+		string ViewId { get; }
+	}
+}

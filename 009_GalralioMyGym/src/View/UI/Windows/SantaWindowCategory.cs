@@ -1,0 +1,8 @@
+namespace GalraLio.MyGym.View.UI.Windows {
+	public enum SantaWindowCategory {
+		Decor,
+		Interior,
+		LeaderboardGlobal,
+		LeaderboardLocal
+	}
+}
