@@ -1,4 +1,4 @@
-using GalraLio.MyGym.Addons.Xmas;
+using GalraLio.MyGym.Modules.Xmas;
 using GalraLio.MyGym.Data.RemoteConfiguration;
 using DataProcessing = GalraLio.MyGym.DataProcessing.CSV;
 using Data = GalraLio.MyGym.Data;

@@ -9,37 +9,37 @@ namespace GalraLio
     public class UnityLogger : ILogger
     {
         /// <inheritdoc />
-        public void Log(object message)
+        public virtual void Log(object message)
         {
             UnityEngine.Debug.Log(message);
         }
         
         /// <inheritdoc />
-        public void LogWarning(object message)
+        public virtual void LogWarning(object message)
         {
             UnityEngine.Debug.LogWarning(message);
         }
         
         /// <inheritdoc />
-        public void LogError(object message)
+        public virtual void LogError(object message)
         {
             UnityEngine.Debug.LogError(message);
         }
         
         /// <inheritdoc />
-        public void LogFormat(string format, params object[] args)
+        public virtual void LogFormat(string format, params object[] args)
         {
             UnityEngine.Debug.LogFormat(format ,args);
         }
         
         /// <inheritdoc />
-        public void LogWarningFormat(string format, params object[] args)
+        public virtual void LogWarningFormat(string format, params object[] args)
         {
             UnityEngine.Debug.LogWarningFormat(format ,args);
         }
         
         /// <inheritdoc />
-        public void LogErrorFormat(string format, params object[] args)
+        public virtual void LogErrorFormat(string format, params object[] args)
         {
             UnityEngine.Debug.LogErrorFormat(format ,args);
         }

@@ -29,12 +29,13 @@ using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Modules.Career.Persons;
 using GalraLio.MyGym.Persons;
-using GalraLio.Extensions;
 
 namespace GalraLio.MyGym.Logic.Notifications
 {
     public class LogicNotifications : LogicComponent<PresentationNotifications, LogicNotifications>
     {
+        private PresentationNotifications Presenter => bms;
+
         #region Public members
 
         [Inject]
@@ -180,7 +181,7 @@ namespace GalraLio.MyGym.Logic.Notifications
                     // the latest end time is used, so the reminder means all assembly is complete.
                     var equipment = EquipmentManager.Equipments.Values
                         .Where(e => e.estateType.itemType == EstateType.Subtype.Equipment &&
-                                    e.state == EquipmentState.Assembly && e.assemblyEndTime > now)
+                                    e.state == EquipmentState.Assembling && e.assemblyEndTime > now)
                         .OrderByDescending(e => e.assemblyEndTime)
                         .FirstOrDefault();
                     if (equipment != null)
@@ -294,7 +295,7 @@ namespace GalraLio.MyGym.Logic.Notifications
                 var lane = SportLaneQuestLogic.CurrentLaneQuest;
                 try
                 {
-                    if (lane.State == LaneQuestState.Cooldown && lane.CurrentStateTimer != null && lane.CurrentStateTimer.SecondsToFinish > 0)
+                    if (lane.State == LaneQuestState.WaitForNewQuests && lane.CurrentStateTimer != null && lane.CurrentStateTimer.SecondsToFinish > 0)
                     {
                         Presenter.SetNotification("LaneQuestCooldownFinished", DateTime.UtcNow + lane.CurrentStateTimer.TimeSpan, true);
                     }
@@ -321,7 +322,7 @@ namespace GalraLio.MyGym.Logic.Notifications
                     // or less left gets no reminder and any earlier one is cancelled, so the
                     // scheduled time is never in the past.
                     var notifyTime = TimeSpan.FromHours(2);
-                    if (lane.State == LaneQuestState.Execution && lane.CurrentStateTimer != null &&
+                    if (lane.State == LaneQuestState.ProgressAccumulation && lane.CurrentStateTimer != null &&
                         lane.CurrentStateTimer.TimeSpan > notifyTime)
                     {
                         // Example: with 5 hours left the reminder is set 3 hours from now.

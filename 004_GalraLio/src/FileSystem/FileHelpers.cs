@@ -49,5 +49,28 @@ namespace FileSystem
             }
             
         }
+
+        /// <summary>
+        /// Writes the bytes to a temporary file beside the path, then puts it in place with
+        /// SafeCommitFile, so a failed write never leaves a half-written file behind. The folder is
+        /// created if needed.
+        /// </summary>
+        public static void SafeWriteFile(byte[] data, string path)
+        {
+            if (data == null)
+            {
+                throw new ArgumentNullException(nameof(data));
+            }
+
+            var directory = Path.GetDirectoryName(path);
+            if (!string.IsNullOrEmpty(directory))
+            {
+                Directory.CreateDirectory(directory);
+            }
+
+            var tempFileName = path + ".tmp";
+            File.WriteAllBytes(tempFileName, data);
+            SafeCommitFile(tempFileName, path);
+        }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace InspectorHelpers
+namespace GalraLio.InspectorHelpers
 {
     /// <summary>
     /// Makes an array serializable in the inspector as a reorderable list.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Profiling;
 
 namespace GalraLio.MyGym.Core
 {

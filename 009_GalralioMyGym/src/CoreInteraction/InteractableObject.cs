@@ -8,7 +8,7 @@ namespace GalraLio.MyGym.CoreInteraction
     /// handlers still count as handlers, so those events stop here instead of bubbling to parent
     /// objects.
     /// </summary>
-    public class InteractableObject<TView> : View, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler
+    public class InteractableObject<TView> : strange.extensions.mediation.impl.View, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler
     {
         [Inject]
         public IInteractionHubReceiver InteractionHub { get; set; }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using StorableType = GalraLio.MyGym.Logic.Storables.StorableType;
-using StorableCategory = GalraLio.MyGym.Logic.Storables.StorableCategory;
 using GalraLio.MyGym.DataProcessing.JSON;
 using GalraLio.MyGym.DataProcessing;
 
@@ -327,7 +326,7 @@ namespace GalraLio.MyGym.Data
             public class ResourceBalance
             {
                 /// <summary>
-                /// Held as a plain string, not StorableCategory, and defaults to empty when absent.
+                /// Held as a plain string and defaults to empty when absent.
                 /// </summary>
                 [JsonProperty("category")] public readonly string category = string.Empty;
                 [JsonProperty("availableAsSportLaneQuestReward")] public readonly bool availableAsSportLaneQuestReward = false;

@@ -19,7 +19,6 @@ using View.UI;
 using Logic.Shop.Actions;
 using Core;
 using Core.Advertisement;
-using FullInspector;
 using Logic.Shop.ShopSections;
 using Res;
 using View;

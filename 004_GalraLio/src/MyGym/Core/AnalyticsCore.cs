@@ -8,7 +8,7 @@ using GalraLio.MyGym.Core.Analytics;
 namespace GalraLio.MyGym.Core
 {
     [System.Obsolete]
-    public class AnalyticsCore : View
+    public class AnalyticsCore : strange.extensions.mediation.impl.View
     {
         public static AnalyticsCore instance { get; private set; }
         [Inject]

@@ -1,6 +1,6 @@
 using System;
 
-namespace GalraLio.MyGym.Core
+namespace GalraLio
 {
 	/// <summary>
 	/// Mirrors DateTime.Now and DateTime.UtcNow, so the current time can be supplied by an

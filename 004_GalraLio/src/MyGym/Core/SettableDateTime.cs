@@ -46,7 +46,7 @@ namespace GalraLio.MyGym.Core
         }
     }
 
-    public class SettableDateTime : View, IDateTime
+    public class SettableDateTime : strange.extensions.mediation.impl.View, IDateTime
     {
         public SettableDateOptions DateOptions;
 

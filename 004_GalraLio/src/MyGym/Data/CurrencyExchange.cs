@@ -1,3 +1,4 @@
+using GalraLio.MyGym.Logic.Storables;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Data
@@ -20,6 +21,21 @@ namespace GalraLio.MyGym.Data
                 Debug.LogError("Cost : no price for resource");
             }
 
+            return 0;
+        }
+
+        /// <summary>
+        /// The bucks price of one unit of a storable resource: its id names the resource type of
+        /// the resource shop (e.g. "Expand_01"). An unknown id logs an error and gives 0.
+        /// </summary>
+        public static int PriceInFitbucks(StorableType storableType)
+        {
+            if (storableType != null && System.Enum.TryParse(storableType.Id, out PlayerProfile.ResourceType resourceType))
+            {
+                return RecourcePriceInFitbucks(resourceType);
+            }
+
+            Debug.LogError("Cost : no price for resource " + storableType?.Id);
             return 0;
         }
 

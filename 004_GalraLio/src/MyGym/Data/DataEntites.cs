@@ -2,11 +2,8 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalraLio.MyGym.Core.Data.Json;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Data.Room;
-using GalraLio.MyGym.GameCore.Animations;
-using GalraLio.MyGym.GameCore.Sound;
 using GalraLio.MyGym.Logic.Currencies;
 using UnityEngine;
 

@@ -22,9 +22,11 @@ namespace GalraLio.MyGym.Data
     /// parses all files and cross-links them, so the first access to instance is costly. Any file
     /// that fails to parse can throw.
     /// </summary>
-    public class DataTables
+    public partial class DataTables
     {
         private static DataTables _instance;
+
+        private static readonly Parser Parser = new Parser();
 
         /// <summary>
         /// Raw daily-bonus rows. These are kept only until LinkDailyBonusTables turns them into
@@ -75,8 +77,6 @@ namespace GalraLio.MyGym.Data
 
         public Dictionary<string, IAPEntryData> iapEntries { get; private set; }
 
-        public SportResourceData[] sportResources { get; private set; }
-        public SportEquipData[] sportEquipment { get; private set; }
         public SportExercise[] sportExercises { get; private set; }
 
         public Dictionary<SportsmanType, SportsmanData> sportsmen { get; private set; }
@@ -115,19 +115,13 @@ namespace GalraLio.MyGym.Data
                 this.shopDecor = Parser.ParseResourceToObjects<EquipDecorShopTableData>(FileSystem.ResourcePaths.BalanceTables.decorShop).ToArray();
                 this.bankShop = Parser.ParseResource(FileSystem.ResourcePaths.BalanceTables.bankShop).ToArray();
                 this.resourceShop = Parser.ParseResourceToDictionary<PlayerProfile.ResourceType, PlayerProfile.ResourceShopInfo>
-                (
-                    path: FileSystem.ResourcePaths.BalanceTables.resourceShop,
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.resourceShop);
 
                 this.rankAchievements = Parser.ParseResourceToObjects<RankAchievementTableData>(FileSystem.ResourcePaths.BalanceTables.rankAchievements).ToArray();
                 // Both rank-achievement views come from the same file.
                 this.rankAchievementsSocial = Parser.ParseResourceToObjects<RankAchievementTableDataSocial>(FileSystem.ResourcePaths.BalanceTables.rankAchievements).ToArray();
                 this.rankReward = Parser.ParseResourceToDictionary<int, RankReward>
-                (
-                    path: FileSystem.ResourcePaths.BalanceTables.rankReward,
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.rankReward);
 
                 this.juiceRecipes = Parser.ParseResourceToObjects<JuiceRecipesTableData>(FileSystem.ResourcePaths.BalanceTables.juiceRecipes).ToArray();
                 this.fruitTrees = Parser.ParseResourceToObjects<FruitTreeDefinition>(FileSystem.ResourcePaths.BalanceTables.fruitTrees).ToArray();
@@ -139,10 +133,7 @@ namespace GalraLio.MyGym.Data
                 this.storageCapacity = Parser.ParseResourceToObjects<PlayerProfile.StorageCapacity>(FileSystem.ResourcePaths.BalanceTables.storageCapacity).ToArray();
                 this._dailyBonusDays = Parser.ParseResource(FileSystem.ResourcePaths.BalanceTables.dailyBonusDays).ToArray();
                 this.wallFloorShopItems = Parser.ParseResourceToDictionary<int, WallFloorShopItem>
-                (
-                    path:               FileSystem.ResourcePaths.BalanceTables.wallFloorShop,
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.wallFloorShop);
                 // The wall and floor file also gives two views: one dictionary keyed by id and one
                 // typed array.
                 this.shopInterior = Parser.ParseResourceToObjects<InteriorShopTableData>(FileSystem.ResourcePaths.BalanceTables.wallFloorShop).ToArray();
@@ -150,14 +141,9 @@ namespace GalraLio.MyGym.Data
                 this.laneQuestsCounts = Parser.ParseResourceToObjects<LaneQuestsCount>(FileSystem.ResourcePaths.BalanceTables.laneQuestsCount).ToArray();
 
                 this.estateTypes = Parser.ParseResourceToDictionary<int, EstateType>
-                (
-                    path:               FileSystem.ResourcePaths.BalanceTables.estateTypes,
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.estateTypes);
                 this.equipmentUpgrades = Parser.ParseResourceToDictionaryWithCompositeKey<EquipmentUpgradeInfo.Key, EquipmentUpgradeInfo>
-                (
-                    path: FileSystem.ResourcePaths.BalanceTables.equipmentUpgrades
-                );
+                (FileSystem.ResourcePaths.BalanceTables.equipmentUpgrades);
 
                 this.costumes = Parser.ParseResourceToObjects<Costume>(FileSystem.ResourcePaths.BalanceTables.costumes).ToArray();
                 this.styleCapacity = Parser.ParseResourceToObjects<StyleCapacity>(FileSystem.ResourcePaths.BalanceTables.clubStyle).ToArray();
@@ -166,21 +152,13 @@ namespace GalraLio.MyGym.Data
                 this.resourcesInfo = Parser.ParseResourceToObjects<ResourceInfo>(FileSystem.ResourcePaths.BalanceTables.resourcesInfo).ToArray();
 
                 this.exercises = Parser.ParseResourceToDictionary<int, Exercise>
-                (
-                    path:               FileSystem.ResourcePaths.BalanceTables.exercises,
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.exercises);
 
 
-                this.sportResources = Parser.ParseResourceToObjects<SportResourceData>(FileSystem.ResourcePaths.BalanceTables.sportResourceData).ToArray();
-                this.sportEquipment = Parser.ParseResourceToObjects<SportEquipData>(FileSystem.ResourcePaths.BalanceTables.sportEquipData).ToArray();
                 this.sportExercises = Parser.ParseResourceToObjects<SportExercise>(FileSystem.ResourcePaths.BalanceTables.sportExercises).ToArray();
 
                 this.sportsmen = Parser.ParseResourceToDictionary<SportsmanType, SportsmanData>
-                (
-                    path:               FileSystem.ResourcePaths.BalanceTables.sportsmen,
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.sportsmen);
                 this.sportsmenStorageCapacity = Parser.ParseResourceToObjects<SportsmenStorageCapacity>(FileSystem.ResourcePaths.BalanceTables.sportsmenStorageCapacity).ToArray();
                 this.personsPhrases = Parser.ParseResourceToObjects<PersonPhrase>(FileSystem.ResourcePaths.BalanceTables.personsPhrases).ToArray();
                 this.promoPurchases = Parser.ParseResourceToObjects<PromoPurchases>(FileSystem.ResourcePaths.BalanceTables.promoPurchases).ToArray();
@@ -188,20 +166,14 @@ namespace GalraLio.MyGym.Data
                 this.trainerLevels = Parser.ParseResourceToObjects<TrainerLevels>(FileSystem.ResourcePaths.BalanceTables.trainerLevels).ToArray();
                 this.trainerUnlocks = Parser.ParseResourceToObjects<TrainerUnlock>(FileSystem.ResourcePaths.BalanceTables.trainersUnlocks).ToArray();
                 this.trainerNames = Parser.ParseResourceToDictionary<int, TrainerName>
-                (
-                    path:               FileSystem.ResourcePaths.BalanceTables.trainerNames,
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.trainerNames);
 
                 // In-app purchase entries load only when a path is configured. Otherwise
                 // iapEntries stays null.
                 if (FileSystem.ResourcePaths.BalanceTables.iap != null)
                 {
                     this.iapEntries = Parser.ParseResourceToDictionary<string, IAPEntryData>
-                    (
-                        path:               FileSystem.ResourcePaths.BalanceTables.iap,
-                        columnNameWithKeys: "id"
-                    );
+                    (FileSystem.ResourcePaths.BalanceTables.iap);
                 }
 
                 // The balance settings come from a JSON text asset, not from a spreadsheet. A
@@ -218,10 +190,7 @@ namespace GalraLio.MyGym.Data
 
             {
                 var personFirstNamesDict = Parser.ParseResourceToDictionary<int, PersonName>
-                (
-                    path: FileSystem.ResourcePaths.BalanceTables.personFirstNames,
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.personFirstNames);
                 // If a name file fails to parse, it is logged and both gender dictionaries stay
                 // null, so callers must check for null.
                 if (personFirstNamesDict != null)
@@ -237,10 +206,7 @@ namespace GalraLio.MyGym.Data
                 }
 
                 var personLastNamesDict = Parser.ParseResourceToDictionary<int, PersonName>
-                (
-                    path: FileSystem.ResourcePaths.BalanceTables.personLastNames, 
-                    columnNameWithKeys: "id"
-                );
+                (FileSystem.ResourcePaths.BalanceTables.personLastNames);
                 if (personLastNamesDict != null)
                 {
                     personLastNamesMale = personLastNamesDict.Where(name => name.Value.male == true).ToDictionary(pair => pair.Key, pair => pair.Value);
@@ -342,10 +308,10 @@ namespace GalraLio.MyGym.Data
 
                         if (id == estateType.Value.id)
                         { 
-                            // Any price_type other than exactly "Coins" is treated as Donat. If
+                            // Any price_type other than exactly "Coins" is treated as bucks. If
                             // the shop has several rows with the same id, the last one wins.
                             // Estates with no shop row keep whatever price they already had.
-                            estateType.Value.price = new Cost((dr.GetString("price_type") == "Coins") ? Cost.CostType.Coin : Cost.CostType.Donat, dr.GetInt("price"), estateTypes[id].levelRequirement);
+                            estateType.Value.price = new Cost((dr.GetString("price_type") == "Coins") ? Cost.CostType.CoinsOnly : Cost.CostType.BucksOnly, dr.GetInt("price"), estateTypes[id].levelRequirement).ToItemPrice();
                         }
                     }
                 }
@@ -357,7 +323,7 @@ namespace GalraLio.MyGym.Data
 
                         if (id == estateType.Value.id)
                         {
-                            estateType.Value.price = new Cost((dr.GetString("price_type") == "Coins") ? Cost.CostType.Coin : Cost.CostType.Donat, dr.GetInt("price"), estateTypes[id].levelRequirement);
+                            estateType.Value.price = new Cost((dr.GetString("price_type") == "Coins") ? Cost.CostType.CoinsOnly : Cost.CostType.BucksOnly, dr.GetInt("price"), estateTypes[id].levelRequirement).ToItemPrice();
                         }
                     }
                 }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Core.EventManager;
-using DynamicPriceHelper;
 using Helpers;
 using InspectorHelpers;
 using Presentation.Facades;
@@ -24,7 +23,6 @@ using Access.Providers;
 using Logic.Persons.Events;
 using Logic.Quests.Juicer;
 using Logic.Quests.Visitor;
-using HandyUnityAttributes;
 
 namespace Presentation.Facades
 {

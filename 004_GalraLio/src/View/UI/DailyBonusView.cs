@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Body.DataBase;
 using Data;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using Body.DataBase;
 using Data;
 using UnityEngine;
 using UnityEngine.Events;

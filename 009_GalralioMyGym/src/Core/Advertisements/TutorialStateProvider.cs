@@ -1,5 +1,3 @@
-using Strange.Extensions.Context.Impl;
-using Strange.Extensions.Signal.Impl;
 using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Core.PlatformSpecific;
 using GalraLio.MyGym.Logic.Tutorial;

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
 using UnityEngine.Networking;
-using GalraLio.MyGym.Core.Network.Price;
 using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Core.Saves;
@@ -15,7 +14,6 @@ using GalraLio.MyGym.Core.Network.Requests.Admin;
 using GalraLio.MyGym.Core.Social;
 using System.Collections.Generic;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.Logic.Core.Images;
 
 namespace GalraLio.MyGym.Core.Network
 {

@@ -10,7 +10,7 @@ namespace GalraLio.MyGym.Core.Strange
     /// This custom view allows handling game events like OnApplicationPause
     /// etc. using StrangeIoC dispatching system
     /// </summary>
-    public class UnityEventsListener : View
+    public class UnityEventsListener : strange.extensions.mediation.impl.View
     {
         [Inject]
         public ApplicationPausedSignal ApplicationPausedSignal

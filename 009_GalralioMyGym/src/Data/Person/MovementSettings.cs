@@ -1,10 +1,7 @@
 using System;
 using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Data.Quests;
-using GalraLio.MyGym.Data.Quests.Assistant;
-using GalraLio.MyGym.Data.Quests.Cashier;
 using GalraLio.MyGym.Data.Quests.Juicer;
-using GalraLio.MyGym.Data.Quests.Trainer;
 using GalraLio.MyGym.Data.Quests.Visitor;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.View.Actors.Settings;
@@ -18,7 +15,7 @@ namespace GalraLio.MyGym.Data.Person
     /// </summary>
     public class MovementSettings : IMovementSettingsInfo, IFormattable
     {
-        public MovementMode mode = MovementMode.Enabled;
+        public MovementMode mode = MovementMode.Walking;
         MovementMode IMovementSettingsInfo.mode { get { return mode; } }
 
         public bool blendAnimations = false;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using GalraLio.MyGym.Core.Timer;
-using GalraLio.MyGym.Data.Times;
 
 namespace GalraLio.MyGym.Data.Person
 {

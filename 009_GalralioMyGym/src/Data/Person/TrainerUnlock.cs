@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Data.Exercise;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Data.Person

@@ -1,4 +1,3 @@
-using GalraLio.MyGym.BasicTypeAliases;
 using GalraLio.MyGym.Logic.Storables;
 
 namespace GalraLio.MyGym.Data.PlayerProfile

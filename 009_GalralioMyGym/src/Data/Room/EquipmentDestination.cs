@@ -23,6 +23,12 @@ namespace GalraLio.MyGym.Data.Room
 		/// </summary>
 		public int EquipmentId { get; set; }
 
+		/// <summary>
+		/// When set, the character goes to (and looks at) the equipment's nearest navigation point
+		/// whose name starts with this prefix, instead of an exercise approach point.
+		/// </summary>
+		public string NavPointNamePrefix { get; set; }
+
 		public override bool IsDynamic => true;
 	}
 }

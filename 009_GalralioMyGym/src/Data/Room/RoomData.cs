@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using GalraLio.MyGym.Core.Json;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Rooms;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using GalraLio.MyGym.Data.Person;
-using GalraLio.MyGym.Data.Person.Components;
 
 namespace GalraLio.MyGym.Data.SportAgency
 {

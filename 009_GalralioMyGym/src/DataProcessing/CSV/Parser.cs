@@ -26,8 +26,8 @@ namespace GalraLio.MyGym.DataProcessing.CSV
     {
         /// <summary>Parses a CSV file contents into a raw data enumeration.</summary>
         /// <param name="text">Input CSV text</param>
-        /// <returns>Enumeration of csv data entries.</returns>
-        public IEnumerable<CsvData> ParseString(string text, bool useNull = false)
+        /// <returns>Enumeration of csv data rows.</returns>
+        public IEnumerable<DataRow> ParseString(string text, bool useNull = false)
         {
             // Text is required; a null input fails before any reader is opened.
             if (text == null)
@@ -54,9 +54,10 @@ namespace GalraLio.MyGym.DataProcessing.CSV
 
                 // Records are yielded lazily, so parse errors only surface when the caller
                 // enumerates, not when this method is called.
+                int rowIdx = 0;
                 while (csv.ReadNextRecord())
                 {
-                    // A fresh array per record is needed because each CsvData keeps the array it
+                    // A fresh array per record is needed because each DataRow keeps the array it
                     // was given.
                     var entries = new string[fieldCount];
                     for (int i = 0; i < fieldCount; i++)
@@ -65,7 +66,7 @@ namespace GalraLio.MyGym.DataProcessing.CSV
                         // the two characters \n becomes a real newline.
                         entries[i] = Unescape(csv[i]);
                     }
-                    yield return new CsvData(keys, entries);
+                    yield return new DataRow(rowIdx++, keys, entries);
                 }
             }
         }
@@ -362,9 +363,9 @@ namespace GalraLio.MyGym.DataProcessing.CSV
         /// <summary>Parses a resource to a row enumeration and close result.</summary>
         /// <param name="resourceName">Resource name, without path and extension</param>
         /// <returns>Enumerable result, use it in "foreach" clause to load a resource.</returns>
-        public IEnumerable<CsvData> ParseResource(string resourceName)
+        public IEnumerable<DataRow> ParseResource(string resourceName)
         {
-            IEnumerator<CsvData> parseResult;
+            IEnumerator<DataRow> parseResult;
             try
             {
                 var res = Resources.Load<TextAsset>(resourceName);
@@ -391,7 +392,7 @@ namespace GalraLio.MyGym.DataProcessing.CSV
             {
                 while (true)
                 {
-                    CsvData ret;
+                    DataRow ret;
                     // A yield cannot sit inside a try with a catch, so only MoveNext and Current
                     // are wrapped. This lets row errors be logged with the resource name.
                     try

@@ -1,7 +1,6 @@
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Rewards;
-using Inject = global::Inject;
 
 namespace GalraLio.Utils
 {    
@@ -9,7 +8,7 @@ namespace GalraLio.Utils
     /// StrangeIoC fills these [Inject] properties when the view is injected. They are null before
     /// that.
     /// </summary>
-    public class HotKeyListener : View
+    public class HotKeyListener : strange.extensions.mediation.impl.View
     {
         [Inject] public WindowWithOptionsRequest Request { get; set; }
         [Inject] public IRewarder Rewarder { get; set; }

@@ -117,11 +117,11 @@ namespace GalraLio.MyGym.Logic.Achievements
             {
                 case RankAchievement.RankAchievementType.ExpandGym:
                     // The first 5 gym expand stages are excluded, so stage 7 counts as 2.
-                    return GetRoomExpandStage(RoomType.GYM) - 5;
+                    return GetRoomExpandStage(RoomType.Club) - 5;
                 case RankAchievement.RankAchievementType.ReachLevel:
                     return PlayerProfile.level;
                 case RankAchievement.RankAchievementType.ReachStyle:
-                    return GetRoomStyle(RoomType.GYM);
+                    return GetRoomStyle(RoomType.Club);
                 case RankAchievement.RankAchievementType.GetDailyBonusDay:
                     return GetDailyBonusDay();
                 case RankAchievement.RankAchievementType.ExpandStorage:
@@ -129,9 +129,9 @@ namespace GalraLio.MyGym.Logic.Achievements
                     
                 case RankAchievement.RankAchievementType.OpenSportClub:
                     // Any sport room expansion counts as the club being opened.
-                    return GetRoomExpandStage(RoomType.SPORT) > 0 ? 1 : 0;
+                    return GetRoomExpandStage(RoomType.SportClub) > 0 ? 1 : 0;
                 case RankAchievement.RankAchievementType.OpenSportRoom:
-                    return GetRoomExpandStage(RoomType.SPORT);
+                    return GetRoomExpandStage(RoomType.SportClub);
                 case RankAchievement.RankAchievementType.ExpandSportbench:
                     return GetSportsmenCapacity();
                     

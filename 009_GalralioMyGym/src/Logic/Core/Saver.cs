@@ -1,4 +1,3 @@
-using MyGym.Utils;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using GalraLio.MyGym.Logic.Core.Saves.Data;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logics;
-using GalraLio.MyGym.Logics.Shop.Common.Saves.Shop;
 
 namespace GalraLio.MyGym.Logic.Core
 {

@@ -1,6 +1,5 @@
 namespace GalraLio.MyGym.Logic.Currencies
 {
-	using GalraLio.MyGym.Data.Achievements.Model;
 	using GalraLio.MyGym.Data.PlayerProfile;
     using GalraLio.MyGym.Logic.PlayerProfile;
 

@@ -1,5 +1,4 @@
 using System;
-using GalraLio.MyGym.Logic.Player.Assets;
 
 namespace GalraLio.MyGym.Logic.Estate
 {

@@ -10,7 +10,6 @@ using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.Persons;
-using GalraLio.MyGym.Logic.Persons.CharactersController;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms.Facade;
@@ -120,7 +119,7 @@ namespace GalraLio.MyGym.Logic.Facades
 			StaticEvent<CharacterCannotTransferEvent.Delegate, Person, string, System.Type>.Event += OnCharacterCannotTransferEvent;
 			// Stays null when no sport bench room exists, which makes CanUseMyFeature report
 			// AvailableForUnlock.
-			roomName = RoomManager.GetRoomNameOfType(RoomType.SportBench);
+			roomName = RoomManager.GetRoomNameOfType(RoomType.SportClub);
 		}
 
 		protected override void CleanUp()
@@ -136,7 +135,7 @@ namespace GalraLio.MyGym.Logic.Facades
 		{
 			UserGainedSomething.Dispatch("Sportsmen", 1, info, false);
 			var sportsman = PersonManager.CreateSportsman(
-				RoomType.SportBench, Person.EntranceMode.ImmediateEntranceFast, sportsmanType, gender, name, spawnZoneName);
+				RoomType.SportClub, Person.EntranceMode.ImmediateEntranceFast, sportsmanType, gender, name, spawnZoneName);
 
 			//dont save it !!
 			bms.UpdateHUD();
@@ -146,7 +145,7 @@ namespace GalraLio.MyGym.Logic.Facades
 		public int CreateSportsman(SportsmanType sportsmanType, PersonAppearance appearance, string name = null, string spawnZoneName = null)
 		{
 			var sportsman = PersonManager.CreateSportsman(
-				RoomType.SportBench, Person.EntranceMode.ImmediateEntranceFast, sportsmanType, appearance, name, spawnZoneName);
+				RoomType.SportClub, Person.EntranceMode.ImmediateEntranceFast, sportsmanType, appearance, name, spawnZoneName);
 
 			//dont save it !!
 			bms.UpdateHUD();
@@ -161,7 +160,7 @@ namespace GalraLio.MyGym.Logic.Facades
 			if (acceptsTransfers)
 			{
 				var sportsman = PersonManager.BecameSportsman(
-					visitor, sportsmanType, RoomType.SportBench, Person.EntranceMode.ImmediateEntranceFast);
+					visitor, sportsmanType, RoomType.SportClub, Person.EntranceMode.ImmediateEntranceFast);
 				//dont save it !!
 				bms.UpdateHUD();
 				return sportsman;
@@ -222,7 +221,7 @@ namespace GalraLio.MyGym.Logic.Facades
 				.ToList();
 		}
 
-		public PersonSportsman GetSportsman(SportsmanType? sportsmanType, RoomType roomName = RoomType.Undefined, params PersonState [] states)
+		public PersonSportsman GetSportsman(SportsmanType? sportsmanType, RoomType roomName = RoomType.Invalid, params PersonState [] states)
 		{
 			return PersonManager.GetSportsman(sportsmanType, roomName, states);
 		}

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.Analytics;
-using GalraLio.MyGym.Core.Configs.Balance;
-using GalraLio.MyGym.Core.Extensions;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Data.Sport;
-using GalraLio.MyGym.Logic.Data;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.Persons;
@@ -19,7 +16,6 @@ using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.SportAgency.Facade;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Presentation.Core;
 using GalraLio.MyGym.Presentation.Facades;
 
 namespace GalraLio.MyGym.Logic.Facades

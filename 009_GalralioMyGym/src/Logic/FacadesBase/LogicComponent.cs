@@ -3,7 +3,6 @@ using System.Collections;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Analytics.EventRouters;
-using GalraLio.MyGym.Core.Optimization;
 using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Core.Saves;

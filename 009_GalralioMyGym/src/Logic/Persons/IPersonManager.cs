@@ -124,10 +124,10 @@ namespace GalraLio.MyGym.Logic.Persons
         int GetSportsmanCount(SportsmanType? sportsmanType, string roomName = null,
             params PersonState[] states);
         /// <summary>
-        /// RoomType.UNKNOWN is the default and stands for any room.
+        /// RoomType.Invalid is the default and stands for any room.
         /// </summary>
         PersonSportsman GetSportsman(SportsmanType? sportsmanType,
-            RoomType roomName = RoomType.UNKNOWN, params PersonState[] states);
+            RoomType roomName = RoomType.Invalid, params PersonState[] states);
         /// <summary>
         /// Returns an int, so the count actually removed can differ from the count asked for.
         /// </summary>

@@ -4,10 +4,9 @@ using UnityEngine;
 using GalraLio.Loc;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Server;
-using GalraLio.MyGym.Data.BalanceData;
+using static GalraLio.MyGym.Data.BalanceData;
 using GalraLio.MyGym.Data.BalanceData.Economics;
-using GalraLio.MyGym.Data.BalanceData.CharactersBalance;
+using static GalraLio.MyGym.Data.BalanceData.CharactersBalance;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
@@ -34,9 +33,6 @@ using GalraLio.MyGym.Presentation.Facades.Interfaces.ResourceManager;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.AnimationMapper;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.ParticleEffect;
 using GalraLio.MyGym.Rooms;
-using GalraLio.MyGym.Rooms.Commands;
-using GalraLio.MyGym.Rooms.Loading;
-using GalraLio.MyGym.Rooms.Loading.Items;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.Actors.Settings;
 using GalraLio.MyGym.View.Actors.View;
@@ -947,9 +943,9 @@ namespace GalraLio.MyGym.Logic.Persons
             });
             gotoLobby.AddTask(this, entranceMode switch
             {
-                EntranceMode.ImmediateEntranceFast => new TaskGoto(new ZoneDestination(lobbyRoomZoneName), movementSettings ?? DataTables.instance.balanceData.Characters.Movement.EnteringRoom, MovementMode.run, true),
+                EntranceMode.ImmediateEntranceFast => new TaskGoto(new ZoneDestination(lobbyRoomZoneName), movementSettings ?? DataTables.instance.balanceData.Characters.Movement.EnteringRoom, MovementMode.Running, true),
                 null => new TaskGoto(new ZoneDestination(lobbyRoomZoneName), movementSettings ?? DataTables.instance.balanceData.Characters.Movement.EnteringRoom, true),
-                _ => new TaskGoto(new ZoneDestination(lobbyRoomZoneName), movementSettings ?? DataTables.instance.balanceData.Characters.Movement.EnteringRoom, MovementMode.walk, true),
+                _ => new TaskGoto(new ZoneDestination(lobbyRoomZoneName), movementSettings ?? DataTables.instance.balanceData.Characters.Movement.EnteringRoom, MovementMode.Walking, true),
             });
             SetTask(gotoLobby);
         }
@@ -1099,7 +1095,7 @@ namespace GalraLio.MyGym.Logic.Persons
         protected virtual void EnterRoomQueue(string roomNameQueueZone, bool run)
         {
             ChangeState(PersonState.InQueue);
-            SetTask(new TaskGoto(new ZoneDestination(roomNameQueueZone, roomType), DataTables.instance.balanceData.Characters.Movement.MoveInQueue, run ? MovementMode.run : MovementMode.walk, false));
+            SetTask(new TaskGoto(new ZoneDestination(roomNameQueueZone, roomType), DataTables.instance.balanceData.Characters.Movement.MoveInQueue, run ? MovementMode.Running : MovementMode.Walking, false));
         }
 
         /// <summary>

@@ -158,7 +158,7 @@ namespace GalraLio.MyGym.Logic.Persons
 	        ChangeState(PersonState.InQueue);
 	        SetTask(new TaskGoto(new ZoneDestination(roomNameQueueZone),
 	            DataTables.instance.balanceData.Characters.Movement.MoveInQueue,
-	            MovementMode.WalkingToDestination));
+	            MovementMode.Walking));
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace GalraLio.MyGym.Logic.Persons
 	            var task = FindTask<TaskGoto>(true);
 	            if (task != null)
 	            {
-	                task.ChangeMovementMode(MovementMode.RunningControlledInTiledHospital,
+	                task.ChangeMovementMode(MovementMode.Running,
 	                    DataTables.instance.balanceData.Characters.Movement.temporarySpeedUpDuration);
 	            }
 	        }

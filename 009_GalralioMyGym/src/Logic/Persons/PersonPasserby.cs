@@ -1,7 +1,6 @@
 using System;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
-using GalraLio.MyGym.Legacy.SaveSystem;
 using GalraLio.MyGym.Logic.Persons.Tasks;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View;

@@ -10,6 +10,7 @@ using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.Persons.Tasks;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Actors.Settings;
+using EventSystem = GalraLio.MyGym.Core.EventSystem;
 
 namespace GalraLio.MyGym.Logic.Persons
 {
@@ -148,8 +149,8 @@ namespace GalraLio.MyGym.Logic.Persons
 		                new ZoneDestination(lobbyRoomZoneName), movementSettings  ?? 
 		                DataTables.instance.balanceData.Characters.Movement.EnteringRoom, 
 		                entranceMode == EntranceMode.ImmediateEntranceFast ?
-		                    MovementMode.RunningControlledInTiledHospital : 
-		                    MovementMode.WalkingToDestination)
+		                    MovementMode.Running : 
+		                    MovementMode.Walking)
 		            : new TaskGoto(
 		                new ZoneDestination(lobbyRoomZoneName), movementSettings ?? 
 			            DataTables.instance.balanceData.Characters.Movement.EnteringRoom)
@@ -257,7 +258,7 @@ namespace GalraLio.MyGym.Logic.Persons
             }
 
             // Without a custom duration, the sport exercise's own duration is used.
-            if (base.TryToUseEquipment(equipment, exercise, ExerciseInitiator.Regular, customDuration ?? sportExercise.duration))
+            if (base.TryToUseEquipment(equipment, exercise, ExerciseInitiator.Auto, customDuration ?? sportExercise.duration))
 		    {
                 // The id is stored only after the base call succeeds. AboutToEndExercise and
                 // currentOrNextSportsmanType read it later.

@@ -14,7 +14,6 @@ using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Legacy.Persons;
 using GalraLio.MyGym.Legacy.SaveSystem;
-using GalraLio.MyGym.Logic.Core.Analytics.Game;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Estate.Events;
@@ -522,7 +521,7 @@ namespace GalraLio.MyGym.Logic.Persons
         {
             // Goes back to idle only when equipment becomes usable and some unfinished assigned
             // client can use it.
-            if (newState == EquipmentState.Usable && equipment.isUsable && CanSetTask &&
+            if (newState == EquipmentState.Idle && equipment.isUsable && CanSetTask &&
                 clients.Any(c => c.assigned && !c.completed && c.client.CanUseEquipment(equipment)))
             {
                 ChangeState(PersonState.Idle);

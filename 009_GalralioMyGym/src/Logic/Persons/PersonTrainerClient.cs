@@ -10,7 +10,6 @@ using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Logic.Persons.Tasks;
 using GalraLio.MyGym.Logic.Estate;
-using GalraLio.MyGym.Logic.Room;
 
 namespace GalraLio.MyGym.Logic.Persons
 {

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using strange.extensions.injector.api;
 using strange.framework.api;
-using GalraLio.MyGym.Core.Collections;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Core.Utils;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
@@ -12,7 +10,6 @@ using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.Data.Quests.Visitor;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Core.Saves;
-using GalraLio.MyGym.Logic.Core.Saves.Events;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.JuiceBar.Facade;
@@ -267,7 +264,7 @@ namespace GalraLio.MyGym.Logic.Persons
                 // A forced claim skips the check that sportsmen accept transfers.
                 if (!forceClaim && visitorQuest.ShouldBecomeSportsman && !LogicSportsmen.acceptsTransfers)
                 {
-                    CharacterCannotTransferEvent.Send(this, RoomManager.GetRoomNameOfType(RoomType.Gym), typeof(PersonSportsman));
+                    CharacterCannotTransferEvent.Send(this, RoomManager.GetRoomNameOfType(RoomType.Club), typeof(PersonSportsman));
                     return false;
                 }
 

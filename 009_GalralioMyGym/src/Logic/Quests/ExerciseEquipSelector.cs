@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
+using EstateItemType = GalraLio.MyGym.Data.Estate.EstateType.Subtype;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Quests

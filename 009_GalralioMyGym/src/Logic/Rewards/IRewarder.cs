@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Rewards.Data;
-using GalraLio.MyGym.Data.Commands;
 using GalraLio.MyGym.Logic.Rewards.Lootboxes;
 
 namespace GalraLio.MyGym.Logic.Rewards

@@ -5,6 +5,8 @@ using GalraLio.MyGym.Logic.Core;
 
 namespace GalraLio.MyGym.Logic.Rooms
 {
+    using Player = GalraLio.MyGym.Core.Network.Friends.Player;
+
     public class GymOwner
     {
         [Inject] public Game Game {get; set;}

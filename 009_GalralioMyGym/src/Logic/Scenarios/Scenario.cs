@@ -5,7 +5,7 @@ namespace GalraLio.MyGym.Logic.Scenarios
     /// <summary>
     /// Scene object run by the IScenarioRunner; Finish asks the runner to destroy it by id.
     /// </summary>
-    public abstract class Scenario : View
+    public abstract class Scenario : strange.extensions.mediation.impl.View
     {
         public abstract string Id { get; }
 

@@ -8,9 +8,15 @@ namespace GalraLio.MyGym.Logic.Serialization
     /// </summary>
     public enum Priority
     {
+        /// <summary>The tutorial loads after the systems whose state it checks.</summary>
+        Tutorial = 25,
         Low = 50,
         Simple = 100,
+        /// <summary>Add-on installer of the wheel of fortune.</summary>
+        WheelOfFortune = 300,
         High = 500,
+        /// <summary>Add-on installers that add rooms come before the rest.</summary>
+        AddonRooms = 600,
         Highest = int.MaxValue,
     }
 

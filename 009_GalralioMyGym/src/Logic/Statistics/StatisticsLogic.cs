@@ -6,23 +6,9 @@ using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Achievements;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Persons;
-using GalraLio.MyGym.Logic.Promo;
-using GalraLio.MyGym.Logic.Promotions;
-using GalraLio.MyGym.Logic.Purchase;
 using GalraLio.MyGym.Logic.Quests;
-using GalraLio.MyGym.Logic.SportAgency.Model;
-using GalraLio.MyGym.Logic.SportAgency.Statistics;
-using GalraLio.MyGym.Logic.SportAgency.Values;
-using GalraLio.MyGym.Logic.Trainer;
-using GalraLio.MyGym.Logic.Trainer.Facade;
 
-using GalraLio.MyGym.Logic.Promotions.Data;
-using GalraLio.MyGym.Logic.Achievements.Implementations;
 
-using GalraLio.MyGym.Logic.Advertising;
-using GalraLio.MyGym.Logic.Bank.Facade;
-using GalraLio.MyGym.Logic.Bank.Statistics;
-using GalraLio.MyGym.Logic.Calendar.Statistics;
 using GalraLio.MyGym.Network;
 using RoomType = GalraLio.MyGym.Data.Room.RoomType;
 

@@ -6,7 +6,7 @@ using GalraLio.MyGym.Core.Analytics.EventRouters;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.BalanceData;
+using static GalraLio.MyGym.Data.BalanceData;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Logic.Core.Saves;

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Logic;
-using RTL;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Advertisements;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Strange.Signals.Tutorial;
-using GalraLio.MyGym.Entities;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
@@ -25,7 +23,6 @@ using UnityEngine.Events;
 using Logic.FacadesBase;
 using GalraLio.MyGym.View.UI.HUD;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.UI.Tutorial;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
@@ -37,7 +34,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
     /// </summary>
     public class LogicTutorial : LogicComponent<PresentationTutorial, LogicTutorial>, IPersistent<TutorialSaveModel>
     {
-        public PresentationTutorial Presenter => view;
+        public PresentationTutorial Presenter => bms;
 
         [Inject]
         public GameStarted GameStarted { get; set; }

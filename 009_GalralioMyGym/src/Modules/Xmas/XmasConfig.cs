@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Currencies;
-using GalraLio.MyGym.Logic.Mined;
 using GalraLio.MyGym.Data.RemoteConfiguration;
 using strange.extensions.injector.api;
 

@@ -1,31 +1,13 @@
-using Core.Settings;
-using GalraLio.Analytics.Common;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Data.Utils;
-using GalraLio.MyGym.Logic.Core.Executors.Avatar;
-using GalraLio.MyGym.Logic.Core.Executors.Avatar.Events;
-using GalraLio.MyGym.Logic.Core.Interaction;
-using GalraLio.MyGym.Logic.Exercises;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Quests.Events;
-using GalraLio.MyGym.Logic.Stats.Events;
-using GalraLio.MyGym.Logic.Utils.Inventory.Room.Events;
 using GalraLio.MyGym.Presentation.Facades;
-using GalraLio.MyGym.Presentation.Facades.Persons;
-using GalraLio.MyGym.Presentation.Providers.CharactersInteraction;
-using GalraLio.MyGym.Presentation.Providers.EquipmentInteraction;
-using GalraLio.MyGym.View.DataExtensions;
-using GalraLio.MyGym.View.PresentationExtensions;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.View.UI.Confirm;
 using GalraLio.MyGym.View.UI.HUD;
 using GalraLio.MyGym.View.UI.Quests;
 using GalraLio.MyGym.View.UI.Windows.General;
-using C = GalraLio.MyGym.Logic.Core.Executors.Avatar.Command;
-using IExecutable = Core.Programming.Ex.Execution.IExecutable;
-using Maybe = Core.Programming.Classes.Maybe;
 
 namespace GalraLio.MyGym.Presentation.Base
 {

@@ -9,7 +9,6 @@ using GalraLio.MyGym.View.Actors.Helpers;
 using GalraLio.MyGym.View.Actors.Setup;
 using GalraLio.MyGym.View.Actors.Settings;
 using GalraLio.MyGym.View.CameraHelpers;
-using GalraLio.MyGym.View.Quests;
 using GalraLio.MyGym.View.Rooms;
 using GalraLio.MyGym.View.Sound;
 using GalraLio.MyGym.View.UI.OverheadUI;
@@ -26,7 +25,6 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
 using GalraLio.MyGym.Data.Quests;
-using GalraLio.MyGym.Logic.VisitorsQueue;
 using GalraLio.MyGym.Presentation.Providers;
 
 
@@ -38,7 +36,7 @@ namespace GalraLio.MyGym.Presentation.Facades
     /// clicks and overhead icon content.
     /// </summary>
     public abstract class PresentationCharacterManagerBase : BasePresenter<IPresentationCharacterManager, ILogicPersonManager>,
-        IPresentationCharacterManager
+        IPresentationCharacterManager, ICharacterInteractionProvider, ICharacterActorSharedDataProvider
     {
         private static readonly char[] NameTrimChars = {'"', '\'', '{', '}', '(', ')'};
         private static readonly string nameFormatString = "C:{0} {1}";
@@ -236,7 +234,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             }
         }
         
-        public virtual void TransferCharacterRequest(int id, Room.RoomType newRoomName)
+        public virtual void TransferCharacterRequest(int id, Data.Room.RoomType newRoomName)
         {
             if (Actors.TryGetValue(id, out var actor))
             {

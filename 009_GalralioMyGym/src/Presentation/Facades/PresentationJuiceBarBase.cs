@@ -31,7 +31,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 		protected override void Awake()
 		{
 			base.Awake();
-			juiceBarRoomView = clubInteractionProvider.GetRoomOfType(RoomType.JUICE_BAR);
+			juiceBarRoomView = clubInteractionProvider.GetRoomOfType(RoomType.JuiceBar);
 
 			// The Unity boolean check on RoomObject also rejects a destroyed object, not only a
 			// null reference. Without a juice bar room, actors and juiceTraysRoot stay null.

@@ -9,7 +9,7 @@ using GalraLio.MyGym.Presentation.Helpers;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Presentation.Facades

@@ -3,16 +3,11 @@ using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic;
-using GalraLio.MyGym.Logic.Achievements.Parameter;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;
-using GalraLio.MyGym.Logic.Promo;
-using GalraLio.MyGym.Logic.Purchase;
 using GalraLio.MyGym.Logic.SportAgency.Facade;
-using GalraLio.MyGym.Logic.UI.Tutorial;
 using GalraLio.MyGym.Presentation.Base;
-using GalraLio.MyGym.Presentation.Events;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Presentation.Helpers;
 using GalraLio.MyGym.View.CameraHelpers;
@@ -210,7 +205,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                 Debug.LogError("PresentationSportsmen : upgrade not available");
             }
             else
-                clubInteractionProvider.TransitionToRoomRequest(clubInteractionProvider.GetRoomOfType(RoomType.BenchPress).RoomName, ExpandMembersLimitShowView);
+                clubInteractionProvider.TransitionToRoomRequest(clubInteractionProvider.GetRoomOfType(RoomType.SportClub).RoomName, ExpandMembersLimitShowView);
         }
 
         private void ExpandMembersLimitShowView(bool onSuccess)
@@ -256,7 +251,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             if (CameraController.instance.IsAutoMoving)
                 return;
 
-            var tRoom = clubInteractionProvider.GetRoomOfType(RoomType.BenchPress);
+            var tRoom = clubInteractionProvider.GetRoomOfType(RoomType.SportClub);
             var tPossition = tRoom.HomeFocusPosition;
 
             CameraController.instance.CenterCameraOn(tPossition, v => {

@@ -8,7 +8,6 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
-using GalraLio.MyGym.Logic.Caim;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;

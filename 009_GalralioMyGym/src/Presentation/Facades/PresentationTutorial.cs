@@ -243,7 +243,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         /// </summary>
         public View.Actors.IFruitTreeActor GetFruitTreeActor(int index)
         {
-            var greenhouse = clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Greenhouse);
+            var greenhouse = clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.JuiceBar);
             if (greenhouse != null && greenhouse.RoomObject)
             {
                 var actors = greenhouse.RoomObject.GetComponentsInChildren<View.Actors.IFruitTreeActor>(true);

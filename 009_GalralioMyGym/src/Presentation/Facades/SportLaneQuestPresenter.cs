@@ -17,7 +17,6 @@ using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Actions;
-using GalraLio.MyGym.View.Prefabs;
 using GalraLio.MyGym.View.PrefabResources;
 using GalraLio.MyGym.View.Rooms;
 using GalraLio.MyGym.View.UI.Base;

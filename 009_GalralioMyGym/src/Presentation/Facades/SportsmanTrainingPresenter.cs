@@ -22,6 +22,7 @@ using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;
+using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -2,7 +2,6 @@ using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.Shared.Utils;
-using GalraLio.Shared.Utils.TypeProperty;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

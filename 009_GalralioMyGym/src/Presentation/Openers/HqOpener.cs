@@ -1,10 +1,8 @@
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Logic.Tutorial.Step;
-using GalraLio.MyGym.Presentation.Controllers;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon;
+using static GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;

@@ -1,6 +1,5 @@
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Presentation.Controllers;
 using GalraLio.MyGym.View.News;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Windows.General;

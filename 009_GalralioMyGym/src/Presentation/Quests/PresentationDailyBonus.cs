@@ -6,7 +6,6 @@ using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.Data;
-using GalraLio.MyGym.View.DataExtensions;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.DailyBonus;

@@ -8,7 +8,6 @@ using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Presentation.Facades;
-using GalraLio.MyGym.View.DataExtensions;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI.Components.Juice;
 using GalraLio.MyGym.View.UI.Windows;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Settings;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Core.EventSystem;
@@ -12,7 +11,6 @@ using GalraLio.MyGym.Data.Estate.Info;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.Visitor;
 using GalraLio.MyGym.Data.Room;
-using GalraLio.MyGym.Data.Utils;
 using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Core;
@@ -21,7 +19,6 @@ using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Quests.Visitor;
-using GalraLio.MyGym.Logic.Room.Capacity;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Trainers.Facade;
@@ -93,7 +90,7 @@ namespace GalraLio.MyGym.Presentation.Quests
         
         private void UpdateStyleAndCapacity()
         {
-            int capacity = RoomManager.RoomCapacity.GetStyleCapacity(RoomType.Gym);
+            int capacity = RoomManager.RoomCapacity.GetStyleCapacity(RoomType.Club);
             int activeQuestsCount = logic.ActualQuestsCount();
 
             view.txtVisitorCount = activeQuestsCount + "/" + capacity;
@@ -101,13 +98,13 @@ namespace GalraLio.MyGym.Presentation.Quests
 
             // From the first expand level on, one extra last row shows the style level needed for
             // the next visitor; idx -1 marks it so a click opens the Style window.
-            if (PlayerProfile.level >= RoomManager.RoomCapacity.GetFirstExpandLevel(RoomType.Gym))
+            if (PlayerProfile.level >= RoomManager.RoomCapacity.GetFirstExpandLevel(RoomType.Club))
             {
                 // Added after the quest rows are laid out, so the quest rows keep matching quest
                 // indices.
                 view.UpdateItemsCount(view.items.Count + 1);
                 var item = view.items[view.items.Count - 1];
-                int gymStylePoints = RoomManager.RoomCapacity.GetTotalStylePoints(RoomType.Gym);
+                int gymStylePoints = RoomManager.RoomCapacity.GetTotalStylePoints(RoomType.Club);
                 item.SetNextVisitorMode(RoomManager.RoomCapacity.GetStyleLevelForNextVisitor(gymStylePoints));
                 item.idx = -1;
             }
@@ -311,7 +308,7 @@ namespace GalraLio.MyGym.Presentation.Quests
             {
                 // The style row carries idx -1 and opens the Style window instead of selecting a
                 // visitor.
-                if (PlayerProfile.level >= RoomManager.RoomCapacity.GetFirstExpandLevel(RoomType.Gym) &&
+                if (PlayerProfile.level >= RoomManager.RoomCapacity.GetFirstExpandLevel(RoomType.Club) &&
                     item.idx == -1)
                 {
                     WindowRequestSignal.Dispatch(new View.UI.WindowTypes.Style());

@@ -122,7 +122,7 @@ namespace GalraLio.MyGym.View.Actors {
 			// The position provider is live only while the actor and its overhead UI are both
 			// shown.
 			if (worldPositionProvider != null)
-				worldPositionProvider.enabled = displayMode == DisplayMode.ShowActorAndOverheadUI;
+				worldPositionProvider.enabled = displayMode == DisplayMode.Full;
 		}
 
 		/// <summary>

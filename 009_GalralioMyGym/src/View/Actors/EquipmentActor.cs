@@ -1466,11 +1466,11 @@ namespace GalraLio.MyGym.View.Actors
         {
             if (equipmentInfo != null && equipmentInfo.estateType.itemType != GalraLio.MyGym.Data.Estate.EstateType.Subtype.Door)
             {
-                // In Normal display mode the item is moved to the Hidden layer. Otherwise it goes
+                // In Hidden display mode the item is moved to the Hidden layer. Otherwise it goes
                 // back to the layer it started on. Only children that were on the root's previous
                 // layer are changed, so children on other layers keep their own layers. Doors are
                 // excluded.
-                int targetLayer = displayMode == DisplayMode.Normal ? LayerMask.NameToLayer("Hidden") : originalLayer;
+                int targetLayer = displayMode == DisplayMode.Hidden ? LayerMask.NameToLayer("Hidden") : originalLayer;
                 int currentLayer = gameObject.layer;
 
                 gameObject.layer = targetLayer;

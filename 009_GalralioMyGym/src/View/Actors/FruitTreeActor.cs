@@ -1,9 +1,8 @@
 namespace GalraLio.MyGym.View.Actors
 {
-    using Data;
+    using MyGym.Data;
     using Events;
-    using HUD;
-    using MyGym.Extensions;
+    using UI.HUD;
     using Rooms;
     using System;
     using System.Collections;

@@ -17,7 +17,7 @@ namespace GalraLio.MyGym.View.Rewards
 	/// Sends reward icons from a screen point to the matching on-screen counter. If no visible
 	/// counter fits, it falls back to a hidden one that slides in.
 	/// </summary>
-	public class VisualRewarderView : View, IVisualRewarder
+	public class VisualRewarderView : strange.extensions.mediation.impl.View, IVisualRewarder
 	{
 		[SerializeField, InspectorHelpers.ReorderableList, EditorAssigned, Header("Animation")]
 		protected List<RewardOptionsItem> rewards;

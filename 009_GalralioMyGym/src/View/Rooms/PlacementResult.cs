@@ -1,4 +1,3 @@
-using GalraLio.Flow;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Rooms.BlockGridRoom;
 

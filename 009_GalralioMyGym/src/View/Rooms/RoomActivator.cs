@@ -1,4 +1,3 @@
-using GalraLio.Flow;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Rooms;

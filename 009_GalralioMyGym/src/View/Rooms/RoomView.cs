@@ -28,7 +28,7 @@ namespace GalraLio.MyGym.View.Rooms
 	/// RoomConductor, so one must be present.
 	/// </summary>
 	[RequireComponent(typeof(RoomConductor))]
-	public abstract class RoomView : View, IRoomView, IActivateDeactiavateWatchable
+	public abstract class RoomView : strange.extensions.mediation.impl.View, IRoomView, IActivateDeactiavateWatchable
 	{
 		public static readonly string roomFloorTag = "RoomFloor";
 		public static readonly string roomRoofTag = "RoomRoof";

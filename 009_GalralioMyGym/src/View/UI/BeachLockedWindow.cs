@@ -1,6 +1,5 @@
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.WindowTypes;
-using GalraLio.MyGym.ViewModel;
 
 namespace GalraLio.MyGym.View.UI
 {

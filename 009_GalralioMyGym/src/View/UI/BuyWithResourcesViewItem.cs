@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Common;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.View.UI.Base;

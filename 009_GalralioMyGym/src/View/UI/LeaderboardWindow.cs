@@ -1,14 +1,9 @@
-using GalraLio.MyGym.Model;
-using GalraLio.MyGym.Model.Achievements;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.Templates;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.View.UI.Windows.General;
-using GalraLio.MyGym.ViewModel;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Presentation.Providers;
-using GalraLio.MyGym.Providers;
 using GalraLio.MyGym.View.UI.Components;
 
 namespace GalraLio.MyGym.View.UI

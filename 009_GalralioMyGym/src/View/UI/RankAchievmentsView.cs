@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.Util;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using GalraLio.MyGym.Data;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using JetBrains.Annotations;
-using GalraLio.MyGym.View.UI.Timers;
 
 namespace GalraLio.MyGym.View.UI
 {

@@ -1,11 +1,7 @@
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
-using GalraLio.MyGym.Model;
-using GalraLio.MyGym.Utility;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.Util;
-using GalraLio.MyGym.ViewModel;
 
 namespace GalraLio.MyGym.View.UI
 {

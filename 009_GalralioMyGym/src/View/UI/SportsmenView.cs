@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using TMPro;
 using Framework;
-using GalraLio.MyGym.Controller.MainGame;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine.UI;
 using GalraLio.MyGym.View.UI.WindowTypes;

@@ -4,7 +4,6 @@ using System.Linq;
 using GalraLio;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Presentation.Base;
-using GalraLio.MyGym.Presentation.CameraHelpers;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.HUD;

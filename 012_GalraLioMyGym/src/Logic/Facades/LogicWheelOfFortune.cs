@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using strange.extensions.signal.impl;
 using GalraLio.MyGym.Core.Analytics;
-using GalraLio.MyGym.Core.Data.Definitions.Analytics.Events;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;
@@ -14,9 +13,7 @@ using GalraLio.MyGym.Logic.JuiceBar.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Serialization;
-using GalraLio.MyGym.Logic.Shop.Components;
 using GalraLio.MyGym.Logic.Shop.Facade;
-using GalraLio.MyGym.Logic.Spending.Items;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.WheelOfFortune;
 using Galralio.Base.Utils;
@@ -58,7 +55,7 @@ namespace GalraLio.MyGym.Logic.Facades
         public bool IsTimerFinished => Timer == null || Timer.SecondsToFinish <= 0;
         private GalraLio.MyGym.Data.WheelOfFortune Configs => DataTables.instance.RewardedVideosPlacements.WheelOfFortune;
         private string advertisementPlacement = "WheelOfFortune";
-        public Priority LoadPriority { get; } = Priority.Max;
+        public Priority LoadPriority { get; } = Priority.Highest;
         
         private int _freeSpinCounter;
         private int freeSpins
@@ -185,13 +182,13 @@ namespace GalraLio.MyGym.Logic.Facades
             {
                 CreateTimer();
             }
-            ScheduleSave(ScheduledSaveType.InFlush);
+            ScheduleSave(ScheduledSaveType.SaveSoon);
         }
 
         public void IncViews()
         {
             data.ViewsMade++;
-            ScheduleSave(ScheduledSaveType.InFlush);
+            ScheduleSave(ScheduledSaveType.SaveSoon);
         }
 
         void IPersistent.InitDefaultData()

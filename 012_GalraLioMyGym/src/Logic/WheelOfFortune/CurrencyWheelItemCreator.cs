@@ -1,5 +1,4 @@
 using System;
-using GalraLio.MyGym.Core.Data.Definitions.Analytics.Events;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Rewards.Types;
 

@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Core.Data.Definitions.Analytics.Events;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Storables;
 

@@ -34,7 +34,7 @@ namespace GalraLio.MyGym.Logic.WheelOfFortune
         /// </summary>
         public WheelItem DefaultItem => new WheelItem
         {
-            Reward = new CurrencyReward(100.Of(CurrencyType.Cash))
+            Reward = new CurrencyReward(100.Of(CurrencyType.Coins))
         };
 
         public WheelItem CreateItem(WheelItemConfig config)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Logic.Core.ConfigurableFeatures;
 using strange.extensions.injector.api;
 using UnityEngine;
 

@@ -1,12 +1,10 @@
 using System;
-using GalraLio.MyGym.Core.Strange.Analytics;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Presentation.Openers;
-using GalraLio.MyGym.View.Tutorial;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine.EventSystems;

@@ -18,7 +18,7 @@ namespace GalraLio.MyGym.View.WheelOfFortune
     /// Scene view of the wheel. It also acts as the ITimedProcess for its overhead timer, so
     /// EndTime, TotalTime and TimeLeft read whichever logic timer was last passed to SetTimer.
     /// </summary>
-    public class WheelOfFortuneView3d : View, ITimedProcess
+    public class WheelOfFortuneView3d : strange.extensions.mediation.impl.View, ITimedProcess
     {
         [Inject] public Game Game { get; set; }
         [Inject] public LogicWheelOfFortune WheelOfFortune { get; set; }

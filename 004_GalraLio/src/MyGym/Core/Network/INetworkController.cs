@@ -45,7 +45,7 @@ namespace GalraLio.MyGym.Core.Network
 		/// Returns the status together with both friend lists, so callers must check the status
 		/// before using the arrays.
 		/// </summary>
-		System.Threading.Tasks.Task<(GetFriendsStatus, NetworkInfo[] facebookFriends, FriendInfo[] localFriends)> GetFriendsAsync (
+		System.Threading.Tasks.Task<(GetFriendsStatus status, NetworkInfo[] networks, FriendInfo[] friends)> GetFriendsAsync (
 			bool silentErrors);
 
 		/// <summary>

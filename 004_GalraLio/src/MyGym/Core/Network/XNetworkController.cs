@@ -10,11 +10,8 @@ using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.View.UI;
 using UnityEngine;
 using strange.extensions.injector.api;
-using Ext.Async;
 using FileSystem;
 using GalraLio.MyGym.Core.Analytics;
-using GalraLio.MyGym.Core.Network.Requests.InGame;
-using GalraLio.MyGym.Core.Network.Requests.Leaderboard;
 using GalraLio.MyGym.Data;
 
 namespace GalraLio.MyGym.Core.Network

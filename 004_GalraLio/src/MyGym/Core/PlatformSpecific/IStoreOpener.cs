@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Common.NullObject;
 namespace GalraLio.MyGym.Core.PlatformSpecific
 {
 	/// <summary>

@@ -22,8 +22,8 @@ namespace GalraLio.MyGym.Core.PlatformSpecific
 
         protected abstract string StoreUrl { get; }
 
-        public abstract string GameAnalyticsGameKey { get; }
-        public abstract string GameAnalyticsGameSecret { get; }
+        public abstract string GameKey { get; }
+        public abstract string GameSecret { get; }
 
         /// <summary>
         /// Does nothing unless a platform overrides it.

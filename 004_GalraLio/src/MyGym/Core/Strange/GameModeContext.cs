@@ -31,7 +31,7 @@ using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.Rooms;
 using GalraLio.MyGym.View.UI.GlobalView;
 using GalraLio.MyGym.View.UI.HUD.Repair;
-using ICoroutineProvider = GalraLio.MyGym.Data.ICoroutineProvider;
+using ICoroutineProvider = GalraLio.MyGym.Core.Strange.ICoroutineProvider;
 using GalraLio.MyGym.View.UI.GlobalView.Zones;
 namespace GalraLio.MyGym.Core.Strange {
     public class GameModeContext : MVCSContext {
@@ -133,7 +133,7 @@ namespace GalraLio.MyGym.Core.Strange {
                 injectionBinder.Bind<Logic.SportAgency.Facade.LogicSportAgency>().ToSingleton();
                 injectionBinder.Bind<SportLaneQuestLogic>().ToSingleton();
                 injectionBinder.Bind<SportsmanTrainingLogic>().ToSingleton();
-                injectionBinder.Bind<Logic.Notifications.Facade.LogicNotifications>().ToSingleton();
+                injectionBinder.Bind<Logic.Notifications.LogicNotifications>().ToSingleton();
                 injectionBinder.Bind<StyleWindowLogic>().ToSingleton();
                 injectionBinder.Bind<LogicWheelOfFortune>().ToSingleton();
                 injectionBinder.Bind<KiipOffersLogic>().ToSingleton();
@@ -149,6 +149,33 @@ namespace GalraLio.MyGym.Core.Strange {
                 injectionBinder.Bind<IPlayerProfileManager>().Bind<ILogicPlayerProfile>().ToValue(new LogicPlayerProfileDemo());
                 injectionBinder.Bind<IEquipmentManager>().Bind<Logic.Estate.Facade.ILogicEquipmentManager>().ToValue(new GalraLio.MyGym.Logic.Estate.Facade.LogicEquipmentManagerDemo());
                 injectionBinder.Bind<IRoomManager>().Bind<Logic.Rooms.Facade.ILogicRoomManager>().ToValue(new GalraLio.MyGym.Logic.Rooms.Facade.LogicRoomManagerDemo());
+            }
+
+            // Signals dispatched by this scene's logic whose commands use it.
+            commandBinder.Bind<LevelUpSignal>().To<Commands.Game.ShowLevelUpWindowComand>();
+            commandBinder.Bind<ExerciseSkipRequested>().To<Commands.Game.Person.SkipExerciseCommand>();
+            commandBinder.Bind<TryToBuyInAppItem>().To<TryToBuyInAppItemCommand>();
+
+            // A visit to another gym reads this scene's profile before the scene is unloaded; the
+            // scene is then loaded again in demo mode.
+            commandBinder.Bind<SwitchToAnotherGym>()
+                         .To<ShowSplashCommand>()
+                         .To<MyGym.Strange.Commands.Technical.Reloading.CloseWindowsCommand>()
+                         .To<MyGym.Strange.Commands.Technical.Reloading.LoadAndCheckAnotherGymCommand>()
+                         .To<MyGym.Strange.Commands.Technical.Reloading.SwitchToDemoModeCommand>()
+                         .To<MyGym.Strange.Commands.Technical.Reloading.UnloadMainSceneCommand>()
+                         .To<StartMainSceneLoading>()
+                         .InSequence();
+
+            // The add-ons' tutorial folders are registered anew with each game scene.
+            injectionBinder.Bind<Logic.Scenarios.Tutorial.ITutorialsProvider>().Bind<Logic.Scenarios.Tutorial.ICutScenesProvider>()
+                           .To<Logic.Scenarios.Tutorial.ResourcesScenarioProvider>().ToSingleton();
+
+            // Each add-on binds its game-scene components after the game's own; the holder comes
+            // from the application context.
+            foreach (var installer in injectionBinder.GetInstance<Modules.GameContextInstallersHolder>().Installers) {
+                injectionBinder.injector.Inject(installer, false);
+                installer.ExecuteAfterBind(injectionBinder, commandBinder);
             }
         }
     }

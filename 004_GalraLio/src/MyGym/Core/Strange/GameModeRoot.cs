@@ -12,6 +12,12 @@ namespace GalraLio.MyGym.Core.Strange {
         /// </summary>
         [Inject]
         public GameModeContextRemoved GameModeContextRemoved { set; get; }
+
+        /// <summary>
+        /// Starts the game-scene sequence bound in GameModeContext.
+        /// </summary>
+        [Inject]
+        public GameSceneStartedSignal GameSceneStartedSignal { set; get; }
         #region MonoBehaviour events
         
         [UsedImplicitly]
@@ -24,6 +30,8 @@ namespace GalraLio.MyGym.Core.Strange {
 
         [UsedImplicitly]
         public void Start() {
+            // Every object of the scene is awake (and its views registered) by now.
+            GameSceneStartedSignal.Dispatch();
         }
         #endregion
         

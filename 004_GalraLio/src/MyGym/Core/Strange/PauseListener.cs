@@ -6,7 +6,7 @@ namespace GalraLio.MyGym.Core.Strange
     /// <summary>
     /// Forwards Unity's application pause callback as a signal.
     /// </summary>
-    public class PauseListener : View
+    public class PauseListener : strange.extensions.mediation.impl.View
     {
         [Inject]
         public ApplicationPausedSignal ApplicationPausedSignal { get; set; }

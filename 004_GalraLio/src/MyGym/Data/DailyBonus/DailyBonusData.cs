@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using GalraLio.MyGym.Serializable;
 
 namespace GalraLio.MyGym.Data.DailyBonus
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalraLio.MyGym.Core.External;
-using GalraLio.MyGym.Core.Util;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Data.DailyBonus

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using GalraLio.MyGym.Data.PlayerProfile;
-using GalraLio.MyGym.Serializable;
 
 namespace GalraLio.MyGym.Data.DailyBonus
 {

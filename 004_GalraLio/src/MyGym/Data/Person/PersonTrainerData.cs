@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using GalraLio.MyGym.Data.Room;
 
 namespace GalraLio.MyGym.Data.Person
 {
@@ -14,11 +15,15 @@ namespace GalraLio.MyGym.Data.Person
 		[JsonProperty]
 		public int experience;
 		[JsonProperty]
+		public float expFract;
+		[JsonProperty]
+		public int manualLevel;
+		[JsonProperty]
 		public int[] clientIds;
 
 
 		//=============================================================================================================
-		public PersonTrainerData(int id, int level, string roomName)
+		public PersonTrainerData(int id, int level, RoomType roomName)
 			: base(id, level, roomName)
 		{
 			// Fixed length, so a client is added by writing into a free slot, not by appending.

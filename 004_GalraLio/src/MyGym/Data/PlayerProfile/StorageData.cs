@@ -147,9 +147,9 @@ namespace GalraLio.MyGym.Data.PlayerProfile
 			int countJuice = 0;
 			foreach (var resource in resources)
 			{
-				// Relies on every juice type being declared at or after ResourceType.Juice in the
+				// Relies on every juice type being declared at or after ResourceType.Juice_01 in the
 				// enum.
-				if (resource.Key >= ResourceType.Juice)
+				if (resource.Key >= ResourceType.Juice_01)
 				{
 					countJuice += resource.Value; 
 				}

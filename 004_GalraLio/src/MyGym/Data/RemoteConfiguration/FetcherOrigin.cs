@@ -6,6 +6,8 @@ namespace GalraLio.MyGym.Data.RemoteConfiguration
 	public enum FetcherOrigin
 	{
 		Remote,
-		Local
+		Local,
+		/// <summary>The fetcher the game reads its configs from: the remote values over the local defaults.</summary>
+		Fetcher
 	}
 }

@@ -3,6 +3,7 @@ using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Estate.Info;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
+using GalraLio.MyGym.Rooms;
 
 namespace GalraLio.MyGym.Data.Room
 {

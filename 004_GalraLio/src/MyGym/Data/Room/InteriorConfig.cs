@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using GalraLio.MyGym.Core.Data.Json;
 
 namespace GalraLio.MyGym.Data.Room
 {

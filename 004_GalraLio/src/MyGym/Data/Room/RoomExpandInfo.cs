@@ -1,5 +1,6 @@
 using System;
 using GalraLio.MyGym.DataProcessing.CSV;
+using GalraLio.MyGym.Logic.Storables;
 
 namespace GalraLio.MyGym.Data.Room
 {
@@ -89,6 +90,20 @@ namespace GalraLio.MyGym.Data.Room
 
 		[CSVName("Expand Height")]
 		public int expandHeight;
+
+		/// <summary>
+		/// The price of this expansion: the coins and the four building materials (bricks, cement,
+		/// rulers, drills for resource1..4); materials of count 0 are left out.
+		/// </summary>
+		public Cost CreateCost()
+		{
+			var result = new Cost(Cost.CostType.ResourcesAndCoins, cost, unlockLevel);
+			result.AddResource(Storable.OfType<Brick>(), resource1);
+			result.AddResource(Storable.OfType<Cement>(), resource2);
+			result.AddResource(Storable.OfType<Ruler>(), resource3);
+			result.AddResource(Storable.OfType<Drill>(), resource4);
+			return result;
+		}
 
 		public static Key CreateKey(int expandLevel, string roomName)
 		{

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using GalraLio.MyGym.Core.Logic;
 
 namespace GalraLio.MyGym.Data.Room
 {

@@ -11,6 +11,10 @@ namespace GalraLio.MyGym.Logic.Currencies
 		FitBucks = 2,
 		XmasCandies = 3,
 		XmasToys = 4,
-		XmasSnowflakes = 5
+		XmasSnowflakes = 5,
+		Platinum = 6,
+		Xmas18Candies = 7,
+		Xmas18Toys = 8,
+		Xmas18Snowflakes = 9
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Strange.Extensions.Command.Api;
-using Strange.Extensions.Injector.Api;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Strange.Signals;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Strange.Extensions.Injector.Api;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Timer;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Strangelet;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Strange;

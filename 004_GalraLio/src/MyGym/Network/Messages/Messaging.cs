@@ -9,7 +9,6 @@ using GalraLio.MyGym.Core.Network.Requests;
 using GalraLio.MyGym.Core.Strange.Entities;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Rooms;
-using GalraLio.MyGym.UI.GymScreen;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Network.Messages

@@ -526,7 +526,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         /// Explicit interface members stay hidden from the class's public surface.
         /// PersonData.InvalidId is rejected before the lookup.
         /// </summary>
-        ICharacterActor ICharacterInteractionProvider.GetCharacterActor(int id)
+        ICharacterActor ICharacterInteractionProvider.GetCharacterActorBy(int id)
         {
             return (id != PersonData.InvalidId && actors.TryGetValue(id, out ICharacterActor actor)) ? actor : null;
         }

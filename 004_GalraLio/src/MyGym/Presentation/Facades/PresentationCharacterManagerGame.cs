@@ -337,7 +337,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         protected override void OnCharacterClick(int actorId, PointerEventData eventData)
         {
             // Clicks on characters are ignored while a pop-up window is open.
-            if (gui.windows.GetCurrentType() == WindowTypes.PopUp)
+            if (gui.windows.GetCurrentType() is View.UI.WindowTypes.PopUp)
                 return;
 
             if (logic != null)
@@ -786,11 +786,11 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         private void OnFloorPointerClick(PointerEventData eventData, string roomName)
         {
-            if (gui.windows.GetCurrentType() == WindowTypes.PopUp)
+            if (gui.windows.GetCurrentType() is View.UI.WindowTypes.PopUp)
                 return;
 
             var room = clubInteractionProvider.activeRoom;
-            if (room != null && room.roomConductor != null && logic != null && logic.hasSelection)
+            if (room != null && room.RoomConductor != null && logic != null && logic.hasSelection)
             {
                 ICharacterActor selectedActor;
                 if (actors.TryGetValue(logic.selectedCharacterId, out selectedActor))
@@ -798,10 +798,10 @@ namespace GalraLio.MyGym.Presentation.Facades
                     // The click is made relative to the room root on the x/z plane, then rounded
                     // to room coordinates for the move request.
                     var worldPosition = eventData.pointerPressRaycast.worldPosition;
-                    var rootPosition = new Vector2(room.roomObject.transform.position.x, room.roomObject.transform.position.z);
+                    var rootPosition = new Vector2(room.RoomObject.transform.position.x, room.RoomObject.transform.position.z);
                     var floorPos = new Vector2(worldPosition.x, worldPosition.z);
                     var convertedPos = floorPos - rootPosition;
-                    if (logic.MoveCharacterRequest(logic.selectedCharacterId, room.roomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded(convertedPos)))
+                    if (logic.MoveCharacterRequest(logic.selectedCharacterId, room.RoomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded(convertedPos)))
                     {
                         // Move icon to destination position
                         if (moveDestinationCursorInstance != null)

@@ -171,7 +171,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                     case RoomType.SportClub:
                         gui.hud.ModeSelectStrategy.TryToBlatanlySetHudModeTo(HUDMode.SportClub);
                         break;
-                    case RoomType.Gym:
+                    case RoomType.Club:
                         gui.hud.ModeSelectStrategy.TryToBlatanlySetHudModeTo(HUDMode.Club);
                         break;
                     case RoomType.JuiceBar:

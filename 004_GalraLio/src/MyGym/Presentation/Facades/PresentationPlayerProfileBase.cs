@@ -6,6 +6,7 @@ using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.PlayerProfile;
+using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Presentation.Base;
@@ -43,7 +44,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         /// <summary>
         /// Returns null here; only subclasses that own a storage override it.
         /// </summary>
-        public virtual LogicStorage storage { get { return null; } }
+        public virtual IStorage storage { get { return null; } }
         #endregion IPlayerProfileInteractionProvider
 
         #region  Events 

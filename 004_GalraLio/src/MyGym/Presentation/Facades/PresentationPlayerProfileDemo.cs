@@ -4,7 +4,6 @@ using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Presentation.Base;
-using GalraLio.MyGym.Presentation.SceneContexCommands;
 
 using UnityEngine;
 

@@ -16,17 +16,16 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.DataProcessing.CSV;
+using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.PlayerProfile;
 using GalraLio.MyGym.Presentation.Helpers;
-using GalraLio.MyGym.Presentation.Pins;
-using GalraLio.MyGym.Presentation.UnityHelpers;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Components;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using GalraLio.MyGym.View.UI.Shop;
 
 using UnityEngine;
@@ -48,7 +47,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         public IStoreUrlProvider StoreUrlProvider { get; set; }
 
         #region Implementation of Treenked Counters
-        public override LogicStorage storage { get { return logic.storage; } }
+        public override IStorage storage { get { return logic.Storage; } }
 
         #endregion Implementation of Treenked Counters
 
@@ -173,7 +172,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         /// </summary>
         private void OnLevelUp(int level)
         {
-            gui.levelUp.level = level;
+            gui.levelUp.Level = level;
             gui.levelUp.Show();
 
             var equipmentsUnlocked = GetUnlockedEquipment();
@@ -356,7 +355,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         /// </summary>
         private void OnWindowClose(WindowTypes type)
         {
-            if(type == WindowTypes.LevelUp)
+            if(type is View.UI.WindowTypes.LevelUp)
             {
                 ShowRateUs();
             }

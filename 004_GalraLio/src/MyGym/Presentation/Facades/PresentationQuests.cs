@@ -11,7 +11,6 @@ using GalraLio.MyGym.Presentation.Quests;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.Rooms;
-using GalraLio.MyGym.View.Assets;
 using GalraLio.MyGym.View.CameraHelpers;
 using UnityEngine;
 
@@ -105,7 +104,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         private void SelectVisitorById(int id)
         {
             characterInteractionProvider.SelectCharacter(id);
-            var actor = characterInteractionProvider.GetCharacterActor(id);
+            var actor = characterInteractionProvider.GetCharacterActorBy(id);
             if (actor != null)
             {
                 // The camera is shifted so the selected visitor appears at the HUD's right focus

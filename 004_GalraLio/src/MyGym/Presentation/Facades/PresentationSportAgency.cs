@@ -1,25 +1,20 @@
 using System;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Core.Util;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Data.SportAgency;
 using GalraLio.MyGym.Logic;
-using GalraLio.MyGym.Logic.Event;
-using GalraLio.MyGym.Logic.GameManagement;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.SportAgency.Facade;
 using GalraLio.MyGym.Presentation.Base;
-using GalraLio.MyGym.Presentation.UI.Windows;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using GalraLio.MyGym.View.UI.OverheadUI.Data;
-using GalraLio.MyGym.View.Windows;
 using Tutorial;
 using UnityEngine;
 

@@ -1,9 +1,6 @@
 using System;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Core.Model.DI;
-using GalraLio.MyGym.Core.Strange.Timer;
 using GalraLio.MyGym.Core.Timer;
-using GalraLio.MyGym.Core.Unity;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Estate.Info;
@@ -49,7 +46,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 			if (equipmentInfo.estateType.itemType != EstateType.Subtype.Sport || !equipmentInfo.isLocked)
 				return;
 			
-			WindowWithOptionsRequestSignal.Dispatch(WindowTypes.XShop, new ShopWindowOptions
+			WindowWithOptionsRequestSignal.Dispatch(new View.UI.WindowTypes.XShop(), new ShopWindowOptions
 			{
 				Category = GalraLio.MyGym.View.UI.Windows.ShopItemType.SportEquipment
 			});
@@ -57,8 +54,8 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		private void OnEquipmentDeselected(int id)
 		{
-			if(gui.windows.GetCurrentType() != WindowTypes.VisitorQuests 
-				&& gui.windows.GetCurrentType() != WindowTypes.SportsmansList 
+			if(!(gui.windows.GetCurrentType() is View.UI.WindowTypes.VisitorQuests) 
+				&& !(gui.windows.GetCurrentType() is View.UI.WindowTypes.SportsmansList) 
 				&& !logic.IsClubInEditMode)
 			{
 			}
@@ -146,7 +143,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 			// Unsubscribes before checking the type, so a close of some other window also ends the
 			// wait.
 			gui.windows.OnWindowCloseEvent -= OnShopWindowsClosed;
-			if (type != WindowTypes.XShop) {
+			if (!(type is View.UI.WindowTypes.XShop)) {
 				return;
 			}
 			// No promo is shown while any tutorial runs.

@@ -1,8 +1,6 @@
 using HutongGames.PlayMaker;
-using GalraLio.MyGym.Core.Advertisement;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Presentation.Base;
-using GalraLio.MyGym.Presentation.UI;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.Data;
 using GalraLio.MyGym.View.UI;

@@ -18,7 +18,7 @@ using GalraLio.MyGym.View.PrefabResources;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using GalraLio.MyGym.View.UI.OverheadUI.Data;
 using GalraLio.MyGym.View.UI.Quests;
 using UnityEngine;

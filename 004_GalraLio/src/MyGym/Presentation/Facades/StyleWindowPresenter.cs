@@ -69,7 +69,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 		{
 			var windowOptions = new ShopWindowOptions();
 			windowOptions.Category = ShopItemType.Decor;
-			WindowWithOptionsRequestSignal.Dispatch(WindowTypes.XShop, windowOptions);
+			WindowWithOptionsRequestSignal.Dispatch(new View.UI.WindowTypes.XShop(), windowOptions);
 		}
 
 		private void ShowExpand()

@@ -10,7 +10,7 @@ using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using GalraLio.MyGym.View.UI.OverheadUI.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,5 +1,5 @@
 using System;
-using InspectorHelpers;
+using GalraLio.InspectorHelpers;
 using JetBrains.Annotations;
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
@@ -12,7 +12,7 @@ namespace GalraLio.MyGym.View.Actions
 	/// Invokes events when any listed virtual button is held, pressed or released.
 	/// </summary>
 	[AddComponentMenu("Kingdom/View/Actions/Button Input Handler")]
-	public class ButtonInputHandler : View
+	public class ButtonInputHandler : strange.extensions.mediation.impl.View
 	{
 		[Tooltip("Virtual button names to handle. See Input module for details.")]
 		[ReorderableList]

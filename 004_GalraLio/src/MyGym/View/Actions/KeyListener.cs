@@ -8,7 +8,7 @@ namespace Galralio.MyGym.View.Actions
     /// <summary>
     /// Raises the cancel signal on the frame the Cancel button goes down.
     /// </summary>
-    public class KeyListener : View
+    public class KeyListener : strange.extensions.mediation.impl.View
     {
         [Inject] public CancelButtonPressed CancelButtonPressed { get; set; }
 

@@ -11,8 +11,8 @@ using GalraLio.MyGym.View.Actors.Helpers;
 using GalraLio.MyGym.View.Actors.Settings;
 using GalraLio.MyGym.View.Actors.Setup;
 using GalraLio.MyGym.View.AnimatorHelpers;
-using GalraLio.MyGym.View.BatchRendering;
 using GalraLio.MyGym.View.NavigationHelpers;
+using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Rooms;
 using UnityEngine;
 using UnityEngine.AI;
@@ -64,6 +64,17 @@ namespace GalraLio.MyGym.View.Actors
             }
         }
 
+        Vector3 IPersonView.Position => transform.position;
+
+        float IPersonView.NavigationAgentRadius => navigationAgentRadius;
+
+        int IPersonView.NavigationAreaMask => navigationAreaMask;
+
+        Vector3 IPersonView.ConvertRoomCoordinatesToWorldPoint(GalraLio.MyGym.Rooms.RoomCoordinates coordinates)
+        {
+            return roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(coordinates));
+        }
+
         protected ICharacterActorSharedDataProvider sharedDataProvider
 		{
 			get
@@ -87,7 +98,7 @@ namespace GalraLio.MyGym.View.Actors
 		{
 			if (navigationController != null && navigationController.enabled)
 			{
-				if (movementDestination.isDynamic)
+				if (movementDestination != null && movementDestination.IsDynamic)
 				{
 					dynamicPositionUpdateTimeLeft -= Time.deltaTime;
 					if (dynamicPositionUpdateTimeLeft <= 0f)
@@ -182,7 +193,7 @@ namespace GalraLio.MyGym.View.Actors
             UpdateVisibility();
         }
 
-		void ICharacterActor.Move(CharacterDestination destination, IMovementSettingsInfo movementSettingsInfo, Action<int, MovementResult> onMovementComplete)
+		void ICharacterActor.Move(Destination destination, IMovementSettingsInfo movementSettingsInfo, Action<int, MovementResult> onMovementComplete)
 		{
 			Vector3 a;
 			if (navMeshAgent != null && navigationController != null && sharedDataProvider.GetWorldPositionForDestination(this, destination, out a))
@@ -426,7 +437,7 @@ namespace GalraLio.MyGym.View.Actors
 			}
 			else
 			{
-				num = ((displayMode != DisplayMode.Visible) ? LayerMask.NameToLayer("Hidden") : originalLayer);
+				num = ((displayMode == DisplayMode.Hidden) ? LayerMask.NameToLayer("Hidden") : originalLayer);
 			}
 			int num2 = num;
 			base.gameObject.layer = num2;
@@ -1029,7 +1040,7 @@ namespace GalraLio.MyGym.View.Actors
         /// </summary>
         private Vector3 CorrectMovementDestination(Vector3 newWorldPosition, float maxDistance = 0f)
         {
-            if (Math.Abs(movementDestination.distanceMultiplier) > navMeshAgent.radius)
+            if (Math.Abs(movementDestination.DistanceMultiplier) > navMeshAgent.radius)
             {
                 if (navigationController.SamplePosition(newWorldPosition,
                     Math.Min(navMeshAgent.radius * 10.0f, maxDistance > 0 ? maxDistance : Vector3.Distance(transform.position, newWorldPosition)), out NavMeshHit hit))
@@ -1116,7 +1127,7 @@ namespace GalraLio.MyGym.View.Actors
 
 		protected int originalLayer;
 
-		protected CharacterDestination movementDestination;
+		protected Destination movementDestination;
 
 		protected Vector3 movementWorldPosition;
 

@@ -1,3 +1,4 @@
+using System;
 using GalraLio.MyGym.Logic.Rewards;
 using UnityEngine;
 
@@ -8,7 +9,7 @@ namespace GalraLio.MyGym.View.Rewards
 	/// </summary>
 	public interface IVisualRewarder
 	{
-		void GiveRewardWithParticles(RewardOptions options);
+		void GiveRewardWithParticles(RewardOptions options, Action<RewardOptions> OnCompleted);
 
 		void ShowRewardsPopup(Vector3 position, params Reward[] rewards);
 

@@ -1,4 +1,5 @@
 using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Rooms;
 using UnityEngine;
 
 

@@ -8,13 +8,13 @@ using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Presentation;
 using GalraLio.MyGym.View.Actors;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.EventHelpers;
 using GalraLio.MyGym.View.Actions;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.UI.HUD.Skip.TimerIcon;
+using static GalraLio.MyGym.View.UI.HUD.Skip.TimerIcon;
 using GalraLio.MyGym.Presentation.Providers;
 
 namespace GalraLio.MyGym.View.Rooms

@@ -6,7 +6,6 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.Essentials;
 using GalraLio.MyGym.Core.Timer;
 using UnityEngine;
 using UnityEngine.Events;

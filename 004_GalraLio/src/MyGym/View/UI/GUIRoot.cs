@@ -10,10 +10,7 @@ namespace GalraLio.MyGym.View.UI {
 	using UnityEngine.Assertions;
 
 	using View.Actions;
-	using View.Actions.InputModules;
-	using View.Actions.InputModules.Keyboard;
 	using View.UI.Base;
-	using View.UI.Common;
 	using View.UI.DailyBonus;
 	using View.UI.HUD;
 	using View.UI.Juice;
@@ -27,7 +24,7 @@ namespace GalraLio.MyGym.View.UI {
 	using Trainers;
 
 	using strange.extensions.mediation.impl;
-	using Tutorial;
+	using Core.Strange.Signals;
 
 	[AddComponentMenu("Kingdom/View/UI/GUI Root")]
 	public class GUIRoot : View {
@@ -57,6 +54,12 @@ namespace GalraLio.MyGym.View.UI {
 		/// The UI Camera.
 		/// </summary>
 		public Camera UICamera;
+
+		/// <summary>
+		/// Parents of the windows built from prefabs; this object when left unassigned.
+		/// </summary>
+		[SerializeField] private Transform windowsParent;
+		[SerializeField] private Transform popupsParent;
 		#endregion
 
 		#region Strange Fields and Properties
@@ -67,7 +70,7 @@ namespace GalraLio.MyGym.View.UI {
 		public WindowRequestSignal WindowRequestSignal { get; set; }
 
 		[Inject]
-		public WindowWithOptionsRequestSignal WindowWithOptionsRequestSignal { get; set; }
+		public WindowWithOptionsRequest WindowWithOptionsRequestSignal { get; set; }
 
 		[Inject]
 		public WindowHideRequest WindowHideRequest { get; set; }
@@ -86,7 +89,7 @@ namespace GalraLio.MyGym.View.UI {
 
 		public ConfirmWithBucks confirmWithBucks { get; private set; }
 		
-		public DailyQuestView dailyQuests { get; private set; }
+		public Windows.Quests.DailyQuestsWindow dailyQuests { get; private set; }
 
 		public DailyBonusView dailyBonus { get; private set; }
 
@@ -94,7 +97,7 @@ namespace GalraLio.MyGym.View.UI {
 
 		public LevelUpView levelUp { get; private set; }
 
-		public SettingsView settingsWnd { get; private set; }
+		public SettingsWindow settingsWnd { get; private set; }
 
 		public TutorialMsgView tutorialMsg { get; private set; }
 
@@ -134,7 +137,7 @@ namespace GalraLio.MyGym.View.UI {
 		public SportClubLockedView sportClubLockedView { get; private set; }
 		public JuiceBarLockedView juiceBarLockedView { get; private set; }
 		public SportAgencyLockedView sportAgencyLockedView { get; private set; }
-		public BeachLockedView beachLockedView { get; private set; }
+		public BeachLockedWindow beachLockedView { get; private set; }
 		public StadiumLockedView stadiumLockedView { get; private set; }
 		public MakeJuiceView makeJuice { get; private set; }
 
@@ -191,7 +194,7 @@ namespace GalraLio.MyGym.View.UI {
 			// Requires OverheadUIManager.instance to exist by now; WindowManager takes this
 			// canvas, the HUD and this root.
 			overheadUICanvas = OverheadUI.OverheadUIManager.instance.gameObject.GetComponent<Canvas>();
-			windows = new WindowManager(overheadUICanvas, hud, this);
+			windows = new WindowManager(overheadUICanvas, hud, this, windowsParent != null ? windowsParent : transform, popupsParent != null ? popupsParent : transform);
 			// Only property values implementing IWindowTypeProvider become managed windows; null
 			// properties drop out through OfType.
 			var windowsInfo = uiBaseViewProps
@@ -199,15 +202,15 @@ namespace GalraLio.MyGym.View.UI {
 				.OfType<IWindowTypeProvider>()
 				.ToList();
 			foreach (var windowInfo in windowsInfo) {
-				// WindowTypes.Other is never registered, so those views cannot be opened by id
+				// OtherWindowType is never registered, so those views cannot be opened by id
 				// through the window signals.
-				if (windowInfo.Type != WindowTypes.Other && windowInfo is MonoBehaviour) {
+				if (!(windowInfo.Type is WindowTypes.OtherWindowType) && windowInfo is MonoBehaviour) {
 					windows.AddWindow(windowInfo.Type, (MonoBehaviour)windowInfo);
 				}
 			}
 
             // A click on the HUD background closes the current window.
-            hud.OnBackgroundClick += windows.CloseCurrentByUserClick; 
+            hud.OnBackgroundClick += windows.OnBackgroundClick; 
 
 			tooltip.gameObject.SetActive(false);
 
@@ -248,12 +251,12 @@ namespace GalraLio.MyGym.View.UI {
 			}
 		}
 
-        void ShowWindow(WindowTypes id)
+        void ShowWindow(WindowType id)
         {
             windows.ShowWindowById(id);
         }
 
-        void ShowWindowWithOptions(WindowTypes id, IWindowOptions options)
+        void ShowWindowWithOptions(WindowType id, IWindowOptions options)
         {
             windows.ShowWindowById(id, options);
         }
@@ -296,38 +299,38 @@ namespace GalraLio.MyGym.View.UI {
 		/// Shows the not-enough-money dialog; confirming opens the bank on the matching currency
 		/// tab. With spendBucksIfNecessary the passed Cost is switched to BucksOnly first.
 		/// </summary>
-		public void NeedMoneyMsg(Data.Cost price, bool spendBucksIfNecessary = false) {
+		public void NeedMoneyMsg(MyGym.Data.Cost price, bool spendBucksIfNecessary = false) {
 			if (spendBucksIfNecessary) {
-				price.type = Data.Cost.CostType.BucksOnly;
+				price.type = MyGym.Data.Cost.CostType.BucksOnly;
 			}
 
-			confirmWnd.OnNeedMoney(price);
+			confirmWnd.OnNeedMoney(price.ToItemPrice());
 
             // Coins-only prices open the coins tab; every other cost type opens the bucks tab.
-            if (price.type == Data.Cost.CostType.CoinsOnly)
+            if (price.type == MyGym.Data.Cost.CostType.CoinsOnly)
             {
                 confirmWnd.OnConfirm = () => {
-                    var windowId = (int)WindowTypes.Bank;
+                    var windowId = new WindowTypes.Bank();
                     var options = new BankWindowOptions
                     {
-                        Currency = Logic.Shop.Items.CurrencyType.Coins
+                        Currency = Logic.Currencies.CurrencyType.Coins
                     };
 
-                    ShowWindowWithOptions((WindowTypes)windowId, options);
+                    ShowWindowWithOptions(windowId, options);
                     Core.PersistentCore.instance.Analytics
 						.DetailedGameEvent("Bank Open", "From", "PopUp");
                 };
             }
-            else if (price.type == Data.Cost.CostType.BucksOnly || spendBucksIfNecessary)
+            else if (price.type == MyGym.Data.Cost.CostType.BucksOnly || spendBucksIfNecessary)
             {
                 confirmWnd.OnConfirm = () => {
-                    var windowId = (int)WindowTypes.Bank;
+                    var windowId = new WindowTypes.Bank();
                     var options = new BankWindowOptions
                     {
-                        Currency = Logic.Shop.Items.CurrencyType.Bucks
+                        Currency = Logic.Currencies.CurrencyType.FitBucks
                     };
 
-                    ShowWindowWithOptions((WindowTypes)windowId, options);
+                    ShowWindowWithOptions(windowId, options);
                     Core.PersistentCore.instance.Analytics
 						.DetailedGameEvent("Bank Open", "From", "PopUp");
                 };
@@ -335,13 +338,13 @@ namespace GalraLio.MyGym.View.UI {
             else
             {
                 confirmWnd.OnConfirm = () => {
-                    var windowId = (int)WindowTypes.Bank;
+                    var windowId = new WindowTypes.Bank();
                     var options = new BankWindowOptions
                     {
-                        Currency = Logic.Shop.Items.CurrencyType.Bucks
+                        Currency = Logic.Currencies.CurrencyType.FitBucks
                     };
 
-                    ShowWindowWithOptions((WindowTypes)windowId, options);
+                    ShowWindowWithOptions(windowId, options);
                     Core.PersistentCore.instance.Analytics
 						.DetailedGameEvent("Bank Open", "From", "PopUp");
                 };
@@ -352,7 +355,7 @@ namespace GalraLio.MyGym.View.UI {
 		}
 
         public static void IsolateRect(RectTransform rect, bool isShadowVisible) {
-			instance.tutorialMsg.ShowRectAt(rect, isShadowVisible);
+			instance.tutorialMsg.ShowRectAt(rect, Vector2.zero, isShadowVisible);
 		}
 
 		public static void ResetIsolatedRect() {

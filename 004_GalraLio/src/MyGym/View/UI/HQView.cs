@@ -7,7 +7,7 @@ namespace GalraLio.MyGym.View.UI
 	[RequireComponent(typeof(UIGenericView))]
 	public class HQView : UIBaseView
 	{
-		public override WindowTypes Type { get { return WindowTypes.HQ; } }
+		public override WindowType Type { get { return new WindowTypes.HQ(); } }
 
 		public GameObject trainersButton
 		{

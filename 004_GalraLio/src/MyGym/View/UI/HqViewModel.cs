@@ -268,13 +268,13 @@ namespace GalraLio.MyGym.View.UI
 				category.ClickAction += ShowWindow;
 				switch (category.WindowToOpen)
 				{
-					case WindowTypes.Leaderboard:
+					case WindowTypes.Leaderboard _:
 						LeaderboardViewModel = category;
 						break;
-					case WindowTypes.Trainers:
+					case WindowTypes.Trainers _:
 						StaffViewModel = category;
 						break;
-					case WindowTypes.RankAchievements:
+					case WindowTypes.RankAchievements _:
 						AchievementsViewModel = category;
 						break;
 				}

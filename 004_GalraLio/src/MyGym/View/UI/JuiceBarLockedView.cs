@@ -7,6 +7,6 @@ namespace GalraLio.MyGym.View.UI
     /// </summary>
     public class JuiceBarLockedView : FeatureLockedView
     {
-        public override WindowTypes Type => WindowTypes.JuiceBarLocked;
+        public override WindowType Type => new WindowTypes.JuiceBarLocked();
     }
 }

@@ -8,9 +8,9 @@ namespace GalraLio.MyGym.View.UI
 	/// </summary>
 	public class LeaderboardWindowView : UIBaseView
 	{
-		public override WindowTypes Type
+		public override WindowType Type
 		{
-			get { return WindowTypes.Leaderboard; }
+			get { return new WindowTypes.Leaderboard(); }
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace GalraLio.MyGym.View.UI
 	/// that the LeaderboardWindowPresenter can bind to.
 	/// </summary>
 	[Binding]
-	public class LeaderboardWindowViewModel : View, INotifyPropertyChanged
+	public class LeaderboardWindowViewModel : strange.extensions.mediation.impl.View, INotifyPropertyChanged
 	{
 		/// <summary>
 		/// Page size. Every batch-place property and the next and previous paging step by this

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using InspectorHelpers;
+using GalraLio.InspectorHelpers;
 using GalraLio.MyGym.View.UI.Base;
-using GalraLio.MyGym.View.UI.Controllers;
 using UnityEngine;
 
 namespace GalraLio.MyGym.View.UI
 {
-    public class ModalConfirmWindow : UIGenericMonoBehaviour
+    public class ModalConfirmWindow : UIGenericMonoBehaviour, IModalConfirmWindow
     {
         public enum IconType
         {

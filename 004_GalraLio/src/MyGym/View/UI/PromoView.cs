@@ -56,7 +56,7 @@ namespace GalraLio.MyGym.View.UI
             buyBtn       = view.GetComponent<Button>("purchaseButton");
         }
 
-        public override WindowTypes Type { get { return WindowTypes.Promo; } }
+        public override WindowType Type { get { return new WindowTypes.Promo(); } }
 
         public void Setup(PromoPurchases setupInfo, decimal oldPrice_, decimal newPrice_, int coins, int bucks, TimerUpdate_delegate timeUpdate_)
         {

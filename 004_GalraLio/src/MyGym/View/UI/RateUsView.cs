@@ -22,6 +22,6 @@ namespace GalraLio.MyGym.View.UI
             btnMailTo = transform.Find("BtnSendEmail").GetComponent<Button>();
             btnRateUs = transform.Find("BtnRate").GetComponent<Button>();
         }
-        public override WindowTypes Type { get { return WindowTypes.RateUs; } }
+        public override WindowType Type { get { return new WindowTypes.RateUs(); } }
     }
 }

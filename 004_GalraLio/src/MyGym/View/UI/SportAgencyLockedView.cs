@@ -5,9 +5,9 @@ namespace GalraLio.MyGym.View.UI
     /// </summary>
     public class SportAgencyLockedView : FeatureLockedView
     {
-        public override WindowTypes Type
+        public override WindowType Type
         {
-            get { return WindowTypes.SportAgencyLocked; }
+            get { return new WindowTypes.SportAgencyLocked(); }
         }
     }
 }

@@ -7,9 +7,9 @@ namespace GalraLio.MyGym.View.UI
     /// </summary>
     public class SportAgencyLockedWindow : FeatureLockedWindow
     {
-        public override WindowTypes Type
+        public override WindowType Type
         {
-            get { return WindowTypes.SportAgencyLocked; }
+            get { return new WindowTypes.SportAgencyLocked(); }
         }
     }
 }

@@ -5,9 +5,9 @@ namespace GalraLio.MyGym.View.UI
 	/// </summary>
 	public class SportClubLockedView : FeatureLockedView
 	{
-		public override WindowTypes Type
+		public override WindowType Type
 		{
-			get { return WindowTypes.SportClubLocked; }
+			get { return new WindowTypes.SportClubLocked(); }
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using IO.Swagger.Model;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;

@@ -5,9 +5,9 @@ namespace GalraLio.MyGym.View.UI
 	/// </summary>
 	public class StadiumLockedView : FeatureLockedView
 	{
-		public override WindowTypes Type
+		public override WindowType Type
 		{
-			get { return WindowTypes.StadiumLocked; }
+			get { return new WindowTypes.StadiumLocked(); }
 		}
 	}
 }

@@ -29,6 +29,6 @@ namespace GalraLio.MyGym.View.UI
             sliderCapacity = container.Find("SliderCapacity").GetComponent<Slider>();
             txtRatio = container.Find("TxtRatio").GetComponent<Text>();
         }
-        public override WindowTypes Type { get { return WindowTypes.Storage; } }
+        public override WindowType Type { get { return new WindowTypes.Storage(); } }
     }
 }

@@ -29,9 +29,9 @@ namespace GalraLio.MyGym.View.UI {
         }
 
 
-        public override WindowTypes Type {
+        public override WindowType Type {
             get {
-                return WindowTypes.StyleWindow;
+                return new WindowTypes.Style();
             }
         }
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using GalraLio.MyGym.View.UI.Base;
 using UnityEngine;
-using GalraLio.MyGym.View.UI.Essentials;
 
 namespace GalraLio.MyGym.View.UI
 {

@@ -18,9 +18,9 @@ namespace GalraLio.MyGym.View.UI {
             }
         }
 
-        public override WindowTypes Type {
+        public override WindowType Type {
             get {
-                return WindowTypes.TutorialMsgModal;
+                return new WindowTypes.TutorialMsgModal();
             }
         }
     }

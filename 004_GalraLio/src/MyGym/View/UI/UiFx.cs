@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Refactoring;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.OverheadUI.Components;
 using UnityEngine;

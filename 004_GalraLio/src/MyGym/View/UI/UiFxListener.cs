@@ -8,7 +8,7 @@ namespace GalraLio.MyGym.View.UI
     /// <summary>
     /// Turns currency and experience signals into on-screen effects and counter updates.
     /// </summary>
-    public class UiFxListener : View
+    public class UiFxListener : strange.extensions.mediation.impl.View
     {
         [Inject] public CurrencyUpdated CurrencyUpdated { get; set; }
         [Inject] public ExperienceChanged ExperienceChanged { get; set; }

@@ -161,7 +161,7 @@ namespace GalraLio.MyGym.View.UI
             }
         }
 
-        public override WindowTypes Type { get { return WindowTypes.WheelOfFortneView; } }
+        public override WindowType Type { get { return new WindowTypes.WheelOfFortuneWindowType(); } }
         #endregion
 
         #region DEBUG_UI_METHODS

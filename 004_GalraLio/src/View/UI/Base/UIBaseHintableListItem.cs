@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace View.UI.Base
+namespace GalraLio.MyGym.View.UI.Base
 {
     public class UIBaseHintableListItem : UIBaseViewListItem
     {

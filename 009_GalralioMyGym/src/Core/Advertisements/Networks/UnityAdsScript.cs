@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using GalraLio.MyGym.Core.AppsFlyer;
 using GalraLio.MyGym.Core.PlatformSpecific;
 using Random = System.Random;
 

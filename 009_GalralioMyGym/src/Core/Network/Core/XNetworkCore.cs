@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Strange.Extensions.Injector;
 using GalraLio.MyGym.Core.Network.Requests;
 using GalraLio.MyGym.Core.Strange.Entities;
 using GalraLio.MyGym.Core.Strange.Signals;

@@ -1,14 +1,11 @@
 using strange.extensions.signal.impl;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Equipment;
 using GalraLio.MyGym.Data.Estate;
-using GalraLio.MyGym.Data.Estate.EquipmentDescription;
 using GalraLio.MyGym.Data.Estate.Info;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.Actors;
 using UnityEngine;
-using Vector3IData = GalraLio.MyGym.Data.Vector3IData;
 
 namespace GalraLio.MyGym.Core.Strange.Signals
 {

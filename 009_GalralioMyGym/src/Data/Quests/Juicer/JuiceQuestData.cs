@@ -5,7 +5,6 @@ using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
-using GalraLio.MyGym.Data.User;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Data.Quests.Juicer

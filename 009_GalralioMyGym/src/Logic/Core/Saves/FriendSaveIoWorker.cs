@@ -1,14 +1,10 @@
-using MyGym.Utils;
 using System;
 using System.Text;
 using System.Threading.Tasks;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Network.Requests;
 using GalraLio.MyGym.Core.Network.Shared;
-using GalraLio.MyGym.Core.Serialization;
 using GalraLio.MyGym.Logic.Core.Saves.Data;
-using GalraLio.MyGym.Logic.Core.Services.Crypto;
-using GalraLio.MyGym.Logic.Core.Services.Firebase;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Core.Saves

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Logic.Core.Analytics.Events.System;
 using GalraLio.MyGym.Logic.Core.Saves.Data;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Shop.Facade;

@@ -28,7 +28,7 @@ using GalraLio.MyGym.Network;
 using GalraLio.MyGym.Network.Messages;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.EquipmentManager;
-using Equipment = GalraLio.MyGym.Logic.Estate.Equip.Equipment;
+using Equipment = GalraLio.MyGym.Logic.Estate.Equipment;
 using TimeSpan = System.TimeSpan;
 
 namespace GalraLio.MyGym.Logic.Estate.Facade
@@ -40,6 +40,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
     public abstract class EquipmentManagerBase :
         LogicComponent<IPresentationEquipmentManager, IEquipmentManager>,
         IEquipmentManager,
+        ILogicEquipmentManager,
         IShopPurchaseProtocol<EstateShopItem>,
         IPersistent<EquipmentSaveModel>
     {
@@ -187,7 +188,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
             // The key is only proposed here. It is claimed by the Add below, so nothing between
             // these two calls may add to equipmentsAutoKey.
             var id = equipmentsAutoKey.ProposeKey();
-            var data = new EquipmentData(id, estateType, RoomType.CrossFit, initialHP);
+            var data = new EquipmentData(id, estateType, RoomType.Club, initialHP);
             // The save model gets the record before the runtime object exists, so a save requested
             // during Init or OnPostCreate already includes it.
             persistentData.Equipments.Add(data);

@@ -19,6 +19,7 @@ using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.View.UI.Windows;
 using EventSystem = GalraLio.MyGym.Core.EventSystem;
+using Analytics = GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Logic.Estate.Events;
 using GalraLio.MyGym.Core.Network.Requests;
 using GalraLio.MyGym.Logic.Storables;
@@ -330,7 +331,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                 character.isPlayerControllable && character.canBeTrainedByPlayer)
             {
                 // Only free equipment in the Normal state can take a new exercise.
-                if (eq.state == EquipmentState.Normal && !eq.isOccupied)
+                if (eq.state == EquipmentState.Idle && !eq.isOccupied)
                 {
                     if (DataTables.instance.estateTypes.TryGetValue(eq.estateType.id, out var estateType))
                     {
@@ -617,7 +618,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
             }
             else
             {
-                if (FindAvailableLockedStaticEquipment(Data.Room.RoomType.Gym, item.Id) is { } staticEquipmentType)
+                if (FindAvailableLockedStaticEquipment(Data.Room.RoomType.Club, item.Id) is { } staticEquipmentType)
                 {
                     var id = FindStaticEquipmentInRoom(staticEquipmentType);
                     if (id != EquipmentData.InvalidId)

@@ -33,7 +33,6 @@ using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Presentation.Facades;
-using GalraLio.MyGym.Sound;
 using Debug = GalraLio.Debug;
 using CharacterSwitchExerciseEvent = GalraLio.MyGym.Logic.Persons.Events.CharacterSwitchExerciseEvent;
 using CharacterTransferEvent = GalraLio.MyGym.Logic.Persons.Events.CharacterTransferEvent;

@@ -5,8 +5,6 @@ using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Collections;
 using GalraLio.MyGym.Core.EventSystem.QuestEvents;
-using GalraLio.MyGym.Logic.Actors;
-using GalraLio.MyGym.Logic.Audiosystem.SoundEvents;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
@@ -26,26 +24,17 @@ using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.Data.Quests.Visitor;
 using GalraLio.MyGym.Data.Quests.Juicer;
-using GalraLio.MyGym.Logic.LiveOps;
-using GalraLio.MyGym.Logic.LiveOps.RemoteData;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Logic.UI.Events;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.InputScripts;
 using GalraLio.MyGym.View.Actors;
-using MyGym.Legacy.Person;
-using GalraLio.MyGym.Logic.Tracking;
-using GalraLio.MyGym.Rooms.Courses;
-using GalraLio.MyGym.Data.Exercises;
-using UnityEngine.Profiling;
 using GalraLio.MyGym.View.Core;
-using GalraLio.MyGym.Logic.SkipLogic;
 
 namespace GalraLio.MyGym.Logic.Persons.Facade
 {
-    public abstract class LogicPersonManagerBase : LogicComponent<IPresentationCharacterManager, ILogicPersonManager>, ILogicPersonManager
+    public abstract class LogicPersonManagerBase : LogicComponent<IPresentationCharacterManager, ILogicPersonManager>, ILogicPersonManager, IPersonManager
     {
         protected static readonly int personsInitialCapacity = 64;
 
@@ -156,7 +145,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             CharacterReadyToSkipExerciseEvent.Event += OnCharacterReadyToSkipExerciseEvent;
             Events.CharacterAppearanceChangedEvent.Event += OnCharacterAppearanceChangedEvent;
             Events.SportsmanTypeChangedEvent.Event += OnSportsmanTypeChangedEvent;
-            CharacterLevelUpEvent.Event += OnCharacterLevelUpEvent;
+            Events.CharacterLevelUpEvent.Event += OnCharacterLevelUpEvent;
         }
 
         protected override void CleanUp()
@@ -186,7 +175,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             CharacterReadyToSkipExerciseEvent.Event -= OnCharacterReadyToSkipExerciseEvent;
             Events.CharacterAppearanceChangedEvent.Event -= OnCharacterAppearanceChangedEvent;
             Events.SportsmanTypeChangedEvent.Event -= OnSportsmanTypeChangedEvent;
-            CharacterLevelUpEvent.Event -= OnCharacterLevelUpEvent;
+            Events.CharacterLevelUpEvent.Event -= OnCharacterLevelUpEvent;
         }
 
         protected override void Update()
@@ -531,7 +520,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             return result;
         }
 
-        public PersonSportsman GetSportsman(SportsmanType? sportsmanType, RoomType roomName = RoomType.None,
+        public PersonSportsman GetSportsman(SportsmanType? sportsmanType, RoomType roomName = RoomType.Invalid,
             params PersonState[] states)
         {
             foreach (var value in persons.Values)
@@ -541,8 +530,8 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
                     if (sportsmanType != null && sportsmanType != sportsman.sportsmanType)
                         continue;
 
-                    // RoomType.None means any room.
-                    if (roomName != RoomType.None && roomName != value.roomType)
+                    // RoomType.Invalid means any room.
+                    if (roomName != RoomType.Invalid && roomName != value.roomType)
                         continue;
 
                     if (states == null || states.Length == 0 || states.Contains(value.state))

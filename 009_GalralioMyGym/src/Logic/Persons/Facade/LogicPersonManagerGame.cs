@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.BalanceData;
+using static GalraLio.MyGym.Data.BalanceData;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.Data.Room;
@@ -20,12 +20,9 @@ using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Data.Quests.Visitor;
 using GalraLio.MyGym.Logic.Estate.Events;
-using GalraLio.MyGym.Logic.Core.Misc;
 using GalraLio.MyGym.Logic.Rooms.Events;
 using GalraLio.MyGym.Logic.Rooms.Facade;
-using GalraLio.MyGym.Logic.Currencies.Events;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Logic.Core.Monetization;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Logic.Player.Wallet;
 
@@ -69,7 +66,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 		{
 			base.PreStart();
 
-			_gui = FindObjectOfType<GUIRoot>();
+			_gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
 
 			StaticEvent<EquipmentSelectionEvent.Delegate, Equipment, bool>.Event += OnEquipmentSelectionEvent;
 			StaticEvent<RoomDeactivatedEvent.Delegate, RoomType>.Event += OnRoomDeactivatedEvent;

@@ -6,6 +6,7 @@ using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Rooms;
+using EventSystem = GalraLio.MyGym.Core.EventSystem;
 
 namespace GalraLio.MyGym.Logic.Persons.Tasks
 {

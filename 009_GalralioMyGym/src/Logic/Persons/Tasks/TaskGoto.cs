@@ -5,6 +5,7 @@ using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Actors.Settings;
 using TD = GalraLio.Debug;
+using EventSystem = GalraLio.MyGym.Core.EventSystem;
 
 namespace GalraLio.MyGym.Logic.Persons.Tasks {
     /// <summary>

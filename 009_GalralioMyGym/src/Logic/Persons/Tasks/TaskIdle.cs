@@ -1,17 +1,15 @@
 using System;
 using System.Linq;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Core.Other;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Room;
-using GalraLio.MyGym.Logic.Core.Misc;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.View.Rooms;
 using UnityEngine;
-using GalraLio.MyGym.Data.BalanceData;
+using static GalraLio.MyGym.Data.BalanceData;
 
 namespace GalraLio.MyGym.Logic.Persons.Tasks
 {

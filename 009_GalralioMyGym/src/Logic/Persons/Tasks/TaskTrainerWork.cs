@@ -10,6 +10,7 @@ using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.Trainers;
 using GalraLio.MyGym.Rooms;
 using UnityEngine;
+using EventSystem = GalraLio.MyGym.Core.EventSystem;
 
 namespace GalraLio.MyGym.Logic.Persons.Tasks
 {

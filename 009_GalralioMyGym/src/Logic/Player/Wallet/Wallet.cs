@@ -103,6 +103,10 @@ namespace GalraLio.MyGym.Logic.Player.Wallet
         {
         }
 
+        public void OnLoadSkipped()
+        {
+        }
+
         public void InitDefaultData()
         {
         }

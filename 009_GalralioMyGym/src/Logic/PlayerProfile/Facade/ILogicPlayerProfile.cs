@@ -4,7 +4,6 @@ using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.PlayerProfile;
-using GalraLio.MyGym.Logic.Analytics;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Logic.Shop.Items;
 

@@ -38,7 +38,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
     /// are no-op defaults here, so derived classes own those rules.
     /// </summary>
     public abstract class LogicPlayerProfileBase : LogicComponent<IPresentationPlayerProfile, ILogicPlayerProfile>,
-                                                   ILogicPlayerProfile {
+                                                   ILogicPlayerProfile, IPlayerProfileManager, IPersistent<ProfileSaveModel> {
         public event PropertyChangedEventHandler PropertyChanged;
 
         [Inject]
@@ -203,7 +203,10 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
             }
         }
 
-        public virtual bool alreadyRateUs => false;
+        /// <summary>
+        /// Only the main game keeps the answer (see LogicPlayerProfileGame).
+        /// </summary>
+        public virtual bool alreadyRateUs { get => false; set { } }
 
         public bool wasFBConnected {
             get => persistentData.data.wasConnectToFacebook;
@@ -482,7 +485,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
             PostLoadNotify();
 
             persistentData.adverticementsData?.SpendTime((float)timePassedSinceSave.TotalSeconds);
-            (presentation as PresentationPlayerProfileGame)?.OnPostLoadEvent();
+            (bms as PresentationPlayerProfileGame)?.OnPostLoadEvent();
         }
 
         /// <summary>
@@ -521,7 +524,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
         }
 
         protected void SendPlayerProfileUpdatedEvent() {
-            ((presentation as PresentationPlayerProfileBase))?.OnPlayerProfileUpdatedEvent();
+            ((bms as PresentationPlayerProfileBase))?.OnPlayerProfileUpdatedEvent();
         }
 
         protected void SendLevelUpEvent() {
@@ -529,11 +532,11 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
         }
 
         public void SendNotEnoughMoneyEvent(ItemPrice price, bool useFitbucks) {
-            (presentation as PresentationPlayerProfileGame)?.OnNotEnoughMoneyEvent(price, useFitbucks);
+            (bms as PresentationPlayerProfileGame)?.OnNotEnoughMoneyEvent(price, useFitbucks);
         }
 
         private void OnStorageIsFull(bool showWarningFirst) {
-            (presentation as PresentationPlayerProfileBase)?.OnStorageIsFullEvent(showWarningFirst);
+            (bms as PresentationPlayerProfileBase)?.OnStorageIsFullEvent(showWarningFirst);
         }
 
         public virtual void OnPropertyChanged(string propertyName) {

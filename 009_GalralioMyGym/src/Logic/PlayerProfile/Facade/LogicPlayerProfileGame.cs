@@ -13,12 +13,8 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Currencies;
-using GalraLio.MyGym.Logic.Player.Experience;
 using GalraLio.MyGym.Logic.PlayerProfile.Events;
-using GalraLio.MyGym.Logic.PlayerProfile.Facade.Delegates;
-using GalraLio.MyGym.Logic.Player.Storage;
 using GalraLio.MyGym.Logic.Player.Wallet;
-using GalraLio.MyGym.Logic.Reminders.Facade;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Serialization;
@@ -61,7 +57,20 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
             get { return DataTables.instance.RewardedVideosPlacements.LevelUpReward; }
         }
 
-        public override bool alreadyRateUs => persistentData.data.alreadyRateUs;
+        public override bool alreadyRateUs
+        {
+            get => persistentData.data.alreadyRateUs;
+            set
+            {
+                if (persistentData.data.alreadyRateUs == value)
+                {
+                    return;
+                }
+
+                persistentData.data.alreadyRateUs = value;
+                ScheduleSave();
+            }
+        }
 
         protected override void PreStart()
         {

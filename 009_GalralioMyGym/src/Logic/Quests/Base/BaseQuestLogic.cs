@@ -1,4 +1,3 @@
-using StrangeIoC.scripts.strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data.Quests;
@@ -170,7 +169,7 @@ namespace GalraLio.MyGym.Logic.Quests.Base
 
         public QuestStage GetQuestStage()
         {
-            return Completed ? QuestStage.Completed : (IsNew ? QuestStage.New : QuestStage.Started);
+            return Completed ? QuestStage.Completed : (IsNew ? QuestStage.New : QuestStage.InProgress);
         }
         #endregion
 

@@ -7,7 +7,6 @@ using System.Linq;
 using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
-using GalraLio.MyGym.Logic.Storables.Items;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Quests.Base

@@ -4,22 +4,21 @@ using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Cost;
+using static GalraLio.MyGym.Data.Cost;
 using GalraLio.MyGym.Data.DailyBonus;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Core.Saves.Data;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 using GalraLio.MyGym.Logic.FacadesBase;
-using GalraLio.MyGym.Logic.Tips.NewbieTips;
 using GalraLio.MyGym.Logic.Achievements;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Storables;
-using GalraLio.MyGym.Logic.Tips;
 using GalraLio.MyGym.Logic.PlayerProfile.Events;
 using GalraLio.MyGym.Presentation.Quests;
 using UnityEngine;
 using DailyBonusDataNew = GalraLio.MyGym.Data.DailyBonus.DailyBonusDataNew;
+using EventSystem = GalraLio.MyGym.Core.EventSystem;
 
 namespace GalraLio.MyGym.Logic.Quests.DailyBonus
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.DailyBonus;
-using GalraLio.MyGym.Data.PrizeData;
 using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
 using GalraLio.MyGym.Logic.PlayerProfile;
@@ -14,7 +13,6 @@ using GalraLio.MyGym.Logic.Storables;
 
 namespace GalraLio.MyGym.Logic.Quests.DailyQuest
 {
-    using DailyQuest = GalraLio.MyGym.Logic.Quests.Visitor.DailyQuest;
 
     /// <summary>
     /// Builds daily quests and works out how many quest slots the player's level unlocks.
@@ -48,17 +46,17 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
         private List<DailyQuest> ExistingQuests => LogicQuests.DailyQuests.Quests;
         private List<int> questUnlocks => DataTables.DailyQuestSettings.QuestAmountUnlocks.ToList();
         
-        public Visitor.DailyQuest ReCreateQuest(Visitor.DailyQuest quest)
+        public DailyQuest ReCreateQuest(DailyQuest quest)
         {
             // BackPack quests are always recreated as BackPack; other types get a fresh type from
             // RndQuestType.
             var questData = GenerateQuestData(quest.DailyQuestType == DailyQuestType.BackPack ? DailyQuestType.BackPack : RndQuestType(), quest.Complexity, quest.Grade);
             var modifiers = RewardModifiersFactory.CreateListFor(questData);
 
-            return Visitor.DailyQuest.Create(questData, modifiers);
+            return DailyQuest.Create(questData, modifiers);
         }
 
-        public IEnumerable<Visitor.DailyQuest> Create(int count)
+        public IEnumerable<DailyQuest> Create(int count)
         {
             // With no quests yet, returns the configured starter quests plus one simple quest and
             // ignores count.
@@ -69,7 +67,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
                     var questData = GenerateQuestData(config.Type, 0.1f, 0, config.GetQuestGradeConfig(0));
                     var modifiers = RewardModifiersFactory.CreateListFor(questData);
 
-                    yield return Visitor.DailyQuest.Create(questData, modifiers);
+                    yield return DailyQuest.Create(questData, modifiers);
                 }
 
                 yield return GenerateOneSimpleQuest();
@@ -88,7 +86,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
             var questData = GenerateQuestData(RndQuestType(), complexity, 0);
             var modifiers = RewardModifiersFactory.CreateListFor(questData);
 
-            var quest = Visitor.DailyQuest.Create(questData, modifiers);
+            var quest = DailyQuest.Create(questData, modifiers);
 
             return quest;
         }

@@ -15,7 +15,6 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.DailyQuest.Types;
 using GalraLio.MyGym.Logic.Quests.Facade;
-using GalraLio.MyGym.Logic.Quests.Hint;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Serialization;

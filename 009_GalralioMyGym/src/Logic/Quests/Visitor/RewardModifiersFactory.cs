@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using GalraLio.MyGym.Data.Quests;
-using GalraLio.MyGym.Data.Quests.SportQuestsAssets;
 using GalraLio.MyGym.Logic.Estate;
-using GalraLio.MyGym.Logic.Outfit;
 using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.SportQuest;
 

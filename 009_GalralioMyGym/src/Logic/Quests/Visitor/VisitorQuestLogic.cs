@@ -22,6 +22,7 @@ using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.Events;
 using GalraLio.MyGym.Logic.Quests.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
+using EventSystem = GalraLio.MyGym.Core.EventSystem;
 
 namespace GalraLio.MyGym.Logic.Quests.Visitor
 {

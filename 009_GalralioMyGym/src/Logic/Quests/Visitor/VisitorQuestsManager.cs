@@ -10,7 +10,7 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
     using GalraLio.MyGym.Core.Analytics;
     using GalraLio.MyGym.Core.EventSystem;
     using GalraLio.MyGym.Data;
-    using GalraLio.MyGym.Data.BalanceData.QuestsBalance;
+    using static GalraLio.MyGym.Data.BalanceData.QuestsBalance;
     using GalraLio.MyGym.Data.Estate;
     using GalraLio.MyGym.Data.Person;
     using GalraLio.MyGym.Data.Quests.Visitor;
@@ -180,7 +180,7 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
                 EquipmentState.WorkPending
             };
 
-            return EquipmentManager.GetEquipmentsCount(equipId, EstateType.Subtype.Training, RoomType.SportsClub, null, arr);
+            return EquipmentManager.GetEquipmentsCount(equipId, EstateType.Subtype.Training, RoomType.SportClub, null, arr);
         }
 
         int GetVisitorsCountWantingThisEquip(int equipId)

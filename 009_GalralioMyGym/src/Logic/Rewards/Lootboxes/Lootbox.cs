@@ -5,7 +5,6 @@ using strange.extensions.context.api;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Rewards.Types;
-using GalraLio.MyGym.MyGym;
 using GalraLio.Utils;
 using UnityEngine;
 using Random = UnityEngine.Random;

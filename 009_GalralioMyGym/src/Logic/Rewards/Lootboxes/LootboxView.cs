@@ -15,7 +15,7 @@ namespace GalraLio.MyGym.Logic.Rewards.Lootboxes
     /// Base view for a reward box. It picks a texture by box type, drives the animator, and asks
     /// for the opening window once the box is ready.
     /// </summary>
-    public class LootboxView : View
+    public class LootboxView : strange.extensions.mediation.impl.View
     {
         public Action BeforeOpeningAction;
         

@@ -23,9 +23,6 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 	using GalraLio.MyGym.Logic.PlayerProfile;
 	using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 	using GalraLio.MyGym.Presentation.Facades.Interfaces.Club;
-	using GalraLio.MyGym.Utils.Configs;
-	using GalraLio.MyGym.Utils.Extensions;
-	using StrangeIoC.scripts.api;
 	using GalraLio.MyGym.View.Rooms;
 
     #endregion.
@@ -34,7 +31,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
     /// Rooms are keyed by setup-data name; the dictionary is only created in OnPreLoad, so lookups
     /// before that throw.
     /// </summary>
-    public abstract class LogicRoomManagerBase : LogicComponent<IPresentationClub, IRoomManager>, IRoomManager, IPersistent<RoomsSaveModel>, IPersistent
+    public abstract class LogicRoomManagerBase : LogicComponent<IPresentationClub, IRoomManager>, IRoomManager, ILogicRoomManager, IPersistent<RoomsSaveModel>, IPersistent
     {
 		#region Serializable.
 
@@ -243,7 +240,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 		{
 			// Cleared first so ActivateRoom cannot skip the Gym as already active.
 			_activeRoom = null;
- 			ActivateRoom(RoomType.Gym);
+ 			ActivateRoom(RoomType.Club);
 		}
 
 		/// <summary>
@@ -262,18 +259,18 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 		protected int GetRoomCurrentQueueMaxPlaces(IRoomSetupDataInfo rsdi, bool autoFillLimit){
 			switch (rsdi.roomType)
 			{
-				case RoomType.Gym: {
+				case RoomType.Club: {
 					int count = GetRoomZonesCount(rsdi.name, queueZoneNamePrefix);
 					// Example: 5 queue zones, 3 visitor quests, autofill limit 4 gives min(4,
 					// min(5, 3)) = 3 places.
 					return count <= 0 ? 0 : Math.Max(0, Math.Min(autoFillLimit ? rsdi.autoFillUpQueueLimit : int.MaxValue, Math.Min(count, LogicQuests.visitorQuests.Quests.Count)));
 				}
-				case RoomType.Bar: {
+				case RoomType.JuiceBar: {
 					int count = GetRoomZonesCount(rsdi.name, queueZoneNamePrefix);
 					return count <= 0 ? 0 : Math.Max(0, Math.Min(autoFillLimit ? rsdi.autoFillUpQueueLimit : int.MaxValue, Math.Min(count, LogicJuiceBar.GetMaxClientsCount())));
 				}
 			}
-			// Room types other than Gym and Bar never have queue places.
+			// Room types other than Club and JuiceBar never have queue places.
 			return 0;
 		}
 
@@ -330,7 +327,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 			// Debug switch that turns off passer-by spawning entirely.
 			if (DebugHacks.disablePasserbys) return;
 
-			var passerbyRoomName = GetRoomNameOfType(RoomType.Passerby);
+			var passerbyRoomName = GetRoomNameOfType(RoomType.City);
 			// Nothing spawns when setup data defines no passer-by room.
 			if (passerbyRoomName == null) return;
 			Room passerbyRoom;

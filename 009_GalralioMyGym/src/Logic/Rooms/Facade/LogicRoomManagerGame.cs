@@ -140,7 +140,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 		{
 			Analytics.GameEvent($"{room.Name}Expand",
 				new GameEventParam("Level", PlayerProfile.level), new GameEventParam("Expand level", room.ExpandLevel));
-			if (room.Type == RoomType.SportsClub)
+			if (room.Type == RoomType.SportClub)
 			{
 				Analytics.GameEvent($"Unlock {room.Name}",
 					new GameEventParam("Level", PlayerProfile.level));
@@ -160,7 +160,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 		{
 			// Expand level 1 of the sports club is reached once, when it unlocks, so the starting
 			// sportsman is created only then.
-			if (room.Type == RoomType.SportsClub && room.ExpandLevel == 1)
+			if (room.Type == RoomType.SportClub && room.ExpandLevel == 1)
 			{
 				var create = 1;
 				for (var i = 0; i < create; i++)

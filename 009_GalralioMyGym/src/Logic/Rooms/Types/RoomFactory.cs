@@ -15,7 +15,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Types
 		{
 			Register(RoomType.Club, (info, data) => new ClubRoom(info, data));
 			Register(RoomType.City, (info, data) => new CityRoom(info, data));
-			Register(RoomType.SportsClub, (info, data) => new SportClubRoom(info, data));
+			Register(RoomType.SportClub, (info, data) => new SportClubRoom(info, data));
 			Register(RoomType.JuiceBar, (info, data) => new JuiceBarRoom(info, data));
 		}
 

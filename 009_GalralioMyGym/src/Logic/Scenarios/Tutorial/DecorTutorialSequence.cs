@@ -29,7 +29,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial
 
         public override bool Init()
         {
-            return RoomManager.GetRoomNameOfType(RoomType.GymRoom) != null;
+            return RoomManager.GetRoomNameOfType(RoomType.Club) != null;
         }
     }
 }

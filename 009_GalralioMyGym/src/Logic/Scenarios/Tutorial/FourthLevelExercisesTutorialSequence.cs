@@ -1,5 +1,4 @@
 using LumenWorks.Framework.IO.Csv;
-using RTLTMPro;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.PlayerProfile;
@@ -8,9 +7,6 @@ using GalraLio.MyGym.Logic.Rooms;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Rooms.Types;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Presentation.Core;
-using GalraLio.MyGym.Presentation.HUD.Facade;
-using GalraLio.MyGym.Presentation.HUD.Pointers;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Scenarios.Tutorial
@@ -33,7 +29,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial
         /// </summary>
         public override bool Init()
         {
-            return RoomManager.GetRoomNameOfType(RoomType.GymRoom) != null;
+            return RoomManager.GetRoomNameOfType(RoomType.Club) != null;
         }
     }
 }

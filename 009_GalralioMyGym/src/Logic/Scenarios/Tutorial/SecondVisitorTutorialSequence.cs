@@ -3,7 +3,6 @@ using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.PlayerProfile;
-using GalraLio.MyGym.Presentation.Core;
 
 namespace GalraLio.MyGym.Logic.Scenarios.Tutorial
 {

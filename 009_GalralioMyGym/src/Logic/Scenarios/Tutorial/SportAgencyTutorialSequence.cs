@@ -24,7 +24,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial
         /// </summary>
         public override bool Init()
         {
-            return RoomManager.GetRoomNameOfType(RoomType.SportClubRoom) != null;
+            return RoomManager.GetRoomNameOfType(RoomType.SportClub) != null;
         }
     }
 }

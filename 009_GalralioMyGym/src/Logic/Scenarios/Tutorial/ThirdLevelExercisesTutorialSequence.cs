@@ -5,9 +5,6 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Presentation.Core;
-using GalraLio.MyGym.Presentation.HUD.Facade;
-using GalraLio.MyGym.Presentation.HUD.Pointers;
 
 namespace GalraLio.MyGym.Logic.Scenarios.Tutorial
 {
@@ -24,7 +21,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial
 
         public override bool Init()
         {
-            return RoomManager.GetRoomNameOfType(RoomType.GymRoom) != null;
+            return RoomManager.GetRoomNameOfType(RoomType.Club) != null;
         }
     }
 }

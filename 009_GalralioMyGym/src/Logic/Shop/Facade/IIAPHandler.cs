@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
-using GalraLio.MyGym.Data.DataWrappers;
 using GalraLio.MyGym.Logic.Shop.Items;
-using GalraLio.MyGym.Presentation.Facades.Interfaces.IAPManager;
 using UnityEngine.Purchasing;
 using GalraLio.MyGym.View.UI.Windows;
 

@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Data.Monetization;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.View.UI.Windows;

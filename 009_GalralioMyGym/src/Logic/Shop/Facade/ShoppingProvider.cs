@@ -58,7 +58,7 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 
 		public Shop GetShopForRoom(RoomType type)
 		{
-			if (type == RoomType.Main)
+			if (type == RoomType.Club)
 			{
 				return DefaultShop;
 			}

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using GalraLio.MyGym.Logic.Facade;
 using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Shop.Facade;
@@ -90,7 +89,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
 
 	public class FloorShopItem : InteriorShopItem
 	{
-		[Inject] public Core.Content.IResourcesProvider ResourcesProvider { get; set; }
+		[Inject] public MyGym.Core.Content.IResourcesProvider ResourcesProvider { get; set; }
 
 		public override ShopItemType Type { get { return ShopItemType.Floor; } }
 
@@ -116,7 +115,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
 
 	public class WallShopItem : InteriorShopItem
 	{
-		[Inject] public Core.Content.IResourcesProvider ResourcesProvider { get; set; }
+		[Inject] public MyGym.Core.Content.IResourcesProvider ResourcesProvider { get; set; }
 
 		/// <summary>
 		/// Walls report the Floor type, so IsNew and anything keyed by Type treat them as floors.

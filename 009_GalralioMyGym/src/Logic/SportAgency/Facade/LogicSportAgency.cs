@@ -27,7 +27,6 @@ using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Presentation.Facades;
-using GalraLio.MyGym.Data.Tutorial;
 using GalraLio.Utils;
 using TimeSpan = System.TimeSpan;
 
@@ -196,7 +195,7 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
                 // the training center; false means no free slot or no such sportsman.
                 if (slot.isFree)
                 {
-                    var sportsman = LogicSportsmen.GetSportsman(type, RoomType.TrainingCenter,
+                    var sportsman = LogicSportsmen.GetSportsman(type, RoomType.SportClub,
                         PersonState.Idle, PersonState.ExerciseComplete);
                     if (sportsman != null)
                     {
@@ -533,7 +532,7 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
         private void OnRoomSizeUpdated(Room room)
         {
             // Only size changes of the sportsman building are forwarded to listeners.
-            if (room.Type == (RoomType) Data.Room.RoomType.SportsmanBuilding)
+            if (room.Type == (RoomType) Data.Room.RoomType.SportClub)
             {
                 onRoomSizeUpdated?.Invoke(room);
             }

@@ -4,7 +4,7 @@ using GalraLio.MyGym.Presentation.Openers;
 using GalraLio.MyGym.View;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
-using GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
+using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using GalraLio.MyGym.View.UI.OverheadUI.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -7,7 +7,6 @@ using GalraLio.MyGym.Logic.Scenarios;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.View.UI.Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
 

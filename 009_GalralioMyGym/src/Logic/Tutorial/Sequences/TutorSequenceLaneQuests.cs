@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using CoreLib;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Core.Strange.Signals;

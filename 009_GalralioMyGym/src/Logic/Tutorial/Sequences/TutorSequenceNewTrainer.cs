@@ -259,7 +259,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
             base.CompleteSequence();
 
             // Re-enables saving under the trainer-sequence context once the sequence ends.
-            ChangeSaveBehaviour.Dispatch(Logic.Serialization.SaveBehaviour.SaveEnabled, Logic.Core.Saves.SaveBlockingContext.TrainerSequence);
+            ChangeSaveBehaviour.Dispatch(MyGym.Logic.Serialization.SaveBehaviour.SaveEnabled, MyGym.Logic.Core.Saves.SaveBlockingContext.TrainerSequence);
         }
         
         /******************************************************************************/

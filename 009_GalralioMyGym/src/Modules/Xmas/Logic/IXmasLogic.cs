@@ -7,6 +7,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Logic
     /// </summary>
     public interface IXmasLogic
     {
+        void Prepare();
+
         bool PlayerHasSomeGiftsToUnpack { get; }
 
         int GiftsToUnpackRemaining { get; }

@@ -2,7 +2,6 @@ using System;
 using strange.extensions.context.api;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Legacy.CameraViewPoint;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Modules.Xmas.Logic;
@@ -14,6 +13,7 @@ using GalraLio.MyGym.View.UI.HUD.Elements.Buttons;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.Windows;
 using UnityEngine.Events;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
 namespace GalraLio.MyGym.Modules.Xmas.Tutorial
 {
@@ -106,7 +106,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                 .ShowOverheadArrowAt(() => christmasTreeView.iconHolder.icon.worldPositionProvider, new UnityEngine.Vector3(0, -10),
                     new UnityEngine.Vector3(0, 0, 180))
                 .ShowRect(() => christmasTreeView.iconHolder.icon.worldPositionProvider, new UnityEngine.Vector2(200, 75),
-                    new UnityEngine.Vector2(0, 100), raycastTarget: true)
+                    new UnityEngine.Vector2(0, 100))
                 .Do(() =>
                 {
                     // RemoveAllListeners stops the tree's normal click handling, so during the

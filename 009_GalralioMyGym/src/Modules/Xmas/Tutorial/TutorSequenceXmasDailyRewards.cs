@@ -1,11 +1,9 @@
 using strange.extensions.context.api;
-using GalraLio.Core.Client;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Modules.Xmas.Logic;
 using GalraLio.MyGym.Modules.Xmas.Tree;
-using GalraLio.MyGym.View.Common;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.HUD.Elements.Buttons;
 using GalraLio.MyGym.View.UI.OverheadUI;

@@ -2,7 +2,6 @@ using System.Linq;
 using strange.extensions.context.api;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Legacy.CameraViewPoint;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms;
 using GalraLio.MyGym.Logic.Rooms.Facade;
@@ -19,6 +18,7 @@ using GalraLio.MyGym.View.UI.Windows.General;
 using UnityEngine;
 using UnityEngine.Events;
 using Player = GalraLio.MyGym.Core.Network.Friends.Player;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
 namespace GalraLio.MyGym.Modules.Xmas.Tutorial
 {

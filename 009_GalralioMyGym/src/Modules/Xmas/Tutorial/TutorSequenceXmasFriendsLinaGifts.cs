@@ -86,7 +86,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                 .ShowOverheadArrowAt(() => christmasTreeView.iconHolder.icon.worldPositionProvider, new UnityEngine.Vector3(0, -10),
                     new UnityEngine.Vector3(0, 0, 180))
                 .ShowRect(() => christmasTreeView.iconHolder.icon.worldPositionProvider, new UnityEngine.Vector2(200, 75),
-                    new UnityEngine.Vector2(0, 100), raycastTarget: true)
+                    new UnityEngine.Vector2(0, 100))
                 .Do(() =>
                 {
                     overheadUIButton.onClick.RemoveAllListeners();

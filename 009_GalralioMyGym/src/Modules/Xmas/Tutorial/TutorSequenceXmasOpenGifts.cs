@@ -1,6 +1,5 @@
 using strange.extensions.context.api;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Legacy.CameraViewPoint;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Modules.Xmas.Logic;
@@ -93,7 +92,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                 .ShowOverheadArrowAt(() => christmasTreeView.iconHolder.icon.worldPositionProvider, new UnityEngine.Vector3(0, -10),
                     new UnityEngine.Vector3(0, 0, 180))
                 .ShowRect(() => christmasTreeView.iconHolder.icon.worldPositionProvider, new UnityEngine.Vector2(200, 75),
-                    new UnityEngine.Vector2(0, 100), raycastTarget: true)
+                    new UnityEngine.Vector2(0, 100))
                 .Do(() =>
                 {
                     overheadUIButton.onClick.RemoveAllListeners();

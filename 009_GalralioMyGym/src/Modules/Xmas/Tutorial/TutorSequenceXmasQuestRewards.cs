@@ -1,14 +1,12 @@
 using System.Linq;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Core.EventSystem.TutorialTriggers;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Logic.Tutorial.TutorSequenceExecutor;
 using GalraLio.MyGym.Modules.Xmas.Santa;
 using GalraLio.MyGym.Modules.Xmas.Tree;
 using GalraLio.MyGym.View.UI.HUD.PersonPanel;
@@ -17,7 +15,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityWrappers;
 
 namespace GalraLio.MyGym.Modules.Xmas.Tutorial
 {

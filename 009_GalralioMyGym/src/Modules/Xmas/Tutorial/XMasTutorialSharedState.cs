@@ -1,11 +1,9 @@
 using strange.extensions.context.api;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Legacy.CameraViewPoint;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Modules.Xmas.Logic;
 using GalraLio.MyGym.Modules.Xmas.Tree;
-using GalraLio.MyGym.View.Common;
 using GalraLio.MyGym.View.UI;
 using UnityEngine;
 

@@ -57,7 +57,7 @@ namespace GalraLio.MyGym.View.Actors.Helpers
         /// Each marker shows only when the equipment can still move that way inside the room;
         /// wall-mounted items lose the arrows on the axis across the wall.
         /// </summary>
-        public void UpdateState(Data.Room.EquipmentPlacement placement,
+        public void UpdateState(MyGym.Data.Room.EquipmentPlacement placement,
             RoomCoordinates size, RoomCoordinates roomSize, bool wallMounted)
         {
             var heading = placement.Heading;

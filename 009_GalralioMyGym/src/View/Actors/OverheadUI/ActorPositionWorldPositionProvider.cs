@@ -31,7 +31,7 @@ namespace GalraLio.MyGym.View.Actors.OverheadUI
             // to this property are ignored.
             get => alwaysEnabled || 
                    trackedActor != null && 
-                   trackedActor.displayMode == DisplayMode.ShowActorAndOverheadUI;
+                   trackedActor.displayMode == DisplayMode.Full;
             set { }
         }
 

@@ -64,9 +64,7 @@ namespace GalraLio.MyGym.View.Rooms.FixedSizeRoom
             {
                 // Only the first unlock is handled here; once expandLevel is above 0 the call does
                 // nothing.
-                case ExpandAvailabilityState.CanExpand:
-                case ExpandAvailabilityState.CannotAfford:
-                case ExpandAvailabilityState.UpgradeToExpand:
+                case ExpandAvailabilityState.ExpandAvailable:
                 {
                     // If initial room unlock, there's no need showing request dialog
                     if (expandLevel == 0)

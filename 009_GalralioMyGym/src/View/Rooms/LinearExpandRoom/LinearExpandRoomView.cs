@@ -113,9 +113,7 @@ namespace GalraLio.MyGym.View.Rooms.LinearExpandRoom
         {
             switch (expandAvailabilityState)
             {
-                case ExpandAvailabilityState.CanExpand:
-                case ExpandAvailabilityState.CannotAfford:
-                case ExpandAvailabilityState.UpgradeToExpand:
+                case ExpandAvailabilityState.ExpandAvailable:
                 {
                     // If initial room unlock, there's no need showing request dialog
                     if (expandLevel == 0)

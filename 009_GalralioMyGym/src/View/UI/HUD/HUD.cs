@@ -1,38 +1,24 @@
 namespace GalraLio.MyGym.View.UI.HUD
 {
 	using Base;
-	using Haxe = Beltator;
 	using JetBrains.Annotations;
 	using Logic.Core;
-	using RedBlueGames;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-	using Buttons;
 	using Core;
-	using Core.Client.Messages.Out;
-	using Core.Messages;
 	using Core.Strange.Signals;
 	using Elements;
 	using Elements.Buttons;
 	using Data;
-	using Elements.ProgressBars;
-	using ExercisePanel;
 	using ExerciseSelector;
 	using Fabric;
-	using Legacy.Utils;
 	using PersonPanel;
-	using RoomPanel;
-	using Server.Messages;
 	using Shop;
 	using Skip;
-	using BeltatorFramework.Analytics;
-	using Timer = Core.Timer.Timer;
 	using UnityEngine;
 	using UnityEngine.EventSystems;
 	using UnityEngine.UI;
-    using Server.Messages.Data;
-    using Stats;
 
     [AddComponentMenu("Kingdom/View/UI/HUD/HUD")]
 	[DisallowMultipleComponent]

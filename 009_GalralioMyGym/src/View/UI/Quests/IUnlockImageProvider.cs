@@ -1,6 +1,6 @@
 namespace GalraLio.MyGym.View.UI.Quests {
+	using MyGym.Data.Room;
 	using global::View.Actions;
-	using Data.Room;
 
 	/// <summary>
 	/// Stores and looks up unlock images by room type.

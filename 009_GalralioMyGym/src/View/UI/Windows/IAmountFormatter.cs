@@ -1,6 +1,6 @@
 namespace GalraLio.MyGym.View.UI.Windows {
-	using Data.PlayerProfile;
 
+	using MyGym.Data.PlayerProfile;
 	/// <summary>
 	/// Contravariant, so a formatter for a base amount type also works for derived types.
 	/// </summary>

@@ -27,13 +27,13 @@ namespace GalraLio.MyGym.Modules.WheelOfFortune.Analytics
             {
                 case CurrencyReward currencyReward:
                     Analytics.AddMoneyEvent(currencyReward.CurrencyType.ToString(), currencyReward.Amount,
-                        new SpendingInfo("Wheel of Fortune", "Prize"));
+                        new SpendingInfo("Wheel of Fortune", "Prize"), false);
                     break;
                 case ResourcesReward resourcesReward:
                     // All resources share the "GameRes" currency label and are told apart by
                     // resource id.
                     Analytics.AddMoneyEvent("GameRes", resourcesReward.Amount,
-                        new SpendingInfo("Wheel of Fortune", resourcesReward.Resource.Id));
+                        new SpendingInfo("Wheel of Fortune", resourcesReward.Resource.Id), false);
                     break;
             }
             

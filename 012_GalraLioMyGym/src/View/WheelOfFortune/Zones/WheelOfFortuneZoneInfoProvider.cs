@@ -63,11 +63,11 @@ namespace GalraLio.MyGym.View.WheelOfFortune.Zones
             {
                 if (LogicWheelOfFortune.IsAvailable)
                 {
-                    return new CanUseFeatureResult(CanUseFeatureResult.ResultType.Available);
+                    return new CanUseFeatureResult(CanUseFeatureResult.ResultType.CanUse);
                 }
 
-                // Anything below the unlock level reports Locked.
-                return new CanUseFeatureResult(CanUseFeatureResult.ResultType.Locked);
+                // Anything below the unlock level reports LockedNeededLevel.
+                return new CanUseFeatureResult(CanUseFeatureResult.ResultType.LockedNeededLevel);
             }
         }
 

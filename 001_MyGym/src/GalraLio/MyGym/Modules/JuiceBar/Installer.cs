@@ -2,21 +2,14 @@ using strange.extensions.command.api;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Room;
-using GalraLio.MyGym.Logic.DataManagement;
-using GalraLio.MyGym.Logic.Environment;
 using GalraLio.MyGym.Logic.Rooms;
 using GalraLio.MyGym.Logic.Rooms.Types;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Shop.Facade;
-using GalraLio.MyGym.Logic.Xmas.Components.Interior.Decor;
 using GalraLio.MyGym.Modules.JuiceBar.Shopping;
 using GalraLio.MyGym.Modules.JuiceBar.UI.Windows;
-using GalraLio.MyGym.View.Environment.Props.Addon.DisableOnNextStage;
-using GalraLio.MyGym.View.Environment.Props.Addon.Logic;
-using GalraLio.MyGym.View.Environment.Props.Addon.View;
 using GalraLio.MyGym.View.UI.Windows;
 using UnityEngine;
-using SignalHandlingBinder = GalraLio.MyGym.Common.SignalHandlingBinder;
 
 namespace GalraLio.MyGym.Modules.JuiceBar
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.DataTable;
 using GalraLio.MyGym.Data.RemoteConfiguration;
 using GalraLio.MyGym.Logic.Currencies;
 using UnityEngine;

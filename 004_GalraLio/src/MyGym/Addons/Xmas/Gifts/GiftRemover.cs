@@ -9,7 +9,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Gifts
     /// Destroys the child object standing where an unpacked gift was placed, so the tree view
     /// follows the logic's gift list.
     /// </summary>
-    public class GiftRemover : View
+    public class GiftRemover : strange.extensions.mediation.impl.View
     {
         [Inject]
         public GiftRemoved GiftRemoved { get; set; }

@@ -1,9 +1,9 @@
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using GalraLio.MyGym.Core.SocialAPI;
+using GalraLio.MyGym.Core.Social;
 
-namespace GalraLio.MyGym.Addons.Xmas.Logic
+namespace GalraLio.MyGym.Modules.Xmas.Logic
 {
     public class Gift
     {
@@ -26,10 +26,10 @@ namespace GalraLio.MyGym.Addons.Xmas.Logic
         public string SenderId { get; set; }
 
         /// <summary>
-        /// Written as the enum member name, so renaming a NetworkType member changes the JSON.
+        /// Written as the enum member name, so renaming a SocialNetworkType member changes the JSON.
         /// </summary>
         [JsonProperty("sender_network")]
         [JsonConverter(typeof(StringEnumConverter))]
-        public NetworkType Network { get; set; }
+        public SocialNetworkType SocialNetwork { get; set; }
     }
 }

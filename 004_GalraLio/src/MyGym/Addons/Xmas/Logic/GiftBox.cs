@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using UnityEngine;
 
-namespace GalraLio.MyGym.Addons.Xmas.Logic
+namespace GalraLio.MyGym.Modules.Xmas.Logic
 {
     /// <summary>
     /// JSON shape of one placed gift box: view id plus position and rotation.

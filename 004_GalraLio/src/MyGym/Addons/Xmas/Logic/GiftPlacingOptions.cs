@@ -1,8 +1,7 @@
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
-using GalraLio.MyGym.Logic.Featuring;
 using UnityEngine;
 
-namespace GalraLio.MyGym.Addons.Xmas.Logic
+namespace GalraLio.MyGym.Modules.Xmas.Logic
 {
     /// <summary>
     /// Placement data for one gift. The copying constructor takes ViewId, Position and Rotation;

@@ -1,6 +1,6 @@
 using strange.extensions.signal.impl;
 
-namespace GalraLio.MyGym.Addons.Xmas.Logic
+namespace GalraLio.MyGym.Modules.Xmas.Logic
 {
     /// <summary>
     /// Carries the removed box so views can find its object by position.

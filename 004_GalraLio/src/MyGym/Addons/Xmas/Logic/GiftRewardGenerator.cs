@@ -1,21 +1,22 @@
 using System.Collections.Generic;
-using GalraLio.MyGym.Addons.Xmas.Currencies;
+using GalraLio.MyGym.Modules.Xmas.Currencies;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
+using GalraLio.MyGym.Logic.Storables;
 using GalraLio.Utils;
 using UnityEngine;
 
-namespace GalraLio.MyGym.Addons.Xmas.Logic
+namespace GalraLio.MyGym.Modules.Xmas.Logic
 {
     /// <summary>
     /// Maps how many gifts have been opened so far to the reward for that opening.
     /// </summary>
     public class GiftRewardGenerator
     {
-        private static readonly MoneyInfo Info = new MoneyInfo("Christmas", "Gift");
+        private static readonly SpendingInfo Info = new SpendingInfo("Christmas", "Gift");
 
         /// <summary>
         /// Keys are 1-based opening counts, 1 to 40. Each expansion resource is drawn once, when
@@ -70,7 +71,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Logic
         /// Picks uniformly among the eight types. With integers, Random.Range excludes its upper
         /// bound, so every index is reachable.
         /// </summary>
-        private static ResourceType RandonExpansionsResurce()
+        private static StorableType RandonExpansionsResurce()
         {
             var allResources = new List<ResourceType>
             {
@@ -83,7 +84,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Logic
                 ResourceType.Storage_03,
                 ResourceType.Storage_04
             };
-            return allResources[Random.Range(0, allResources.Count)];
+            return allResources[Random.Range(0, allResources.Count)].ToString().AsStorableType();
         }
         
         public Reward GetReward(int giftNumber, int level)
@@ -93,7 +94,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Logic
             if (reward == null)
             {
                 // Fallback for any count outside the table: a flat 10 coins, not scaled by level
-                // and with no MoneyInfo.
+                // and with no SpendingInfo.
                 return new CurrencyReward(10.Of(CurrencyType.Coins), null);
             }
             

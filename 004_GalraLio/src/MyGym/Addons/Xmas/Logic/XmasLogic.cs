@@ -7,7 +7,7 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Serialization;
 
-namespace GalraLio.MyGym.Addons.Xmas.Logic
+namespace GalraLio.MyGym.Modules.Xmas.Logic
 {
     /// <summary>
     /// Event state: placed gifts, gifts waiting to be placed, the open count and the last free-gift
@@ -83,7 +83,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Logic
 
         public List<Gift> GetAvailableGifts() => data.AvailableGifts.ToList();
 
-        public override void OnGameStarted(bool isInitialSave)
+        public override void OnGameStarted(global::Logic.FacadesBase.GameStartedData startedData)
         {
             CheckDailyGift();
         }

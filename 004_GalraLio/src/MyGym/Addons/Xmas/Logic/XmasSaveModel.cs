@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 
-namespace GalraLio.MyGym.Addons.Xmas.Logic
+namespace GalraLio.MyGym.Modules.Xmas.Logic
 {
     [SaveComponent("Xmas")]
     public class XmasSaveModel : IComponentSave

@@ -4,7 +4,7 @@ using GalraLio.MyGym.Logic.WheelOfFortune;
 using GalraLio.Utils;
 using CurrencyType = GalraLio.MyGym.Logic.Currencies.CurrencyType;
 
-namespace GalraLio.MyGym.Addons.Xmas.Logic
+namespace GalraLio.MyGym.Modules.Xmas.Logic
 {
     public class XmasWheelItemsModifier : IWheelItemsModifier
     {

@@ -1,7 +1,7 @@
 using BestHTTP;
 using GalraLio.MyGym.Core.Network.Requests;
 
-namespace GalraLio.MyGym.Addons.Xmas.Network
+namespace GalraLio.MyGym.Modules.Xmas.Network
 {
     /// <summary>
     /// Asks the server whether the current client may send a gift to friendId.

@@ -1,8 +1,8 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using GalraLio.MyGym.Addons.Xmas.Logic;
+using GalraLio.MyGym.Modules.Xmas.Logic;
 
-namespace GalraLio.MyGym.Addons.Xmas.Network
+namespace GalraLio.MyGym.Modules.Xmas.Network
 {
     public class CanGiveGiftResponse
     {

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Converters;
 using GalraLio.MyGym.Core.SocialAPI;
 using GalraLio.MyGym.Network.Messages;
 
-namespace GalraLio.MyGym.Addons.Xmas.Network
+namespace GalraLio.MyGym.Modules.Xmas.Network
 {
     public class ChristmasGiftMessage : Message
     {

@@ -1,7 +1,7 @@
 using BestHTTP;
 using GalraLio.MyGym.Core.Network.Requests;
 
-namespace GalraLio.MyGym.Addons.Xmas.Network
+namespace GalraLio.MyGym.Modules.Xmas.Network
 {
     /// <summary>
     /// Sends the gift with a GET; only the generic status comes back, no typed result.

@@ -4,7 +4,7 @@ using GalraLio.MyGym.Core.Network.Core;
 using GalraLio.MyGym.Core.Network.Friends;
 using GalraLio.MyGym.Core.Network.Requests;
 
-namespace GalraLio.MyGym.Addons.Xmas.Network
+namespace GalraLio.MyGym.Modules.Xmas.Network
 {
     public class XmasServerApi : IXmasServerApi
     {

@@ -4,7 +4,7 @@ using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.DailyQuest;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 
-namespace GalraLio.MyGym.Addons.Xmas.Quests
+namespace GalraLio.MyGym.Modules.Xmas.Quests
 {
     public class DailyQuestRewardXmasModifier : IQuestRewardModifier<DailyQuest>
     {

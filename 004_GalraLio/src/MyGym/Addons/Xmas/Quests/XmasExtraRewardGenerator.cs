@@ -1,8 +1,8 @@
 using System;
-using GalraLio.MyGym.Addons.Xmas.Currencies;
+using GalraLio.MyGym.Modules.Xmas.Currencies;
 using GalraLio.MyGym.Logic.Quests.Base;
 
-namespace GalraLio.MyGym.Addons.Xmas.Quests
+namespace GalraLio.MyGym.Modules.Xmas.Quests
 {
     public class XmasExtraRewardGenerator
     {

@@ -1,9 +1,9 @@
 using JetBrains.Annotations;
-using GalraLio.MyGym.Addons.Xmas.UI.PopUps;
+using GalraLio.MyGym.Modules.Xmas.UI.PopUps;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree
+namespace GalraLio.MyGym.Modules.Xmas.Tree
 {
     public class FallingGift : MonoBehaviour
     {

@@ -1,11 +1,11 @@
-using GalraLio.MyGym.Addons.Xmas.Network;
-using GalraLio.MyGym.Addons.Xmas.UI.Windows;
-using GalraLio.MyGym.Core.Infrastructure.Context;
+using GalraLio.MyGym.Modules.Xmas.Network;
+using GalraLio.MyGym.Modules.Xmas.UI.Windows;
 using GalraLio.MyGym.Core.Network.Requests;
 using GalraLio.MyGym.Logic.Rooms;
 using GalraLio.MyGym.View.UI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// Handler source for a friend's tree. It starts with a no-icon handler and swaps it once the
     /// server says whether a gift can still be given today.
@@ -38,7 +38,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tree {
 
             // Any other status leaves the current handler unchanged.
             switch (response.Result.CanGiveGift) {
-                case CanGiveGiftStatus.Ok:
+                case CanGiveGiftStatus.CanGive:
                     currentHandler = new WhenCanGiveGiftHandler(this);
                     break;
                 case CanGiveGiftStatus.AlreadyGivenToday:
@@ -86,7 +86,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tree {
 
     public class WhenCanNotGiveGiftHandler : TreeHandler {
         public override void TapOnTree() {
-            WindowRequestSignal.Dispatch(WindowTypes.ChristmasGiftWarning, new ChristmasGiftWarningWindowOptions {
+            WindowRequestSignal.Dispatch(new WindowTypes.ChristmasGiftsWarning(), new ChristmasGiftWarningWindowOptions {
                 Reason = WarningReason.AlreadyGivenToThisFriend
             });
         }

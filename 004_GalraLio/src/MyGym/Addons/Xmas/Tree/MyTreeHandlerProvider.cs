@@ -1,9 +1,8 @@
 using System.Linq;
-using GalraLio.MyGym.Core.Infrastructure.Context;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Tutorial;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     public class MyTreeHandlerProvider : TreeHandlerProvider {
         [Inject] public IPlayerProfileManager PlayerProfile { get; set; }
         [Inject] public LogicTutorial LogicTutorial { get; set; }

@@ -1,8 +1,8 @@
 using HutongGames.PlayMaker;
-using GalraLio.MyGym.Addons.Xmas.Logic;
+using GalraLio.MyGym.Modules.Xmas.Logic;
 using GalraLio.MyGym.Core.Strange.PlayMaker;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// PlayMaker action that saves a placed gift's view id and the owner's position and rotation.
     /// OnGameStarted in TreeView later restores it.

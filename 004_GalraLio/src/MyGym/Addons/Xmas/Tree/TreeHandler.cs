@@ -1,9 +1,9 @@
 using System;
-using GalraLio.MyGym.Addons.Xmas.Logic;
+using GalraLio.MyGym.Modules.Xmas.Logic;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.View.UI.OverheadUI;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// Handlers compare equal when they have the same concrete type. The tree view uses this to
     /// skip rebuilding the icon when the state has not changed, even though GetHandler returns a

@@ -1,7 +1,7 @@
-using GalraLio.MyGym.Addons.Xmas.Logic;
+using GalraLio.MyGym.Modules.Xmas.Logic;
 using GalraLio.MyGym.Logic.Tutorial;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// Base for the providers that pick the tree's current state. The view polls GetHandler once
     /// per second.

@@ -3,9 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using HutongGames.PlayMaker;
-using InspectorHelpers;
+using GalraLio.InspectorHelpers;
 using JetBrains.Annotations;
-using GalraLio.MyGym.Addons.Xmas.Logic;
+using GalraLio.MyGym.Modules.Xmas.Logic;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.PlayerProfile;
@@ -13,7 +13,7 @@ using GalraLio.MyGym.View.UI.HUD;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     [Serializable]
     public class TreeStateOverheadIcon {
         public XmasTreeIcon State;
@@ -32,7 +32,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tree {
         private TreeHandler currentHandler;
         private List<Gift> availableGifts = new List<Gift>();
 
-        public OverheadIconInstanceHolder iconHolder { get; private set; }
+        public OverheadIconInstanceHolder<OverheadUIIcon> iconHolder { get; private set; }
 
         [Inject] public GameStarted GameStarted { get; set; }
         [Inject] public WindowWithOptionsRequest WindowRequestSignal { get; set; }

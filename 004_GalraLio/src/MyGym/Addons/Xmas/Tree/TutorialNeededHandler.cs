@@ -1,7 +1,7 @@
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// No provider shown returns this handler. A tap only logs.
     /// </summary>

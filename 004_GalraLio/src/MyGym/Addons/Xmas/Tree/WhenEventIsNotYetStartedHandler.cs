@@ -1,11 +1,12 @@
 using System;
-using GalraLio.MyGym.Addons.Xmas.UI.Windows;
+using GalraLio.MyGym.Modules.Xmas.UI.Windows;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// Before the event starts, the tree shows a timer icon. A tap shows the locked window with the
     /// start time.
@@ -19,7 +20,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tree {
 
 
         public override void TapOnTree() {
-            WindowRequestSignal.Dispatch(WindowTypes.ChristmasGiftLocked, new ChristmasGiftLockedWindowOptions {
+            WindowRequestSignal.Dispatch(new WindowTypes.ChristmasGiftsLocked(), new ChristmasGiftLockedWindowOptions {
                 TimeLock = startTime
             });
         }

@@ -1,7 +1,7 @@
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// Fallback state with no icon. A tap only logs a warning.
     /// </summary>

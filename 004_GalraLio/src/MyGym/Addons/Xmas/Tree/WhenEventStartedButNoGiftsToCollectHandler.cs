@@ -1,9 +1,10 @@
-using GalraLio.MyGym.Addons.Xmas.UI.Windows;
+using GalraLio.MyGym.Modules.Xmas.UI.Windows;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// During the receive window with nothing left to collect, a tap shows a warning that unpacking
     /// has not started yet.
@@ -12,7 +13,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tree {
         public override void TapOnTree() {
             Debug.LogWarning("WhenEventStartedButNoGiftsToCollectHandler");
 
-            WindowRequestSignal.Dispatch(WindowTypes.ChristmasGiftWarning, new ChristmasGiftWarningWindowOptions {
+            WindowRequestSignal.Dispatch(new WindowTypes.ChristmasGiftsWarning(), new ChristmasGiftWarningWindowOptions {
                 Reason = WarningReason.NotYetTimeToUnpack
             });
         }

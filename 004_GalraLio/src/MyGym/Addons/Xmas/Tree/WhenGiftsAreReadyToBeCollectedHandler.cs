@@ -2,7 +2,7 @@ using DG.Tweening;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     public class WhenGiftsAreReadyToBeCollectedHandler : TreeHandler {
         public override bool TreeShouldJump => true;
 

@@ -1,8 +1,9 @@
-using GalraLio.MyGym.Addons.Xmas.UI.Windows;
+using GalraLio.MyGym.Modules.Xmas.UI.Windows;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// During the unpack window while gifts remain, the tree jumps and a tap opens the unpack
     /// window with the remaining count.
@@ -12,7 +13,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tree {
         public override bool TreeShouldJump => true;
 
         public override void TapOnTree() {
-            WindowRequestSignal.Dispatch(WindowTypes.ChristmasUnpackMyGifts, new ChristmasGiftWindowOptions {
+            WindowRequestSignal.Dispatch(new WindowTypes.ChristmasGift(), new ChristmasGiftWindowOptions {
                 GiftCount = XmasLogic.GiftsToUnpackRemaining
             });
         }

@@ -1,8 +1,9 @@
-using GalraLio.MyGym.Addons.Xmas.UI.Windows;
+using GalraLio.MyGym.Modules.Xmas.UI.Windows;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
-namespace GalraLio.MyGym.Addons.Xmas.Tree {
+namespace GalraLio.MyGym.Modules.Xmas.Tree {
     /// <summary>
     /// Shown below the minimum level. There is no icon, and a tap shows the locked window with the
     /// required level.
@@ -16,7 +17,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tree {
         }
 
         public override void TapOnTree() {
-            WindowRequestSignal.Dispatch(WindowTypes.ChristmasGiftLocked, new ChristmasGiftLockedWindowOptions {
+            WindowRequestSignal.Dispatch(new WindowTypes.ChristmasGiftsLocked(), new ChristmasGiftLockedWindowOptions {
                 LevelLock = level
             });
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using DevToDev;
 using UnityEngine;
 
@@ -33,17 +34,25 @@ namespace GalraLio.MyGym.Core.Analytics.Platforms
             controller.onTutorialFinishEvent += OnTutorialFinishEvent;
         }
 
+        /// <summary>
+        /// The SDK starts in the constructor; the platform counts as ready once it has.
+        /// </summary>
+        Task<bool> IAnalyticsPlatform.InitAsync()
+        {
+            return Task.FromResult(initialized);
+        }
+
         void OnSetCustomerId(string id)
         {
             Analytics.UserId = id;
         }
 
-        void OnBusinessEvent(string currency, decimal amount, MoneyInfo info, string cartType, string receiptInApp,
+        void OnBusinessEvent(string currency, decimal amount, SpendingInfo info, string cartType, string receiptInApp,
                              string transactionId)
         {
             // The decimal amount is narrowed to float, so large or very precise amounts lose
             // digits.
-            Analytics.RealPayment(transactionId, (float)amount, info.itemId, currency);
+            Analytics.RealPayment(transactionId, (float)amount, info.ItemId, currency);
         }
 
         void OnProgressionEvent(int level)
@@ -117,27 +126,27 @@ namespace GalraLio.MyGym.Core.Analytics.Platforms
             Analytics.CustomEvent(eventName, eventParams);
         }
 
-        void OnSpendMoneyEvent(string currency, int amount, MoneyInfo info)
+        void OnSpendMoneyEvent(string currency, int amount, SpendingInfo info)
         {
             // A spend is logged as an in-app purchase whose currency name gets the suffix _Sink,
             // for example Gems becomes Gems_Sink.
-            Analytics.InAppPurchase(info.itemType, info.itemId, 1, amount, currency + "_Sink");
+            Analytics.InAppPurchase(info.ItemType, info.ItemId, 1, amount, currency + "_Sink");
         }
 
-        void OnAddMoneyEvent(string currency, int amount, MoneyInfo info, bool isInApp)
+        void OnAddMoneyEvent(string currency, int amount, SpendingInfo info, bool isInApp)
         {
             var source = currency + "_Source";
 
             // The accrual counts as purchased only when isInApp is true; the same amount is then
             // also logged as a purchase from the _Source currency.
             Analytics.CurrencyAccrual(amount, source, isInApp == false ? AccrualType.Earned : AccrualType.Purchased);
-            Analytics.InAppPurchase(info.itemType, info.itemId, 1, amount, source);
+            Analytics.InAppPurchase(info.ItemType, info.ItemId, 1, amount, source);
         }
 
-        void OnTutorialStepEvent(TutorialStepId step)
+        void OnTutorialStepEvent(int step)
         {
-            // The numeric value of the step enum is sent as the tutorial step.
-            Analytics.Tutorial((int)step);
+            // The step number is sent as the tutorial step.
+            Analytics.Tutorial(step);
         }
 
         void OnTutorialStartEvent()

@@ -17,7 +17,7 @@ namespace GalraLio.MyGym.Core.Strange.PlayMaker
             {
                 throw new System.Exception("Can not find Game Context for performing bindings");
             }
-            parentContext.Binder.injector.Inject(this, false);
+            parentContext.injectionBinder.injector.Inject(this, false);
         }
     }
 }

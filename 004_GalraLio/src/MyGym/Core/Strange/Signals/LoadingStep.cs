@@ -1,7 +1,8 @@
 namespace GalraLio.MyGym.Core.Strange.Signals
 {
 	/// <summary>
-	/// Loading phases in declared order. Connecting is the default value.
+	/// Loading phases in declared order. Connecting is the default value. Error: loading stopped
+	/// (no usable save).
 	/// </summary>
 	public enum LoadingStep
 	{
@@ -12,6 +13,8 @@ namespace GalraLio.MyGym.Core.Strange.Signals
 		Loading,
 		Downloaded,
 		LoadingScene,
-		Launching
+		BuildingRooms,
+		Launching,
+		Error
 	}
 }

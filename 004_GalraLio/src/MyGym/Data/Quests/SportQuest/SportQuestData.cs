@@ -38,21 +38,4 @@ namespace GalraLio.MyGym.Data.Quests.SportQuest
 			return this.iterationsGoal - other.iterationsGoal;
 		}
 	}
-
-
-	//=================================================================================================================
-	public struct SportQuestReward : System.IComparable<SportQuestReward>
-	{
-		public SportQuestRewardType rewardType;
-		public ResourceType itemId;
-		public int count;
-
-		//-------------------------------------------------------------------------------------------------------------
-		public int CompareTo(SportQuestReward other)
-		{
-			// Orders rewards by the numeric order of the reward-type enum only; the item and count
-			// do not affect the order.
-			return (int)this.rewardType - (int)other.rewardType;	
-		}
-	}
 }

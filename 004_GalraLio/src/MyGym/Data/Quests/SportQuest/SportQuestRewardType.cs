@@ -15,6 +15,6 @@ namespace GalraLio.MyGym.Data.Quests.SportQuest
         /// <summary>
         /// The alias spellings must stay as they are because they match existing serialized data.
         /// </summary>
-        [EnumAlias ("LeaderboardScore")] FitPoints, Resource, [EnumAlias ("Expirience")] Experience, Fitbucks
+        [EnumAlias ("LeaderboardScore")] FitPoints, Resource, [EnumAlias ("Expirience")] Experience, Fitbucks, Platinum
     }
 }

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 
 namespace GalraLio.MyGym.Logic.Common.SkipLogic
@@ -12,7 +13,7 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic
 		string SkipContextTag { get; }
 		SkipMode SkipMode { get; }
 		ISkipSettings SkipSettings { get; set; }
-		Cost SkipCost { get; }
+		ItemPrice SkipCost { get; }
 
 		/// <summary>
 		/// customSettings is null by default. The signature does not show how a null value is

@@ -7,6 +7,11 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic
 	{
 		Disabled,
 		CostOrFree,
-		Advertisement
+		Advertisement,
+		/// <summary>Nothing to wait for, so nothing to skip.</summary>
+		Immediate,
+		None = Disabled,
+		OFF = Disabled,
+		Unable = Disabled
 	}
 }

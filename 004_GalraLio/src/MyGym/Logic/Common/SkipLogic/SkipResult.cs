@@ -7,6 +7,7 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic
 	{
 		Failed,
 		Skipped,
-		TimeReduced
+		TimeReduced,
+		SkippedPartly = TimeReduced
 	}
 }

@@ -7,6 +7,8 @@ namespace GalraLio.MyGym.Logic.Core.Saves
 	{
 		OnThisFrame,
 		Soon,
-		Immediate
+		Immediate,
+		/// <summary>Part of a series of changes; written with the next frame check like Soon.</summary>
+		InBatch
 	}
 }

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Strange.Extensions.Injector.Api;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Currencies;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using JetBrains.Annotations;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Game.Resource;
-using Tiny.NullObject;
 
 namespace GalraLio.MyGym.Logic.Player.Wallet
 {

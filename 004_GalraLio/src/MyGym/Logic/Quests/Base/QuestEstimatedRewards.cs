@@ -6,7 +6,6 @@ using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Quest;
-using GalraLio.MyGym.Logic.Multiplier;
 using GalraLio.MyGym.View.UI.Windows.Quest.Items;
 
 #endregion

@@ -1,6 +1,3 @@
-using StackableDecorator;
-using Strange.Extensions.Injector.Api;
-using Strange.Extensions.Request.Impl;
 using GalraLio.MyGym.Data.Shop;
 
 namespace GalraLio.MyGym.Logic.Shop.Facade

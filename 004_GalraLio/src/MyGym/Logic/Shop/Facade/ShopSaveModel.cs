@@ -15,14 +15,24 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
     {
         [JsonProperty("purchasedPaints")]
         public List<int> PurchasedPaints { get; set; } = new List<int>();
+
+        /// <summary>
+        /// Split from purchasedPaints by RoomBlocksConverter (save version 21).
+        /// </summary>
+        [JsonProperty("purchasedFloors")]
+        public List<int> PurchasedFloors { get; set; } = new List<int>();
+
+        [JsonProperty("purchasedWalls")]
+        public List<int> PurchasedWalls { get; set; } = new List<int>();
         
         [JsonProperty("newItems")]
         public List<NewItemType> NewItems { get; set; } = new List<NewItemType>();
 
         /// <summary>
-        /// Keyed by shop item id; values are remaining unlock times for sport resources.
+        /// Keyed by the sport resource's storable id; values are remaining unlock times for sport
+        /// resources.
         /// </summary>
         [JsonProperty("timersSportRes")]
-        public Dictionary<int, TimerFloat> Timers { get; set; } = new Dictionary<int, TimerFloat>();
+        public Dictionary<string, TimerFloat> Timers { get; set; } = new Dictionary<string, TimerFloat>();
     }
 }

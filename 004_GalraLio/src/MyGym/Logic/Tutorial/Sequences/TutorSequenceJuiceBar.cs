@@ -11,6 +11,7 @@ using GalraLio.MyGym.Logic.JuiceBar;
 using GalraLio.MyGym.Logic.JuiceBar.Facade;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rooms;
+using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using System;

@@ -71,7 +71,7 @@ namespace GalraLio.MyGym.View.Actors.OverheadUI
                     return false;
                 }
 
-                return this.trackedActor.displayMode == DisplayMode.ShowActorAndOverheadUI;
+                return this.trackedActor.displayMode == DisplayMode.Full;
             }
             set
             {

@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Core.Data.GameData;
 using GalraLio.MyGym.Logic;
 
 namespace GalraLio.MyGym.View.UI.GlobalView {

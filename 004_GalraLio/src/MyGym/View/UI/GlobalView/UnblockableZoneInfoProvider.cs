@@ -1,4 +1,4 @@
-using GalraLio.MyGym.Core.Timer;
+using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using UnityWeld.Binding;
@@ -13,25 +13,25 @@ namespace GalraLio.MyGym.View.UI.GlobalView {
 
         protected abstract CanUseFeatureResult FeatureAvailable { get; }
 
-        protected abstract TimerFloat Timer { get; }
+        protected abstract ITimedProcess TimedProcess { get; }
 
         /// <summary>
         /// CanUse shows status icons, AvailableForUnlock shows the unlock sign, Pending with a
-        /// timer shows a countdown; anything else, including Pending without a timer, falls back to
+        /// timed process shows a countdown; anything else, including Pending without one, falls back to
         /// LockedZone.
         /// </summary>
         public override void Refresh() {
             // Read once so every branch tests the same result.
             var featAvail = FeatureAvailable;
-            if (featAvail.type == CanUseFeatureResult.ResultType.CanUse) {
+            if (featAvail.Type == CanUseFeatureResult.ResultType.CanUse) {
                 ShowStatusIcons();
-            } else if (featAvail.type == CanUseFeatureResult.ResultType.AvailableForUnlock) {
+            } else if (featAvail.Type == CanUseFeatureResult.ResultType.AvailableForUnlock) {
                 CurrentTemplate = new AvailableForUnlockZone();
             } else {
-                // Timer is only consulted when the state is Pending.
-                TimerFloat timer = featAvail.type == CanUseFeatureResult.ResultType.Pending ? Timer : null;
-                if (timer != null) {
-                    CurrentTemplate = new UnlockingZone(timer);
+                // TimedProcess is only consulted when the state is Pending.
+                ITimedProcess timedProcess = featAvail.Type == CanUseFeatureResult.ResultType.Pending ? TimedProcess : null;
+                if (timedProcess != null) {
+                    CurrentTemplate = new UnlockingZone(timedProcess);
                 } else {
                     CurrentTemplate = new LockedZone();
                 }

@@ -38,7 +38,7 @@ namespace GalraLio.MyGym.View.UI.GlobalView {
             }
         } 
 
-        public virtual bool ShouldMoveCameraManualy => true;
+        public virtual bool ShouldMoveCameraManually => true;
 
         protected void ShowStatusIcons() {
             var template = new UnlockedZone();

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Assets;
-using GalraLio.MyGym.Core.Sfx;
-using GalraLio.MyGym.Core.Utils;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.JuiceBar;
 using GalraLio.MyGym.Data.PlayerProfile;
@@ -210,7 +208,7 @@ namespace GalraLio.MyGym.View.UI.Juice
             genericView.SetSliderValue("storageBar", storageCapacityGetter());
         }
 
-        public override WindowTypes Type { get { return WindowTypes.MakeJuice; } }
+        public override WindowType Type { get { return new WindowTypes.MakeJuice(); } }
 
         /// <summary>
         /// Returns -1 when the object is not a recipe image.

@@ -1,5 +1,4 @@
 using System.Collections;
-using GalraLio.MyGym.Data.Gym;
 using GalraLio.MyGym.Data.Quests;
 using GalraLio.MyGym.View.UI;
 using UnityEngine;

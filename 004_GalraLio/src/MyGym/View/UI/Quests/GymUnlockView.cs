@@ -1,10 +1,6 @@
 using System;
-using GalraLio.MyGym.Advertising;
-using GalraLio.MyGym.Core.App;
-using GalraLio.MyGym.Core.Log;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.View.Advertising;
 using GalraLio.MyGym.View.UI.Base;
 using UnityEngine;
 
@@ -42,9 +38,9 @@ namespace GalraLio.MyGym.View.UI.Quests
             costView = this.genericView.GetComponent<CostViewSubList>("costViewSubList");
         }
 
-        public override WindowTypes Type
+        public override WindowType Type
         {
-            get { return WindowTypes.GymUnlock; }
+            get { return new WindowTypes.GymUnlock(); }
         }
 
         /// <summary>

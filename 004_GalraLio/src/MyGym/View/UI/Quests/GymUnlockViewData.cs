@@ -1,10 +1,9 @@
 namespace GalraLio.MyGym.View.UI.Quests
 {
     using System.Linq;
-    using Comparers;
     using Core.Timer;
-    using Data;
-    using Data.PlayerProfile;
+    using MyGym.Data;
+    using MyGym.Data.PlayerProfile;
     using Presentation.Providers;
     using UnityEngine;
 

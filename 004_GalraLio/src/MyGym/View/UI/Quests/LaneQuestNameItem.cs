@@ -2,9 +2,7 @@ using GalraLio.MyGym.View.UI.Base;
 using UnityEngine.UI;
 using GalraLio.MyGym.Logic.Quests;
 using UnityEngine;
-using GalraLio.MyGym.Core.AnalyticsModule.Events;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Core.AnalyticsModule;
 
 namespace GalraLio.MyGym.View.UI.Quests
 {

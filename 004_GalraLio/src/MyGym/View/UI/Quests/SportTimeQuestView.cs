@@ -67,9 +67,9 @@ namespace GalraLio.MyGym.View.UI.Quests
 			});
 		}
 
-		public override WindowTypes Type
+		public override WindowType Type
 		{
-			get { return WindowTypes.SportTimeQuest; }
+			get { return new WindowTypes.SportTimeQuest(); }
 		}
 
 		public void SetQuestInfo(SportTimeQuestInfoViewData viewData)

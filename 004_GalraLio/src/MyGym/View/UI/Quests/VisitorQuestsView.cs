@@ -26,9 +26,9 @@ namespace GalraLio.MyGym.View.UI.Quests {
             itemsRoot = DefaultItemsRoot();
         }
 
-        public override WindowTypes Type {
+        public override WindowType Type {
             get {
-                return WindowTypes.VisitorQuests;
+                return new WindowTypes.VisitorQuests();
             }
         }
 

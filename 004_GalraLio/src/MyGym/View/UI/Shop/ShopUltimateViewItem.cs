@@ -40,7 +40,7 @@ namespace GalraLio.MyGym.View.UI.Shop
         public ShopScrollViewItemExersise exercise;
         [HideInInspector] public Button btnBuyMain;
 
-        private Data.ShopItemType _type;
+        private MyGym.Data.ShopItemType _type;
         //parent callbacks
         public Action<ShopUltimateViewItem> onSkip;
 
@@ -57,7 +57,7 @@ namespace GalraLio.MyGym.View.UI.Shop
 
         #region parameters
 
-        public Data.ShopItemType type
+        public MyGym.Data.ShopItemType type
         {
             get => _type;
             set => SetType(value);
@@ -93,7 +93,7 @@ namespace GalraLio.MyGym.View.UI.Shop
             set => genericView.SetActive("btnInfo", value);
         }
 
-        public Data.Cost cost
+        public MyGym.Data.Cost cost
         {
             set => SetCost(value);
         }
@@ -325,7 +325,7 @@ namespace GalraLio.MyGym.View.UI.Shop
         /// Only coin or buck prices are shown; any other cost type is logged and leaves the button
         /// text and icon unchanged.
         /// </summary>
-        private void SetCost(Data.Cost cost)
+        private void SetCost(MyGym.Data.Cost cost)
         {
             if (cost.type == Data.Cost.CostType.CoinsOnly)
             {
@@ -433,7 +433,7 @@ namespace GalraLio.MyGym.View.UI.Shop
             }
         }
 
-        private void SetType(Data.ShopItemType type)
+        private void SetType(MyGym.Data.ShopItemType type)
         {
             _type = type;
         }

@@ -29,9 +29,9 @@ namespace GalraLio.MyGym.View.UI.Shop
             base.Awake();
         }
 
-        public override WindowTypes Type
+        public override WindowType Type
         {
-            get { return WindowTypes.SportShop; }
+            get { return new WindowTypes.SportShop(); }
         }
 
         protected override SportShopViewItem CreateNewItem()

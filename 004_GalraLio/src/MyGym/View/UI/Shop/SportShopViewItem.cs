@@ -3,7 +3,6 @@ using System.Linq;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Sport;
-using GalraLio.MyGym.View.Cmps;
 using GalraLio.MyGym.View.UI.Base;
 using UnityEngine;
 using UnityEngine.Events;

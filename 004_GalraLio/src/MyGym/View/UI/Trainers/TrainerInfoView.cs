@@ -167,9 +167,9 @@ namespace GalraLio.MyGym.View.UI.Trainers
 				SetInputMode(false);
 		}
 
-		public override WindowTypes Type
+		public override WindowType Type
 		{
-			get { return WindowTypes.TrainersInfoView; }
+			get { return new WindowTypes.TrainerInfoWindowType(); }
 		}
 
 		public System.Action<IPersonTrainerInfo> ShowTrainer;

@@ -2,14 +2,13 @@ using strange.extensions.mediation.impl;
 using JetBrains.Annotations;
 using System;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.Strange.Context;
 using strange.extensions.context.api;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.MyGym.View.UI.Windows.General;
 
 namespace GalraLio.MyGym.View.UI.Utils
 {
-    public class CancelButtonHandler : View
+    public class CancelButtonHandler : strange.extensions.mediation.impl.View
     {
         [Inject] public CancelButtonPressed CancelButtonPressed { get; set; }
         [Inject] public SwitchBackToMyGym SwitchBackToMyGym { get; set; }

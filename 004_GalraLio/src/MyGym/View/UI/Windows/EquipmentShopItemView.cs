@@ -6,7 +6,6 @@ using GalraLio.MyGym.Data;
 using JetBrains.Annotations;
 using InspectorHelpers;
 using GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours;
-using GalraLio.MyGym.Logic.Utils;
 
 namespace GalraLio.MyGym.View.UI.Windows {
     /// <summary>

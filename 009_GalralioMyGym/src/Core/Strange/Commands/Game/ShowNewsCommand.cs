@@ -10,7 +10,6 @@ using GalraLio.MyGym.View.News;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Windows.News;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 namespace GalraLio.MyGym.Core.Strange.Commands.Game
 {

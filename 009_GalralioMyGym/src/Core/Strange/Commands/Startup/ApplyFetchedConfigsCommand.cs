@@ -4,7 +4,6 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
     using System.Threading.Tasks;
     using GalraLio.MyGym.Core.IAP;
     using GalraLio.MyGym.Data.RemoteConfiguration;
-    using GalraLio.Wrappers;
     using UnityEngine;
     using Debug = GalraLio.Debug;
     using Command = strange.extensions.command.impl.Command;

@@ -17,7 +17,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
         [Inject] public IInjectionBinder Binder { get; set; }
         [Inject] public LocallySavedData LocallySavedData { get; set; }
         [Inject] public IServerApi ServerApi { get; set; }
-        [Inject] public Game Game { get; set; }
+        [Inject] public Logic.Core.Game Game { get; set; }
 
         private string adminKey;
 

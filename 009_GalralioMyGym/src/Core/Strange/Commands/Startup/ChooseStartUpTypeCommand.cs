@@ -18,7 +18,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
         public LocallySavedData Data { get; set; }
 
         [Inject]
-        public Game Game { get; set; }
+        public Logic.Core.Game Game { get; set; }
 
         [Inject]
         public IAnalytics Analytics { get; set; }

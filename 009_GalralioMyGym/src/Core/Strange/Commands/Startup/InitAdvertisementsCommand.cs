@@ -10,7 +10,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
     public class InitAdvertisementsCommand : Command
     {
         [Inject] public IInjectionBinder Binder { get; set; }
-        [Inject] public Game Game { get; set; }
+        [Inject] public Logic.Core.Game Game { get; set; }
         [Inject] public MyGym.Core.Analytics.IAnalytics Analytics { get; set; }
         [Inject] public IUserLegal UserLegal { get; set; }
 		[Inject] public InAppPurchasesProcessor PurchasesProcessor { get; set; }

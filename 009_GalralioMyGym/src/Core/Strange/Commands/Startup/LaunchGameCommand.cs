@@ -26,7 +26,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
         [Inject] public ShoppingProvider Shop { get; set; }
         [Inject] public GameStarted GameStarted { get; set; }
         [Inject] public ISaver Saver { get; set; }
-        [Inject] public Game Game { get; set; }
+        [Inject] public Logic.Core.Game Game { get; set; }
         [Inject] public MyGym.Network.Messages.Messaging Messaging { get; set; }
         [Inject] public AppSettings AppSettings { get; set; }
         [Inject] public LogicGuard LogicGuard { get; set; }

@@ -1,5 +1,4 @@
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.Strange.Signals.Analytics;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.SpecialOffers;
 using GalraLio.MyGym.View.UI;
@@ -12,7 +11,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
     public class ShowSpecialOffersCommand : Command
     {
         [Inject]
-        public Game Game { get; set; }
+        public Logic.Core.Game Game { get; set; }
 
         [Inject]
         public IOffersProvider SpecialOffers { get; set; }

@@ -9,7 +9,7 @@ namespace GalraLio.Shared.Views.UI
 	/// Drag logic that starts a drag only after the pointer has moved 2.5 local units; a gesture
 	/// released before that counts as a tap.
 	/// </summary>
-	public abstract class UiDraggable : View, IUiDraggable
+	public abstract class UiDraggable : strange.extensions.mediation.impl.View, IUiDraggable
 	{
 		[SerializeField] [JetBrains.Annotations.EditorAssigned] private Transform draggingParent;
 

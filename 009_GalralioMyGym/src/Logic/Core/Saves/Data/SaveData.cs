@@ -3,8 +3,6 @@ using LZ4;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GalraLio.MyGym.Core;
-using GalraLio.MyGym.Core.Extensions.Array;
-using GalraLio.MyGym.Core.Security;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 

@@ -1,5 +1,4 @@
 using System;
-using GalraLio.MyGym.Logic.Profile;
 
 namespace GalraLio.MyGym.Logic.Core.Saves.Data
 {

@@ -4,7 +4,6 @@ using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Quests.DailyQuest;
 using GalraLio.MyGym.Data.Quests.Visitor;
 using GalraLio.MyGym.Logic.PlayerProfile.Events;
-using GalraLio.MyGym.Logic.Quests.Hint;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Windows;

@@ -5,12 +5,10 @@ using GalraLio.MyGym.Data.Quests.DailyQuest;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Quests.Base;
-using GalraLio.MyGym.Logic.Quests.Complete;
 using GalraLio.MyGym.Logic.Quests.DailyQuest;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.View.UI;
-using GalraLio.MyGym.View.UI.Widgets;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types

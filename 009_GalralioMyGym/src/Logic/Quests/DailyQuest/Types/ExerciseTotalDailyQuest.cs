@@ -6,7 +6,6 @@ using GalraLio.MyGym.Data.Quests.DailyQuest;
 using GalraLio.MyGym.Data.Quests.Visitor;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Persons;
-using GalraLio.MyGym.Logic.Quests.Hint;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.View.UI;
 using UnityEngine;

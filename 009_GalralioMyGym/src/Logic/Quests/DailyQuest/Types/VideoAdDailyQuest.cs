@@ -1,7 +1,7 @@
 using GalraLio.MyGym.Core.Advertisements;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
-using GalraLio.MyGym.Data.Estate.EstateType;
+using static GalraLio.MyGym.Data.Estate.EstateType;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Quests.DailyQuest;

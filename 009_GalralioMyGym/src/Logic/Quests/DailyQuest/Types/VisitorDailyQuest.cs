@@ -8,7 +8,6 @@ using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.Facade;
-using GalraLio.MyGym.Logic.Quests.Hint;
 using GalraLio.MyGym.Logic.Quests.Visitor;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.View.UI;

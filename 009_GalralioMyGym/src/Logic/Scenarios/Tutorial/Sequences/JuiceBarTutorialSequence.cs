@@ -25,7 +25,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial.Sequences
 
         void OnRoomUnlock(RoomType type)
         {
-            if (type == RoomType.JuiceBarRoom)
+            if (type == RoomType.JuiceBar)
             {
                 LogicTutorial.StartNeededSequences();
             }

@@ -4,7 +4,6 @@ using GalraLio.MyGym.Logic.Rooms;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Rooms.Types;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Presentation.HUD;
 
 namespace GalraLio.MyGym.Logic.Scenarios.Tutorial.Sequences
 {
@@ -29,7 +28,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial.Sequences
         /// </summary>
         void OnRoomUnlock(RoomType type)
         {
-            if (type == RoomType.SportClubRoom)
+            if (type == RoomType.SportClub)
             {
                 LogicTutorial.StartNeededSequences();
             }
@@ -40,7 +39,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial.Sequences
         /// </summary>
         public override bool Init()
         {
-            sportClubRoomName = RoomManager.GetRoomNameOfType(RoomType.SportClubRoom);
+            sportClubRoomName = RoomManager.GetRoomNameOfType(RoomType.SportClub);
             if (sportClubRoomName == null)
             {
                 return false;

@@ -19,7 +19,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial.Sequences
 
         public override string Id => "TutorSequenceSportClubUnlock";
 
-        public override bool IsNeeded => RoomManager.Get<SportClubRoom>().ExpandLevel == 0 && PlayerProfile.level >= RoomManager.Get(RoomType.SportClubRoom).GetNextExpandLevel();
+        public override bool IsNeeded => RoomManager.Get<SportClubRoom>().ExpandLevel == 0 && PlayerProfile.level >= RoomManager.Get(RoomType.SportClub).GetNextExpandLevel();
 
         /// <summary>
         /// Returns false when there is no sport club room or it is already expanded, so this
@@ -27,7 +27,7 @@ namespace GalraLio.MyGym.Logic.Scenarios.Tutorial.Sequences
         /// </summary>
         public override bool Init()
         {
-            sportClubRoomName = RoomManager.GetRoomNameOfType(RoomType.SportClubRoom);
+            sportClubRoomName = RoomManager.GetRoomNameOfType(RoomType.SportClub);
             if (sportClubRoomName == null)
             {
                 return false;

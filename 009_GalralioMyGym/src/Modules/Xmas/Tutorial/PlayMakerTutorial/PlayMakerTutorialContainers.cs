@@ -2,7 +2,6 @@ using strange.extensions.injector.api;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Logic.Tutorial;
-using GalraLio.MyGym.Logic.Tutorial.TutorSequenceExecutor;
 
 namespace GalraLio.MyGym.Modules.Xmas.Tutorial.PlayMakerTutorial
 {

@@ -10,7 +10,7 @@ namespace GalraLio.MyGym.Modules.Xmas.UI.PopUps
     /// <summary>
     /// Shows the count of available gifts, refreshed on Start and on every GiftAdded signal.
     /// </summary>
-    public class GiftsAvailablePopUp : View
+    public class GiftsAvailablePopUp : strange.extensions.mediation.impl.View
     {
         [SerializeField, EditorAssigned] protected Text text;
         

@@ -1,6 +1,5 @@
 using System;
 using strange.extensions.mediation.impl;
-using GalraLio.MyGym.Core.Time;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.View.UI.HUD;
 using UnityEngine;
@@ -11,7 +10,7 @@ namespace GalraLio.MyGym.Modules.Xmas.UI.PopUps
     /// Feeds TimerIcon a countdown to the start of the Christmas event.
     /// </summary>
     [RequireComponent(typeof(TimerIcon))]
-    public class TreeLockedPopUp : View, ITimedProcess
+    public class TreeLockedPopUp : strange.extensions.mediation.impl.View, ITimedProcess
     {
         [Inject]
         public XmasTimeline XmasTimeline { get; set; }

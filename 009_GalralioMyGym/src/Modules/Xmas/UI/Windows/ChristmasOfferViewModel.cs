@@ -4,7 +4,6 @@ using System.Linq;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Shop.Items;
-using GalraLio.MyGym.View.UI.Icons;
 using GalraLio.MyGym.View.UI.Windows.Offers;
 using UnityEngine;
 using UnityWeld.Binding;
@@ -104,7 +103,7 @@ namespace GalraLio.MyGym.Modules.Xmas.UI.Windows
         public ChristmasOfferItemViewModel(CurrencyType currencyType, int count)
         {
             // The icon comes from the currency type; count is shown as given.
-            Icon = Currencies.IconByType(currencyType);
+            Icon = View.UI.Icons.Currencies.IconByType(currencyType);
             Count = count;
         }
 

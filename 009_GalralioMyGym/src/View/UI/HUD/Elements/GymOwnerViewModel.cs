@@ -7,10 +7,8 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
     using Core.Strange.Signals;
     using Logic.Core;
     using Logic.PlayerProfile.Facade;
-    using Strange.Providers.Application;
     using UnityEngine;
     using UnityWeld.Binding;
-    using Utils.Application;
 
     /// <summary>
     /// Card for a visited gym owner: level, avatar and follow/unfollow state, bound to the UI

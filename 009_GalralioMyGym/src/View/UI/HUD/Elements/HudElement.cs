@@ -1,9 +1,8 @@
 namespace GalraLio.MyGym.View.UI.HUD.Elements
 {
+    using JetBrains.Annotations;
     using Logic.Core;
     using UnityEngine;
-    using Utils.Attributes;
-    using Utils.Application;
 
     /// <summary>
     /// HUD element shown or hidden from its allowed game modes, HUD modes, minimum level, tutorial

@@ -6,13 +6,9 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
     using Core.Strange.Signals;
     using Logic.Core;
     using Logic.PlayerProfile.Facade;
-    using Plugins.DOTween;
-    using Strange.Providers.Application;
-    using TweenSystem;
     using UnityEngine;
     using UnityEngine.UI;
     using UnityWeld.Binding;
-    using Utils.Application;
 
     /// <summary>
     /// Panel that starts hidden and is opened by calling Show.

@@ -9,16 +9,13 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
     using InspectorHelpers;
     using Core.Strange;
     using Core.Strange.Signals;
-    using Logic.Payment;
     using Data;
 
     using UnityEngine;
     using UnityEngine.UI;
 
-    using Utils.Application;
     using Base;
     using Logic.PlayerProfile.Facade;
-    using Logic.Analytics;
     using Logic.Core;
 
     /// <summary>

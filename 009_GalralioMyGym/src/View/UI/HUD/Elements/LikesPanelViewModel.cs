@@ -7,12 +7,9 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
     using Core.Strange.Signals;
     using Logic.PlayerProfile.Facade;
     using Logic.Rooms;
-    using Strange.Providers.Application;
-    using TweenSystem;
     using UnityEngine;
     using UnityEngine.UI;
     using UnityWeld.Binding;
-    using Utils.Application;
 
     /// <summary>
     /// Like count for the visited gym. The like is only sent to the server when the panel is

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using HedgehogTeam.EasyTouch;
 using JetBrains.Annotations;
-using MyGym.Rooms.Shared;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.CoreInteraction;

@@ -5,7 +5,6 @@ using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.View.UI.HUD;
 using GalraLio.MyGym.View.UI.Windows.General;
 using Logger = GalraLio.Debug;
-using GalraLio.MyGym.Core.Debugger;
 using HedgehogTeam.EasyTouch;
 using GalraLio.MyGym.Core.Content;
 using GalraLio.MyGym.Logic.Rooms.Facade;

@@ -30,7 +30,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
             // Room data comes from ClubRoom, while walls are taken from the TrainingRoom view;
             // CenterCameraIfNeeded needs the builder assigned first.
             Room = RoomManager.Get<ClubRoom>();
-            RoomView = RoomManager.GetView(RoomType.TrainingRoom);
+            RoomView = RoomManager.GetView(RoomType.Club);
             builder = RoomView.WallsBuilder;
 
             CenterCameraIfNeeded();

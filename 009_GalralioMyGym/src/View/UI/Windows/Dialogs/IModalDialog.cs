@@ -1,7 +1,7 @@
 namespace GalraLio.MyGym.View.UI.Windows.Dialogs {
+    using MyGym.Data.Estate;
     using System.Threading.Tasks;
     using Actors;
-    using Data.Estate;
     using Logic.Currencies;
     using Logic.Shop.Items;
 

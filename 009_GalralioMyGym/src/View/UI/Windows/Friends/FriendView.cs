@@ -6,22 +6,18 @@ using JetBrains.Annotations;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Network.Friends;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.Strange.Signals.Social;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Core;
-using GalraLio.MyGym.View.UI.Windows.Common;
 using GalraLio.MyGym.View.UI.Windows.Friends.Categories;
 using UnityEngine;
 using UnityEngine.UI;
 using GalraLio.MyGym.Core.Legal;
 using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Core.Social.Networks;
-using GalraLio.MyGym.Core.Strange.Signals.InGamePopups;
 using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.View.UI.WindowTypes;
-using UnityEngine.Rendering;
 using UnityWeld.Binding;
-using WindowType = GalraLio.MyGym.View.UI.WindowTypes.WindowType;
+using WindowType = GalraLio.MyGym.View.UI.WindowType;
 
 namespace GalraLio.MyGym.View.UI.Windows.Friends
 {

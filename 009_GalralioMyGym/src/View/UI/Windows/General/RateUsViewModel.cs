@@ -2,7 +2,6 @@ using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.PlatformSpecific;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.ViewModelBase;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using UnityEngine;

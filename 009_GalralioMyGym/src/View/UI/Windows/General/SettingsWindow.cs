@@ -5,7 +5,7 @@ using GalraLio.MyGym.Core.Legal;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Network.Requests;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Data.Loc;
+using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Localization;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.View.UI.Windows.Dialogs;

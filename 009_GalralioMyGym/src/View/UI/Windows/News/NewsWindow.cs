@@ -5,9 +5,7 @@ using UnityEngine;
 using UnityWeld.Binding;
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core;
-using GalraLio.MyGym.Logic.GameItems;
 using GalraLio.MyGym.Network.Messages;
-using GalraLio.MyGym.Core.Strange.Scripts;
 using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.View.UI.WindowTypes;
 

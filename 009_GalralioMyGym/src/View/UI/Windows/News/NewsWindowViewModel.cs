@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityWeld.Binding;
 using strange.extensions.signal.impl;
-using GalraLio.CoreUnity.Strange.Signals;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Analytics.EventRouters;
 using GalraLio.MyGym.Core.Strange.Signals;

@@ -11,11 +11,9 @@ using Newtonsoft.Json.Serialization;
 using UnityWeld.Binding;
 using strange.extensions.pool.impl;
 using strange.extensions.signal.impl;
-using GalraLio.CoreUnity.Strange.Signals;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Logic.GameItems;
 using GalraLio.MyGym.Logic.SpecialOffers;
 using GalraLio.MyGym.View.UI.Windows.General;
 

@@ -1,16 +1,12 @@
 using System;
-using GalraLio.MyGym.Core.Signals;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.Rewards;
-using GalraLio.MyGym.View.Sounds;
 using GalraLio.MyGym.View.UI.Windows.General;
-using GalraLio.MyGym.View.UiAnimation;
 using GalraLio.MyGym.View.WheelOfFortune;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using UnityWeld.Binding;
 

@@ -2,7 +2,6 @@ using System;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.Tracking.MoneyTransfers;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Shop;
 using GalraLio.MyGym.Logic.Shop.Facade;

@@ -1,7 +1,6 @@
 using System;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Strange.Commands.Shop;
-using GalraLio.MyGym.Core.Tracking.MoneyTransfers;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Presentation.Base;

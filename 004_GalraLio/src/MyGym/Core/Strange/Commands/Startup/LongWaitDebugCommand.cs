@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Core.Utils;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Core.Strange.Commands.Startup {

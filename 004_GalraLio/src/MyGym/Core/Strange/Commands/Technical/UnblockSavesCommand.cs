@@ -19,7 +19,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Technical
         [Inject]
         public ChangeSaveBehaviour ChangeSaveBehaviour { get; set; }
 
-        [Inject] public Game Game { get; set; }
+        [Inject] public Logic.Core.Game Game { get; set; }
         
         public override void Execute()
         {

@@ -1,4 +1,5 @@
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Logic.Shop.Items;
 
 namespace GalraLio.MyGym.Logic.Common.SkipLogic.Settings
 {
@@ -12,6 +13,6 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic.Settings
         bool AllowSkipForAdvertisement { get; }
         string AdvertisementPlacement { get; }
         float SkipRatio { get; }
-        Cost CalculateCostForTime(float timeLeft);
+        ItemPrice CalculateCostForTime(float timeLeft);
     }
 }

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 
 namespace GalraLio.MyGym.Logic.Common.SkipLogic.Strategies
@@ -16,6 +17,6 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic.Strategies
 		/// </summary>
 		Task<SkipResult> TrySkipAsync(ISkipSettings skipSettings, float timeLeft, string contextTag);
 		SkipMode GetSkipMode(ISkipSettings skipSettings, float timeLeft);
-		Cost GetSkipCost(ISkipSettings skipSettings, float timeLeft);
+		ItemPrice GetSkipCost(ISkipSettings skipSettings, float timeLeft);
 	}
 }

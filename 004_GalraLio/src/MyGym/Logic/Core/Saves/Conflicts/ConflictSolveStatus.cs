@@ -7,6 +7,8 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
 	{
 		Solved,
 		NotSolved,
-		BothCorrupted
+		BothCorrupted,
+		/// <summary>Neither the local nor the remote save holds anything.</summary>
+		BothEmpty
 	}
 }

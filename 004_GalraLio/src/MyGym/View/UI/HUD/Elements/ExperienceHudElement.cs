@@ -1,24 +1,13 @@
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Network;
-using GalraLio.MyGym.Core.Persistence;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Core.UI;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Logic.Estate.Facade;
-using GalraLio.MyGym.Logic.Member.Facade;
-using GalraLio.MyGym.Logic.Members.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Rooms.Facade;
-using GalraLio.MyGym.Service.ActionService;
-using GalraLio.MyGym.Service.Analytics;
-using GalraLio.MyGym.Service.Drawing;
-using GalraLio.MyGym.Service.Sound;
-using GalraLio.MyGym.Service.SpecialAdsService;
 using GalraLio.MyGym.View.Actors;
-using GalraLio.MyGym.View.CameraController;
-using GalraLio.MyGym.View.UI.Tutorial;
 using UnityEngine;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements

@@ -1,5 +1,4 @@
 namespace GalraLio.MyGym.View.UI.HUD.PersonPanel {
-    using Data.Internal.Characters;
     using UnityEngine.Assertions;
 
     /// <summary>

@@ -4,30 +4,17 @@ using System.Linq;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic;
 using GalraLio.MyGym.Logic.Estate.Facade;
-using GalraLio.MyGym.Logic.Member.Facade;
-using GalraLio.MyGym.Logic.Members.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Rooms.Facade;
-using GalraLio.MyGym.Service.ActionService;
-using GalraLio.MyGym.Service.Analytics;
-using GalraLio.MyGym.Service.Drawing;
-using GalraLio.MyGym.Service.Sound;
-using GalraLio.MyGym.Service.SpecialAdsService;
 using GalraLio.MyGym.View.Actors;
-using GalraLio.MyGym.View.CameraController;
-using GalraLio.MyGym.View.UI.Tutorial;
-using GalraLio.MyGym.Core.Persistence;
 using GalraLio.MyGym.Core.Network;
-using GalraLio.MyGym.Core.UI;
 using Object = UnityEngine.Object;
 using System.ComponentModel;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Data.Estate;
-using GalraLio.MyGym.Service.Sound.Facade;
 using UnityWeld.Binding;
 using System.Runtime.CompilerServices;
 using GalraLio.MyGym.View.UI.HUD.Elements;
-using GalraLio.MyGym.View.UI.Popups;
 
 namespace GalraLio.MyGym.View.UI.HUD.Repair
 {

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.View.UI.Popups;
 using UnityWeld.Binding;
 using strange.extensions.mediation.impl;
 

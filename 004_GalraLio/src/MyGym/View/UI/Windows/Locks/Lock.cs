@@ -3,7 +3,6 @@ using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
-using GalraLio.MyGym.View.Windows;
 using UnityWeld.Binding;
 
 namespace GalraLio.MyGym.View.UI.Windows.Locks

@@ -1,6 +1,5 @@
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.View.Windows;
 using GalraLio.MyGym.View.UI.Windows.Locks;
 using UnityWeld.Binding;
 

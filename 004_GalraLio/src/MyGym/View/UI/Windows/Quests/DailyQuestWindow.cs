@@ -13,7 +13,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests {
         [SerializeField, EditorAssigned] protected CanvasGroup mainWindow;
         [SerializeField, EditorAssigned] protected BackPackView backPackView;
 
-        public override WindowTypes Type { get; } = WindowTypes.DailyQuests;
+        public override WindowType Type { get; } = new WindowTypes.DailyQuests();
 
         protected override DailyQuestsWindowOptions DefaultOptions => new DailyQuestsWindowOptions();
 

@@ -73,9 +73,9 @@ namespace GalraLio.MyGym.View.UI.Windows.Tutorial
     /// </summary>
     public class FullLinaWindow : Window<FullLinaViewModel, FullLinaWindowOptions>
     {
-        public override WindowTypes Type
+        public override WindowType Type
         {
-            get { return WindowTypes.Welcome; }
+            get { return new WindowTypes.Welcome(); }
         }
 
         public override bool IsPopUp

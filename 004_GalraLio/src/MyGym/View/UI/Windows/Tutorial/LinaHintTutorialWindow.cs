@@ -4,9 +4,9 @@ namespace GalraLio.MyGym.View.UI.Windows.Tutorial
 {
     public class LinaHintTutorialWindow : Window<LinaHintViewModel, LinaHintWindowOptions>
     {
-        public override WindowTypes Type
+        public override WindowType Type
         {
-            get { return WindowTypes.LinaHint; }
+            get { return new WindowTypes.LinaHint(); }
         }
 
         public override LeanTweenType? TweenType

@@ -117,9 +117,9 @@ namespace GalraLio.MyGym.View.UI.Windows.Tutorial
 
 	public class LinaModalHintWindow : Window<LinaModalHintViewModel, LinaModalHintWindowOptions>
 	{
-		public override WindowTypes Type
+		public override WindowType Type
 		{
-			get { return WindowTypes.LinaModalHint; }
+			get { return new WindowTypes.LinaModalHint(); }
 		}
 
 		public override bool IsPopUp

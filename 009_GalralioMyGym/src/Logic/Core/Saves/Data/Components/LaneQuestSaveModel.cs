@@ -21,7 +21,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Data.Components
         /// </summary>
         public SportObjectiveData[][] objectiveDatas;
 
-        public SportLaneQuest.LaneQuestState questState;
+        public Quests.SportQuest.SportLaneQuest.LaneQuestState questState;
         /// <summary>
         /// Kept together with questState so the state resumes with its time.
         /// </summary>

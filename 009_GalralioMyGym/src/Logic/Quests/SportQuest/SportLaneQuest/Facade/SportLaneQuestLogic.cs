@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GalraLio.DataFlow;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Data;
@@ -10,8 +9,6 @@ using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Data.Sport;
-using GalraLio.MyGym.Data.Wrappers;
-using GalraLio.MyGym.Legacy.Persons;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
@@ -318,7 +315,7 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade
         private void OnRoomSizeUpdated( Room room )
         {
             // Only size changes of the sports club room are forwarded.
-            if( room.Type == RoomType.SportsClub )
+            if( room.Type == RoomType.SportClub )
             {
                 onRoomSizeUpdated?.Invoke( room );
             }

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using strange.extensions.injector.api;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Data.DataTables;
+using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Storables;

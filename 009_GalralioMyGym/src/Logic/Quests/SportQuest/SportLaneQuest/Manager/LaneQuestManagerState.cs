@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Timer;
-using GalraLio.MyGym.Data.DataTables;
+using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Common.SkipLogic;

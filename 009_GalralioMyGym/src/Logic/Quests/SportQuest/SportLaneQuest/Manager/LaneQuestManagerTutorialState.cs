@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.Timer;
-using GalraLio.MyGym.Data.BalanceData.StorageBalance;
-using GalraLio.MyGym.Data.DataTables;
+using static GalraLio.MyGym.Data.BalanceData.StorageBalance;
+using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;

@@ -6,8 +6,6 @@ using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Storables;
-using GalraLio.MyGym.Presentation.Actions.Rewards;
-using GalraLio.MyGym.View.UI.Windows.BuyMoney;
 using GalraLio.Utils;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

@@ -1,18 +1,12 @@
 using HutongGames.PlayMaker;
-using GalraLio.MyGym.Core.Providers.Data;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.Player;
-using GalraLio.MyGym.Logic.Core.Persistence;
-using GalraLio.MyGym.Logic.Player.Profile;
 using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.Rewards;
-using GalraLio.MyGym.Presentation.Services.Rewards;
-using GalraLio.MyGym.View.Sound;
+using static GalraLio.MyGym.View.Sound;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.HUD.Elements;
 using GalraLio.MyGym.View.UI.HUD.Elements.Buttons;
-using GalraLio.MyGym.View.UI.ToggleToken;
 using GalraLio.MyGym.View.UI.Windows.Friends;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Core.Providers.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Logic.Estate.Facade;
 

@@ -1,12 +1,9 @@
 using HutongGames.PlayMaker;
-using GalraLio.MyGym.Core.Providers.Data;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Persons;
-using GalraLio.MyGym.Logic.Scenarios.Tutorial.Data;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.OverheadUI.Components;
-using GalraLio.MyGym.View.UI.Pointers;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

@@ -5,8 +5,6 @@ using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;
-using GalraLio.MyGym.MiniJSON;
-using GalraLio.MyGym.View.UI.Pointers;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
 {

@@ -1,5 +1,4 @@
 using HutongGames.PlayMaker;
-using GalraLio.MyGym.View.UI.Pointers;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

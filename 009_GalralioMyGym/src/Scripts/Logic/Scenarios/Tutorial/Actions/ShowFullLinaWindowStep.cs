@@ -1,10 +1,7 @@
 using GalraLio.MyGym.Core.Strange.PlayMaker;
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Logic.Core.Windows;
-using GalraLio.MyGym.Logic.Rooms.Managers;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Windows.General;
-using GalraLio.MyGym.View.UI.Windows.General.Options;
 using GalraLio.MyGym.View.UI.Windows.Tutorial;
 using GalraLio.MyGym.View.UI.WindowTypes;
 

@@ -2,7 +2,6 @@ using System;
 using HutongGames.PlayMaker;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Tasks;
-using GalraLio.MyGym.View.UI.Pointers;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

@@ -73,7 +73,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
                     });
                 }
             }
-            person = PersonManager.CreateVisitor(RoomType.Hall, Person.EntranceMode.ImmediateEntranceFast, "visitor_spawn_tutorial",
+            person = PersonManager.CreateVisitor(RoomType.Club, Person.EntranceMode.ImmediateEntranceFast, "visitor_spawn_tutorial",
                                                  exerciseQuest);
             person.HaveVisitorCard = ShowVisitorCard;
 

@@ -1,5 +1,4 @@
 using GalraLio.MyGym.Logic.Core;
-using GalraLio.MyGym.Logic.Core.Persistence;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

@@ -1,7 +1,6 @@
 using HutongGames.PlayMaker;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Events;
-using GalraLio.MyGym.Presentation.Services.Rewards;
 using GalraLio.MyGym.View.UI.OverheadUI.Components;
 using UnityEngine;
 

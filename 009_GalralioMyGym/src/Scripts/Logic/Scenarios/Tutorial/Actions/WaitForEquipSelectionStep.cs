@@ -3,11 +3,9 @@ using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Estate.Events;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Persons;
-using GalraLio.MyGym.Logic.Scenarios.Tutorial.Data;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.OverheadUI.Components;
-using GalraLio.MyGym.View.UI.Pointers;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

@@ -9,8 +9,6 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 	using GalraLio.MyGym.Logic;
 	using GalraLio.MyGym.Logic.Currencies;
 	using GalraLio.MyGym.Logic.Estate.Facade;
-	using GalraLio.MyGym.Logic.Estate.Types;
-	using GalraLio.MyGym.Logic.Money.Values;
 	using GalraLio.MyGym.Logic.Persons;
 	using GalraLio.MyGym.Logic.Quests.Visitor;
 	using GalraLio.MyGym.Logic.Shop.Facade;

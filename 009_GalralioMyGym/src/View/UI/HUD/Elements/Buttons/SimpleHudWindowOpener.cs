@@ -2,7 +2,6 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 {
 	using JetBrains.Annotations;
 	using GalraLio.Shared.Utils;
-	using GalraLio.Shared.Utils.TypeProperty;
 	using UnityEngine;
 
 	using WindowType = GalraLio.MyGym.View.UI.WindowType;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using GalraLio.MyGym.Core.Timer;
-using GalraLio.MyGym.Logic.Core.Saves.Attributes;
 
 namespace GalraLio.MyGym.Logic.Core.Saves.Data.Components
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalraLio.MyGym.Common;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Modules.JuiceBar.Shopping;

@@ -1,4 +1,5 @@
 using System.Linq;
+using JetBrains.Annotations;
 using strange.extensions.signal.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Achievements.Facade;

@@ -15,9 +15,9 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
         [Inject]
         public LogicQuests LogicQuests { get; set; }
 
-        public override WindowTypes Type
+        public override WindowType Type
         {
-            get { return WindowTypes.DailyBonus; }
+            get { return new WindowTypes.DailyBonus(); }
         }
 
         protected override bool CanBeEnabled

@@ -1,7 +1,5 @@
 using GalraLio.MyGym.Core.Strange.Signals;
-using GalraLio.MyGym.Data.Player;
 using strange.extensions.signal.impl;
-using GalraLio.MyGym.View.UI.HUD.Elements.Checkers;
 using GalraLio.MyGym.View.UI.Windows.General;
 
 namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons

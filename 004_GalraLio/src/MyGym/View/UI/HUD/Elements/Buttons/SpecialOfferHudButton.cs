@@ -85,7 +85,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
         
         protected override void OnClick()
         {
-            WindowWithOptionsRequest.Dispatch(WindowTypes.SpecialOffers, new SpecialOffersWindowOptions
+            WindowWithOptionsRequest.Dispatch(new WindowTypes.SpecialOffers(), new SpecialOffersWindowOptions
             {
                 Offers = new []{ type }
             });

@@ -1,4 +1,3 @@
-using GalraLio.MyGym.Scripts.Utils.Logging;
 using UnityEngine.Serialization;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions {

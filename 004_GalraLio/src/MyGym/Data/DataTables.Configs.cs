@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using GalraLio.MyGym.Data.DailyBonus;
+using GalraLio.MyGym.Data.News;
+using GalraLio.MyGym.Data.Person;
+using GalraLio.MyGym.Data.RemoteConfiguration;
+using GalraLio.MyGym.Data.Sport;
+using GalraLio.MyGym.Logic.Configs;
+using GalraLio.MyGym.Logic.SpecialOffers;
+
+namespace GalraLio.MyGym.Data
+{
+    /// <summary>
+    /// The tables and settings that come from the configs (local defaults, overridden by the
+    /// remote values) rather than from the balance files: ConfigTypeFiller fills them, keyed by
+    /// the property name, when the fetched configs are applied. Until then they keep the values
+    /// set here.
+    /// </summary>
+    public partial class DataTables
+    {
+        [ConfigJsonProperty] public DailyQuestSettings DailyQuestSettings { get; private set; } = new DailyQuestSettings();
+        [ConfigJsonProperty] public RewardedVideosPlacements RewardedVideosPlacements { get; private set; } = new RewardedVideosPlacements();
+        [ConfigJsonProperty] public RewardedVideoGlobalsConfig RewardedVideoGlobalsConfig { get; private set; } = new RewardedVideoGlobalsConfig();
+        [ConfigJsonProperty] public InterstitialAdsSettings InterstitialAdsSettings { get; private set; } = new InterstitialAdsSettings();
+        [ConfigJsonProperty] public InterstitialAdsPlacements InterstitialAdsPlacements { get; private set; } = new InterstitialAdsPlacements();
+        [ConfigJsonProperty] public BalanceData.AdvertisementBalance AdvertisementBalance { get; private set; } = new BalanceData.AdvertisementBalance();
+        [ConfigJsonProperty] public TechnicalSettings TechnicalSettings { get; private set; } = new TechnicalSettings();
+
+        [ConfigJsonProperty] public BankItemConfig[] BankConfig { get; private set; } = new BankItemConfig[0];
+        [ConfigJsonProperty] public BankShopConfig BankShopConfig { get; private set; } = new BankShopConfig();
+
+        [ConfigJsonProperty] public InteriorShopConfig[] FloorShop { get; private set; } = new InteriorShopConfig[0];
+        [ConfigJsonProperty] public InteriorShopConfig[] WallShop { get; private set; } = new InteriorShopConfig[0];
+        /// <summary>Every floor and wall item.</summary>
+        public IEnumerable<InteriorShopConfig> Interiors => FloorShop.Concat(WallShop);
+
+        [ConfigJsonProperty] public SportEquipConfig[] sportEquipment { get; private set; } = new SportEquipConfig[0];
+        [ConfigJsonProperty] public SportResourceConfig[] sportResources { get; private set; } = new SportResourceConfig[0];
+
+        [ConfigJsonProperty] public TrainerIdleReward trainerIdleReward { get; private set; } = new TrainerIdleReward();
+
+        [ConfigJsonProperty] public SpecialOfferInfo[] specialOffers { get; private set; } = new SpecialOfferInfo[0];
+        [ConfigJsonProperty] public FirebaseSpecialOfferStorage[] specialOffersStorage { get; private set; } = new FirebaseSpecialOfferStorage[0];
+
+        [ConfigJsonProperty] public PublicNewsConfig[] PublicNews { get; private set; } = new PublicNewsConfig[0];
+
+        [ConfigJsonProperty] public FeatureConfig[] Features { get; private set; } = new FeatureConfig[0];
+
+        /// <summary>The privacy policy: its version on the first line, then the text.</summary>
+        [ConfigProperty] public string PrivacyPolicy { get; private set; } = "0\n";
+        [ConfigProperty] public string TermsOfUse { get; private set; } = string.Empty;
+    }
+
+    /// <summary>Settings of the bank (in-app purchase) shop.</summary>
+    public class BankShopConfig
+    {
+        /// <summary>Multiplier of the rewards of the player's first purchase.</summary>
+        public float OneTimeOfferCoefficient = 1f;
+    }
+}

@@ -1,0 +1,13 @@
+namespace GalraLio.MyGym.Core.Network
+{
+    /// <summary>
+    /// Result of asking the server for a leaderboard.
+    /// The generic outcomes keep the values of GenericNetworkStatus, so a generic status casts to
+    /// this enum and back unchanged; the request's own outcomes start at 100.
+    /// </summary>
+    public enum GetLeaderboardStatus
+    {
+        OK = (int)GenericNetworkStatus.OK,
+        NoSocialProfile = 100,
+    }
+}

@@ -1,0 +1,286 @@
+// Stand-in for the Unity player: builds the scenes (the root objects the game's code expects to
+// find), runs frames with advancing time, and turns typed lines into the taps of a player.
+//
+// Input, one line at a time (from the keyboard, a file or a pipe; '#' starts a comment):
+//   frames N                 runs N frames of 1/30 s each, paced in real time
+//   SignalName arg ...       dispatches that signal (the instance of the running context) with
+//                            its values as text: numbers, true/false, enum names, text (in double
+//                            quotes when it has spaces), and for a game object the id that the
+//                            game's own lookup takes (e.g. a person's id); a callback is a no-op
+//   quit                     leaves the app as Unity does (pause, then quit)
+// At the end of the input the app quits the same way.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using BridgeBinder;
+using GalraLio.MyGym.Core.Strange;
+using GalraLio.MyGym.Data.Localization;
+using GalraLio.MyGym.View.UI;
+using strange.extensions.context.impl;
+using strange.extensions.injector.api;
+using strange.extensions.signal.api;
+using UnityEngine;
+using UnityEngine.Headless;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace HeadlessPlayer
+{
+    public static class Program
+    {
+        private const string LoaderScene = "Loader";
+        private const float FrameTime = 1f / 30f;
+
+        /// <summary>
+        /// The scenes of the build: each one's root objects, with the component of each object and
+        /// the objects below it. The classes are those the game's code finds in its scenes.
+        /// </summary>
+        private static readonly Dictionary<string, Node[]> Scenes = new Dictionary<string, Node[]>
+        {
+            [LoaderScene] = new[]
+            {
+                new Node("GlobalRoot", typeof(GlobalRoot),
+                    new Node("UnityEventsListener", typeof(UnityEventsListener)),
+                    new Node("InitialLocalization", typeof(InitialLocalizationDataProvider)),
+                    new Node("Splash", typeof(SplashScreenView)),
+                    new Node("Overlay", typeof(OverlayUi),
+                        new Node("ModalConfirmWindow", typeof(ModalConfirmWindow)),
+                        new Node("SaveConflict", typeof(SaveConflictView)))),
+            },
+            ["City1"] = new[]
+            {
+                new Node("City1", typeof(GameModeRoot),
+                    new Node("GameCore", typeof(Logic.Core.GameCoreGame)),
+                    new Node("GUIRoot", typeof(GUIRoot)),
+                    new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
+                    new Node("PresenterSpawner", typeof(PresenterSpawner))),
+            },
+        };
+
+        private static readonly Stopwatch Clock = Stopwatch.StartNew();
+        private static double nextFrameAt;
+
+        public static int Main()
+        {
+            Engine.SceneBuilder = BuildScene;
+            SceneManager.LoadScene(LoaderScene);
+
+            string line;
+            while (!Engine.QuitRequested && (line = Console.In.ReadLine()) != null)
+            {
+                var words = Split(line);
+                if (words.Count == 0) continue;
+                if (words[0] == "quit") break;
+                try
+                {
+                    if (words[0] == "frames") RunFrames(int.Parse(words[1], CultureInfo.InvariantCulture));
+                    else Dispatch(words[0], words.Skip(1).ToList());
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("Player: '" + line.Trim() + "': " + (e is TargetInvocationException t ? t.InnerException : e));
+                }
+            }
+
+            if (!Engine.QuitRequested) Engine.Pause(true);
+            Engine.Quit();
+            return 0;
+        }
+
+        private static void RunFrames(int count)
+        {
+            for (int i = 0; i < count && !Engine.QuitRequested; i++)
+            {
+                // Real time passes with game time, so the game's timed awaits run out as on a device.
+                nextFrameAt = Math.Max(nextFrameAt, Clock.Elapsed.TotalSeconds) + FrameTime;
+                var wait = nextFrameAt - Clock.Elapsed.TotalSeconds;
+                if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+                Engine.Frame(FrameTime);
+            }
+        }
+
+        // ------------------------------------------------------------------ scenes
+
+        private sealed class Node
+        {
+            public readonly string Name;
+            public readonly Type Component;
+            public readonly Node[] Children;
+
+            public Node(string name, Type component, params Node[] children)
+            {
+                Name = name;
+                Component = component;
+                Children = children;
+            }
+        }
+
+        private static GameObject[] BuildScene(string name)
+        {
+            Node[] roots;
+            if (!Scenes.TryGetValue(name, out roots))
+            {
+                UnityEngine.Debug.LogError("Player: no scene named '" + name + "' in the build");
+                return new GameObject[0];
+            }
+
+            var made = roots.Select(node => Make(node, null)).ToArray();
+            Link(made);
+            return made;
+        }
+
+        private static GameObject Make(Node node, Transform parent)
+        {
+            var go = new GameObject(node.Name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            go.AddComponent(node.Component);
+            foreach (var child in node.Children) Make(child, go.transform);
+            return go;
+        }
+
+        /// <summary>
+        /// The references a scene file keeps between its objects: a serialized field of a
+        /// component type that is empty gets the scene's object of that type.
+        /// </summary>
+        private static void Link(GameObject[] roots)
+        {
+            var components = roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToArray();
+            foreach (var component in components)
+            {
+                for (var type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+                {
+                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!typeof(Component).IsAssignableFrom(field.FieldType)) continue;
+                        if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) continue;
+                        if (field.GetValue(component) as Component != null) continue;
+                        var match = components.FirstOrDefault(c => c != component && field.FieldType.IsInstanceOfType(c));
+                        if (match != null) field.SetValue(component, match);
+                    }
+                }
+            }
+        }
+
+        // ------------------------------------------------------------------ taps
+
+        /// <summary>The injection binders of the running contexts, the game scene's first.</summary>
+        private static IEnumerable<IInjectionBinder> Binders()
+        {
+            var game = Object.FindObjectOfType<GameModeRoot>();
+            if (game != null && game.context is CrossContext g) yield return g.injectionBinder;
+            var global = Object.FindObjectOfType<GlobalRoot>();
+            if (global != null && global.context is CrossContext a) yield return a.injectionBinder;
+        }
+
+        private static object Resolve(Type type)
+        {
+            foreach (var binder in Binders())
+            {
+                try
+                {
+                    return binder.GetInstance(type);
+                }
+                catch (InjectionException)
+                {
+                }
+            }
+            return null;
+        }
+
+        private static void Dispatch(string name, List<string> args)
+        {
+            var types = typeof(GlobalRoot).Assembly.GetTypes()
+                .Where(t => t.Name == name && typeof(IBaseSignal).IsAssignableFrom(t) && !t.IsAbstract)
+                .ToArray();
+            if (types.Length == 0) throw new ArgumentException("the game declares no signal " + name);
+
+            var signal = types.Select(Resolve).FirstOrDefault(s => s != null) as IBaseSignal;
+            if (signal == null) throw new InvalidOperationException("no running context binds " + name);
+
+            var parameters = signal.GetTypes();
+            if (parameters.Count != args.Count)
+            {
+                throw new ArgumentException(name + " takes " + parameters.Count + " value(s): " +
+                                            string.Join(" ", parameters.Select(p => p.Name)));
+            }
+
+            var values = parameters.Select((type, i) => FromText(args[i], type)).ToArray();
+            var dispatch = signal.GetType().GetMethods()
+                .First(m => m.Name == "Dispatch" && m.GetParameters().Length == values.Length &&
+                            !(values.Length == 1 && m.GetParameters()[0].ParameterType == typeof(object[])));
+            dispatch.Invoke(signal, values);
+        }
+
+        private static object FromText(string text, Type type)
+        {
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (type == typeof(bool)) return bool.Parse(text);
+            if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            if (typeof(Delegate).IsAssignableFrom(type))
+            {
+                var parameters = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+                return Expression.Lambda(type, Expression.Empty(), parameters).Compile();
+            }
+            return Lookup(type, text);
+        }
+
+        /// <summary>
+        /// A game object by its id: through a running service's method that returns that type
+        /// from an id (e.g. GetPerson(int id)), else through the type's constructor from an id.
+        /// </summary>
+        private static object Lookup(Type type, string id)
+        {
+            var lookups = typeof(GlobalRoot).Assembly.GetTypes()
+                .SelectMany(t => t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                .Where(m => type.IsAssignableFrom(m.ReturnType) && m.GetParameters().Length == 1 && IsId(m.GetParameters()[0].ParameterType))
+                .OrderBy(m => m.Name.StartsWith("Get", StringComparison.Ordinal) || m.Name.StartsWith("Find", StringComparison.Ordinal) ? 0 : 1);
+            foreach (var method in lookups)
+            {
+                var service = Resolve(method.DeclaringType);
+                if (service == null) continue;
+                var found = method.Invoke(service, new[] { FromText(id, method.GetParameters()[0].ParameterType) });
+                if (found != null) return found;
+            }
+
+            var constructor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == 1 && IsId(c.GetParameters()[0].ParameterType));
+            if (constructor != null) return constructor.Invoke(new[] { FromText(id, constructor.GetParameters()[0].ParameterType) });
+            throw new ArgumentException("no " + type.Name + " with id " + id);
+        }
+
+        private static bool IsId(Type type)
+        {
+            return type == typeof(string) || type == typeof(int) || type == typeof(long);
+        }
+
+        /// <summary>Words separated by spaces; double quotes keep spaces in a word.</summary>
+        private static List<string> Split(string line)
+        {
+            var words = new List<string>();
+            var word = new StringBuilder();
+            bool quoted = false, any = false;
+            foreach (var c in line.Trim())
+            {
+                if (!quoted && c == '#') break;
+                if (c == '"') { quoted = !quoted; any = true; continue; }
+                if (!quoted && char.IsWhiteSpace(c))
+                {
+                    if (any) words.Add(word.ToString());
+                    word.Clear();
+                    any = false;
+                    continue;
+                }
+                word.Append(c);
+                any = true;
+            }
+            if (any) words.Add(word.ToString());
+            return words;
+        }
+    }
+}
