@@ -28,6 +28,11 @@ public static class AppsFlyer
         Console.WriteLine("[AppsFlyer] initialized");
     }
 
+    public static void trackEvent(string eventName, string eventValue)
+    {
+        Console.WriteLine("[AppsFlyer] event " + eventName + (string.IsNullOrEmpty(eventValue) ? "" : " = " + eventValue));
+    }
+
     public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
     {
         string values = eventValues == null ? "" : string.Join(", ", eventValues.Select(p => p.Key + "=" + p.Value));

@@ -9,14 +9,22 @@
 //                            game's own lookup takes (e.g. a person's id); a callback is a no-op
 //   quit                     leaves the app as Unity does (pause, then quit)
 // At the end of the input the app quits the same way.
+//
+// The game's server is the stand-in in stubs/Server, at the first host of
+// Resources/Settings/NetworkCoreSettings.json. When nothing answers there, the Player starts it
+// (its Server.dll beside the Player's own build, or the one named by env MYGYM_SERVER_DLL) and
+// stops it when the app quits; without it the game runs offline.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.IO;
 using System.Linq.Expressions;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 using BridgeBinder;
 using GalraLio.MyGym.Core.Strange;
@@ -56,8 +64,9 @@ namespace HeadlessPlayer
             ["City1"] = new[]
             {
                 new Node("City1", typeof(GameModeRoot),
-                    new Node("GameCore", typeof(Logic.Core.GameCoreGame)),
                     new Node("GUIRoot", typeof(GUIRoot)),
+                    new Node("CameraSetup", typeof(Transform),
+                        new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController) })),
                     new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
                     new Node("PresenterSpawner", typeof(PresenterSpawner))),
             },
@@ -67,6 +76,19 @@ namespace HeadlessPlayer
         private static double nextFrameAt;
 
         public static int Main()
+        {
+            var server = StartServer();
+            try
+            {
+                return Run();
+            }
+            finally
+            {
+                if (server != null && !server.HasExited) server.Kill();
+            }
+        }
+
+        private static int Run()
         {
             Engine.SceneBuilder = BuildScene;
             SceneManager.LoadScene(LoaderScene);
@@ -79,18 +101,89 @@ namespace HeadlessPlayer
                 if (words[0] == "quit") break;
                 try
                 {
-                    if (words[0] == "frames") RunFrames(int.Parse(words[1], CultureInfo.InvariantCulture));
+                    if (words[0] == "frames") RunFrames(words.Count == 2 ? int.Parse(words[1], CultureInfo.InvariantCulture) : throw new ArgumentException("frames N"));
                     else Dispatch(words[0], words.Skip(1).ToList());
                 }
                 catch (Exception e)
                 {
-                    Console.Error.WriteLine("Player: '" + line.Trim() + "': " + (e is TargetInvocationException t ? t.InnerException : e));
+                    // A mistyped line gets its reason; what the game throws gets its trace.
+                    var error = e is TargetInvocationException t ? t.InnerException : e;
+                    bool input = error is ArgumentException || error is FormatException || error is InvalidOperationException || error is OverflowException;
+                    Console.Error.WriteLine("Player: '" + line.Trim() + "': " + (input && error == e ? error.Message : error.ToString()));
                 }
             }
 
             if (!Engine.QuitRequested) Engine.Pause(true);
             Engine.Quit();
             return 0;
+        }
+
+        // ------------------------------------------------------------------ server
+
+        /// <summary>
+        /// The server stand-in, started when nothing answers at the game's server address; null
+        /// when one is already running or none could be started.
+        /// </summary>
+        private static Process StartServer()
+        {
+            var address = ServerAddress();
+            if (address == null || !address.IsLoopback || Answers(address)) return null;
+
+            var dll = Environment.GetEnvironmentVariable("MYGYM_SERVER_DLL");
+            if (string.IsNullOrEmpty(dll))
+            {
+                var player = Path.Combine("Player", "bin") + Path.DirectorySeparatorChar;
+                dll = Path.Combine(AppContext.BaseDirectory.Replace(player, Path.Combine("Server", "bin") + Path.DirectorySeparatorChar), "Server.dll");
+            }
+            if (!File.Exists(dll))
+            {
+                Console.Error.WriteLine("Player: no server at " + address + " and no " + dll + " to start; the game runs offline");
+                return null;
+            }
+
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+            start.ArgumentList.Add(dll);
+            start.ArgumentList.Add("--port");
+            start.ArgumentList.Add(address.Port.ToString(CultureInfo.InvariantCulture));
+            var server = Process.Start(start);
+            // Its first line is the address it listens on, once it does.
+            var listening = server.StandardOutput.ReadLine();
+            if (listening == null)
+            {
+                Console.Error.WriteLine("Player: the server at " + dll + " did not start; the game runs offline");
+                return null;
+            }
+            Console.WriteLine("Player: server started at " + listening);
+            return server;
+        }
+
+        /// <summary>The first host of the network settings, or null when they name none.</summary>
+        private static Uri ServerAddress()
+        {
+            var path = Path.Combine(Resources.Root, "Settings", "NetworkCoreSettings.json");
+            if (!File.Exists(path)) return null;
+            using (var json = JsonDocument.Parse(File.ReadAllText(path)))
+            {
+                JsonElement hosts;
+                if (!json.RootElement.TryGetProperty("hosts", out hosts) || hosts.ValueKind != JsonValueKind.Array || hosts.GetArrayLength() == 0) return null;
+                Uri uri;
+                return Uri.TryCreate(hosts[0].GetString(), UriKind.Absolute, out uri) ? uri : null;
+            }
+        }
+
+        private static bool Answers(Uri address)
+        {
+            using (var client = new TcpClient())
+            {
+                try
+                {
+                    return client.ConnectAsync(address.Host, address.Port).Wait(TimeSpan.FromSeconds(1)) && client.Connected;
+                }
+                catch (AggregateException)
+                {
+                    return false;
+                }
+            }
         }
 
         private static void RunFrames(int count)
@@ -110,13 +203,17 @@ namespace HeadlessPlayer
         private sealed class Node
         {
             public readonly string Name;
-            public readonly Type Component;
+            public readonly Type[] Components;
             public readonly Node[] Children;
 
-            public Node(string name, Type component, params Node[] children)
+            public Node(string name, Type component, params Node[] children) : this(name, new[] { component }, children)
+            {
+            }
+
+            public Node(string name, Type[] components, params Node[] children)
             {
                 Name = name;
-                Component = component;
+                Components = components;
                 Children = children;
             }
         }
@@ -139,7 +236,13 @@ namespace HeadlessPlayer
         {
             var go = new GameObject(node.Name);
             if (parent != null) go.transform.SetParent(parent, false);
-            go.AddComponent(node.Component);
+            foreach (var component in node.Components)
+            {
+                if (component == typeof(Transform)) continue;
+                go.AddComponent(component);
+                // A scene's one camera is its main camera.
+                if (component == typeof(Camera)) go.tag = "MainCamera";
+            }
             foreach (var child in node.Children) Make(child, go.transform);
             return go;
         }

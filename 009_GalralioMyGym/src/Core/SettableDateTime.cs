@@ -7,7 +7,7 @@ namespace GalraLio.MyGym.Core
     /// <summary>
     /// Editor-only clock that reads from SettableDateOptions when it is assigned.
     /// </summary>
-    public class SettableDateTime : View, IDateTime
+    public class SettableDateTime : strange.extensions.mediation.impl.View, IDateTime
     {
         public SettableDateOptions DateOptions;
 

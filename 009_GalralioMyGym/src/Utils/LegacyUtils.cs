@@ -9,7 +9,7 @@ namespace GalraLio.MyGym.Utils
         /// An invalid coordinate gives -1. With maxSize (3,3), (0,0) gives 0, (2,0) gives 4 and
         /// (1,2) gives 7.
         /// </summary>
-        public static int ToSpiralBlockIndex(RoomCoordinates rc, RoomCoordinates maxSize)
+        public static int ToSpiralBlockIndex(this RoomCoordinates rc, RoomCoordinates maxSize)
         {
             if (!rc.IsValid)
                 return -1;

@@ -1,6 +1,7 @@
 namespace GalraLio.MyGym.View
 {
     using System;
+    using Loc = GalraLio.MyGym.Data.Loc;
     using Data;
     using Logic.PlayerProfile;
     using UnityEngine;

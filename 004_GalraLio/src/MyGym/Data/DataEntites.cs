@@ -5,6 +5,7 @@ using System.Linq;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Storables;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Data
@@ -38,6 +39,10 @@ namespace GalraLio.MyGym.Data
 
         [JsonProperty("level")]
         public int Level { get; private set; }
+
+        /// <summary>An add-on shop entry that takes the default shop's item with the same Id.</summary>
+        [JsonProperty("inheritFromDefaultShop")]
+        public bool InheritFromDefaultShop { get; private set; }
     }
 
     /// <summary>
@@ -59,7 +64,7 @@ namespace GalraLio.MyGym.Data
         }
 
         [JsonProperty("resources")]
-        public IDictionary<ResourceType, int> Resources { get; private set; } = new Dictionary<ResourceType, int>();
+        public IDictionary<StorableType, int> Resources { get; private set; } = new Dictionary<StorableType, int>();
 
         [JsonProperty("level")]
         public int Level { get; private set; }

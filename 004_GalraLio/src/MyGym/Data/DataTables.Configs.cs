@@ -49,6 +49,18 @@ namespace GalraLio.MyGym.Data
         /// <summary>The privacy policy: its version on the first line, then the text.</summary>
         [ConfigProperty] public string PrivacyPolicy { get; private set; } = "0\n";
         [ConfigProperty] public string TermsOfUse { get; private set; } = string.Empty;
+
+        /// <summary>
+        /// Links the tables together again (exercises with estate types, shop prices, sport
+        /// exercise names) after the configs replaced some of them.
+        /// </summary>
+        public void PostProcess()
+        {
+            BindEstateTypesToExercises();
+            BindExercisesToEstateTypes();
+            BindShopDatatoEstates();
+            BindSportExerciseNames();
+        }
     }
 
     /// <summary>Settings of the bank (in-app purchase) shop.</summary>

@@ -57,7 +57,7 @@ namespace GalraLio.MyGym.Data
         public DataRow[] bankShop { get; private set; }
         public Dictionary<PlayerProfile.ResourceType, PlayerProfile.ResourceShopInfo> resourceShop { get; private set; }
         public Dictionary<RoomExpandInfo.Key, RoomExpandInfo> expand { get; private set; }
-        public DataRow[] playerLevels { get; private set; }
+        public PlayerLevelData[] playerLevels { get; private set; }
         public PlayerProfile.StorageCapacity[] storageCapacity { get; private set; }
         public Costume[] costumes { get; private set; }
         public DailyBonusReward[] dailyBonusRewards { get; private set; }
@@ -128,7 +128,7 @@ namespace GalraLio.MyGym.Data
 
 
 
-                this.playerLevels = Parser.ParseResource(FileSystem.ResourcePaths.BalanceTables.playerLevels).ToArray();
+                this.playerLevels = Parser.ParseResourceToObjects<PlayerLevelData>(FileSystem.ResourcePaths.BalanceTables.playerLevels).ToArray();
                 this.dailyBonusRewards = Parser.ParseResourceToObjects<DailyBonusReward>(FileSystem.ResourcePaths.BalanceTables.dailyBonusRewards).ToArray();
                 this.storageCapacity = Parser.ParseResourceToObjects<PlayerProfile.StorageCapacity>(FileSystem.ResourcePaths.BalanceTables.storageCapacity).ToArray();
                 this._dailyBonusDays = Parser.ParseResource(FileSystem.ResourcePaths.BalanceTables.dailyBonusDays).ToArray();
@@ -230,9 +230,8 @@ namespace GalraLio.MyGym.Data
             BindShopDatatoEstates();
             BindSportExerciseNames();
 
-            // Only player-level rows that have an "exp" column are kept, in table order. A row
-            // without one is dropped, and the indices of the rows after it shift down by one.
-            this.experienceLevels = playerLevels.Where(x => x.ContainsKey("exp")).Select(x => x.GetInt("exp")).ToArray();
+            // One experience threshold per player-level row, in table order.
+            this.experienceLevels = playerLevels.Select(x => x.exp).ToArray();
         }
         
         

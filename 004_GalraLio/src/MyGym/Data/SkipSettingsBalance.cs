@@ -18,5 +18,8 @@ namespace GalraLio.MyGym.Data
         public readonly float skipRatio;
         [JsonProperty]
         public readonly string skipForAdvertisementPlacement;
+        /// <summary>Cost multiplier of the careerist skip curve (in place of 5).</summary>
+        [JsonProperty]
+        public readonly float param1;
     }
 }

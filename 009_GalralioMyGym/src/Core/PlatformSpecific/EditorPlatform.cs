@@ -15,6 +15,13 @@ namespace GalraLio.MyGym.Core.PlatformSpecific
             return new EditorInAppStore();
         }
 
+        /// <summary>
+        /// Analytics keys are empty in the editor.
+        /// </summary>
+        public override string GameKey => string.Empty;
+
+        public override string GameSecret => string.Empty;
+
         public override string DevToDevKey => "Dummy";
 
         public override string DevToDevSecret => "Dummy";

@@ -51,7 +51,7 @@ namespace GalraLio.MyGym.Data.Estate
             isStatic = true;
             this.staticEquipmentId = staticEquipmentId;
             placement = staticInfo.placement;
-            editable = staticInfo.editable;
+            editable = staticInfo.isEditable;
             state = staticInfo.initiallyLocked ? EquipmentState.Locked : EquipmentState.Idle;
         }
 
@@ -60,7 +60,16 @@ namespace GalraLio.MyGym.Data.Estate
         {
         }
 
-        public string staticEquipmentName => isStatic ? staticEquipmentId.name : null;
+        /// <summary>Object name in the room's scene, null for bought equipment; setting null turns scene equipment into ordinary equipment.</summary>
+        public string staticEquipmentName
+        {
+            get => isStatic ? staticEquipmentId.name : null;
+            set
+            {
+                isStatic = value != null;
+                staticEquipmentId = isStatic ? new StaticEquipmentID(roomName, value) : default;
+            }
+        }
 
         public bool isOccupied => occupantCharacterId != PersonData.InvalidId;
 

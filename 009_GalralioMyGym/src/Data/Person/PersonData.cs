@@ -1,4 +1,5 @@
 using System;
+using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Rooms;
 using Newtonsoft.Json;

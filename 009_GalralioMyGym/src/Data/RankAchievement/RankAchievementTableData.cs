@@ -27,10 +27,11 @@ namespace GalraLio.MyGym.Data.RankAchievement
         public string gameCenterID;
     }
 
-    /// <summary>One row of the rank rewards table: the bucks given when a rank is completed (keyed by the rank).</summary>
+    /// <summary>One row of the rank rewards table (keyed by the rank): the rank's name (a text key) and the bucks given when it is completed.</summary>
     public class RankReward
     {
         public int id;
+        public string name;
         public int reward;
     }
 }

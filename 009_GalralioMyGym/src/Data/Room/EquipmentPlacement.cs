@@ -9,7 +9,7 @@ namespace GalraLio.MyGym.Data.Room
     /// (0..3, quarter turns). Saved with the equipment data.
     /// </summary>
     [Serializable]
-    public struct EquipmentPlacement
+    public struct EquipmentPlacement : IEquatable<EquipmentPlacement>
     {
         public RoomCoordinates Position;
         public int Heading;
@@ -24,6 +24,8 @@ namespace GalraLio.MyGym.Data.Room
         {
         }
 
+        public bool IsValid => Position.IsValid;
+
         public static readonly EquipmentPlacement Invalid = new EquipmentPlacement(RoomCoordinates.InvalidPosition, 0);
 
         /// <summary>The heading as degrees around the vertical axis.</summary>
@@ -32,8 +34,17 @@ namespace GalraLio.MyGym.Data.Room
         /// <summary>The nearest heading (0..3) for an angle in degrees.</summary>
         public static int GetHeadingFromDegrees(int degrees) => ((Mathf.RoundToInt(degrees / 90f) % 4) + 4) % 4;
 
+        /// <summary>A model's shift from its cell, turned with this placement's heading.</summary>
+        public Vector3 GetShiftRotated(Vector3 shift) => GetShiftRotated(shift, Heading);
+
         /// <summary>A model's shift from its cell, turned with the heading.</summary>
         public static Vector3 GetShiftRotated(Vector3 shift, int heading) => Quaternion.Euler(0f, heading * 90, 0f) * shift;
+
+        public bool Equals(EquipmentPlacement other) => Position == other.Position && Heading == other.Heading;
+        public override bool Equals(object obj) => obj is EquipmentPlacement other && Equals(other);
+        public override int GetHashCode() => Position.GetHashCode() * 4 + Heading;
+        public static bool operator ==(EquipmentPlacement a, EquipmentPlacement b) => a.Equals(b);
+        public static bool operator !=(EquipmentPlacement a, EquipmentPlacement b) => !a.Equals(b);
 
         public override string ToString() => $"{Position} heading {Heading}";
     }

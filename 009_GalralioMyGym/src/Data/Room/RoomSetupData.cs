@@ -35,6 +35,8 @@ namespace GalraLio.MyGym.Data.Room
         /// <summary>Visitors the room fills itself up with, and how many may wait in its queue.</summary>
         int autoFillUpRoomLimit { get; }
         int autoFillUpQueueLimit { get; }
+        /// <summary>Visitors in the first this-many queue places run to them; the others walk.</summary>
+        int queueRunThreshold { get; }
         float queueSpawnChancePerFreeSlotPerMinute { get; }
         /// <summary>Seconds before the queue starts after the game starts.</summary>
         float delayQueueStart { get; }
@@ -58,6 +60,7 @@ namespace GalraLio.MyGym.Data.Room
         [SerializeField] int step = 1;
         [SerializeField] int roomLimit;
         [SerializeField] int queueLimit;
+        [SerializeField] int queueRunPlaces;
         [SerializeField] float queueSpawnChance;
         [SerializeField] float queueStartDelay;
         [SerializeField] bool noSpawnInTutorial;
@@ -74,6 +77,7 @@ namespace GalraLio.MyGym.Data.Room
         public int expandStep => step;
         public int autoFillUpRoomLimit => roomLimit;
         public int autoFillUpQueueLimit => queueLimit;
+        public int queueRunThreshold => queueRunPlaces;
         public float queueSpawnChancePerFreeSlotPerMinute => queueSpawnChance;
         public float delayQueueStart => queueStartDelay;
         public bool noSpawnWhenTutorialRunning => noSpawnInTutorial;

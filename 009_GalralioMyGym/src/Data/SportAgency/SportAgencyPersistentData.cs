@@ -31,7 +31,7 @@ namespace GalraLio.MyGym.Data.SportAgency
             {
                 slotsSell.Add(new SportAgencySellSlot());
                 // Only the first two sell slots start open; slots 2 to 9 start locked.
-                slotsSell[i].state = (i < 2 ? SportAgencySellSlot.State.empty : SportAgencySellSlot.State.locked);
+                slotsSell[i].state = (i < 2 ? SportAgencySellSlot.State.Empty : SportAgencySellSlot.State.Locked);
             }
 
             int slotCount = 4;
@@ -68,7 +68,7 @@ namespace GalraLio.MyGym.Data.SportAgency
             {
                 SportAgencyBuySlot slot = slotsBuy[idx];
                 slot.type = SportAgencyRndSlots.GetRndType();
-                slot.gender = (UnityEngine.Random.Range(0, 2) == 0) ? PersonAppearance.Gender.male : PersonAppearance.Gender.female;
+                slot.gender = (UnityEngine.Random.Range(0, 2) == 0) ? PersonAppearance.Gender.Male : PersonAppearance.Gender.Female;
                 slot.name = generateRandomName(slot.gender, true);
                 // Price is the table coin value times a factor from 2.8 to 4.2, rounded up.
                 // Example: 100 coins gives between 280 and 420.

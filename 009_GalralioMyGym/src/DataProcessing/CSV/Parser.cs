@@ -711,9 +711,9 @@ namespace GalraLio.MyGym.DataProcessing.CSV
 
         string Unescape(string text)
         {
-            // Regex.Unescape runs only when a backslash is present. Cells without one are returned
-            // as the same string.
-            return text.IndexOf('\\') >= 0 ? Regex.Unescape(text) : text;
+            // Regex.Unescape runs only when a backslash is present. Cells without one, and empty
+            // cells the reader gives as null, are returned as they are.
+            return text != null && text.IndexOf('\\') >= 0 ? Regex.Unescape(text) : text;
         }
 
         #endregion

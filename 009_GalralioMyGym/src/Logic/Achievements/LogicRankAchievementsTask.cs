@@ -1,5 +1,6 @@
 using System;
 using GalraLio.MyGym.Data;
+using RankAchievement = GalraLio.MyGym.Data.RankAchievement;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Estate;

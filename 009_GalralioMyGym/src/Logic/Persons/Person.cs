@@ -1,19 +1,15 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using GalraLio.Loc;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Data;
 using static GalraLio.MyGym.Data.BalanceData;
-using GalraLio.MyGym.Data.BalanceData.Economics;
 using static GalraLio.MyGym.Data.BalanceData.CharactersBalance;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Data.Quests;
-using GalraLio.MyGym.DeviceLayer;
-using GalraLio.MyGym.DeviceLayer.Misc.Sound;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Strategies;
@@ -29,19 +25,12 @@ using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Persons.Events;
 using GalraLio.MyGym.Logic.Persons.Tasks;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.CharacterManager;
-using GalraLio.MyGym.Presentation.Facades.Interfaces.ResourceManager;
-using GalraLio.MyGym.Presentation.Facades.Interfaces.AnimationMapper;
-using GalraLio.MyGym.Presentation.Facades.Interfaces.ParticleEffect;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.Actors.Settings;
-using GalraLio.MyGym.View.Actors.View;
-using GalraLio.MyGym.View.Actors.View.GenericCharacter;
-using GalraLio.MyGym.View.Particles.Settings;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Strange.Commands.Game.Person;
 using Random = UnityEngine.Random;
-using GalraLio.MyGym.View.Presenters.Particles;
 
 
 namespace GalraLio.MyGym.Logic.Persons

@@ -4,16 +4,12 @@ using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Core.EventSystem;
-using GalraLio.MyGym.Core.Json;
-using GalraLio.MyGym.Core.Localization;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Person.Info;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Data.Room;
-using GalraLio.MyGym.Legacy.Persons;
-using GalraLio.MyGym.Legacy.SaveSystem;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Estate;
 using GalraLio.MyGym.Logic.Estate.Events;
@@ -555,7 +551,7 @@ namespace GalraLio.MyGym.Logic.Persons
 
             if (newLevel == -1)
             {
-                newLevel = expLevels.LevelUpsData.Length;
+                newLevel = expLevels.levelUpsData.Length;
             }
 
             return newLevel > curLevel;

@@ -15,7 +15,7 @@ namespace GalraLio.MyGym.Logic.Rewards
                     return new SingleCurrencyViewModel(CurrencyExt.Of(currencyReward.Amount, currencyReward.CurrencyType));
                 
                 case ResourcesReward resourcesReward:
-                    return new SingleResourceViewModel(new Data.PlayerProfile.Resource(resourcesReward.Resource, resourcesReward.Amount));
+                    return new SingleResourceViewModel(new MyGym.Data.PlayerProfile.Resource(resourcesReward.Resource, resourcesReward.Amount));
                 
                 default:
                     return null;

@@ -2,6 +2,7 @@ using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
+using GalraLio.MyGym.Data.Estate.Info;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Presentation.Providers;

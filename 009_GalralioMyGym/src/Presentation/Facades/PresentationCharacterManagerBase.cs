@@ -10,7 +10,6 @@ using GalraLio.MyGym.View.Actors.Setup;
 using GalraLio.MyGym.View.Actors.Settings;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.Rooms;
-using GalraLio.MyGym.View.Sound;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.OverheadUI.Components;
 using UnityEngine;
@@ -36,7 +35,7 @@ namespace GalraLio.MyGym.Presentation.Facades
     /// clicks and overhead icon content.
     /// </summary>
     public abstract class PresentationCharacterManagerBase : BasePresenter<IPresentationCharacterManager, ILogicPersonManager>,
-        IPresentationCharacterManager, ICharacterInteractionProvider, ICharacterActorSharedDataProvider
+        IPresentationCharacterManager, ICharacterInteractionProvider, ICharacterActorSharedDataProvider, IActorsProvider
     {
         private static readonly char[] NameTrimChars = {'"', '\'', '{', '}', '(', ')'};
         private static readonly string nameFormatString = "C:{0} {1}";

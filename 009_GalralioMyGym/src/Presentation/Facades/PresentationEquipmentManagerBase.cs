@@ -22,7 +22,7 @@ using GalraLio.MyGym.View.Actors.Helpers;
 using GalraLio.MyGym.View.Actors.Settings;
 using GalraLio.MyGym.View.CameraHelpers;
 using GalraLio.MyGym.View.Rooms;
-using GalraLio.MyGym.View.Sound;
+using Sound = GalraLio.MyGym.View.Sound;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using GalraLio.MyGym.View.UI.OverheadUI.Components;

@@ -51,10 +51,12 @@ namespace GalraLio.MyGym.Presentation.Facades
 		protected override void Start()
 		{
 			base.Start();
+			Core.EventSystem.StaticEvent<Logic.PlayerProfile.Events.LevelUpEvent.Delegate, int>.Event += OnLevelUp;
 		}
 
 		protected override void OnDestroy()
 		{
+			Core.EventSystem.StaticEvent<Logic.PlayerProfile.Events.LevelUpEvent.Delegate, int>.Event -= OnLevelUp;
 			base.OnDestroy();
 		}
 

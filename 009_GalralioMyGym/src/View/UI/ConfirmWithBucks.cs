@@ -6,7 +6,6 @@ using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;
-using GalraLio.MyGym.Script_Animation.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
@@ -48,7 +47,7 @@ namespace GalraLio.MyGym.View.UI
 
         public override WindowType Type => new WindowTypes.ConfirmWithBucks();
 
-        public void OnNeedSportsmen(Person.SportsmanType type, int bucksPrice)
+        public void OnNeedSportsmen(MyGym.Data.Person.SportsmanType type, int bucksPrice)
         {
             OnNeedSportsmen(new [] {new SportsmanCostUnit {sportsmanType = type, count = 1}}, bucksPrice);
         }

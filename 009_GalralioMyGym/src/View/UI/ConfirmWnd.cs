@@ -157,7 +157,7 @@ namespace GalraLio.MyGym.View.UI
             
             // The cancel label goes back to its default each time, because OnCustom may have
             // changed it.
-            btnCancelText = Data.Loc.Get("idCancel");
+            btnCancelText = MyGym.Data.Loc.Get("idCancel");
 
             // Callbacks are cleared here, so callers must assign OnConfirm and OnCancel after
             // calling an On... method, not before.
@@ -176,10 +176,10 @@ namespace GalraLio.MyGym.View.UI
             
             Show();
 
-            header = Data.Loc.Get("Expand.Unavailable.Header");
+            header = MyGym.Data.Loc.Get("Expand.Unavailable.Header");
             // The message key is built from the reason name, for example
             // "Expand.AvailableAtLevel.Message".
-            description = Data.Loc.Get(string.Format("Expand.{0}.Message", reason.ToString()));
+            description = MyGym.Data.Loc.Get(string.Format("Expand.{0}.Message", reason.ToString()));
 
             if(reason == CannotExpandReason.AvailableAtLevel)
             {
@@ -194,7 +194,7 @@ namespace GalraLio.MyGym.View.UI
             genericView.SetActive("expandIcon", true);
 
             btnOkOn = true;
-            btnConfirmText = Data.Loc.Get("idClose");
+            btnConfirmText = MyGym.Data.Loc.Get("idClose");
 
             curType = ConfirmTypes.CannotExpand;
         }
@@ -205,7 +205,7 @@ namespace GalraLio.MyGym.View.UI
 
             Show();
 
-            header = Data.Loc.Get("confirmNotEnoughRes");
+            header = MyGym.Data.Loc.Get("confirmNotEnoughRes");
 
             var view = genericView.IsolateSubView("needResources");
             view.HideItems();
@@ -250,7 +250,7 @@ namespace GalraLio.MyGym.View.UI
             }
 
             btnOkOn = true;
-            btnConfirmText = Data.Loc.Get("idOk");
+            btnConfirmText = MyGym.Data.Loc.Get("idOk");
 
             curType = ConfirmTypes.ResourceNE;
         }
@@ -317,20 +317,20 @@ namespace GalraLio.MyGym.View.UI
             
             if(price.IsCoinsOnly())
             {
-                header = Data.Loc.Get("confirmNotEnoughCoins");
-                description = Data.Loc.Get("confirmMoreCoins");
+                header = MyGym.Data.Loc.Get("confirmNotEnoughCoins");
+                description = MyGym.Data.Loc.Get("confirmMoreCoins");
                 genericView.SetActive("coinsIcon", true);
             }
             else
             {
-                header = Data.Loc.Get("confirmNotEnoughBucks");
-                description = Data.Loc.Get("confirmMoreBucks");
+                header = MyGym.Data.Loc.Get("confirmNotEnoughBucks");
+                description = MyGym.Data.Loc.Get("confirmMoreBucks");
                 genericView.SetActive("bucksIcon", true);
             }
 
             btnOkOn = true;
             btnCancelOn = true;
-            btnConfirmText = Data.Loc.Get("idAdd");
+            btnConfirmText = MyGym.Data.Loc.Get("idAdd");
 
             curType = ConfirmTypes.MoneyNE;
         }
@@ -341,13 +341,13 @@ namespace GalraLio.MyGym.View.UI
 
             Show();
 
-            header = Data.Loc.Get("confirmNotEnoughBucks");
-            description = Data.Loc.Get("confirmMoreBucks");
+            header = MyGym.Data.Loc.Get("confirmNotEnoughBucks");
+            description = MyGym.Data.Loc.Get("confirmMoreBucks");
             genericView.SetActive("bucksIcon", true);
 
             btnOkOn = true;
             btnCancelOn = true;
-            btnConfirmText = Data.Loc.Get("idAdd");
+            btnConfirmText = MyGym.Data.Loc.Get("idAdd");
 
             curType = ConfirmTypes.MoneyNE;
         }
@@ -371,13 +371,13 @@ namespace GalraLio.MyGym.View.UI
             
             genericView.SetActive("adIcon", true);
             
-            header = Data.Loc.Get("confirmThankYou");
-            description = Data.Loc.Get("confirmCollectReward");
+            header = MyGym.Data.Loc.Get("confirmThankYou");
+            description = MyGym.Data.Loc.Get("confirmCollectReward");
             
             btnOkOn = true;
             bucksIcon = true;
             bucksText = count.ToString();
-            btnConfirmText = Data.Loc.Get("idCollect");
+            btnConfirmText = MyGym.Data.Loc.Get("idCollect");
 
             curType = ConfirmTypes.Reward;
         }
@@ -390,11 +390,11 @@ namespace GalraLio.MyGym.View.UI
 
             genericView.SetActive("storageIcon", true);
 
-            header = Data.Loc.Get("confirmStorageFullHeader");
-            description = Data.Loc.Get("confirmStorageFullmsg");
+            header = MyGym.Data.Loc.Get("confirmStorageFullHeader");
+            description = MyGym.Data.Loc.Get("confirmStorageFullmsg");
 
             btnOkOn = true;
-            btnConfirmText = Data.Loc.Get("idUpgrade");
+            btnConfirmText = MyGym.Data.Loc.Get("idUpgrade");
             btnCancelOn = true;
 
             curType = ConfirmTypes.StorageNE;
@@ -404,7 +404,7 @@ namespace GalraLio.MyGym.View.UI
         {
             // A null or empty label falls back to the localized "idOk".
             if(string.IsNullOrEmpty(okButtonText))
-                okButtonText = Data.Loc.Get("idOk");
+                okButtonText = MyGym.Data.Loc.Get("idOk");
 
             DisableAll();
 
@@ -457,11 +457,11 @@ namespace GalraLio.MyGym.View.UI
         public void OnCannotAddSportsmen(string cancelText = "idKick")
         {
             OnCustom(
-                Data.Loc.Get("confirmCantAddPro"),
-                Data.Loc.Get("confirmBenchFull"),
-                Data.Loc.Get("idUpgrade"),
+                MyGym.Data.Loc.Get("confirmCantAddPro"),
+                MyGym.Data.Loc.Get("confirmBenchFull"),
+                MyGym.Data.Loc.Get("idUpgrade"),
                 true,
-                Data.Loc.Get(cancelText)
+                MyGym.Data.Loc.Get(cancelText)
             );
             
             // Replaces the generic icon that OnCustom turned on with the sportsmen icon.

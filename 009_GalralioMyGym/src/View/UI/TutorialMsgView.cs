@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Framework;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using UnityEngine.UI;
 using GalraLio.MyGym.View.UI.WindowTypes;

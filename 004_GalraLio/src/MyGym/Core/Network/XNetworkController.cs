@@ -532,7 +532,7 @@ namespace GalraLio.MyGym.Core.Network
 
             // Level and experience for the device side come from the meta stored by
             // SetSaveMetaData, not from the save file itself.
-            var expTable = new PlayerProfile.ExperienceLevels(DataTables.instance.experienceLevels);
+            var expTable = new MyGym.Data.PlayerProfile.ExperienceLevels(DataTables.instance.experienceLevels);
             var conflictViewData = new ConflictViewData
             {
                 CloudLevel = Session.Data.level,

@@ -1,6 +1,6 @@
 using strange.extensions.implicitBind;
 using GalraLio.MyGym.Core.Analytics.EventRouters;
-using GalraLio.MyGym.Core.SocialAPI;
+using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Core.Strange.Commands;
 using GalraLio.MyGym.Core.Strange.Commands.Shop;
 using GalraLio.MyGym.Core.Strange.Commands.Startup;
@@ -48,14 +48,14 @@ namespace GalraLio.MyGym.Core.Strange {
             // are not bound by it.
             implicitBinder.ScanForAnnotatedClasses("GalraLio.MyGym.Core.Strange", "GalraLio.MyGym.Data.Leaderboards", "GalraLio.MyGym.View.UI.GlobalView.Zones");
             commandBinder.Bind<GameModeContextRemoved>();
-            injectionBinder.Bind<LogicUltimateShop>().ToSingleton();
+            injectionBinder.Bind<ShoppingProvider>().ToSingleton();
             injectionBinder.Bind<Logic.Quests.Facade.LogicQuests>().ToSingleton();
             injectionBinder.Bind<LogicSportsmen>().ToSingleton();
             injectionBinder.Bind<FacebookBonusListener>().ToSingleton();
 
-            // One LogicShop instance serves both bindings, so bank purchases and direct LogicShop
-            // injections share state.
-            injectionBinder.Bind<IShopPurchaseProtocol<BankShopItem>>().Bind<LogicShop>().ToValue(new LogicShop());
+            // One InAppPurchasesProcessor instance serves both bindings, so in-app purchases and
+            // direct InAppPurchasesProcessor injections share state.
+            injectionBinder.Bind<IShopPurchaseProtocol<InAppItem>>().Bind<InAppPurchasesProcessor>().To<InAppPurchasesProcessor>().ToSingleton();
             injectionBinder.Bind<LogicRankAchievements>().ToSingleton();
             injectionBinder.Bind<LogicTrainers>().ToSingleton();
 
@@ -93,14 +93,93 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<LogicJuiceBar>().ToSingleton();
             injectionBinder.Bind<RepairStepSignal>().ToSingleton();
 
-            // Order matters: logic and presenters are paired before standalone components start,
-            // and loading begins one frame later.
+            // Order matters: logic and presenters are paired before standalone components start.
             commandBinder.Bind<GameSceneStartedSignal>()
                          .To<InitLogicPresenterPairsCommand>()
                          .To<InitStandaloneLogicComponentsCommand>()
                          .To<WaitFrameCommand>()
-                         .To<StartLoadingCommand>()
                          .InSequence();
+
+            // The scene's PresenterSpawner has started: the add-ons' scene objects and the
+            // presenters are made, the rooms are built (LoadingStep.BuildingRooms), the save is
+            // applied and the game starts (LoadingStep.Launching), and saving is turned on. Then
+            // the legal check (its answer decides the ads' consent and the social logins), the ads,
+            // the server session, the particles warmed up under the splash, the splash goes, the
+            // needed tutorials start, and the windows that wait for no tutorial follow one by one.
+            commandBinder.Bind<GameSceneLoaded>()
+                         .To<InstantiateSceneObjectsFromModulesCommand>()
+                         .To<InitPresentersCommand>()
+                         .To<WaitForSceneBuildCompletionCommand>()
+                         .To<ActivateSecondaryInitGameObjectsCommand>()
+                         .To<LaunchGameCommand>()
+                         .To<MyGym.Strange.Commands.Technical.TryUnblockSavesCommand>()
+                         .To<Legal.CheckLegalIssuesCommand>()
+                         .To<InitAdvertisementsCommand>()
+                         .To<MyGym.Strange.Commands.Technical.TryToStartNetworkSessionCommand>()
+                         .To<global::Strange.Commands.Technical.PrewarmParticlesCommand>()
+                         .To<RemoveSplashAsyncCommand>()
+                         .To<Commands.Game.StartNeededTutorialsCommand>()
+                         .To<ShowSpecialOffersCommand>()
+                         .To<Commands.Game.CheckForAvailableOffersCommand>()
+                         .To<Commands.Game.ShowNewsCommand>()
+                         .To<Commands.Game.TryShowRateUsWindowCommand>()
+                         .InSequence();
+            commandBinder.Bind<SetGameObjectActiveStateByTag>().To<SetGameObjectActiveStateByTagCommand>();
+
+            // The game scene's logic services. Those with a main-mode and a demo-mode version are
+            // bound below by mode.
+            injectionBinder.Bind<DataTables>().ToValue(DataTables.instance);
+            injectionBinder.Bind<Logic.Core.ISaver>().To<Logic.Core.Saver>().ToSingleton();
+            injectionBinder.Bind<Logic.Core.Saves.SaveScheduler>().ToSingleton();
+            injectionBinder.Bind<Logic.Tutorial.LogicTutorial>().ToSingleton();
+            injectionBinder.Bind<Logic.Tutorial.TutorialSharedState>().ToSingleton();
+            injectionBinder.Bind<Logic.Providers.INewsProvider>().To<Logic.Providers.NewsProvider>().ToSingleton();
+            injectionBinder.Bind<Logic.Rewards.IRewarder>().To<Logic.Rewards.Rewarder>().ToSingleton();
+            injectionBinder.Bind<Logic.Rewards.Data.IRewardDataFactory>().To<Logic.Rewards.Data.RewardDataFactory>().ToSingleton();
+            injectionBinder.Bind<Logic.Player.Wallet.IWallet>().To<Logic.Player.Wallet.Wallet>().ToSingleton();
+            injectionBinder.Bind<Logic.Player.Wallet.IAccountFactory>().To<Logic.Player.Wallet.StrangeAccountFactory>().ToSingleton();
+            injectionBinder.Bind<Logic.Currencies.CurrencyFactory>().ToSingleton();
+            injectionBinder.Bind<Logic.Shop.ICashier>().To<Logic.Shop.Cashier>().ToSingleton();
+            injectionBinder.Bind<Logic.Shop.IInAppModifierProvider>().To<Logic.Shop.InAppModifierProvider>().ToSingleton();
+            injectionBinder.Bind<LogicAdvertisements>().ToSingleton();
+            injectionBinder.Bind<Logic.Estate.Facade.EquipmentRegistry>().ToSingleton();
+            injectionBinder.Bind<Logic.Rooms.Types.IRoomFactory>().To<Logic.Rooms.Types.RoomFactory>().ToSingleton();
+            injectionBinder.Bind<Logic.Rooms.GymOwner>().ToSingleton();
+            injectionBinder.Bind<Logic.NextDayDetector>().ToSingleton();
+            injectionBinder.Bind<Logic.Quests.DailyQuest.IDailyQuestGenerator>().To<Logic.Quests.DailyQuest.DailyQuestGenerator>().ToSingleton();
+            injectionBinder.Bind<Logic.Quests.DailyQuest.IDailyQuestsTimeOutProvider>().To<Logic.Quests.DailyQuest.DailyQuestsTimeOutProvider>().ToSingleton();
+            injectionBinder.Bind<Logic.Scenarios.IScenarioRunner>().To<Logic.Scenarios.ScenarioRunner>().ToSingleton();
+            injectionBinder.Bind<Logic.Scenarios.CutScenes.CutScenesDirector>().ToSingleton();
+            injectionBinder.Bind<Logic.Configs.IAbTester>().To<Logic.Configs.FeaturesTester>().ToSingleton();
+            injectionBinder.Bind<Advertisements.ITutorialStateProvider>().Bind<Advertisements.TutorialStateProvider>().To<Advertisements.TutorialStateProvider>().ToSingleton();
+            injectionBinder.Bind<Logic.Common.SkipLogic.Strategies.ISkipStrategy>().To<Logic.Common.SkipLogic.Strategies.DefaultSkipStrategy>().ToSingleton();
+            injectionBinder.Bind<View.Rewards.IVisualRewarder>().To<View.Rewards.VisualRewarder>().ToSingleton();
+            injectionBinder.Bind<View.UI.Quests.IUnlockImageProvider>().To<View.UI.Quests.UnlockImageProvider>().ToSingleton();
+            injectionBinder.Bind<Legal.LegalDataProvider>().ToSingleton();
+            injectionBinder.Bind<Persons.IPersonaManager>().To<Persons.PersonaManager>().ToSingleton();
+            injectionBinder.Bind<Logic.Rewards.Lootboxes.LootboxEventsRouter>().ToSingleton();
+            injectionBinder.Bind<SpendingEventsRouter>().ToSingleton();
+            injectionBinder.Bind<View.UI.Windows.IWindowPrefabProvider>().To<View.UI.Windows.WindowPrefabProvider>().ToSingleton();
+
+            // Signals of this scene's logic and views.
+            injectionBinder.Bind<GameStarted>().ToSingleton();
+            injectionBinder.Bind<SaveRequested>().ToSingleton();
+            injectionBinder.Bind<TransactionalSaveRequested>().ToSingleton();
+            injectionBinder.Bind<NewDayStarted>().ToSingleton();
+            injectionBinder.Bind<NewsUpdated>().ToSingleton();
+            injectionBinder.Bind<GymLiked>().ToSingleton();
+            injectionBinder.Bind<Logic.Rewards.Lootboxes.LootboxOpened>().ToSingleton();
+            injectionBinder.Bind<UserGainedSomething>().ToSingleton();
+            injectionBinder.Bind<UserSpentSomething>().ToSingleton();
+            injectionBinder.Bind<InAppTransactionFailed>().ToSingleton();
+            injectionBinder.Bind<SpecialOfferStateChanged>().ToSingleton();
+            injectionBinder.Bind<TimerElapsed>().ToSingleton();
+            injectionBinder.Bind<InitialTutorialsFinished>().ToSingleton();
+            injectionBinder.Bind<Logic.Trainers.Facade.TrainerChangedNameSignal>().ToSingleton();
+            injectionBinder.Bind<CancelButtonPressed>().ToSingleton();
+            injectionBinder.Bind<CoreInteraction.SelectableSelectionChanged>().ToSingleton();
+            injectionBinder.Bind<View.Inputs.UserTappedOnScreen>().ToSingleton();
+            injectionBinder.Bind<View.Inputs.UserTouchedScreen>().ToSingleton();
             
             // The player is moved to the club before the purchase is attempted.
             commandBinder.Bind<TryToBuyDecorOrEquipSignal>()
@@ -126,29 +205,35 @@ namespace GalraLio.MyGym.Core.Strange {
             commandBinder.Bind<ReadyForSocialLogin>().To<LoginToSocialNetworksCommand>();
 
             // Any mode other than MainGame takes the demo branch.
-            if (PersistentCore.gameMode == GameMode.MainGame) {
+            if (injectionBinder.GetInstance<Logic.Core.Game>().IsInMainMode) {
                 // These services exist only in full play; demo-mode code that injects them finds
                 // no binding.
-                injectionBinder.Bind<LogicSportShop>().ToSingleton();
                 injectionBinder.Bind<Logic.SportAgency.Facade.LogicSportAgency>().ToSingleton();
                 injectionBinder.Bind<SportLaneQuestLogic>().ToSingleton();
                 injectionBinder.Bind<SportsmanTrainingLogic>().ToSingleton();
                 injectionBinder.Bind<Logic.Notifications.LogicNotifications>().ToSingleton();
-                injectionBinder.Bind<StyleWindowLogic>().ToSingleton();
                 injectionBinder.Bind<LogicWheelOfFortune>().ToSingleton();
-                injectionBinder.Bind<KiipOffersLogic>().ToSingleton();
+
+                injectionBinder.Bind<Logic.SpecialOffers.IOffersProvider>().Bind<Logic.SpecialOffers.SpecialOffersProvider>().To<Logic.SpecialOffers.SpecialOffersProvider>().ToSingleton();
+                injectionBinder.Bind<Logic.Storables.IStorage>().To<Logic.Storables.Storage>().ToSingleton();
+                injectionBinder.Bind<Legal.IUserLegal>().To<Legal.UserLegal>().ToSingleton();
 
                 injectionBinder.Bind<IPersonManager>().Bind<ILogicPersonManager>().ToValue(new LogicPersonManagerGame());
                 injectionBinder.Bind<IPlayerProfileManager>().Bind<ILogicPlayerProfile>().ToValue(new LogicPlayerProfileGame());
-                // In full play, equipment and room managers also serve as purchase protocols for
-                // estate and interior shop items; the demo versions are not bound for that.
-                injectionBinder.Bind<IEquipmentManager>().Bind<GalraLio.MyGym.Logic.Estate.Facade.ILogicEquipmentManager>().Bind<IShopPurchaseProtocol<EstateShopItem>>().ToValue(new GalraLio.MyGym.Logic.Estate.Facade.LogicEquipmentManagerGame());
-                injectionBinder.Bind<IRoomManager>().Bind<GalraLio.MyGym.Logic.Rooms.Facade.ILogicRoomManager>().Bind<IShopPurchaseProtocol<InteriorShopItem>>().ToValue(new GalraLio.MyGym.Logic.Rooms.Facade.LogicRoomManagerGame());
+                // In full play, the equipment manager also serves as the purchase protocol for
+                // estate shop items; the demo version is not bound for that.
+                injectionBinder.Bind<Logic.Estate.Facade.IEquipmentManager>().Bind<GalraLio.MyGym.Logic.Estate.Facade.ILogicEquipmentManager>().Bind<IShopPurchaseProtocol<EstateShopItem>>().ToValue(new GalraLio.MyGym.Logic.Estate.Facade.EquipmentManagerGame());
+                injectionBinder.Bind<Logic.Rooms.Facade.IRoomManager>().Bind<GalraLio.MyGym.Logic.Rooms.Facade.ILogicRoomManager>().ToValue(new GalraLio.MyGym.Logic.Rooms.Facade.LogicRoomManagerGame());
             } else {
+                // A friend's gym offers nothing, stores nothing and asks for no consent.
+                injectionBinder.Bind<Logic.SpecialOffers.IOffersProvider>().To<Logic.SpecialOffers.SpecialOffersStub>().ToSingleton();
+                injectionBinder.Bind<Logic.Storables.IStorage>().To<Logic.Storables.StorageStub>().ToSingleton();
+                injectionBinder.Bind<Legal.IUserLegal>().To<Legal.UserLegalStub>().ToSingleton();
+
                 injectionBinder.Bind<IPersonManager>().Bind<ILogicPersonManager>().ToValue(new LogicPersonManagerDemo());
                 injectionBinder.Bind<IPlayerProfileManager>().Bind<ILogicPlayerProfile>().ToValue(new LogicPlayerProfileDemo());
-                injectionBinder.Bind<IEquipmentManager>().Bind<Logic.Estate.Facade.ILogicEquipmentManager>().ToValue(new GalraLio.MyGym.Logic.Estate.Facade.LogicEquipmentManagerDemo());
-                injectionBinder.Bind<IRoomManager>().Bind<Logic.Rooms.Facade.ILogicRoomManager>().ToValue(new GalraLio.MyGym.Logic.Rooms.Facade.LogicRoomManagerDemo());
+                injectionBinder.Bind<Logic.Estate.Facade.IEquipmentManager>().Bind<Logic.Estate.Facade.ILogicEquipmentManager>().ToValue(new GalraLio.MyGym.Logic.Estate.Facade.EquipmentManagerDemo());
+                injectionBinder.Bind<Logic.Rooms.Facade.IRoomManager>().Bind<Logic.Rooms.Facade.ILogicRoomManager>().ToValue(new GalraLio.MyGym.Logic.Rooms.Facade.LogicRoomManagerDemo());
             }
 
             // Signals dispatched by this scene's logic whose commands use it.

@@ -3,6 +3,7 @@ using System.Linq;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Analytics.Platforms;
 using GalraLio.MyGym.Core.Content;
+using GalraLio.MyGym.Core.Custom;
 using GalraLio.MyGym.Core.IAP;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Network.Core;
@@ -71,10 +72,16 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<JsonSerializerSettings>().ToValue(new JsonSerializerSettings()).CrossContext();
             injectionBinder.Bind<IDateTime>().To<RealDateTime>().ToSingleton().CrossContext();
 
+            // Runs from the start of the application until the splash goes away.
+            injectionBinder.Bind<StartupWatch>().ToValue(new StartupWatch()).CrossContext();
+
             // The platform of this build: the editor's, with no device store. Its users know it by
-            // its roles.
+            // its roles; its in-app store serves both scenes.
+            var platform = new EditorPlatform();
             injectionBinder.Bind<Platform>().Bind<IStoreOpener>().Bind<IStoreUrlProvider>().Bind<IGameAnalyticsKeysProvider>()
-                           .ToValue(new EditorPlatform()).CrossContext();
+                           .Bind<IUnityAdsIdProvider>().Bind<ISocialNetworksProvider>()
+                           .ToValue(platform).CrossContext();
+            injectionBinder.Bind<IIapStore>().ToValue(platform.CreateInAppManager()).CrossContext();
 
             injectionBinder.Bind<AppSettings>().ToSingleton().CrossContext();
             injectionBinder.Bind<NetworkSettings>().ToSingleton().CrossContext();
@@ -87,6 +94,12 @@ namespace GalraLio.MyGym.Core.Strange {
             // Remote configuration: the add-ons register their config objects with the provider.
             injectionBinder.Bind<IConfigurableProvider>().To<Data.RemoteConfiguration.ConfigurableProvider>().ToSingleton().CrossContext();
             injectionBinder.Bind<ConfigTypeFiller>().ToSingleton().CrossContext();
+            // The local configs are the defaults of the remote ones; their readers read the remote
+            // fetcher.
+            var remoteConfigs = new RemoteConfigFetcher();
+            injectionBinder.Bind<IConfigFetcher>().To<LocalConfigFetcher>().ToSingleton().ToName(FetcherOrigin.Local).CrossContext();
+            injectionBinder.Bind<IConfigFetcher>().ToValue(remoteConfigs).ToName(FetcherOrigin.Remote).CrossContext();
+            injectionBinder.Bind<IConfigFetcher>().ToValue(remoteConfigs).ToName(FetcherOrigin.Fetcher).CrossContext();
 
             // Client identity and network.
             injectionBinder.Bind<ILocalDataSaver>().To<PersistentLocalDataSaver>().ToSingleton().CrossContext();
@@ -113,6 +126,7 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<SaveHolder>().ToSingleton().CrossContext();
             injectionBinder.Bind<IAutoConflictSolver>().To<AutoConflictSolver>().CrossContext();
             injectionBinder.Bind<IManualConflictSolver>().To<ManualConflictSolver>().ToSingleton().CrossContext();
+            injectionBinder.Bind<ISocialConflictSolver>().To<ManualSocialConflictSolver>().ToSingleton().CrossContext();
 
             // The loader scene's splash and overlay.
             injectionBinder.Bind<ISplash>().To<SplashWithTips>().ToSingleton().CrossContext();
@@ -134,6 +148,7 @@ namespace GalraLio.MyGym.Core.Strange {
             ShareSignal<FollowerChanged>();
             ShareSignal<FriendsExpired>();
             ShareSignal<WindowHideRequest>();
+            ShareSignal<ChangeSaveBehaviour>();
         }
 
         /// <summary>
@@ -204,6 +219,7 @@ namespace GalraLio.MyGym.Core.Strange {
 
             // Reloads: the splash covers the switch, the game scene is unloaded and loaded again.
             // (A visit to another gym is bound by the game scene: it reads the player's profile.)
+
             // Back from a friend's gym, or to a save restored from the cloud: the snapshot is put
             // back.
             BindSignal<SwitchBackToMyGym>()

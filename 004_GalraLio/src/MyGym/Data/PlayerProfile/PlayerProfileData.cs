@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using GalraLio.MyGym.Core.Advertisement;
+using GalraLio.MyGym.Core.Advertisements;
 using GalraLio.MyGym.Core.Timer;
 using GalraLio.MyGym.Logic.Serialization;
 
@@ -16,6 +16,8 @@ namespace GalraLio.MyGym.Data.PlayerProfile
 		public int fitPoints;
 		public int level = 1;
 		public int experience;
+		/// <summary>Progress within the current level, from 0 to 1.</summary>
+		public float experienceFract;
 		public TimerFloat fatigue;
 		public bool alreadyRateUs;
 		public bool wasConnectToFacebook;
@@ -28,7 +30,7 @@ namespace GalraLio.MyGym.Data.PlayerProfile
 
 		//=============================================================================================================
 		[JsonConstructor]
-		protected PlayerProfileData()
+		public PlayerProfileData()
 		{
 			fatigue = new TimerFloat(0f);
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Network;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Network.Friends;

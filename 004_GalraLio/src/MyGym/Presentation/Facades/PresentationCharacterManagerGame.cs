@@ -196,7 +196,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             // Selection flips the actor's highlight, raises the selected or deselected event, and
             // refreshes the overhead icon so its FrontIcon flag follows the new selection.
             ICharacterActor actor;
-            if (actors.TryGetValue(id, out actor))
+            if (Actors.TryGetValue(id, out actor))
             {
                 var personInfo = actor.personInfo;
 
@@ -207,7 +207,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                     SendCharacterSelectedEvent(personInfo, focus);
 
                     if (focus)
-                        cameraController.FocusCameraOnWorldPosition(actor.position);
+                        View.CameraHelpers.CameraController.instance.CenterCameraOn(actor.position);
                 }
                 else
                 {
@@ -216,7 +216,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                     SendCharacterDeselectedEvent(personInfo);
                 }
 
-                UpdateOverheadUI(actor);
+                UpdateOverheadUi(actor);
             }
 
             // The HUD refresh runs even when the id has no actor, so the panel still updates for a
@@ -228,11 +228,11 @@ namespace GalraLio.MyGym.Presentation.Facades
         private void OnCharacterRefusedExerciseEvent(int id, int equipmentId, int exerciseId)
         {
             ICharacterActor actor;
-            if (actors.TryGetValue(id, out actor))
+            if (Actors.TryGetValue(id, out actor))
             {
                 // The angry icon fades on its own after exerciseRefusedAngryIconDisplayTime; the
                 // coroutine started below restores the regular overhead icon after the same delay.
-                var angryIconHolder = new OverheadIconInstanceHolder<AnimatedActionIcon>(characterOverheadFadingIconPrefab);
+                var angryIconHolder = new OverheadIconInstanceHolder<AnimatedActionIcon>(CharacterOverheadFadingIconPrefab);
 
                 var data = new OverheadUIDataCharacter();
                 angryIconHolder.icon.autoHideDelay = exerciseRefusedAngryIconDisplayTime;
@@ -252,12 +252,12 @@ namespace GalraLio.MyGym.Presentation.Facades
 
                 // Uses the same delay as autoHideDelay so the normal icon comes back right when
                 // the angry one has faded.
-                StartCoroutine(UpdateOverheadUIAfterDelayJob(id, exerciseRefusedAngryIconDisplayTime));
+                StartCoroutine(UpdateOverheadUiAfterDelayJob(id, exerciseRefusedAngryIconDisplayTime));
             }
         }
 
         /// <summary>
-        /// Queues actors whose running workout can be skipped; ReadyToSkipProcessingJob later shows
+        /// Queues Actors whose running workout can be skipped; ReadyToSkipProcessingJob later shows
         /// the skip timer for the first of them.
         /// </summary>
         [BindBridgeEvent("CharacterReadyToSkipExerciseEvent")]
@@ -270,9 +270,9 @@ namespace GalraLio.MyGym.Presentation.Facades
             }
 
             ICharacterActor actor;
-            // Only actors in the room whose name matches the Club-type room are queued; actors in
+            // Only Actors in the room whose name matches the Club-type room are queued; Actors in
             // any other room never get the skip prompt.
-            if (actors.TryGetValue(id, out actor) && actor.personInfo.roomName == clubInteractionProvider.GetRoomOfType(Room.RoomType.Club).roomConductor.roomSetupDataInfo.name) // Fix hud exercise skip visitors from spa
+            if (Actors.TryGetValue(id, out actor) && actor.personInfo.roomName == clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club).RoomConductor.RoomSetupDataInfo.name) // Fix hud exercise skip visitors from spa
             {
                 readyToSkipActors.Add(actor);
                 Debug.LogFormat("Add actor {0} to ready to skip list", actor.personInfo.name);
@@ -283,10 +283,10 @@ namespace GalraLio.MyGym.Presentation.Facades
         private void OnCharacterSchedulePendingExerciseEvent(int id, int equipmentId, int exerciseId, ExerciseInitiator initiator, TimeSpan duration)
         {
             ICharacterActor actor;
-            if (actors.TryGetValue(id, out actor))
+            if (Actors.TryGetValue(id, out actor))
             {
                 // Same pattern as the refusal icon, with a Happy state and its own display time.
-                var happyIconHolder = new OverheadIconInstanceHolder<AnimatedActionIcon>(characterOverheadFadingIconPrefab);
+                var happyIconHolder = new OverheadIconInstanceHolder<AnimatedActionIcon>(CharacterOverheadFadingIconPrefab);
 
                 var data = new OverheadUIDataCharacter();
                 happyIconHolder.icon.autoHideDelay = exerciseStartHappyIconDisplayTime;
@@ -300,33 +300,33 @@ namespace GalraLio.MyGym.Presentation.Facades
 
                 // Restores the regular overhead icon once the happy icon's display time has
                 // passed.
-                StartCoroutine(UpdateOverheadUIAfterDelayJob(id, exerciseStartHappyIconDisplayTime));
+                StartCoroutine(UpdateOverheadUiAfterDelayJob(id, exerciseStartHappyIconDisplayTime));
             }
         }
 
         [BindBridgeEvent("CharacterSwitchPendingExerciseEvent")]
         private void OnCharacterSwitchPendingExerciseEvent(int id, int exerciseId, TimeSpan duration)
         {
-            UpdateOverheadUI(id);
+            UpdateOverheadUi(id);
         }
 
         [BindBridgeEvent("CharacterCancelPendingExerciseEvent")]
         private void OnCharacterCancelPendingExerciseEvent(int id, int equipmentId)
         {
-            UpdateOverheadUI(id);
+            UpdateOverheadUi(id);
         }
 
         [BindBridgeEvent("CharacterLevelUpEvent")]
         private void OnCharacterLevelUpEvent(int id, int newLevel)
         {
             ICharacterActor actor;
-            if (actors.TryGetValue(id, out actor))
+            if (Actors.TryGetValue(id, out actor))
             {
                 actor.RemoveOverheadUIIcon();
 
                 // The icon is removed right away and rebuilt on a later call, so the refresh sees
                 // the state after the level-up has been applied.
-                DelayedInvoke(() => UpdateOverheadUI(id));
+                DelayedInvoke(() => UpdateOverheadUi(id));
             }
         }
 
@@ -351,9 +351,9 @@ namespace GalraLio.MyGym.Presentation.Facades
         private OverheadIconInstanceHolder<SingleActionIcon> OverheadIconHolderForPerson(IPersonInfo personInfo)
         {
             if (personInfo is IPersonTrainerClientInfo)
-                return new OverheadIconInstanceHolder<SingleActionIcon>(charTrainClientOverheadIconPrefab);
+                return new OverheadIconInstanceHolder<SingleActionIcon>(CharTrainClientOverheadIconPrefab);
             else
-                return new OverheadIconInstanceHolder<SingleActionIcon>(characterOverheadIconPrefab);
+                return new OverheadIconInstanceHolder<SingleActionIcon>(CharacterOverheadIconPrefab);
         }
 
         /// <summary>
@@ -361,7 +361,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         /// either removes the icon, replaces it, or leaves the present one in place; WorkoutPending
         /// and InQueue never touch it.
         /// </summary>
-        protected override void UpdateOverheadUI(ICharacterActor actor)
+        protected override void UpdateOverheadUi(ICharacterActor actor)
         {
             IPersonInfo personInfo = actor.personInfo;
             int actorId = actor.id;
@@ -550,7 +550,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                     }
                     else if (personInfo is IPersonSportsmanInfo)
                     {
-                        var uiElementHolder = new OverheadIconInstanceHolder<SingleActionIcon>(characterOverheadIconPrefab);
+                        var uiElementHolder = new OverheadIconInstanceHolder<SingleActionIcon>(CharacterOverheadIconPrefab);
                         OverheadUIDataCharacter data = new OverheadUIDataCharacter();
                         data.state = OverheadUIDataCharacter.State.Complete;
                         data.ApplyData(uiElementHolder.instance);
@@ -599,7 +599,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                             {
                                 var data = new OverheadUIDataCharacter();
                                 data.state = OverheadUIDataCharacter.State.TimequestNew;
-                                var uiElementHolder = new OverheadIconInstanceHolder<SingleActionAnimatedIcon>(characterOverheadAnimatedIconPrefab);
+                                var uiElementHolder = new OverheadIconInstanceHolder<SingleActionAnimatedIcon>(CharacterOverheadAnimatedIconPrefab);
                                 data.ApplyData(uiElementHolder.instance);
                                 uiElementHolder.icon.FrontIcon = false;
                                 // The icon is drawn at its normal size.
@@ -646,7 +646,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         public override void DestroyCharacterRequest(int id)
         {
             ICharacterActor actor;
-            if (actors.TryGetValue(id, out actor) && readyToSkipActors.Contains(actor))
+            if (Actors.TryGetValue(id, out actor) && readyToSkipActors.Contains(actor))
             {
                 readyToSkipActors.Remove(actor);
             }
@@ -662,7 +662,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             base.EndExerciseRequest(id, equipmentId, exercise, initiator, flags);
 
             ICharacterActor actor;
-            if (actors.TryGetValue(id, out actor) && readyToSkipActors.Contains(actor))
+            if (Actors.TryGetValue(id, out actor) && readyToSkipActors.Contains(actor))
             {
                 readyToSkipActors.Remove(actor);
             }
@@ -672,7 +672,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         {
             // Simulate selection to make a proper visitor panel showing up.
             ICharacterActor actor;
-            if (actors.TryGetValue(id, out actor))
+            if (Actors.TryGetValue(id, out actor))
             {
                 SelectCharacter(id);
             }
@@ -697,10 +697,10 @@ namespace GalraLio.MyGym.Presentation.Facades
                     { 
                         var rewardMultiplierActive = reward.activeCoinsMultiplier > 1;
                         var rewardMultiplierInactive = !rewardMultiplierActive && reward.possibleCoinsMultiplier > 1;
-                        var rewardMultiplierAvailable = rewardMultiplierInactive && shopInteractionProvider.IsRewardedVideoAvailable(DataTables.instance.balanceData.Advertisement.placementCoinsRewardMultiplier);
+                        var rewardMultiplierAvailable = rewardMultiplierInactive && AdsInteractionProvider.IsRewardedVideoAvailable(DataTables.instance.AdvertisementBalance.placementCoinsRewardMultiplier);
                         if (rewardMultiplierActive || rewardMultiplierAvailable)
                         {
-                            var uiElementHolder = new OverheadIconInstanceHolder<SingleActionIconWithRewardMultiplier>(characterOverheadIconWithRewardMultiplierPrefab);
+                            var uiElementHolder = new OverheadIconInstanceHolder<SingleActionIconWithRewardMultiplier>(CharacterOverheadIconWithRewardMultiplierPrefab);
                             OverheadUIDataCharacter data = new OverheadUIDataCharacter();
                             data.state = OverheadUIDataCharacter.State.Gold;
                             if (rewardMultiplierActive)
@@ -713,7 +713,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                                 uiElementHolder.instance.onRewardMultiplierClick.RemoveAllListeners();
                                 uiElementHolder.instance.onRewardMultiplierClick.AddListener(delegate
                                 {
-                                    shopInteractionProvider.ShowRewardedAd((result) =>
+                                    AdsInteractionProvider.ShowRewardedVideo((result) =>
                                     {
                                         if (result)
                                         {
@@ -735,7 +735,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                                         // the ad finished.
                                         logic.DeselectCharacterIfSelectedRequest(actorId);
                                         logic.SelectCharacterRequest(actorId);
-                                    }, DataTables.instance.balanceData.Advertisement.placementCoinsRewardMultiplier);
+                                    }, DataTables.instance.AdvertisementBalance.placementCoinsRewardMultiplier);
                                 });
                             }
                             data.ApplyData(uiElementHolder.instance);
@@ -760,7 +760,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         private void SetReadyToSkipOverhead(ICharacterActor actor)
         {
             var personId = actor.id;
-            var overheadHolder = new OverheadIconInstanceHolder<AnimatedActionIcon>(characterOverheadFadingIconPrefab);
+            var overheadHolder = new OverheadIconInstanceHolder<AnimatedActionIcon>(CharacterOverheadFadingIconPrefab);
             var data = new OverheadUIDataCharacter();
             data.state = OverheadUIDataCharacter.State.Timer;
             data.ApplyData(overheadHolder.instance);
@@ -784,7 +784,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                 logic.DeselectCharacterIfSelectedRequest(PersonData.InvalidId);
         }
 
-        private void OnFloorPointerClick(PointerEventData eventData, string roomName)
+        private void OnFloorPointerClick(PointerEventData eventData, Data.Room.RoomType roomName)
         {
             if (gui.windows.GetCurrentType() is View.UI.WindowTypes.PopUp)
                 return;
@@ -793,7 +793,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             if (room != null && room.RoomConductor != null && logic != null && logic.hasSelection)
             {
                 ICharacterActor selectedActor;
-                if (actors.TryGetValue(logic.selectedCharacterId, out selectedActor))
+                if (Actors.TryGetValue(logic.selectedCharacterId, out selectedActor))
                 {
                     // The click is made relative to the room root on the x/z plane, then rounded
                     // to room coordinates for the move request.
@@ -972,7 +972,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             DelayedInvoke(() =>
             {
                 ICharacterActor actor;
-                if (actors.TryGetValue(personId, out actor))
+                if (Actors.TryGetValue(personId, out actor))
                 {
                     personInfo = actor.personInfo;
 
@@ -1000,7 +1000,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             DelayedInvoke(() =>
             {
                 ICharacterActor actor;
-                if (actors.TryGetValue(personId, out actor))
+                if (Actors.TryGetValue(personId, out actor))
                 {
                     personInfo = actor.personInfo;
 
@@ -1018,7 +1018,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             DelayedInvoke(() =>
             {
                 ICharacterActor actor;
-                if (actors.TryGetValue(personId, out actor))
+                if (Actors.TryGetValue(personId, out actor))
                 {
                     personInfo = actor.personInfo;
 
@@ -1044,7 +1044,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             DelayedInvoke(() =>
             {
                 ICharacterActor actor;
-                if (actors.TryGetValue(personId, out actor))
+                if (Actors.TryGetValue(personId, out actor))
                 {
                     personInfo = actor.personInfo;
 
@@ -1071,7 +1071,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             DelayedInvoke(() =>
             {
                 ICharacterActor actor;
-                if (actors.TryGetValue(personId, out actor))
+                if (Actors.TryGetValue(personId, out actor))
                 {
                     personInfo = actor.personInfo;
 

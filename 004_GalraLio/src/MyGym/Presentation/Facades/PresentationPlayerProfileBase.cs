@@ -6,6 +6,7 @@ using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.PlayerProfile;
+using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
@@ -22,7 +23,6 @@ using UnityEngine;
 namespace GalraLio.MyGym.Presentation.Facades
 {
     using Interfaces.PlayerProfile;
-    using PresentationRoom;
     /// <summary>
     /// Shared player-profile presenter. It exposes logic values through the interaction provider
     /// and relays level-up to listeners and sound. Every member reads `logic`, so Subscribe must

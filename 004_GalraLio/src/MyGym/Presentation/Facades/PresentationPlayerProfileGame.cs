@@ -82,7 +82,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         [BindBridgeEvent("onPostLoadEvent")]
         private void OnPostLoadEvent()
         {
-            gui.hud.UpdateHUD();
+            gui.hud.RequestUpdateHUD();
         }
 
         [UsedImplicitly]
@@ -353,7 +353,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         /// <summary>
         /// Rate-us is only offered right after the level-up window closes.
         /// </summary>
-        private void OnWindowClose(WindowTypes type)
+        private void OnWindowClose(View.UI.WindowType type)
         {
             if(type is View.UI.WindowTypes.LevelUp)
             {

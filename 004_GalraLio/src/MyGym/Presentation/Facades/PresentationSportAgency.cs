@@ -15,7 +15,6 @@ using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.OverheadUI;
 using static GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon;
 using GalraLio.MyGym.View.UI.OverheadUI.Data;
-using Tutorial;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Presentation.Facades

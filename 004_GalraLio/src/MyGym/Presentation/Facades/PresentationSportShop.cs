@@ -1,6 +1,7 @@
 using System;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Data.Person;
+using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Persons;

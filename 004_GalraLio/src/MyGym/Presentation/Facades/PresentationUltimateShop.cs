@@ -138,7 +138,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 				
 			}
 		}
-		private void OnShopWindowsClosed (WindowTypes type) {
+		private void OnShopWindowsClosed (View.UI.WindowType type) {
 			UnityEngine.Debug.Log("Shop window close!");
 			// Unsubscribes before checking the type, so a close of some other window also ends the
 			// wait.
@@ -202,7 +202,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 		}
 
 		public void OnPurchaseIAP() {
-			gui.hud.UpdateHUD();
+			gui.hud.RequestUpdateHUD();
 		}
 	}
 }

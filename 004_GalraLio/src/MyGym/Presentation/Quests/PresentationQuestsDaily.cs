@@ -100,7 +100,7 @@ namespace GalraLio.MyGym.Presentation.Quests
                 return;
             }
 
-            gui.hud.UpdateHUD();
+            gui.hud.RequestUpdateHUD();
             DailyQuestsCountUpdated.Dispatch(logic.NewQuests());
 
             // Items are reordered before indices are assigned, since every later lookup maps a

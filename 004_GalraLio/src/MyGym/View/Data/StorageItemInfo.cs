@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Data;
-using GalraLio.MyGym.Data.BalanceData;
 using UnityEngine;
 
 namespace GalraLio.MyGym.View.Data

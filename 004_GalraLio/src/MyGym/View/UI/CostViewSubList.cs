@@ -208,7 +208,7 @@ namespace GalraLio.MyGym.View.UI
 				int costCount = count;
 				// The shortfall may be negative when the player has enough coins; the fitbucks
 				// panel is then hidden.
-				int fitbucks = Cost.CoinsToFitBucks(costCount - playerCurrentCount);
+				int fitbucks = CurrencyExchange.CoinsToFitBucks(costCount - playerCurrentCount);
 
 				bool hasCount = playerCurrentCount >= costCount;
 				string color = !hasCount ? "red" : "#B0E727FF";

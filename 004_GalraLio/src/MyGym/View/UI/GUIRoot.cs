@@ -136,6 +136,7 @@ namespace GalraLio.MyGym.View.UI {
 
 		public SportClubLockedView sportClubLockedView { get; private set; }
 		public JuiceBarLockedView juiceBarLockedView { get; private set; }
+		public JuiceBarLockedWindow JuiceBarLockedWindow { get; private set; }
 		public SportAgencyLockedView sportAgencyLockedView { get; private set; }
 		public BeachLockedWindow beachLockedView { get; private set; }
 		public StadiumLockedView stadiumLockedView { get; private set; }

@@ -17,13 +17,13 @@ namespace GalraLio.MyGym.View.UI
 		/// Raised with WindowToOpen when the bound button is clicked; HqViewModel subscribes to
 		/// every child category.
 		/// </summary>
-		public event Action<WindowTypes> ClickAction;
+		public event Action<WindowType> ClickAction;
 
 		/// <summary>
 		/// Also decides which HQ slot this category fills: Leaderboard, Trainers or
 		/// RankAchievements. Other values only open their window on click.
 		/// </summary>
-		public WindowTypes WindowToOpen;
+		public PlayMakerWindowType WindowToOpen;
 
 		/// <summary>
 		/// Default key; HqViewModel replaces it for staff and leaderboard, while achievements keep
@@ -106,7 +106,7 @@ namespace GalraLio.MyGym.View.UI
 				return;
 			}
 			
-			ClickAction(WindowToOpen);
+			ClickAction(WindowToOpen.ToRealType());
 		}
 		
 		public event PropertyChangedEventHandler PropertyChanged;
@@ -120,7 +120,7 @@ namespace GalraLio.MyGym.View.UI
 	
 	//Data binding view model
 	[Binding]
-	public class HqViewModel : global::strange.extensions.mediation.impl.View, INotifyPropertyChanged
+	public class HqViewModel : Windows.General.WindowViewModel, INotifyPropertyChanged
 	{
 		/// <summary>
 		/// Category slots are filled in Start from child components according to their
@@ -266,7 +266,7 @@ namespace GalraLio.MyGym.View.UI
 			foreach (var category in GetComponentsInChildren<HqCategoryViewModel>())
 			{
 				category.ClickAction += ShowWindow;
-				switch (category.WindowToOpen)
+				switch (category.WindowToOpen.ToRealType())
 				{
 					case WindowTypes.Leaderboard _:
 						LeaderboardViewModel = category;
@@ -319,7 +319,7 @@ namespace GalraLio.MyGym.View.UI
 			}
 		}
 
-		private void ShowWindow(WindowTypes type)
+		private void ShowWindow(WindowType type)
 		{
 			WindowRequestSignal.Dispatch(type);
 		}

@@ -16,7 +16,7 @@ namespace GalraLio.MyGym.View.UI
 	/// that the LeaderboardWindowPresenter can bind to.
 	/// </summary>
 	[Binding]
-	public class LeaderboardWindowViewModel : strange.extensions.mediation.impl.View, INotifyPropertyChanged
+	public class LeaderboardWindowViewModel : Windows.General.WindowViewModel, INotifyPropertyChanged
 	{
 		/// <summary>
 		/// Page size. Every batch-place property and the next and previous paging step by this
@@ -28,7 +28,7 @@ namespace GalraLio.MyGym.View.UI
 		[Inject] public Leaderboards Leaderboards { get; set; }
 
 		[Inject]
-		public SwitchToAnotherGymSignal SwitchToAnotherGymSignal { get; set; }
+		public SwitchToAnotherGym SwitchToAnotherGymSignal { get; set; }
 
 		[Inject]
 		public LeaderboardUpdatedSignal LeaderboardUpdatedSignal { get; set; }

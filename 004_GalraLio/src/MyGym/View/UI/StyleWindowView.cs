@@ -48,12 +48,12 @@ namespace GalraLio.MyGym.View.UI {
         public void SetStyleExpandData(int currentGymSize, int gymSizeStylePoints) {
             // The gym size goes into the localized template rather than being shown as a bare
             // number.
-            genericView.SetText("currentGymSize", Data.Loc.Get("styleWindowCurrentGymSize", currentGymSize));
+            genericView.SetText("currentGymSize", MyGym.Data.Loc.Get("styleWindowCurrentGymSize", currentGymSize));
             genericView.SetText("gymSizeStylePoints", gymSizeStylePoints.ToString());
         }
 
         public void SetDecorStylePoints(int currentDecorsCount, int decorStylePoints) {
-            genericView.SetText("currentDecorsCount", Data.Loc.Get("styleWindowCurrentDecors", currentDecorsCount));
+            genericView.SetText("currentDecorsCount", MyGym.Data.Loc.Get("styleWindowCurrentDecors", currentDecorsCount));
             genericView.SetText("decorStylePoints", decorStylePoints.ToString());
         }
     }

@@ -1,5 +1,6 @@
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Shop.Items;
 using UnityEngine;
 

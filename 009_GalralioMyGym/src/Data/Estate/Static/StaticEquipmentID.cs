@@ -34,7 +34,7 @@ namespace GalraLio.MyGym.Data.Estate.Static
         public EquipmentPlacement placement;
         public int showAtLevel;
         public bool initiallyLocked;
-        public bool editable;
+        public bool isEditable;
 
         public StaticEquipmentInfo(int estateType, EquipmentPlacement placement, int showAtLevel, bool initiallyLocked, bool editable)
         {
@@ -42,7 +42,7 @@ namespace GalraLio.MyGym.Data.Estate.Static
             this.placement = placement;
             this.showAtLevel = showAtLevel;
             this.initiallyLocked = initiallyLocked;
-            this.editable = editable;
+            isEditable = editable;
         }
     }
 }

@@ -406,7 +406,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
         {
             if (estateType.price == null) return;
             // The reported currency is Coins if present, otherwise FitBucks.
-            ICurrency currency = estateType.price.Coins() ?? estateType.price.FitBucks();
+            ICurrency currency = (ICurrency)estateType.price.Coins() ?? estateType.price.FitBucks();
             
             Analytics.GameEvent (
                 $"Sell {estateType.itemType}",

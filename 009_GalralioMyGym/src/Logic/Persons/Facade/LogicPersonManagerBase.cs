@@ -4,7 +4,6 @@ using System.Linq;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Collections;
-using GalraLio.MyGym.Core.EventSystem.QuestEvents;
 using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
@@ -28,9 +27,7 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Rooms;
-using GalraLio.MyGym.View.InputScripts;
 using GalraLio.MyGym.View.Actors;
-using GalraLio.MyGym.View.Core;
 
 namespace GalraLio.MyGym.Logic.Persons.Facade
 {

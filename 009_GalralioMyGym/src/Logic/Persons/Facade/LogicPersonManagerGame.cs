@@ -25,6 +25,7 @@ using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Logic.Player.Wallet;
+using RoomDeactivatedEvent = GalraLio.MyGym.Logic.Rooms.Events.RoomDeactivatedEvent;
 
 namespace GalraLio.MyGym.Logic.Persons.Facade
 {

@@ -26,6 +26,8 @@ using GalraLio.Utils;
 
 namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
 {
+    using PlayerProfileUpdatedEvent = GalraLio.MyGym.Logic.PlayerProfile.Events.PlayerProfileUpdatedEvent;
+
     /// <summary>
     /// Profile facade for the game: builds per-level rewards, spends prices with optional premium
     /// conversion, and holds level-up rewards as delayed rewards until one of the two give methods

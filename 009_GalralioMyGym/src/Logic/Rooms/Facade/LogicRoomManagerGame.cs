@@ -19,6 +19,7 @@ using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.Club;
 using UnityEngine;
 using Logic.FacadesBase;
+using PlayerProfileUpdatedEvent = GalraLio.MyGym.Logic.PlayerProfile.Events.PlayerProfileUpdatedEvent;
 
 namespace GalraLio.MyGym.Logic.Rooms.Facade
 {

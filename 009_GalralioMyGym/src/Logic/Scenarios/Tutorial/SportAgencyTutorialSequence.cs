@@ -1,4 +1,5 @@
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Rooms.Types;

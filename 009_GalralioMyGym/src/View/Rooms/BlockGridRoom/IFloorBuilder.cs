@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GalraLio.MyGym.Rooms;
 using GalraLio.Shared.Utils;
 using UnityEngine;
@@ -15,5 +16,9 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
 		void Reset();
 		void PaintTile(RoomCoordinates coordinates, Identifiable<Sprite> floor, bool animate = false);
 		Vector3 RoomCoordinatesToWorldPosition(RoomCoordinates coordinates);
+		RoomCoordinates SelectedTile { get; }
+		void Select(RoomCoordinates tile);
+		void Revert();
+		List<FloorPaintStep> Commit();
 	}
 }

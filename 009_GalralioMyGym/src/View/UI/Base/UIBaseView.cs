@@ -380,7 +380,7 @@ namespace GalraLio.MyGym.View.UI.Base
 
     public int activeTab { get; private set; }
 
-    protected void Awake()
+    protected override void Awake()
     {
       base.Awake();
 

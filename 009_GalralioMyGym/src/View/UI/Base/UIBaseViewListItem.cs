@@ -29,6 +29,7 @@ namespace GalraLio.MyGym.View.UI.Base
         /// </summary>
         public virtual bool selected
         {
+            get { return _selected; }
             set { _selected = value; }
         }
 

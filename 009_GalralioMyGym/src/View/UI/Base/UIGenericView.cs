@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace GalraLio.MyGym.View.UI.Base
@@ -57,9 +56,9 @@ namespace GalraLio.MyGym.View.UI.Base
             return found;
         }
 
-        public GameObject GetGameObject(string alias)
+        public GameObject GetGameObject(string alias, bool canBeMissing = false)
         {
-            var found = GetTransform(alias);
+            var found = GetTransform(alias, canBeMissing);
             return found != null ? found.gameObject : null;
         }
 
@@ -204,21 +203,21 @@ namespace GalraLio.MyGym.View.UI.Base
             }
         }
 
-        public void SetButtonCallback(string alias, UnityAction callback)
+        public void SetButtonCallback(string alias, System.Action callback)
         {
             var button = GetComponent<Button>(alias);
-            if (button != null)
+            if (button != null && callback != null)
             {
-                button.onClick.AddListener(callback);
+                button.onClick.AddListener(() => callback());
             }
         }
 
-        public void SetToggleCallback(string alias, UnityAction<bool> callback)
+        public void SetToggleCallback(string alias, System.Action<bool> callback)
         {
             var toggle = GetComponent<Toggle>(alias);
-            if (toggle != null)
+            if (toggle != null && callback != null)
             {
-                toggle.onValueChanged.AddListener(callback);
+                toggle.onValueChanged.AddListener(value => callback(value));
             }
         }
 

@@ -15,5 +15,15 @@ namespace GalraLio.MyGym.View.UI.Base
         {
             itemsRoot = root;
         }
+
+        /// <summary>
+        /// The index-th shown item.
+        /// </summary>
+        public T this[int index] => items[index];
+
+        /// <summary>
+        /// Number of shown items.
+        /// </summary>
+        public int Count() => items.Count;
     }
 }

@@ -15,7 +15,7 @@ using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Rewards;
 using GalraLio.MyGym.Logic.Rewards.Types;
-using Assets = GalraLio.MyGym.Core.Assets.SingletonResource<GUICollections>;
+using Assets = GalraLio.MyGym.Core.Assets.SingletonResource<GalraLio.MyGym.View.UI.GUICollections>;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest;
 

@@ -22,7 +22,7 @@ namespace GalraLio.MyGym.View.UI.Windows
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public abstract List<ShopItemViewModel> GetItems(Shop.Facade.Shop shop, ShoppingProvider shoppingProvider);
+        public abstract List<ShopItemViewModel> GetItems(Logic.Shop.Facade.Shop shop, ShoppingProvider shoppingProvider);
 
         [Binding]
         public bool HasUpdates
@@ -60,7 +60,7 @@ namespace GalraLio.MyGym.View.UI.Windows
     {
         protected abstract ShopItemViewModel CreateViewModel(ShoppingProvider shop, T data);
 
-        public override List<ShopItemViewModel> GetItems(Shop.Facade.Shop shop, ShoppingProvider shoppingProvider)
+        public override List<ShopItemViewModel> GetItems(Logic.Shop.Facade.Shop shop, ShoppingProvider shoppingProvider)
         {
             // Each call creates new view models, so earlier cards are not updated by later calls.
             return shop.GetItems<T>().Select(item => CreateViewModel(shoppingProvider, item)).ToList();

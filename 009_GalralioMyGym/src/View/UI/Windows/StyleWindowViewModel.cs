@@ -217,7 +217,7 @@ namespace GalraLio.MyGym.View.UI.Windows
 			// throws.
 			WindowHideRequest.Dispatch();
 			var clubInteractionProvider = UnityEngine.GameObject.FindObjectOfType<GalraLio.MyGym.Presentation.Base.BasePresenter>().GetComponent<GalraLio.MyGym.Presentation.Providers.IClubInteractionProvider>();
-			clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club).StartExpand();
+			clubInteractionProvider.GetRoomOfType(MyGym.Data.Room.RoomType.Club).StartExpand();
 		}
 
 		protected override void Start()
@@ -262,7 +262,7 @@ namespace GalraLio.MyGym.View.UI.Windows
 			}
 
 			var clubSize = RoomManager.Get<ClubRoom>().SizeInCells;
-			GymSizeText = Data.Loc.Get("styleWindowCurrentGymSize", clubSize);
+			GymSizeText = MyGym.Data.Loc.Get("styleWindowCurrentGymSize", clubSize);
 
 			var clubExpandPoints = roomCapacity.GetTotalExpandStylePoints(RoomType.Club);
 			GymSizeStylePoints = clubExpandPoints;
@@ -270,10 +270,10 @@ namespace GalraLio.MyGym.View.UI.Windows
 
 			// Only decor items in the Idle state are counted; the same filter is used for the
 			// points sum below, so the count and points stay consistent.
-			var decorCount = EquipmentManager.Equipments.Count(i => i.Value.estateType.itemType == Data.Estate.EstateType.Subtype.Decor && i.Value.state == Data.Estate.EquipmentState.Idle);
-			DecorsCountText = Data.Loc.Get("styleWindowCurrentDecors", decorCount);
+			var decorCount = EquipmentManager.Equipments.Count(i => i.Value.estateType.itemType == MyGym.Data.Estate.EstateType.Subtype.Decor && i.Value.state == MyGym.Data.Estate.EquipmentState.Idle);
+			DecorsCountText = MyGym.Data.Loc.Get("styleWindowCurrentDecors", decorCount);
 
-			var decorPoints = EquipmentManager.Equipments.Where(i => i.Value.estateType.itemType == Data.Estate.EstateType.Subtype.Decor && i.Value.state == Data.Estate.EquipmentState.Idle).Sum(i => i.Value.estateType.style);
+			var decorPoints = EquipmentManager.Equipments.Where(i => i.Value.estateType.itemType == MyGym.Data.Estate.EstateType.Subtype.Decor && i.Value.state == MyGym.Data.Estate.EquipmentState.Idle).Sum(i => i.Value.estateType.style);
 			DecorPoints = decorPoints;
 
 		}

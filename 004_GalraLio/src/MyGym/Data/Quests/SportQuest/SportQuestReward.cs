@@ -1,11 +1,11 @@
-using GalraLio.MyGym.Data.PlayerProfile;
+using GalraLio.MyGym.Logic.Storables;
 
 namespace GalraLio.MyGym.Data.Quests.SportQuest
 {
 	public struct SportQuestReward : System.IComparable<SportQuestReward>
 	{
 		public SportQuestRewardType rewardType;
-		public ResourceType itemId;
+		public StorableType itemId;
 		public int count;
 
 		//-------------------------------------------------------------------------------------------------------------

@@ -90,7 +90,7 @@ namespace GalraLio.MyGym.View.Actors.Helpers {
         public Bounds GetBodyPartBounds(PersonAppearance.BodyPart.PartType bodyPart) {
             // Head follows mood and the other parts follow body type, the same indices Customize
             // uses to choose the active variation.
-            int variationIdx = (int)((bodyPart == PersonAppearance.BodyPart.PartType.Head) ? appearance.visibleMood : appearance.bodyType);
+            int variationIdx = (bodyPart == PersonAppearance.BodyPart.PartType.Head) ? (int)appearance.visibleMood : (int)appearance.bodyType;
             GameObject[] variations = this.bodyParts[(int)bodyPart];
             GameObject headVariation = variations[variationIdx];
             if (headVariation != null) {

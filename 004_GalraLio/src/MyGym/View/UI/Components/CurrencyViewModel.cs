@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityWeld.Binding;
-using GalraLio.MyGym.View.UI.Icons;
+using static GalraLio.MyGym.View.UI.Icons;
 
 namespace GalraLio.MyGym.View.UI.Components
 {

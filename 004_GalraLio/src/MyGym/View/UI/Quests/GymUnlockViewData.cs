@@ -54,7 +54,7 @@ namespace GalraLio.MyGym.View.UI.Quests
                     {
                         // Only the coins the player lacks are converted, for example cost 500 and
                         // 300 held converts 200.
-                        priceInBucks += Cost.CoinsToFitBucks(unlockCost.value - profile.coins);
+                        priceInBucks += CurrencyExchange.CoinsToFitBucks(unlockCost.value - profile.coins);
                     }
 
                     break;
@@ -78,7 +78,7 @@ namespace GalraLio.MyGym.View.UI.Quests
                                 Mathf.Max(0, resource.Value - profile.storage.GetResourcesCount(resource.Key))
                         })
                         .Where(a => a.needMoreCount != 0)
-                        .Select(a => Cost.RecourcePriceInFitbucks(a.resource.Key) * a.needMoreCount)
+                        .Select(a => CurrencyExchange.PriceInFitbucks(a.resource.Key) * a.needMoreCount)
                         .Sum();
 
                     break;
@@ -92,14 +92,14 @@ namespace GalraLio.MyGym.View.UI.Quests
                                 Mathf.Max(0, resource.Value - profile.storage.GetResourcesCount(resource.Key))
                         })
                         .Where(a => a.needMoreCount != 0)
-                        .Select(a => Cost.RecourcePriceInFitbucks(a.resource.Key) * a.needMoreCount)
+                        .Select(a => CurrencyExchange.PriceInFitbucks(a.resource.Key) * a.needMoreCount)
                         .Sum();
 
                     // Coins are checked apart from enoughMoney, so a shortfall only in resources
                     // adds no coin part.
                     if (profile.coins < unlockCost.value)
                     {
-                        priceInBucks += Cost.CoinsToFitBucks(unlockCost.value - profile.coins);
+                        priceInBucks += CurrencyExchange.CoinsToFitBucks(unlockCost.value - profile.coins);
                     }
 
                     break;

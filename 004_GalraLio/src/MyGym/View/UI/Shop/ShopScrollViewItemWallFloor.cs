@@ -1,5 +1,5 @@
 using GalraLio.MyGym.Core.Assets;
-using GalraLio.MyGym.View.PrefabResources.WallFloorTextures;
+using static GalraLio.MyGym.View.PrefabResources.WallFloorTextures;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -327,11 +327,11 @@ namespace GalraLio.MyGym.View.UI.Shop
         /// </summary>
         private void SetCost(MyGym.Data.Cost cost)
         {
-            if (cost.type == Data.Cost.CostType.CoinsOnly)
+            if (cost.type == MyGym.Data.Cost.CostType.CoinsOnly)
             {
                 genericView.SetSprite("btnBuyIcon", SingletonResource<GUICollections>.instance.GetSpriteCoins());
             }
-            else if (cost.type == Data.Cost.CostType.BucksOnly)
+            else if (cost.type == MyGym.Data.Cost.CostType.BucksOnly)
             {
                 genericView.SetSprite("btnBuyIcon", SingletonResource<GUICollections>.instance.GetSpriteBucks());
             }
@@ -516,7 +516,7 @@ namespace GalraLio.MyGym.View.UI.Shop
                 genericView.SetActive("lockGymSize", value == LockType.GymSize);
 
                 if (value >= LockType.GymExpandSeparator)
-                    genericView.SetText("lockRoomText", Data.Loc.Get("shopUnlockRequired", needeRoomName));
+                    genericView.SetText("lockRoomText", MyGym.Data.Loc.Get("shopUnlockRequired", needeRoomName));
             }
         }
 

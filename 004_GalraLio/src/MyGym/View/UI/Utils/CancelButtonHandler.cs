@@ -57,10 +57,10 @@ namespace GalraLio.MyGym.View.UI.Utils
                 // stacking quit prompts.
                 if (mConfirm.isQueueEmpty && !mConfirm.isShown) // check so no second confirm appears, while its already asking
                 {
-                    var header = Data.Loc.Get("QuitGameHeader");
-                    var message = Data.Loc.Get("QuitGameMessage");
+                    var header = MyGym.Data.Loc.Get("QuitGameHeader");
+                    var message = MyGym.Data.Loc.Get("QuitGameMessage");
                     // Quit runs only on yes; no closes the prompt with an empty callback.
-                    mConfirm.QueueModalConfirmMessage(header, message, () => { Core.PersistentCore.Quit(false); }, Data.Loc.Get("idYes"), () => { }, Data.Loc.Get("idNo"));
+                    mConfirm.QueueModalConfirmMessage(header, message, () => { Core.PersistentCore.Quit(false); }, MyGym.Data.Loc.Get("idYes"), () => { }, MyGym.Data.Loc.Get("idNo"));
                 } 
             }
             else

@@ -6,7 +6,7 @@ namespace GalraLio.MyGym.View.UI.Windows
     public class InteriorCategory : ShopCategoryViewModel<InteriorShopItem>
     {
         public override ShopItemType Type { get { return ShopItemType.Interior; } }
-        public override string WindowTitle { get { return Data.Loc.Get("shopTabInterior"); } }
+        public override string WindowTitle { get { return MyGym.Data.Loc.Get("shopTabInterior"); } }
 
         /// <summary>
         /// Ownership is queried from the shop facade when the row is built, so it reflects the

@@ -164,7 +164,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
 				{
 					var prefab = shops.SelectMany(shop => shop.GetItems<Logic.Shop.Items.EstateShopItem>()).FirstOrDefault(shopItem => shopItem.Id == item.id)?.MeshPrefab;
 
-					if (prefab != null) unlock.PrefabName = prefab;
+					if (prefab != null) unlock.prefabName = prefab;
 				}
 			}
 			return list.Count;
@@ -187,7 +187,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
 			if (NotifyAboutCapacity() > 0)
 			{
 				LevelUpUnlockItem unlock = view.items[offsetIdx];
-				unlock.CapacityOn = true;
+				unlock.capacityOn = true;
 			}
 			// Returns the same 0 or 1 that was counted into the total.
 			return NotifyAboutCapacity();
@@ -198,7 +198,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
 			if (NotificationAboutExpand() > 0)
 			{
 				LevelUpUnlockItem unlock = view.items[offsetIdx];
-				unlock.ExpandOn = true;
+				unlock.expandOn = true;
 				return 1;
 			}
 			return 0;
@@ -227,7 +227,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
 			if (count > 0)
 			{
 				LevelUpUnlockItem unlock = view.items[offsetIdx];
-				unlock.Coins = count;
+				unlock.coins = count;
 			}
 			return count > 0 ? 1 : 0;
 		}

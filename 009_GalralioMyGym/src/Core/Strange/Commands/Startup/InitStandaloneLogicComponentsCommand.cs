@@ -14,7 +14,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
     public class InitStandaloneLogicComponentsCommand : Command
     {
         [Inject] public IInjectionBinder Binder { get; set; }
-        [Inject] public Game Game { get; set; }
+        [Inject] public Logic.Core.Game Game { get; set; }
         [Inject] public LogicGuard LogicGuard { get; set; }
 
         [Inject] public FacebookBonusListener FacebookBonusListener { get; set; }

@@ -94,7 +94,7 @@ namespace GalraLio.MyGym.View.UI
                     {
                         // A shortfall uses the available entry's type and the difference in
                         // amounts.
-                        missingItems.Resources.Add(useFormatter ? r : new Data.PlayerProfile.Resource(res.Type, r.Amount - res.Amount));
+                        missingItems.Resources.Add(useFormatter ? r : new MyGym.Data.PlayerProfile.Resource(res.Type, r.Amount - res.Amount));
                     }
                 }
             }
@@ -146,7 +146,7 @@ namespace GalraLio.MyGym.View.UI
                     priceOn = a.a.selRes > a.resInStorage
                 }).Where(a => a.priceOn)
                 .Select(a =>
-                    (int)Data.CurrencyExchange.PriceInFitbucks(a.a.a.res.Type) * (a.a.a.selRes - a.a.resInStorage))
+                    (int)MyGym.Data.CurrencyExchange.PriceInFitbucks(a.a.a.res.Type) * (a.a.a.selRes - a.a.resInStorage))
                 .Sum();
 
             return price;

@@ -19,7 +19,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Data
         /// <summary>
         ///  If the save was created from a build with a higher version serialization
         ///  </summary>
-        public bool CameFromNewBuild => Header.Version > Serialization.CurrentVersion;
+        public bool CameFromNewBuild => Header.Version > GalraLio.MyGym.Data.Serialization.CurrentVersion;
         
         /// <summary>
         /// The component list is stored as passed, so later changes made through either reference

@@ -20,7 +20,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Data
             SaveTimestamp = saveTimestamp;
             // The version is always the current one at write time, never a value supplied by the
             // caller.
-            Version = Serialization.CurrentVersion;
+            Version = GalraLio.MyGym.Data.Serialization.CurrentVersion;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace GalraLio.MyGym.Presentation.Facades.Interfaces.PlayerProfile
     /// The player profile presenter as its logic holds it; the logic asks nothing of it beyond
     /// the subscription.
     /// </summary>
-    public interface IPresentationPlayerProfile : IPresenter<ILogicPlayerProfile, IPresentationPlayerProfile>
+    public interface IPresentationPlayerProfile : IPresenter<ILogicPlayerProfile, IPresentationPlayerProfile>, Providers.IPlayerProfileInteractionProvider
     {
     }
 }

@@ -1,6 +1,7 @@
 namespace GalraLio.MyGym.View.UI.HUD.Elements
 {
     using Core.Network;
+    using Loc = GalraLio.MyGym.Data.Loc;
 
     using JetBrains.Annotations;
 

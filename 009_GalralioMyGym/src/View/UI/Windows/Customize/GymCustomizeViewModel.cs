@@ -56,7 +56,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
             }
         }
 
-        public Shop Shop {
+        public Logic.Shop.Facade.Shop Shop {
             get => shop;
             set {
                 if (Equals(shop, value)) return;
@@ -252,7 +252,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
 
         private RoomType room;
 
-        private Shop shop;
+        private Logic.Shop.Facade.Shop shop;
 
         /// <summary>
         /// Starts as NullMode so the bindings can read CurrentMode before any tab is chosen.

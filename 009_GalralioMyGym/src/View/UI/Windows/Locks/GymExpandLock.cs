@@ -1,7 +1,7 @@
 namespace GalraLio.MyGym.View.UI.Windows.Locks
 {
     using Logic.Shop.Items;
-    using Data;
+    using MyGym.Data;
 
     public class GymExpandLock : Lock
     {

@@ -24,10 +24,10 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Shop
         public BankShopItem Data { get; set; }
 
         [Inject]
-        public IShopPurchaseProtocol<BankShopItem> BankShop { get; set; }
+        public IShopPurchaseProtocol<InAppItem> BankShop { get; set; }
 
         [Inject]
-        public LogicUltimateShop shop { get; set; }
+        public ShoppingProvider shop { get; set; }
 
         [Inject]
         public WindowHideRequest WindowHideRequest { get; set; }

@@ -39,9 +39,9 @@ namespace GalraLio.MyGym.View.UI.HUD.ExerciseSelector
 
         public void SetStates(UpgradeAvailabilityState state, int currentUpgradeLevel, int nextUpgradeProfileLevel)
         {
-            // FeatureNotAvailable hides the whole badge and keeps the earlier child states, stars
+            // FeatureUnavailable hides the whole badge and keeps the earlier child states, stars
             // and text.
-            if (state == UpgradeAvailabilityState.FeatureNotAvailable)
+            if (state == UpgradeAvailabilityState.FeatureUnavailable)
             {
                 this.gameObject.SetActive(false);
             }

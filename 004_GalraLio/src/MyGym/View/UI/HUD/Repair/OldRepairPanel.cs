@@ -72,7 +72,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
                 repairBucksCostTxt.gameObject.SetActive(noResources);
 
                 if (noResources)
-                    repairBucksCostTxt.text = Cost.RecourcePriceInFitbucks(repairCost.resourceType).ToString();
+                    repairBucksCostTxt.text = CurrencyExchange.PriceInFitbucks(repairCost.resourceType).ToString();
             }
         }
 

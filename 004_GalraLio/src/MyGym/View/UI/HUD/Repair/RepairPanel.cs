@@ -8,7 +8,6 @@ using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.HUD.Elements;
 using UnityEngine;
-using ILogger = GalraLio.MyGym.Core.ILogger;
 
 namespace GalraLio.MyGym.View.UI.HUD.Repair
 {

@@ -11,7 +11,6 @@ using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.HUD.Elements;
 using UnityEngine;
 using UnityWeld.Binding;
-using ILogger = GalraLio.MyGym.Core.ILogger;
 
 namespace GalraLio.MyGym.View.UI.HUD.Repair
 {
@@ -64,7 +63,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
             ResourcesCost = repairCost.value;
             ResourcesAvailable = LogicEquipmentManager.repairResourcesAvailable;
             // Premium price is looked up by resource type only, not scaled by the cost value.
-            FitBucksCost = Cost.RecourcePriceInFitbucks(repairCost.resourceType);
+            FitBucksCost = CurrencyExchange.PriceInFitbucks(repairCost.resourceType);
             EquipmentId = eid.id;
             HelpAlreadyRequested = eid.equipmentInfo.state == EquipmentState.BrokenHelpRequested;
             // The label reflects whether help was already requested, so reopening shows the

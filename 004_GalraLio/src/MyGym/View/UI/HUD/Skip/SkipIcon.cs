@@ -2,7 +2,6 @@ using System;
 using GalraLio.MyGym.Data;
 using UnityEngine;
 using UnityEngine.UI;
-using ILogger = GalraLio.MyGym.Core.ILogger;
 
 namespace GalraLio.MyGym.View.UI.HUD.Skip
 {

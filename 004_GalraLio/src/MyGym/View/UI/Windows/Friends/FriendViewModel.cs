@@ -50,7 +50,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Friends
         private AvatarLoader avatarLoader;
 
         [Inject]
-        public SwitchToAnotherGymSignal SwitchToAnotherGymSignal
+        public SwitchToAnotherGym SwitchToAnotherGymSignal
         {
             get
             {
@@ -70,7 +70,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Friends
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private SwitchToAnotherGymSignal switchToAnotherGymSignal;
+        private SwitchToAnotherGym switchToAnotherGymSignal;
 
         /// <summary>
         /// Friend's name.

@@ -3,7 +3,6 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 	using JetBrains.Annotations;
 	using GalraLio.MyGym.Core.Strange.Signals;
 	using GalraLio.MyGym.View.UI.WindowTypes;
-	using global::MyGym.Utils;
 	using UnityEngine;
 	using WindowType = GalraLio.MyGym.View.UI.WindowType;
 

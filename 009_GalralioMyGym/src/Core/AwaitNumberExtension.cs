@@ -1,0 +1,22 @@
+using System.Runtime.CompilerServices;
+
+namespace GalraLio.MyGym
+{
+    /// <summary>
+    /// Makes a number awaitable as a wait on the main thread (AsyncTools.Task.Delay): an int is a
+    /// number of milliseconds, a float a number of seconds. "await 0" goes on at the next frame,
+    /// which lets a loop that polls engine state wait without blocking the frame.
+    /// </summary>
+    public static class AwaitNumberExtension
+    {
+        public static TaskAwaiter GetAwaiter(this int milliseconds)
+        {
+            return AsyncTools.Task.Delay(milliseconds).GetAwaiter();
+        }
+
+        public static TaskAwaiter GetAwaiter(this float seconds)
+        {
+            return AsyncTools.Task.Delay((int) (seconds * 1000f)).GetAwaiter();
+        }
+    }
+}
