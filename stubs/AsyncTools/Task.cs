@@ -9,7 +9,7 @@ namespace AsyncTools
 {
     public static class Task
     {
-        /// <summary>Completes on the main thread once the given milliseconds of unscaled time have passed.</summary>
+        /// <summary>Completes on the main thread once the given milliseconds of unscaled time have passed (on the next frame at the earliest).</summary>
         public static System.Threading.Tasks.Task Delay(int millisecondsDelay)
         {
             return DelayRunner.Add(millisecondsDelay / 1000f);
@@ -18,7 +18,9 @@ namespace AsyncTools
 
     internal sealed class DelayRunner : MonoBehaviour
     {
-        static readonly List<KeyValuePair<float, TaskCompletionSource<bool>>> waiting = new List<KeyValuePair<float, TaskCompletionSource<bool>>>();
+        struct Waiter { public float due; public int frame; public TaskCompletionSource<bool> done; }
+
+        static readonly List<Waiter> waiting = new List<Waiter>();
         static DelayRunner instance;
 
         internal static System.Threading.Tasks.Task Add(float seconds)
@@ -31,20 +33,23 @@ namespace AsyncTools
                 instance = go.AddComponent<DelayRunner>();
             }
             var tcs = new TaskCompletionSource<bool>();
-            waiting.Add(new KeyValuePair<float, TaskCompletionSource<bool>>(Time.unscaledTime + seconds, tcs));
+            lock (waiting) waiting.Add(new Waiter { due = Time.unscaledTime + seconds, frame = Time.frameCount, done = tcs });
             return tcs.Task;
         }
 
+        // A delay ends at the earliest on the frame after it was asked for, so "await 0" in a loop
+        // waits a frame each time; delays asked for while this runs wait for a later frame.
         void Update()
         {
             float now = Time.unscaledTime;
-            for (int i = 0; i < waiting.Count; i++)
+            int frame = Time.frameCount;
+            List<Waiter> due;
+            lock (waiting)
             {
-                if (waiting[i].Key > now) continue;
-                var tcs = waiting[i].Value;
-                waiting.RemoveAt(i--);
-                tcs.TrySetResult(true);
+                due = waiting.FindAll(w => w.due <= now && w.frame < frame);
+                waiting.RemoveAll(w => w.due <= now && w.frame < frame);
             }
+            foreach (var w in due) w.done.TrySetResult(true);
         }
     }
 }

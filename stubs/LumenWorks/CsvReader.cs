@@ -66,14 +66,15 @@ namespace LumenWorks.Framework.IO.Csv
             return true;
         }
 
-        /// <summary>Field i of the current record; a missing or empty field gives the null value given.</summary>
+        /// <summary>Field i of the current record; an empty field gives the null value given, or "" when none is
+        /// given; a field missing from a short record gives the null value given.</summary>
         public string this[int field]
         {
             get
             {
                 if (current == null) throw new InvalidOperationException("No current record.");
                 if (field < 0 || field >= fieldCount) throw new ArgumentOutOfRangeException(nameof(field));
-                return field < current.Length && current[field] != null ? current[field] : nullValue;
+                return field < current.Length ? current[field] ?? nullValue ?? "" : nullValue;
             }
         }
 
@@ -93,7 +94,7 @@ namespace LumenWorks.Framework.IO.Csv
         }
 
         // Reads one record; null at the end. Empty lines and comment lines are skipped.
-        // An empty unquoted field is stored as null so the indexer answers with the null value.
+        // An empty unquoted field is stored as null so the indexer answers with the null value (or "").
         string[] ReadRecord()
         {
             string line;

@@ -7,7 +7,7 @@ namespace UnityEngine {
     /// </summary>
     public static class GameObjectExtension {
         /// <summary>The component T of the scene object with this name, or null.</summary>
-        public static T FindComponent<T>(string objectName) where T : class {
+        public static T FindComponent<T>(this string objectName) where T : class {
             var go = GameObject.Find(objectName);
             return go != null ? go.GetComponent<T>() : null;
         }
@@ -24,6 +24,16 @@ namespace UnityEngine {
                 return go.GetComponent<T>();
             }
             return go.transform.GetComponentInChild<T>(name);
+        }
+
+        /// <summary>The component T of the object's descendant with this name (see TransformExtension.GetComponentInChild).</summary>
+        public static T GetComponentInChild<T>(this GameObject go, string childName) where T : class {
+            return go != null ? go.transform.GetComponentInChild<T>(childName) : null;
+        }
+
+        /// <summary>The scene path of the object, e.g. "/A/B" (see TransformExtension.GetScenePath).</summary>
+        public static string GetScenePath(this GameObject go) {
+            return go.transform.GetScenePath();
         }
 
         /// <summary>The descendant object with this name, or null.</summary>

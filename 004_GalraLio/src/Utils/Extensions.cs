@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using DG.Tweening;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -74,6 +76,24 @@ namespace GalraLio.Utils
         public static float FromRange(this Vector2 range)
         {
             return range.x + Random.value * (range.y - range.x);
+        }
+
+        /// <summary>Runs the action on the next frame, in a coroutine of the behaviour (so not if it is disabled or destroyed before).</summary>
+        public static void ExecuteInNextFrame(this MonoBehaviour behaviour, Action action)
+        {
+            behaviour.StartCoroutine(RunNextFrame(action));
+        }
+
+        private static IEnumerator RunNextFrame(Action action)
+        {
+            yield return null;
+            action();
+        }
+
+        /// <summary>The same angle in degrees brought into [0, 360), as Transform.eulerAngles gives it.</summary>
+        public static float NormalizedAngle(this float angle)
+        {
+            return Mathf.Repeat(angle, 360f);
         }
     }
 }

@@ -6,8 +6,9 @@ using Newtonsoft.Json;
 namespace GalraLio.Utils
 {
     /// <summary>
-    /// Reads a window type written as the name (or full name) of its WindowType class and writes
-    /// it back as its full name. A name that matches no window type, or any other value, reads as
+    /// Reads a window type written as the name (or full name) of its WindowType class, in any
+    /// letter case (FeatureConfigConverter lowercases the whole feature before reading it), and
+    /// writes it back as its full name. A name that matches no window type, or any other value, reads as
     /// null instead of failing the whole config.
     /// </summary>
     public class WindowTypeErrorConverter : JsonConverter
@@ -28,7 +29,8 @@ namespace GalraLio.Utils
                 var type = AppDomain.CurrentDomain.GetAssemblies()
                     .SelectMany(assembly => assembly.GetTypes())
                     .FirstOrDefault(t => !t.IsAbstract && typeof(WindowType).IsAssignableFrom(t)
-                                         && (t.FullName == name || t.Name == name));
+                                         && (string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase)
+                                             || string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)));
                 return type == null ? null : Activator.CreateInstance(type);
             }
             catch (Exception)

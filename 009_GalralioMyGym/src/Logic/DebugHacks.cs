@@ -18,7 +18,7 @@ namespace GalraLio.MyGym.Logic
         /// </summary>
         public static EquipmentUseHPCosts[] fastEquipmentBreakageCosts = new EquipmentUseHPCosts[3]
         {
-            new EquipmentUseHPCosts(minCost: 30, maxCost: 40), new EquipmentUseHPCosts(minCost: 40, maxCost: 50), new EquipmentUseHPCosts(minCost: 50, maxCost: 60)
+            new EquipmentUseHPCosts(minHPCost: 30, maxHPCost: 40), new EquipmentUseHPCosts(minHPCost: 40, maxHPCost: 50), new EquipmentUseHPCosts(minHPCost: 50, maxHPCost: 60)
         };
         public static float autoPlayRate = 2;
         public static bool saveThisFrame = false;

@@ -60,6 +60,28 @@ namespace Galralio.Base.Utils
         }
 
         /// <summary>
+        /// Where the main camera's ray through the screen position first hits an object on one of
+        /// the layers of the mask; null when nothing there is hit or there is no main camera.
+        /// </summary>
+        public static Vector3? HitPoint(Vector2 screenPosition, int layerMask)
+        {
+            var camera = Camera.main;
+            if (camera == null)
+                return null;
+
+            Vector3? point = null;
+            var nearest = float.MaxValue;
+            foreach (var hit in Physics.RaycastAll(camera.ScreenPointToRay(screenPosition)))
+            {
+                if (hit.transform == null || (layerMask & (1 << hit.transform.gameObject.layer)) == 0 || hit.distance >= nearest)
+                    continue;
+                nearest = hit.distance;
+                point = hit.point;
+            }
+            return point;
+        }
+
+        /// <summary>
         /// The first T found on the scene objects under the position (through the UI), or null.
         /// </summary>
         public static T GetTouchedThroughComponent<T>(Vector2 position) where T : class

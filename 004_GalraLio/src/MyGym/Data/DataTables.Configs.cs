@@ -1,11 +1,14 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalraLio.MyGym.Data.DailyBonus;
 using GalraLio.MyGym.Data.News;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.RemoteConfiguration;
+using GalraLio.MyGym.Data.RemoteConfiguration.PostProcessors;
 using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Logic.Configs;
+using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.SpecialOffers;
 
 namespace GalraLio.MyGym.Data
@@ -29,7 +32,11 @@ namespace GalraLio.MyGym.Data
         [ConfigJsonProperty] public BankItemConfig[] BankConfig { get; private set; } = new BankItemConfig[0];
         [ConfigJsonProperty] public BankShopConfig BankShopConfig { get; private set; } = new BankShopConfig();
 
-        [ConfigJsonProperty] public InteriorShopConfig[] FloorShop { get; private set; } = new InteriorShopConfig[0];
+        /// <summary>
+        /// Every key has a local default, so this one is always filled and its post-processor
+        /// runs PostProcess once the configs of this object are applied.
+        /// </summary>
+        [ConfigJsonProperty(PostProcessor = typeof(TempPostProcessor))] public InteriorShopConfig[] FloorShop { get; private set; } = new InteriorShopConfig[0];
         [ConfigJsonProperty] public InteriorShopConfig[] WallShop { get; private set; } = new InteriorShopConfig[0];
         /// <summary>Every floor and wall item.</summary>
         public IEnumerable<InteriorShopConfig> Interiors => FloorShop.Concat(WallShop);
@@ -52,7 +59,8 @@ namespace GalraLio.MyGym.Data
 
         /// <summary>
         /// Links the tables together again (exercises with estate types, shop prices, sport
-        /// exercise names) after the configs replaced some of them.
+        /// exercise names) after the configs replaced some of them, and turns the prices of the
+        /// config items into currencies.
         /// </summary>
         public void PostProcess()
         {
@@ -60,6 +68,29 @@ namespace GalraLio.MyGym.Data
             BindExercisesToEstateTypes();
             BindShopDatatoEstates();
             BindSportExerciseNames();
+            PostDeserializeCurrencies();
+        }
+
+        /// <summary>
+        /// As the add-on configs do with theirs: a price in a currency the factory does not know
+        /// is logged and made coins. A bank offer without a price is left so.
+        /// </summary>
+        private void PostDeserializeCurrencies()
+        {
+            var currencyFactory = new CurrencyFactory();
+            foreach (var config in Interiors.Concat<IHasPriceConfig>(BankConfig).Concat(sportEquipment).Concat(sportResources))
+            {
+                if (config.PriceConfig == null) continue;
+                try
+                {
+                    config.PriceConfig.PostDeserialize(currencyFactory.Create);
+                }
+                catch (Exception ex)
+                {
+                    Debug.LogError(ex);
+                    config.PriceConfig.PostDeserialize(currencyFactory.CreateCoins);
+                }
+            }
         }
     }
 

@@ -5,6 +5,8 @@ namespace GalraLio.MyGym.Core.Analytics
     /// </summary>
     public interface IAnalytics
     {
+        /// <summary>Starts every analytics platform; true once they are ready.</summary>
+        System.Threading.Tasks.Task<bool> InitAsync();
         void SetCurrentLevel(int level);
         void SetInAppsCount(int count);
         void BusinessEvent(string currency, decimal amount, SpendingInfo info, string cartType, string receiptInApp, string transactionId);

@@ -43,6 +43,9 @@ namespace GalraLio.MyGym.Core.Timer
 
         public float SecondsTotal => secondsTotal;
 
+        /// <summary>Seconds gone since the timer started, counting on past its end (fast-forwarded time included).</summary>
+        public float SecondsPassed => secondsTotal - (endsAt - Now);
+
         public TimeSpan timeSpan => TimeSpan.FromSeconds(secondsToFinish);
 
         public TimeSpan TimeSpan => timeSpan;
@@ -51,6 +54,9 @@ namespace GalraLio.MyGym.Core.Timer
         public float timeEnd => endsAt;
 
         public float TimeEnd => endsAt;
+
+        /// <summary>The wall-clock (UTC) moment at which the timer runs out.</summary>
+        public DateTime EndDateTime => DateTime.UtcNow + timeSpan;
 
         /// <summary>Part of the total time already gone, from 0 to 1.</summary>
         public float Ratio => secondsTotal > 0f ? 1f - Math.Min(1f, secondsToFinish / secondsTotal) : 1f;

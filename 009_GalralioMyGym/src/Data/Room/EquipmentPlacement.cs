@@ -24,7 +24,7 @@ namespace GalraLio.MyGym.Data.Room
         {
         }
 
-        public bool IsValid => Position.IsValid;
+        public bool IsValid() => Position.IsValid;
 
         public static readonly EquipmentPlacement Invalid = new EquipmentPlacement(RoomCoordinates.InvalidPosition, 0);
 

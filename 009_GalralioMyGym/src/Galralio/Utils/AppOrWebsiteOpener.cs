@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using GalraLio.MyGym;
 using UnityEngine;
 
 namespace GalraLio.Utils

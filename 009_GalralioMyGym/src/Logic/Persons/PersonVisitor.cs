@@ -345,7 +345,7 @@ namespace GalraLio.MyGym.Logic.Persons
                     // Clearing the saved quest data keeps it from being rebuilt on reload.
                     data.visitorQuestData = null;
                 }
-                LeaveRoom(admit:true);
+                LeaveRoom(kicked: true);
                 Analytics.GameEvent("Kick Visitor", "Level", PlayerProfileManager.level);
                 return true;
             }
@@ -381,14 +381,14 @@ namespace GalraLio.MyGym.Logic.Persons
                 {
                     // A free juice bar spot lets the juicer enter directly; otherwise it joins the
                     // queue.
-                    var newJuicer = PersonManager.BecameJuicer(this, RoomType.JuiceBar, canEnterJuiceBar ? EntranceMode.Deserialized : EntranceMode.Initialize);
+                    var newJuicer = PersonManager.BecameJuicer(this, RoomType.JuiceBar, canEnterJuiceBar ? EntranceMode.ImmediateEntrance : EntranceMode.GoToQueue);
                     if ( newJuicer != null ) {
                         return;
                     }
                 }
             }
 
-            LeaveRoom(admit:false);
+            LeaveRoom(kicked: false);
         }
 
         protected virtual void SetupVisitorQuest()

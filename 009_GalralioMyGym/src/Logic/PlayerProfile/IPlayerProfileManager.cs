@@ -49,7 +49,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile
         /// With spendBucksIfNecessary set, a shortfall can be covered in fit bucks, and the amount
         /// converted comes back in convertedFitBucks.
         /// </summary>
-        bool SpendMoney(ItemPrice price, SpendingInfo info, out int convertedFitBucks, bool spendBucksIfNecessary, bool sendConversionEvent);
+        bool SpendMoney(ItemPrice price, SpendingInfo info, out int convertedFitBucks, bool spendBucksIfNecessary, bool sendConversionEvent = true);
         /// <summary>
         /// Calls onSuccess or onCancel when it finishes; onCancel may be left null.
         /// </summary>

@@ -9,6 +9,8 @@ using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.Windows;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
+using EventSystem = GalraLio.MyGym.Core.EventSystem;
 
 namespace GalraLio.MyGym.Presentation.Facades {
     /// <summary>

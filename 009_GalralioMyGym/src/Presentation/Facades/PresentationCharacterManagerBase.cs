@@ -422,7 +422,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             {
                 // The value passed is 1 for a visitor in the active room and 0.25 for a visitor in
                 // any other room.
-                VMSoundManager.instance.NewVisitor(actor.personInfo.roomName == clubInteractionProvider.activeRoomName ? 1f : 0.25f);
+                View.Sound.instance.NewVisitor(actor.personInfo.roomName == clubInteractionProvider.activeRoomName ? 1f : 0.25f);
                 actor.QueuePlayEmoteAnimation(AnimationSocial.SocialWave, 1, true);
 
                 UpdateOverheadUi(actor);

@@ -1489,7 +1489,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 				var upgradePrice = platinumUpgradeInfo.Price;
 				if (playerProfileInteractionProvider.CanSpend(upgradePrice))
 				{
-					logic.UpgradeEquipment(upgradeCandidateId);
+					logic.UpgradeEquipment(upgradeCandidateId, false);
 				}
 				else
 				{

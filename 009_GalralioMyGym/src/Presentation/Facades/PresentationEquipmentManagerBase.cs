@@ -229,7 +229,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                         // with rotation 0 rather than being dropped.
                         if (!placement.Position.IsValid)
                         {
-                            placement = roomView.FindFreeSpaceForEquipment(equipmentActor);
+                            placement = roomView.FindFreeSpaceForEquipment(equipmentActor, FindPlacementOptions.None);
 
                             if (!placement.Position.IsValid)
                             {
@@ -827,5 +827,15 @@ namespace GalraLio.MyGym.Presentation.Facades
         #endregion Util
 
         #endregion
+    }
+
+    /// <summary>
+    /// Equipment selection sent to the interaction hub, carrying the selected equipment actor as
+    /// the view (null when the id has no actor).
+    /// </summary>
+    public class EquipmentClickedInteractionEvent : IInteractionEvent<IEquipmentActor>
+    {
+        public PointerEventData EventData { get; set; }
+        public IEquipmentActor View { get; set; }
     }
 }

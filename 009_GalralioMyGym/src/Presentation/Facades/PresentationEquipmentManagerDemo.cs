@@ -82,7 +82,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 					// after the actor is replaced.
 					equipmentOverheadIcon.instance.onClick.AddListener(() => OnHelpClicked(actorId));
 
-					actor.SetOverheadUIIcon(equipmentOverheadIcon);
+					actor.SetOverheadUIIcon(equipmentOverheadIcon, true);
 					break;
 				}
 				case EquipmentState.BrokenHelpReceived:
@@ -90,7 +90,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 					// Without a fix message there is no avatar to show, so no icon is set.
 					if (actor.equipmentInfo.LatestFixedMessage == null) return;
 					var fixedEquipIcon = new OverheadIconInstanceHolder<FixedEquipIcon>(fixedEquipIconPrefab);
-					actor.SetOverheadUIIcon(fixedEquipIcon);
+					actor.SetOverheadUIIcon(fixedEquipIcon, true);
 
 					var fixedMessage = actor.equipmentInfo.LatestFixedMessage;
 					var avatar = await AvatarLoader.GetAvatarAsync(fixedMessage.SocialNetworkType, fixedMessage.SocialId);
@@ -124,7 +124,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 	    private void OnHelpClicked(int equipId)
 	    {
-			SelectEquipmentRequest(equipId);
+			SelectEquipmentRequest(equipId, false);
 	    }
 	}
 }

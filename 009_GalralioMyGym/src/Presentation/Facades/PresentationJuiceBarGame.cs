@@ -30,11 +30,10 @@ using GalraLio.MyGym.View.UI.Windows.General;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using InventorySignals = GalraLio.MyGym.Core.Strange.Signals.InventorySignals;
 using LevelUpSignal = GalraLio.MyGym.Core.Strange.Signals.LevelUpSignal;
-using PriceChanged = GalraLio.MyGym.Core.Strange.Signals.PriceChanged;
 using StorageUpdatedSignal = GalraLio.MyGym.Core.Strange.Signals.StorageUpdatedSignal;
 using WindowRequestSignal = GalraLio.MyGym.Core.Strange.Signals.WindowRequestSignal;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
 
 namespace GalraLio.MyGym.Presentation.Facades
 {
@@ -512,7 +511,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                     holder.icon.autoHideDelay = 3f;
                     var worldPositionProvider = new View.Actors.OverheadUI.ActorPositionWorldPositionProvider<int>(characterActor, true);
                     holder.icon.worldPositionProvider = worldPositionProvider;
-                    characterActor.SetOverheadUIIcon(holder);
+                    characterActor.SetOverheadUIIcon(holder, false);
                 }
             }
         }
@@ -796,7 +795,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                     return;
 
                 // The panel hides itself once this tree is no longer the selected one.
-                gui.hud.skipPanel.Display(fruitTreeLogic, false, () => !IsTreeSelected(actor), actionMessage: Loc.Get("idGrowingFruit"));
+                gui.hud.skipPanel.Display(fruitTreeLogic, false, () => !IsTreeSelected(actor), skipName: Loc.Get("idGrowingFruit"));
             }
             else
             {

@@ -18,6 +18,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 	{
 		private CameraController camControl;
 
+		[Inject]
+		public Logic.Tutorial.LogicTutorial LogicTutorial { get; set; }
+
 		public PresentationQuestsVisitor visitorQuests { get; private set; }
 		public PresentationQuestsJuicer juiceQuests { get; private set; }
 		public PresentationDailyBonus dailyBonus { get; private set; }
@@ -95,6 +98,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 		{
 			return logic.visitorQuests.GetVisitorQuest(characterId);
 		}
+
+		/// <summary>True while a blocking tutorial runs; false before injection.</summary>
+		bool IQuestsInteractionProvider.isTutorialRunning => LogicTutorial != null && LogicTutorial.IsAnyTutorialRunning;
 
 		JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int charactedId)
 		{

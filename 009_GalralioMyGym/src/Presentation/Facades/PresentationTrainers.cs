@@ -74,8 +74,8 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 			gui.windows.OnWindowCloseEvent += OnWindowClose;
 
-			StaticEvent<CharacterLevelUpEvent.Delegate, Person, int>.Event += CharacterLevelUpEvent;
-			StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event += OnCharacterStateChangedEvent;
+			StaticEvent<Logic.Persons.Events.CharacterLevelUpEvent.Delegate, Person, int>.Event += CharacterLevelUpEvent;
+			StaticEvent<Logic.Persons.Events.CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event += OnCharacterStateChangedEvent;
 
 			TrainerChangedNameSignal.AddListener(OnNameChanged);
 		}
@@ -85,8 +85,8 @@ namespace GalraLio.MyGym.Presentation.Facades
 			// This handler is added in Start, not Awake, so removing it here also covers the case
 			// where Start never ran.
 			StaticEvent<SetSelectionEvent.Delegate, Person, bool, bool>.Event -= OnSetSelectionEvent;
-			StaticEvent<CharacterLevelUpEvent.Delegate, Person, int>.Event -= CharacterLevelUpEvent;
-			StaticEvent<CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event -= OnCharacterStateChangedEvent;
+			StaticEvent<Logic.Persons.Events.CharacterLevelUpEvent.Delegate, Person, int>.Event -= CharacterLevelUpEvent;
+			StaticEvent<Logic.Persons.Events.CharacterStateChangedEvent.Delegate, Person, PersonState, PersonState>.Event -= OnCharacterStateChangedEvent;
 			gui.windows.OnWindowCloseEvent -= OnWindowClose;
 
 			TrainerChangedNameSignal.RemoveListener(OnNameChanged);
@@ -366,7 +366,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 				data.ApplyData(iconHolder.instance);
 				iconHolder.icon.FrontIcon = false;
 				iconHolder.instance.onClick.AddListener(() => TryResolveRefusedState(trainer));
-				actor.SetOverheadUIIcon(iconHolder);
+				actor.SetOverheadUIIcon(iconHolder, true);
 			}
 		}
 
@@ -380,7 +380,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 		{
 			var locActor = equipmentInteractionProvider.GetEquipmentActor(equip.id);
 			CameraController.instance.CenterCameraOn(locActor.gameObject.transform.position);
-			equipmentInteractionProvider.SelectEquipmentRequest(locActor.id, sendMessage: false);
+			equipmentInteractionProvider.SelectEquipmentRequest(locActor.id, allowDeselectionIfSelected: false);
 		}
 
 		private void TryResolveRefusedState(PersonTrainer trainer)
@@ -492,7 +492,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 				var sa = new OverheadIconInstanceHolder<SingleActionIcon>(characterOverheadTrainerLevelUpPrefab, null, false);
 				sa.instance.onClick.AddListener(trainer.LevelUp);
 				actor.RemoveOverheadUIIcon();
-				actor.SetOverheadUIIcon(sa);
+				actor.SetOverheadUIIcon(sa, true);
 			}
 		}
 
@@ -514,7 +514,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 				{
 					var sa = new OverheadIconInstanceHolder<SingleActionIcon>(characterOverheadTrainerXPPrefab, null, false);
 					actor.RemoveOverheadUIIcon();
-					actor.SetOverheadUIIcon(sa);
+					actor.SetOverheadUIIcon(sa, true);
 					trainerParticlesExp = sa.icon.GetComponent<TrainerParticlesXP>();
 				}
 

@@ -256,7 +256,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 			gui.windows.states.inEditMode = false;
 
-			OverheadUIManager.instance.SetDefaultDisplayMode();
+			OverheadUIManager.instance.SetDefaultDisplayMode(true);
 
 
 			//restore raycast mask

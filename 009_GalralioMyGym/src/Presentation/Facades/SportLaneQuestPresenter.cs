@@ -260,7 +260,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 							},
 							(x) => 
 							{
-								PlayerProfile.SendNotEnoughMoneyEvent(x.ToItemPrice());
+								PlayerProfile.SendNotEnoughMoneyEvent(x.ToItemPrice(), false);
 							},
 							null);
 					}
@@ -292,7 +292,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 			}
 			catch (NeedMoreStorageException )
 			{
-				playerProfileInteractionProvider.WarnStorageIsFull();
+				playerProfileInteractionProvider.WarnStorageIsFull(true);
 			}
 			catch (System.Exception e)
 			{

@@ -25,6 +25,8 @@ using GalraLio.MyGym.View.UI.Windows.General;
 using GalraLio.MyGym.View.UI.WindowTypes;
 using UnityEngine;
 using UnityEngine.Events;
+using WindowTypes = GalraLio.MyGym.View.UI.WindowTypes;
+using EventSystem = GalraLio.MyGym.Core.EventSystem;
 
 namespace GalraLio.MyGym.Presentation.Facades {
     [AddComponentMenu("Kingdom/Presentation/Facades/Presentation Sportsman Training")]
@@ -113,14 +115,14 @@ namespace GalraLio.MyGym.Presentation.Facades {
                             }, 0);
                         }
                     }, sportsmenCost => {
-                        PlayerProfile.SendNotEnoughMoneyEvent(sportsmenCost.ToItemPrice());
-                    }); 
+                        PlayerProfile.SendNotEnoughMoneyEvent(sportsmenCost.ToItemPrice(), false);
+                    }, null); 
                 }
                 else {
                     int resourceCount = Storage.GetResourcesCount(exercise.needResource);
                     // Leaves without a prompt when resources exist but the check still failed.
                     if(resourceCount != 0) return;
-                    ConfirmWithBucks confirmWindow = gui.confirmWithBucks;
+                    View.UI.ConfirmWithBucks confirmWindow = gui.confirmWithBucks;
                     // Offers exactly one unit of the needed resource, priced in bucks.
                     cost = new Cost {type = Cost.CostType.ResourcesOnly};
                     cost.AddResource(exercise.needResource, 1);

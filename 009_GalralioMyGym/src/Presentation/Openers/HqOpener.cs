@@ -30,10 +30,10 @@ namespace GalraLio.MyGym.Presentation.Openers {
             base.Awake();
             // Overhead icon is created in Awake and shown at once; Start removes it again outside
             // main mode.
-            _iconHolder.Instantiate(this, worldHolder:true);
+            _iconHolder.Instantiate(this);
             // Icon sits at the fixed world position of the "OverheadPos" child taken at Awake, so
             // it does not follow later moves of the building.
-            _iconHolder.icon.worldPositionProvider = new FixedWorldPositionProvider(transform.Find("OverheadPos").position, miniUi:true);
+            _iconHolder.icon.worldPositionProvider = new FixedWorldPositionProvider(transform.Find("OverheadPos").position);
             _iconHolder.icon.gameObject.SetActive(true);
         }
 

@@ -47,10 +47,10 @@ namespace GalraLio.MyGym.Presentation.Openers {
                     return;
                 }
                 
-                overheadIcon.Instantiate(this, worldHolder:true);
+                overheadIcon.Instantiate(this);
                 overheadIcon.instance.onClick.AddListener(OnOverheadUiClick);
                 // Icon position is read once here and stays fixed.
-                overheadIcon.icon.worldPositionProvider = new FixedWorldPositionProvider(iconAttachmentObject.position, miniUi:true);
+                overheadIcon.icon.worldPositionProvider = new FixedWorldPositionProvider(iconAttachmentObject.position);
                 
                 OverheadUIDataBuildings data = new OverheadUIDataBuildings {
                     state = OverheadUIDataBuildings.State.SportAgency

@@ -310,7 +310,7 @@ namespace GalraLio.MyGym.View.Actors
             // ExecuteInEditMode.
             if (roomConductor != null)
             {
-                roomConductor.coordsMapper.Update();
+                roomConductor.coordsMapper.Update(false);
                 placement = CalculateCurrentPlacement();
             }
             animator = gameObject.GetComponent<Animator>();

@@ -39,6 +39,7 @@ namespace GalraLio.MyGym.View.CameraHelpers
         void SetCameraTransform(Transform otherTransform, bool ignoreZoom = false);
         void StashCameraTransformAndMoveTo(Vector3 pos, Vector3 rotEuler, float time, float timeOut);
         void UnstashIfStashed();
+        void LimitCameraZoom(float min, float max);
         void ResetZoomLimits();
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalraLio.MyGym.Core.Assets;
-using GalraLio.MyGym.Core.Localizations;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Storables;
 using UnityEngine;

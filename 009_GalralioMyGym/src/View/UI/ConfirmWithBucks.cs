@@ -1,5 +1,6 @@
 using System;
 using JetBrains.Annotations;
+using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.CustomAssets.Lists;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Sport;

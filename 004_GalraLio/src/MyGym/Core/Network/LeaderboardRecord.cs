@@ -14,6 +14,8 @@ namespace GalraLio.MyGym.Core.Network
         public bool isFollowee;
         public string name;
         public string profileId;
+        /// <summary>The player's level, shown with the record.</summary>
+        public int level;
         /// <summary>
         /// Default values are omitted on write: score 0, first NetworkType value, null networkId.
         /// </summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using GalraLio.MyGym.Logic.Core.Saves;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Core.Network
@@ -9,12 +10,12 @@ namespace GalraLio.MyGym.Core.Network
         public event Action<LoginData> onLoginSuccess;
 
         [Inject]
-        public LocalNetworkData NetworkData { get; set; }
+        public LocallySavedData LocallySavedData { get; set; }
 
         [Inject]
         public Core.XNetworkCore NetworkCore { get; set; }
 
-        public XNetworkController Controller { get; set; }
+        public ServerApi Controller { get; set; }
         public LoginStatus Status { get; private set; }
         public LoginData Data { get; private set; }
         public bool IsNewClient { get; private set; }
@@ -24,6 +25,16 @@ namespace GalraLio.MyGym.Core.Network
             Data = null;
             Status = LoginStatus.NotInitialized;
         }
+
+        /// <summary>
+        /// Logs in for the session started after the game launches; retried by the caller until OK.
+        /// </summary>
+        public Task<LoginStatus> TryStartSession() => Login();
+
+        /// <summary>
+        /// Makes sure a request that needs a login has one: the cached OK status, or a new login.
+        /// </summary>
+        public Task<LoginStatus> RefreshLogin() => Login();
 
         /// <summary>
         /// Returns the cached status without a server call unless forceRelogin is set or the
@@ -39,9 +50,8 @@ namespace GalraLio.MyGym.Core.Network
                 return Status;
             }
 
-            // The client id must be copied onto the core before the request is built, so the
-            // request goes out under the locally stored client.
-            NetworkCore.CurrentClientId = NetworkData.Data.clientID;
+            // The request goes out under the locally stored client id, which the core reads from
+            // LocallySavedData.
             var request = new Requests.LoginRequest(startupLogin, switchToSelf);
 
             Requests.ApiResponse<LoginStatus, Network.LoginData> response =
@@ -66,33 +76,23 @@ namespace GalraLio.MyGym.Core.Network
             }
 
             // Same profile as before: the stored stamps stay valid and nothing is saved.
-            if (NetworkData.Data.profileId != null && NetworkData.Data.profileId == data.profileId)
+            if (LocallySavedData.ProfileId != null && LocallySavedData.ProfileId == data.profileId)
             {
                 onLoginSuccess?.Invoke(data);
                 return Status;
             }
 
-            if (string.IsNullOrEmpty(NetworkData.Data.profileId))
+            if (string.IsNullOrEmpty(LocallySavedData.ProfileId))
             {
                 Debug.Log($"Profile (User) ID assigned: {data.profileId}.");
             }
             else
             {
-                Debug.LogWarning($"Profile (User) ID changed, resetting upload/download time stamps! Was: {NetworkData.Data.profileId}, now: {data.profileId}. This is normal when user re-linked to another profile.");
+                Debug.LogWarning($"Profile (User) ID changed! Was: {LocallySavedData.ProfileId}, now: {data.profileId}. This is normal when user re-linked to another profile.");
             }
 
-            NetworkData.Data.SetProfileId(data.profileId);
-            // A new or changed profile drops the upload stamps, so the next sync treats every file
-            // as not yet uploaded.
-            NetworkData.Data.SetUploadedFileTimeStamps(null);
-
-            var saved = NetworkData.TrySave();
-            if (saved == false)
-            {
-                // If the save fails, NotInitialized is returned while Status keeps the server
-                // value, and no success event is raised.
-                return LoginStatus.NotInitialized;
-            }
+            // LocallySavedData writes the new id to the device itself.
+            LocallySavedData.SetProfileId(data.profileId);
 
             onLoginSuccess?.Invoke(data);
             return Status;

@@ -133,6 +133,7 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Logic.Core.Saves.SaveScheduler>().ToSingleton();
             injectionBinder.Bind<Logic.Tutorial.LogicTutorial>().ToSingleton();
             injectionBinder.Bind<Logic.Tutorial.TutorialSharedState>().ToSingleton();
+            injectionBinder.Bind<View.UI.Windows.Dialogs.IModalDialog>().To<View.UI.Windows.Dialogs.ModalDialogs>().ToSingleton();
             injectionBinder.Bind<Logic.Providers.INewsProvider>().To<Logic.Providers.NewsProvider>().ToSingleton();
             injectionBinder.Bind<Logic.Rewards.IRewarder>().To<Logic.Rewards.Rewarder>().ToSingleton();
             injectionBinder.Bind<Logic.Rewards.Data.IRewardDataFactory>().To<Logic.Rewards.Data.RewardDataFactory>().ToSingleton();

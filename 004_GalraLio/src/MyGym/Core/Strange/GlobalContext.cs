@@ -25,6 +25,7 @@ using GalraLio.MyGym.Logic.Core.Saves.Conflicts;
 using GalraLio.MyGym.Logic.Core.Saves.Converters;
 using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using GalraLio.MyGym.Logic.Core.Saves.Parsers;
+using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Modules;
 using GalraLio.MyGym.Modules.JuiceBar;
 using GalraLio.MyGym.Modules.WheelOfFortune;
@@ -90,6 +91,10 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<IAnalytics>().To<AnalyticsManager>().ToSingleton().CrossContext();
             injectionBinder.Bind<SoomlaGlobalContext>().ToSingleton().CrossContext();
             injectionBinder.Bind<IResourcesProvider>().To<ResourcesProvider>().ToSingleton().CrossContext();
+            // The data tables look storables up by id while they parse, and they are first read
+            // when the add-ons' installers get the config provider below.
+            injectionBinder.Bind<StorablesFactory>().ToSingleton().CrossContext();
+            Storable.StorablesFactory = injectionBinder.GetInstance<StorablesFactory>();
 
             // Remote configuration: the add-ons register their config objects with the provider.
             injectionBinder.Bind<IConfigurableProvider>().To<Data.RemoteConfiguration.ConfigurableProvider>().ToSingleton().CrossContext();
@@ -108,10 +113,9 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<XNetworkCore>().Bind<INetworkStatusChecker>().To<XNetworkCore>().ToSingleton().CrossContext();
             injectionBinder.Bind<Session>().ToSingleton().CrossContext();
             injectionBinder.Bind<IServerApi>().To<ServerApi>().ToSingleton().CrossContext();
-            injectionBinder.Bind<INetworkController>().To<XNetworkController>().ToSingleton().CrossContext();
             injectionBinder.Bind<ISocialManager>().To<SocialManager>().ToSingleton().CrossContext();
             injectionBinder.Bind<IFriendsManager>().To<NetworkFriendsManager>().ToSingleton().CrossContext();
-            injectionBinder.Bind<SocialAPI.AvatarLoader>().ToSingleton().CrossContext();
+            injectionBinder.Bind<Social.AvatarLoader>().ToSingleton().CrossContext();
             injectionBinder.Bind<Constraints>().ToSingleton().CrossContext();
 
             // Saves: the local file, the server copy and a friend's save, and the chain that turns

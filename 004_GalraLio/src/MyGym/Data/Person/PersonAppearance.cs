@@ -32,13 +32,23 @@ namespace GalraLio.MyGym.Data.Person
 
 		public enum VisibleMood
 		{
+			Default,
+			SportsClub,
 			Good,
 			Neutral,
 			Sad
 		}
 
+		/// <summary>
+		/// A new visitor is Default (the zero value), grows Moderate and then Fit through the quest;
+		/// trainers and sportsmen are Slim.
+		/// </summary>
 		public enum BodyType
 		{
+			Default,
+			Moderate,
+			Fit,
+			Slim,
 			Fat,
 			Normal,
 			Strong
@@ -46,6 +56,10 @@ namespace GalraLio.MyGym.Data.Person
 
 		public enum ViewType
 		{
+			Free,
+			Talking,
+			DailyQuest,
+			IdleAndWorkout,
 			Gym,
 			Premium,
 			Street,

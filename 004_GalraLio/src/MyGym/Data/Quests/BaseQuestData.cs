@@ -27,6 +27,16 @@ namespace GalraLio.MyGym.Data.Quests
 		/// </summary>
 		[JsonProperty]
 		public bool isNew = true;
+		/// <summary>
+		/// Set when the player discards the quest (its cooldown then runs); cleared when it is seen again.
+		/// </summary>
+		[JsonProperty]
+		public bool deleted;
+		/// <summary>
+		/// The visitor doing this quest becomes a sportsman when leaving after it.
+		/// </summary>
+		[JsonProperty]
+		public bool shouldBecomeSportsman;
 
 
 		//-------------------------------------------------------------------------------------------------------------

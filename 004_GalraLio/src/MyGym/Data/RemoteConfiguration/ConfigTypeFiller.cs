@@ -13,8 +13,9 @@ namespace GalraLio.MyGym.Data.RemoteConfiguration
     /// gets one object a row, a dictionary is keyed by the "id" column (or by a key object made
     /// from the columns when its key type is a class or struct), and a string takes the text as it
     /// is. Properties are filled in
-    /// Priority order, then their post-processor runs. A key with no config leaves the property
-    /// as it is; a config that fails to parse is logged and skipped.
+    /// Priority order; once all are filled, the post-processors of the filled ones run in the same
+    /// order (a post-processor may read the other properties of its object). A key with no config
+    /// leaves the property as it is; a config that fails to parse is logged and skipped.
     /// </summary>
     public class ConfigTypeFiller
     {
@@ -39,6 +40,7 @@ namespace GalraLio.MyGym.Data.RemoteConfiguration
                 .Where(p => p.attribute != null)
                 .OrderBy(p => p.attribute.Priority);
 
+            var filled = new List<(PropertyInfo property, ConfigPropertyAttribute attribute, string key)>();
             foreach (var (property, attribute) in properties)
             {
                 string key = attribute.Key ?? property.Name;
@@ -52,6 +54,18 @@ namespace GalraLio.MyGym.Data.RemoteConfiguration
                         property.SetValue(configurable, text);
                     else
                         FillerFor(property, attribute).Fill(configurable, property, text);
+                    filled.Add((property, attribute, key));
+                }
+                catch (Exception e)
+                {
+                    Debug.LogErrorFormat("Cannot apply config '{0}' to {1}.{2}: {3}", key, configurable.GetType().Name, property.Name, e);
+                }
+            }
+
+            foreach (var (property, attribute, key) in filled)
+            {
+                try
+                {
                     PostProcessorsFactory.Create(attribute.PostProcessor ?? typeof(EmptyPostProcessor)).Process(configurable, property);
                 }
                 catch (Exception e)

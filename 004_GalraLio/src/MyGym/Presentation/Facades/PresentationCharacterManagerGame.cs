@@ -191,7 +191,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         // Bridge Event Receivers
         //=====================================================================
         [BindBridgeEvent("CharacterSelectionEvent")]
-        private void OnCharacterSelectionEvent(int id, bool selected, bool focus)
+        internal void OnCharacterSelectionEvent(int id, bool selected, bool focus)
         {
             // Selection flips the actor's highlight, raises the selected or deselected event, and
             // refreshes the overhead icon so its FrontIcon flag follows the new selection.
@@ -221,11 +221,11 @@ namespace GalraLio.MyGym.Presentation.Facades
 
             // The HUD refresh runs even when the id has no actor, so the panel still updates for a
             // deselection of someone already gone.
-            gui.hud.OnPersonSelection();
+            gui.hud.RequestUpdateHUD();
         }
 
         [BindBridgeEvent("CharacterRefusedExerciseEvent")]
-        private void OnCharacterRefusedExerciseEvent(int id, int equipmentId, int exerciseId)
+        internal void OnCharacterRefusedExerciseEvent(int id, int equipmentId, int exerciseId)
         {
             ICharacterActor actor;
             if (Actors.TryGetValue(id, out actor))
@@ -261,7 +261,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         /// the skip timer for the first of them.
         /// </summary>
         [BindBridgeEvent("CharacterReadyToSkipExerciseEvent")]
-        private void OnCharacterReadyToSkipExerciseEvent(int id, int equipmentId, int exerciseId)
+        internal void OnCharacterReadyToSkipExerciseEvent(int id, int equipmentId, int exerciseId)
         {
             // At player level 1 or lower no actor is queued for skip prompts.
             if (playerProfileInteractionProvider.level <= 1) // Fix visitors come home warning notification
@@ -280,7 +280,7 @@ namespace GalraLio.MyGym.Presentation.Facades
         }
 
         [BindBridgeEvent("CharacterSchedulePendingExerciseEvent")]
-        private void OnCharacterSchedulePendingExerciseEvent(int id, int equipmentId, int exerciseId, ExerciseInitiator initiator, TimeSpan duration)
+        internal void OnCharacterSchedulePendingExerciseEvent(int id, int equipmentId, int exerciseId, ExerciseInitiator initiator, TimeSpan duration)
         {
             ICharacterActor actor;
             if (Actors.TryGetValue(id, out actor))
@@ -305,19 +305,19 @@ namespace GalraLio.MyGym.Presentation.Facades
         }
 
         [BindBridgeEvent("CharacterSwitchPendingExerciseEvent")]
-        private void OnCharacterSwitchPendingExerciseEvent(int id, int exerciseId, TimeSpan duration)
+        internal void OnCharacterSwitchPendingExerciseEvent(int id, int exerciseId, TimeSpan duration)
         {
             UpdateOverheadUi(id);
         }
 
         [BindBridgeEvent("CharacterCancelPendingExerciseEvent")]
-        private void OnCharacterCancelPendingExerciseEvent(int id, int equipmentId)
+        internal void OnCharacterCancelPendingExerciseEvent(int id, int equipmentId)
         {
             UpdateOverheadUi(id);
         }
 
         [BindBridgeEvent("CharacterLevelUpEvent")]
-        private void OnCharacterLevelUpEvent(int id, int newLevel)
+        internal void OnCharacterLevelUpEvent(int id, int newLevel)
         {
             ICharacterActor actor;
             if (Actors.TryGetValue(id, out actor))
@@ -407,7 +407,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                                         // reward, and gold for any other reward or when no quest
                                         // object is found.
                                         VisitorQuestLogic visitorQuest = questsInteractionProvider.GetVisitorQuest(actorId);
-                                        if (visitorQuest != null && visitorQuest.Reward.rewardType == Logic.Quests.Base.QuestRewardType.BecameSportsmen)
+                                        if (visitorQuest != null && visitorQuest.ShouldBecomeSportsman)
                                         {
                                             data.state = OverheadUIDataCharacter.State.BecameSportsmen;
                                         }
@@ -417,7 +417,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                                         }
                                         break;
                                     case QuestStage.InProgress:
-                                        VisitorQuestObjectiveData visitorQuestObjectiveData = logic.GetVisitorQuestCurrentObjectiveData(actor.id);
+                                        VisitorQuestObjectiveData visitorQuestObjectiveData = questsInteractionProvider.GetVisitorQuest(actor.id)?.CurrentObjective?.GetData();
                                         // With no current objective data, an in-progress quest
                                         // falls back to the gold icon.
                                         if (visitorQuestObjectiveData == null)
@@ -506,7 +506,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                                 if (questStage.Value == QuestStage.Completed)
                                 {
                                     VisitorQuestLogic visitorQuest = questsInteractionProvider.GetVisitorQuest(actorId);
-                                    if (visitorQuest != null && visitorQuest.Reward.rewardType == Logic.Quests.Base.QuestRewardType.BecameSportsmen)
+                                    if (visitorQuest != null && visitorQuest.ShouldBecomeSportsman)
                                     {
                                         data.state = OverheadUIDataCharacter.State.BecameSportsmen;
                                     }
@@ -693,10 +693,10 @@ namespace GalraLio.MyGym.Presentation.Facades
                 if (visitorQuest != null)
                 {
                     var reward = visitorQuest.Reward;
-                    if(reward.rewardType == Logic.Quests.Base.QuestRewardType.Coins)
+                    if(reward.coins != null)
                     { 
-                        var rewardMultiplierActive = reward.activeCoinsMultiplier > 1;
-                        var rewardMultiplierInactive = !rewardMultiplierActive && reward.possibleCoinsMultiplier > 1;
+                        var rewardMultiplierActive = visitorQuest.GetActiveCoinsMultiplier() > 1;
+                        var rewardMultiplierInactive = !rewardMultiplierActive && visitorQuest.GetPossibleCoinsMultiplier() > 1;
                         var rewardMultiplierAvailable = rewardMultiplierInactive && AdsInteractionProvider.IsRewardedVideoAvailable(DataTables.instance.AdvertisementBalance.placementCoinsRewardMultiplier);
                         if (rewardMultiplierActive || rewardMultiplierAvailable)
                         {
@@ -769,7 +769,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             overheadHolder.instance.onClick.RemoveAllListeners();
             overheadHolder.instance.onClick.AddListener(() =>
             {
-                logic.SkipExerciseRequest(personId);
+                OnOverheadUIClickSkipExercise(personId);
             });
             overheadHolder.icon.FrontIcon = true;
             actor.SetOverheadUIIcon(overheadHolder, true);
@@ -832,7 +832,8 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         private void OnOverheadUIClickSkipExercise(int actorId)
         {
-            logic.SkipExerciseRequest(actorId);
+            // The skip runs on its own; its result needs no handling here.
+            _ = logic.GetPersonById(actorId)?.TrySkipAsync(null);
         }
 
         private GameObject GetCursorInstance(CharacterCursorType type)
@@ -917,44 +918,11 @@ namespace GalraLio.MyGym.Presentation.Facades
 
             if (showSkipPanel)
             {
-                var exerciseInterruptType = personInfo.workoutExercise.interruptType;
                 var personId = personInfo.id;
 
-                gui.hud.skipPanel.Display(TimeSpan.FromSeconds(personInfo.exerciseTotalTime), personInfo.exerciseEndTime, false,
-                    // Get price
-                    totalSeconds =>
-                    {
-                        switch (exerciseInterruptType)
-                        {
-                            case InterruptType.Uninterruptable:
-                                // A price of -1 is returned for workouts that cannot be
-                                // interrupted.
-                                return -1;
-                            case InterruptType.ForBucks:
-                            {
-                                // Skipping is free while the tutorial runs; otherwise the cost
-                                // comes from the remaining seconds.
-                                var coins = questsInteractionProvider.isTutorialRunning ? 0 : DynamicPrice.GetSkipCost(totalSeconds);
-                                return coins;
-                            }
-                            case InterruptType.ForBucksNoFree:
-                            {
-                                var coins = questsInteractionProvider.isTutorialRunning ? 0 : DynamicPrice.GetSkipCostNoFree(totalSeconds);
-                                return coins;
-                            }
-                            case InterruptType.ForFree:
-                            {
-                                return 0;
-                            }
-                            default:
-                                return 0;
-                        }
-                    },
-                    // Skip button clicked
-                    () =>
-                    {
-                        OnOverheadUIClickSkipExercise(personId);
-                    },
+                // The person prices and performs its own skip (free in tutorials, none for
+                // uninterruptable workouts).
+                gui.hud.skipPanel.Display(personInfo as Logic.Common.SkipLogic.ISkippable, false,
                     () => logic.selectedCharacterId != personId,
                     null,
                     personInfo is IPersonJuicerInfo ? Loc.Get("idEating") : Loc.Get("idDoingExercise"));

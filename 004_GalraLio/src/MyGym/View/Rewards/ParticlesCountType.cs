@@ -8,6 +8,7 @@ namespace GalraLio.MyGym.View.Rewards
 		OneToOne,
 		Logarithmic,
 		Pow,
-		DivideByTwo
+		DivideByTwo,
+		ConstantTen
 	}
 }

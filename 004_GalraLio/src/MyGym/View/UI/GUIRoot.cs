@@ -77,13 +77,26 @@ namespace GalraLio.MyGym.View.UI {
 
 		#endregion
 
+		#region Injected services
+		/// <summary>Current game session; HUD elements ask it whether the main gym or a visit is shown.</summary>
+		[Inject]
+		public Logic.Core.Game Game { get; set; }
+
+		/// <summary>Player profile logic; HUD elements read the player's level from it.</summary>
+		[Inject]
+		public Logic.PlayerProfile.Facade.ILogicPlayerProfile PlayerProfile { get; set; }
+
+		/// <summary>The context's injection binder, for views that inject objects they create.</summary>
+		[Inject]
+		public strange.extensions.injector.api.IInjectionBinder Binder { get; set; }
+		#endregion
+
 		#region Properties
 
 		public WindowManager windows { get; private set; }
 
 		public HUD.HUD hud { get; private set; }
 
-		public SportShopView sportShop { get; private set; }
 
 		public ConfirmWnd confirmWnd { get; private set; }
 
@@ -105,8 +118,6 @@ namespace GalraLio.MyGym.View.UI {
 
 		public UiFx fx { get; private set; }
 
-		public StorageView storage { get; private set; }
-
 		public BuyWithResourcesView buyWithResources { get; private set; }
 		public DbgView dbgView { get; private set; }
 
@@ -116,7 +127,6 @@ namespace GalraLio.MyGym.View.UI {
 
 		public SportsmenAgencyView sportsmenAgency { get; private set; }
 
-		public SportTimeQuestView sportTimeQuest { get; private set; }
 
 		public SportsmanTrainingView sportsmanTrainingView { get; private set; }
 
@@ -352,6 +362,27 @@ namespace GalraLio.MyGym.View.UI {
             }
 			
 			// The overhead canvas is hidden while the dialog shows; nothing here turns it back on.
+			ToggleOverheadUI(false);
+		}
+
+		/// <summary>
+		/// ItemPrice form of NeedMoneyMsg: shows the not-enough-money dialog for the price;
+		/// confirming opens the bank on the coins tab for a coins-only price (unless
+		/// spendBucksIfNecessary), otherwise on the fit bucks tab.
+		/// </summary>
+		public void NeedMoneyMsg(Logic.Shop.Items.ItemPrice price, bool spendBucksIfNecessary = false) {
+			confirmWnd.OnNeedMoney(price);
+
+			var currency = (!spendBucksIfNecessary && Logic.Shop.Items.ItemPriceExtensions.IsCoinsOnly(price))
+				? Logic.Currencies.CurrencyType.Coins
+				: Logic.Currencies.CurrencyType.FitBucks;
+			confirmWnd.OnConfirm = () => {
+				ShowWindowWithOptions(new WindowTypes.Bank(), new BankWindowOptions { Currency = currency });
+				Core.PersistentCore.instance.Analytics
+					.DetailedGameEvent("Bank Open", "From", "PopUp");
+			};
+
+			// As in the Cost form, the overhead canvas stays hidden after the dialog.
 			ToggleOverheadUI(false);
 		}
 

@@ -183,6 +183,10 @@ namespace GalraLio.MyGym.View.UI
 			}
 		}
 		
+		private bool newTrainersAvailable;
+		[Binding]
+		public bool NewTrainersAvailable { get { return newTrainersAvailable; } set { newTrainersAvailable = value; OnPropertyChanged("NewTrainersAvailable"); } }
+
 		[Inject]
 		public WindowRequestSignal WindowRequestSignal { get; set; }
 

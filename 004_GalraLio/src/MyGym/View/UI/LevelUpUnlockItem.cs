@@ -28,6 +28,32 @@ namespace GalraLio.MyGym.View.UI
         public bool capacityOn { set { HideAll(); capacity.SetActive(value); } }
         public int coins { set { HideAll(); SetCoins(value); } }
 
+        /// <summary>Shows a plain icon (e.g. of unlocked equipment) in the resource slot, with no count.</summary>
+        public Sprite Icon
+        {
+            set
+            {
+                HideAll();
+                resourcesGO.SetActive(true);
+                resourcesGO.GetComponent<Image>().sprite = value;
+                resourcesGO.transform.GetComponentInChildren<Text>().text = string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Shows an unlocked wall or floor; the item loads its own sprite, which is set once loaded.
+        /// </summary>
+        public async void EnableAsInteriorItem(Logic.Shop.Items.InteriorShopItem item)
+        {
+            HideAll();
+            ShowWallFloorItem();
+            var sprite = await item.GetSprite();
+            if (item is Logic.Shop.Items.WallShopItem)
+                wallFloor.SetSprites(sprite, null);
+            else
+                wallFloor.SetSprites(null, sprite);
+        }
+
         private GameObject expand;
         private GameObject capacity;
         private GameObject item3d;
@@ -41,7 +67,6 @@ namespace GalraLio.MyGym.View.UI
 
         private void Awake()
         {
-            wallFloorTextures = GUICollections.instance.wallFloorTextures;
             expand = transform.Find("Expand").gameObject;
             capacity = transform.Find("Capacity").gameObject;
 
@@ -88,17 +113,7 @@ namespace GalraLio.MyGym.View.UI
         /// </summary>
         private void SetWallFloor(int idx)
         {
-            if (itemWallFloor == null)
-            {
-                itemWallFloor = Instantiate(wallFloorItemPrefab);
-                itemWallFloor.transform.SetParent(transform, false);
-                itemWallFloor.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-                itemWallFloor.name = "WallFloor";
-
-                wallFloor = itemWallFloor.GetComponent<ShopScrollViewItemWallFloor>();
-            }
-
-            itemWallFloor.SetActive(true);
+            ShowWallFloorItem();
 
             if (wallFloorTextures != null)
             {
@@ -120,6 +135,21 @@ namespace GalraLio.MyGym.View.UI
             }
         }
 
+        private void ShowWallFloorItem()
+        {
+            if (itemWallFloor == null)
+            {
+                itemWallFloor = Instantiate(wallFloorItemPrefab);
+                itemWallFloor.transform.SetParent(transform, false);
+                itemWallFloor.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+                itemWallFloor.name = "WallFloor";
+
+                wallFloor = itemWallFloor.GetComponent<ShopScrollViewItemWallFloor>();
+            }
+
+            itemWallFloor.SetActive(true);
+        }
+
         /// <summary>
         /// An empty name or a missing resource logs and keeps any earlier 3D item. A successful
         /// load destroys the earlier item before creating the new one, so at most one exists.
@@ -138,7 +168,7 @@ namespace GalraLio.MyGym.View.UI
 
                 if (item3d != null)
                 {
-                    DestroyObject(item3d);
+                    Destroy(item3d);
                 }
 
                 item3d = Instantiate(prefab);

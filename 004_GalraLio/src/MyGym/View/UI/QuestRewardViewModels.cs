@@ -41,7 +41,7 @@ namespace GalraLio.MyGym.View.UI
         [Binding] public string Amount => $"{Reward.baseReward}";
 
         [Binding]
-        public Sprite Icon => SingletonResource<GUICollections>.instance.GetSprite(Reward.resource);
+        public Sprite Icon => Logic.Storables.Storable.GetIcon(Reward.resource);
     }
 
     [Binding]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.View.UI.Base;
 using UnityEngine;
@@ -79,10 +80,10 @@ namespace GalraLio.MyGym.View.UI
       // Only the strictly higher level is colored; equal levels both stay plain.
       this.txtCloudLevel = cloudLevel <= deviceLevel ? Loc.Get("SaveConflictViewPanelLevel", (object) cloudLevel) : Loc.Get("SaveConflictViewPanelLevel", (object) string.Format("<color=#{0}>{1}</color>", (object) ColorUtility.ToHtmlStringRGBA(this.newerColor), (object) cloudLevel));
       this.txtCloudExperience = cloudExperience;
-      this.txtCloudSaveTime = Loc.Get("SaveConflictViewPanelSaved", (object) Loc.Get(cloudDateAgo));
+      this.txtCloudSaveTime = Loc.Get("SaveConflictViewPanelSaved", (object) cloudDateAgo.ToShortTimeString());
       this.txtDeviceLevel = deviceLevel <= cloudLevel ? Loc.Get("SaveConflictViewPanelLevel", (object) deviceLevel) : Loc.Get("SaveConflictViewPanelLevel", (object) string.Format("<color=#{0}>{1}</color>", (object) ColorUtility.ToHtmlStringRGBA(this.newerColor), (object) deviceLevel));
       this.txtDeviceExperience = deviceExperience;
-      this.txtDeviceSaveTime = Loc.Get("SaveConflictViewPanelSaved", (object) Loc.Get(deviceDateAgo));
+      this.txtDeviceSaveTime = Loc.Get("SaveConflictViewPanelSaved", (object) deviceDateAgo.ToShortTimeString());
       this.onUseCloud = onUseCloud;
       this.onUseDevice = onUseDevice;
       // Disabled before showing; DelayedButtonsEnableJob turns them on again.
@@ -93,6 +94,20 @@ namespace GalraLio.MyGym.View.UI
       this.genericView.GetComponent<Slider>("progressDevice").value = deviceExpRatio;
       this.Show();
       this.StartCoroutine(this.DelayedButtonsEnableJob());
+    }
+
+    public void Show(ConflictViewData data, Action onUseCloud, Action onUseDevice)
+    {
+      this.Show(data.CloudLevel, data.CloudExp, data.CloudExpRatio, data.CloudDateAgo, data.DeviceLevel, data.DeviceExp, data.DeviceExpRatio, data.DeviceDateAgo, onUseCloud, onUseDevice);
+    }
+
+    /// <summary>
+    /// Conflict between the save linked to a social network account (the cloud side) and the
+    /// device save; the same choice as Show.
+    /// </summary>
+    public void ShowSocialConflict(ConflictViewData data, Action onUseCloud, Action onUseDevice)
+    {
+      this.Show(data, onUseCloud, onUseDevice);
     }
 
     public void Hide()

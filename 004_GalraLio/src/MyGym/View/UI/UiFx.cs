@@ -68,7 +68,7 @@ namespace GalraLio.MyGym.View.UI
             if (spriteExp == null)
                 spriteExp = GUICollections.instance.GetSpriteExp();
             if (spritePlatinum == null)
-                spritePlatinum = UI.GUICollections.instance.GetSprite(PlayerProfile.ResourceType.Platinum);
+                spritePlatinum = Icons.Currencies.IconByType(Logic.Currencies.CurrencyType.Platinum);
 
             sprites.Add(UiFxSprite.Coins, CreateSprites(spriteCoins));
             sprites.Add(UiFxSprite.Bucks, CreateSprites(spriteBucks));
@@ -154,7 +154,7 @@ namespace GalraLio.MyGym.View.UI
         /// One icon per listed resource. More than MAX_SPRITE_COUNT entries throws and is caught
         /// and logged, so nothing flies.
         /// </summary>
-        public void AddFxResource(PlayerProfile.ResourceType[] list)
+        public void AddFxResource(Logic.Storables.StorableType[] list)
         {
             if(Time.time > timePermission[UiFxSprite.Custom])
             {
@@ -164,8 +164,8 @@ namespace GalraLio.MyGym.View.UI
                     CanvasGroup[] prefabs = sprites[type];
                     for (int i = 0; i < list.Length; i++)
                     {
-                        PlayerProfile.ResourceType res = list[i];
-                        var sprite = GUICollections.instance.storageIcons.items[(int)res].sprite;
+                        Logic.Storables.StorableType res = list[i];
+                        var sprite = Logic.Storables.Storable.GetIcon(res);
                         prefabs[i].GetComponent<Image>().sprite = sprite;
                     }
                     // Blocks further Custom calls until the last icon lands.
@@ -183,13 +183,13 @@ namespace GalraLio.MyGym.View.UI
         /// Same as the list overload, but shows count copies of one icon; count above the pool size
         /// is caught and logged.
         /// </summary>
-        public void AddFxResource(PlayerProfile.ResourceType res, int count)
+        public void AddFxResource(Logic.Storables.StorableType res, int count)
         {
             if (Time.time > timePermission[UiFxSprite.Custom])
             {
                 try
                 {
-                    var sprite = GUICollections.instance.storageIcons.items[(int)res].sprite;
+                    var sprite = Logic.Storables.Storable.GetIcon(res);
                     UiFxSprite type = UiFxSprite.Custom;
                     CanvasGroup[] prefabs = sprites[type];
                     for (int i = 0; i < count; i++)

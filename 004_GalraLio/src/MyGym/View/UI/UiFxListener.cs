@@ -1,6 +1,7 @@
 using strange.extensions.mediation.impl;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.Shop.Items;
 using UnityEngine;
 
@@ -11,7 +12,7 @@ namespace GalraLio.MyGym.View.UI
     /// </summary>
     public class UiFxListener : strange.extensions.mediation.impl.View
     {
-        [Inject] public CurrencyUpdated CurrencyUpdated { get; set; }
+        [Inject] public AccountValueChanged AccountValueChanged { get; set; }
         [Inject] public ExperienceChanged ExperienceChanged { get; set; }
 
         public AnimatedCounter counterCoins;
@@ -25,8 +26,8 @@ namespace GalraLio.MyGym.View.UI
 
             // Injected signals are null-checked, so the view still starts without them; it then
             // simply reacts to nothing.
-            if (CurrencyUpdated != null)
-                CurrencyUpdated.AddListener(OnCurrencyUpdated);
+            if (AccountValueChanged != null)
+                AccountValueChanged.AddListener(OnAccountValueChanged);
             if (ExperienceChanged != null)
                 ExperienceChanged.AddListener(OnExperienceChanged);
 
@@ -37,10 +38,16 @@ namespace GalraLio.MyGym.View.UI
 
         protected override void OnDestroy()
         {
-            if (CurrencyUpdated != null)
-                CurrencyUpdated.RemoveListener(OnCurrencyUpdated);
+            if (AccountValueChanged != null)
+                AccountValueChanged.RemoveListener(OnAccountValueChanged);
             if (ExperienceChanged != null)
                 ExperienceChanged.RemoveListener(OnExperienceChanged);
+        }
+
+        // Initialization values are set without effects.
+        void OnAccountValueChanged(AccountChangedArgs args)
+        {
+            OnCurrencyUpdated(args.Type, args.Value, args.Delta, args.IsInitialization);
         }
 
         void OnCurrencyUpdated(CurrencyType currencyType, int newValue, int delta, bool skipFx)
@@ -54,7 +61,7 @@ namespace GalraLio.MyGym.View.UI
                     case CurrencyType.Coins:
                         counterCoins.value = newValue;
                         break;
-                    case CurrencyType.Bucks:
+                    case CurrencyType.FitBucks:
                         counterBucks.value = newValue;
                         break;
                 }
@@ -69,7 +76,7 @@ namespace GalraLio.MyGym.View.UI
                         // displayed value lags until then; newValue is captured per call.
                         fx.AddFx(UiFxSprite.Coins, delta, () => { counterCoins.value = newValue; });
                         break;
-                    case CurrencyType.Bucks:
+                    case CurrencyType.FitBucks:
                         fx.ShowHeader(UiFxSprite.Bucks, delta);
                         fx.AddFx(UiFxSprite.Bucks, delta, () => { counterBucks.value = newValue; });
                         break;

@@ -21,10 +21,9 @@ namespace GalraLio.MyGym.Core.Network.Friends
         /// </summary>
         void FriendsRequested();
 
-        /// <summary>
-        /// Unfollow is not part of this interface.
-        /// </summary>
         void Follow(Player player);
+
+        System.Threading.Tasks.Task Unfollow(Player player);
 
         bool CanAddMoreFollowers { get; }
     }

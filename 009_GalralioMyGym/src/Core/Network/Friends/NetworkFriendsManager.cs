@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using GalraLio.MyGym.Core.Framework.Signals;
 using GalraLio.MyGym.Core.Network.Requests;
 using GalraLio.MyGym.Core.Network.Requests.Social;
 using GalraLio.MyGym.Core.Social;

@@ -24,7 +24,8 @@ namespace GalraLio.MyGym.Core.Network.Friends
 
         public Player(FriendInfo info)
         {
-            SocialNetwork = info.SocialNetwork;
+            // The server's network type lists GooglePlay, Facebook, GameCenter in the same order.
+            SocialNetwork = (SocialNetworkType) info.network;
             NetworkId = info.networkId;
             ProfileId = info.profileId;
             Level = info.level;
@@ -40,7 +41,7 @@ namespace GalraLio.MyGym.Core.Network.Friends
 
         public Player(LeaderboardRecord record)
         {
-            SocialNetwork = record.SocialNetwork;
+            SocialNetwork = (SocialNetworkType) record.network;
             NetworkId = record.networkId;
             Level = record.level;
             ProfileId = record.profileId;

@@ -131,7 +131,7 @@ namespace GalraLio.MyGym.Core.Social.Networks
 
             var idInNetwork = data.userId;
 
-            var response = await ServerApi.GetSocialStatus(Type, idInNetwork, withSave: false);
+            var response = await ServerApi.GetSocialStatus(Type, idInNetwork, detailedResponse: false);
 
             if (!response.IsOk)
             {
@@ -172,7 +172,7 @@ namespace GalraLio.MyGym.Core.Social.Networks
 
             // The account belongs to another profile; that profile's save is fetched so the
             // conflict solver can choose between the two saves.
-            var detailedResponse = await ServerApi.GetSocialStatus(Type, idInNetwork, withSave: true);
+            var detailedResponse = await ServerApi.GetSocialStatus(Type, idInNetwork, detailedResponse: true);
 
             await SocialConflictSolver.SolveSocialConflict(Type, detailedResponse.Result.RawSave, idInNetwork);
 

@@ -1,6 +1,7 @@
 using System;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Rooms;
+using GalraLio.MyGym.View.Actors;
 
 namespace GalraLio.MyGym.Data.Person.Info
 {
@@ -29,5 +30,8 @@ namespace GalraLio.MyGym.Data.Person.Info
         bool canBeTrainedByPlayer { get; }
         bool useExtendedIdleAnimation { get; }
         int stoppedAvoidanceDelta { get; }
+
+        /// <summary>The character's view in the scene (its portrait, animations).</summary>
+        ICharacterActor GetActor();
     }
 }

@@ -317,7 +317,7 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 				
 				LogFormat("Going to report achievement id {0}, type {1}, id {2}, goal {3}", achievementId, taskData.type, taskData.id, taskData.goal);
 				
-				foreach (var ssn in ssm.GetAll(network => network.SupportsAchievements, lookForDefault: true))
+				foreach (var ssn in ssm.GetAll(network => network.SupportsAchievements, onlyLoggedIn: true))
 				{
 					ssn.ReportAchievement(achievementId, percent);
 				}

@@ -47,7 +47,7 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
 			if (updateDelay <= 0.0f)
 			{
 				// With no update callback the task succeeds on the first update after the delay.
-				return settings.onUpdate != null ? settings.onUpdate(this, dt) : UpdateResult.Success;
+				return settings.onUpdate != null ? settings.onUpdate(this, dt) : UpdateResult.Complete;
 			}
 			else
 			{

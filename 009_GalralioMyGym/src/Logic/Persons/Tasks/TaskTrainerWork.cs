@@ -118,10 +118,10 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
                         {
                             EventSystem.StaticEvent<StopCharacterEvent.Delegate, Person>.Send(person);
                             EventSystem.StaticEvent<StopCharacterEvent.Delegate, Person>.Send(client);
-                            EventSystem.StaticEvent<CharacterLookAtEvent.Delegate, Person, Destination, Action>.Send(person, new PersonDestination(client, 1.0f));
-                            EventSystem.StaticEvent<CharacterLookAtEvent.Delegate, Person, Destination, Action>.Send(client, new PersonDestination(person, 1.0f));
-                            EventSystem.StaticEvent<PlayEmoteAnimationEvent.Delegate, Person, AnimationSocial, int, bool, Action>.Send(person, AnimationSocial.Talk5, -1, false);
-                            EventSystem.StaticEvent<PlayEmoteAnimationEvent.Delegate, Person, AnimationSocial, int, bool, Action>.Send(client, AnimationSocial.Talk5, -1, false);
+                            CharacterLookAtEvent.Send(person, new PersonDestination(client, 1.0f));
+                            CharacterLookAtEvent.Send(client, new PersonDestination(person, 1.0f));
+                            PlayEmoteAnimationEvent.Send(person, AnimationSocial.Talk5, -1, false);
+                            PlayEmoteAnimationEvent.Send(client, AnimationSocial.Talk5, -1, false);
                             // The lower bound is clamped to Epsilon, so the conversation always
                             // lasts longer than zero.
                             timeout = UnityEngine.Random.Range(Math.Max(Mathf.Epsilon, DataTables.instance.balanceData.Characters.Trainers.prepareInteractionMinTime), DataTables.instance.balanceData.Characters.Trainers.prepareInteractionMaxTime);
@@ -180,7 +180,7 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
                     case State.WalkToEquipment:
                         // This state is entered in the same update that queued the Goto child. It
                         // lasts only one tick and just turns the trainer toward the client.
-                        EventSystem.StaticEvent<CharacterLookAtEvent.Delegate, Person, Destination, Action>.Send(person, new PersonDestination(client, 1.0f));
+                        CharacterLookAtEvent.Send(person, new PersonDestination(client, 1.0f));
                         timeout = DataTables.instance.balanceData.Characters.Trainers.awaitNearEquipmentTime;
                         state = State.AwaitClientNearEquipment;
                         return UpdateResult.Running;
@@ -214,7 +214,7 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
                                 equipment,
                                 exerciseCandidate,
                                 ExerciseInitiator.Trainer,
-                                duration: exerciseCandidate.duration,
+                                customDuration: exerciseCandidate.duration,
                                 DataTables.instance.balanceData.Characters.Trainers.ClientMoveToEquipmentToWork))
                         {
                             state = State.WaitForTrainingStart;
@@ -393,7 +393,7 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
             state = State.RotatingTowardsClientForSupport;
             // Both callbacks check the state and the captured client id. If the state moved on or
             // the client changed before the animation ended, the stale callback does nothing.
-            EventSystem.StaticEvent<CharacterLookAtEvent.Delegate, Person, Destination, Action>.Send(person, new PersonDestination(trainingPerson, 1.0f), () =>
+            CharacterLookAtEvent.Send(person, new PersonDestination(trainingPerson, 1.0f), () =>
             {
                 if (state == State.RotatingTowardsClientForSupport && currentSupportingClientId == trainingPersonId)
                 {

@@ -32,6 +32,8 @@ using CurrencyType = GalraLio.MyGym.Logic.Currencies.CurrencyType;
 using PlayerProfileData = GalraLio.MyGym.Data.PlayerProfile.PlayerProfileData;
 
 namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
+    using PlayerProfileUpdatedEvent = GalraLio.MyGym.Logic.PlayerProfile.Events.PlayerProfileUpdatedEvent;
+
     /// <summary>
     /// Base player-profile logic: holds level, experience, premium points and the save model, and
     /// forwards change notifications to the presentation. Spending, rewards and in-app purchases
@@ -384,7 +386,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
                                                   new BankWindowOptions {
                                                       Currency = CurrencyType.Coins
                                                   });
-                global::Analytics.DetailedGameEvent("Bank Open", "From", "PopUp");
+                Analytics.DetailedGameEvent("Bank Open", "From", "PopUp");
                 // Leaving for the shop counts as cancelling this purchase.
                 onCancel?.Invoke();
             };

@@ -99,9 +99,9 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
                 {
                     cost.AddResource(res2, 1);
                 }
-                // A cost with any active resource becomes Multiple; otherwise it is coins only.
-                // Each active resource counts 1 unit.
-                cost.type = cost.resources.Count > 0 ? Cost.CostType.Multiple : Cost.CostType.Coins;
+                // A cost with any active resource takes resources and coins; otherwise it is coins
+                // only. Each active resource counts 1 unit.
+                cost.type = cost.resources.Count > 0 ? Cost.CostType.ResourcesAndCoins : Cost.CostType.CoinsOnly;
             }
         }
 
@@ -154,7 +154,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
             List<Reward> rewards = new List<Reward>();
             foreach (ICurrency currency in price.Currencies)
             {
-                rewards.Add(new CurrencyReward(currency, info, IsInApp: false));
+                rewards.Add(new CurrencyReward(currency, info, isInApp: false));
             }
             foreach (Resource resource in price.Resources)
             {
@@ -198,7 +198,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
         {
             const string leaderboardId = "YOUR_LEADERBOARD_ID";
             ISocialManager manager = SocialManager;
-            SocialNetwork[] networks = manager.GetAll((network) => network.SupportsScores, true);
+            List<SocialNetwork> networks = manager.GetAll((network) => network.SupportsScores, true);
 
             foreach (SocialNetwork network in networks)
             {
@@ -398,7 +398,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
             {
                 // Types that were short are forced through, since their gap has already been paid
                 // in premium.
-                Storage.SpendResource(resource.Type, SpendingInfo.Empty, count: resource.Amount, spendFitBucksIfNecessary: spendBucksIfNecessary, goEvenIfNotEnought: notEnought.ContainsKey(resource.Type));
+                Storage.SpendResource(resource.Type, SpendingInfo.Empty, count: resource.Amount, force: notEnought.ContainsKey(resource.Type), buyWithConvertion: spendBucksIfNecessary);
             }
 
             ScheduleSave(ScheduledSaveType.SaveOnThisFrame);

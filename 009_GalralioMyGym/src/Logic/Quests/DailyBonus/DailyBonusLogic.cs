@@ -211,7 +211,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyBonus
 
             PlayerProfile.AddPriceAsReward(logic.data.reward.ToItemPrice(),
                 new SpendingInfo("DailyBonus", "Reward"),
-                true, showTooltip: true);
+                true, fx: true);
             Analytics.GameEvent("DailyBonusComplete", new GameEventParam("Level", PlayerProfile.level),
                 new GameEventParam("Reward",
                     logic.data.reward.type == CostType.ResourcesOnly

@@ -147,7 +147,7 @@ namespace GalraLio.MyGym.Logic.Quests.Juicer
                             if (personJuicer.Drink(drink, lastSelectedQuest.DrinkSeconds))
                             {
                                 if (!tutorialRunning)
-                                    PlayerProfile.SpendMoney(cost.ToItemPrice(), new SpendingInfo());
+                                    PlayerProfile.SpendMoney(cost.ToItemPrice(), SpendingInfo.Empty);
 
                                 // Objectives are completed only after payment; on any earlier
                                 // failure the quest stays open and false is returned.
@@ -294,11 +294,11 @@ namespace GalraLio.MyGym.Logic.Quests.Juicer
             ItemPrice priceShortage = PlayerProfile.GetPriceShortage(mustHaveJuices.ToItemPrice());
 
             Cost extraBucksCost = Storage.GetExtraBucksPrice(priceShortage);
-            if (PlayerProfile.SpendMoney(extraBucksCost.ToItemPrice(), new SpendingInfo()))
+            if (PlayerProfile.SpendMoney(extraBucksCost.ToItemPrice(), SpendingInfo.Empty))
             {
                 // The missing juice is added to stock only when the premium payment succeeds; on
                 // failure nothing changes.
-                PlayerProfile.AddPriceAsReward(priceShortage, new SpendingInfo(), true);
+                PlayerProfile.AddPriceAsReward(priceShortage, SpendingInfo.Empty, true);
                 return true;
             }
 

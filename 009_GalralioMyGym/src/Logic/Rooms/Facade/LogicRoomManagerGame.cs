@@ -91,7 +91,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 			{
 				var roomSetup = room.SetupData;
 
-				if (queueIndex < GetRoomCurrentQueueMaxPlaces(roomSetup))
+				if (queueIndex < GetRoomCurrentQueueMaxPlaces(roomSetup, true))
 				{
 					queueZoneName = queueZoneNamePrefix + queueIndex;
 					// Only the first queueRunThreshold slots are reached by running.

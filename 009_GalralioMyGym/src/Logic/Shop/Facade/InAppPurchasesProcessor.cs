@@ -220,9 +220,9 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 						DateTime.UtcNow,
 						product.transactionID ?? string.Empty,
 						Application.version,
-						localizedPrice: iapEntry?.defaultCost ?? 0m,
+						moneySpent: iapEntry?.defaultCost ?? 0m,
 						platform: Application.platform.ToString(),
-						storeName: storeId);
+						store: storeId);
 
 					persistentData.PurchaseHistory.Add(purchaseHistoryItem);
 					shopItem.OnItemBought(product);

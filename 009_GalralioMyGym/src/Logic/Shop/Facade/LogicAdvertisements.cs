@@ -193,8 +193,8 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 
 		public void ConfirmRewardedAd(Data.Cost reward)
 		{
-			// A reward of type Free means no reward was set, so nothing is granted.
-			if (reward.type != Data.Cost.CostType.Free)
+			// A reward of type None means no reward was set, so nothing is granted.
+			if (reward.type != Data.Cost.CostType.None)
 			{
 				PlayerProfile.AddPriceAsReward(reward.ToItemPrice(), new SpendingInfo("RewardedVideo", "RewardedVideo"), true, true);
 			}

@@ -167,7 +167,7 @@ namespace GalraLio.MyGym.Logic.Storables.Views
             int sellPrice = (int)((coins.Amount / coins.BucksExchangeRate) * 0.075f);
             Rewarder.GiveReward(new CurrencyReward(sellPrice.Of<Coins>()));
             UserGainedSomething.Dispatch("Coins", sellPrice,
-                new SpendingInfo("Sell From Storage", resource.Type.ToString().Split('.').Last()));
+                new SpendingInfo("Sell From Storage", resource.Type.ToString().Split('.').Last()), false);
             ForceUpdateProperties();
             UpdateItems();
         }

@@ -7,6 +7,14 @@ namespace System.Collections.Generic
     public static class IEnumerableExtension
     {
         private static System.Random rng = new System.Random ();  
+
+        /// <summary>
+        /// The items that are not null, in their order.
+        /// </summary>
+        public static IEnumerable<T> NotNullOnly<T>(this IEnumerable<T> source) where T : class
+        {
+            return source.Where(item => item != null);
+        }
         
         /// <summary>
         /// Lazy Fisher-Yates on a copy: the source stays untouched, and each enumeration reshuffles

@@ -5,6 +5,14 @@ namespace System.Collections.Generic
 {
     public static class IListExtension
     {
+        /// <summary>
+        /// Sorts by the items' own ordering (Comparer&lt;T&gt;.Default).
+        /// </summary>
+        public static void InsertionSort<T>(this IList<T> list)
+        {
+            InsertionSort(list, Comparer<T>.Default.Compare);
+        }
+
         public static void InsertionSort<T>(this IList<T> list, IComparer<T> comparer)
         {
             InsertionSort(list, comparer.Compare);

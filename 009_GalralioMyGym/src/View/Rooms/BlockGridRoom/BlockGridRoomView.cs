@@ -828,7 +828,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
             {
                 inputIndex %= rotationVariativityModulus;
             }
-            return Rotation.Angles[inputIndex % Rotation.Angles.Length];
+            return GalraLio.Utils.Rotation.Angles[inputIndex % GalraLio.Utils.Rotation.Angles.Length];
         }
 
         public override RoomCoordinates GetFloorCoordinates(Vector3 worldPoint)

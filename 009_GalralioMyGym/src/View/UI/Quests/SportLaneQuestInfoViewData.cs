@@ -56,22 +56,22 @@ namespace GalraLio.MyGym.View.UI.Quests
 			switch (laneQuest.State)
 			{
 				case LaneQuestState.Tutorial:
-					laneQuestHeaderText = Data.Loc.Get("laneQuestApplyForChamp");
+					laneQuestHeaderText = MyGym.Data.Loc.Get("laneQuestApplyForChamp");
 					showCooldownQuestInfo = false;
 					isRewardsHidden = false;
 					isObjectivesCountShowing = true;
 					break;
 				case LaneQuestState.ProgressAccumulation:
-					laneQuestHeaderText = Data.Loc.Get("laneQuestApplyForChamp");
+					laneQuestHeaderText = MyGym.Data.Loc.Get("laneQuestApplyForChamp");
 					showCooldownQuestInfo = false;
 					isRewardsHidden = false;
 					isObjectivesCountShowing = true;
 					break;
 				case LaneQuestState.WaitForNewQuests:
-					laneQuestHeaderText = Data.Loc.Get("laneQuestEventsEnded");
+					laneQuestHeaderText = MyGym.Data.Loc.Get("laneQuestEventsEnded");
 					// Shows the events-ended text when the last accumulation failed, otherwise the
 					// success header.
-					cooldownResultDescription = laneQuest.IsLastProgressAccumulationFailed ? Data.Loc.Get("laneQuestEventsEnded") : Data.Loc.Get("laneQuestSuccessHeader");
+					cooldownResultDescription = laneQuest.IsLastProgressAccumulationFailed ? MyGym.Data.Loc.Get("laneQuestEventsEnded") : MyGym.Data.Loc.Get("laneQuestSuccessHeader");
 					questName = "Next objectives";
 					showCooldownQuestInfo = true;
 					isRewardsHidden = true;

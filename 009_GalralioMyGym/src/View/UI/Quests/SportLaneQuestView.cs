@@ -173,7 +173,7 @@ namespace GalraLio.MyGym.View.UI.Quests
 			    
 			    if (i < names.Length)
 			    {
-				    _namesList[i].panelState = (i == selectedQuestIndex) ? LaneQuestNameItem.PanelState.Selected : LaneQuestNameItem.PanelState.Normal;
+				    _namesList[i].panelState = (i == selectedQuestIndex) ? LaneQuestNameItem.PanelState.Selected : LaneQuestNameItem.PanelState.Active;
 				    _namesList[i].questName = names[i];
 				}
 			    else
@@ -193,7 +193,7 @@ namespace GalraLio.MyGym.View.UI.Quests
 			    if (_namesList[i].panelState == LaneQuestNameItem.PanelState.Inactive)
 				    continue;
 
-			    _namesList[i].panelState = (i == index) ? LaneQuestNameItem.PanelState.Selected : LaneQuestNameItem.PanelState.Normal;
+			    _namesList[i].panelState = (i == index) ? LaneQuestNameItem.PanelState.Selected : LaneQuestNameItem.PanelState.Active;
 		    }
 		    
 		    return true;

@@ -5,6 +5,8 @@ namespace GalraLio.MyGym.Data.Person.Info
 {
     public interface IPersonTrainerInfo : IPersonInfo
     {
+        int level { get; }
+
         /// <summary>
         /// Experience as display text; expProgress is the 0 to 1 bar fill.
         /// </summary>

@@ -122,9 +122,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
             AddStep().DebugName("Move Camera")
                 .ShowBlockRect(false)
                 .Do(() => Presenter.LockCamera(true))
-                .ZoomCamera(() => 0.8f, false)
-                .RotateCamera(() => 0, false)
-                .MoveCamera(Presenter.GetRoomView(RoomType.JuiceBar).homeFocusPosition, false, (bool result) => cameraMovementComplete.Invoke(), false)
+                .Do(() => View.CameraHelpers.CameraController.instance.Animate(new View.CameraHelpers.CameraMovement { Position = Presenter.GetRoomView(RoomType.JuiceBar).HomeFocusPosition, Rotation = 0, Zoom = 0.8f, OnComplete = (bool result) => cameraMovementComplete.Invoke() }))
                 .Until(cameraMovementComplete)
                 ;
 
@@ -136,7 +134,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
                     // is tagged "JuiceBarTutorial" for analytics.
                     Rewarder.GiveReward(new RewardOptions()
                     {
-                        Reward = new Rewards.Types.ResourcesReward(ResourceType.Fruit_01, 4, new Core.Analytics.MoneyInfo("Fruit_01", "JuiceBarTutorial"), true),
+                        Reward = new Rewards.Types.ResourcesReward(Storables.Storable.AsStorableType("Fruit_01"), 4, new MyGym.Core.Analytics.SpendingInfo("Fruit_01", "JuiceBarTutorial"), true),
                         Explosion = OptionalPosition.Empty,
                         Particles = OptionalPosition.Empty
                     });
@@ -205,9 +203,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
             // The subscription is made before the juicer spawns so the first seated exercise event
             // is not missed.
             AddStep().DebugName("Spawn & wait for client")
-                .MoveCamera(() => Presenter.GetRoomView(RoomType.JuiceBar).roomConductor.roomObject.transform, false, null)
-                .ZoomCamera(() => 0.8f, false)
-                .RotateCamera(() => 0, false)
+                .Do(() => View.CameraHelpers.CameraController.instance.Animate(new View.CameraHelpers.CameraMovement { Position = Presenter.GetRoomView(RoomType.JuiceBar).RoomObject.transform.position, Rotation = 0, Zoom = 0.8f }))
                 .ShowBlockRect(false)
                 .Subscribe(() => StaticEvent<CharacterStartExerciseEvent.Delegate, Person, Estate.Equipment, Data.Exercise, ExerciseInitiator, TimeSpan, ExerciseFlags, float>.Event +=
                     OnCharacterStartExerciseEvent,
@@ -218,7 +214,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
                 {
                     // The juicer goes straight into the juice bar through the tutorial spawn point
                     // so the player does not wait for the walk in.
-                    person = PersonManager.CreateJuicer(juiceBarRoomName, Person.EntranceMode.ImmediateEntranceFast, "juicer_spawn_tutorial");
+                    person = PersonManager.CreateJuicer(RoomType.JuiceBar, Person.EntranceMode.ImmediateEntranceFast, "juicer_spawn_tutorial");
                 })
                 .ShowOverheadArrowAt(() => Presenter.GetWorldPositionProvider(person), new UnityEngine.Vector3(0, 50, 0))
                 .Until(characterSeats);
@@ -335,12 +331,12 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
         void OnJuiceDragBegin()
         {
             Presenter.HideArrow(makeJuiceStep);
-            Presenter.ShowTextHintMessage(Data.Loc.Get("dradToEmptySlotMessage"));
+            Presenter.ShowTextHintMessage(Data.Loc.Get("dradToEmptySlotMessage"), true);
         }
         void OnJuiceDragEnd()
         {
             ShowMakeJuiceArrow();
-            Presenter.ShowTextHintMessage(Data.Loc.Get("makeAppleJuiceMessage"));
+            Presenter.ShowTextHintMessage(Data.Loc.Get("makeAppleJuiceMessage"), true);
         }
         void OnJuiceInOrder()
         {
@@ -360,7 +356,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
         /// <summary>
         /// Consume events from any visitor arrive here; only the tutorial juicer advances the step.
         /// </summary>
-        void OnJuiceConsumeStarted(int personId, int equipmentId, ResourceType juiceType)
+        void OnJuiceConsumeStarted(int personId, int equipmentId, Storables.StorableType juiceType)
         {
             if (person != null && person.id == personId)
                 juiceConsumeStarted.Invoke();
@@ -417,9 +413,9 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
         /// Only the juice bar unlock restarts the needed sequences, and never while this one runs,
         /// so a second start cannot overlap the first.
         /// </summary>
-        void OnRoomUnlock(string roomName)
+        void OnRoomUnlock(RoomType roomType)
         {
-            if (roomName == juiceBarRoomName && !IsRunning)
+            if (roomType == RoomType.JuiceBar && !IsRunning)
                 Logic.StartNeededSequences();
         }
     }

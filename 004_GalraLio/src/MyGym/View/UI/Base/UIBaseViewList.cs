@@ -19,7 +19,8 @@ namespace GalraLio.MyGym.View.UI.Base
     {
         [HideInInspector]
         public System.Collections.Generic.List<T> items = new System.Collections.Generic.List<T>();
-        protected Transform itemsRoot;
+        /// <summary>Parent of the item instances; views holding several lists set it on each of them.</summary>
+        public Transform itemsRoot { get; set; }
         private System.Collections.Generic.List<T> itemsAll = new System.Collections.Generic.List<T>();
 
         public T selectedItem { get; private set; }
@@ -30,7 +31,11 @@ namespace GalraLio.MyGym.View.UI.Base
         [HideInInspector]
         public OnItemSelectedDelegate OnItemSelected_Callback;
 
-        public void SetSelectedItem(T item,bool needUpdate)
+        /// <summary>
+        /// Marks the item (null: none) as selected; OnItemSelected_Callback runs only when
+        /// needUpdate is true, so the default is a silent selection change.
+        /// </summary>
+        public void SetSelectedItem(T item, bool needUpdate = false)
         {
             selectedItem = item;
             UpdateSelectection(needUpdate);

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.JuiceBar;
+using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.View.UI.Base;
 
 namespace GalraLio.MyGym.View.UI.Juice
@@ -14,7 +15,7 @@ namespace GalraLio.MyGym.View.UI.Juice
         /// Must be set before a recipe is assigned, or ingredient counts are only logged as an
         /// error.
         /// </summary>
-        public Func<PlayerProfile.ResourceType, int> ResourceCount; 
+        public Func<StorableType, int> ResourceCount; 
         
         public JuiceRecipesTableData recipe { set { SetRecipe(value); } }
         public bool turnOn { set { gameObject.SetActive(value); } }
@@ -51,17 +52,17 @@ namespace GalraLio.MyGym.View.UI.Juice
         }
 
         /// <summary>
-        /// A slot is hidden when its resource is NoType or its count is not positive. The text
+        /// A slot is hidden when its resource is missing or unknown or its count is not positive. The text
         /// reads "needed/owned", red when stock falls short and green otherwise.
         /// </summary>
-        private void SetIngredient(int idx, PlayerProfile.ResourceType res, int count)
+        private void SetIngredient(int idx, StorableType res, int count)
         {
-            bool showIt = res != PlayerProfile.ResourceType.NoType && count > 0;
+            bool showIt = res != null && !res.IsUnknown && count > 0;
             ingredients[idx].transform.parent.gameObject.SetActive(showIt);
             if (showIt)
             {
                 if (ResourceCount!=null) {
-                    ingredients[idx].sprite = GUICollections.instance.storageIcons.items[(int)res].sprite;
+                    ingredients[idx].sprite = res.GetIcon();
                     int itemCount = ResourceCount(res);
                     string color = itemCount < count ? "<color=#FF8C8DFF>" : "<color=#A7E500FF>";
                     counters[idx].text = color + count + "/" + itemCount + "</color>";

@@ -5,7 +5,9 @@ using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Assets;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.JuiceBar;
-using GalraLio.MyGym.Data.PlayerProfile;
+using GalraLio.MyGym.Logic.JuiceBar;
+using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.View.UI.Base;
 using GalraLio.MyGym.View.UI.Windows.General;
 using UnityEngine;
@@ -28,7 +30,7 @@ namespace GalraLio.MyGym.View.UI.Juice
         public int orderSlotUnlockPrice;
         
         [HideInInspector]
-        public List<JuiceOrder> orders { set { SetOrders(value); } }
+        public List<JuiceOrderLogic> Orders { set { SetOrders(value); } }
         
         [HideInInspector]
         public Action UpdateOrdersCallback;
@@ -125,7 +127,7 @@ namespace GalraLio.MyGym.View.UI.Juice
             ordersCanvas.blocksRaycasts = true;
         }
 
-        private void SetOrders(List<JuiceOrder> list)
+        private void SetOrders(List<JuiceOrderLogic> list)
         {
             // Orders beyond the unlocked slots are not shown; with 5 orders and 3 slots only 3 are
             // displayed.
@@ -148,13 +150,13 @@ namespace GalraLio.MyGym.View.UI.Juice
                 juiceView.transform.localScale = new Vector3(1f, 1f, 1f);
                 if (idx < list_count)
                 {
-                    JuiceOrder order = list[idx];
-                    ResourceType type = list[idx].id;
-                    juiceView.icon.sprite = SingletonResource<GUICollections>.instance.storageIcons.items[(Int32)type].sprite;
+                    JuiceOrderLogic order = list[idx];
+                    StorableType type = list[idx].Type;
+                    juiceView.icon.sprite = type.GetIcon();
                     // Only the first order with time left shows a timer, a skip button and 1.1
                     // scale; later pending orders show nothing while they wait behind it.
-                    juiceView.btnSkip.gameObject.SetActive(order.time.secondsToFinish > 0f);
-                    if (order.time.secondsToFinish > 0f)
+                    juiceView.btnSkip.gameObject.SetActive(order.Time.secondsToFinish > 0f);
+                    if (order.Time.secondsToFinish > 0f)
                     {
                         if (idx > 0)
                         {
@@ -164,10 +166,11 @@ namespace GalraLio.MyGym.View.UI.Juice
                         }
                         else
                         {
-                            juiceView.txtTimer = order.time.printHelper;
-                            // With no cost getter set, the skip cost defaults to 1.
+                            juiceView.txtTimer = PrintHelper.GetTimeString(order.Time.timeSpan);
+                            // With no cost getter set, the order's own fit bucks skip price is
+                            // shown, or 1 when it has none.
                             juiceView.txtSkipCost = getOrderSkipCost == null ?
-                                1 : getOrderSkipCost((int)order.time.secondsToFinish);
+                                (order.SkipCost?.FitBucks().Amount ?? 1) : getOrderSkipCost((int)order.Time.secondsToFinish);
                             juiceView.transform.localScale = new Vector3(1.1f, 1.1f, 1.1f);
                         }
                     }
@@ -185,8 +188,8 @@ namespace GalraLio.MyGym.View.UI.Juice
         }
 
         /// <summary>
-        /// Storage getters are invoked without null checks, so they must be assigned before the
-        /// window is shown.
+        /// storageButtonEnableGetter is invoked without a null check, so it must be assigned before
+        /// the window is shown.
         /// </summary>
         protected override void OnShow()
         {
@@ -200,12 +203,13 @@ namespace GalraLio.MyGym.View.UI.Juice
             }
             if(OnShowHandler!=null)
             {
-                OnShowHandler();
+                OnShowHandler.Invoke();
             }
             genericView.SetActive("flyJuice",false);
-            genericView.SetText("storageText",storageInfoGetter());
             genericView.GetComponent<Button>("btnStorageHud").enabled = storageButtonEnableGetter();
-            genericView.SetSliderValue("storageBar", storageCapacityGetter());
+            // The storage fill is known once UpdateStorageInfo has been given it.
+            if (storageInfoGetter != null && storageCapacityGetter != null)
+                UpdateStorageInfo();
         }
 
         public override WindowType Type { get { return new WindowTypes.MakeJuice(); } }
@@ -282,7 +286,7 @@ namespace GalraLio.MyGym.View.UI.Juice
         /// Shows an arrow only on the first free unlocked slot, and only while something is being
         /// dragged.
         /// </summary>
-        public void UpdateArrows(List<JuiceOrder> list)
+        public void UpdateArrows(List<JuiceOrderLogic> list)
         {
             int list_count = Math.Min(list.Count, orderSlotsAvailable);
             bool foundFreeSlot = false;
@@ -321,6 +325,17 @@ namespace GalraLio.MyGym.View.UI.Juice
                     obj.SetActive(false);
                     genericView.SetText("storageText", storageInfoGetter());
                 });
+        }
+
+        /// <summary>
+        /// Keeps the storage fill for the text ("count/capacity") and bar shown now and on every
+        /// later show.
+        /// </summary>
+        public void UpdateStorageInfo(int countTotal, int capacity)
+        {
+            storageInfoGetter = () => countTotal + "/" + capacity;
+            storageCapacityGetter = () => capacity > 0 ? (float)countTotal / capacity : 0f;
+            UpdateStorageInfo();
         }
 
         public void UpdateStorageInfo()

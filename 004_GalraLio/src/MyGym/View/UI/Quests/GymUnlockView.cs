@@ -1,5 +1,7 @@
 using System;
-using GalraLio.MyGym.Core.Timer;
+using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Common.SkipLogic;
+using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.View.UI.Base;
 using UnityEngine;
@@ -8,10 +10,10 @@ namespace GalraLio.MyGym.View.UI.Quests
 {
     public class GymUnlockView : UIBaseView
     {
-        private Action<string> onUnlockPressed;
+        private Action<RoomType> onUnlockPressed;
         public CostViewSubList costView { get; private set; }
-        private TimerFloat unlockTimer;
-        private string roomName;
+        private ISkippable unlockTimer;
+        private RoomType roomName;
 
         protected void Awake()
         {
@@ -47,16 +49,16 @@ namespace GalraLio.MyGym.View.UI.Quests
         /// Timer mode shows the skip price, which is refreshed every frame. Resources mode uses the
         /// visibility flags from viewData and stops the timer.
         /// </summary>
-        public void UpdateView(GymUnlockViewData viewData, Action<string> onUnlockPressed)
+        public void UpdateView(GymUnlockViewData viewData, Action<RoomType> onUnlockPressed)
         {
             this.onUnlockPressed = onUnlockPressed;
-            roomName = viewData.roomName;
-            switch (viewData.showType)
+            roomName = viewData.RoomName;
+            switch (viewData.ShowType)
             {
                 case GymUnlockViewData.GymUnlockViewDataType.Timer:
                 {
-                    genericView.SetText("titleText", viewData.title);
-                    genericView.SetText("descriptionText", viewData.messageText);
+                    genericView.SetText("titleText", viewData.Title);
+                    genericView.SetText("descriptionText", viewData.MessageText);
 
                     genericView.SetActive("priceText", true);
                     genericView.SetActive("buttonBucksIcon", true);
@@ -64,25 +66,25 @@ namespace GalraLio.MyGym.View.UI.Quests
                     genericView.SetActive("buttonCoinIcon", false);
                     genericView.SetActive("skipLabel", true);
 
-                    costView.mediator.SetView(viewData.timerViewData);
-                    unlockTimer = viewData.timerViewData;
+                    costView.Mediator.SetView(viewData.Skippable);
+                    unlockTimer = viewData.Skippable;
                     UpdateTimerView();
                 }
                     break;
                 case GymUnlockViewData.GymUnlockViewDataType.Resources:
                 {
                     unlockTimer = null;
-                    genericView.SetText("titleText", viewData.title);
-                    genericView.SetText("descriptionText", viewData.messageText);
-                    genericView.SetText("priceText", viewData.priceText);
+                    genericView.SetText("titleText", viewData.Title);
+                    genericView.SetText("descriptionText", viewData.MessageText);
+                    genericView.SetText("priceText", viewData.PriceText);
 
-                    genericView.SetActive("priceText", viewData.priceTextActive);
-                    genericView.SetActive("buttonBucksIcon", viewData.buttonBucksIconActive);
-                    genericView.SetActive("unlockText", viewData.unlockTextActive);
+                    genericView.SetActive("priceText", viewData.PriceTextActive);
+                    genericView.SetActive("buttonBucksIcon", viewData.ButtonBucksIconActive);
+                    genericView.SetActive("unlockText", viewData.UnlockTextActive);
                     genericView.SetActive("buttonCoinIcon", false);
                     genericView.SetActive("skipLabel", false);
 
-                    costView.mediator.SetView(viewData.unlockCost, viewData.playerProfile);
+                    costView.Mediator.SetView(viewData.UnlockCost, viewData.PlayerProfile);
                 }
                     break;
                 default:
@@ -99,16 +101,21 @@ namespace GalraLio.MyGym.View.UI.Quests
 
             // Once the timer reaches zero, the last refresh has already shown the unlock text, and
             // updates stop.
-            if (unlockTimer.secondsToFinish > 0) return;
+            if (SecondsToFinish() > 0) return;
 
             unlockTimer = null;
         }
 
+        private double SecondsToFinish()
+        {
+            return Math.Max(0.0, (unlockTimer.EndTime - DateTime.UtcNow).TotalSeconds);
+        }
+
         private void UpdateTimerView()
         {
-            // The skip price comes from the remaining seconds, truncated to an int. A cost of zero
-            // or less swaps the price for the unlock label.
-            int skipCost = DynamicPrice.GetSkipCost((int) unlockTimer.secondsToFinish);
+            // A cost of zero swaps the price for the unlock label.
+            // The skippable prices the skip itself (its skip settings and time left), in bucks.
+            int skipCost = SecondsToFinish() > 0 ? unlockTimer.SkipCost.ToFitBucks().Amount : 0;
 
             genericView.SetActive("skipLabel", skipCost > 0);
             genericView.SetActive("buttonBucksIcon", skipCost > 0);

@@ -1,131 +1,76 @@
 namespace GalraLio.MyGym.View.UI.Quests
 {
-    using System.Linq;
-    using Core.Timer;
+    using Logic.Common.SkipLogic;
+    using Logic.Shop.Items;
     using MyGym.Data;
-    using MyGym.Data.PlayerProfile;
+    using MyGym.Data.Room;
     using Presentation.Providers;
     using UnityEngine;
 
+    /// <summary>
+    /// What the unlock window shows for a locked room: either the price of unlocking it
+    /// (Resources) or the running unlock process that can be skipped (Timer).
+    /// </summary>
     public class GymUnlockViewData
     {
-        public string roomName;
+        public RoomType RoomName { get; }
 
-        public string title;
+        public string Title { get; }
 
-        public string messageText;
+        public string MessageText { get; }
 
-        public GymUnlockViewDataType showType;
+        public GymUnlockViewDataType ShowType { get; }
 
-        public string priceText;
-        public bool priceTextActive;
-        public bool buttonBucksIconActive;
+        /// <summary>Bucks that would cover what the player lacks; "0" when the player can pay.</summary>
+        public string PriceText { get; }
+        public bool PriceTextActive { get; }
+        public bool ButtonBucksIconActive { get; }
 
-        public bool unlockTextActive;
+        public bool UnlockTextActive { get; }
 
-        public Cost unlockCost;
-        public IPlayerProfileInteractionProvider playerProfile;
+        /// <summary>Price of the unlock; null in Timer mode.</summary>
+        public Cost UnlockCost { get; }
+        public IPlayerProfileInteractionProvider PlayerProfile { get; }
 
-        public TimerFloat timerViewData;
+        /// <summary>The unlock process; null in Resources mode.</summary>
+        public ISkippable Skippable { get; }
 
         /// <summary>
-        /// Works out how many bucks would cover what the player lacks; the price and the bucks icon
-        /// are shown only when the player cannot pay the full cost.
+        /// Resources mode. The bucks price is the shortage of the player (coins, bucks and
+        /// resources they lack) converted to bucks; price and bucks icon are shown only when the
+        /// player cannot pay the full cost.
         /// </summary>
-        public GymUnlockViewData(string roomName, string title, string message, Cost unlockCost,
+        public GymUnlockViewData(RoomType roomName, string title, string message, Cost unlockCost,
             IPlayerProfileInteractionProvider profile)
         {
-            this.roomName = roomName;
-            this.title = title;
-            this.messageText = message;
-            this.showType = GymUnlockViewDataType.Resources;
-            this.playerProfile = profile;
-            this.unlockCost = unlockCost;
+            RoomName = roomName;
+            Title = title;
+            MessageText = message;
+            ShowType = GymUnlockViewDataType.Resources;
+            PlayerProfile = profile;
+            UnlockCost = unlockCost;
 
-            var enoughMoney = profile.CanSpend(unlockCost, false);
+            var price = unlockCost.ToItemPrice();
+            var enoughMoney = profile.CanSpend(price);
+            var priceInBucks = enoughMoney ? 0 : profile.GetShortageCost(price).ToFitBucks().Amount;
 
-            int priceInBucks = 0;
-            switch (unlockCost.type)
-            {
-                case Cost.CostType.None:
-                    break;
-                case Cost.CostType.CoinsOnly:
-                    if (!enoughMoney)
-                    {
-                        // Only the coins the player lacks are converted, for example cost 500 and
-                        // 300 held converts 200.
-                        priceInBucks += CurrencyExchange.CoinsToFitBucks(unlockCost.value - profile.coins);
-                    }
-
-                    break;
-                case Cost.CostType.BucksOnly:
-                    if (!enoughMoney)
-                    {
-                        // Bucks costs are charged in full when the player cannot pay them.
-                        priceInBucks += unlockCost.value;
-                    }
-
-                    break;
-                case Cost.CostType.ResourcesOnly:
-
-                    // Each resource adds its bucks price times the units still missing; resources
-                    // already held in full add nothing.
-                    priceInBucks += unlockCost.resources
-                        .Select(resource => new
-                        {
-                            resource,
-                            needMoreCount =
-                                Mathf.Max(0, resource.Value - profile.storage.GetResourcesCount(resource.Key))
-                        })
-                        .Where(a => a.needMoreCount != 0)
-                        .Select(a => CurrencyExchange.PriceInFitbucks(a.resource.Key) * a.needMoreCount)
-                        .Sum();
-
-                    break;
-                case Cost.CostType.ResourcesAndCoins:
-
-                    priceInBucks += unlockCost.resources
-                        .Select(resource => new
-                        {
-                            resource,
-                            needMoreCount =
-                                Mathf.Max(0, resource.Value - profile.storage.GetResourcesCount(resource.Key))
-                        })
-                        .Where(a => a.needMoreCount != 0)
-                        .Select(a => CurrencyExchange.PriceInFitbucks(a.resource.Key) * a.needMoreCount)
-                        .Sum();
-
-                    // Coins are checked apart from enoughMoney, so a shortfall only in resources
-                    // adds no coin part.
-                    if (profile.coins < unlockCost.value)
-                    {
-                        priceInBucks += CurrencyExchange.CoinsToFitBucks(unlockCost.value - profile.coins);
-                    }
-
-                    break;
-                // A new CostType must get its own case here, or this constructor throws.
-                default: throw new System.ArgumentOutOfRangeException();
-            }
-
-            this.priceText = priceInBucks.ToString();
-            this.priceTextActive = !enoughMoney;
-            this.buttonBucksIconActive = !enoughMoney;
-
-            this.unlockTextActive = true;
+            PriceText = priceInBucks.ToString();
+            PriceTextActive = !enoughMoney;
+            ButtonBucksIconActive = !enoughMoney;
+            UnlockTextActive = true;
         }
 
         /// <summary>
-        /// Timer view: the price and resource fields stay at their defaults.
+        /// Timer mode: the price fields stay at their defaults; the window shows the time left
+        /// of the skippable process and its skip price.
         /// </summary>
-        public GymUnlockViewData(string roomName, string title, string message,
-            TimerFloat expandTimer)
+        public GymUnlockViewData(RoomType roomName, string title, string message, ISkippable skippable)
         {
-            this.roomName = roomName;
-            this.title = title;
-            this.messageText = message;
-
-            this.showType = GymUnlockViewDataType.Timer;
-            this.timerViewData = expandTimer;
+            RoomName = roomName;
+            Title = title;
+            MessageText = message;
+            ShowType = GymUnlockViewDataType.Timer;
+            Skippable = skippable;
         }
 
         public enum GymUnlockViewDataType

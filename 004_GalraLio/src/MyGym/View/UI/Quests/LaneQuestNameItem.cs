@@ -37,7 +37,9 @@ namespace GalraLio.MyGym.View.UI.Quests
         {
             New,
             Completed,
-            Claimed
+            Claimed,
+            Active,
+            Waiting
         }
 
         public Color questNameColor

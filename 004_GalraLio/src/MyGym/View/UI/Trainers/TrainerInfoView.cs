@@ -161,7 +161,7 @@ namespace GalraLio.MyGym.View.UI.Trainers
 				OnHide_Callback();
 
 			if (OnHideHandler != null)
-				OnHideHandler();
+				OnHideHandler.Invoke();
 
 			if (inputMode)
 				SetInputMode(false);

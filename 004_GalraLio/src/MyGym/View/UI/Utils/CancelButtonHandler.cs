@@ -46,11 +46,11 @@ namespace GalraLio.MyGym.View.UI.Utils
                 }
                 else
                 {
-                    windowView.HideByUserClick();
+                    windowView.OnBackgroundClick();
                 }
                     
             }
-            else if (Core.PersistentCore.gameMode == Core.GameMode.MainGame)
+            else if (Core.PersistentCore.gameMode == Logic.Core.GameMode.MainGame)
             {
                     var mConfirm = Core.PersistentCore.instance.modalConfirmWindow as ModalConfirmWindow;
                 // Asking only when nothing is queued or shown stops repeated back presses from

@@ -5,7 +5,6 @@ using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Selections;
 using GalraLio.Shared;
 using GalraLio.Shared.Utils;
-using GalraLio.Utils;
 using UnityEngine;
 using UnityToolbag;
 

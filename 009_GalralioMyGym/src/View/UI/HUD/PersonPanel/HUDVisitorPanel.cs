@@ -58,6 +58,9 @@ namespace GalraLio.MyGym.View.UI.HUD.PersonPanel
         public bool btnClaimOn { set { genericView.SetActive("btnClaim", value); } }
         public bool btnKickOn { set { genericView.SetActive("btnKick", value); } }
 
+        /// <summary>The reward view inside the panel (the tutorial points at it); null when the panel has none.</summary>
+        public QuestRewardView questRewardView => GetComponentInChildren<QuestRewardView>(true);
+
         /// <summary>Tint of the panel background ("bg" Image); white when unset.</summary>
         public Color bgColor
         {

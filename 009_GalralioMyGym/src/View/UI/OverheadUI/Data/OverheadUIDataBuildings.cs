@@ -41,6 +41,11 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Data
             RoomStorage,
             TimeQuestAgent,
             SportLaneQuestBoardCooldown,
+
+            // Names the lane quest presenter uses for its board icon: a plan in progress shows
+            // the board sprite, a completed plan (waiting for new quests) the cooldown sprite.
+            progress = SportLaneQuestBoard,
+            planCompleted = SportLaneQuestBoardCooldown,
         }
     }
 }

@@ -127,7 +127,7 @@ namespace GalraLio.MyGym.View.UI.Windows.General
 			IsClosed = true;
 		}
 
-		public virtual void OnPropertyChanged(string propertyName)
+		public virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}

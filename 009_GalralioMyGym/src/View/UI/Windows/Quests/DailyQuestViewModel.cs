@@ -62,7 +62,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 		public string Cooldown => Quest.Timer?.TimeSpan.ToShortTimeString() ?? "";
 
 		[Binding]
-		public bool SkipAvailable => Quest.SkipMode == SkipLogic.SkipMode.CostOrFree
+		public bool SkipAvailable => Quest.SkipMode == Logic.Common.SkipLogic.SkipMode.CostOrFree
 		                             && Quest.SkipCost != null
 		                             && Quest.SkipCost.FitBucks().Amount > 0;
 		

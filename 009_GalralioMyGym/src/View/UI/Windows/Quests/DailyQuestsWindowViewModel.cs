@@ -41,6 +41,8 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 
 		[Binding] public event Action<Logic.Quests.DailyQuest.DailyQuest, float> BackpackInitialized = (a, b) => { };
 		[Binding] public event Action<float> BackpackRefreshed = a => { };
+		/// <summary>Raised with the backpack quest when its claim starts the opening.</summary>
+		public event Action<Logic.Quests.DailyQuest.DailyQuest> OpenBackpack = q => { };
 
 		[Binding]
 		public ObservableList<IDailyQuestPanelViewModel> DailyQuests
@@ -158,6 +160,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 			if (!StorageIsFull)
 			{
 				_lootboxClaim.Invoke();
+				OpenBackpack.Invoke(BackpackQuest);
 			}
 		}
 

@@ -8,6 +8,7 @@ using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Presentation.Providers;
 using GalraLio.MyGym.View.UI;
+using GalraLio.MyGym.View.UI.Windows;
 using strange.extensions.command.impl;
 using UnityEngine;
 
@@ -25,14 +26,18 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Shop
         [Inject]
         public WindowHideRequest WindowHideRequest { get; set; }
 
+        [Inject]
+        public IShopPurchaseProtocol<InteriorShopItem> InteriorShop { get; set; }
+
         public override void Execute() {
-            // Only interior items are accepted; any other type throws.
-            if (Data.Type != ShopItemType.Interior) {
+            // Only interior items are accepted (floors and walls, both typed Floor); any other type
+            // throws.
+            if (Data.Type != ShopItemType.Floor) {
                 throw new Exception(string.Format("{0} is not interior!", Data.Type));
             }
             else {
                 // Checked before the preview so an owned item is never charged a second time.
-                if (UltimateShop.IsInteriorOwned(Data)) {
+                if (Data.AlreadyBought) {
                     InteriorShop.RestoreOwnedItem(Data);
                 }
                 else if (InteriorShop.InitPreview(Data, null)) {
@@ -54,7 +59,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Shop
             // window stays open.
             var res = InteriorShop.ConfirmPurchase();
             if (!res) {
-                BuyWithBucksInsteadOfCoins(InteriorShop);
+                BuyWithBucksInsteadOfCurrencies(InteriorShop);
             }
             else
                 WindowHideRequest.Dispatch();

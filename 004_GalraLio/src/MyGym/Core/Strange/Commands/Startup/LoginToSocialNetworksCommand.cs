@@ -1,5 +1,5 @@
 using GalraLio.MyGym.Core.Network.Friends;
-using GalraLio.MyGym.Core.SocialAPI;
+using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.View.UI;
 using strange.extensions.command.impl;
@@ -16,12 +16,11 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
         [Inject]
         public IFriendsManager FriendsManager { get; set; }
         
-        public override void Execute() {
-            SocialManager.Initialize();
+        public override async void Execute() {
+            await SocialManager.InitializeAsync();
 
+            // Initialize also starts the periodic friends refresh (the in-game friend jobs).
             FriendsManager.Initialize();
-            // In-game friend jobs start only after the managers are initialised.
-            FriendsManager.StartInGameJobs();
         }
     }
 }

@@ -1,4 +1,4 @@
-using GalraLio.MyGym.Core.SocialAPI;
+using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Core.Network.Friends;
 
 namespace GalraLio.MyGym.Core.Strange.Commands.Startup {
@@ -17,14 +17,14 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup {
         #endregion // Injections
 
         #region Api
-        public override void Execute() {
+        public override async void Execute() {
             // Guards against initializing twice; the friends manager is set up only on the first
             // call.
             if ( this.SocialManager.IsInitialized ) {
                 return;
             }
 
-            this.SocialManager.Initialize();
+            await this.SocialManager.InitializeAsync();
             this.FriendsManager.Initialize();
         }
         #endregion // Api

@@ -88,29 +88,30 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
         [Inject]
         public StyleUpdated StyleUpdated { get; set; }
 
-        private string roomName;
+        // Style is counted for the Club room.
+        private GalraLio.MyGym.Data.Room.RoomType roomName = GalraLio.MyGym.Data.Room.RoomType.Club;
         protected override int Total
         {
             get
             {
-                return LogicRoomManager.roomCapacity.GetTotalStylePoints(roomName);
+                return LogicRoomManager.RoomCapacity.GetTotalStylePoints(roomName);
             }
         }
 
 
         protected override int Normalized(float value)
         {
-            return LogicRoomManager.roomCapacity.GetNormalStylePoints(roomName, (int) value);
+            return LogicRoomManager.RoomCapacity.GetNormalStylePoints(roomName, (int) value);
         }
 
         protected override int Ceil(float value)
         {
-            return LogicRoomManager.roomCapacity.GetNormalStylePointsMax(roomName, (int)value);
+            return LogicRoomManager.RoomCapacity.GetNormalStylePointsMax(roomName, (int)value);
         }
 
         protected override int Level(float value)
         {
-            return LogicRoomManager.roomCapacity.GetStyleLevel((int) value);
+            return LogicRoomManager.RoomCapacity.GetStyleLevel((int) value);
         }
 
         protected override void Start()
@@ -122,9 +123,6 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
 
         private void OnStyleUpdated()
         {
-            // The room name is looked up again on every update, so it follows the current Club
-            // room.
-            roomName = LogicRoomManager.GetRoomNameOfType(Room.RoomType.Club);
             Redraw();
         }
     }

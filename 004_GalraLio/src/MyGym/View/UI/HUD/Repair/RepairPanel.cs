@@ -44,7 +44,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
             // is also limited to the main game mode.
             if (state == EquipmentState.Broken || state == EquipmentState.BrokenHelpRequested)
             {
-                if (PersistentCore.gameMode == GameMode.MainGame)
+                if (PersistentCore.gameMode == Logic.Core.GameMode.MainGame)
                 {
                     // Init must run before Show so the bindings already hold this equipment's cost
                     // and label.

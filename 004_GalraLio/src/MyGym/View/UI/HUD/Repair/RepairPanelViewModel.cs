@@ -6,6 +6,7 @@ using GalraLio.MyGym.Core.SocialAPI;
 using GalraLio.MyGym.Core.SocialAPI.Networks;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.HUD.Elements;
@@ -60,10 +61,10 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
         {
             Debug.Log(string.Format("Init panel for {0}", eid.id));
             var repairCost = LogicEquipmentManager.repairCost;
-            ResourcesCost = repairCost.value;
+            ResourcesCost = repairCost.Amount;
             ResourcesAvailable = LogicEquipmentManager.repairResourcesAvailable;
             // Premium price is looked up by resource type only, not scaled by the cost value.
-            FitBucksCost = CurrencyExchange.PriceInFitbucks(repairCost.resourceType);
+            FitBucksCost = CurrencyExchange.PriceInFitbucks(repairCost.Type);
             EquipmentId = eid.id;
             HelpAlreadyRequested = eid.equipmentInfo.state == EquipmentState.BrokenHelpRequested;
             // The label reflects whether help was already requested, so reopening shows the
@@ -75,7 +76,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
         public void BuyRepair()
         {
             // Hides right after sending, without waiting for the request outcome.
-            LogicEquipmentManager.RepairEquipmentRequest(EquipmentId);
+            LogicEquipmentManager.StartRepairEquipmentRequest(EquipmentId);
             Panel.Hide();
         }
 

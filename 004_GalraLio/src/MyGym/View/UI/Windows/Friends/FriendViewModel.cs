@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Network.Friends;
-using GalraLio.MyGym.Core.SocialAPI;
+using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Core.Strange.Signals;
 using UnityEngine;
 using UnityWeld.Binding;

@@ -29,7 +29,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
                     var itemPrice = new ItemPrice();
                     // A zero-wrench price makes the repair free.
                     itemPrice.Resources.Add(new Resource(new Wrench(), 0));
-                    eq.RepairEquipmentRequest(itemPrice, 0, 0, forced: true);
+                    eq.RepairEquipmentRequest(itemPrice, 0, 0, repairInThisFrame: true);
                     Finish();
                     return;
                 }

@@ -2,6 +2,7 @@ using System;
 using HutongGames.PlayMaker;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Tasks;
+using GalraLio.MyGym.View.Actors;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions

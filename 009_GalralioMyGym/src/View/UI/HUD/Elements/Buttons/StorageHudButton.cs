@@ -31,7 +31,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 
 		public override WindowType Type
 		{
-			get { return new Storage(); }
+			get { return new WindowTypes.Storage(); }
 		}
 
 		protected override void Start()

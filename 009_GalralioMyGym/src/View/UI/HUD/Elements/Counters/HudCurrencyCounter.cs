@@ -12,7 +12,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Counters
     public class HudCurrencyCounter : HudElement
     {
         [UsedImplicitly] [EditorAssigned] [SerializeField]
-        protected CurrencyType currency = null;
+        protected CurrencyType currency;
 
         [UsedImplicitly] [SerializeField] [EditorAssigned]
         private bool showOnlyWhenDiscovered = false;

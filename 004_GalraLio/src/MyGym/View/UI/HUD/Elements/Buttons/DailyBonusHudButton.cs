@@ -22,7 +22,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 
         protected override bool CanBeEnabled
         {
-            get { return LogicQuests.dailyBonusNew.IsAvailable(); }
+            get { return LogicQuests.DailyBonus.IsAvailable(); }
         }
 
         protected override void OnElementShown(bool value)

@@ -69,7 +69,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
         /// <summary>
         /// Only changes to offers of this button's type request a HUD refresh.
         /// </summary>
-        private void OnOfferStateChanged(SpecialOffer specialOffer, SpecialOfferState specialOfferState)
+        private void OnOfferStateChanged(SpecialOfferBase specialOffer, SpecialOfferState specialOfferState)
         {
             if (specialOffer.Type == type)
             {

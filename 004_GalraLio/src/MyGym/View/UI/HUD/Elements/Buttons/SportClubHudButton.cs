@@ -22,7 +22,13 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 
         protected override bool CanBeEnabled
         {
-            get { return Sportsmen.IsSportClubUnlockAvailable(); }
+            get
+            {
+                // Shown while the sport club can be unlocked or its unlock is running.
+                var state = Sportsmen.CanUseMyFeature.Type;
+                return state == Logic.CanUseFeatureResult.ResultType.AvailableForUnlock
+                    || state == Logic.CanUseFeatureResult.ResultType.Pending;
+            }
         }
 
         protected override void OnElementShown(bool value)
@@ -35,7 +41,8 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 
         private string GetUnlockTimerString()
         {
-            var timer = Sportsmen.GetUnlockTime();
+            // The room's unlock timer, seen through its skip; there is none before the unlock.
+            var timer = Sportsmen.RoomManager.Get<Logic.Rooms.Types.SportClubRoom>().Skippable;
             // No timer means the unlock has not started, so "new" is shown.
             if (timer == null)
             {
@@ -43,13 +50,13 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
                 return Loc.Get("idNew");
             }
             // Under one second counts as ready, so the text never shows 0.
-            if (timer.secondsToFinish < 1)
+            if (timer.TimeLeft < 1)
             {
                 badge.SetActive(true);
                 return Loc.Get("idReady");
             }
             badge.SetActive(false);
-            return PrintHelper.GetTimeString((int)timer.secondsToFinish);
+            return PrintHelper.GetTimeString((int)timer.TimeLeft);
         }
     }
 }

@@ -2,6 +2,7 @@ using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Storables;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,7 +18,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 
         #region Inject
         [Inject] public StorageUpdatedSignal StorageUpdatedSignal { get; set; }
-        [Inject] public IPlayerProfileManager ProfileManager { get; set; }
+        [Inject] public IStorage Storage { get; set; }
         [Inject] public GameStarted GameStarted { get; set; }
         [Inject] public Game Game { get; set; }
         #endregion
@@ -47,8 +48,8 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
                 return;
             }
             
-            count.text = ProfileManager.storage.capacityRatioStr;
-            slider.value = ProfileManager.storage.capacityRatio;
+            count.text = Storage.CountTotal + "/" + Storage.Capacity;
+            slider.value = Storage.CapacityRatio;
         }
     }
 }

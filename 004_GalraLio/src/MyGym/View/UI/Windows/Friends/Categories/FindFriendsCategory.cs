@@ -44,7 +44,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Friends.Categories
 
                 // The remaining span is always positive here, because a past time returned
                 // earlier.
-                return string.Format("{0} {1}", Loc.Get("sportAgencyRefresh"), PrintHelper.GetShortTimeString(nextRefreshtime - DateTime.UtcNow));
+                return string.Format("{0} {1}", Loc.Get("sportAgencyRefresh"), PrintHelper.ToShortTimeString(nextRefreshtime - DateTime.UtcNow));
             }
         }
 

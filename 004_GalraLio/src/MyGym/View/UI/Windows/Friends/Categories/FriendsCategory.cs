@@ -54,9 +54,9 @@ namespace GalraLio.MyGym.View.UI.Windows.Friends.Categories
             // available. When offline or in the demo, the flag is set to true without asking the
             // social network.
             Window.IsFacebookConnected = Window.InternetUnavailable
-                || PersistentCore.gameMode == GameMode.DemoLevel
-                || Window.SocialManager.GetNetwork(NetworkType.Facebook).GetNetworkState()
-                    == NetworkState.LoggedIn;
+                || PersistentCore.gameMode == Logic.Core.GameMode.DemoLevel
+                || Window.SocialManager.Get<Core.Social.Networks.FacebookNetwork>().State
+                    == Core.Social.SocialNetworkState.LoggedIn;
         }
     }
 }
