@@ -41,6 +41,9 @@ namespace GalraLio.MyGym.Data
         /// <summary>Every floor and wall item.</summary>
         public IEnumerable<InteriorShopConfig> Interiors => FloorShop.Concat(WallShop);
 
+        [ConfigJsonProperty] public EquipDecorShopConfig[] shopEquip { get; private set; } = new EquipDecorShopConfig[0];
+        [ConfigJsonProperty] public EquipDecorShopConfig[] shopDecor { get; private set; } = new EquipDecorShopConfig[0];
+
         [ConfigJsonProperty] public SportEquipConfig[] sportEquipment { get; private set; } = new SportEquipConfig[0];
         [ConfigJsonProperty] public SportResourceConfig[] sportResources { get; private set; } = new SportResourceConfig[0];
 
@@ -78,7 +81,7 @@ namespace GalraLio.MyGym.Data
         private void PostDeserializeCurrencies()
         {
             var currencyFactory = new CurrencyFactory();
-            foreach (var config in Interiors.Concat<IHasPriceConfig>(BankConfig).Concat(sportEquipment).Concat(sportResources))
+            foreach (var config in Interiors.Concat<IHasPriceConfig>(BankConfig).Concat(sportEquipment).Concat(sportResources).Concat(shopEquip).Concat(shopDecor))
             {
                 if (config.PriceConfig == null) continue;
                 try

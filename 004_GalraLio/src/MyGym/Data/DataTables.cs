@@ -50,8 +50,6 @@ namespace GalraLio.MyGym.Data
         }
         
         public DataRow[] equipmentShop { get; private set; }
-        public EquipDecorShopTableData[] shopEquip { get; private set; }
-        public EquipDecorShopTableData[] shopDecor { get; private set; }
         public InteriorShopTableData[] shopInterior { get; private set; }
         public DataRow[] decorShop { get; private set; }
         public DataRow[] bankShop { get; private set; }
@@ -108,11 +106,9 @@ namespace GalraLio.MyGym.Data
         {
             {
                 this.equipmentShop = Parser.ParseResource(FileSystem.ResourcePaths.BalanceTables.equipmentShop).ToArray();
-                // The equipment and decor shop files are each parsed twice. One copy is raw rows,
-                // which the price binding uses, and the other is typed objects.
-                this.shopEquip = Parser.ParseResourceToObjects<EquipDecorShopTableData>(FileSystem.ResourcePaths.BalanceTables.equipmentShop).ToArray();
+                // Raw rows, which the price binding uses; the shop items come from the shopEquip and
+                // shopDecor configs.
                 this.decorShop = Parser.ParseResource(FileSystem.ResourcePaths.BalanceTables.decorShop).ToArray();
-                this.shopDecor = Parser.ParseResourceToObjects<EquipDecorShopTableData>(FileSystem.ResourcePaths.BalanceTables.decorShop).ToArray();
                 this.bankShop = Parser.ParseResource(FileSystem.ResourcePaths.BalanceTables.bankShop).ToArray();
                 this.resourceShop = Parser.ParseResourceToDictionary<PlayerProfile.ResourceType, PlayerProfile.ResourceShopInfo>
                 (FileSystem.ResourcePaths.BalanceTables.resourceShop);

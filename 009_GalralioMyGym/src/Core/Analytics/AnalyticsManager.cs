@@ -267,6 +267,11 @@ namespace GalraLio.MyGym.Core.Analytics
             onTutorialFinishEvent?.Invoke();
         }
 
+        void IAnalytics.FitbucksReceived(int amount, string source)
+        {
+            (this as IAnalytics).GameEvent("Fitbucks Received", source, amount);
+        }
+
         #endregion
 
         public void LogEvent(string eventType, string color, string text)

@@ -24,5 +24,7 @@ namespace GalraLio.MyGym.Core.Analytics
         void TutorialStepEvent(int step);
         void TutorialStartEvent();
         void TutorialFinishEvent();
+        /// <summary>Reports an amount received, as a game event whose parameter is the source.</summary>
+        void FitbucksReceived(int amount, string source);
     }
 }

@@ -76,15 +76,15 @@ namespace GalraLio.MyGym.Logic.Facades
         public bool Train(SportExercise sportExercise, int equipmentId, int preferedCharacterId, bool noResourceSpending = false)
         {
             var sportsman = default(PersonSportsman);
-            // The preferred sportsman is used only if he has a special idle type and is of the
-            // sport type the exercise trains. Otherwise any fitting sportsman in the active room
-            // is picked.
+            // The preferred sportsman is used only if he is standing idle (not walking or talking)
+            // and is of the sport type the exercise trains. Otherwise any fitting sportsman in the
+            // active room is picked.
             if (preferedCharacterId != PersonData.InvalidId)
             {
                 sportsman = LogicSportsmen.GetMember(preferedCharacterId);
                 if (sportsman != null)
                 {
-                    if (sportsman.idleType != PersonSportsman.SportsmanIdleType.HasSpecial || sportsman.sportsmanType != sportExercise.trainFrom)
+                    if (sportsman.idleType != Person.IdleType.Idle || sportsman.sportsmanType != sportExercise.trainFrom)
                         sportsman = null;
                 }
             }
@@ -117,9 +117,9 @@ namespace GalraLio.MyGym.Logic.Facades
 
                 Estate.Equipment equipment = null;
                 EquipmentManager.Equipments.TryGetValue(equipmentId, out equipment);
-                // The equipment must exist, be fully built, and be of the same estate type as the
-                // exercise.
-                if (equipment == null || equipment.state != Estate.Equipment.State.Complete || equipment.estateType.id != estateType.id)
+                // The equipment must exist, be built and free (Idle), and be of the same estate type
+                // as the exercise.
+                if (equipment == null || equipment.state != EquipmentState.Idle || equipment.estateType.id != estateType.id)
                 {
                     Debug.LogErrorFormat("Cannot find suitable equipment! Estate Type ID: {0}, Room: {1}.", sportExercise.equipmentId, RoomManager.ActiveRoom);
                     return false;

@@ -30,7 +30,7 @@ namespace GalraLio.MyGym.View.UI
             CannotExpand,
             ResourceNE,
             /// <summary>
-            /// Paint keeps the window open after confirm, but no method in this class sets it.
+            /// Paint (set by OnBuyWallFloorConfirm) keeps the window open after confirm.
             /// </summary>
             Paint,
             Sell,
@@ -253,6 +253,22 @@ namespace GalraLio.MyGym.View.UI
             btnConfirmText = MyGym.Data.Loc.Get("idOk");
 
             curType = ConfirmTypes.ResourceNE;
+        }
+
+        public void OnBuyWallFloorConfirm(InteriorShopItem item)
+        {
+            DisableAll();
+            Show();
+
+            header = MyGym.Data.Loc.Get("confirmDoYouLikeColors");
+            description = MyGym.Data.Loc.Get("confirmletsPaintGym");
+
+            genericView.SetActive("wallFloorIcon", true);
+
+            // Shows the price and turns on both buttons.
+            SetPrice(item.Price);
+
+            curType = ConfirmTypes.Paint;
         }
 
         public void OnSellConfirm(ICurrency price, string header, string message)

@@ -136,7 +136,7 @@ namespace GalraLio.MyGym.View.UI
                 var requiredResource = resource.Value;
                 // The shortfall is clamped at zero, so a resource the player already has enough of
                 // costs 0 bucks. For example, needing 5 and owning 2 at 10 bucks each gives 30.
-                var bucksNeeded = DataTables.instance.resourceShop[resource.Key.Id].bucks *
+                var bucksNeeded = CurrencyExchange.PriceInFitbucks(resource.Key) *
                                   Mathf.Max(0, resource.Value - profile.storage.GetResourcesCount(resource.Key));
 
                 var goalReached = playerResource >= requiredResource;

@@ -31,6 +31,8 @@ namespace GalraLio.MyGym.View.UI
 
     public SpritesList shopBankTextures; // sprites of bank packs (Beltator, Whale...)
 
+    public PrefabResources.WallFloorTextures wallFloorTextures; // wall and floor sprite pairs of the interior shop
+
     public SpritesList exerciseSpritesList; // sprites of ecxercises
     public SpritesList exerciseLevelSpritesList; // sprites of levels
 

@@ -139,7 +139,6 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Logic.Rewards.Data.IRewardDataFactory>().To<Logic.Rewards.Data.RewardDataFactory>().ToSingleton();
             injectionBinder.Bind<Logic.Player.Wallet.IWallet>().To<Logic.Player.Wallet.Wallet>().ToSingleton();
             injectionBinder.Bind<Logic.Player.Wallet.IAccountFactory>().To<Logic.Player.Wallet.StrangeAccountFactory>().ToSingleton();
-            injectionBinder.Bind<Logic.Currencies.CurrencyFactory>().ToSingleton();
             injectionBinder.Bind<Logic.Shop.ICashier>().To<Logic.Shop.Cashier>().ToSingleton();
             injectionBinder.Bind<Logic.Shop.IInAppModifierProvider>().To<Logic.Shop.InAppModifierProvider>().ToSingleton();
             injectionBinder.Bind<LogicAdvertisements>().ToSingleton();

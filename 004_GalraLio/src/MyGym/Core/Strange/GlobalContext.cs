@@ -95,6 +95,9 @@ namespace GalraLio.MyGym.Core.Strange {
             // when the add-ons' installers get the config provider below.
             injectionBinder.Bind<StorablesFactory>().ToSingleton().CrossContext();
             Storable.StorablesFactory = injectionBinder.GetInstance<StorablesFactory>();
+            // One currency factory for both scenes: the add-ons register their currencies in it.
+            injectionBinder.Bind<Logic.Currencies.CurrencyFactory>().ToSingleton().CrossContext();
+            GalraLio.Utils.CurrencyExt.CurrencyFactory = injectionBinder.GetInstance<Logic.Currencies.CurrencyFactory>();
 
             // Remote configuration: the add-ons register their config objects with the provider.
             injectionBinder.Bind<IConfigurableProvider>().To<Data.RemoteConfiguration.ConfigurableProvider>().ToSingleton().CrossContext();

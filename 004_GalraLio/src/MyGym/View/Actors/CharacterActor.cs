@@ -210,10 +210,10 @@ namespace GalraLio.MyGym.View.Actors
 				case PersonState.Leaving:
 				case PersonState.InQueue:
 				case PersonState.WorkoutPending:
-					linkTraverseMode = NavigationController.LinkTraverseMode.Force;
+					linkTraverseMode = NavigationController.LinkTraverseMode.Automatic;
 					break;
 				default:
-					linkTraverseMode = NavigationController.LinkTraverseMode.Allow;
+					linkTraverseMode = NavigationController.LinkTraverseMode.Manual;
 					break;
 				}
 				int num = SelectNavMeshAgentAreaMask(state);

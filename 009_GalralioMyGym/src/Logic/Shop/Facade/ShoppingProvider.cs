@@ -252,8 +252,9 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 				v.Value.FastForward(((float)timePassedSinceSave.TotalSeconds));
 			}
 			
-			// Items of the Stores category are dropped from the new list on every load.
-			saveModel.NewItems = saveModel.NewItems.Where(type => type.category != ShopItemType.Stores).ToList();
+			// Items of the Interior category, which nothing marks as seen any more, are dropped from
+			// the new list on every load.
+			saveModel.NewItems = saveModel.NewItems.Where(type => type.category != ShopItemType.Interior).ToList();
 			NewItemsCountUpdated.Dispatch(saveModel.NewItems.Count);
 		}
 
