@@ -41,7 +41,9 @@ namespace DG.Tweening
         internal bool active = true;
         internal bool isNested;
         internal float position;
-        internal TweenCallback onStart, onComplete;
+        internal TweenCallback onStart;
+        /// <summary>Called once when the tween completes (the game adds to it directly).</summary>
+        public TweenCallback onComplete;
 
         public bool IsActive() => active;
 

@@ -240,6 +240,10 @@ namespace HeadlessPlayer
             {
                 if (component == typeof(Transform)) continue;
                 go.AddComponent(component);
+                // The game's generic UI views find their named items through the UIGenericView
+                // that the scene puts beside them.
+                if (typeof(GalraLio.MyGym.View.UI.Base.UIGenericMonoBehaviourView).IsAssignableFrom(component) && go.GetComponent<GalraLio.MyGym.View.UI.Base.UIGenericView>() == null)
+                    go.AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericView>();
                 // A scene's one camera is its main camera.
                 if (component == typeof(Camera)) go.tag = "MainCamera";
             }
@@ -249,25 +253,56 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The references a scene file keeps between its objects: a serialized field of a
-        /// component type that is empty gets the scene's object of that type.
+        /// component type that is empty gets the scene's object of that type, else (as the
+        /// scene's own child objects, whose art is not here) a blank child object holding a new
+        /// component of that type; an empty game-object field gets a blank child object.
         /// </summary>
         private static void Link(GameObject[] roots)
         {
-            var components = roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToArray();
-            foreach (var component in components)
+            var components = roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToList();
+            var pending = new Queue<KeyValuePair<Component, int>>(components.Select(c => new KeyValuePair<Component, int>(c, 0)));
+            while (pending.Count > 0)
             {
+                var component = pending.Peek().Key;
+                var depth = pending.Dequeue().Value;
                 for (var type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
                 {
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!typeof(Component).IsAssignableFrom(field.FieldType)) continue;
                         if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) continue;
+                        if (field.GetCustomAttribute<InjectAttribute>() != null || field.IsInitOnly) continue;
+                        if (field.FieldType == typeof(GameObject))
+                        {
+                            if (field.GetValue(component) as GameObject == null && depth < MaxPlaceholderDepth)
+                                field.SetValue(component, Child(component, field.Name));
+                            continue;
+                        }
+                        if (!typeof(Component).IsAssignableFrom(field.FieldType)) continue;
                         if (field.GetValue(component) as Component != null) continue;
                         var match = components.FirstOrDefault(c => c != component && field.FieldType.IsInstanceOfType(c));
+                        if (match == null && depth < MaxPlaceholderDepth && !field.FieldType.IsAbstract)
+                        {
+                            var child = Child(component, field.Name);
+                            match = typeof(Transform).IsAssignableFrom(field.FieldType) && field.FieldType.IsInstanceOfType(child.transform)
+                                ? child.transform
+                                : child.AddComponent(field.FieldType);
+                            components.Add(match);
+                            pending.Enqueue(new KeyValuePair<Component, int>(match, depth + 1));
+                        }
                         if (match != null) field.SetValue(component, match);
                     }
                 }
             }
+        }
+
+        /// <summary>How deep blank child objects are made below the scene's own objects.</summary>
+        private const int MaxPlaceholderDepth = 3;
+
+        private static GameObject Child(Component parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
         }
 
         // ------------------------------------------------------------------ taps

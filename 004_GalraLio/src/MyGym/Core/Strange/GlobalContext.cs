@@ -46,13 +46,13 @@ namespace GalraLio.MyGym.Core.Strange {
     /// Launch, runs the start-up chain up to the loading of the game scene.
     /// </summary>
     public class GlobalContext : MVCSContext {
-        private readonly GlobalRoot root;
+        /// <summary>The loader scene's root: the view, which the base constructor sets before it maps the bindings.</summary>
+        private GlobalRoot root => (GlobalRoot) contextView;
 
         /// <summary>
         /// MANUAL_LAUNCH: the bindings are made at once, the chain starts when the root calls Launch.
         /// </summary>
         public GlobalContext(GlobalRoot view) : base(view, ContextStartupFlags.MANUAL_LAUNCH) {
-            root = view;
         }
 
         public override void Launch() {
@@ -76,6 +76,16 @@ namespace GalraLio.MyGym.Core.Strange {
             // Runs from the start of the application until the splash goes away.
             injectionBinder.Bind<StartupWatch>().ToValue(new StartupWatch()).CrossContext();
 
+            injectionBinder.Bind<IResourcesProvider>().To<ResourcesProvider>().ToSingleton().CrossContext();
+            // The data tables look storables up by id while they parse, and they are first read
+            // when the in-app store and the add-ons' installers are made below.
+            injectionBinder.Bind<StorablesFactory>().ToSingleton().CrossContext();
+            Storable.StorablesFactory = injectionBinder.GetInstance<StorablesFactory>();
+            // One currency factory for both scenes: the add-ons register their currencies in it.
+            injectionBinder.Bind<Logic.Currencies.CurrencyFactory>().ToSingleton().CrossContext();
+            GalraLio.Utils.CurrencyExt.CurrencyFactory = injectionBinder.GetInstance<Logic.Currencies.CurrencyFactory>();
+            injectionBinder.Bind<DataTables>().ToValue(DataTables.instance).CrossContext();
+
             // The platform of this build: the editor's, with no device store. Its users know it by
             // its roles; its in-app store serves both scenes.
             var platform = new EditorPlatform();
@@ -90,14 +100,6 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Game>().ToSingleton().CrossContext();
             injectionBinder.Bind<IAnalytics>().To<AnalyticsManager>().ToSingleton().CrossContext();
             injectionBinder.Bind<SoomlaGlobalContext>().ToSingleton().CrossContext();
-            injectionBinder.Bind<IResourcesProvider>().To<ResourcesProvider>().ToSingleton().CrossContext();
-            // The data tables look storables up by id while they parse, and they are first read
-            // when the add-ons' installers get the config provider below.
-            injectionBinder.Bind<StorablesFactory>().ToSingleton().CrossContext();
-            Storable.StorablesFactory = injectionBinder.GetInstance<StorablesFactory>();
-            // One currency factory for both scenes: the add-ons register their currencies in it.
-            injectionBinder.Bind<Logic.Currencies.CurrencyFactory>().ToSingleton().CrossContext();
-            GalraLio.Utils.CurrencyExt.CurrencyFactory = injectionBinder.GetInstance<Logic.Currencies.CurrencyFactory>();
 
             // Remote configuration: the add-ons register their config objects with the provider.
             injectionBinder.Bind<IConfigurableProvider>().To<Data.RemoteConfiguration.ConfigurableProvider>().ToSingleton().CrossContext();

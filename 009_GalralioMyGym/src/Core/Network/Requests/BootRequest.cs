@@ -74,12 +74,12 @@ namespace GalraLio.MyGym.Core.Network.Requests
 
         protected override void HandleResponse()
         {
-            // A generic failure is copied into the request status unchanged.
+            // A status already mapped from the response (e.g. 404 as OutdatedVersion) stays.
             if (Status != GenericNetworkStatus.OK)
             {
-                Status = GenericStatus;
+                return;
             }
-            else if (Result == null)
+            if (Result == null)
             {
                 Status = GenericNetworkStatus.InvalidResponse;
             }

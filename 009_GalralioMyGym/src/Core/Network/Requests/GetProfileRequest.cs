@@ -26,6 +26,10 @@ namespace GalraLio.MyGym.Core.Network.Requests
         /// </summary>
         protected override void HandleResponse()
         {
+            if (Status != GetProfileDataStatus.OK)
+            {
+                return;
+            }
             if (!string.IsNullOrEmpty(Result?.save))
             {
                 ;

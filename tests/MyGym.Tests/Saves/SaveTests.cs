@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using GalraLio.MyGym.Data.PlayerProfile;
+using GalraLio.MyGym.Logic;
+using GalraLio.MyGym.Logic.Core.Saves;
+using GalraLio.MyGym.Logic.Core.Saves.Conflicts;
+using GalraLio.MyGym.Logic.Core.Saves.Converters;
+using GalraLio.MyGym.Logic.Core.Saves.Data;
+using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
+using GalraLio.MyGym.Logic.Core.Saves.Packers;
+using GalraLio.MyGym.Logic.Core.Saves.Parsers;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Serialization = GalraLio.MyGym.Data.Serialization;
+
+namespace MyGym.Tests.Saves
+{
+    public class SaveTests
+    {
+        private sealed class BytesReader : ISaveIoReader
+        {
+            private readonly byte[] bytes;
+            public BytesReader(byte[] bytes) { this.bytes = bytes; }
+            public Task<byte[]> Read(string key = null) => Task.FromResult(bytes);
+        }
+
+        private static SavePipeline Pipeline() => new SavePipeline
+        {
+            SavePacker = new SavePacker(),
+            SaveParser = new SaveParser(),
+            SaveConverter = new SaveConverter(),
+        };
+
+        private static SaveModel Model(DateTime saved, int experience)
+        {
+            var profile = new ProfileSaveModel { data = new PlayerProfileData { experience = experience, level = 3, coins = 1234 } };
+            return new SaveModel(new SerializationHeader(saved), new List<IComponentSave> { profile });
+        }
+
+        private static JObject Json(SaveModel model) => new SaveParser().ToJson(model);
+
+        [Fact]
+        public async Task PackedSaveUnpacksToTheSameModel()
+        {
+            var saved = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc);
+            byte[] packed = new SavePacker().Pack(Json(Model(saved, 42)));
+
+            var result = await Pipeline().GetSaveModelAsync(new BytesReader(packed));
+
+            Assert.False(result.HasErrors);
+            Assert.Equal(saved, result.SaveModel.Header.SaveTimestamp);
+            Assert.Equal(Serialization.CurrentVersion, result.SaveModel.Header.Version);
+            var profile = Assert.Single(result.SaveModel.Components.OfType<ProfileSaveModel>());
+            Assert.Equal(42, profile.data.experience);
+            Assert.Equal(1234, profile.data.coins);
+
+            // Damaged bytes are reported as corrupted, no bytes as empty.
+            Assert.True((await Pipeline().GetSaveModelAsync(new BytesReader(packed.Take(packed.Length - 7).ToArray()))).HasErrors);
+            var empty = await Pipeline().GetSaveModelAsync(new BytesReader(new byte[0]));
+            Assert.True(empty.IsEmpty);
+            Assert.False(empty.HasErrors);
+        }
+
+        [Fact]
+        public void ConflictSolverPrefersTheNewerSaveWithMoreProgress()
+        {
+            var solver = new AutoConflictSolver { DebugSettings = new DebugSettings() };
+            var older = new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            var newer = older.AddHours(1);
+
+            var remote = new RemoteSaveData(Model(newer, 50));
+            var result = solver.Solve(new LocalSaveData(Model(older, 50)), remote);
+            Assert.Equal(ConflictSolveStatus.Solved, result.Status);
+            Assert.Same(remote, result.Result);
+
+            var local = new LocalSaveData(Model(newer, 60));
+            Assert.Same(local, solver.Solve(local, new RemoteSaveData(Model(older, 50))).Result);
+
+            // Newer but with less progress: the player has to choose.
+            Assert.Equal(ConflictSolveStatus.NotSolved,
+                solver.Solve(new LocalSaveData(Model(newer, 10)), new RemoteSaveData(Model(older, 50))).Status);
+
+            // One side missing: the other wins.
+            var onlyLocal = new LocalSaveData(Model(older, 1));
+            Assert.Same(onlyLocal, solver.Solve(onlyLocal, new RemoteSaveData(SaveParsingResult.Empty)).Result);
+        }
+
+        [Fact]
+        public async Task SaveFromANewerBuildIsFlaggedAndLosesItsContent()
+        {
+            var json = Json(Model(DateTime.UtcNow, 42));
+            json["header"]["serializationVersion"] = Serialization.CurrentVersion + 1;
+
+            var result = await Pipeline().GetSaveModelAsync(new BytesReader(new SavePacker().Pack(json)));
+
+            Assert.False(result.HasErrors);
+            Assert.True(result.SaveModel.CameFromNewBuild);
+            Assert.True(new RemoteSaveData(result).SaveCameFromNewerBuild);
+            Assert.Empty(result.SaveModel.Components);
+        }
+
+        [Fact]
+        public void OldSaveMigratesToTheCurrentFormat()
+        {
+            var old = JObject.Parse(@"{
+                ""header"": { ""saveDate"": ""2017-05-01T00:00:00Z"", ""serializationVersion"": 17 },
+                ""PlayerProfile"": { ""data"": { ""coins"": 300, ""fitBucks"": 12, ""level"": 2, ""experience"": 5 } }
+            }");
+
+            var json = new SaveConverter().ConvertTo(18, old);
+
+            Assert.Equal(18, (int)json["header"]["serializationVersion"]);
+            var accounts = (JArray)json["Wallet"]["accounts"];
+            Assert.Equal(300, (int)accounts.Single(a => (string)a["currency"] == "Coins")["amount"]);
+            Assert.Equal(12, (int)accounts.Single(a => (string)a["currency"] == "FitBucks")["amount"]);
+        }
+    }
+}
