@@ -64,11 +64,13 @@ namespace HeadlessPlayer
             ["City1"] = new[]
             {
                 new Node("City1", typeof(GameModeRoot),
-                    new Node("GUIRoot", typeof(GUIRoot)),
+                    new Node("_GUIRoot", typeof(GUIRoot), ViewsNamedBy(typeof(GUIRoot))),
+                    new Node("OverheadUI", new[] { typeof(Canvas), typeof(GalraLio.MyGym.View.UI.OverheadUI.OverheadUIManager) }),
                     new Node("CameraSetup", typeof(Transform),
                         new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController) })),
                     new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
                     new Node("PresenterSpawner", typeof(PresenterSpawner))),
+                new Node("Active Scenarios", typeof(Transform)),
             },
         };
 
@@ -218,6 +220,20 @@ namespace HeadlessPlayer
             }
         }
 
+        /// <summary>
+        /// The views a scene object holds below it and takes by the types of its public view
+        /// properties (as GUIRoot does with its windows): one object for each.
+        /// </summary>
+        private static Node[] ViewsNamedBy(Type owner)
+        {
+            return owner.GetProperties()
+                .Select(p => p.PropertyType)
+                .Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && ViewItems.IsGenericView(t))
+                .Distinct()
+                .Select(t => new Node(t.Name, t))
+                .ToArray();
+        }
+
         private static GameObject[] BuildScene(string name)
         {
             Node[] roots;
@@ -229,7 +245,32 @@ namespace HeadlessPlayer
 
             var made = roots.Select(node => Make(node, null)).ToArray();
             Link(made);
+            foreach (var spawner in made.SelectMany(r => r.GetComponentsInChildren<PresenterSpawner>(true)))
+            {
+                typeof(PresenterSpawner).GetField("mainGamePrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Game", "Demo"));
+                typeof(PresenterSpawner).GetField("demoLevelPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Demo", "Game"));
+            }
             return made;
+        }
+
+        /// <summary>
+        /// The presenters' prefab of a game mode, which PresenterSpawner puts into the scene: one
+        /// object for each of the game's presenters, save those named for the other mode. A prefab
+        /// is an asset (a blank one from Resources, whose components do not run).
+        /// </summary>
+        private static GameObject Presenters(string mode, string otherMode)
+        {
+            var prefab = Resources.Load<GameObject>("Player/" + mode + "Presenters");
+            if (prefab.transform.childCount > 0) return prefab;
+            var presenters = typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).Assembly.GetTypes()
+                .Where(t => typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.Name.EndsWith(otherMode, StringComparison.Ordinal));
+            foreach (var presenter in presenters)
+            {
+                var child = new GameObject(presenter.Name);
+                child.transform.SetParent(prefab.transform, false);
+                child.AddComponent(presenter);
+            }
+            return prefab;
         }
 
         private static GameObject Make(Node node, Transform parent)
@@ -239,11 +280,10 @@ namespace HeadlessPlayer
             foreach (var component in node.Components)
             {
                 if (component == typeof(Transform)) continue;
-                go.AddComponent(component);
                 // The game's generic UI views find their named items through the UIGenericView
-                // that the scene puts beside them.
-                if (typeof(GalraLio.MyGym.View.UI.Base.UIGenericMonoBehaviourView).IsAssignableFrom(component) && go.GetComponent<GalraLio.MyGym.View.UI.Base.UIGenericView>() == null)
-                    go.AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericView>();
+                // that the scene puts beside them, before they wake.
+                if (ViewItems.IsGenericView(component)) ViewItems.Make(go, component);
+                go.AddComponent(component);
                 // A scene's one camera is its main camera.
                 if (component == typeof(Camera)) go.tag = "MainCamera";
             }
@@ -255,7 +295,8 @@ namespace HeadlessPlayer
         /// The references a scene file keeps between its objects: a serialized field of a
         /// component type that is empty gets the scene's object of that type, else (as the
         /// scene's own child objects, whose art is not here) a blank child object holding a new
-        /// component of that type; an empty game-object field gets a blank child object.
+        /// component of that type; an empty game-object field gets a blank child object; an empty
+        /// text, array or list gets an empty one, as Unity's loading gives.
         /// </summary>
         private static void Link(GameObject[] roots)
         {
@@ -271,6 +312,8 @@ namespace HeadlessPlayer
                     {
                         if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) continue;
                         if (field.GetCustomAttribute<InjectAttribute>() != null || field.IsInitOnly) continue;
+                        var empty = EmptyValue(field.FieldType);
+                        if (empty != null && field.GetValue(component) == null) field.SetValue(component, empty);
                         if (field.FieldType == typeof(GameObject))
                         {
                             if (field.GetValue(component) as GameObject == null && depth < MaxPlaceholderDepth)
@@ -293,6 +336,14 @@ namespace HeadlessPlayer
                     }
                 }
             }
+        }
+
+        /// <summary>What a scene file gives a serialized text, array or list that it leaves empty.</summary>
+        private static object EmptyValue(Type type)
+        {
+            if (type == typeof(string)) return string.Empty;
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(type) : null;
         }
 
         /// <summary>How deep blank child objects are made below the scene's own objects.</summary>

@@ -101,17 +101,20 @@ namespace GalraLio.MyGym.Core.Strange {
                          .InSequence();
 
             // The scene's PresenterSpawner has started: the add-ons' scene objects and the
-            // presenters are made, the rooms are built (LoadingStep.BuildingRooms), the save is
-            // applied and the game starts (LoadingStep.Launching), and saving is turned on. Then
-            // the legal check (its answer decides the ads' consent and the social logins), the ads,
-            // the server session, the particles warmed up under the splash, the splash goes, the
-            // needed tutorials start, and the windows that wait for no tutorial follow one by one.
+            // presenters are made and started (a frame later: their Start hands the logic its
+            // presenter, which registers it for loading), the save is applied and the game
+            // starts (LoadingStep.Launching), the rooms it holds are built (the room manager has
+            // rooms only once the save is applied), and saving is turned on. Then the legal check
+            // (its answer decides the ads' consent and the social logins), the ads, the server
+            // session, the particles warmed up under the splash, the splash goes, the needed
+            // tutorials start, and the windows that wait for no tutorial follow one by one.
             commandBinder.Bind<GameSceneLoaded>()
                          .To<InstantiateSceneObjectsFromModulesCommand>()
                          .To<InitPresentersCommand>()
-                         .To<WaitForSceneBuildCompletionCommand>()
+                         .To<WaitFrameCommand>()
                          .To<ActivateSecondaryInitGameObjectsCommand>()
                          .To<LaunchGameCommand>()
+                         .To<WaitForSceneBuildCompletionCommand>()
                          .To<MyGym.Strange.Commands.Technical.TryUnblockSavesCommand>()
                          .To<Legal.CheckLegalIssuesCommand>()
                          .To<InitAdvertisementsCommand>()
@@ -135,6 +138,7 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Logic.Tutorial.TutorialSharedState>().ToSingleton();
             injectionBinder.Bind<View.UI.Windows.Dialogs.IModalDialog>().To<View.UI.Windows.Dialogs.ModalDialogs>().ToSingleton();
             injectionBinder.Bind<Logic.Providers.INewsProvider>().To<Logic.Providers.NewsProvider>().ToSingleton();
+            injectionBinder.Bind<Data.News.LocalNewsProvider>().ToSingleton();
             injectionBinder.Bind<Logic.Rewards.IRewarder>().To<Logic.Rewards.Rewarder>().ToSingleton();
             injectionBinder.Bind<Logic.Rewards.Data.IRewardDataFactory>().To<Logic.Rewards.Data.RewardDataFactory>().ToSingleton();
             injectionBinder.Bind<Logic.Player.Wallet.IWallet>().To<Logic.Player.Wallet.Wallet>().ToSingleton();
@@ -146,6 +150,30 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Logic.Rooms.Types.IRoomFactory>().To<Logic.Rooms.Types.RoomFactory>().ToSingleton();
             injectionBinder.Bind<Logic.Rooms.GymOwner>().ToSingleton();
             injectionBinder.Bind<Logic.NextDayDetector>().ToSingleton();
+            // One completion, claim, time-out and seen signal per quest type, shared by its quests,
+            // their manager and the listeners.
+            foreach (var quest in new[] {
+                         (typeof(Logic.Quests.Visitor.VisitorQuestLogic), typeof(Data.Quests.Visitor.VisitorQuestData)),
+                         (typeof(Logic.Quests.Juicer.JuiceQuestLogic), typeof(Data.Quests.Juicer.JuiceQuestData)),
+                         (typeof(Logic.Quests.DailyQuest.DailyQuest), typeof(Data.Quests.DailyQuest.DailyQuestData)),
+                         (typeof(Logic.Quests.SportQuest.SportLaneQuest.SingleSportLaneQuest), typeof(Data.Quests.SportQuest.SportLaneQuestData)) })
+                foreach (var signal in new[] { typeof(QuestCompleted<,>), typeof(QuestClaimed<,>), typeof(QuestTimeRunOut<,>), typeof(QuestSeen<,>) })
+                    injectionBinder.Bind(signal.MakeGenericType(quest.Item1, quest.Item2)).ToSingleton();
+            // The scene's interaction hub, and the getters of world, look-at and spawn positions
+            // for the people.
+            injectionBinder.Bind<CoreInteraction.IInteractionHubReceiver>().Bind<CoreInteraction.InteractionHub>().To<CoreInteraction.InteractionHub>().ToSingleton();
+            injectionBinder.Bind<View.Actors.DestinationConverters.IWorldPositionGetter>().To<View.Actors.DestinationConverters.WorldPositionGetter>().ToSingleton();
+            injectionBinder.Bind<View.Actors.DestinationConverters.WorldPositionGetterFactory>().ToSingleton();
+            injectionBinder.Bind<View.Actors.DestinationConverters.ILookAtPositionGetter>().To<View.Actors.DestinationConverters.LookAtPositionGetter>().ToSingleton();
+            injectionBinder.Bind<View.Actors.DestinationConverters.LookAtPositionGetterFactory>().ToSingleton();
+            injectionBinder.Bind<View.Actors.DestinationConverters.ISpawnPositionGetter>().To<View.Actors.DestinationConverters.SpawnPositionGetter>().ToSingleton();
+            injectionBinder.Bind<View.Actors.DestinationConverters.SpawnPositionGetterFactory>().ToSingleton();
+            injectionBinder.Bind<DailyQuestReplaced>().ToSingleton();
+            // One reward-modifier list per quest type, shared by the add-ons that fill it and the
+            // quests that read it.
+            injectionBinder.Bind<Logic.Quests.Visitor.RewardModifiersFactory<Logic.Quests.Visitor.VisitorQuestLogic>>().ToSingleton();
+            injectionBinder.Bind<Logic.Quests.Visitor.RewardModifiersFactory<Logic.Quests.Juicer.JuiceQuestLogic>>().ToSingleton();
+            injectionBinder.Bind<Logic.Quests.Visitor.RewardModifiersFactory<Logic.Quests.DailyQuest.DailyQuest>>().ToSingleton();
             injectionBinder.Bind<Logic.Quests.DailyQuest.IDailyQuestGenerator>().To<Logic.Quests.DailyQuest.DailyQuestGenerator>().ToSingleton();
             injectionBinder.Bind<Logic.Quests.DailyQuest.IDailyQuestsTimeOutProvider>().To<Logic.Quests.DailyQuest.DailyQuestsTimeOutProvider>().ToSingleton();
             injectionBinder.Bind<Logic.Scenarios.IScenarioRunner>().To<Logic.Scenarios.ScenarioRunner>().ToSingleton();

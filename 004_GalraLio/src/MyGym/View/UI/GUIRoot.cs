@@ -171,7 +171,8 @@ namespace GalraLio.MyGym.View.UI {
 
 		/// <summary>
 		/// Filled in Awake by SetUpProperties with every public property whose type derives from
-		/// UIGenericMonoBehaviour; Start reads it again to register windows.
+		/// UIGenericMonoBehaviour or UIGenericMonoBehaviourView (the HUD); Start reads it again to
+		/// register windows.
 		/// </summary>
 		private IEnumerable<PropertyInfo> uiBaseViewProps;
 
@@ -249,7 +250,7 @@ namespace GalraLio.MyGym.View.UI {
 			// The query is evaluated on each enumeration; it reflects over public properties only,
 			// so private view fields are never filled.
 			uiBaseViewProps = GetType().GetProperties()
-				.Where(info => info.PropertyType.IsSubclassOf(typeof (UIGenericMonoBehaviour)));
+				.Where(info => info.PropertyType.IsSubclassOf(typeof (UIGenericMonoBehaviour)) || info.PropertyType.IsSubclassOf(typeof (UIGenericMonoBehaviourView)));
 			foreach (var uiBaseViewProp in uiBaseViewProps) {
 				// Includes inactive children, since windows usually start hidden.
 				var uiViewInstances = transform.GetComponentsInChildren(uiBaseViewProp.PropertyType, true);

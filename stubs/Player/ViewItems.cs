@@ -1,0 +1,205 @@
+// Stand-in for the named child items that the scene files hold under each generic UI view: the
+// items a view's code asks its UIGenericView for (genericView.SetText("txtTip", ...)), read from
+// the string literals its compiled code passes to UIGenericView's alias methods, each made as a
+// child object marked as an item, with the components that the lookup for it asks for (save one
+// whose result the code keeps to test, as an item may lack it: e.g. a tween the scene configures).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using GalraLio.MyGym.View.UI.Base;
+using UnityEngine;
+
+namespace HeadlessPlayer
+{
+    internal static class ViewItems
+    {
+        private static readonly Dictionary<short, OpCode> Codes = typeof(OpCodes)
+            .GetFields(BindingFlags.Public | BindingFlags.Static)
+            .Select(f => (OpCode)f.GetValue(null))
+            .ToDictionary(c => c.Value);
+
+        /// <summary>True for a component that reaches its items through a UIGenericView.</summary>
+        public static bool IsGenericView(Type component)
+        {
+            return component.GetProperty("genericView")?.PropertyType == typeof(UIGenericView);
+        }
+
+        /// <summary>Gives the view on go the items its class asks for that it does not have yet.</summary>
+        public static void Make(GameObject go, Type component)
+        {
+            var view = go.GetComponent<UIGenericView>() ?? go.AddComponent<UIGenericView>();
+            foreach (var item in Asked(component))
+            {
+                var parent = item.Owner == null ? view.transform : Find(view.transform, item.Owner) ?? view.transform;
+                var child = Find(parent, item.Alias);
+                if (child == null)
+                {
+                    child = new GameObject(item.Alias).transform;
+                    child.SetParent(parent, false);
+                    if (!item.Types.Contains(typeof(UIGenericView))) child.gameObject.AddComponent<UIGenericViewItem>();
+                }
+                foreach (var type in item.Types)
+                    if (child.GetComponent(type) == null) child.gameObject.AddComponent(type);
+            }
+        }
+
+        private static Transform Find(Transform parent, string name)
+        {
+            foreach (Transform child in parent)
+                if (child.name == name) return child;
+            return null;
+        }
+
+        private sealed class Item
+        {
+            public string Alias, Owner;
+            public readonly List<Type> Types = new List<Type>();
+        }
+
+        /// <summary>The aliases asked for by the class, its game base classes and their nested classes.</summary>
+        private static IEnumerable<Item> Asked(Type component)
+        {
+            var items = new List<Item>();
+            for (var type = component; type != null && type.Assembly == component.Assembly; type = type.BaseType)
+                foreach (var t in WithNested(type))
+                    foreach (var method in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        Scan(method, items);
+            // Sub-views first, so their own items go below them.
+            return items.OrderBy(i => i.Owner == null ? 0 : 1);
+        }
+
+        private static IEnumerable<Type> WithNested(Type type)
+        {
+            yield return type;
+            foreach (var nested in type.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic))
+                foreach (var t in WithNested(nested)) yield return t;
+        }
+
+        /// <summary>
+        /// Walks the method's code: a string loaded right after a UIGenericView is the alias of the
+        /// next UIGenericView call taking an alias; that call's component lookups name the
+        /// components of the item, and a call giving a UIGenericView makes the item a sub-view.
+        /// </summary>
+        private static void Scan(MethodBase method, List<Item> items)
+        {
+            var body = method.GetMethodBody();
+            if (body == null) return;
+            var il = body.GetILAsByteArray();
+            var pending = new Stack<Item>();
+            bool expect = false;
+            string owner = null;
+            for (int i = 0; i < il.Length;)
+            {
+                short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
+                OpCode code;
+                if (!Codes.TryGetValue(value, out code)) return;
+                i += code.Size;
+                int operand = i + 4 <= il.Length ? BitConverter.ToInt32(il, i) : 0;
+                i += OperandSize(code, il, i);
+
+                Type produced = null;
+                if (code == OpCodes.Ldstr)
+                {
+                    if (expect) pending.Push(new Item { Alias = method.Module.ResolveString(operand), Owner = owner });
+                    expect = false;
+                    continue;
+                }
+                if (code.OperandType == OperandType.InlineMethod)
+                {
+                    MethodBase called;
+                    try { called = method.Module.ResolveMethod(operand, Generic(method.DeclaringType), Generic(method)); }
+                    catch (ArgumentException) { continue; }
+                    var info = called as MethodInfo;
+                    produced = info?.ReturnType;
+                    if (called.DeclaringType == typeof(UIGenericView) && pending.Count > 0 &&
+                        called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
+                    {
+                        var item = pending.Pop();
+                        // A lookup whose result is kept in a local (to be tested) may find nothing.
+                        var kept = i < il.Length && Codes.TryGetValue(il[i], out var next) && next.Name.StartsWith("stloc", StringComparison.Ordinal);
+                        if (!kept) item.Types.AddRange(Components(info));
+                        items.Add(item);
+                        if (produced == typeof(UIGenericView))
+                        {
+                            item.Types.Add(typeof(UIGenericView));
+                            expect = true;
+                            owner = item.Alias;
+                            continue;
+                        }
+                    }
+                }
+                else if (code.OperandType == OperandType.InlineField)
+                {
+                    try { produced = method.Module.ResolveField(operand, Generic(method.DeclaringType), Generic(method)).FieldType; }
+                    catch (ArgumentException) { }
+                }
+                else if (code.Name.StartsWith("ldloc", StringComparison.Ordinal))
+                {
+                    int index = code == OpCodes.Ldloc_S || code == OpCodes.Ldloca_S ? il[i - 1]
+                        : code == OpCodes.Ldloc || code == OpCodes.Ldloca ? BitConverter.ToUInt16(il, i - 2)
+                        : code.Name.Length > 6 ? code.Name[6] - '0' : -1;
+                    if (index >= 0 && index < body.LocalVariables.Count) produced = body.LocalVariables[index].LocalType;
+                }
+                if (produced == typeof(UIGenericView))
+                {
+                    expect = true;
+                    owner = null;
+                }
+            }
+        }
+
+        private static Type[] Generic(Type type) => type != null && type.IsGenericType ? type.GetGenericArguments() : null;
+
+        private static Type[] Generic(MethodBase method) => method.IsGenericMethod ? method.GetGenericArguments() : null;
+
+        /// <summary>The components that a UIGenericView alias method looks up on the item.</summary>
+        private static IEnumerable<Type> Components(MethodInfo called)
+        {
+            if (called == null) yield break;
+            if (called.IsGenericMethod && called.Name.StartsWith("GetComponent", StringComparison.Ordinal))
+            {
+                var type = called.GetGenericArguments()[0];
+                if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) yield return type;
+                yield break;
+            }
+            var body = called.GetMethodBody();
+            if (body == null) yield break;
+            var il = body.GetILAsByteArray();
+            for (int i = 0; i < il.Length;)
+            {
+                short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
+                OpCode code;
+                if (!Codes.TryGetValue(value, out code)) yield break;
+                i += code.Size;
+                if (code.OperandType == OperandType.InlineMethod)
+                {
+                    var inner = called.Module.ResolveMethod(BitConverter.ToInt32(il, i)) as MethodInfo;
+                    if (inner != null && inner.DeclaringType == typeof(UIGenericView) && inner.IsGenericMethod && inner.Name == "GetComponent")
+                    {
+                        var type = inner.GetGenericArguments()[0];
+                        if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) yield return type;
+                    }
+                }
+                i += OperandSize(code, il, i);
+            }
+        }
+
+        private static int OperandSize(OpCode code, byte[] il, int at)
+        {
+            switch (code.OperandType)
+            {
+                case OperandType.InlineNone: return 0;
+                case OperandType.ShortInlineBrTarget:
+                case OperandType.ShortInlineI:
+                case OperandType.ShortInlineVar: return 1;
+                case OperandType.InlineVar: return 2;
+                case OperandType.InlineI8:
+                case OperandType.InlineR: return 8;
+                case OperandType.InlineSwitch: return 4 + 4 * BitConverter.ToInt32(il, at);
+                default: return 4;
+            }
+        }
+    }
+}
