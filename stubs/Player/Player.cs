@@ -69,10 +69,27 @@ namespace HeadlessPlayer
                     new Node("CameraSetup", typeof(Transform),
                         new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController) })),
                     new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
-                    new Node("PresenterSpawner", typeof(PresenterSpawner))),
+                    new Node("PresenterSpawner", typeof(PresenterSpawner)),
+                    // The rooms (under the game's context, which injects their views), listed in
+                    // its GameObjectsArray, the gym's own first: one for each kind the room
+                    // manager makes (RoomFactory), each named for its RoomType.
+                    new Node(GalraLio.MyGym.Presentation.Facades.RoomsPresenterBase.roomsRootObjectName, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
+                        Room(GalraLio.MyGym.Data.Room.RoomType.Club),
+                        Room(GalraLio.MyGym.Data.Room.RoomType.City),
+                        Room(GalraLio.MyGym.Data.Room.RoomType.SportClub),
+                        Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar))),
                 new Node("Active Scenarios", typeof(Transform)),
             },
         };
+
+        /// <summary>
+        /// A room object: its view and its conductor, whose setup data (set in BuildScene) is
+        /// of the RoomType the object is named for, with the other values as RoomSetupData gives.
+        /// </summary>
+        private static Node Room(GalraLio.MyGym.Data.Room.RoomType type)
+        {
+            return new Node(type.ToString(), new[] { typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView), typeof(GalraLio.MyGym.View.Rooms.RoomConductor) });
+        }
 
         private static readonly Stopwatch Clock = Stopwatch.StartNew();
         private static double nextFrameAt;
@@ -244,19 +261,34 @@ namespace HeadlessPlayer
             }
 
             var made = roots.Select(node => Make(node, null)).ToArray();
+            foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
+                typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("UnblockableCellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, UnblockableCell());
             Link(made);
             foreach (var spawner in made.SelectMany(r => r.GetComponentsInChildren<PresenterSpawner>(true)))
             {
                 typeof(PresenterSpawner).GetField("mainGamePrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Game", "Demo"));
                 typeof(PresenterSpawner).GetField("demoLevelPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Demo", "Game"));
             }
+            foreach (var list in made.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).Where(g => g.name == GalraLio.MyGym.Presentation.Facades.RoomsPresenterBase.roomsRootObjectName))
+            {
+                var rooms = list.GetComponent<GalraLio.MyGym.View.PrefabResources.GameObjectsArray>();
+                rooms.array = Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i).gameObject).ToArray();
+                foreach (var conductor in list.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.RoomConductor>(true))
+                {
+                    var setup = new GalraLio.MyGym.Data.Room.RoomSetupData();
+                    typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(setup, Enum.Parse(typeof(GalraLio.MyGym.Data.Room.RoomType), conductor.name));
+                    typeof(GalraLio.MyGym.View.Rooms.RoomConductor).GetField("roomSetupData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(conductor, setup);
+                }
+            }
             return made;
         }
 
         /// <summary>
         /// The presenters' prefab of a game mode, which PresenterSpawner puts into the scene: one
-        /// object for each of the game's presenters, save those named for the other mode. A prefab
-        /// is an asset (a blank one from Resources, whose components do not run).
+        /// object holding all the game's presenters, save those named for the other mode (they
+        /// find each other on their own object, as BasePresenter's providers do). A prefab is an
+        /// asset (a blank one from Resources, whose components do not run).
         /// </summary>
         private static GameObject Presenters(string mode, string otherMode)
         {
@@ -264,13 +296,25 @@ namespace HeadlessPlayer
             if (prefab.transform.childCount > 0) return prefab;
             var presenters = typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).Assembly.GetTypes()
                 .Where(t => typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.Name.EndsWith(otherMode, StringComparison.Ordinal));
-            foreach (var presenter in presenters)
-            {
-                var child = new GameObject(presenter.Name);
-                child.transform.SetParent(prefab.transform, false);
-                child.AddComponent(presenter);
-            }
+            var child = new GameObject("Presenters");
+            child.transform.SetParent(prefab.transform, false);
+            foreach (var presenter in presenters) child.AddComponent(presenter);
             return prefab;
+        }
+
+        /// <summary>
+        /// The sign on a room's locked block, a prefab (an asset, blank from Resources): its cell,
+        /// with the collider that takes its taps and its own blank parts.
+        /// </summary>
+        private static GalraLio.MyGym.View.Rooms.BlockGridRoom.UnblockableCell UnblockableCell()
+        {
+            var prefab = Resources.Load<GameObject>("Player/UnblockableCell");
+            var cell = prefab.GetComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.UnblockableCell>();
+            if (cell != null) return cell;
+            prefab.AddComponent<Collider>();
+            cell = prefab.AddComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.UnblockableCell>();
+            Link(new[] { prefab });
+            return cell;
         }
 
         private static GameObject Make(Node node, Transform parent)

@@ -2,10 +2,11 @@
 // Resources root (env MYGYM_RESOURCES_PATH, else AppContext.BaseDirectory/Resources), named like
 // Unity assets without extension: a TextAsset from a file of that path with any extension; a
 // ScriptableObject of type T from "<path>.json", filled with Newtonsoft.Json (public fields and
-// [SerializeField] private ones, as Unity serializes); art that is not there (sprites, prefabs,
-// textures, materials, clips, meshes...) gives a blank placeholder object, and a missing TextAsset
-// or ScriptableObject gives null, as in Unity. A loaded asset is kept, so loading it again gives
-// the same object.
+// [SerializeField] private ones, as Unity serializes; a field the JSON leaves empty gets what
+// Unity gives, see ScriptableObject; an asset it refers to may be written inside it as an
+// object); art that is not there (sprites, prefabs, textures, materials, clips, meshes...) gives
+// a blank placeholder object, and a missing TextAsset or ScriptableObject gives null, as in
+// Unity. A loaded asset is kept, so loading it again gives the same object.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,6 +77,19 @@ namespace UnityEngine
                 }
                 return p;
             }
+
+            /// <summary>A ScriptableObject written inside an asset's JSON (an asset it refers to) is
+            /// made as CreateInstance makes one, and its fields left empty get what Unity gives.</summary>
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var c = base.CreateObjectContract(objectType);
+                if (typeof(ScriptableObject).IsAssignableFrom(objectType) && !objectType.IsAbstract)
+                {
+                    c.DefaultCreator = () => ScriptableObject.CreateUnawakened(objectType);
+                    c.OnDeserializedCallbacks.Add((o, context) => ScriptableObject.FillEmptyFields(o, 0));
+                }
+                return c;
+            }
         }
 
         static readonly JsonSerializerSettings s_Settings = new JsonSerializerSettings
@@ -129,6 +143,7 @@ namespace UnityEngine
                 if (so == null) return null;
                 so.name = name;
                 JsonConvert.PopulateObject(File.ReadAllText(file), so, s_Settings);
+                ScriptableObject.FillEmptyFields(so, 0);
                 Engine.AssetCreated(so);
                 return so;
             }

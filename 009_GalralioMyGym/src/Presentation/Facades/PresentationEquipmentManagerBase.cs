@@ -552,7 +552,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
             // A new dictionary of info snapshots is returned on each call, so callers cannot
             // change the cached actor map through it.
-            return staticEquipment
+            return (staticEquipment ?? new Dictionary<StaticEquipmentID, IEquipmentActor>())
                 .ToDictionary(
                     x => x.Key,
                     x => new StaticEquipmentInfo(x.Value.estateType, x.Value.placement, x.Value.showAtLevel, x.Value.initiallyLocked, x.Value.editable)
