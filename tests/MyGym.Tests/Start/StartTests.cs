@@ -12,7 +12,7 @@ namespace MyGym.Tests.Start
     public class StartTests
     {
         [Fact]
-        public void FirstStartRunsTheChainFromTheLoaderToTheLaunch()
+        public void FirstStartRunsTheChainFromTheLoaderToTheGame()
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "MyGym.sln")))
@@ -40,7 +40,9 @@ namespace MyGym.Tests.Start
                 int connected = output.IndexOf("Loading step 'Connected'", StringComparison.Ordinal);
                 int scene = output.IndexOf("Loading step 'LoadingScene'", StringComparison.Ordinal);
                 int launch = output.IndexOf("Loading step 'Launching'", StringComparison.Ordinal);
-                Assert.True(connected >= 0 && scene > connected && launch > scene, output + errors.Result);
+                // LaunchGameCommand applied the save and switched the game state to Game.
+                int game = output.IndexOf("GlobalState = Game", StringComparison.Ordinal);
+                Assert.True(connected >= 0 && scene > connected && launch > scene && game > launch, output + errors.Result);
             }
             finally
             {
