@@ -43,6 +43,8 @@ namespace HeadlessPlayer
     public static class Program
     {
         private const string LoaderScene = "Loader";
+        /// <summary>The board's name, which is also the tag the game finds it by.</summary>
+        private const string SportLaneQuestBoard = "SportLaneQuestBoard";
         private const float FrameTime = 1f / 30f;
 
         /// <summary>
@@ -79,6 +81,11 @@ namespace HeadlessPlayer
                         Room(GalraLio.MyGym.Data.Room.RoomType.SportClub),
                         Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar))),
                 new Node("Active Scenarios", typeof(Transform)),
+                // The sport lane quest board, found by its tag, with its planks in a GameObjectsArray.
+                new Node(SportLaneQuestBoard, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
+                    new Node("Plank1", typeof(GalraLio.MyGym.View.Actions.LeanTweenTransform)),
+                    new Node("Plank2", typeof(GalraLio.MyGym.View.Actions.LeanTweenTransform)),
+                    new Node("Plank3", typeof(GalraLio.MyGym.View.Actions.LeanTweenTransform))),
             },
         };
 
@@ -269,10 +276,11 @@ namespace HeadlessPlayer
                 typeof(PresenterSpawner).GetField("mainGamePrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Game", "Demo"));
                 typeof(PresenterSpawner).GetField("demoLevelPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Demo", "Game"));
             }
+            // A scene's object lists hold the objects below them.
+            foreach (var array in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.PrefabResources.GameObjectsArray>(true)))
+                array.array = Enumerable.Range(0, array.transform.childCount).Select(i => array.transform.GetChild(i).gameObject).ToArray();
             foreach (var list in made.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).Where(g => g.name == GalraLio.MyGym.Presentation.Facades.RoomsPresenterBase.roomsRootObjectName))
             {
-                var rooms = list.GetComponent<GalraLio.MyGym.View.PrefabResources.GameObjectsArray>();
-                rooms.array = Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i).gameObject).ToArray();
                 foreach (var conductor in list.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.RoomConductor>(true))
                 {
                     var setup = new GalraLio.MyGym.Data.Room.RoomSetupData();
@@ -330,6 +338,7 @@ namespace HeadlessPlayer
                 go.AddComponent(component);
                 // A scene's one camera is its main camera.
                 if (component == typeof(Camera)) go.tag = "MainCamera";
+                if (node.Name == SportLaneQuestBoard) go.tag = SportLaneQuestBoard;
             }
             foreach (var child in node.Children) Make(child, go.transform);
             return go;

@@ -40,9 +40,12 @@ namespace MyGym.Tests.Start
                 int connected = output.IndexOf("Loading step 'Connected'", StringComparison.Ordinal);
                 int scene = output.IndexOf("Loading step 'LoadingScene'", StringComparison.Ordinal);
                 int launch = output.IndexOf("Loading step 'Launching'", StringComparison.Ordinal);
-                // LaunchGameCommand applied the save and switched the game state to Game.
+                // LaunchGameCommand applied the save, switched the game state to Game and
+                // dispatched GameStarted; only then does the sequence go on to the next command,
+                // which waits for the rooms to be built.
                 int game = output.IndexOf("GlobalState = Game", StringComparison.Ordinal);
-                Assert.True(connected >= 0 && scene > connected && launch > scene && game > launch, output + errors.Result);
+                int next = output.IndexOf("Loading step 'BuildingRooms'", StringComparison.Ordinal);
+                Assert.True(connected >= 0 && scene > connected && launch > scene && game > launch && next > game, output + errors.Result);
             }
             finally
             {
