@@ -39,12 +39,12 @@ namespace GalraLio.MyGym.Core.IAP
 
         public IPurchaseProcessor PurchaseProcessor { get; set; }
 
-        void IIapStore.Init()
+        void IInAppStore.Init()
         {
             Init(OnInitFinished);
         }
 
-        void IIapStore.SetFakeStoreUiMode(FakeStoreUIMode fakeStoreUiMode)
+        void IInAppStore.SetFakeStoreUiMode(FakeStoreUIMode fakeStoreUiMode)
         {
             SetFakeStoreUiMode(fakeStoreUiMode);
         }
