@@ -114,10 +114,16 @@ namespace HeadlessPlayer
             }
         }
 
-        private static int Run()
+        /// <summary>Opens the loader scene, as Unity does when the app starts.</summary>
+        public static void Load()
         {
             Engine.SceneBuilder = BuildScene;
             SceneManager.LoadScene(LoaderScene);
+        }
+
+        private static int Run()
+        {
+            Load();
 
             string line;
             while (!Engine.QuitRequested && (line = Console.In.ReadLine()) != null)
@@ -150,7 +156,7 @@ namespace HeadlessPlayer
         /// The server stand-in, started when nothing answers at the game's server address; null
         /// when one is already running or none could be started.
         /// </summary>
-        private static Process StartServer()
+        public static Process StartServer()
         {
             var address = ServerAddress();
             if (address == null || !address.IsLoopback || Answers(address)) return null;
@@ -212,7 +218,7 @@ namespace HeadlessPlayer
             }
         }
 
-        private static void RunFrames(int count)
+        public static void RunFrames(int count)
         {
             for (int i = 0; i < count && !Engine.QuitRequested; i++)
             {
@@ -420,7 +426,7 @@ namespace HeadlessPlayer
             if (global != null && global.context is CrossContext a) yield return a.injectionBinder;
         }
 
-        private static object Resolve(Type type)
+        public static object Resolve(Type type)
         {
             foreach (var binder in Binders())
             {
@@ -435,7 +441,7 @@ namespace HeadlessPlayer
             return null;
         }
 
-        private static void Dispatch(string name, List<string> args)
+        public static void Dispatch(string name, List<string> args)
         {
             var types = typeof(GlobalRoot).Assembly.GetTypes()
                 .Where(t => t.Name == name && typeof(IBaseSignal).IsAssignableFrom(t) && !t.IsAbstract)

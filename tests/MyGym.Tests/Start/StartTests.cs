@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using MyGym.Tests.Jobs;
 using Xunit;
 
 namespace MyGym.Tests.Start
@@ -9,6 +10,7 @@ namespace MyGym.Tests.Start
     /// The program's start as the README runs it: the Player stand-in builds the loader scene,
     /// the application context runs the start-up chain, loads City1 and launches the game.
     /// </summary>
+    [Collection("Game")]
     public class StartTests
     {
         [Fact]

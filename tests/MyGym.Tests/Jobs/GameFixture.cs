@@ -1,0 +1,81 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using HeadlessPlayer;
+using UnityEngine.Headless;
+using Xunit;
+
+// The game, the engine stand-in and the data tables are one per process: the tests run in turn.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MyGym.Tests.Jobs
+{
+    /// <summary>
+    /// The game started once, in this process, as the README's start does (the Player stand-in's
+    /// loader scene, the server stand-in), run until LaunchGameCommand switched to the game state.
+    /// The tests of the "Game" collection play it in turn: they take the game's services from the
+    /// running contexts, dispatch the signals the UI dispatches and run frames.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        public readonly string DataPath = Path.Combine(Path.GetTempPath(), "mygym-game-" + Guid.NewGuid().ToString("N"));
+        private readonly Process server;
+        private readonly StringWriter log = new StringWriter();
+
+        /// <summary>What the game has printed so far (the Player's console).</summary>
+        public string Output
+        {
+            get { lock (log) return log.ToString(); }
+        }
+
+        public GameFixture()
+        {
+            Environment.SetEnvironmentVariable("MYGYM_PERSISTENT_DATA_PATH", DataPath);
+            var console = TextWriter.Synchronized(log);
+            Console.SetOut(console);
+            Console.SetError(console);
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "MyGym.sln"))) root = root.Parent;
+            Environment.SetEnvironmentVariable("MYGYM_SERVER_DLL", Path.Combine(root.FullName, "stubs", "Server", "bin", "Debug", "net10.0", "Server.dll"));
+            server = Program.StartServer();
+            Program.Load();
+            // The game's Game object logs its state as it switches (as a crash-report key).
+            for (int i = 0; i < 3000 && !Output.Contains("GlobalState = Game"); i++) Program.RunFrames(1);
+            Assert.True(Output.Contains("GlobalState = Game"), Output);
+            Program.RunFrames(30);
+        }
+
+        /// <summary>The instance that the running contexts bind to T (the game scene's first).</summary>
+        public T Get<T>()
+        {
+            var found = Program.Resolve(typeof(T));
+            Assert.True(found != null, "no running context binds " + typeof(T).Name);
+            return (T)found;
+        }
+
+        public void Frames(int count)
+        {
+            Program.RunFrames(count);
+        }
+
+        /// <summary>A player's tap: the signal by name with its values as text, as the Player reads a line.</summary>
+        public void Dispatch(string signal, params string[] values)
+        {
+            Program.Dispatch(signal, values.ToList());
+        }
+
+        public void Dispose()
+        {
+            Engine.Pause(true);
+            Engine.Quit();
+            if (server != null && !server.HasExited) server.Kill();
+            if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
