@@ -62,6 +62,8 @@ namespace HeadlessPlayer
                     new Node("Overlay", typeof(OverlayUi),
                         new Node("ModalConfirmWindow", typeof(ModalConfirmWindow)),
                         new Node("SaveConflict", typeof(SaveConflictView)))),
+                // The ad manager, kept across scene loads; the profile saves its state.
+                new Node("Advertisements", typeof(GalraLio.MyGym.Core.Advertisements.Advertisements)),
             },
             ["City1"] = new[]
             {

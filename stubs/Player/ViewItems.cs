@@ -1,6 +1,7 @@
 // Stand-in for the named child items that the scene files hold under each generic UI view: the
 // items a view's code asks its UIGenericView for (genericView.SetText("txtTip", ...)), read from
-// the string literals its compiled code passes to UIGenericView's alias methods, each made as a
+// the string literals its compiled code passes to UIGenericView's alias methods (directly or
+// through a method of its own that passes its text on to one), each made as a
 // child object marked as an item, with the components that the lookup for it asks for (save one
 // whose result the code keeps to test, as an item may lack it: e.g. a tween the scene configures).
 using System;
@@ -89,7 +90,7 @@ namespace HeadlessPlayer
             var il = body.GetILAsByteArray();
             var pending = new Stack<Item>();
             bool expect = false;
-            string owner = null;
+            string owner = null, last = null;
             for (int i = 0; i < il.Length;)
             {
                 short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
@@ -102,7 +103,8 @@ namespace HeadlessPlayer
                 Type produced = null;
                 if (code == OpCodes.Ldstr)
                 {
-                    if (expect) pending.Push(new Item { Alias = method.Module.ResolveString(operand), Owner = owner });
+                    last = method.Module.ResolveString(operand);
+                    if (expect) pending.Push(new Item { Alias = last, Owner = owner });
                     expect = false;
                     continue;
                 }
@@ -113,6 +115,15 @@ namespace HeadlessPlayer
                     catch (ArgumentException) { continue; }
                     var info = called as MethodInfo;
                     produced = info?.ReturnType;
+                    // The view's own method that hands the text it is given to the view's lookup.
+                    var forwarded = last != null && called.DeclaringType?.Assembly == method.Module.Assembly ? Forwarded(called) : null;
+                    if (forwarded != null)
+                    {
+                        var item = new Item { Alias = last };
+                        item.Types.AddRange(forwarded);
+                        items.Add(item);
+                    }
+                    last = null;
                     if (called.DeclaringType == typeof(UIGenericView) && pending.Count > 0 &&
                         called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
                     {
@@ -148,6 +159,43 @@ namespace HeadlessPlayer
                     owner = null;
                 }
             }
+        }
+
+        /// <summary>
+        /// The components looked up by a method that passes its text parameter straight on to a
+        /// UIGenericView alias method (e.g. BindBackgroundClick(string component)); null if it
+        /// does not.
+        /// </summary>
+        private static List<Type> Forwarded(MethodBase called)
+        {
+            var parameters = called.GetParameters();
+            if (parameters.Length != 1 || parameters[0].ParameterType != typeof(string)) return null;
+            var body = called.GetMethodBody();
+            if (body == null) return null;
+            var il = body.GetILAsByteArray();
+            int argument = called.IsStatic ? 0 : 1;
+            bool loaded = false;
+            for (int i = 0; i < il.Length;)
+            {
+                short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
+                OpCode code;
+                if (!Codes.TryGetValue(value, out code)) return null;
+                i += code.Size;
+                int operand = i + 4 <= il.Length ? BitConverter.ToInt32(il, i) : 0;
+                int at = i;
+                i += OperandSize(code, il, i);
+                if (code.OperandType == OperandType.InlineMethod && loaded)
+                {
+                    MethodBase inner;
+                    try { inner = called.Module.ResolveMethod(operand, Generic(called.DeclaringType), null); }
+                    catch (ArgumentException) { return null; }
+                    if (inner.DeclaringType == typeof(UIGenericView) && inner.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
+                        return Components(inner as MethodInfo).ToList();
+                }
+                loaded = argument == 1 ? code == OpCodes.Ldarg_1 || (code == OpCodes.Ldarg_S && il[at] == 1)
+                                       : code == OpCodes.Ldarg_0 || (code == OpCodes.Ldarg_S && il[at] == 0);
+            }
+            return null;
         }
 
         private static Type[] Generic(Type type) => type != null && type.IsGenericType ? type.GetGenericArguments() : null;

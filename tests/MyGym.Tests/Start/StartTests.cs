@@ -8,18 +8,56 @@ namespace MyGym.Tests.Start
 {
     /// <summary>
     /// The program's start as the README runs it: the Player stand-in builds the loader scene,
-    /// the application context runs the start-up chain, loads City1 and launches the game.
+    /// the application context runs the start-up chain, loads City1 and launches the game; at
+    /// quit the game writes its save, which the next start loads.
     /// </summary>
     [Collection("Game")]
     public class StartTests
     {
         [Fact]
-        public void FirstStartRunsTheChainFromTheLoaderToTheGame()
+        public void FirstStartQuitsWithASaveThatTheSecondStartLoads()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "mygym-start-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var first = Play(data);
+                // First start: no save and no client yet, so the initial sequence prepares a save.
+                int connected = first.IndexOf("Loading step 'Connected'", StringComparison.Ordinal);
+                int scene = first.IndexOf("Loading step 'LoadingScene'", StringComparison.Ordinal);
+                int launch = first.IndexOf("Loading step 'Launching'", StringComparison.Ordinal);
+                // LaunchGameCommand applied the save, switched the game state to Game and
+                // dispatched GameStarted; only then does the sequence go on to the next command,
+                // which waits for the rooms to be built.
+                int game = first.IndexOf("GlobalState = Game", StringComparison.Ordinal);
+                int next = first.IndexOf("Loading step 'BuildingRooms'", StringComparison.Ordinal);
+                Assert.True(connected >= 0 && scene > connected && launch > scene && game > launch && next > game, first);
+                Assert.DoesNotContain("Loading step 'Downloading'", first);
+                // Quit paused the game, which saved at once.
+                var save = Path.Combine(data, "save.dat");
+                Assert.True(File.Exists(save), first);
+                var written = File.GetLastWriteTimeUtc(save);
+
+                var second = Play(data);
+                // Second start: the usual sequence reads the local and remote saves, and the game
+                // is launched from the save (the news it kept come back) and saves again at quit.
+                int downloaded = second.IndexOf("Loading step 'Downloaded'", StringComparison.Ordinal);
+                int loaded = second.IndexOf("adding to loaded news", StringComparison.Ordinal);
+                int started = second.IndexOf("GlobalState = Game", StringComparison.Ordinal);
+                Assert.True(downloaded >= 0 && loaded > downloaded && started > loaded, second);
+                Assert.True(File.GetLastWriteTimeUtc(save) > written, second);
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>The Player run to quit (450 frames, then quit) with its data in data; its output.</summary>
+        private static string Play(string data)
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "MyGym.sln")))
                 dir = dir.Parent;
-            var data = Path.Combine(Path.GetTempPath(), "mygym-start-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(dir.FullName, "stubs", "Player", "bin", "Debug", "net10.0", "Player.dll")}\"")
             {
                 RedirectStandardInput = true,
@@ -28,31 +66,14 @@ namespace MyGym.Tests.Start
                 UseShellExecute = false,
             };
             start.Environment["MYGYM_PERSISTENT_DATA_PATH"] = data;
-            try
-            {
-                using var player = Process.Start(start);
-                var errors = player.StandardError.ReadToEndAsync();
-                player.StandardInput.WriteLine("frames 450");
-                player.StandardInput.WriteLine("quit");
-                player.StandardInput.Close();
-                var output = player.StandardOutput.ReadToEnd();
-                Assert.True(player.WaitForExit(120000));
-
-                // First start: no save and no client yet, so the initial sequence prepares a save.
-                int connected = output.IndexOf("Loading step 'Connected'", StringComparison.Ordinal);
-                int scene = output.IndexOf("Loading step 'LoadingScene'", StringComparison.Ordinal);
-                int launch = output.IndexOf("Loading step 'Launching'", StringComparison.Ordinal);
-                // LaunchGameCommand applied the save, switched the game state to Game and
-                // dispatched GameStarted; only then does the sequence go on to the next command,
-                // which waits for the rooms to be built.
-                int game = output.IndexOf("GlobalState = Game", StringComparison.Ordinal);
-                int next = output.IndexOf("Loading step 'BuildingRooms'", StringComparison.Ordinal);
-                Assert.True(connected >= 0 && scene > connected && launch > scene && game > launch && next > game, output + errors.Result);
-            }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
+            using var player = Process.Start(start);
+            var errors = player.StandardError.ReadToEndAsync();
+            player.StandardInput.WriteLine("frames 450");
+            player.StandardInput.WriteLine("quit");
+            player.StandardInput.Close();
+            var output = player.StandardOutput.ReadToEnd();
+            Assert.True(player.WaitForExit(120000));
+            return output + errors.Result;
         }
     }
 }
