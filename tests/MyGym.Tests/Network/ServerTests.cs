@@ -28,6 +28,7 @@ namespace MyGym.Tests.Network
     {
         private readonly Process server;
         private readonly string url;
+        private readonly List<string> hosts;
 
         public ServerTests()
         {
@@ -43,10 +44,17 @@ namespace MyGym.Tests.Network
             url = server.StandardOutput.ReadLine()?.Trim();
             Assert.StartsWith("http", url);
             server.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+            var settings = new NetworkSettings();
+            settings.Prepare();
+            hosts = settings.Data.hosts;
         }
 
         public void Dispose()
         {
+            // The settings asset is loaded once per process: the game started later finds its own hosts.
+            var settings = new NetworkSettings();
+            settings.Prepare();
+            settings.Data.hosts = hosts;
             if (!server.HasExited)
                 server.Kill();
             server.Dispose();
