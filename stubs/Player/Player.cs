@@ -7,6 +7,8 @@
 //                            its values as text: numbers, true/false, enum names, text (in double
 //                            quotes when it has spaces), and for a game object the id that the
 //                            game's own lookup takes (e.g. a person's id); a callback is a no-op
+//   ViewClass.Method arg ... a tap on a control bound to that method of the view on screen (e.g.
+//                            TermsOfUseWindowViewModel.OnAccepted)
 //   quit                     leaves the app as Unity does (pause, then quit)
 // At the end of the input the app quits the same way.
 //
@@ -72,6 +74,12 @@ namespace HeadlessPlayer
                         new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController) })),
                     new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
                     new Node("PresenterSpawner", typeof(PresenterSpawner)),
+                    // The UI that the windows shown over the whole screen go in (WindowManager
+                    // finds "Global UI/Windows").
+                    new Node("Global UI", typeof(Canvas),
+                        new Node("Windows", typeof(Transform))),
+                    // The game's sounds, played through its three sources, and their mixer (set in BuildScene).
+                    new Node("Sound", new[] { typeof(AudioSource), typeof(AudioSource), typeof(AudioSource), typeof(GalraLio.MyGym.View.Sound) }),
                     // The rooms (under the game's context, which injects their views), listed in
                     // its GameObjectsArray, the gym's own first: one for each kind the room
                     // manager makes (RoomFactory), each named for its RoomType.
@@ -81,6 +89,10 @@ namespace HeadlessPlayer
                         Room(GalraLio.MyGym.Data.Room.RoomType.SportClub),
                         Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar))),
                 new Node("Active Scenarios", typeof(Transform)),
+                // The city's mailbox, which the news are shown at, with the point its overhead icon
+                // stands on (its icon's prefab is set in BuildScene).
+                new Node("Mailbox", new[] { typeof(Animator), typeof(GalraLio.MyGym.View.News.MailboxCityObject), typeof(GalraLio.MyGym.Presentation.Openers.NewsOpener) },
+                    new Node("OverheadPos", typeof(Transform))),
                 // The sport lane quest board, found by its tag, with its planks in a GameObjectsArray.
                 new Node(SportLaneQuestBoard, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                     new Node("Plank1", typeof(GalraLio.MyGym.View.Actions.LeanTweenTransform)),
@@ -118,6 +130,7 @@ namespace HeadlessPlayer
         public static void Load()
         {
             Engine.SceneBuilder = BuildScene;
+            AddWindowPrefabs();
             SceneManager.LoadScene(LoaderScene);
         }
 
@@ -260,8 +273,45 @@ namespace HeadlessPlayer
                 .Select(p => p.PropertyType)
                 .Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && ViewItems.IsGenericView(t))
                 .Distinct()
-                .Select(t => new Node(t.Name, t))
+                .Select(t => new Node(t.Name, WindowComponents(t)))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// The components of a UI view's object: its RectTransform, a window's view model (the one
+        /// its class names), which it takes from its own object, then the view.
+        /// </summary>
+        private static Type[] WindowComponents(Type view)
+        {
+            for (var t = view; t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(GalraLio.MyGym.View.UI.Windows.General.Window<>) && !t.GetGenericArguments()[0].IsAbstract)
+                    return new[] { typeof(RectTransform), t.GetGenericArguments()[0], view };
+            }
+            return new[] { typeof(RectTransform), view };
+        }
+
+        /// <summary>
+        /// The window prefabs of the Resources "Windows" folder, from which WindowPrefabProvider
+        /// opens the windows that the GUI root does not hold: for each window class of the game,
+        /// a UI asset (blank, from Resources) with its components, named for the class.
+        /// </summary>
+        private static void AddWindowPrefabs()
+        {
+            var windows = typeof(GalraLio.MyGym.View.UI.Windows.General.Window).Assembly.GetTypes()
+                .Where(t => typeof(GalraLio.MyGym.View.UI.Windows.General.Window).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters);
+            foreach (var window in windows)
+            {
+                var prefab = Resources.Load<GameObject>("Player/Windows/" + window.Name);
+                if (prefab.GetComponent(window) != null) continue;
+                foreach (var component in WindowComponents(window))
+                {
+                    if (ViewItems.IsGenericView(component)) ViewItems.Make(prefab, component);
+                    prefab.AddComponent(component);
+                }
+                Link(new[] { prefab });
+                Resources.AddPrefab("Windows/" + window.Name, prefab);
+            }
         }
 
         private static GameObject[] BuildScene(string name)
@@ -274,6 +324,11 @@ namespace HeadlessPlayer
             }
 
             var made = roots.Select(node => Make(node, null)).ToArray();
+            foreach (var mailbox in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.News.MailboxCityObject>(true)))
+            {
+                var holder = new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon("MailboxIcon") };
+                typeof(GalraLio.MyGym.View.News.MailboxCityObject).GetField("iconHolder", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mailbox, holder);
+            }
             foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("UnblockableCellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, UnblockableCell());
             Link(made);
@@ -282,6 +337,8 @@ namespace HeadlessPlayer
                 typeof(PresenterSpawner).GetField("mainGamePrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Game", "Demo"));
                 typeof(PresenterSpawner).GetField("demoLevelPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Demo", "Game"));
             }
+            foreach (var sound in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Sound>(true)))
+                typeof(GalraLio.MyGym.View.Sound).GetField("audioMixer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sound, Resources.Load<UnityEngine.Audio.AudioMixer>("Player/AudioMixer"));
             // A scene's object lists hold the objects below them.
             foreach (var array in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.PrefabResources.GameObjectsArray>(true)))
                 array.array = Enumerable.Range(0, array.transform.childCount).Select(i => array.transform.GetChild(i).gameObject).ToArray();
@@ -331,6 +388,26 @@ namespace HeadlessPlayer
             return cell;
         }
 
+        /// <summary>
+        /// An overhead icon's prefab (an asset, blank from Resources): the icon, its button and its
+        /// picture.
+        /// </summary>
+        private static GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon OverheadIcon(string name)
+        {
+            var prefab = Resources.Load<GameObject>("Player/" + name);
+            var icon = prefab.GetComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>();
+            if (icon != null) return icon;
+            prefab.AddComponent<RectTransform>();
+            prefab.AddComponent<UnityEngine.UI.Button>();
+            prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>();
+            var image = new GameObject("Image");
+            image.transform.SetParent(prefab.transform, false);
+            image.AddComponent<UnityEngine.UI.Image>();
+            icon = prefab.AddComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>();
+            Link(new[] { prefab });
+            return icon;
+        }
+
         private static GameObject Make(Node node, Transform parent)
         {
             var go = new GameObject(node.Name);
@@ -373,6 +450,14 @@ namespace HeadlessPlayer
                         if (field.GetCustomAttribute<InjectAttribute>() != null || field.IsInitOnly) continue;
                         var empty = EmptyValue(field.FieldType);
                         if (empty != null && field.GetValue(component) == null) field.SetValue(component, empty);
+                        if (IsSerializableData(field.FieldType))
+                        {
+                            // A [Serializable] class or struct, and what it holds, as Unity's loading gives them.
+                            var data = field.GetValue(component) ?? Activator.CreateInstance(field.FieldType, true);
+                            FillEmptyFields.Invoke(null, new[] { data, (object)1 });
+                            field.SetValue(component, data);
+                            continue;
+                        }
                         if (field.FieldType == typeof(GameObject))
                         {
                             if (field.GetValue(component) as GameObject == null && depth < MaxPlaceholderDepth)
@@ -395,6 +480,15 @@ namespace HeadlessPlayer
                     }
                 }
             }
+        }
+
+        private static readonly MethodInfo FillEmptyFields = typeof(ScriptableObject).GetMethod("FillEmptyFields", BindingFlags.Static | BindingFlags.NonPublic);
+
+        private static bool IsSerializableData(Type type)
+        {
+            return type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+                && !typeof(System.Collections.IEnumerable).IsAssignableFrom(type) && !type.IsPrimitive && !type.IsEnum && !type.IsAbstract
+                && (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
         }
 
         /// <summary>What a scene file gives a serialized text, array or list that it leaves empty.</summary>
@@ -443,6 +537,11 @@ namespace HeadlessPlayer
 
         public static void Dispatch(string name, List<string> args)
         {
+            if (name.Contains('.'))
+            {
+                Tap(name, args);
+                return;
+            }
             var types = typeof(GlobalRoot).Assembly.GetTypes()
                 .Where(t => t.Name == name && typeof(IBaseSignal).IsAssignableFrom(t) && !t.IsAbstract)
                 .ToArray();
@@ -463,6 +562,24 @@ namespace HeadlessPlayer
                 .First(m => m.Name == "Dispatch" && m.GetParameters().Length == values.Length &&
                             !(values.Length == 1 && m.GetParameters()[0].ParameterType == typeof(object[])));
             dispatch.Invoke(signal, values);
+        }
+
+        /// <summary>
+        /// A tap on a control that the scene binds to a method of a view (as a button is bound to
+        /// its view model's method): "ViewClass.Method", on the active object of that class.
+        /// </summary>
+        private static void Tap(string name, List<string> args)
+        {
+            var dot = name.LastIndexOf('.');
+            string viewName = name.Substring(0, dot), methodName = name.Substring(dot + 1);
+            var types = typeof(GlobalRoot).Assembly.GetTypes().Where(t => t.Name == viewName && typeof(Component).IsAssignableFrom(t)).ToArray();
+            if (types.Length == 0) throw new ArgumentException("the game declares no view " + viewName);
+            var find = typeof(Object).GetMethod(nameof(Object.FindObjectOfType), Type.EmptyTypes);
+            var view = types.Select(t => find.MakeGenericMethod(t).Invoke(null, null)).FirstOrDefault(v => v != null);
+            if (view == null) throw new InvalidOperationException("no " + viewName + " is on screen");
+            var method = view.GetType().GetMethods().FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Count);
+            if (method == null) throw new ArgumentException(viewName + " has no method " + methodName + " of " + args.Count + " value(s)");
+            method.Invoke(view, method.GetParameters().Select((p, i) => FromText(args[i], p.ParameterType)).ToArray());
         }
 
         private static object FromText(string text, Type type)

@@ -145,18 +145,19 @@ namespace UnityEngine
             if (name == null) return null;
             if (name.Contains("/"))
             {
-                var path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string rootName = slash < 0 ? path : path.Substring(0, slash);
-                foreach (var r in Engine.LiveGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy && g.name == rootName))
-                {
-                    if (slash < 0) return r;
-                    var t = r.transform.Find(path.Substring(slash + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
+                // A path is traversed like a path name: from a root object when it starts with
+                // '/', else below any object.
+                bool fromRoot = name.StartsWith("/");
+                var parts = name.TrimStart('/').Split('/');
+                return Engine.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && EndsWithPath(g.transform, parts, fromRoot));
             }
             return Engine.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+        }
+        static bool EndsWithPath(Transform t, string[] parts, bool fromRoot)
+        {
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != parts[i]) return false;
+            return !fromRoot || t == null;
         }
         public static GameObject FindGameObjectWithTag(string tag) { return Engine.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
 

@@ -6,7 +6,8 @@
 // Unity gives, see ScriptableObject; an asset it refers to may be written inside it as an
 // object); art that is not there (sprites, prefabs, textures, materials, clips, meshes...) gives
 // a blank placeholder object, and a missing TextAsset or ScriptableObject gives null, as in
-// Unity. A loaded asset is kept, so loading it again gives the same object.
+// Unity; a prefab that the player stand-in puts at a path (AddPrefab) is given from there. A
+// loaded asset is kept, so loading it again gives the same object.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,6 +42,14 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<(string, Type), Object> s_Cache = new Dictionary<(string, Type), Object>();
+        static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+
+        /// <summary>
+        /// A prefab of the build at a path (the player stand-in makes them, as the build's prefab
+        /// files are not here): Load gives it, or for a component type its component, and LoadAll
+        /// lists it in its folder.
+        /// </summary>
+        public static void AddPrefab(string path, GameObject prefab) { s_Prefabs[Clean(path)] = prefab; }
 
         /// <summary>The folder assets are read from.</summary>
         public static string Root
@@ -129,6 +138,9 @@ namespace UnityEngine
         static Object LoadUncached(string path, Type type)
         {
             string name = Path.GetFileName(path);
+            GameObject prefab;
+            if (s_Prefabs.TryGetValue(path, out prefab))
+                return type == typeof(GameObject) || type == typeof(Object) ? prefab : typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
             if (type == typeof(Object) || type == typeof(TextAsset))
             {
                 var file = FindFile(path, null);
@@ -177,6 +189,11 @@ namespace UnityEngine
             path = Clean(path);
             var dir = Path.Combine(Root, path);
             var result = new List<Object>();
+            foreach (var n in s_Prefabs.Keys.Where(k => k.StartsWith(path + "/", StringComparison.Ordinal)).OrderBy(k => k, StringComparer.Ordinal))
+            {
+                var o = Load(n, systemTypeInstance);
+                if (o != null) result.Add(o);
+            }
             if (Directory.Exists(dir))
             {
                 var names = Directory.GetFiles(dir, "*", SearchOption.AllDirectories)

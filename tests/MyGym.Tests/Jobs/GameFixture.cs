@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using GalraLio.MyGym.Core.Legal.Views;
 using HeadlessPlayer;
 using UnityEngine.Headless;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The game, the engine stand-in and the data tables are one per process: the tests run in turn.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,7 +16,8 @@ namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// The game started once, in this process, as the README's start does (the Player stand-in's
-    /// loader scene, the server stand-in), run until LaunchGameCommand switched to the game state.
+    /// loader scene, the server stand-in), run until LaunchGameCommand switched to the game state
+    /// and, the terms of use and the consent accepted, the game scene's start went on.
     /// The tests of the "Game" collection play it in turn: they take the game's services from the
     /// running contexts, dispatch the signals the UI dispatches and run frames.
     /// </summary>
@@ -43,6 +47,14 @@ namespace MyGym.Tests.Jobs
             // The game's Game object logs its state as it switches (as a crash-report key).
             for (int i = 0; i < 3000 && !Output.Contains("GlobalState = Game"); i++) Program.RunFrames(1);
             Assert.True(Output.Contains("GlobalState = Game"), Output);
+            // The first start asks for the terms of use and the consent (CheckLegalIssuesCommand);
+            // the player accepts both, and the game scene's sequence goes on to its end.
+            for (int i = 0; i < 600 && Object.FindObjectOfType<TermsOfUseWindowViewModel>() == null; i++) Program.RunFrames(1);
+            Program.RunFrames(15);
+            Program.Dispatch("TermsOfUseWindowViewModel.OnAccepted", new List<string>());
+            for (int i = 0; i < 300 && Object.FindObjectOfType<ConsentWindowViewModel>() == null; i++) Program.RunFrames(1);
+            Program.RunFrames(15);
+            Program.Dispatch("ConsentWindowViewModel.OnAcceptChosen", new List<string>());
             Program.RunFrames(30);
         }
 
