@@ -89,7 +89,7 @@ namespace HeadlessPlayer
             var il = body.GetILAsByteArray();
             var pending = new Stack<Item>();
             bool expect = false;
-            string owner = null;
+            string owner = null, literal = null;
             for (int i = 0; i < il.Length;)
             {
                 short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
@@ -103,6 +103,7 @@ namespace HeadlessPlayer
                 if (code == OpCodes.Ldstr)
                 {
                     if (expect) pending.Push(new Item { Alias = method.Module.ResolveString(operand), Owner = owner });
+                    else literal = method.Module.ResolveString(operand);
                     expect = false;
                     continue;
                 }
@@ -113,6 +114,15 @@ namespace HeadlessPlayer
                     catch (ArgumentException) { continue; }
                     var info = called as MethodInfo;
                     produced = info?.ReturnType;
+                    // A text handed to the view's own method that passes it on as an alias.
+                    var passed = literal != null && called.DeclaringType?.Assembly == method.Module.Assembly ? PassedOn(called) : null;
+                    if (passed != null)
+                    {
+                        var item = new Item { Alias = literal };
+                        item.Types.AddRange(passed);
+                        items.Add(item);
+                    }
+                    literal = null;
                     if (called.DeclaringType == typeof(UIGenericView) && pending.Count > 0 &&
                         called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
                     {
@@ -148,6 +158,46 @@ namespace HeadlessPlayer
                     owner = null;
                 }
             }
+        }
+
+        /// <summary>
+        /// The components looked up by a method that passes its first text parameter, as the alias,
+        /// to a UIGenericView alias method (e.g. BindBackgroundClick(string component)); null if
+        /// it does not.
+        /// </summary>
+        private static List<Type> PassedOn(MethodBase method)
+        {
+            var parameters = method.GetParameters();
+            if (parameters.Length == 0 || parameters[0].ParameterType != typeof(string) || method.GetMethodBody() == null) return null;
+            var il = method.GetMethodBody().GetILAsByteArray();
+            var argument = method.IsStatic ? OpCodes.Ldarg_0 : OpCodes.Ldarg_1;
+            bool view = false, alias = false;
+            for (int i = 0; i < il.Length;)
+            {
+                short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
+                OpCode code;
+                if (!Codes.TryGetValue(value, out code)) return null;
+                i += code.Size;
+                int operand = i + 4 <= il.Length ? BitConverter.ToInt32(il, i) : 0;
+                i += OperandSize(code, il, i);
+                Type produced = null;
+                if (code.OperandType == OperandType.InlineMethod)
+                {
+                    MethodInfo called;
+                    try { called = method.Module.ResolveMethod(operand, Generic(method.DeclaringType), Generic(method)) as MethodInfo; }
+                    catch (ArgumentException) { called = null; }
+                    if (alias && called != null && called.DeclaringType == typeof(UIGenericView)) return Components(called).ToList();
+                    produced = called?.ReturnType;
+                }
+                else if (code.OperandType == OperandType.InlineField)
+                {
+                    try { produced = method.Module.ResolveField(operand, Generic(method.DeclaringType), Generic(method)).FieldType; }
+                    catch (ArgumentException) { }
+                }
+                alias = view && code == argument;
+                view = produced == typeof(UIGenericView);
+            }
+            return null;
         }
 
         private static Type[] Generic(Type type) => type != null && type.IsGenericType ? type.GetGenericArguments() : null;
