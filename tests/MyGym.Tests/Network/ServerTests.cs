@@ -28,6 +28,8 @@ namespace MyGym.Tests.Network
     {
         private readonly Process server;
         private readonly string url;
+        /// <summary>The hosts of the settings asset, which is loaded once per process and read by the game's start too.</summary>
+        private readonly List<string> hosts = Settings().Data.hosts.ToList();
 
         public ServerTests()
         {
@@ -50,6 +52,14 @@ namespace MyGym.Tests.Network
             if (!server.HasExited)
                 server.Kill();
             server.Dispose();
+            Settings().Data.hosts = hosts;
+        }
+
+        private static NetworkSettings Settings()
+        {
+            var settings = new NetworkSettings();
+            settings.Prepare();
+            return settings;
         }
 
         /// <summary>The network pieces joined as GlobalContext binds them.</summary>
