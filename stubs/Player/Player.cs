@@ -74,6 +74,12 @@ namespace HeadlessPlayer
                         new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController) })),
                     new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
                     new Node("PresenterSpawner", typeof(PresenterSpawner)),
+                    // The city's mailbox, which the news are shown at, with the point its overhead
+                    // icon stands on (its icon's prefab is set in BuildScene).
+                    new Node("Mailbox", new[] { typeof(Animator), typeof(GalraLio.MyGym.View.News.MailboxCityObject), typeof(GalraLio.MyGym.Presentation.Openers.NewsOpener) },
+                        new Node("OverheadPos", typeof(Transform))),
+                    // The running scenarios (tutorials), whose views the game's context injects.
+                    new Node("Active Scenarios", typeof(Transform)),
                     // The UI that the windows shown over the whole screen go in (WindowManager
                     // finds "Global UI/Windows").
                     new Node("Global UI", typeof(Canvas),
@@ -88,11 +94,6 @@ namespace HeadlessPlayer
                         Room(GalraLio.MyGym.Data.Room.RoomType.City),
                         Room(GalraLio.MyGym.Data.Room.RoomType.SportClub),
                         Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar))),
-                new Node("Active Scenarios", typeof(Transform)),
-                // The city's mailbox, which the news are shown at, with the point its overhead icon
-                // stands on (its icon's prefab is set in BuildScene).
-                new Node("Mailbox", new[] { typeof(Animator), typeof(GalraLio.MyGym.View.News.MailboxCityObject), typeof(GalraLio.MyGym.Presentation.Openers.NewsOpener) },
-                    new Node("OverheadPos", typeof(Transform))),
                 // The sport lane quest board, found by its tag, with its planks in a GameObjectsArray.
                 new Node(SportLaneQuestBoard, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                     new Node("Plank1", typeof(GalraLio.MyGym.View.Actions.LeanTweenTransform)),
@@ -131,6 +132,7 @@ namespace HeadlessPlayer
         {
             Engine.SceneBuilder = BuildScene;
             AddWindowPrefabs();
+            AddTutorialPrefabs();
             SceneManager.LoadScene(LoaderScene);
         }
 
@@ -275,6 +277,28 @@ namespace HeadlessPlayer
                 .Distinct()
                 .Select(t => new Node(t.Name, WindowComponents(t)))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// The tutorial prefabs of the Resources "Scenarios/Tutorials" folder (their steps, set up in
+        /// the editor, are not here): for each tutorial class of the game, an asset (blank, from
+        /// Resources) holding it, named for the class, for the game's own gym (Lina's gym tutorial
+        /// for a visited gym; values chosen for this build).
+        /// </summary>
+        private static void AddTutorialPrefabs()
+        {
+            var sequence = typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.TutorialSequence);
+            var mode = sequence.GetField("Mode", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (var tutorial in sequence.Assembly.GetTypes().Where(t => sequence.IsAssignableFrom(t) && !t.IsAbstract))
+            {
+                var prefab = Resources.Load<GameObject>("Player/Tutorials/" + tutorial.Name);
+                if (prefab.GetComponent(tutorial) != null) continue;
+                var component = prefab.AddComponent(tutorial);
+                var demo = tutorial == typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.LinaGymTutorialSequence);
+                mode.SetValue(component, Enum.Parse(mode.FieldType, demo ? "DemoLevel" : "MainGame"));
+                Link(new[] { prefab });
+                Resources.AddPrefab("Scenarios/Tutorials/" + tutorial.Name, prefab);
+            }
         }
 
         /// <summary>

@@ -41,7 +41,11 @@ namespace HeadlessPlayer
                     if (!item.Types.Contains(typeof(UIGenericView))) child.gameObject.AddComponent<UIGenericViewItem>();
                 }
                 foreach (var type in item.Types)
-                    if (child.GetComponent(type) == null) child.gameObject.AddComponent(type);
+                {
+                    if (child.GetComponent(type) != null) continue;
+                    if (IsGenericView(type)) Make(child.gameObject, type);
+                    child.gameObject.AddComponent(type);
+                }
             }
         }
 
@@ -114,8 +118,11 @@ namespace HeadlessPlayer
                     catch (ArgumentException) { continue; }
                     var info = called as MethodInfo;
                     produced = info?.ReturnType;
-                    // A text handed to the view's own method that passes it on as an alias.
+                    // A text handed to the view's own method that passes it on as an alias, or
+                    // naming a child that the view takes a component from.
                     var passed = literal != null && called.DeclaringType?.Assembly == method.Module.Assembly ? PassedOn(called) : null;
+                    if (literal != null && called.IsGenericMethod && called.Name == "GetComponentInChild" && called.DeclaringType?.Assembly == method.Module.Assembly)
+                        passed = Components(info).ToList();
                     if (passed != null)
                     {
                         var item = new Item { Alias = literal };

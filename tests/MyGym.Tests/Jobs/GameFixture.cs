@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using GalraLio.MyGym.Core.Legal.Views;
+using GalraLio.MyGym.Logic.Tutorial;
 using HeadlessPlayer;
 using UnityEngine.Headless;
 using Xunit;
@@ -55,6 +56,11 @@ namespace MyGym.Tests.Jobs
             for (int i = 0; i < 300 && Object.FindObjectOfType<ConsentWindowViewModel>() == null; i++) Program.RunFrames(1);
             Program.RunFrames(15);
             Program.Dispatch("ConsentWindowViewModel.OnAcceptChosen", new List<string>());
+            Program.RunFrames(30);
+            // The first tutorial starts; the player follows it to its end (its last step, set up in
+            // the tutorial's prefab, completes it), which lets the saves go on again.
+            var tutorial = (LogicTutorial)Program.Resolve(typeof(LogicTutorial));
+            if (tutorial.IsAnyTutorialRunning) tutorial.CompleteCurrentTutorial();
             Program.RunFrames(30);
         }
 
