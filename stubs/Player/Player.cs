@@ -273,10 +273,39 @@ namespace HeadlessPlayer
         {
             return owner.GetProperties()
                 .Select(p => p.PropertyType)
-                .Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && ViewItems.IsGenericView(t))
+                .Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && ViewItems.IsGenericView(t) && !ReplacedByWindow(t))
                 .Distinct()
                 .Select(t => new Node(t.Name, WindowComponents(t)))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// True for an older view (not a Window) of a window type that a window class of the game
+        /// also shows: the build's scene holds the window (a prefab) instead.
+        /// </summary>
+        private static bool ReplacedByWindow(Type view)
+        {
+            var window = typeof(GalraLio.MyGym.View.UI.Windows.General.Window);
+            if (window.IsAssignableFrom(view) || !typeof(GalraLio.MyGym.View.UI.Base.IWindowTypeProvider).IsAssignableFrom(view)) return false;
+            var type = WindowTypeOf(view);
+            return type != null && !(type is GalraLio.MyGym.View.UI.WindowTypes.OtherWindowType) && window.Assembly.GetTypes()
+                .Where(t => window.IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
+                .Any(t => type.Equals(WindowTypeOf(t)));
+        }
+
+        /// <summary>The window type a view class declares, read from a blank asset holding it.</summary>
+        private static GalraLio.MyGym.View.UI.WindowType WindowTypeOf(Type view)
+        {
+            var probe = Resources.Load<GameObject>("Player/WindowTypes/" + view.FullName);
+            var component = probe.GetComponent(view) ?? probe.AddComponent(view);
+            try
+            {
+                return ((GalraLio.MyGym.View.UI.Base.IWindowTypeProvider)component).Type;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>
