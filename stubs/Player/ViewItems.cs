@@ -1,7 +1,6 @@
 // Stand-in for the named child items that the scene files hold under each generic UI view: the
 // items a view's code asks its UIGenericView for (genericView.SetText("txtTip", ...)), read from
-// the string literals its compiled code passes to UIGenericView's alias methods (directly or
-// through a method of its own that passes its text on to one), each made as a
+// the string literals its compiled code passes to UIGenericView's alias methods, each made as a
 // child object marked as an item, with the components that the lookup for it asks for (save one
 // whose result the code keeps to test, as an item may lack it: e.g. a tween the scene configures).
 using System;
@@ -42,7 +41,11 @@ namespace HeadlessPlayer
                     if (!item.Types.Contains(typeof(UIGenericView))) child.gameObject.AddComponent<UIGenericViewItem>();
                 }
                 foreach (var type in item.Types)
-                    if (child.GetComponent(type) == null) child.gameObject.AddComponent(type);
+                {
+                    if (child.GetComponent(type) != null) continue;
+                    if (IsGenericView(type)) Make(child.gameObject, type);
+                    child.gameObject.AddComponent(type);
+                }
             }
         }
 
@@ -90,7 +93,7 @@ namespace HeadlessPlayer
             var il = body.GetILAsByteArray();
             var pending = new Stack<Item>();
             bool expect = false;
-            string owner = null, last = null;
+            string owner = null, literal = null;
             for (int i = 0; i < il.Length;)
             {
                 short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
@@ -103,8 +106,8 @@ namespace HeadlessPlayer
                 Type produced = null;
                 if (code == OpCodes.Ldstr)
                 {
-                    last = method.Module.ResolveString(operand);
-                    if (expect) pending.Push(new Item { Alias = last, Owner = owner });
+                    if (expect) pending.Push(new Item { Alias = method.Module.ResolveString(operand), Owner = owner });
+                    else literal = method.Module.ResolveString(operand);
                     expect = false;
                     continue;
                 }
@@ -115,15 +118,18 @@ namespace HeadlessPlayer
                     catch (ArgumentException) { continue; }
                     var info = called as MethodInfo;
                     produced = info?.ReturnType;
-                    // The view's own method that hands the text it is given to the view's lookup.
-                    var forwarded = last != null && called.DeclaringType?.Assembly == method.Module.Assembly ? Forwarded(called) : null;
-                    if (forwarded != null)
+                    // A text handed to the view's own method that passes it on as an alias, or
+                    // naming a child that the view takes a component from.
+                    var passed = literal != null && called.DeclaringType?.Assembly == method.Module.Assembly ? PassedOn(called) : null;
+                    if (literal != null && called.IsGenericMethod && called.Name == "GetComponentInChild" && called.DeclaringType?.Assembly == method.Module.Assembly)
+                        passed = Components(info).ToList();
+                    if (passed != null)
                     {
-                        var item = new Item { Alias = last };
-                        item.Types.AddRange(forwarded);
+                        var item = new Item { Alias = literal };
+                        item.Types.AddRange(passed);
                         items.Add(item);
                     }
-                    last = null;
+                    literal = null;
                     if (called.DeclaringType == typeof(UIGenericView) && pending.Count > 0 &&
                         called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
                     {
@@ -162,19 +168,17 @@ namespace HeadlessPlayer
         }
 
         /// <summary>
-        /// The components looked up by a method that passes its text parameter straight on to a
-        /// UIGenericView alias method (e.g. BindBackgroundClick(string component)); null if it
-        /// does not.
+        /// The components looked up by a method that passes its first text parameter, as the alias,
+        /// to a UIGenericView alias method (e.g. BindBackgroundClick(string component)); null if
+        /// it does not.
         /// </summary>
-        private static List<Type> Forwarded(MethodBase called)
+        private static List<Type> PassedOn(MethodBase method)
         {
-            var parameters = called.GetParameters();
-            if (parameters.Length != 1 || parameters[0].ParameterType != typeof(string)) return null;
-            var body = called.GetMethodBody();
-            if (body == null) return null;
-            var il = body.GetILAsByteArray();
-            int argument = called.IsStatic ? 0 : 1;
-            bool loaded = false;
+            var parameters = method.GetParameters();
+            if (parameters.Length == 0 || parameters[0].ParameterType != typeof(string) || method.GetMethodBody() == null) return null;
+            var il = method.GetMethodBody().GetILAsByteArray();
+            var argument = method.IsStatic ? OpCodes.Ldarg_0 : OpCodes.Ldarg_1;
+            bool view = false, alias = false;
             for (int i = 0; i < il.Length;)
             {
                 short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
@@ -182,18 +186,23 @@ namespace HeadlessPlayer
                 if (!Codes.TryGetValue(value, out code)) return null;
                 i += code.Size;
                 int operand = i + 4 <= il.Length ? BitConverter.ToInt32(il, i) : 0;
-                int at = i;
                 i += OperandSize(code, il, i);
-                if (code.OperandType == OperandType.InlineMethod && loaded)
+                Type produced = null;
+                if (code.OperandType == OperandType.InlineMethod)
                 {
-                    MethodBase inner;
-                    try { inner = called.Module.ResolveMethod(operand, Generic(called.DeclaringType), null); }
-                    catch (ArgumentException) { return null; }
-                    if (inner.DeclaringType == typeof(UIGenericView) && inner.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
-                        return Components(inner as MethodInfo).ToList();
+                    MethodInfo called;
+                    try { called = method.Module.ResolveMethod(operand, Generic(method.DeclaringType), Generic(method)) as MethodInfo; }
+                    catch (ArgumentException) { called = null; }
+                    if (alias && called != null && called.DeclaringType == typeof(UIGenericView)) return Components(called).ToList();
+                    produced = called?.ReturnType;
                 }
-                loaded = argument == 1 ? code == OpCodes.Ldarg_1 || (code == OpCodes.Ldarg_S && il[at] == 1)
-                                       : code == OpCodes.Ldarg_0 || (code == OpCodes.Ldarg_S && il[at] == 0);
+                else if (code.OperandType == OperandType.InlineField)
+                {
+                    try { produced = method.Module.ResolveField(operand, Generic(method.DeclaringType), Generic(method)).FieldType; }
+                    catch (ArgumentException) { }
+                }
+                alias = view && code == argument;
+                view = produced == typeof(UIGenericView);
             }
             return null;
         }
