@@ -313,7 +313,41 @@ namespace HeadlessPlayer
             var child = new GameObject("Presenters");
             child.transform.SetParent(prefab.transform, false);
             foreach (var presenter in presenters) child.AddComponent(presenter);
+            foreach (var equipment in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerBase>())
+            {
+                equipment.prefabsList = EquipmentPrefabs();
+                equipment.deliveryPrefabs = new GalraLio.MyGym.Presentation.Facades.DeliveryPrefab[0];
+                equipment.repairPrefabs = new GalraLio.MyGym.Presentation.Facades.RepairPrefab[0];
+            }
             return prefab;
+        }
+
+        /// <summary>
+        /// The equipment presenter's actor prefab lists (assets, blank from Resources), one for each
+        /// EstateType subtype in its order: at each resource id a blank actor of one cell (a size
+        /// made up for this build) with its model's renderer, a decor actor for decor and a
+        /// workstation actor otherwise.
+        /// </summary>
+        private static GalraLio.MyGym.CustomAssets.Lists.GameObjectsList[] EquipmentPrefabs()
+        {
+            const int resourceIds = 16;
+            return Enum.GetValues(typeof(GalraLio.MyGym.Data.Estate.EstateType.Subtype)).Cast<GalraLio.MyGym.Data.Estate.EstateType.Subtype>().Select(subtype =>
+            {
+                var prefab = Resources.Load<GameObject>("Player/Equipment" + subtype);
+                var actor = prefab.GetComponent<GalraLio.MyGym.View.Actors.EquipmentActor>();
+                if (actor == null)
+                {
+                    actor = subtype == GalraLio.MyGym.Data.Estate.EstateType.Subtype.Decor
+                        ? (GalraLio.MyGym.View.Actors.EquipmentActor)prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentDecorActor>()
+                        : prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentWorkstationActor>();
+                    actor.size = new GalraLio.MyGym.Rooms.RoomCoordinates(1, 1);
+                    prefab.AddComponent<MeshRenderer>();
+                    Link(new[] { prefab });
+                }
+                var list = ScriptableObject.CreateInstance<GalraLio.MyGym.CustomAssets.Lists.GameObjectsList>();
+                list.array = Enumerable.Repeat(prefab, resourceIds).ToArray();
+                return list;
+            }).ToArray();
         }
 
         /// <summary>
