@@ -28,6 +28,9 @@ namespace MyGym.Tests.Network
     {
         private readonly Process server;
         private readonly string url;
+        // The settings asset is loaded once per process, as Unity's Resources.Load gives it: the
+        // hosts each test points it to are put back for the game that later runs in the process.
+        private readonly List<string> hosts = Settings().hosts;
 
         public ServerTests()
         {
@@ -50,6 +53,14 @@ namespace MyGym.Tests.Network
             if (!server.HasExited)
                 server.Kill();
             server.Dispose();
+            Settings().hosts = hosts;
+        }
+
+        private static NetworkCoreSettings Settings()
+        {
+            var settings = new NetworkSettings();
+            settings.Prepare();
+            return settings.Data;
         }
 
         /// <summary>The network pieces joined as GlobalContext binds them.</summary>
