@@ -1,0 +1,195 @@
+using System;
+using System.Linq;
+using GalraLio.MyGym.Core.Analytics;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Data.Estate;
+using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Player.Wallet;
+using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Rooms.Facade;
+using GalraLio.MyGym.Logic.Shop;
+using GalraLio.MyGym.Logic.Shop.Facade;
+using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.Logic.Storables;
+using GalraLio.MyGym.Presentation.Base;
+using GalraLio.MyGym.Rooms;
+using GalraLio.MyGym.View.Actors;
+using GalraLio.MyGym.View.UI.Windows;
+using GalraLio.Utils;
+using strange.extensions.injector.api;
+using Xunit;
+
+namespace MyGym.Tests.Jobs
+{
+    /// <summary>
+    /// Shop and gym building (JOBS.md 34–42): equipment, sport resources, interiors, room
+    /// expansion, storage and the style window, through the signals the shop's view models
+    /// dispatch and the facades the presenters call.
+    /// </summary>
+    [Collection("Game")]
+    public class GymBuildingTests
+    {
+        private readonly GameFixture game;
+
+        public GymBuildingTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        private IWallet Wallet => game.Get<IWallet>();
+
+        private IPlayerProfileManager Profile => game.Get<IPlayerProfileManager>();
+
+        private void Give(ICurrency currency)
+        {
+            Profile.AddPriceAsReward(new ItemPrice(currency), new SpendingInfo("Test", "Test"), false);
+        }
+
+        /// <summary>
+        /// Job 34 up to where Unity draws the placement: the shop card's signal takes the camera
+        /// to the Club and the equipment presenter shows the item's actor in a free cell there.
+        /// </summary>
+        [Fact]
+        public void BuyEquipmentMovesToTheClubAndPreviewsTheItemInAFreeCell()
+        {
+            Give(10000.Of<Coins>());
+            var item = game.Get<ShoppingProvider>().DefaultShop.GetItems<EquipShopItem>().First(i => i.Estate.levelRequirement <= Profile.level);
+
+            game.Get<TryToBuyDecorOrEquipSignal>().Dispatch(item);
+            game.Frames(30);
+
+            var presenter = UnityEngine.Object.FindObjectOfType<BasePresenter>();
+            Assert.Equal("Club", presenter.clubInteractionProvider.activeRoomName);
+            var preview = UnityEngine.Object.FindObjectsOfType<EquipmentActor>()
+                .SingleOrDefault(a => ((IEquipmentActor)a).id == EquipmentData.InvalidId && a.equipmentInfo?.estateType.id == item.Estate.id);
+            Assert.NotNull(preview);
+            Assert.True(((IEquipmentActor)preview).placement.Position.IsValid);
+
+            presenter.GetComponent<GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerBase>().EquipmentEndPreviewModeRequest();
+        }
+
+        /// <summary>Job 37: a sport resource is bought into storage, then its cooldown is skipped for bucks.</summary>
+        [Fact]
+        public void BuySportResourceThenSkipItsCooldownWithBucks()
+        {
+            Give(10000.Of<Coins>());
+            Give(100.Of<FitBucks>());
+            var shop = game.Get<ShoppingProvider>();
+            var item = shop.DefaultShop.GetItems<SportResourceShopItem>().First();
+            var card = new SportResourcesShopItemViewModel { Data = item };
+            int count = item.Count, coins = Wallet.GetAmountOf(CurrencyType.Coins);
+
+            game.Get<TryToBuySportResourceSignal>().Dispatch(card);
+            game.Frames(2);
+
+            Assert.Equal(count + 1, item.Count);
+            Assert.Equal(coins - item.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+            Assert.NotNull(shop.GetTimerForItem(item));
+
+            int bucks = Wallet.GetAmountOf(CurrencyType.FitBucks);
+            int skipCost = item.SkipCost.FitBucks().Amount;
+            game.Get<TryToSkipSportResourceSignal>().Dispatch(card);
+            game.Frames(2);
+
+            Assert.Null(shop.GetTimerForItem(item));
+            Assert.Equal(bucks - skipCost, Wallet.GetAmountOf(CurrencyType.FitBucks));
+        }
+
+        /// <summary>
+        /// Job 36 as the customize window buys a floor (the cashier its painting mode calls): it
+        /// is paid once, and once owned it is applied again without a charge.
+        /// </summary>
+        [Fact]
+        public void InteriorIsPaidOnceThenOwned()
+        {
+            Give(10000.Of<Coins>());
+            var floor = game.Get<ShoppingProvider>().DefaultShop.GetItems<FloorShopItem>()
+                .First(f => !f.AlreadyBought && f.Price.IsCoinsOnly() && f.Price.Coins().Amount > 0);
+            var cashier = game.Get<ICashier>();
+            int coins = Wallet.GetAmountOf(CurrencyType.Coins);
+
+            var bought = cashier.TryToBuy(floor, true);
+            game.Frames(1);
+
+            Assert.True(bought.Result);
+            Assert.True(floor.AlreadyBought);
+            Assert.Equal(coins - floor.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+
+            var again = cashier.TryToBuy(floor, true);
+            game.Frames(1);
+            Assert.False(again.Result);
+            Assert.Equal(coins - floor.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+        }
+
+        /// <summary>
+        /// Job 40, the call the rooms presenter makes when the player confirms an expand: the
+        /// level gate holds it back, then the Club grows by a block for coins and a resource and
+        /// its style rises.
+        /// </summary>
+        [Fact]
+        public void ClubExpandsAtItsLevelForCoinsAndResources()
+        {
+            var rooms = game.Get<IRoomManager>();
+            var club = rooms.Get(RoomType.Club);
+            var block = new RoomCoordinates(2, 0).ToInt();
+            if (Profile.level < club.GetNextExpandLevel())
+            {
+                Assert.Null(club.GetExpandCost());
+                Assert.False(club.TryExpandRequest(block));
+                // The level-up's own listeners (the ads' preload) have no scene object here.
+                Record.Exception(() => Profile.AddExperience(50));
+            }
+
+            Give(10000.Of<Coins>());
+            var cost = club.GetExpandCost();
+            foreach (var resource in cost.resources)
+                Profile.AddResource(resource.Key, resource.Value, new SpendingInfo("Test", "Test"), true);
+            int level = club.ExpandLevel, coins = Wallet.GetAmountOf(CurrencyType.Coins);
+            int style = rooms.RoomCapacity.GetTotalStylePoints(RoomType.Club);
+
+            Assert.True(club.TryExpandRequest(block));
+            game.Frames(2);
+
+            Assert.Equal(level + 1, club.ExpandLevel);
+            Assert.Equal(coins - cost.value, Wallet.GetAmountOf(CurrencyType.Coins));
+            Assert.True(rooms.RoomCapacity.GetTotalStylePoints(RoomType.Club) > style);
+            Assert.False(club.TryExpandRequest(block));
+        }
+
+        /// <summary>Job 41, the call the storage upgrade window's buy button makes.</summary>
+        [Fact]
+        public void StorageUpgradeRaisesCapacityForItsResources()
+        {
+            var storage = game.Get<IStorage>();
+            var cost = storage.CapacityUpgradeCost;
+            foreach (var resource in cost.resources)
+                Profile.AddResource(resource.Key, resource.Value, new SpendingInfo("Test", "Test"), true);
+            var held = cost.resources.ToDictionary(r => r.Key, r => storage.GetResourcesCount(r.Key));
+            int next = storage.CapacityNext;
+
+            Assert.True(storage.BuyNextUpgrade());
+
+            Assert.Equal(next, storage.Capacity);
+            foreach (var resource in cost.resources)
+                Assert.Equal(held[resource.Key] - resource.Value, storage.GetResourcesCount(resource.Key));
+        }
+
+        /// <summary>Job 42 up to where Unity draws the window: its view model reads the Club's style, size and decor.</summary>
+        [Fact]
+        public void StyleWindowShowsTheClubsStyleAndSize()
+        {
+            var rooms = game.Get<IRoomManager>();
+            var window = new StyleWindowViewModel();
+            game.Get<IInjectionBinder>().injector.Inject(window, false);
+
+            window.Refresh();
+
+            var capacity = rooms.RoomCapacity;
+            Assert.Equal(capacity.GetStyleLevel(capacity.GetTotalStylePoints(RoomType.Club)), window.StyleLevel);
+            Assert.Equal($"{capacity.GetNormalStylePoints(RoomType.Club)}/{capacity.GetNormalStylePointsMax(RoomType.Club)}", window.StyleValue);
+            Assert.Equal(capacity.GetTotalExpandStylePoints(RoomType.Club), window.GymSizeStylePoints);
+            Assert.True(window.GymSizeStylePoints > 0);
+        }
+    }
+}
