@@ -318,8 +318,27 @@ namespace HeadlessPlayer
                 equipment.prefabsList = EquipmentPrefabs();
                 equipment.deliveryPrefabs = new GalraLio.MyGym.Presentation.Facades.DeliveryPrefab[0];
                 equipment.repairPrefabs = new GalraLio.MyGym.Presentation.Facades.RepairPrefab[0];
+                equipment.hintTextIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>("HintTextIcon");
+                equipment.equipmentOverheadIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button));
             }
             return prefab;
+        }
+
+        /// <summary>
+        /// An icon shown over a machine (a hint, the tap to confirm its assembly), a prefab (an
+        /// asset, blank from Resources): its overhead icon, the parts it is found with and its
+        /// own blank parts.
+        /// </summary>
+        private static T Icon<T>(string name, params Type[] parts) where T : Component
+        {
+            var prefab = Resources.Load<GameObject>("Player/" + name);
+            var icon = prefab.GetComponent<T>();
+            if (icon != null) return icon;
+            prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>();
+            foreach (var part in parts) prefab.AddComponent(part);
+            icon = prefab.AddComponent<T>();
+            Link(new[] { prefab });
+            return icon;
         }
 
         /// <summary>

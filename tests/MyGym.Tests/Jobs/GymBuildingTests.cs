@@ -2,10 +2,13 @@ using System;
 using System.Linq;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
+using GalraLio.MyGym.Data.Estate.Upgrades;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Player.Wallet;
+using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.Shop;
@@ -47,6 +50,17 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// The player's level raised one level a time: a level-up's listeners stop at the first
+        /// that needs a scene object this build has not (the ads' preload), so each call takes one.
+        /// </summary>
+        private void LevelUpTo(int level)
+        {
+            for (int i = 0; i < 10 && Profile.level < level; i++)
+                Record.Exception(() => Profile.AddExperience(DataTables.instance.playerLevels[Profile.level].exp));
+            Assert.Equal(level, Profile.level);
+        }
+
+        /// <summary>
         /// Job 34 up to where Unity draws the placement: the shop card's signal takes the camera
         /// to the Club and the equipment presenter shows the item's actor in a free cell there.
         /// </summary>
@@ -67,6 +81,45 @@ namespace MyGym.Tests.Jobs
             Assert.True(((IEquipmentActor)preview).placement.Position.IsValid);
 
             presenter.GetComponent<GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerBase>().EquipmentEndPreviewModeRequest();
+        }
+
+        /// <summary>
+        /// Job 39 on a machine built as a confirmed purchase builds it: its assembly is skipped for
+        /// bucks through the skippable the presenter hands the skip panel (the style reward's
+        /// popup that follows has no view in this scene), and the upgrade waits for its level,
+        /// then raises the tier for coins.
+        /// </summary>
+        [Fact]
+        public void EquipmentAssemblySkipsForBucksAndUpgradesAtItsLevel()
+        {
+            Give(10000.Of<Coins>());
+            Give(100.Of<FitBucks>());
+            var equipment = game.Get<IEquipmentManager>();
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(2, new EquipmentPlacement(new RoomCoordinates(1, 1), 0));
+            var machine = equipment.FindEquipmentById(id);
+            Assert.Equal(EquipmentState.Assembling, machine.state);
+
+            int bucks = Wallet.GetAmountOf(CurrencyType.FitBucks);
+            int skipCost = machine.Skippable.SkipCost.FitBucks().Amount;
+            machine.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+
+            Assert.Equal(EquipmentState.Idle, machine.state);
+            Assert.Equal(bucks - skipCost, Wallet.GetAmountOf(CurrencyType.FitBucks));
+
+            var next = DataTables.instance.equipmentUpgrades[new EquipmentUpgradeInfo.Key(2, 1)];
+            if (Profile.level < next.unlockLevel)
+            {
+                Assert.False(equipment.UpgradeEquipment(id, false));
+                Assert.Equal(0, machine.upgradeLevel);
+                LevelUpTo(next.unlockLevel);
+            }
+            int coins = Wallet.GetAmountOf(CurrencyType.Coins);
+
+            Assert.True(equipment.UpgradeEquipment(id, false));
+
+            Assert.Equal(1, machine.upgradeLevel);
+            Assert.Equal(coins - next.costAmount, Wallet.GetAmountOf(CurrencyType.Coins));
         }
 
         /// <summary>Job 37: a sport resource is bought into storage, then its cooldown is skipped for bucks.</summary>
@@ -137,8 +190,7 @@ namespace MyGym.Tests.Jobs
             {
                 Assert.Null(club.GetExpandCost());
                 Assert.False(club.TryExpandRequest(block));
-                // The level-up's own listeners (the ads' preload) have no scene object here.
-                Record.Exception(() => Profile.AddExperience(50));
+                LevelUpTo(club.GetNextExpandLevel());
             }
 
             Give(10000.Of<Coins>());
