@@ -122,6 +122,25 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(coins - next.costAmount, Wallet.GetAmountOf(CurrencyType.Coins));
         }
 
+        /// <summary>
+        /// Job 38's move up to the HUD's edit mode (its panels have no art here): a machine's actor
+        /// set down on a free cell hands its placement to the equipment manager, which keeps it.
+        /// </summary>
+        [Fact]
+        public void MovedMachineKeepsItsNewPlace()
+        {
+            var equipment = game.Get<IEquipmentManager>();
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(1, new EquipmentPlacement(new RoomCoordinates(0, 0), 0));
+            IEquipmentActor actor = UnityEngine.Object.FindObjectsOfType<EquipmentActor>().Single(a => ((IEquipmentActor)a).id == id);
+            var free = actor.roomConductor.FindFreeSpace(actor.size, GalraLio.MyGym.View.Rooms.FindPlacementOptions.None);
+            Assert.True(free.Position.IsValid);
+            Assert.NotEqual(free, equipment.FindEquipmentById(id).placement);
+
+            actor.SetPlacement(free);
+
+            Assert.Equal(free, equipment.FindEquipmentById(id).placement);
+        }
+
         /// <summary>Job 37: a sport resource is bought into storage, then its cooldown is skipped for bucks.</summary>
         [Fact]
         public void BuySportResourceThenSkipItsCooldownWithBucks()
