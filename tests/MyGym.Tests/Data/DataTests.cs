@@ -11,12 +11,15 @@ using Xunit;
 
 namespace MyGym.Tests.Data
 {
+    // In the game's collection: the tables are loaded once per process, with the storable kinds
+    // of the factory that is set then, so the game's start sets it first, as in the app.
+    [Collection("Game")]
     public class DataTests
     {
         static DataTests()
         {
             // As GlobalContext does before any table is read.
-            Storable.StorablesFactory = new StorablesFactory();
+            Storable.StorablesFactory ??= new StorablesFactory();
         }
 
         [Fact]
