@@ -81,6 +81,7 @@ namespace HeadlessPlayer
                         Room(GalraLio.MyGym.Data.Room.RoomType.SportClub),
                         Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar))),
                 new Node("Active Scenarios", typeof(Transform)),
+                new Node("Sound", typeof(GalraLio.MyGym.View.Sound)),
                 // The sport lane quest board, found by its tag, with its planks in a GameObjectsArray.
                 new Node(SportLaneQuestBoard, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                     new Node("Plank1", typeof(GalraLio.MyGym.View.Actions.LeanTweenTransform)),
@@ -252,7 +253,8 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The views a scene object holds below it and takes by the types of its public view
-        /// properties (as GUIRoot does with its windows): one object for each.
+        /// properties (as GUIRoot does with its windows): one UI object (with its RectTransform)
+        /// for each.
         /// </summary>
         private static Node[] ViewsNamedBy(Type owner)
         {
@@ -260,7 +262,7 @@ namespace HeadlessPlayer
                 .Select(p => p.PropertyType)
                 .Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && ViewItems.IsGenericView(t))
                 .Distinct()
-                .Select(t => new Node(t.Name, t))
+                .Select(t => new Node(t.Name, new[] { typeof(RectTransform), t }))
                 .ToArray();
         }
 

@@ -246,10 +246,20 @@ namespace MyGym.Tests.Jobs
                 Assert.Equal(held[resource.Key] - resource.Value, storage.GetResourcesCount(resource.Key));
         }
 
-        /// <summary>Job 42 up to where Unity draws the window: its view model reads the Club's style, size and decor.</summary>
+        /// <summary>
+        /// Job 42: the style window request (as the visitor quests' style tip sends it) opens the
+        /// Style window, and its view model reads the Club's style, size and decor.
+        /// </summary>
         [Fact]
         public void StyleWindowShowsTheClubsStyleAndSize()
         {
+            var gui = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.GUIRoot>();
+            game.Get<WindowRequestSignal>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.Style());
+            game.Frames(2);
+            Assert.IsType<GalraLio.MyGym.View.UI.WindowTypes.Style>(((GalraLio.MyGym.View.UI.Base.IWindowTypeProvider)gui.windows.CurrentWindow).Type);
+            game.Get<WindowHideRequest>().Dispatch();
+            game.Frames(2);
+
             var rooms = game.Get<IRoomManager>();
             var window = new StyleWindowViewModel();
             game.Get<IInjectionBinder>().injector.Inject(window, false);
