@@ -269,7 +269,8 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The views a scene object holds below it and takes by the types of its public view
-        /// properties (as GUIRoot does with its windows): one object for each.
+        /// properties (as GUIRoot does with its windows): one UI object (with its RectTransform)
+        /// for each.
         /// </summary>
         private static Node[] ViewsNamedBy(Type owner)
         {
@@ -425,7 +426,60 @@ namespace HeadlessPlayer
             var child = new GameObject("Presenters");
             child.transform.SetParent(prefab.transform, false);
             foreach (var presenter in presenters) child.AddComponent(presenter);
+            foreach (var equipment in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerBase>())
+            {
+                equipment.prefabsList = EquipmentPrefabs();
+                equipment.deliveryPrefabs = new GalraLio.MyGym.Presentation.Facades.DeliveryPrefab[0];
+                equipment.repairPrefabs = new GalraLio.MyGym.Presentation.Facades.RepairPrefab[0];
+                equipment.hintTextIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>("HintTextIcon");
+                equipment.equipmentOverheadIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button));
+            }
             return prefab;
+        }
+
+        /// <summary>
+        /// An icon shown over a machine (a hint, the tap to confirm its assembly), a prefab (an
+        /// asset, blank from Resources): its overhead icon, the parts it is found with and its
+        /// own blank parts.
+        /// </summary>
+        private static T Icon<T>(string name, params Type[] parts) where T : Component
+        {
+            var prefab = Resources.Load<GameObject>("Player/" + name);
+            var icon = prefab.GetComponent<T>();
+            if (icon != null) return icon;
+            prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>();
+            foreach (var part in parts) prefab.AddComponent(part);
+            icon = prefab.AddComponent<T>();
+            Link(new[] { prefab });
+            return icon;
+        }
+
+        /// <summary>
+        /// The equipment presenter's actor prefab lists (assets, blank from Resources), one for each
+        /// EstateType subtype in its order: at each resource id a blank actor of one cell (a size
+        /// made up for this build) with its model's renderer, a decor actor for decor and a
+        /// workstation actor otherwise.
+        /// </summary>
+        private static GalraLio.MyGym.CustomAssets.Lists.GameObjectsList[] EquipmentPrefabs()
+        {
+            const int resourceIds = 16;
+            return Enum.GetValues(typeof(GalraLio.MyGym.Data.Estate.EstateType.Subtype)).Cast<GalraLio.MyGym.Data.Estate.EstateType.Subtype>().Select(subtype =>
+            {
+                var prefab = Resources.Load<GameObject>("Player/Equipment" + subtype);
+                var actor = prefab.GetComponent<GalraLio.MyGym.View.Actors.EquipmentActor>();
+                if (actor == null)
+                {
+                    actor = subtype == GalraLio.MyGym.Data.Estate.EstateType.Subtype.Decor
+                        ? (GalraLio.MyGym.View.Actors.EquipmentActor)prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentDecorActor>()
+                        : prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentWorkstationActor>();
+                    actor.size = new GalraLio.MyGym.Rooms.RoomCoordinates(1, 1);
+                    prefab.AddComponent<MeshRenderer>();
+                    Link(new[] { prefab });
+                }
+                var list = ScriptableObject.CreateInstance<GalraLio.MyGym.CustomAssets.Lists.GameObjectsList>();
+                list.array = Enumerable.Repeat(prefab, resourceIds).ToArray();
+                return list;
+            }).ToArray();
         }
 
         /// <summary>
