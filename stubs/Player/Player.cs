@@ -62,6 +62,8 @@ namespace HeadlessPlayer
                     new Node("Overlay", typeof(OverlayUi),
                         new Node("ModalConfirmWindow", typeof(ModalConfirmWindow)),
                         new Node("SaveConflict", typeof(SaveConflictView)))),
+                // The ad manager, kept across scene loads; the profile saves its state.
+                new Node("Advertisements", typeof(GalraLio.MyGym.Core.Advertisements.Advertisements)),
             },
             ["City1"] = new[]
             {
@@ -72,6 +74,17 @@ namespace HeadlessPlayer
                         new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController) })),
                     new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
                     new Node("PresenterSpawner", typeof(PresenterSpawner)),
+                    // The rewards' flight to the counters: the view, its camera (the scene's) and
+                    // its prefabs: the explosion's particles and the pop-up with a reward's icon
+                    // and amount.
+                    new Node("VisualRewarder", new[] { typeof(RectTransform), typeof(GalraLio.MyGym.View.Rewards.VisualRewarderView) },
+                        new Node("Explosion", new[] { typeof(ParticleSystem), typeof(ParticleSystemRenderer) }),
+                        new Node("PopUp", new[] { typeof(RectTransform), typeof(CanvasGroup), typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp) },
+                            new Node("element", typeof(RectTransform),
+                                new Node("Icon", new[] { typeof(RectTransform), typeof(UnityEngine.UI.Image) }),
+                                new Node("Amount", new[] { typeof(RectTransform), typeof(UnityEngine.UI.Text) })))),
+                    // The game's sounds, played through its three sources.
+                    new Node("Sound", new[] { typeof(AudioSource), typeof(AudioSource), typeof(AudioSource), typeof(GalraLio.MyGym.View.Sound) }),
                     // The rooms (under the game's context, which injects their views), listed in
                     // its GameObjectsArray, the gym's own first: one for each kind the room
                     // manager makes (RoomFactory), each named for its RoomType.
@@ -260,8 +273,14 @@ namespace HeadlessPlayer
                 .Select(p => p.PropertyType)
                 .Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && ViewItems.IsGenericView(t))
                 .Distinct()
-                .Select(t => new Node(t.Name, t))
+                .Select(t => new Node(t.Name, new[] { typeof(RectTransform), t }, t == typeof(GalraLio.MyGym.View.UI.HUD.HUD) ? HudElements() : new Node[0]))
                 .ToArray();
+        }
+
+        /// <summary>The HUD's elements that the presenters take from it (HUD.Get): one object for each.</summary>
+        private static Node[] HudElements()
+        {
+            return new[] { new Node("AchievementsHudButton", typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.AchievementsHudButton)) };
         }
 
         private static GameObject[] BuildScene(string name)
@@ -276,6 +295,13 @@ namespace HeadlessPlayer
             var made = roots.Select(node => Make(node, null)).ToArray();
             foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("UnblockableCellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, UnblockableCell());
+            foreach (var list in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Base.UIBaseView>(true)))
+            {
+                var field = list.GetType().GetField("itemPrefab");
+                if (field != null && field.GetValue(list) == null) field.SetValue(list, ListItem(list.GetType()));
+            }
+            foreach (var popUp in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.RewardsPopUp>(true)))
+                typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp).GetField("element", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popUp, popUp.transform.Find("element").gameObject);
             Link(made);
             foreach (var spawner in made.SelectMany(r => r.GetComponentsInChildren<PresenterSpawner>(true)))
             {
@@ -313,7 +339,93 @@ namespace HeadlessPlayer
             var child = new GameObject("Presenters");
             child.transform.SetParent(prefab.transform, false);
             foreach (var presenter in presenters) child.AddComponent(presenter);
+            // The assets the presenters refer to (data sets of art that is not here) are blank
+            // ones, as Unity loads them; the juicers' order icon is a blank icon prefab.
+            foreach (var component in child.GetComponents<Component>())
+                for (var type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if ((field.IsPublic || field.GetCustomAttribute<SerializeField>() != null) && typeof(ScriptableObject).IsAssignableFrom(field.FieldType) &&
+                            !field.FieldType.IsAbstract && field.GetValue(component) == null)
+                            field.SetValue(component, ScriptableObject.CreateInstance(field.FieldType));
+            var characters = child.GetComponent<GalraLio.MyGym.Presentation.Facades.PresentationCharacterManagerGame>();
+            if (characters != null)
+            {
+                var holder = (GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon.Holder)typeof(GalraLio.MyGym.Presentation.Facades.PresentationCharacterManagerGame)
+                    .GetField("juicerOrderIcon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(characters);
+                holder.prefab = JuicerOrderIcon();
+            }
             return prefab;
+        }
+
+        /// <summary>
+        /// The item prefab of a list view (UIBaseViewList of an item type), an asset (blank from
+        /// Resources): the item, with the named parts its code asks for.
+        /// </summary>
+        private static GameObject ListItem(Type list)
+        {
+            var type = list;
+            while (!type.IsGenericType || type.GetGenericTypeDefinition() != typeof(GalraLio.MyGym.View.UI.Base.UIBaseViewList<>)) type = type.BaseType;
+            var item = type.GetGenericArguments()[0];
+            var prefab = Resources.Load<GameObject>("Player/" + item.FullName);
+            if (prefab.GetComponent(item) != null) return prefab;
+            prefab.AddComponent<RectTransform>();
+            if (ViewItems.IsGenericView(item)) ViewItems.Make(prefab, item);
+            // The parts a level-up slot finds below it by name.
+            if (item == typeof(LevelUpUnlockItem))
+            {
+                Child(prefab.transform, "Expand");
+                Child(prefab.transform, "Capacity");
+                Child(Child(prefab.transform, "Coins").transform, "CoinsTxt").AddComponent<UnityEngine.UI.Text>();
+                var resources = Child(prefab.transform, "Resources");
+                resources.AddComponent<UnityEngine.UI.Image>();
+                Child(resources.transform, "Count").AddComponent<UnityEngine.UI.Text>();
+                ((LevelUpUnlockItem)prefab.AddComponent(item)).wallFloorItemPrefab = WallFloorItem();
+                Link(new[] { prefab });
+                return prefab;
+            }
+            prefab.AddComponent(item);
+            Link(new[] { prefab });
+            return prefab;
+        }
+
+        /// <summary>
+        /// A wall or floor paint's picture (a prefab, blank from Resources): the layouts for a
+        /// floor, a wall and both, each with the images it finds by name.
+        /// </summary>
+        private static GameObject WallFloorItem()
+        {
+            var prefab = Resources.Load<GameObject>("Player/WallFloorItem");
+            if (prefab.GetComponent<GalraLio.MyGym.View.UI.Shop.ShopScrollViewItemWallFloor>() != null) return prefab;
+            foreach (var name in new[] { "Floor_Item", "Wall_Item" })
+                Child(Child(prefab.transform, name).transform, "ImgIcon").AddComponent<UnityEngine.UI.Image>();
+            var both = Child(prefab.transform, "WallFloor_Item");
+            Child(both.transform, "ImgFloorIcon").AddComponent<UnityEngine.UI.Image>();
+            Child(Child(both.transform, "WallClipper").transform, "ImgWallIconTall").AddComponent<UnityEngine.UI.Image>();
+            Child(both.transform, "ImgWallIconSq").AddComponent<UnityEngine.UI.Image>();
+            prefab.AddComponent<GalraLio.MyGym.View.UI.Shop.ShopScrollViewItemWallFloor>();
+            return prefab;
+        }
+
+        /// <summary>
+        /// The juicers' order icon, a prefab (an asset, blank from Resources): the icon, its drop
+        /// target, and the row of order items that is dragged onto it.
+        /// </summary>
+        private static GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon JuicerOrderIcon()
+        {
+            var prefab = Resources.Load<GameObject>("Player/JuicerOrderIcon");
+            var icon = prefab.GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon>();
+            if (icon != null) return icon;
+            prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>();
+            prefab.AddComponent<GalraLio.MyGym.View.UI.Juice.JuiceDropHandler>();
+            ViewItems.Make(prefab, typeof(GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon));
+            var row = Child(prefab.transform, "items");
+            row.AddComponent<UnityEngine.UI.Image>();
+            row.AddComponent<GalraLio.MyGym.View.UI.Juice.JuiceOrderDragHandler>();
+            var item = prefab.transform.Find("item");
+            item.SetParent(row.transform, false);
+            ViewItems.Make(item.gameObject, typeof(GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIconItem));
+            item.gameObject.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIconItem>();
+            return prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon>();
         }
 
         /// <summary>

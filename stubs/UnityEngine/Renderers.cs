@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the renderer components (Renderer, MeshRenderer,
-// SkinnedMeshRenderer, SpriteRenderer), MeshFilter and SortingLayer, as plain holders of their materials and
+// ParticleSystemRenderer, SkinnedMeshRenderer, SpriteRenderer), MeshFilter and SortingLayer, as plain holders of their materials and
 // settings; nothing is drawn.
 using System;
 
@@ -58,6 +58,8 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
+
+    public sealed class ParticleSystemRenderer : Renderer { }
 
     public class SkinnedMeshRenderer : Renderer
     {

@@ -9,6 +9,7 @@ namespace GalraLio.MyGym.Data
     /// the basic one), how long it takes, what it earns and how it may be interrupted. The
     /// equipment is linked in by DataTables after loading.
     /// </summary>
+    [Newtonsoft.Json.JsonConverter(typeof(Logic.Serialization.Converters.ExerciseJsonConverter))]
     public class Exercise
     {
         /// <summary>Whether and how the player may cut an exercise short.</summary>

@@ -56,7 +56,7 @@ namespace GalraLio.MyGym.Data.DailyBonus
         public int countMax;
 
         [CSVName("reward")]
-        protected string _reward;
+        public string _reward;
         /// <summary>
         /// Each read rolls a new count, so read it once and keep the result.
         /// </summary>

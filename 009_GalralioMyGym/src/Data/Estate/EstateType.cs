@@ -11,6 +11,7 @@ namespace GalraLio.MyGym.Data.Estate
     /// parser fills the public fields from the columns of the same name and calls the CSVName
     /// methods; the properties are linked in by DataTables after loading.
     /// </summary>
+    [Newtonsoft.Json.JsonConverter(typeof(Logic.Serialization.Converters.EstateTypeJsonConverter))]
     public class EstateType
     {
         public enum Subtype

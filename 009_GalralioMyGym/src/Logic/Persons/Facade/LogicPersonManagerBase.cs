@@ -31,7 +31,7 @@ using GalraLio.MyGym.View.Actors;
 
 namespace GalraLio.MyGym.Logic.Persons.Facade
 {
-    public abstract class LogicPersonManagerBase : LogicComponent<IPresentationCharacterManager, ILogicPersonManager>, ILogicPersonManager, IPersonManager
+    public abstract class LogicPersonManagerBase : LogicComponent<IPresentationCharacterManager, ILogicPersonManager>, ILogicPersonManager, IPersonManager, IPersistent<CharactersSaveModel>
     {
         protected static readonly int personsInitialCapacity = 64;
 
