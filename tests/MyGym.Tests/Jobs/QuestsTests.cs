@@ -1,5 +1,11 @@
 using System.Linq;
+using GalraLio.MyGym.Core.EventSystem;
+using GalraLio.MyGym.Data.Estate;
+using GalraLio.MyGym.Logic.Achievements;
+using GalraLio.MyGym.Logic.Achievements.Facade;
+using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
@@ -24,6 +30,14 @@ namespace MyGym.Tests.Jobs
         }
 
         private int Coins => game.Get<IWallet>().GetAmountOf(CurrencyType.Coins);
+
+        private int Bucks => game.Get<IWallet>().GetAmountOf(CurrencyType.FitBucks);
+
+        /// <summary>A tap on a button of a generic view.</summary>
+        private static void Tap(GalraLio.MyGym.View.UI.Base.UIGenericView view, string button)
+        {
+            view.GetComponent<UnityEngine.UI.Button>(button).onClick.Invoke();
+        }
 
         /// <summary>Experience up to the next level, as quests pay it.</summary>
         private void LevelUp()
@@ -86,6 +100,54 @@ namespace MyGym.Tests.Jobs
             coins = Coins;
             presenter.dailyBonus.OnItemClick(gui.dailyBonus.items[day]);
             Assert.Equal(coins, Coins);
+        }
+
+        // Row 49: the HQ view's claim button on a completed task pays its bucks; claiming the
+        // rank's last task raises the rank, and the rank-up window's claim pays the rank reward.
+        [Fact]
+        public void RankTaskClaimPaysBucksAndTheLastClaimRaisesTheRank()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var logic = game.Get<LogicRankAchievements>();
+            int rank = logic.currentRank;
+            // Equipment placed as a purchase places it, and what the game reports when a visitor
+            // has been trained.
+            var equipment = (EquipmentManagerBase)game.Get<IEquipmentManager>();
+            var training = GalraLio.MyGym.Data.DataTables.instance.estateTypes.Values.First(e => e.itemType == EstateType.Subtype.Training);
+            for (int i = 0; i < 5; i++)
+                equipment.CreateEquipment(training.id, new EquipmentPlacement(2 * i, 0, 0));
+            for (int i = 0; i < 10; i++)
+                StaticEvent<TrainVisitor.Delegate>.Send();
+            while (logic.tasks.Any(t => !t.completed))
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+
+            gui.rankAchievements.Show();
+            game.Frames(2);
+            var items = gui.rankAchievements.list.items;
+            Assert.Equal(logic.tasks.Count, items.Count);
+            for (int i = 0; i < logic.tasks.Count; i++)
+            {
+                var task = logic.tasks[i];
+                int bucks = Bucks;
+                bool last = i == logic.tasks.Count - 1;
+                Tap(items[i].genericView, "btnClaim");
+                game.Frames(2);
+                if (last) break;
+                Assert.True(task.claimed);
+                Assert.Equal(bucks + task.reward, Bucks);
+            }
+            Assert.Equal(rank + 1, logic.currentRank);
+            Assert.True(gui.rankLvlUp.isVisible);
+
+            int before = Bucks;
+            Tap(gui.rankLvlUp.genericView, "btnClaim");
+            game.Frames(2);
+            Assert.Equal(before + GalraLio.MyGym.Data.DataTables.instance.rankReward[logic.currentRank].reward, Bucks);
+            Assert.False(gui.rankLvlUp.isVisible);
+            gui.rankAchievements.Hide();
         }
     }
 }

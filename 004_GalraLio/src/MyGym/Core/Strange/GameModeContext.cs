@@ -147,6 +147,8 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Logic.Shop.IInAppModifierProvider>().To<Logic.Shop.InAppModifierProvider>().ToSingleton();
             injectionBinder.Bind<LogicAdvertisements>().ToSingleton();
             injectionBinder.Bind<Logic.Estate.Facade.EquipmentRegistry>().ToSingleton();
+            // A new piece of equipment each time the equipment manager makes one.
+            injectionBinder.Bind<Logic.Estate.Equipment>().To<Logic.Estate.Equipment>();
             injectionBinder.Bind<Logic.Rooms.Types.IRoomFactory>().To<Logic.Rooms.Types.RoomFactory>().ToSingleton();
             injectionBinder.Bind<Logic.Rooms.GymOwner>().ToSingleton();
             injectionBinder.Bind<Logic.NextDayDetector>().ToSingleton();
