@@ -3,6 +3,8 @@ using GalraLio.MyGym.Core.EventSystem;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Logic.Achievements;
 using GalraLio.MyGym.Logic.Achievements.Facade;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Data.Quests.DailyQuest;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Estate.Facade;
@@ -10,7 +12,11 @@ using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Quests.Facade;
+using GalraLio.MyGym.Logic.Quests.Base;
+using GalraLio.MyGym.Logic.Quests.DailyQuest;
 using GalraLio.MyGym.Presentation.Facades;
+using GalraLio.MyGym.View.UI.Windows.Quests;
+using GalraLio.Utils;
 using GalraLio.MyGym.View.UI;
 using Xunit;
 
@@ -148,6 +154,48 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(before + GalraLio.MyGym.Data.DataTables.instance.rankReward[logic.currentRank].reward, Bucks);
             Assert.False(gui.rankLvlUp.isVisible);
             gui.rankAchievements.Hide();
+        }
+
+        // Row 45: the daily quest panel's tap on a done quest claims its reward; the skip of the
+        // cooldown that follows (bucks) brings a new quest in its place.
+        [Fact]
+        public void DailyQuestClaimPaysAndSkippingTheCooldownReplacesTheQuest()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            while (manager.Quests.Count(q => !q.Claimed && q.DailyQuestType != DailyQuestType.BackPack) == 0)
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            var quest = manager.Quests.First(q => !q.Claimed && q.DailyQuestType != DailyQuestType.BackPack);
+            int index = manager.Quests.IndexOf(quest);
+            quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
+
+            var panel = new DailyQuestViewModel(quest);
+            // The panel's flip runs its callback halfway, as the view's animation does.
+            panel.Flip += halfway => halfway();
+            Assert.True(panel.IsReadyToClaim);
+            int coins = Coins;
+            int reward = quest.Reward.RewardItems.OfType<CurrencyQuestRewardItem>()
+                .Where(r => r.BaseReward.Type == CurrencyType.Coins).Sum(r => r.CalculateTotalReward().Amount);
+            panel.OnTap();
+            game.Frames(2);
+            Assert.True(quest.Claimed);
+            Assert.Equal(coins + reward, Coins);
+            Assert.True(panel.IsInCooldown);
+
+            GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest replacement = null;
+            game.Get<DailyQuestReplaced>().AddOnce((old, next) => replacement = next);
+            game.Get<IWallet>().Add(100.Of<FitBucks>());
+            int bucks = Bucks;
+            int cost = panel.SkipAvailable ? panel.SkipCost : 0;
+            panel.TrySkip();
+            game.Frames(10);
+            Assert.Equal(bucks - cost, Bucks);
+            Assert.NotNull(replacement);
+            Assert.Same(replacement, manager.Quests[index]);
+            Assert.DoesNotContain(quest, manager.Quests);
         }
     }
 }
