@@ -13,6 +13,7 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Quests.Facade;
 using GalraLio.MyGym.Logic.Quests.Base;
+using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Quests.DailyQuest;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.View.UI.Windows.Quests;
@@ -196,6 +197,49 @@ namespace MyGym.Tests.Jobs
             Assert.NotNull(replacement);
             Assert.Same(replacement, manager.Quests[index]);
             Assert.DoesNotContain(quest, manager.Quests);
+        }
+
+        // Row 48: the backpack fills with the other daily quests' claims; its claim puts its
+        // resources into storage.
+        [Fact]
+        public void BackpackFillsWithDailyClaimsAndItsClaimStoresItsResources()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            while (!manager.Quests.Any(q => q.DailyQuestType == DailyQuestType.BackPack))
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            var backpack = manager.Quests.First(q => q.DailyQuestType == DailyQuestType.BackPack);
+            var resources = backpack.Reward.RewardItems.OfType<ResourceQuestRewardItem>().ToList();
+            Assert.NotEmpty(resources);
+
+            for (int i = 0; i < 100 && !backpack.Completed; i++)
+            {
+                int done = backpack.IterationsDone;
+                var quest = manager.Quests.FirstOrDefault(q => !q.Claimed && q.DailyQuestType != DailyQuestType.BackPack);
+                if (quest == null)
+                {
+                    LevelUp();
+                    gui.levelUp.Hide();
+                    continue;
+                }
+                quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
+                new DailyQuestViewModel(quest).OnTap();
+                Assert.Equal(done + 1, backpack.IterationsDone);
+            }
+            Assert.True(backpack.Completed);
+
+            var storage = game.Get<IStorage>();
+            var before = resources.Select(r => storage.GetResourcesCount(r.resource)).ToList();
+            var panel = new DailyQuestViewModel(backpack);
+            Assert.True(panel.IsReadyToClaim);
+            panel.OnTap();
+            game.Frames(2);
+            Assert.True(backpack.Claimed);
+            for (int i = 0; i < resources.Count; i++)
+                Assert.Equal(before[i] + resources.Where(r => r.resource == resources[i].resource).Sum(r => r.baseReward), storage.GetResourcesCount(resources[i].resource));
         }
     }
 }
