@@ -56,6 +56,44 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(level + 1, profile.level);
         }
 
+        /// <summary>
+        /// A daily quest to play (not the backpack, not claimed): on a first session they come
+        /// with the levels; once all are claimed, a claimed one's cooldown is skipped for a new one.
+        /// </summary>
+        private GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest OpenDailyQuest()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            while (manager.Quests.Count(q => q.DailyQuestType != DailyQuestType.BackPack) == 0)
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            var open = manager.Quests.FirstOrDefault(q => !q.Claimed && q.DailyQuestType != DailyQuestType.BackPack);
+            return open ?? SkipCooldown(manager.Quests.First(q => q.DailyQuestType != DailyQuestType.BackPack));
+        }
+
+        /// <summary>The cooldown of a claimed daily quest skipped from its panel; returns the quest that replaces it.</summary>
+        private GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest SkipCooldown(GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest quest)
+        {
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            int index = manager.Quests.IndexOf(quest);
+            var panel = new DailyQuestViewModel(quest);
+            Assert.True(panel.IsInCooldown);
+            GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest replacement = null;
+            game.Get<DailyQuestReplaced>().AddOnce((old, next) => replacement = next);
+            game.Get<IWallet>().Add(100.Of<FitBucks>());
+            int bucks = Bucks;
+            int cost = panel.SkipAvailable ? panel.SkipCost : 0;
+            panel.TrySkip();
+            game.Frames(10);
+            Assert.Equal(bucks - cost, Bucks);
+            Assert.NotNull(replacement);
+            Assert.Same(replacement, manager.Quests[index]);
+            Assert.DoesNotContain(quest, manager.Quests);
+            return replacement;
+        }
+
         // Row 50: XP → LevelUpSignal → ShowLevelUpWindowComand shows the window; closing it pays
         // the new level's reward.
         [Fact]
@@ -162,15 +200,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void DailyQuestClaimPaysAndSkippingTheCooldownReplacesTheQuest()
         {
-            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
-            var manager = game.Get<LogicQuests>().DailyQuests;
-            while (manager.Quests.Count(q => !q.Claimed && q.DailyQuestType != DailyQuestType.BackPack) == 0)
-            {
-                LevelUp();
-                gui.levelUp.Hide();
-            }
-            var quest = manager.Quests.First(q => !q.Claimed && q.DailyQuestType != DailyQuestType.BackPack);
-            int index = manager.Quests.IndexOf(quest);
+            var quest = OpenDailyQuest();
             quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
 
             var panel = new DailyQuestViewModel(quest);
@@ -186,17 +216,7 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(coins + reward, Coins);
             Assert.True(panel.IsInCooldown);
 
-            GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest replacement = null;
-            game.Get<DailyQuestReplaced>().AddOnce((old, next) => replacement = next);
-            game.Get<IWallet>().Add(100.Of<FitBucks>());
-            int bucks = Bucks;
-            int cost = panel.SkipAvailable ? panel.SkipCost : 0;
-            panel.TrySkip();
-            game.Frames(10);
-            Assert.Equal(bucks - cost, Bucks);
-            Assert.NotNull(replacement);
-            Assert.Same(replacement, manager.Quests[index]);
-            Assert.DoesNotContain(quest, manager.Quests);
+            SkipCooldown(quest);
         }
 
         // Row 48: the backpack fills with the other daily quests' claims; its claim puts its
@@ -218,13 +238,7 @@ namespace MyGym.Tests.Jobs
             for (int i = 0; i < 100 && !backpack.Completed; i++)
             {
                 int done = backpack.IterationsDone;
-                var quest = manager.Quests.FirstOrDefault(q => !q.Claimed && q.DailyQuestType != DailyQuestType.BackPack);
-                if (quest == null)
-                {
-                    LevelUp();
-                    gui.levelUp.Hide();
-                    continue;
-                }
+                var quest = OpenDailyQuest();
                 quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
                 new DailyQuestViewModel(quest).OnTap();
                 Assert.Equal(done + 1, backpack.IterationsDone);
