@@ -255,5 +255,90 @@ namespace MyGym.Tests.Jobs
             for (int i = 0; i < resources.Count; i++)
                 Assert.Equal(before[i] + resources.Where(r => r.resource == resources[i].resource).Sum(r => r.baseReward), storage.GetResourcesCount(resources[i].resource));
         }
+
+        // Rules: a daily bonus row pays what its "reward" column names, between its counts; only
+        // today's unclaimed day of the calendar pays.
+        [Fact]
+        public void DailyBonusRowsPayTheirColumnsRewardAndOnlyTodayPays()
+        {
+            foreach (var row in GalraLio.MyGym.Data.DataTables.instance.dailyBonusRewards)
+            {
+                var cost = row.reward;
+                var expected = row._reward == "Coins" ? GalraLio.MyGym.Data.Cost.CostType.CoinsOnly
+                    : row._reward == "Bucks" ? GalraLio.MyGym.Data.Cost.CostType.BucksOnly
+                    : GalraLio.MyGym.Data.Cost.CostType.ResourcesOnly;
+                Assert.Equal(expected, cost.type);
+                int amount = cost.type == GalraLio.MyGym.Data.Cost.CostType.ResourcesOnly ? cost.resources.Values.Sum() : cost.value;
+                Assert.InRange(amount, row.countMin, row.countMax);
+            }
+
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var presenter = UnityEngine.Object.FindObjectOfType<PresentationQuests>();
+            var logic = game.Get<LogicQuests>().DailyBonus;
+            if (logic.items?[0] == null)
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            presenter.dailyBonus.UpdateView();
+            int other = (logic.currentDay + 1) % logic.items.Length;
+            int coins = Coins, bucks = Bucks;
+            presenter.dailyBonus.OnItemClick(gui.dailyBonus.items[other]);
+            Assert.False(logic.items[other].data.claimed);
+            Assert.Equal(coins, Coins);
+            Assert.Equal(bucks, Bucks);
+        }
+
+        // Rule: a cooldown skip that costs more bucks than the player has spends nothing and
+        // keeps the quest waiting.
+        [Fact]
+        public void CooldownSkipWithoutTheBucksKeepsTheQuest()
+        {
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            var quest = OpenDailyQuest();
+            quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
+            var panel = new DailyQuestViewModel(quest);
+            panel.Flip += halfway => halfway();
+            panel.OnTap();
+            Assert.True(panel.IsInCooldown);
+            Assert.True(panel.SkipAvailable);
+
+            var wallet = game.Get<IWallet>();
+            wallet.Spend(Bucks.Of<FitBucks>());
+            wallet.Add((panel.SkipCost - 1).Of<FitBucks>());
+            float left = quest.TimeLeft;
+            panel.TrySkip();
+            game.Frames(10);
+            Assert.Equal(panel.SkipCost - 1, Bucks);
+            Assert.Contains(quest, manager.Quests);
+            Assert.True(quest.TimeLeft > left - 5);
+        }
+
+        // Rule: quests are saved with their exercise and equipment as the tables' ids, and read
+        // back as the same table rows.
+        [Fact]
+        public void SavedQuestsKeepTheirExerciseAndEquipmentAsTableRows()
+        {
+            var tables = GalraLio.MyGym.Data.DataTables.instance;
+            var exercise = tables.exercises.Values.First(e => e.equipment != null);
+            var data = new DailyQuestData { dailyQuestType = DailyQuestType.Exercise, exercise = exercise, equipment = exercise.equipment, iterationsGoal = 3 };
+            var model = new GalraLio.MyGym.Logic.Core.Saves.Data.SaveModel(
+                new GalraLio.MyGym.Logic.Core.Saves.Data.SerializationHeader(System.DateTime.UtcNow),
+                new System.Collections.Generic.List<GalraLio.MyGym.Logic.Core.Saves.Data.Components.IComponentSave>
+                {
+                    new GalraLio.MyGym.Logic.Core.Saves.Data.Components.DailyQuestsSaveModel { questsData = { data } },
+                });
+
+            var parser = new GalraLio.MyGym.Logic.Core.Saves.Parsers.SaveParser();
+            var json = parser.ToJson(model);
+            var saved = json.SelectTokens("$..questsData[0]").Single();
+            Assert.Equal(exercise.id, (int)saved["exercise"]);
+            Assert.Equal(exercise.equipment.id, (int)saved["equipment"]);
+
+            var read = parser.FromJson(json).Components.OfType<GalraLio.MyGym.Logic.Core.Saves.Data.Components.DailyQuestsSaveModel>().Single().questsData.Single();
+            Assert.Same(exercise, read.exercise);
+            Assert.Same(exercise.equipment, read.equipment);
+            Assert.Equal(3, read.iterationsGoal);
+        }
     }
 }
