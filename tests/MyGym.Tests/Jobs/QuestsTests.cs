@@ -13,6 +13,7 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Quests.Facade;
 using GalraLio.MyGym.Logic.Quests.Base;
+using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Logic.Quests.DailyQuest;
 using GalraLio.MyGym.Presentation.Facades;
@@ -339,6 +340,45 @@ namespace MyGym.Tests.Jobs
             Assert.Same(exercise, read.exercise);
             Assert.Same(exercise.equipment, read.equipment);
             Assert.Equal(3, read.iterationsGoal);
+        }
+
+        // Rules of a visitor's quest: each exercise done counts on its objective until all are
+        // done, which pays coins and XP; a kicked visitor's quest waits a minute before a new
+        // visitor comes, and that wait can be skipped for bucks.
+        [Fact]
+        public void VisitorQuestCompletesWithItsExercisesAndAKickedVisitorsWaitIsSkippedForBucks()
+        {
+            var quests = game.Get<LogicQuests>().visitorQuests;
+            var profile = game.Get<IPlayerProfileManager>();
+            var quest = quests.GenerateRandomQuest(new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(900), profile.level);
+            Assert.NotEmpty(quest.Objectives);
+            Assert.False(quest.Completed);
+            for (int i = 0; i < 100 && !quest.Completed; i++)
+            {
+                var objective = quest.Objectives.First(o => !o.Completed);
+                var exercise = objective.Exercise ?? GalraLio.MyGym.Data.DataTables.instance.exercises.Values.First(e => e.equipment != null && quest.CanUseEquipment(e.equipment, e.tier));
+                quest.CompleteStep(exercise, 0);
+            }
+            Assert.True(quest.Completed);
+            Assert.True(quest.Reward.coins.BaseReward.Amount > 0);
+            Assert.True(quest.Reward.experience.baseReward > 0);
+
+            var kicked = quests.GenerateRandomQuest(new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(901), profile.level);
+            kicked.OnVisitorKick();
+            Assert.Empty(kicked.Objectives);
+            Assert.InRange(kicked.TimeLeft, 59, 60);
+            Assert.Contains(kicked, quests.Quests);
+
+            game.Get<IWallet>().Add(100.Of<FitBucks>());
+            int bucks = Bucks;
+            int cost = kicked.SkipCost.FitBucks().Amount;
+            Assert.True(cost > 0);
+            var skipped = kicked.TrySkipAsync();
+            game.Frames(5);
+            Assert.Equal(GalraLio.MyGym.Logic.Common.SkipLogic.SkipResult.Skipped, skipped.Result);
+            Assert.Equal(bucks - cost, Bucks);
+            Assert.DoesNotContain(kicked, quests.Quests);
+            quests.RemoveQuest(quest);
         }
     }
 }
