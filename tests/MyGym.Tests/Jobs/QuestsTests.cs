@@ -380,5 +380,38 @@ namespace MyGym.Tests.Jobs
             Assert.DoesNotContain(kicked, quests.Quests);
             quests.RemoveQuest(quest);
         }
+
+        // Row 44: the HUD skip panel's skip of a person's exercise (bucks) → ExerciseSkipRequested
+        // → SkipExerciseCommand leaves two seconds of it. The person is made from saved data, as
+        // the person manager loads one: a new one can't get its character here (no character art).
+        [Fact]
+        public void SkippingAPersonsExerciseForBucksLeavesTwoSecondsOfIt()
+        {
+            var tables = GalraLio.MyGym.Data.DataTables.instance;
+            var exercise = tables.exercises.Values.First(e => e.equipment != null && e.interruptType == GalraLio.MyGym.Data.Exercise.InterruptType.ForBucks);
+            var equipmentManager = (EquipmentManagerBase)game.Get<IEquipmentManager>();
+            int equipmentId = equipmentManager.CreateEquipment(exercise.equipment.id, new EquipmentPlacement(0, 6, 0));
+            var data = new GalraLio.MyGym.Data.Person.PersonVisitorData(950, 100, RoomType.Club, new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(950))
+            {
+                state = GalraLio.MyGym.Data.Person.PersonState.Workout,
+                workoutEquipmentId = equipmentId,
+                workoutExercise = exercise,
+                exerciseTotalTime = 600,
+                exerciseEndTime = System.DateTime.UtcNow.AddSeconds(600),
+            };
+            var person = GalraLio.MyGym.Logic.Persons.Person.InstantiateFromData(data);
+            game.Get<strange.extensions.injector.api.IInjectionBinder>().injector.Inject(person);
+
+            game.Get<IWallet>().Add(100.Of<FitBucks>());
+            int bucks = Bucks;
+            int cost = person.SkipCost.FitBucks().Amount;
+            Assert.True(cost > 0);
+            var skip = person.TrySkipAsync(null);
+            game.Frames(2);
+            Assert.Equal(GalraLio.MyGym.Logic.Common.SkipLogic.SkipResult.Skipped, skip.Result);
+            Assert.Equal(bucks - cost, Bucks);
+            Assert.InRange(person.TimeLeft, 0, 2);
+            Assert.InRange(person.exerciseTotalTime, 1, 10);
+        }
     }
 }
