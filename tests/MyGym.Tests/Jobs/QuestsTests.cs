@@ -156,12 +156,12 @@ namespace MyGym.Tests.Jobs
             var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
             var logic = game.Get<LogicRankAchievements>();
             int rank = logic.currentRank;
-            // Equipment placed as a purchase places it, and what the game reports when a visitor
-            // has been trained.
+            // Equipment placed as a purchase places it (out of the other tests' way), and what the
+            // game reports when a visitor has been trained.
             var equipment = (EquipmentManagerBase)game.Get<IEquipmentManager>();
             var training = GalraLio.MyGym.Data.DataTables.instance.estateTypes.Values.First(e => e.itemType == EstateType.Subtype.Training);
-            for (int i = 0; i < 5; i++)
-                equipment.CreateEquipment(training.id, new EquipmentPlacement(2 * i, 0, 0));
+            for (int i = 0; i < 10 && logic.tasks.Any(t => t.type == GalraLio.MyGym.Data.RankAchievement.RankAchievementType.BuyEquipTotal && !t.completed); i++)
+                equipment.CreateEquipment(training.id, new EquipmentPlacement(100 + 2 * i, 100, 0));
             for (int i = 0; i < 10; i++)
                 StaticEvent<TrainVisitor.Delegate>.Send();
             while (logic.tasks.Any(t => !t.completed))
@@ -390,7 +390,7 @@ namespace MyGym.Tests.Jobs
             var tables = GalraLio.MyGym.Data.DataTables.instance;
             var exercise = tables.exercises.Values.First(e => e.equipment != null && e.interruptType == GalraLio.MyGym.Data.Exercise.InterruptType.ForBucks);
             var equipmentManager = (EquipmentManagerBase)game.Get<IEquipmentManager>();
-            int equipmentId = equipmentManager.CreateEquipment(exercise.equipment.id, new EquipmentPlacement(0, 6, 0));
+            int equipmentId = equipmentManager.CreateEquipment(exercise.equipment.id, new EquipmentPlacement(130, 100, 0));
             var data = new GalraLio.MyGym.Data.Person.PersonVisitorData(950, 100, RoomType.Club, new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(950))
             {
                 state = GalraLio.MyGym.Data.Person.PersonState.Workout,
