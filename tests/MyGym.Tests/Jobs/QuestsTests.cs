@@ -1,0 +1,417 @@
+using System.Linq;
+using GalraLio.MyGym.Core.EventSystem;
+using GalraLio.MyGym.Data.Estate;
+using GalraLio.MyGym.Logic.Achievements;
+using GalraLio.MyGym.Logic.Achievements.Facade;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Data.Quests.DailyQuest;
+using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Estate.Facade;
+using GalraLio.MyGym.Logic.Player.Wallet;
+using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.PlayerProfile.Facade;
+using GalraLio.MyGym.Logic.Quests.Facade;
+using GalraLio.MyGym.Logic.Quests.Base;
+using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.Logic.Storables;
+using GalraLio.MyGym.Logic.Quests.DailyQuest;
+using GalraLio.MyGym.Presentation.Facades;
+using GalraLio.MyGym.View.UI.Windows.Quests;
+using GalraLio.Utils;
+using GalraLio.MyGym.View.UI;
+using Xunit;
+
+namespace MyGym.Tests.Jobs
+{
+    /// <summary>
+    /// Visitors, quests and rewards (shared/JOBS.md rows 43–50), played in the running game.
+    /// </summary>
+    [Collection("Game")]
+    public class QuestsTests
+    {
+        private readonly GameFixture game;
+
+        public QuestsTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        private int Coins => game.Get<IWallet>().GetAmountOf(CurrencyType.Coins);
+
+        private int Bucks => game.Get<IWallet>().GetAmountOf(CurrencyType.FitBucks);
+
+        /// <summary>A tap on a button of a generic view.</summary>
+        private static void Tap(GalraLio.MyGym.View.UI.Base.UIGenericView view, string button)
+        {
+            view.GetComponent<UnityEngine.UI.Button>(button).onClick.Invoke();
+        }
+
+        /// <summary>Experience up to the next level, as quests pay it.</summary>
+        private void LevelUp()
+        {
+            var profile = game.Get<IPlayerProfileManager>();
+            int level = profile.level;
+            for (int i = 0; i < 1000 && profile.level == level; i++)
+                profile.AddExperience(10);
+            Assert.Equal(level + 1, profile.level);
+        }
+
+        /// <summary>
+        /// A daily quest to play (not the backpack, not claimed): on a first session they come
+        /// with the levels; once all are claimed, a claimed one's cooldown is skipped for a new one.
+        /// </summary>
+        private GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest OpenDailyQuest()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            while (manager.Quests.Count(q => q.DailyQuestType != DailyQuestType.BackPack) == 0)
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            var open = manager.Quests.FirstOrDefault(q => !q.Claimed && q.DailyQuestType != DailyQuestType.BackPack);
+            return open ?? SkipCooldown(manager.Quests.First(q => q.DailyQuestType != DailyQuestType.BackPack));
+        }
+
+        /// <summary>The cooldown of a claimed daily quest skipped from its panel; returns the quest that replaces it.</summary>
+        private GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest SkipCooldown(GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest quest)
+        {
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            int index = manager.Quests.IndexOf(quest);
+            var panel = new DailyQuestViewModel(quest);
+            Assert.True(panel.IsInCooldown);
+            GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest replacement = null;
+            game.Get<DailyQuestReplaced>().AddOnce((old, next) => replacement = next);
+            game.Get<IWallet>().Add(100.Of<FitBucks>());
+            int bucks = Bucks;
+            int cost = panel.SkipAvailable ? panel.SkipCost : 0;
+            panel.TrySkip();
+            game.Frames(10);
+            Assert.Equal(bucks - cost, Bucks);
+            Assert.NotNull(replacement);
+            Assert.Same(replacement, manager.Quests[index]);
+            Assert.DoesNotContain(quest, manager.Quests);
+            return replacement;
+        }
+
+        // Row 50: XP → LevelUpSignal → ShowLevelUpWindowComand shows the window; closing it pays
+        // the new level's reward.
+        [Fact]
+        public void LevelUpShowsTheWindowAndClosingItPaysTheLevelReward()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            int coins = Coins;
+
+            LevelUp();
+            game.Frames(2);
+            Assert.True(gui.levelUp.isVisible);
+            int reward = game.Get<ILogicPlayerProfile>().levelUpReward.value;
+            Assert.True(reward > 0);
+            Assert.Equal(coins, Coins);
+
+            gui.levelUp.Hide();
+            game.Frames(2);
+            Assert.Equal(coins + reward, Coins);
+        }
+
+        // Row 46: a tap on today's item of the daily bonus calendar credits its reward once.
+        [Fact]
+        public void DailyBonusTapOnTodayCreditsTheRewardOnce()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var presenter = UnityEngine.Object.FindObjectOfType<PresentationQuests>();
+            var logic = game.Get<LogicQuests>().DailyBonus;
+            // A first session builds the calendar at the first level-up.
+            if (logic.items?[0] == null)
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            int day = logic.currentDay;
+            var reward = logic.items[day].data.reward;
+            Assert.True(reward.value > 0 || reward.resources.Count > 0);
+
+            presenter.dailyBonus.UpdateView();
+            int coins = Coins;
+            int bucks = game.Get<IWallet>().GetAmountOf(CurrencyType.FitBucks);
+            presenter.dailyBonus.OnItemClick(gui.dailyBonus.items[day]);
+            game.Frames(2);
+            Assert.True(logic.items[day].data.claimed);
+            Assert.True(logic.accepedByUser);
+            int gained = Coins - coins + game.Get<IWallet>().GetAmountOf(CurrencyType.FitBucks) - bucks;
+            Assert.True(gained > 0 || reward.resources.Count > 0);
+
+            // A second tap on the same day pays nothing.
+            coins = Coins;
+            presenter.dailyBonus.OnItemClick(gui.dailyBonus.items[day]);
+            Assert.Equal(coins, Coins);
+        }
+
+        // Row 49: the HQ view's claim button on a completed task pays its bucks; claiming the
+        // rank's last task raises the rank, and the rank-up window's claim pays the rank reward.
+        [Fact]
+        public void RankTaskClaimPaysBucksAndTheLastClaimRaisesTheRank()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var logic = game.Get<LogicRankAchievements>();
+            int rank = logic.currentRank;
+            // Equipment placed as a purchase places it (out of the other tests' way), and what the
+            // game reports when a visitor has been trained.
+            var equipment = (EquipmentManagerBase)game.Get<IEquipmentManager>();
+            var training = GalraLio.MyGym.Data.DataTables.instance.estateTypes.Values.First(e => e.itemType == EstateType.Subtype.Training);
+            for (int i = 0; i < 10 && logic.tasks.Any(t => t.type == GalraLio.MyGym.Data.RankAchievement.RankAchievementType.BuyEquipTotal && !t.completed); i++)
+                equipment.CreateEquipment(training.id, new EquipmentPlacement(100 + 2 * i, 100, 0));
+            for (int i = 0; i < 10; i++)
+                StaticEvent<TrainVisitor.Delegate>.Send();
+            while (logic.tasks.Any(t => !t.completed))
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+
+            gui.rankAchievements.Show();
+            game.Frames(2);
+            var items = gui.rankAchievements.list.items;
+            Assert.Equal(logic.tasks.Count, items.Count);
+            for (int i = 0; i < logic.tasks.Count; i++)
+            {
+                var task = logic.tasks[i];
+                int bucks = Bucks;
+                bool last = i == logic.tasks.Count - 1;
+                Tap(items[i].genericView, "btnClaim");
+                game.Frames(2);
+                if (last) break;
+                Assert.True(task.claimed);
+                Assert.Equal(bucks + task.reward, Bucks);
+            }
+            Assert.Equal(rank + 1, logic.currentRank);
+            Assert.True(gui.rankLvlUp.isVisible);
+
+            int before = Bucks;
+            Tap(gui.rankLvlUp.genericView, "btnClaim");
+            game.Frames(2);
+            Assert.Equal(before + GalraLio.MyGym.Data.DataTables.instance.rankReward[logic.currentRank].reward, Bucks);
+            Assert.False(gui.rankLvlUp.isVisible);
+            gui.rankAchievements.Hide();
+        }
+
+        // Row 45: the daily quest panel's tap on a done quest claims its reward; the skip of the
+        // cooldown that follows (bucks) brings a new quest in its place.
+        [Fact]
+        public void DailyQuestClaimPaysAndSkippingTheCooldownReplacesTheQuest()
+        {
+            var quest = OpenDailyQuest();
+            quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
+
+            var panel = new DailyQuestViewModel(quest);
+            // The panel's flip runs its callback halfway, as the view's animation does.
+            panel.Flip += halfway => halfway();
+            Assert.True(panel.IsReadyToClaim);
+            int coins = Coins;
+            int reward = quest.Reward.RewardItems.OfType<CurrencyQuestRewardItem>()
+                .Where(r => r.BaseReward.Type == CurrencyType.Coins).Sum(r => r.CalculateTotalReward().Amount);
+            panel.OnTap();
+            game.Frames(2);
+            Assert.True(quest.Claimed);
+            Assert.Equal(coins + reward, Coins);
+            Assert.True(panel.IsInCooldown);
+
+            SkipCooldown(quest);
+        }
+
+        // Row 48: the backpack fills with the other daily quests' claims; its claim puts its
+        // resources into storage.
+        [Fact]
+        public void BackpackFillsWithDailyClaimsAndItsClaimStoresItsResources()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            while (!manager.Quests.Any(q => q.DailyQuestType == DailyQuestType.BackPack))
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            var backpack = manager.Quests.First(q => q.DailyQuestType == DailyQuestType.BackPack);
+            var resources = backpack.Reward.RewardItems.OfType<ResourceQuestRewardItem>().ToList();
+            Assert.NotEmpty(resources);
+
+            for (int i = 0; i < 100 && !backpack.Completed; i++)
+            {
+                int done = backpack.IterationsDone;
+                var quest = OpenDailyQuest();
+                quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
+                new DailyQuestViewModel(quest).OnTap();
+                Assert.Equal(done + 1, backpack.IterationsDone);
+            }
+            Assert.True(backpack.Completed);
+
+            var storage = game.Get<IStorage>();
+            var before = resources.Select(r => storage.GetResourcesCount(r.resource)).ToList();
+            var panel = new DailyQuestViewModel(backpack);
+            Assert.True(panel.IsReadyToClaim);
+            panel.OnTap();
+            game.Frames(2);
+            Assert.True(backpack.Claimed);
+            for (int i = 0; i < resources.Count; i++)
+                Assert.Equal(before[i] + resources.Where(r => r.resource == resources[i].resource).Sum(r => r.baseReward), storage.GetResourcesCount(resources[i].resource));
+        }
+
+        // Rules: a daily bonus row pays what its "reward" column names, between its counts; only
+        // today's unclaimed day of the calendar pays.
+        [Fact]
+        public void DailyBonusRowsPayTheirColumnsRewardAndOnlyTodayPays()
+        {
+            foreach (var row in GalraLio.MyGym.Data.DataTables.instance.dailyBonusRewards)
+            {
+                var cost = row.reward;
+                var expected = row._reward == "Coins" ? GalraLio.MyGym.Data.Cost.CostType.CoinsOnly
+                    : row._reward == "Bucks" ? GalraLio.MyGym.Data.Cost.CostType.BucksOnly
+                    : GalraLio.MyGym.Data.Cost.CostType.ResourcesOnly;
+                Assert.Equal(expected, cost.type);
+                int amount = cost.type == GalraLio.MyGym.Data.Cost.CostType.ResourcesOnly ? cost.resources.Values.Sum() : cost.value;
+                Assert.InRange(amount, row.countMin, row.countMax);
+            }
+
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var presenter = UnityEngine.Object.FindObjectOfType<PresentationQuests>();
+            var logic = game.Get<LogicQuests>().DailyBonus;
+            if (logic.items?[0] == null)
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            presenter.dailyBonus.UpdateView();
+            int other = (logic.currentDay + 1) % logic.items.Length;
+            int coins = Coins, bucks = Bucks;
+            presenter.dailyBonus.OnItemClick(gui.dailyBonus.items[other]);
+            Assert.False(logic.items[other].data.claimed);
+            Assert.Equal(coins, Coins);
+            Assert.Equal(bucks, Bucks);
+        }
+
+        // Rule: a cooldown skip that costs more bucks than the player has spends nothing and
+        // keeps the quest waiting.
+        [Fact]
+        public void CooldownSkipWithoutTheBucksKeepsTheQuest()
+        {
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            var quest = OpenDailyQuest();
+            quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
+            var panel = new DailyQuestViewModel(quest);
+            panel.Flip += halfway => halfway();
+            panel.OnTap();
+            Assert.True(panel.IsInCooldown);
+            Assert.True(panel.SkipAvailable);
+
+            var wallet = game.Get<IWallet>();
+            wallet.Spend(Bucks.Of<FitBucks>());
+            wallet.Add((panel.SkipCost - 1).Of<FitBucks>());
+            float left = quest.TimeLeft;
+            panel.TrySkip();
+            game.Frames(10);
+            Assert.Equal(panel.SkipCost - 1, Bucks);
+            Assert.Contains(quest, manager.Quests);
+            Assert.True(quest.TimeLeft > left - 5);
+        }
+
+        // Rule: quests are saved with their exercise and equipment as the tables' ids, and read
+        // back as the same table rows.
+        [Fact]
+        public void SavedQuestsKeepTheirExerciseAndEquipmentAsTableRows()
+        {
+            var tables = GalraLio.MyGym.Data.DataTables.instance;
+            var exercise = tables.exercises.Values.First(e => e.equipment != null);
+            var data = new DailyQuestData { dailyQuestType = DailyQuestType.Exercise, exercise = exercise, equipment = exercise.equipment, iterationsGoal = 3 };
+            var model = new GalraLio.MyGym.Logic.Core.Saves.Data.SaveModel(
+                new GalraLio.MyGym.Logic.Core.Saves.Data.SerializationHeader(System.DateTime.UtcNow),
+                new System.Collections.Generic.List<GalraLio.MyGym.Logic.Core.Saves.Data.Components.IComponentSave>
+                {
+                    new GalraLio.MyGym.Logic.Core.Saves.Data.Components.DailyQuestsSaveModel { questsData = { data } },
+                });
+
+            var parser = new GalraLio.MyGym.Logic.Core.Saves.Parsers.SaveParser();
+            var json = parser.ToJson(model);
+            var saved = json.SelectTokens("$..questsData[0]").Single();
+            Assert.Equal(exercise.id, (int)saved["exercise"]);
+            Assert.Equal(exercise.equipment.id, (int)saved["equipment"]);
+
+            var read = parser.FromJson(json).Components.OfType<GalraLio.MyGym.Logic.Core.Saves.Data.Components.DailyQuestsSaveModel>().Single().questsData.Single();
+            Assert.Same(exercise, read.exercise);
+            Assert.Same(exercise.equipment, read.equipment);
+            Assert.Equal(3, read.iterationsGoal);
+        }
+
+        // Rules of a visitor's quest: each exercise done counts on its objective until all are
+        // done, which pays coins and XP; a kicked visitor's quest waits a minute before a new
+        // visitor comes, and that wait can be skipped for bucks.
+        [Fact]
+        public void VisitorQuestCompletesWithItsExercisesAndAKickedVisitorsWaitIsSkippedForBucks()
+        {
+            var quests = game.Get<LogicQuests>().visitorQuests;
+            var profile = game.Get<IPlayerProfileManager>();
+            var quest = quests.GenerateRandomQuest(new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(900), profile.level);
+            Assert.NotEmpty(quest.Objectives);
+            Assert.False(quest.Completed);
+            for (int i = 0; i < 100 && !quest.Completed; i++)
+            {
+                var objective = quest.Objectives.First(o => !o.Completed);
+                var exercise = objective.Exercise ?? GalraLio.MyGym.Data.DataTables.instance.exercises.Values.First(e => e.equipment != null && quest.CanUseEquipment(e.equipment, e.tier));
+                quest.CompleteStep(exercise, 0);
+            }
+            Assert.True(quest.Completed);
+            Assert.True(quest.Reward.coins.BaseReward.Amount > 0);
+            Assert.True(quest.Reward.experience.baseReward > 0);
+
+            var kicked = quests.GenerateRandomQuest(new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(901), profile.level);
+            kicked.OnVisitorKick();
+            Assert.Empty(kicked.Objectives);
+            Assert.InRange(kicked.TimeLeft, 59, 60);
+            Assert.Contains(kicked, quests.Quests);
+
+            game.Get<IWallet>().Add(100.Of<FitBucks>());
+            int bucks = Bucks;
+            int cost = kicked.SkipCost.FitBucks().Amount;
+            Assert.True(cost > 0);
+            var skipped = kicked.TrySkipAsync();
+            game.Frames(5);
+            Assert.Equal(GalraLio.MyGym.Logic.Common.SkipLogic.SkipResult.Skipped, skipped.Result);
+            Assert.Equal(bucks - cost, Bucks);
+            Assert.DoesNotContain(kicked, quests.Quests);
+            quests.RemoveQuest(quest);
+        }
+
+        // Row 44: the HUD skip panel's skip of a person's exercise (bucks) → ExerciseSkipRequested
+        // → SkipExerciseCommand leaves two seconds of it. The person is made from saved data, as
+        // the person manager loads one: a new one can't get its character here (no character art).
+        [Fact]
+        public void SkippingAPersonsExerciseForBucksLeavesTwoSecondsOfIt()
+        {
+            var tables = GalraLio.MyGym.Data.DataTables.instance;
+            var exercise = tables.exercises.Values.First(e => e.equipment != null && e.interruptType == GalraLio.MyGym.Data.Exercise.InterruptType.ForBucks);
+            var equipmentManager = (EquipmentManagerBase)game.Get<IEquipmentManager>();
+            int equipmentId = equipmentManager.CreateEquipment(exercise.equipment.id, new EquipmentPlacement(130, 100, 0));
+            var data = new GalraLio.MyGym.Data.Person.PersonVisitorData(950, 100, RoomType.Club, new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(950))
+            {
+                state = GalraLio.MyGym.Data.Person.PersonState.Workout,
+                workoutEquipmentId = equipmentId,
+                workoutExercise = exercise,
+                exerciseTotalTime = 600,
+                exerciseEndTime = System.DateTime.UtcNow.AddSeconds(600),
+            };
+            var person = GalraLio.MyGym.Logic.Persons.Person.InstantiateFromData(data);
+            game.Get<strange.extensions.injector.api.IInjectionBinder>().injector.Inject(person);
+
+            game.Get<IWallet>().Add(100.Of<FitBucks>());
+            int bucks = Bucks;
+            int cost = person.SkipCost.FitBucks().Amount;
+            Assert.True(cost > 0);
+            var skip = person.TrySkipAsync(null);
+            game.Frames(2);
+            Assert.Equal(GalraLio.MyGym.Logic.Common.SkipLogic.SkipResult.Skipped, skip.Result);
+            Assert.Equal(bucks - cost, Bucks);
+            Assert.InRange(person.TimeLeft, 0, 2);
+            Assert.InRange(person.exerciseTotalTime, 1, 10);
+        }
+    }
+}
