@@ -57,10 +57,15 @@ namespace MyGym.Tests.Jobs
             Program.RunFrames(15);
             Program.Dispatch("ConsentWindowViewModel.OnAcceptChosen", new List<string>());
             Program.RunFrames(30);
-            // The first tutorial starts; the player follows it to its end (its last step, set up in
-            // the tutorial's prefab, completes it), which lets the saves go on again.
+            // The first tutorial starts; the player follows it, and those that start after it, to
+            // their end (their last step, set up in the tutorial's prefab, completes them), which
+            // lets the saves go on again.
             var tutorial = (LogicTutorial)Program.Resolve(typeof(LogicTutorial));
-            if (tutorial.IsAnyTutorialRunning) tutorial.CompleteCurrentTutorial();
+            for (int i = 0; i < 20 && tutorial.IsAnyTutorialRunning; i++)
+            {
+                tutorial.CompleteCurrentTutorial();
+                Program.RunFrames(5);
+            }
             Program.RunFrames(30);
         }
 

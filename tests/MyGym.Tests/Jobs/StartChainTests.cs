@@ -1,12 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using GalraLio.MyGym.Core.Legal;
+using GalraLio.MyGym.Core.Legal.Views;
+using GalraLio.MyGym.Core.PlatformSpecific;
+using GalraLio.MyGym.Core.Strange.Commands.Game;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Core.Strange.Signals.Tutorial;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Tutorial;
 using GalraLio.MyGym.View.News;
 using GalraLio.MyGym.View.UI;
+using GalraLio.MyGym.View.UI.WindowTypes;
+using GalraLio.MyGym.View.UI.Windows.General;
+using strange.extensions.injector.api;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -44,6 +55,168 @@ namespace MyGym.Tests.Jobs
             Assert.True(game.Get<LogicTutorial>().IsTutorialFinished<InitialTutorialSequence>());
             var mailbox = Object.FindObjectOfType<MailboxCityObject>();
             Assert.True(mailbox.GetComponent<Animator>().GetBool("HasUnreadMessages"));
+        }
+        [Fact]
+        public void LegalStartupCheckAsksOnlyForNewTermsAndKeepsARevokedConsent()
+        {
+            var legal = game.Get<IUserLegal>();
+            var persistent = (IPersistent<LegalSaveModel>)legal;
+            int version = game.Get<LegalDataProvider>().Version;
+            // What the first start's answers left in the component saved under "Legal".
+            var accepted = persistent.Serialize();
+            Assert.True(accepted.TermsOfUseAccepted && accepted.PersonalDataProcessingConsentGiven && accepted.LastAcceptedTermsOfUseVersion == version);
+            try
+            {
+                // Accepted rules of this version: no window.
+                Assert.True(Check(legal).Result);
+                Assert.Null(Object.FindObjectOfType<TermsOfUseWindowViewModel>());
+
+                // A consent revoked from the settings: the check answers false and asks nothing.
+                persistent.Deserialize(new LegalSaveModel { TermsOfUseAccepted = false, LastAcceptedTermsOfUseVersion = version });
+                var revoked = Check(legal);
+                Assert.True(revoked.IsCompleted && !revoked.Result);
+                Assert.Null(Object.FindObjectOfType<TermsOfUseWindowViewModel>());
+
+                // Terms newer than those accepted are asked again; once accepted (the consent was
+                // given already) the check answers true and records the new version.
+                persistent.Deserialize(new LegalSaveModel { TermsOfUseAccepted = true, LastAcceptedTermsOfUseVersion = version - 1, PersonalDataProcessingConsentGiven = true });
+                var newer = Check(legal);
+                Assert.False(newer.IsCompleted);
+                Assert.NotNull(Object.FindObjectOfType<TermsOfUseWindowViewModel>());
+                game.Dispatch("TermsOfUseWindowViewModel.OnAccepted");
+                game.Frames(30);
+                Assert.True(newer.IsCompleted && newer.Result);
+                Assert.Equal(version, persistent.Serialize().LastAcceptedTermsOfUseVersion);
+                Assert.Null(Object.FindObjectOfType<TermsOfUseWindowViewModel>());
+            }
+            finally
+            {
+                persistent.Deserialize(accepted);
+            }
+        }
+
+        private Task<bool> Check(IUserLegal legal)
+        {
+            var check = legal.PerformStartupCheck();
+            game.Frames(15);
+            return check;
+        }
+
+        [Fact]
+        public void RevokingTheConsentFromTheSettingsAsksFirst()
+        {
+            var legal = game.Get<IUserLegal>();
+            OpenSettings();
+            game.Dispatch("SettingsWindowViewModel.RevokeConsentRequested");
+            game.Frames(15);
+            // The warning is on screen; the player cancels, and nothing is revoked.
+            Assert.NotNull(Object.FindObjectOfType<ModalConfirmWindow>());
+            game.Dispatch("ModalConfirmWindow.OnCancelClick");
+            game.Frames(15);
+            Assert.True(legal.HasGivenConsentToProcessPersonalData);
+            Assert.DoesNotContain("revoke", game.Output.ToLowerInvariant());
+        }
+
+        [Fact]
+        public void ForcedTutorialRunsBlockingSavesUntilCompleted()
+        {
+            var tutorial = game.Get<LogicTutorial>();
+            var blocking = new List<SaveBehaviour>();
+            Action<SaveBehaviour, SaveBlockingContext> listener = (behaviour, context) => { if (context == SaveBlockingContext.Tutorial) blocking.Add(behaviour); };
+            int finished = 0;
+            Action onFinished = () => finished++;
+            var saves = game.Get<ChangeSaveBehaviour>();
+            saves.AddListener(listener);
+            game.Get<OnTutorialFinished>().AddListener(onFinished);
+            try
+            {
+                game.Dispatch("ForceTutorialStart", "SecondVisitorTutorialSequence");
+                game.Frames(5);
+                Assert.True(tutorial.IsTutorialRunning<SecondVisitorTutorialSequence>());
+                Assert.True(tutorial.IsAnyTutorialRunning);
+                var running = Object.FindObjectOfType<SecondVisitorTutorialSequence>();
+                Assert.Equal("Active Scenarios", running.transform.parent.name);
+                Assert.Equal(new[] { SaveBehaviour.SaveDisabled }, blocking);
+
+                // Its last step completes it: saves go on, it is recorded as finished and gone.
+                tutorial.CompleteCurrentTutorial();
+                game.Frames(5);
+                Assert.Equal(new[] { SaveBehaviour.SaveDisabled, SaveBehaviour.SaveEnabled }, blocking);
+                Assert.Equal(1, finished);
+                Assert.False(tutorial.IsAnyTutorialRunning);
+                Assert.True(tutorial.IsTutorialFinished<SecondVisitorTutorialSequence>());
+                Assert.Null(Object.FindObjectOfType<SecondVisitorTutorialSequence>());
+            }
+            finally
+            {
+                saves.RemoveListener(listener);
+                game.Get<OnTutorialFinished>().RemoveListener(onFinished);
+                if (tutorial.IsAnyTutorialRunning) tutorial.CompleteCurrentTutorial();
+            }
+        }
+
+        [Fact]
+        public void RateUsOpensTheStoreAndIsNotAskedAgain()
+        {
+            var profile = game.Get<ILogicPlayerProfile>();
+            profile.alreadyRateUs = false;
+            game.Get<WindowRequestSignal>().Dispatch(new RateUs());
+            game.Frames(15);
+            game.Dispatch("RateUsViewModel.RateUs");
+            game.Frames(15);
+            Assert.True(profile.alreadyRateUs);
+            Assert.Contains("Application.OpenURL: " + game.Get<IStoreUrlProvider>().StoreUrl, game.Output);
+            Assert.Null(Object.FindObjectOfType<RateUsViewModel>());
+
+            // The check after the launch asks for the window only from showRateUsLevel on, and
+            // never once rated.
+            var requested = new List<WindowType>();
+            Action<WindowType> listener = requested.Add;
+            var windows = game.Get<WindowRequestSignal>();
+            windows.AddListener(listener);
+            try
+            {
+                TryShowRateUs();
+                profile.alreadyRateUs = false;
+                Assert.True(profile.level < DataTables.instance.balanceData.Constants.showRateUsLevel);
+                TryShowRateUs();
+                Assert.Empty(requested);
+            }
+            finally
+            {
+                windows.RemoveListener(listener);
+            }
+        }
+
+        private void TryShowRateUs()
+        {
+            var command = new TryShowRateUsWindowCommand();
+            game.Get<IInjectionBinder>().injector.Inject(command, false);
+            command.Execute();
+            game.Frames(5);
+        }
+
+        [Fact]
+        public void SettingsOpenTheGamesPages()
+        {
+            OpenSettings();
+            game.Dispatch("SettingsWindowViewModel.OpenGalraLioPage");
+            Assert.Contains("Application.OpenURL: http://gamestudio.example/", game.Output);
+            game.Dispatch("SettingsWindowViewModel.OpenInstagramPage");
+            game.Frames(15);
+            Assert.Contains("Application.OpenURL: https://www.instagram.com/example_gym", game.Output);
+            OpenSettings();
+            game.Dispatch("SettingsWindowViewModel.OpenFacebookPage");
+            game.Frames(15);
+            Assert.Contains("Application.OpenURL: https://www.facebook.com/example-gym", game.Output);
+            // Opening a page closes the settings.
+            Assert.Null(Object.FindObjectOfType<SettingsWindow>());
+        }
+
+        private void OpenSettings()
+        {
+            game.Get<WindowRequestSignal>().Dispatch(new Settings());
+            game.Frames(15);
         }
     }
 }
