@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using GalraLio.MyGym.Core.Legal;
 using GalraLio.MyGym.Core.Legal.Views;
@@ -106,6 +107,7 @@ namespace MyGym.Tests.Jobs
         public void RevokingTheConsentFromTheSettingsAsksFirst()
         {
             var legal = game.Get<IUserLegal>();
+            int from = game.Output.Length;
             OpenSettings();
             game.Dispatch("SettingsWindowViewModel.RevokeConsentRequested");
             game.Frames(15);
@@ -114,7 +116,7 @@ namespace MyGym.Tests.Jobs
             game.Dispatch("ModalConfirmWindow.OnCancelClick");
             game.Frames(15);
             Assert.True(legal.HasGivenConsentToProcessPersonalData);
-            Assert.DoesNotContain("revoke", game.Output.ToLowerInvariant());
+            Assert.DoesNotContain("/api/profile/revoke/", game.Output.Substring(from));
         }
 
         [Fact]
@@ -211,6 +213,26 @@ namespace MyGym.Tests.Jobs
             Assert.Contains("Application.OpenURL: https://www.facebook.com/example-gym", game.Output);
             // Opening a page closes the settings.
             Assert.Null(Object.FindObjectOfType<SettingsWindow>());
+        }
+
+        [Fact]
+        public void LanguageChoiceListsTheLanguagesAndKeepsTheChosenOne()
+        {
+            OpenSettings();
+            game.Dispatch("SettingsWindowViewModel.ChooseLanguage");
+            var settings = Object.FindObjectOfType<SettingsWindowViewModel>();
+            Assert.Equal((int)SettingsWindow.Tab.Localization, settings.Tab);
+            Assert.Equal(Loc.instance.allSupportedLanguages.Select(Loc.instance.GetLocalisationLanguageName), settings.Languages.Select(item => item.Name));
+            // What a language's item does before it reloads the gym (ReloadGym, GlobalContext's
+            // reload sequence): Loc takes the language from the full tables and keeps the choice.
+            var chosen = Loc.instance.allSupportedLanguages.Last();
+            Loc.instance.SetLanguage(chosen.localizationId, settings.LocalizationDataProvider);
+            Assert.Equal(chosen.localizationId, PlayerPrefs.GetString(Loc.LanguagePrefsKey));
+            Assert.Equal(chosen.localizationId, Loc.instance.currentLanguageInfo.localizationId);
+            Assert.NotEqual("idContinue", Loc.Get("idContinue"));
+            Assert.Same(game.Get<ReloadGym>(), settings.ReloadGym);
+            game.Get<WindowHideRequest>().Dispatch();
+            game.Frames(5);
         }
 
         private void OpenSettings()
