@@ -318,7 +318,8 @@ namespace HeadlessPlayer
         {
             var sequence = typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.TutorialSequence);
             var mode = sequence.GetField("Mode", BindingFlags.Instance | BindingFlags.NonPublic);
-            foreach (var tutorial in sequence.Assembly.GetTypes().Where(t => sequence.IsAssignableFrom(t) && !t.IsAbstract))
+            // The add-ons' tutorials are in their own folders, which their installers register.
+            foreach (var tutorial in sequence.Assembly.GetTypes().Where(t => sequence.IsAssignableFrom(t) && !t.IsAbstract && !(t.Namespace ?? "").Contains(".Modules.")))
             {
                 var prefab = Resources.Load<GameObject>("Player/Tutorials/" + tutorial.Name);
                 if (prefab.GetComponent(tutorial) != null) continue;
