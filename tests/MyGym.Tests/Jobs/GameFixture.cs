@@ -50,12 +50,13 @@ namespace MyGym.Tests.Jobs
             Assert.True(Output.Contains("GlobalState = Game"), Output);
             // The first start asks for the terms of use and the consent (CheckLegalIssuesCommand);
             // the player accepts both, and the game scene's sequence goes on to its end.
+            // (Not asked, they are left; the start chain test then fails.)
             for (int i = 0; i < 600 && Object.FindObjectOfType<TermsOfUseWindowViewModel>() == null; i++) Program.RunFrames(1);
             Program.RunFrames(15);
-            Program.Dispatch("TermsOfUseWindowViewModel.OnAccepted", new List<string>());
+            if (Object.FindObjectOfType<TermsOfUseWindowViewModel>() != null) Program.Dispatch("TermsOfUseWindowViewModel.OnAccepted", new List<string>());
             for (int i = 0; i < 300 && Object.FindObjectOfType<ConsentWindowViewModel>() == null; i++) Program.RunFrames(1);
             Program.RunFrames(15);
-            Program.Dispatch("ConsentWindowViewModel.OnAcceptChosen", new List<string>());
+            if (Object.FindObjectOfType<ConsentWindowViewModel>() != null) Program.Dispatch("ConsentWindowViewModel.OnAcceptChosen", new List<string>());
             Program.RunFrames(30);
             // The first tutorial starts; the player follows it, and those that start after it, to
             // their end (their last step, set up in the tutorial's prefab, completes them), which
