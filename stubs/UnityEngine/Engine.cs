@@ -274,6 +274,12 @@ namespace UnityEngine.Headless
                 if (!mb.m_Destroyed && mb.gameObject.activeInHierarchy) Call(mb, "OnApplicationPause", paused);
         }
 
+        /// <summary>Lets real time pass with no frame run, as while the app is paused in the background.</summary>
+        public static void PassTime(float seconds)
+        {
+            Time.Pass(seconds);
+        }
+
         /// <summary>Sends OnApplicationQuit, then destroys every object (OnDisable, OnDestroy).</summary>
         public static void Quit()
         {

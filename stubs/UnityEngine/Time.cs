@@ -28,6 +28,12 @@ namespace UnityEngine
             frameCount++;
         }
 
+        /// <summary>Real time passing with no frame (the app in the background).</summary>
+        internal static void Pass(float seconds)
+        {
+            realtimeSinceStartup += seconds;
+        }
+
         internal static void ResetClock()
         {
             time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;

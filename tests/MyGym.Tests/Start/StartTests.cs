@@ -49,11 +49,12 @@ namespace MyGym.Tests.Start
             finally
             {
                 if (Directory.Exists(data)) Directory.Delete(data, true);
+                if (Directory.Exists(data + ".cache")) Directory.Delete(data + ".cache", true);
             }
         }
 
-        /// <summary>The Player run to quit (450 frames, then quit) with its data in data; its output.</summary>
-        private static string Play(string data)
+        /// <summary>The Player run with its data in data (its cache beside it), on the lines given (by default 450 frames, then quit); its output.</summary>
+        internal static string Play(string data, params string[] lines)
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "MyGym.sln")))
@@ -66,10 +67,11 @@ namespace MyGym.Tests.Start
                 UseShellExecute = false,
             };
             start.Environment["MYGYM_PERSISTENT_DATA_PATH"] = data;
+            start.Environment["MYGYM_CACHE_PATH"] = data + ".cache";
             using var player = Process.Start(start);
             var errors = player.StandardError.ReadToEndAsync();
-            player.StandardInput.WriteLine("frames 450");
-            player.StandardInput.WriteLine("quit");
+            foreach (var line in lines.Length > 0 ? lines : new[] { "frames 450", "quit" })
+                player.StandardInput.WriteLine(line);
             player.StandardInput.Close();
             var output = player.StandardOutput.ReadToEnd();
             Assert.True(player.WaitForExit(120000));

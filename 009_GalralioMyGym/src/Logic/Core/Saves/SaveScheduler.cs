@@ -118,7 +118,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves
 
         private void OnSaveRequested(SaveType saveType)
         {
-            // Soon and InBatch behave the same way: both wait for the next late-update check.
+            // Soon and OnThisFrame behave the same way: both wait for the next late-update check.
             if (saveType == SaveType.Soon)
             {
                 frameSaveRequested = true;
@@ -126,7 +126,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves
             }
 
 
-            if (saveType == SaveType.InBatch)
+            if (saveType == SaveType.OnThisFrame)
             {
                 frameSaveRequested = true;
                 return;

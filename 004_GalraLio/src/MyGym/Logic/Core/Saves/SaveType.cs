@@ -7,8 +7,6 @@ namespace GalraLio.MyGym.Logic.Core.Saves
 	{
 		OnThisFrame,
 		Soon,
-		Immediate,
-		/// <summary>Part of a series of changes; written with the next frame check like Soon.</summary>
-		InBatch
+		Immediate
 	}
 }

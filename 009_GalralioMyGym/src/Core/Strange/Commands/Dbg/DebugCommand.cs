@@ -16,6 +16,6 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Dbg
         /// Sealed, so subclasses cannot override Execute and must put their work in DebugAction.
         /// </summary>
         public sealed override void Execute()
-        { }
+        { DebugAction(); }
     }
 }
