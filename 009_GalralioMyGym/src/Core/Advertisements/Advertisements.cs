@@ -32,6 +32,12 @@ namespace GalraLio.MyGym.Core.Advertisements
 
         private readonly List<IPromoAdsNetwork> networks = new List<IPromoAdsNetwork>();
 
+        /// <summary>The ad networks, which the context injects before Init.</summary>
+        public IEnumerable<IPromoAdsNetwork> Networks
+        {
+            get { return networks; }
+        }
+
         private bool initialized;
         private int level;
         private int inAppsCount;
