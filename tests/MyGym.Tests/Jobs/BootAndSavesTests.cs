@@ -223,7 +223,7 @@ namespace MyGym.Tests.Jobs
             }
             // The scene is loaded again from the save written at the pause, and the game restarts.
             for (int i = 0; i < 600 && Count(game.Output, "GlobalState = Game") == started; i++) game.Frames(1);
-            game.Frames(30);
+            game.Settle();
             Assert.True(Count(game.Output, "GlobalState = Game") > started, game.Output);
             Assert.True(Count(game.Output, "adding to loaded news") > loaded, game.Output);
             Assert.True(game.Get<Game>().HasStarted);

@@ -48,19 +48,28 @@ namespace MyGym.Tests.Jobs
             // The game's Game object logs its state as it switches (as a crash-report key).
             for (int i = 0; i < 3000 && !Output.Contains("GlobalState = Game"); i++) Program.RunFrames(1);
             Assert.True(Output.Contains("GlobalState = Game"), Output);
-            // The first start asks for the terms of use and the consent (CheckLegalIssuesCommand);
-            // the player accepts both, and the game scene's sequence goes on to its end.
-            // (Not asked, they are left; the start chain test then fails.)
-            for (int i = 0; i < 600 && Object.FindObjectOfType<TermsOfUseWindowViewModel>() == null; i++) Program.RunFrames(1);
-            Program.RunFrames(15);
-            if (Object.FindObjectOfType<TermsOfUseWindowViewModel>() != null) Program.Dispatch("TermsOfUseWindowViewModel.OnAccepted", new List<string>());
-            for (int i = 0; i < 300 && Object.FindObjectOfType<ConsentWindowViewModel>() == null; i++) Program.RunFrames(1);
-            Program.RunFrames(15);
-            if (Object.FindObjectOfType<ConsentWindowViewModel>() != null) Program.Dispatch("ConsentWindowViewModel.OnAcceptChosen", new List<string>());
+            Settle();
+        }
+
+        /// <summary>
+        /// Plays the game scene's start to its end, as a player does: the terms of use and the
+        /// consent are accepted when they are asked (CheckLegalIssuesCommand), the sequence goes on
+        /// until the splash is removed, and the tutorials that start are followed to their end
+        /// (their last step, set up in the tutorial's prefab, completes them), which lets the
+        /// saves go on again. The start chain test fails when the start asks for nothing.
+        /// </summary>
+        public void Settle()
+        {
+            for (int i = 0; i < 900 && Object.FindObjectOfType<GalraLio.MyGym.View.UI.SplashScreenView>() != null; i++)
+            {
+                Program.RunFrames(1);
+                if (Object.FindObjectOfType<TermsOfUseWindowViewModel>() == null && Object.FindObjectOfType<ConsentWindowViewModel>() == null) continue;
+                // A window is read before it is tapped.
+                Program.RunFrames(15);
+                if (Object.FindObjectOfType<TermsOfUseWindowViewModel>() != null) Program.Dispatch("TermsOfUseWindowViewModel.OnAccepted", new List<string>());
+                else if (Object.FindObjectOfType<ConsentWindowViewModel>() != null) Program.Dispatch("ConsentWindowViewModel.OnAcceptChosen", new List<string>());
+            }
             Program.RunFrames(30);
-            // The first tutorial starts; the player follows it, and those that start after it, to
-            // their end (their last step, set up in the tutorial's prefab, completes them), which
-            // lets the saves go on again.
             var tutorial = (LogicTutorial)Program.Resolve(typeof(LogicTutorial));
             for (int i = 0; i < 20 && tutorial.IsAnyTutorialRunning; i++)
             {

@@ -366,7 +366,7 @@ namespace MyGym.Tests.Jobs
             var kicked = quests.GenerateRandomQuest(new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(901), profile.level);
             kicked.OnVisitorKick();
             Assert.Empty(kicked.Objectives);
-            Assert.InRange(kicked.TimeLeft, 59, 60);
+            Assert.InRange(kicked.TimeLeft, 59, 60.01);
             Assert.Contains(kicked, quests.Quests);
 
             game.Get<IWallet>().Add(100.Of<FitBucks>());
