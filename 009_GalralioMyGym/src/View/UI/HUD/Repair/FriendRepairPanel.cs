@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using MyGym.Legacy.Persons;
 using Newtonsoft.Json.Bson;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
-using GalraLio.MyGym.Data.Social;
-using GalraLio.MyGym.FileSystem;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.HUD.Elements;
 using GalraLio.Utils;
