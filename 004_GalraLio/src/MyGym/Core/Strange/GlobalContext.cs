@@ -70,7 +70,8 @@ namespace GalraLio.MyGym.Core.Strange {
             // Coroutines and scheduled signals that must outlive the game scene run on the root.
             injectionBinder.Bind<ICoroutineProvider>().ToValue(root).ToName(GameContext.Global).CrossContext();
             injectionBinder.Bind<SignalScheduler>().ToSingleton().ToName(GameContext.Global).CrossContext();
-            injectionBinder.Bind<JsonSerializerSettings>().ToValue(new JsonSerializerSettings()).CrossContext();
+            // The server's messages are read as the class their "type" names.
+            injectionBinder.Bind<JsonSerializerSettings>().ToValue(new JsonSerializerSettings { Converters = { new GalraLio.MyGym.Network.Messages.MessageJsonConverter() } }).CrossContext();
             injectionBinder.Bind<IDateTime>().To<RealDateTime>().ToSingleton().CrossContext();
 
             // Runs from the start of the application until the splash goes away.
