@@ -148,7 +148,6 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<LogicAdvertisements>().ToSingleton();
             injectionBinder.Bind<Logic.Estate.Facade.EquipmentRegistry>().ToSingleton();
             injectionBinder.Bind<Logic.Rooms.Types.IRoomFactory>().To<Logic.Rooms.Types.RoomFactory>().ToSingleton();
-            injectionBinder.Bind<Logic.Rooms.GymOwner>().ToSingleton();
             injectionBinder.Bind<Logic.NextDayDetector>().ToSingleton();
             // One completion, claim, time-out and seen signal per quest type, shared by its quests,
             // their manager and the listeners.

@@ -123,6 +123,9 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<IFriendsManager>().To<NetworkFriendsManager>().ToSingleton().CrossContext();
             injectionBinder.Bind<Social.AvatarLoader>().ToSingleton().CrossContext();
             injectionBinder.Bind<Constraints>().ToSingleton().CrossContext();
+            // The owner of the gym on show: set before a visit reloads the game scene, read by the
+            // visited scene.
+            injectionBinder.Bind<Logic.Rooms.GymOwner>().ToSingleton().CrossContext();
 
             // Saves: the local file, the server copy and a friend's save, and the chain that turns
             // their bytes into a save model.
