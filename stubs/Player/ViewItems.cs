@@ -90,6 +90,7 @@ namespace HeadlessPlayer
             var pending = new Stack<Item>();
             bool expect = false;
             string owner = null;
+            string literal = null;
             for (int i = 0; i < il.Length;)
             {
                 short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
@@ -100,9 +101,12 @@ namespace HeadlessPlayer
                 i += OperandSize(code, il, i);
 
                 Type produced = null;
+                var given = literal;
+                literal = null;
                 if (code == OpCodes.Ldstr)
                 {
                     if (expect) pending.Push(new Item { Alias = method.Module.ResolveString(operand), Owner = owner });
+                    else literal = method.Module.ResolveString(operand);
                     expect = false;
                     continue;
                 }
@@ -113,6 +117,15 @@ namespace HeadlessPlayer
                     catch (ArgumentException) { continue; }
                     var info = called as MethodInfo;
                     produced = info?.ReturnType;
+                    // A text handed to the view's own method that looks an item up by it (e.g.
+                    // BindBackgroundClick("imgModalBkg")) names that item.
+                    if (given != null && called.DeclaringType == method.DeclaringType && called.GetParameters().Length == 1 &&
+                        called.GetParameters()[0].ParameterType == typeof(string))
+                    {
+                        var item = new Item { Alias = given };
+                        item.Types.AddRange(Components(info));
+                        if (item.Types.Count > 0) items.Add(item);
+                    }
                     if (called.DeclaringType == typeof(UIGenericView) && pending.Count > 0 &&
                         called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
                     {
