@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using GalraLio.MyGym.Core;
 using GalraLio.MyGym.Core.Legal;
@@ -38,13 +39,24 @@ namespace MyGym.Tests.Jobs
     /// classes, as another device would.
     /// </summary>
     [Collection("Game")]
-    public class NetworkTests
+    public class NetworkTests : IDisposable
     {
         private readonly GameFixture game;
+        /// <summary>The test runner's context, which the engine's main-thread context replaces while the game runs.</summary>
+        private readonly SynchronizationContext runner = SynchronizationContext.Current;
 
         public NetworkTests(GameFixture game)
         {
             this.game = game;
+            // A frame makes the engine's context current, so the game's awaits started by the test
+            // come back on the main thread.
+            game.Frames(1);
+        }
+
+        public void Dispose()
+        {
+            // The runner's own awaits after the test go back to its context.
+            SynchronizationContext.SetSynchronizationContext(runner);
         }
 
         // ------------------------------------------------------------------ helpers
@@ -221,6 +233,53 @@ namespace MyGym.Tests.Jobs
             var status = Wait(game.Get<IServerApi>().GetSocialStatus(SocialNetworkType.Facebook, id));
             Assert.True(status.Result.IsLinked);
             Assert.Equal(ProfileId, status.Result.Id);
+        }
+
+        [Fact]
+        public void FacebookAccountOfAnotherProfileIsRelinkedWhenThePlayerKeepsTheDevice()
+        {
+            // Row 17 (relink): the Facebook account is linked to another profile with a gym; the
+            // login shows the save conflict, and keeping the device's progress moves the link to
+            // this profile.
+            var other = OtherPlayer();
+            UploadGym(other);
+            var facebook = game.Get<ISocialManager>().Get<FacebookNetwork>();
+            var id = Wait(facebook.GetUserDataAsync()).userId;
+            Assert.True(Wait(other.RelinkSocialNetworkAsync(SocialNetworkType.Facebook, id)).IsOk);
+            Assert.Equal(other.ProfileId, Wait(game.Get<IServerApi>().GetSocialStatus(SocialNetworkType.Facebook, id)).Result.Id);
+
+            var model = game.Get<Game>();
+            bool firstSession = model.IsFirstSession;
+            // A player past the first session, with a save on the device, is asked (on the first
+            // session the cloud is taken).
+            model.IsFirstSession = false;
+            var device = game.Get<IInjectionBinder>().GetInstance<ISaveIoWorker>("Offline");
+            var deviceSave = Wait(device.Read(null));
+            Assert.True(Wait(device.Write(null, PackedGym(100))));
+            var legal = GiveConsent();
+            game.Get<IPlayerProfileManager>().wasFBConnected = true;
+            var window = View<FriendsWindowViewModel>();
+            try
+            {
+                window.TryConnectFacebook();
+                var conflict = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.OverlayUi>().saveConflict;
+                var keepDevice = conflict.genericView.GetComponent<UnityEngine.UI.Button>("btnUseDevice");
+                // The conflict window holds its buttons back for a moment when it shows.
+                var enabled = conflict.genericView.GetComponent<UnityEngine.UI.Selectable>("btnUseDevice");
+                WaitUntil(() => !enabled.interactable, "no save conflict shown");
+                WaitUntil(() => enabled.interactable, "the conflict's buttons stay off");
+                keepDevice.onClick.Invoke();
+                WaitUntil(() => facebook.State == SocialNetworkState.LoggedInAndSynced, "Facebook did not sync: " + facebook.State);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(window.gameObject);
+                RestoreLegal(legal);
+                model.IsFirstSession = firstSession;
+                if (deviceSave == null) System.IO.File.Delete(FileSystem.ResourcePaths.Persistent.SaveFullPath);
+                else Wait(device.Write(null, deviceSave));
+            }
+            Assert.Equal(ProfileId, Wait(game.Get<IServerApi>().GetSocialStatus(SocialNetworkType.Facebook, id)).Result.Id);
         }
 
         [Fact]
