@@ -208,6 +208,30 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
+        public void SessionLogsInAgainOnlyWhenItHasNoLogin()
+        {
+            // Row 14's rule: a request that needs a login reuses the session's; after a logout
+            // (a reload or another profile) the next one logs in anew, to the same profile.
+            var session = game.Get<Session>();
+            Assert.Equal(LoginStatus.OK, Wait(session.RefreshLogin()));
+            int logins = Logins();
+            Assert.Equal(LoginStatus.OK, Wait(session.RefreshLogin()));
+            Assert.Equal(logins, Logins());
+
+            session.Logout();
+            Assert.Equal(LoginStatus.OK, Wait(session.RefreshLogin()));
+            Assert.Equal(logins + 1, Logins());
+            Assert.Equal(ProfileId, session.Data.profileId);
+        }
+
+        /// <summary>The login requests of this game's client so far.</summary>
+        private int Logins()
+        {
+            var request = "Post /api/login/" + game.Get<LocallySavedData>().ClientId;
+            return game.Output.Split('\n').Count(line => line.EndsWith(request, StringComparison.Ordinal));
+        }
+
+        [Fact]
         public void ProfileIsPushedToTheServerAndPulledBack()
         {
             // Row 15: the save goes to the server copy of the profile through the game's online
