@@ -28,6 +28,8 @@ namespace MyGym.Tests.Network
     {
         private readonly Process server;
         private readonly string url;
+        /// <summary>The hosts of the network settings asset, which Api points at this test's server; given back at the end.</summary>
+        private readonly List<string> hosts = Settings().Data.hosts.ToList();
 
         public ServerTests()
         {
@@ -47,9 +49,17 @@ namespace MyGym.Tests.Network
 
         public void Dispose()
         {
+            Settings().Data.hosts = hosts;
             if (!server.HasExited)
                 server.Kill();
             server.Dispose();
+        }
+
+        private static NetworkSettings Settings()
+        {
+            var settings = new NetworkSettings();
+            settings.Prepare();
+            return settings;
         }
 
         /// <summary>The network pieces joined as GlobalContext binds them.</summary>
