@@ -150,7 +150,6 @@ namespace GalraLio.MyGym.Core.Strange {
             // Each piece of equipment is its own instance, made by the equipment manager.
             injectionBinder.Bind<Logic.Estate.Equipment>().To<Logic.Estate.Equipment>();
             injectionBinder.Bind<Logic.Rooms.Types.IRoomFactory>().To<Logic.Rooms.Types.RoomFactory>().ToSingleton();
-            injectionBinder.Bind<Logic.Rooms.GymOwner>().ToSingleton();
             injectionBinder.Bind<Logic.NextDayDetector>().ToSingleton();
             // One completion, claim, time-out and seen signal per quest type, shared by its quests,
             // their manager and the listeners.
