@@ -107,7 +107,8 @@ namespace GalraLio.MyGym.Core.Strange {
             // rooms only once the save is applied), and saving is turned on. Then the legal check
             // (its answer decides the ads' consent and the social logins), the ads, the server
             // session, the particles warmed up under the splash, the splash goes, the needed
-            // tutorials start, and the windows that wait for no tutorial follow one by one.
+            // tutorials start, and the windows that wait for no tutorial follow one by one; the idle
+            // trainers' earnings window waits for the tutorials and windows before it.
             commandBinder.Bind<GameSceneLoaded>()
                          .To<InstantiateSceneObjectsFromModulesCommand>()
                          .To<InitPresentersCommand>()
@@ -126,6 +127,7 @@ namespace GalraLio.MyGym.Core.Strange {
                          .To<Commands.Game.CheckForAvailableOffersCommand>()
                          .To<Commands.Game.ShowNewsCommand>()
                          .To<Commands.Game.TryShowRateUsWindowCommand>()
+                         .To<MyGym.Trainers.Idle.Commands.TryShowIdleTrainerWindowCommand>()
                          .InSequence();
             commandBinder.Bind<SetGameObjectActiveStateByTag>().To<SetGameObjectActiveStateByTagCommand>();
 
