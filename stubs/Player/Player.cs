@@ -62,6 +62,8 @@ namespace HeadlessPlayer
                     new Node("Overlay", typeof(OverlayUi),
                         new Node("ModalConfirmWindow", typeof(ModalConfirmWindow)),
                         new Node("SaveConflict", typeof(SaveConflictView)))),
+                // The ads' object, which stays across scenes (the ads' logic uses its instance).
+                new Node("Advertisements", typeof(GalraLio.MyGym.Core.Advertisements.Advertisements)),
             },
             ["City1"] = new[]
             {
@@ -71,6 +73,8 @@ namespace HeadlessPlayer
                     new Node("CameraSetup", typeof(Transform),
                         new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController) })),
                     new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
+                    // The rewards' fly-outs and bursts (found by the game's VisualRewarder).
+                    new Node("VisualRewarder", typeof(GalraLio.MyGym.View.Rewards.VisualRewarderView)),
                     new Node("PresenterSpawner", typeof(PresenterSpawner)),
                     // The rooms (under the game's context, which injects their views), listed in
                     // its GameObjectsArray, the gym's own first: one for each kind the room
@@ -81,6 +85,8 @@ namespace HeadlessPlayer
                         Room(GalraLio.MyGym.Data.Room.RoomType.SportClub),
                         Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar))),
                 new Node("Active Scenarios", typeof(Transform)),
+                // The game's sounds (no clips here), which windows and rewards play through its instance.
+                new Node("Sound", new[] { typeof(AudioSource), typeof(GalraLio.MyGym.View.Sound) }),
                 // The sport lane quest board, found by its tag, with its planks in a GameObjectsArray.
                 new Node(SportLaneQuestBoard, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                     new Node("Plank1", typeof(GalraLio.MyGym.View.Actions.LeanTweenTransform)),
@@ -252,7 +258,7 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The views a scene object holds below it and takes by the types of its public view
-        /// properties (as GUIRoot does with its windows): one object for each.
+        /// properties (as GUIRoot does with its windows): one UI object (a RectTransform) for each.
         /// </summary>
         private static Node[] ViewsNamedBy(Type owner)
         {
@@ -260,6 +266,14 @@ namespace HeadlessPlayer
                 .Select(p => p.PropertyType)
                 .Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && ViewItems.IsGenericView(t))
                 .Distinct()
+                .Select(t => new Node(t.Name, new[] { typeof(RectTransform), t }, t == typeof(GalraLio.MyGym.View.UI.HUD.HUD) ? HudElements() : new Node[0]))
+                .ToArray();
+        }
+
+        /// <summary>The HUD's elements that the presenters take from it (HUD.Get): one object for each.</summary>
+        private static Node[] HudElements()
+        {
+            return new[] { typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.JuiceBarHudButton), typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SportClubHudButton) }
                 .Select(t => new Node(t.Name, t))
                 .ToArray();
         }
@@ -309,7 +323,9 @@ namespace HeadlessPlayer
             var prefab = Resources.Load<GameObject>("Player/" + mode + "Presenters");
             if (prefab.transform.childCount > 0) return prefab;
             var presenters = typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).Assembly.GetTypes()
-                .Where(t => typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.Name.EndsWith(otherMode, StringComparison.Ordinal));
+                .Where(t => typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.Name.EndsWith(otherMode, StringComparison.Ordinal))
+                // The providers first (rooms, characters, equipment…): the others use them from their own Awake and Start.
+                .OrderBy(t => t.GetInterfaces().Any(i => i.Namespace == "GalraLio.MyGym.Presentation.Providers") ? 0 : 1);
             var child = new GameObject("Presenters");
             child.transform.SetParent(prefab.transform, false);
             foreach (var presenter in presenters) child.AddComponent(presenter);

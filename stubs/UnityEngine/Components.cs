@@ -45,6 +45,7 @@ namespace UnityEngine
     }
 
     /// <summary>Emits nothing headless; holds the module settings and whether it was told to play.</summary>
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed class ParticleSystem : Component
     {
         public enum ParticleSystemCurveMode { Constant = 0, Curve = 1 }

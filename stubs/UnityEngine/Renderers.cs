@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the renderer components (Renderer, MeshRenderer,
+// Stand-in for the Unity engine (UnityEngine): the renderer components (Renderer, MeshRenderer, ParticleSystemRenderer,
 // SkinnedMeshRenderer, SpriteRenderer), MeshFilter and SortingLayer, as plain holders of their materials and
 // settings; nothing is drawn.
 using System;
@@ -58,6 +58,9 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
+
+    /// <summary>The renderer that Unity puts beside every ParticleSystem.</summary>
+    public class ParticleSystemRenderer : Renderer { }
 
     public class SkinnedMeshRenderer : Renderer
     {
