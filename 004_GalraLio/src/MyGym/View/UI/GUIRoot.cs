@@ -207,6 +207,7 @@ namespace GalraLio.MyGym.View.UI {
 			// canvas, the HUD and this root.
 			overheadUICanvas = OverheadUI.OverheadUIManager.instance.gameObject.GetComponent<Canvas>();
 			windows = new WindowManager(overheadUICanvas, hud, this, windowsParent != null ? windowsParent : transform, popupsParent != null ? popupsParent : transform);
+			Binder.injector.Inject(windows, false);
 			// Only property values implementing IWindowTypeProvider become managed windows; null
 			// properties drop out through OfType.
 			var windowsInfo = uiBaseViewProps
