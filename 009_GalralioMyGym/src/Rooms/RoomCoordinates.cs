@@ -33,6 +33,7 @@ namespace GalraLio.MyGym.Rooms
         public bool IsValidSize => x > 0 && y > 0;
 
         /// <summary>As a size: turned a quarter, width and depth swapped.</summary>
+        [Newtonsoft.Json.JsonIgnore]
         public RoomCoordinates SizeRotated => new RoomCoordinates(y, x);
 
         /// <summary>Cells covered by a size: x × y.</summary>
