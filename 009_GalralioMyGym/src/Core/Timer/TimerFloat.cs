@@ -9,7 +9,7 @@ namespace GalraLio.MyGym.Core.Timer
     /// game was away is then applied by the owner with FastForward.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public class TimerFloat
+    public class TimerFloat : IComparable<TimerFloat>, IComparable
     {
         [JsonProperty("total")]
         private float secondsTotal;
@@ -71,5 +71,10 @@ namespace GalraLio.MyGym.Core.Timer
         {
             endsAt = Math.Min(endsAt, Now);
         }
+
+        /// <summary>Timers order by the moment they run out (the juice orders' queue takes the latest with Max).</summary>
+        public int CompareTo(TimerFloat other) => other == null ? 1 : endsAt.CompareTo(other.endsAt);
+
+        public int CompareTo(object other) => CompareTo(other as TimerFloat);
     }
 }
