@@ -1,0 +1,128 @@
+using System.Linq;
+using GalraLio.MyGym.Core.Analytics;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Common.SkipLogic;
+using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.JuiceBar.Facade;
+using GalraLio.MyGym.Logic.Player.Wallet;
+using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Rooms.Facade;
+using GalraLio.MyGym.Logic.SportAgency.Facade;
+using GalraLio.MyGym.Logic.Storables;
+using Xunit;
+
+namespace MyGym.Tests.Jobs
+{
+    /// <summary>
+    /// The feature buildings of shared/JOBS.md (rows 52–57), played through the facades their
+    /// presenters call, taken from the running game. A building is unlocked as the player does it:
+    /// the level through experience, the room through its unlock and the unlock window's skip.
+    /// </summary>
+    [Collection("Game")]
+    public class FeatureBuildingsTests
+    {
+        private static readonly SpendingInfo Gift = new SpendingInfo("Test", "Gift");
+
+        private readonly GameFixture game;
+        private readonly IPlayerProfileManager profile;
+        private readonly IWallet wallet;
+        private readonly IStorage storage;
+
+        public FeatureBuildingsTests(GameFixture game)
+        {
+            this.game = game;
+            profile = game.Get<IPlayerProfileManager>();
+            wallet = game.Get<IWallet>();
+            storage = game.Get<IStorage>();
+        }
+
+        [Fact]
+        public void JuiceBar_RecipeShortOfFruitsIsRefused_AndTheShortageIsBoughtWithBucksIntoAnOrder()
+        {
+            var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            Give(new Cost(Cost.CostType.BucksOnly, 50));
+            var have = storage.GetResourcesCount(fruit);
+            if (have > 0) storage.SpendResource(fruit, Gift, have);
+            int orders = juiceBar.Orders.Count, bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+
+            // The recipe dropped on the order panel without its fruits: refused, nothing spent.
+            Assert.False(juiceBar.Make(recipe));
+            Assert.Equal(orders, juiceBar.Orders.Count);
+            Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
+
+            // The shortage window's confirm buys the missing fruits with bucks and makes the juice.
+            var price = storage.GetExtraBucksPrice(recipe.cost.ToItemPrice()).value;
+            Assert.True(price > 0);
+            Assert.True(juiceBar.BuyShortageOfFruits(recipe));
+            Assert.Equal(bucks - price, wallet.GetAmountOf(CurrencyType.FitBucks));
+            Assert.Equal(0, storage.GetResourcesCount(fruit));
+            Assert.Equal(orders + 1, juiceBar.Orders.Count);
+            Assert.Contains(juiceBar.Orders, o => o.Type == recipe.id && o.Time.SecondsToFinish > 0);
+        }
+
+        [Fact]
+        public void SportAgency_OffersStayUntilTheirTimerEnds_ThenAllAreRenewed()
+        {
+            ReachLevel(DataTables.instance.balanceData.Agency.startLevel);
+            var agency = game.Get<LogicSportAgency>();
+            var renewal = agency.timerBuySlots;
+            Assert.InRange(renewal.SecondsToFinish, 1, 4 * 3600);
+            agency.slotsBuy[0].isSold = true;
+            game.Frames(2);
+            Assert.True(agency.slotsBuy[0].isSold);
+            Assert.Same(renewal, agency.timerBuySlots);
+
+            renewal.FastForward(renewal.SecondsToFinish + 1);
+            game.Frames(2);
+            Assert.False(agency.slotsBuy[0].isSold);
+            Assert.NotSame(renewal, agency.timerBuySlots);
+            Assert.InRange(agency.timerBuySlots.SecondsToFinish, 4 * 3600 - 5, 4 * 3600);
+            Assert.Equal(4, agency.slotsBuy.Count);
+        }
+
+        private T Unlocked<T>(RoomType room, int level)
+        {
+            ReachLevel(level);
+            var rooms = game.Get<IRoomManager>();
+            var building = rooms.Get(room);
+            if (building.ExpandLevel == 0)
+            {
+                Give(new Cost(Cost.CostType.CoinsOnly, 5000));
+                Give(new Cost(Cost.CostType.BucksOnly, 100));
+                // The unlock window's button, then its skip (RoomsPresenterGame.OnGymUnlockPressed).
+                Assert.True(building.TryUnlockRequest());
+                var skip = building.TrySkipAsync();
+                game.Frames(2);
+                Assert.Equal(SkipResult.Skipped, skip.Result);
+            }
+            Assert.True(building.ExpandLevel > 0);
+            return game.Get<T>();
+        }
+
+        /// <summary>
+        /// Experience through the profile up to the level. Each level-up opens the level-up
+        /// window, whose list of unlocks has no item prefab here: it throws once the level is set.
+        /// </summary>
+        private void ReachLevel(int level)
+        {
+            while (profile.level < level)
+            {
+                try
+                {
+                    profile.AddExperience(50);
+                }
+                catch (System.NullReferenceException)
+                {
+                }
+            }
+        }
+
+        private void Give(Cost cost)
+        {
+            profile.AddPriceAsReward(cost.ToItemPrice(), Gift, true);
+        }
+    }
+}
