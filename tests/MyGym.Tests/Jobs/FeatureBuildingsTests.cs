@@ -61,6 +61,12 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(0, storage.GetResourcesCount(fruit));
             Assert.Equal(orders + 1, juiceBar.Orders.Count);
             Assert.Contains(juiceBar.Orders, o => o.Type == recipe.id && o.Time.SecondsToFinish > 0);
+
+            // The next order waits for the one before: it is ready a make time later.
+            float first = juiceBar.Orders.Max(o => o.Time.SecondsToFinish);
+            Assert.True(juiceBar.BuyShortageOfFruits(recipe));
+            float next = juiceBar.Orders.Max(o => o.Time.SecondsToFinish);
+            Assert.InRange(next - first, (float)recipe.make_time.TotalSeconds - 1, (float)recipe.make_time.TotalSeconds + 1);
         }
 
         [Fact]
@@ -104,10 +110,12 @@ namespace MyGym.Tests.Jobs
 
         /// <summary>
         /// Experience through the profile up to the level. Each level-up opens the level-up
-        /// window, whose list of unlocks has no item prefab here: it throws once the level is set.
+        /// window, whose list of unlocks has no item prefab here: it throws once the level is set,
+        /// and the window is closed as a tap beside it does.
         /// </summary>
         private void ReachLevel(int level)
         {
+            if (profile.level >= level) return;
             while (profile.level < level)
             {
                 try
@@ -118,6 +126,7 @@ namespace MyGym.Tests.Jobs
                 {
                 }
             }
+            game.Dispatch("WindowHideRequest");
         }
 
         private void Give(Cost cost)
