@@ -290,6 +290,8 @@ namespace HeadlessPlayer
             var made = roots.Select(node => Make(node, null)).ToArray();
             foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("UnblockableCellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, UnblockableCell());
+            foreach (var rewarder in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.VisualRewarderView>(true)))
+                typeof(GalraLio.MyGym.View.Rewards.VisualRewarderView).GetField("popUpPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(rewarder, RewardsPopUp());
             Link(made);
             foreach (var spawner in made.SelectMany(r => r.GetComponentsInChildren<PresenterSpawner>(true)))
             {
@@ -330,6 +332,27 @@ namespace HeadlessPlayer
             child.transform.SetParent(prefab.transform, false);
             foreach (var presenter in presenters) child.AddComponent(presenter);
             return prefab;
+        }
+
+        /// <summary>
+        /// The rewards' pop-up, a prefab (an asset, blank from Resources): a UI object that fades,
+        /// whose element shows a reward's icon and amount.
+        /// </summary>
+        private static GalraLio.MyGym.View.Rewards.RewardsPopUp RewardsPopUp()
+        {
+            var prefab = Resources.Load<GameObject>("Player/RewardsPopUp");
+            var popUp = prefab.GetComponent<GalraLio.MyGym.View.Rewards.RewardsPopUp>();
+            if (popUp != null) return popUp;
+            prefab.AddComponent<RectTransform>();
+            prefab.AddComponent<CanvasGroup>();
+            var element = new GameObject("Element");
+            element.transform.SetParent(prefab.transform, false);
+            element.AddComponent<UnityEngine.UI.Image>();
+            element.AddComponent<UnityEngine.UI.Text>();
+            popUp = prefab.AddComponent<GalraLio.MyGym.View.Rewards.RewardsPopUp>();
+            typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp).GetField("element", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popUp, element);
+            Link(new[] { prefab });
+            return popUp;
         }
 
         /// <summary>
