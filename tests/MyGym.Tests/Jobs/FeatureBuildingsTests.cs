@@ -38,6 +38,37 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
+        public void JuiceBar_FruitCollectedIsMadeIntoJuice_AndTheOrderPaysItsJuiceOnce()
+        {
+            var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            var tree = juiceBar.FruitTrees.Values.First(t => t.Definition.type == fruit);
+            Give(new Cost(Cost.CostType.BucksOnly, 50));
+            int fruits = storage.GetResourcesCount(fruit);
+
+            // The tree's overhead icon, the recipe dropped on the order panel, the order's skip.
+            int collected = juiceBar.CollectFruitsFromTree(tree.Definition.name);
+            Assert.True(collected >= recipe.ingredients[fruit], "collected " + collected);
+            Assert.Equal(0, tree.NumFruits);
+            Assert.Equal(fruits + collected, storage.GetResourcesCount(fruit));
+            while (juiceBar.Orders.Count >= juiceBar.orderSlotsAvailable) Assert.True(juiceBar.ClaimOrder(0));
+            var queued = juiceBar.Orders.ToList();
+            int juices = storage.GetResourcesCount(recipe.id);
+            Assert.True(juiceBar.Make(recipe));
+            Assert.Equal(fruits + collected - recipe.ingredients[fruit], storage.GetResourcesCount(fruit));
+            var order = juiceBar.Orders.Except(queued).Single();
+            var skip = order.TrySkipAsync();
+            game.Frames(1);
+
+            Assert.Equal(SkipResult.Skipped, skip.Result);
+            Assert.DoesNotContain(juiceBar.Orders, o => ReferenceEquals(o, order));
+            Assert.Equal(juices + 1, storage.GetResourcesCount(recipe.id));
+            Assert.False(juiceBar.ClaimOrder(order));
+            Assert.Equal(juices + 1, storage.GetResourcesCount(recipe.id));
+        }
+
+        [Fact]
         public void JuiceBar_RecipeShortOfFruitsIsRefused_AndTheShortageIsBoughtWithBucksIntoAnOrder()
         {
             var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
