@@ -383,7 +383,12 @@ namespace HeadlessPlayer
         /// <summary>The HUD's elements that the presenters take from it (HUD.Get): one object for each.</summary>
         private static Node[] HudElements()
         {
-            return new[] { new Node("AchievementsHudButton", typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.AchievementsHudButton)) };
+            return new[]
+            {
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.AchievementsHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.JuiceBarHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SportClubHudButton),
+            }.Select(t => new Node(t.Name, t)).ToArray();
         }
 
         private static GameObject[] BuildScene(string name)
@@ -445,7 +450,9 @@ namespace HeadlessPlayer
             var prefab = Resources.Load<GameObject>("Player/" + mode + "Presenters");
             if (prefab.transform.childCount > 0) return prefab;
             var presenters = typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).Assembly.GetTypes()
-                .Where(t => typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.Name.EndsWith(otherMode, StringComparison.Ordinal));
+                .Where(t => typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.Name.EndsWith(otherMode, StringComparison.Ordinal))
+                // The providers first (rooms, characters, equipment…): the others use them from their own Awake and Start.
+                .OrderBy(t => t.GetInterfaces().Any(i => i.Namespace == "GalraLio.MyGym.Presentation.Providers") ? 0 : 1);
             var child = new GameObject("Presenters");
             child.transform.SetParent(prefab.transform, false);
             foreach (var presenter in presenters) child.AddComponent(presenter);

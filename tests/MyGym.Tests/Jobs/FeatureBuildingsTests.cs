@@ -1,0 +1,168 @@
+using System.Linq;
+using GalraLio.MyGym.Core.Analytics;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Common.SkipLogic;
+using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.JuiceBar.Facade;
+using GalraLio.MyGym.Logic.Player.Wallet;
+using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Rooms.Facade;
+using GalraLio.MyGym.Logic.SportAgency.Facade;
+using GalraLio.MyGym.Logic.Storables;
+using Xunit;
+
+namespace MyGym.Tests.Jobs
+{
+    /// <summary>
+    /// The feature buildings of shared/JOBS.md (rows 52–57), played through the facades their
+    /// presenters call, taken from the running game. A building is unlocked as the player does it:
+    /// the level through experience, the room through its unlock and the unlock window's skip.
+    /// </summary>
+    [Collection("Game")]
+    public class FeatureBuildingsTests
+    {
+        private static readonly SpendingInfo Gift = new SpendingInfo("Test", "Gift");
+
+        private readonly GameFixture game;
+        private readonly IPlayerProfileManager profile;
+        private readonly IWallet wallet;
+        private readonly IStorage storage;
+
+        public FeatureBuildingsTests(GameFixture game)
+        {
+            this.game = game;
+            profile = game.Get<IPlayerProfileManager>();
+            wallet = game.Get<IWallet>();
+            storage = game.Get<IStorage>();
+        }
+
+        [Fact]
+        public void JuiceBar_FruitCollectedIsMadeIntoJuice_AndTheOrderPaysItsJuiceOnce()
+        {
+            var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            var tree = juiceBar.FruitTrees.Values.First(t => t.Definition.type == fruit);
+            Give(new Cost(Cost.CostType.BucksOnly, 50));
+            int fruits = storage.GetResourcesCount(fruit);
+
+            // The tree's overhead icon, the recipe dropped on the order panel, the order's skip.
+            int collected = juiceBar.CollectFruitsFromTree(tree.Definition.name);
+            Assert.True(collected >= recipe.ingredients[fruit], "collected " + collected);
+            Assert.Equal(0, tree.NumFruits);
+            Assert.Equal(fruits + collected, storage.GetResourcesCount(fruit));
+            while (juiceBar.Orders.Count >= juiceBar.orderSlotsAvailable) Assert.True(juiceBar.ClaimOrder(0));
+            var queued = juiceBar.Orders.ToList();
+            int juices = storage.GetResourcesCount(recipe.id);
+            Assert.True(juiceBar.Make(recipe));
+            Assert.Equal(fruits + collected - recipe.ingredients[fruit], storage.GetResourcesCount(fruit));
+            var order = juiceBar.Orders.Except(queued).Single();
+            var skip = order.TrySkipAsync();
+            game.Frames(1);
+
+            Assert.Equal(SkipResult.Skipped, skip.Result);
+            Assert.DoesNotContain(juiceBar.Orders, o => ReferenceEquals(o, order));
+            Assert.Equal(juices + 1, storage.GetResourcesCount(recipe.id));
+            Assert.False(juiceBar.ClaimOrder(order));
+            Assert.Equal(juices + 1, storage.GetResourcesCount(recipe.id));
+        }
+
+        [Fact]
+        public void JuiceBar_RecipeShortOfFruitsIsRefused_AndTheShortageIsBoughtWithBucksIntoAnOrder()
+        {
+            var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            Give(new Cost(Cost.CostType.BucksOnly, 50));
+            var have = storage.GetResourcesCount(fruit);
+            if (have > 0) storage.SpendResource(fruit, Gift, have);
+            int orders = juiceBar.Orders.Count, bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+
+            // The recipe dropped on the order panel without its fruits: refused, nothing spent.
+            Assert.False(juiceBar.Make(recipe));
+            Assert.Equal(orders, juiceBar.Orders.Count);
+            Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
+
+            // The shortage window's confirm buys the missing fruits with bucks and makes the juice.
+            var price = storage.GetExtraBucksPrice(recipe.cost.ToItemPrice()).value;
+            Assert.True(price > 0);
+            Assert.True(juiceBar.BuyShortageOfFruits(recipe));
+            Assert.Equal(bucks - price, wallet.GetAmountOf(CurrencyType.FitBucks));
+            Assert.Equal(0, storage.GetResourcesCount(fruit));
+            Assert.Equal(orders + 1, juiceBar.Orders.Count);
+            Assert.Contains(juiceBar.Orders, o => o.Type == recipe.id && o.Time.SecondsToFinish > 0);
+
+            // The next order waits for the one before: it is ready a make time later.
+            float first = juiceBar.Orders.Max(o => o.Time.SecondsToFinish);
+            Assert.True(juiceBar.BuyShortageOfFruits(recipe));
+            float next = juiceBar.Orders.Max(o => o.Time.SecondsToFinish);
+            Assert.InRange(next - first, (float)recipe.make_time.TotalSeconds - 1, (float)recipe.make_time.TotalSeconds + 1);
+        }
+
+        [Fact]
+        public void SportAgency_OffersStayUntilTheirTimerEnds_ThenAllAreRenewed()
+        {
+            ReachLevel(DataTables.instance.balanceData.Agency.startLevel);
+            var agency = game.Get<LogicSportAgency>();
+            var renewal = agency.timerBuySlots;
+            Assert.InRange(renewal.SecondsToFinish, 1, 4 * 3600);
+            agency.slotsBuy[0].isSold = true;
+            game.Frames(2);
+            Assert.True(agency.slotsBuy[0].isSold);
+            Assert.Same(renewal, agency.timerBuySlots);
+
+            renewal.FastForward(renewal.SecondsToFinish + 1);
+            game.Frames(2);
+            Assert.False(agency.slotsBuy[0].isSold);
+            Assert.NotSame(renewal, agency.timerBuySlots);
+            Assert.InRange(agency.timerBuySlots.SecondsToFinish, 4 * 3600 - 5, 4 * 3600);
+            Assert.Equal(4, agency.slotsBuy.Count);
+        }
+
+        private T Unlocked<T>(RoomType room, int level)
+        {
+            ReachLevel(level);
+            var rooms = game.Get<IRoomManager>();
+            var building = rooms.Get(room);
+            if (building.ExpandLevel == 0)
+            {
+                Give(new Cost(Cost.CostType.CoinsOnly, 5000));
+                Give(new Cost(Cost.CostType.BucksOnly, 100));
+                // The unlock window's button, then its skip (RoomsPresenterGame.OnGymUnlockPressed).
+                Assert.True(building.TryUnlockRequest());
+                var skip = building.TrySkipAsync();
+                game.Frames(2);
+                Assert.Equal(SkipResult.Skipped, skip.Result);
+            }
+            Assert.True(building.ExpandLevel > 0);
+            return game.Get<T>();
+        }
+
+        /// <summary>
+        /// Experience through the profile up to the level. Each level-up opens the level-up
+        /// window, whose list of unlocks has no item prefab here: it throws once the level is set,
+        /// and the window is closed as a tap beside it does.
+        /// </summary>
+        private void ReachLevel(int level)
+        {
+            if (profile.level >= level) return;
+            while (profile.level < level)
+            {
+                try
+                {
+                    profile.AddExperience(50);
+                }
+                catch (System.NullReferenceException)
+                {
+                }
+            }
+            game.Dispatch("WindowHideRequest");
+        }
+
+        private void Give(Cost cost)
+        {
+            profile.AddPriceAsReward(cost.ToItemPrice(), Gift, true);
+        }
+    }
+}
