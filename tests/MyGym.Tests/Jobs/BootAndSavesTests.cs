@@ -30,6 +30,8 @@ namespace MyGym.Tests.Jobs
         public BootAndSavesTests(GameFixture game)
         {
             this.game = game;
+            // A tutorial that another test's play started holds the saves until it ends.
+            game.FinishTutorials();
         }
 
         private string SavePath => Path.Combine(game.DataPath, "save.dat");

@@ -70,13 +70,19 @@ namespace MyGym.Tests.Jobs
                 else if (Object.FindObjectOfType<ConsentWindowViewModel>() != null) Program.Dispatch("ConsentWindowViewModel.OnAcceptChosen", new List<string>());
             }
             Program.RunFrames(30);
+            FinishTutorials();
+            Program.RunFrames(30);
+        }
+
+        /// <summary>The tutorials that run (a test's play may start one) followed to their end.</summary>
+        public void FinishTutorials()
+        {
             var tutorial = (LogicTutorial)Program.Resolve(typeof(LogicTutorial));
             for (int i = 0; i < 20 && tutorial.IsAnyTutorialRunning; i++)
             {
                 tutorial.CompleteCurrentTutorial();
                 Program.RunFrames(5);
             }
-            Program.RunFrames(30);
         }
 
         /// <summary>The instance that the running contexts bind to T (the game scene's first).</summary>
