@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using UnityEngine;
@@ -38,6 +39,10 @@ namespace GalraLio.MyGym.Core.IAP
         }
 
         public IPurchaseProcessor PurchaseProcessor { get; set; }
+
+        /// <summary>Tells the game scene of a purchase that failed (PurchaseFailedCommand).</summary>
+        [Inject]
+        public PurchaseFailed PurchaseFailed { get; set; }
 
         void IInAppStore.Init()
         {
@@ -94,6 +99,7 @@ namespace GalraLio.MyGym.Core.IAP
         private void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
         {
             pendingProducts.Remove(product);
+            PurchaseFailed.Dispatch(product, failureReason);
         }
 
         /// <summary>

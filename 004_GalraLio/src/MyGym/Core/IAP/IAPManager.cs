@@ -24,6 +24,9 @@ namespace GalraLio.MyGym.Core.IAP
             this.iapEntries = iapEntries;
         }
 
+        [Inject]
+        public IServerApi ServerApi { get; set; }
+
         public bool IsInitialized
         {
             get
@@ -300,7 +303,7 @@ namespace GalraLio.MyGym.Core.IAP
 
         protected async Task SendVerificationRequest(string receipt, Product product)
         {
-            PurchaseVerificationStatus purchaseVerificationStatus = await PersistentCore.instance.networkController.PurchaseVerificationAsync(receipt);
+            PurchaseVerificationStatus purchaseVerificationStatus = await ServerApi.PurchaseVerificationAsync(receipt);
             PurchaseVerificationStatus purchaseVerificationStatus2 = purchaseVerificationStatus;
             if (purchaseVerificationStatus2 != PurchaseVerificationStatus.OK)
             {

@@ -268,6 +268,10 @@ namespace GalraLio.MyGym.Core.Strange {
             commandBinder.Bind<LevelUpSignal>().To<Commands.Game.ShowLevelUpWindowComand>();
             commandBinder.Bind<ExerciseSkipRequested>().To<Commands.Game.Person.SkipExerciseCommand>();
             commandBinder.Bind<TryToBuyInAppItem>().To<TryToBuyInAppItemCommand>();
+            // The store (of the application) reports failed purchases; this scene's shop handles them.
+            commandBinder.Bind<PurchaseFailed>().To<PurchaseFailedCommand>();
+            // A purchase the store still holds from an earlier session is resumed once the game runs.
+            commandBinder.Bind<GameStarted>().To<CheckPendingProductCommand>();
 
             // A visit to another gym reads this scene's profile before the scene is unloaded; the
             // scene is then loaded again in demo mode.

@@ -158,6 +158,7 @@ namespace GalraLio.MyGym.Core.Strange {
             ShareSignal<FriendsExpired>();
             ShareSignal<WindowHideRequest>();
             ShareSignal<ChangeSaveBehaviour>();
+            ShareSignal<PurchaseFailed>();
         }
 
         /// <summary>
