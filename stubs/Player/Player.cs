@@ -57,6 +57,7 @@ namespace HeadlessPlayer
             {
                 new Node("GlobalRoot", typeof(GlobalRoot),
                     new Node("UnityEventsListener", typeof(UnityEventsListener)),
+                    new Node("Advertisements", typeof(GalraLio.MyGym.Core.Advertisements.Advertisements)),
                     new Node("InitialLocalization", typeof(InitialLocalizationDataProvider)),
                     new Node("Splash", typeof(SplashScreenView)),
                     new Node("Overlay", typeof(OverlayUi),

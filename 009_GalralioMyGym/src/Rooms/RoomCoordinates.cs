@@ -10,6 +10,7 @@ namespace GalraLio.MyGym.Rooms
     /// its depth. Saved with the room and equipment data, so the fields stay plain.
     /// </summary>
     [Serializable]
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct RoomCoordinates : IEquatable<RoomCoordinates>
     {
         public int x;

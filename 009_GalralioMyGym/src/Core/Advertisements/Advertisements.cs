@@ -32,6 +32,9 @@ namespace GalraLio.MyGym.Core.Advertisements
 
         private readonly List<IPromoAdsNetwork> networks = new List<IPromoAdsNetwork>();
 
+        /// <summary>The ad networks; the game injects them (their ids come from the platform) before Init.</summary>
+        public IEnumerable<IPromoAdsNetwork> Networks => networks;
+
         private bool initialized;
         private int level;
         private int inAppsCount;

@@ -28,6 +28,8 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
 			Advertisements.Advertisements.instance.SetupCurLevel(PlayerProfile.level);
 			Advertisements.Advertisements.instance.SetupInAppsCount (PurchasesProcessor.persistentData.PurchaseHistory.Count);
 
+			foreach (var network in Advertisements.Advertisements.instance.Networks)
+				Binder.injector.Inject(network, false);
 			Advertisements.Advertisements.instance.Init(PlayerProfile.adverticementsData, UserLegal.HasGivenConsentToProcessPersonalData);
 
 			// Analytics gets the same purchase-history count that was passed to the ads.
