@@ -67,6 +67,15 @@ public class Kiip : MonoBehaviour
         if (onSaveMomentFinishedEvent != null) onSaveMomentFinishedEvent(false);
     }
 
+    /// <summary>
+    /// The reward network unlocking content for a saved moment, as the SDK calls back. There is no
+    /// reward network here: only a test may call this.
+    /// </summary>
+    public static void TestContentUnlocked(Content content)
+    {
+        if (onContentEvent != null) onContentEvent(content);
+    }
+
     /// <summary>There is never a poptart to show.</summary>
     public static void showPoptart()
     {

@@ -146,6 +146,7 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Logic.Shop.ICashier>().To<Logic.Shop.Cashier>().ToSingleton();
             injectionBinder.Bind<Logic.Shop.IInAppModifierProvider>().To<Logic.Shop.InAppModifierProvider>().ToSingleton();
             injectionBinder.Bind<LogicAdvertisements>().ToSingleton();
+            injectionBinder.Bind<KiipOffersLogic>().ToSingleton();
             injectionBinder.Bind<Logic.Estate.Facade.EquipmentRegistry>().ToSingleton();
             injectionBinder.Bind<Logic.Rooms.Types.IRoomFactory>().To<Logic.Rooms.Types.RoomFactory>().ToSingleton();
             injectionBinder.Bind<Logic.Rooms.GymOwner>().ToSingleton();

@@ -100,6 +100,8 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Game>().ToSingleton().CrossContext();
             injectionBinder.Bind<IAnalytics>().To<AnalyticsManager>().ToSingleton().CrossContext();
             injectionBinder.Bind<SoomlaGlobalContext>().ToSingleton().CrossContext();
+            // The offers service (Kiip): its platform is the first one found in the build.
+            injectionBinder.Bind<Offers.IOffers>().To<Offers.OffersManager>().ToSingleton().CrossContext();
 
             // Remote configuration: the add-ons register their config objects with the provider.
             injectionBinder.Bind<IConfigurableProvider>().To<Data.RemoteConfiguration.ConfigurableProvider>().ToSingleton().CrossContext();

@@ -8,6 +8,7 @@ using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Offers;
 using GalraLio.MyGym.Data.Quests;
+using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.FacadesBase;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Events;
@@ -15,6 +16,7 @@ using GalraLio.MyGym.Logic.Quests.Base;
 using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest;
 using GalraLio.MyGym.Logic.Quests.Events;
 using GalraLio.MyGym.Logic.Serialization;
+using GalraLio.MyGym.Logic.Shop.Items;
 using UnityEngine;
 
 namespace GalraLio.MyGym.Logic.Facades
@@ -23,7 +25,7 @@ namespace GalraLio.MyGym.Logic.Facades
     /// Bridges the offers service to the game: records good moments, credits rewards once per
     /// transaction and persists the history under the "Offers" key.
     /// </summary>
-    public class KiipOffersLogic : LogicComponent<Presentation.KiipOffersPresenter, KiipOffersLogic>, IPersistent
+    public class KiipOffersLogic : LogicComponent<Presentation.KiipOffersPresenter, KiipOffersLogic>, IPersistent<OffersSaveModel>
     {
         public event Action<bool> onMomentAvailabilityChanged;
         public event Action onOffersVideoShow;
@@ -46,11 +48,10 @@ namespace GalraLio.MyGym.Logic.Facades
         [Inject]
         public WheelOfFortuneSpinFinished WheelOfFortuneSpinFinished { get; set; }
 
-        private OffersPersistentData persistentData;
+        [Inject]
+        public QuestClaimed<GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest, GalraLio.MyGym.Data.Quests.DailyQuest.DailyQuestData> DailyQuestClaimed { get; set; }
 
-        string IPersistent.propertyName { get { return "Offers"; } }
-
-        Type IPersistent.propertyType { get { return typeof(OffersPersistentData); } }
+        private OffersSaveModel persistentData;
 
         Priority IPersistent.LoadPriority { get { return Priority.Simple; } }
 
@@ -64,10 +65,7 @@ namespace GalraLio.MyGym.Logic.Facades
 
             LevelUpSignal?.AddListener(OnLevelUp);
 
-            if (gameCore.quests != null && gameCore.quests.dailyQuests != null)
-            {
-                gameCore.quests.dailyQuests.OnQuestClaimed_Callback += OnDailyQuestClaimed;
-            }
+            DailyQuestClaimed?.AddListener(OnDailyQuestClaimed);
 
             StaticEvent<DailyBonusClaimed.Delegate>.Event += OnDailyBonusClaimed;
 
@@ -102,10 +100,7 @@ namespace GalraLio.MyGym.Logic.Facades
 
             LevelUpSignal?.RemoveListener(OnLevelUp);
 
-            if (gameCore.quests != null && gameCore.quests.dailyQuests != null)
-            {
-                gameCore.quests.dailyQuests.OnQuestClaimed_Callback -= OnDailyQuestClaimed;
-            }
+            DailyQuestClaimed?.RemoveListener(OnDailyQuestClaimed);
 
             StaticEvent<DailyBonusClaimed.Delegate>.Event -= OnDailyBonusClaimed;
 
@@ -126,18 +121,18 @@ namespace GalraLio.MyGym.Logic.Facades
             Offers?.ShowPoptart();
         }
 
-        bool IPersistent.Deserialize(object obj)
+        bool IPersistent<OffersSaveModel>.Deserialize(OffersSaveModel obj)
         {
-            if (obj is OffersPersistentData)
+            if (obj != null)
             {
-                persistentData = (OffersPersistentData)obj;
+                persistentData = obj;
                 return true;
             }
 
             return false;
         }
 
-        object IPersistent.Serialize()
+        OffersSaveModel IPersistent<OffersSaveModel>.Serialize()
         {
             return persistentData;
         }
@@ -155,7 +150,7 @@ namespace GalraLio.MyGym.Logic.Facades
         {
             if (persistentData == null)
             {
-                persistentData = new OffersPersistentData();
+                persistentData = new OffersSaveModel();
             }
         }
 
@@ -172,13 +167,13 @@ namespace GalraLio.MyGym.Logic.Facades
         {
             if (persistentData == null)
             {
-                persistentData = new OffersPersistentData();
+                persistentData = new OffersSaveModel();
             }
         }
 
         void IPersistent.InitDefaultData()
         {
-            persistentData = new OffersPersistentData();
+            persistentData = new OffersSaveModel();
         }
 
         /// <summary>
@@ -193,7 +188,7 @@ namespace GalraLio.MyGym.Logic.Facades
             }
         }
 
-        private void OnDailyQuestClaimed(BaseQuestLogic<DailyQuest.DailyQuestData> quest)
+        private void OnDailyQuestClaimed(GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest quest)
         {
             if (PersistentCore.globalState == GlobalState.Game && PlayerProfile.level >= DataTables.instance.balanceData.Offers.startLevel)
             {
@@ -217,7 +212,7 @@ namespace GalraLio.MyGym.Logic.Facades
             }
         }
 
-        private void OnWheelOfFortuneSpinFinished()
+        private void OnWheelOfFortuneSpinFinished(int spin)
         {
             if (PersistentCore.globalState == GlobalState.Game && PlayerProfile.level >= DataTables.instance.balanceData.Offers.startLevel)
             {
@@ -256,7 +251,7 @@ namespace GalraLio.MyGym.Logic.Facades
                 {
                     // Currency is credited before the history entry is added and saved, so both
                     // must complete in the same frame to avoid paying again after a restart.
-                    gameCore.playerProfile.AddFitBucks(content.Quantity, new MoneyInfo("Offers Reward", Offers.CurrentPlatformName), true, false);
+                    PlayerProfile.AddPriceAsReward(new ItemPrice(new FitBucks(content.Quantity), 0), new SpendingInfo("Offers Reward", Offers.CurrentPlatformName), true, false);
 
                     // The entry is stored as Unverified; this class never changes that state.
                     persistentData.offersHistory.Add(new OfferContentData(Offers.CurrentPlatformName, DateTime.UtcNow, OfferContentData.State.Unverified, content));
@@ -264,7 +259,7 @@ namespace GalraLio.MyGym.Logic.Facades
                     // Saves on this frame so the credited currency and its transaction id reach
                     // disk together, narrowing the window in which a crash could repeat the
                     // reward.
-                    gameCore.ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
+                    ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
                 }
                 else
                 {

@@ -215,7 +215,7 @@ namespace GalraLio.MyGym.Core.Offers.Platforms
         private void OnContent(Kiip.Content content)
         {
             if (this.onContent != null)
-                this.onContent(new Content(content.momentId, content.quantity, content.signature, content.transactionId));
+                this.onContent(new Content(content.momentId, content.quantity, content.transactionId, content.signature));
         }
 
         /// <summary>
