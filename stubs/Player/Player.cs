@@ -261,7 +261,8 @@ namespace HeadlessPlayer
                 .Select(p => p.PropertyType)
                 .Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && ViewItems.IsGenericView(t))
                 .Distinct()
-                .Select(t => new Node(t.Name, t))
+                // On a canvas, as UI objects are: a RectTransform.
+                .Select(t => new Node(t.Name, new[] { typeof(RectTransform), t }))
                 .ToArray();
         }
 

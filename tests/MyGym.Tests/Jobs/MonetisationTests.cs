@@ -1,0 +1,399 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalraLio.MyGym.Core.IAP;
+using GalraLio.MyGym.Core.Strange.Commands.Game;
+using GalraLio.MyGym.Core.Strange.Commands.Shop;
+using GalraLio.MyGym.Core.Strange.Commands.Startup;
+using GalraLio.MyGym.Logic.Common.SkipLogic;
+using GalraLio.MyGym.Logic.Common.SkipLogic.Settings;
+using GalraLio.MyGym.Logic.Common.SkipLogic.Strategies;
+using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Serialization;
+using GalraLio.MyGym.Logic.SpecialOffers;
+using GalraLio.MyGym.Logic.Storables;
+using GalraLio.MyGym.Presentation.Facades;
+using GalraLio.MyGym.Presentation.Providers;
+using strange.extensions.injector.api;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Facades;
+using GalraLio.MyGym.Logic.Player.Wallet;
+using GalraLio.MyGym.Logic.Shop;
+using GalraLio.MyGym.Logic.Shop.Facade;
+using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.View.UI;
+using GalraLio.MyGym.View.UI.Windows;
+using UnityEngine.Purchasing;
+using GalraLio.Utils;
+using Xunit;
+
+namespace MyGym.Tests.Jobs
+{
+    /// <summary>
+    /// Monetisation (JOBS rows 26–33): the in-app store, bank purchases, pending purchases, ads,
+    /// special offers, Kiip offers and buying a shortfall with bucks. The store has no billing: every
+    /// purchase answers unpaid, and the server never verifies a receipt; no ad is ever ready.
+    /// </summary>
+    [Collection("Game")]
+    public class MonetisationTests
+    {
+        private readonly GameFixture game;
+
+        public MonetisationTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>What a signal with two values carried each time it was dispatched while the action ran.</summary>
+        private static List<(T1, T2)> Heard<T1, T2>(strange.extensions.signal.impl.Signal<T1, T2> signal, Action action)
+        {
+            var heard = new List<(T1, T2)>();
+            Action<T1, T2> listener = (a, b) => heard.Add((a, b));
+            signal.AddListener(listener);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                signal.RemoveListener(listener);
+            }
+            return heard;
+        }
+
+        private static List<T> Heard<T>(strange.extensions.signal.impl.Signal<T> signal, Action action)
+        {
+            var heard = new List<T>();
+            Action<T> listener = a => heard.Add(a);
+            signal.AddListener(listener);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                signal.RemoveListener(listener);
+            }
+            return heard;
+        }
+
+        [Fact]
+        public void TheStoreStartedAtStartWithTheProductsOfTheIapTable()
+        {
+            var store = game.Get<IIapStore>();
+
+            // InitializeInAppStoreCommand of the start-up sequence; the config step waited for it.
+            Assert.True(store.CompletedInit && store.IsInitialized);
+            Assert.True(store.GetProductInfo("bucks_pack_small", out var info) && info.availableToPurchase);
+            Assert.False(store.GetProductInfo("no_such_pack", out _));
+        }
+
+        /// <summary>
+        /// A tap that asks for a window drawn from a prefab: the window manager logs the request,
+        /// then has no prefab to draw here (as Unity would draw it) and throws.
+        /// </summary>
+        private void UpToTheWindow(string window, Action tap)
+        {
+            int before = game.Output.Length;
+            try
+            {
+                tap();
+            }
+            catch (Exception e) when (e.ToString().Contains("WindowManager.ShowWindowById"))
+            {
+            }
+            Assert.Contains("Showing GalraLio.MyGym.View.UI.WindowTypes." + window, game.Output.Substring(before));
+        }
+
+        private static T Command<T>(IInjectionBinder binder) where T : strange.extensions.command.impl.Command, new()
+        {
+            var command = new T();
+            binder.injector.Inject(command, false);
+            return command;
+        }
+
+        /// <summary>Whether the exception came from a view that has no art to draw with here.</summary>
+        private static bool Drawing(Exception e)
+        {
+            var inner = e is System.Reflection.TargetInvocationException t ? t.InnerException : e;
+            var top = inner.StackTrace?.Split('\n').FirstOrDefault() ?? "";
+            return inner is NullReferenceException && top.Contains("GalraLio.MyGym.View.");
+        }
+
+        [Fact]
+        public void ABankPackGoesToTheStoreAndTheUnpaidPurchaseGivesNothing()
+        {
+            var wallet = game.Get<IWallet>();
+            var processor = game.Get<InAppPurchasesProcessor>();
+            var protocol = game.Get<IShopPurchaseProtocol<InAppItem>>();
+            int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+            int history = processor.persistentData.PurchaseHistory.Count;
+            try
+            {
+                // BankItemViewModel's tap: the pack and the action to run when it is over. The
+                // command previews the pack with the in-app protocol and opens the in-app window.
+                UpToTheWindow("InApp", () => game.Dispatch("TryToBuyInAppItem", "bucks_pack_small", "done"));
+                Assert.Equal("bucks_pack_small", protocol.ItemToBuy.InAppId);
+
+                // Then, the window drawn, the store purchase: it answers unpaid (the user
+                // cancelled); the failure reaches the game scene (PurchaseFailedCommand), which
+                // tells the window.
+                var failed = Heard(game.Get<InAppTransactionFailed>(), () =>
+                {
+                    Assert.True(protocol.ConfirmPurchase());
+                    game.Frames(5);
+                });
+                Assert.Equal("bucks_pack_small", Assert.Single(failed).InAppId);
+                Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
+                Assert.Equal(history, processor.persistentData.PurchaseHistory.Count);
+            }
+            finally
+            {
+                protocol.CancelPurchase();
+            }
+        }
+
+        [Fact]
+        public void APaidPurchaseThatTheServerDoesNotVerifyIsReportedAsAnErrorAndGivesNothing()
+        {
+            var wallet = game.Get<IWallet>();
+            var processor = game.Get<InAppPurchasesProcessor>();
+            var protocol = game.Get<IShopPurchaseProtocol<InAppItem>>();
+            var modal = UnityEngine.Object.FindObjectOfType<ModalConfirmWindow>();
+            int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+            int history = processor.persistentData.PurchaseHistory.Count;
+            var item = processor.FindBankShopItemByIapProductId("bucks_pack_big");
+            StandardPurchasingModule.TestPurchasesSucceed = true;
+            try
+            {
+                List<(Product, PurchaseFailureReason)> failures = null;
+                var failed = Heard(game.Get<InAppTransactionFailed>(), () =>
+                    failures = Heard(game.Get<PurchaseFailed>(), () =>
+                    {
+                        Assert.True(protocol.InitPreview(item));
+                        Assert.True(protocol.ConfirmPurchase());
+                        // The store answers paid; the receipt goes to the server, which answers
+                        // not verified.
+                        for (int i = 0; i < 300 && !game.Output.Contains("Online purchase verification failed"); i++)
+                            game.Frames(1);
+                        game.Frames(2);
+                    }));
+
+                // The purchase stays pending in the store; the game tells the player of an error
+                // (with a way to write to support) and credits nothing.
+                Assert.Equal(PurchaseFailureReason.SignatureInvalid, Assert.Single(failures).Item2);
+                Assert.Same(item, Assert.Single(failed));
+                Assert.True(modal.isShown || !modal.isQueueEmpty);
+                Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
+                Assert.Equal(history, processor.persistentData.PurchaseHistory.Count);
+            }
+            finally
+            {
+                StandardPurchasingModule.TestPurchasesSucceed = false;
+                protocol.CancelPurchase();
+                while (modal.isShown)
+                    modal.OnCancelClick();
+            }
+        }
+
+        [Fact]
+        public void APurchaseTheStoreStillHoldsIsBoughtAgainWhenTheGameRuns()
+        {
+            var store = game.Get<IIapStore>();
+            var protocol = game.Get<IShopPurchaseProtocol<InAppItem>>();
+            var item = game.Get<InAppPurchasesProcessor>().FindBankShopItemByIapProductId("bucks_pack_small");
+            // A product of the store, as it hands one back for an earlier session's purchase.
+            Product product = null;
+            Heard(game.Get<PurchaseFailed>(), () =>
+            {
+                Assert.True(protocol.InitPreview(item));
+                Assert.True(protocol.ConfirmPurchase());
+                game.Frames(3);
+            }).ForEach(failure => product = failure.Item1);
+            Assert.NotNull(product);
+
+            store.PendingProducts.Add(product);
+            try
+            {
+                // CheckPendingProductCommand runs on GameStarted; here once more, with the product
+                // pending. It hands the product's bank item to the bank purchase.
+                var command = Command<CheckPendingProductCommand>(game.Get<IInjectionBinder>());
+                var tries = Heard(game.Get<TryToBuyInAppItem>(), () =>
+                {
+                    command.Execute();
+                    game.Frames(2);
+                });
+
+                Assert.DoesNotContain(product, store.PendingProducts);
+                Assert.Same(item, Assert.Single(tries).Item1);
+                Assert.Same(item, protocol.ItemToBuy);
+            }
+            finally
+            {
+                store.PendingProducts.Remove(product);
+                protocol.CancelPurchase();
+            }
+        }
+
+        [Fact]
+        public void ARewardedVideoWithNoAdReadyGivesNoRewardAndTheSkipFallsBackToBucks()
+        {
+            var wallet = game.Get<IWallet>();
+            var ads = (IAdsInteractionProvider)UnityEngine.Object.FindObjectOfType<PresentationAdvertisements>();
+            int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+            int coins = wallet.GetAmountOf(CurrencyType.Coins);
+
+            // No ad is ever ready: nothing to show, the callback never runs, nothing is given.
+            bool called = false;
+            Assert.False(ads.ShowRewardedVideo((watched, reward) => called = true, "Rewarded"));
+            Assert.False(ads.ShowRewardedVideo(watched => called = true, "Rewarded"));
+            game.Frames(2);
+            Assert.False(called);
+            Assert.False(game.Get<GalraLio.MyGym.Logic.Core.Game>().NoReloadAfterPause);
+            Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
+            Assert.Equal(coins, wallet.GetAmountOf(CurrencyType.Coins));
+
+            // A timer that an ad could skip: with no ad the skip costs bucks (5 for 300 s at 6
+            // a minute), and is refused to a player who has none.
+            var skip = game.Get<ISkipStrategy>();
+            var settings = new CustomSkipSettings
+            {
+                AllowSkipForAdvertisement = true,
+                AdvertisementPlacement = "Rewarded",
+                AdvertisementSkipThreshold = 600,
+                SkipCostPerMinute = 6,
+            };
+            Assert.Equal(SkipMode.CostOrFree, skip.GetSkipMode(settings, 300));
+            wallet.Spend(new FitBucks(bucks));
+            try
+            {
+                // Refused: the game tells the player of the missing bucks (a window with no art here).
+                var refused = skip.TrySkipAsync(settings, 300, "test");
+                Assert.True(refused.IsFaulted ? Drawing(refused.Exception.InnerException) : refused.Result == SkipResult.Failed);
+                Assert.Equal(0, wallet.GetAmountOf(CurrencyType.FitBucks));
+                wallet.Add(new FitBucks(7));
+                Assert.Equal(SkipResult.Skipped, skip.TrySkipAsync(settings, 300, "test").Result);
+                Assert.Equal(2, wallet.GetAmountOf(CurrencyType.FitBucks));
+            }
+            finally
+            {
+                wallet.Spend(new FitBucks(wallet.GetAmountOf(CurrencyType.FitBucks)));
+                wallet.Add(new FitBucks(bucks));
+            }
+        }
+
+        [Fact]
+        public void TheAdsStartAndWithNoAdNoInterstitialOrPromoIsShown()
+        {
+            var ads = GalraLio.MyGym.Core.Advertisements.Advertisements.instance;
+            var logic = game.Get<LogicAdvertisements>();
+            // InitAdvertisementsCommand, of the game scene's start after the legal check: the
+            // networks get their ids from the platform and start with the player's level.
+            Command<InitAdvertisementsCommand>(game.Get<IInjectionBinder>()).Execute();
+
+            Assert.NotNull(ads);
+            Assert.False(ads.IsRewardedVideoAvailable("Rewarded", true));
+            Assert.False(ads.IsInterstitialAvailable("FriendVisit"));
+            Assert.False(ads.ShowInterstitial("FriendVisit"));
+            Assert.False(logic.RequestShowInterstitial("FriendVisit"));
+            Assert.True(logic.ShowPromoAsync("Promo").Wait(1000));
+        }
+
+        [Fact]
+        public void AtLevelFiveTheStarterOfferStartsAndItsWindowIsAskedFor()
+        {
+            var provider = game.Get<SpecialOffersProvider>();
+            var offer = provider.GetAvailableOffersByType(OfferType.Generic).OfType<SpecialOffer>().FirstOrDefault(o => o.Id == "offer_starter");
+            if (offer == null)
+            {
+                // The level-up to 5, as the profile announces it (its level-up window and reward
+                // art are not here).
+                try
+                {
+                    game.Dispatch("LevelUpSignal", "5");
+                }
+                catch (Exception e) when (Drawing(e))
+                {
+                }
+                offer = provider.GetAvailableOffersByType(OfferType.Generic).OfType<SpecialOffer>().Single(o => o.Id == "offer_starter");
+            }
+
+            // The offer's level condition is met: it is active, saved so, and sold as its pack.
+            Assert.Equal(SpecialOfferState.Activated, offer.State);
+            Assert.Equal("bucks_pack_big_promo", offer.ShopItem.InAppId);
+            var saved = ((IPersistent<SpecialOffersSaveModel>)provider).Serialize().Offers.Single(o => o.OfferInfo.Id == "offer_starter");
+            Assert.Equal(SpecialOfferState.Activated, saved.State);
+
+            // CheckForAvailableOffersCommand (after the start's tutorials) asks for the offers
+            // window with the pending offer.
+            UpToTheWindow("SpecialOffers", () => Command<CheckForAvailableOffersCommand>(game.Get<IInjectionBinder>()).Execute());
+            game.Get<OffersWindowClosed>().Dispatch();
+        }
+
+        [Fact]
+        public void MissingCoinsAreOfferedForBucksAndBoughtWithThem()
+        {
+            var wallet = game.Get<IWallet>();
+            var storage = game.Get<IStorage>();
+            var profile = game.Get<IPlayerProfileManager>();
+            var item = game.Get<ShoppingProvider>().DefaultShop.GetItems<SportResourceShopItem>().First(i => i.StorableType.Id == "Sport_01");
+            int coins = wallet.GetAmountOf(CurrencyType.Coins);
+            int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+            int count = storage.GetResourcesCount(item.StorableType);
+            // 20 coins for a price of 50; bucks enough for the 30 missing.
+            wallet.Spend(new Coins(coins));
+            wallet.Add(new Coins(20));
+            wallet.Add(new FitBucks(100));
+            int bucksPrice = new Coins(30).ToFitBucks().Amount;
+            try
+            {
+                // The shop item's buy button: the coins are short, so the game offers the missing
+                // 30 coins for bucks (PurchaseCommand), in the bucks window, whose art is not here.
+                Assert.Equal(30, profile.GetPriceShortage(item.Price).Coins().Amount);
+                try
+                {
+                    game.Get<TryToBuySportResourceSignal>().Dispatch(new SportResourcesShopItemViewModel { Data = item });
+                }
+                catch (Exception e) when (Drawing(e) && e.StackTrace.Contains("BuyCurrenciesForBucks"))
+                {
+                }
+                // Nothing is spent before the player confirms.
+                Assert.Equal(20, wallet.GetAmountOf(CurrencyType.Coins));
+                Assert.Equal(bucks + 100, wallet.GetAmountOf(CurrencyType.FitBucks));
+                Assert.Equal(count, storage.GetResourcesCount(item.StorableType));
+
+                // Bought with bucks: the missing coins cost their bucks price, and the price is paid.
+                Assert.True(profile.SpendMoney(item.Price, new GalraLio.MyGym.Core.Analytics.SpendingInfo("SportResource", "Sport_01"), out int converted, true));
+                Assert.Equal(bucksPrice, converted);
+                Assert.Equal(0, wallet.GetAmountOf(CurrencyType.Coins));
+                Assert.Equal(bucks + 100 - bucksPrice, wallet.GetAmountOf(CurrencyType.FitBucks));
+            }
+            finally
+            {
+                wallet.Spend(new Coins(wallet.GetAmountOf(CurrencyType.Coins)));
+                wallet.Add(new Coins(coins));
+                wallet.Spend(new FitBucks(wallet.GetAmountOf(CurrencyType.FitBucks)));
+                wallet.Add(new FitBucks(bucks));
+            }
+        }
+
+        [Fact]
+        public void AKiipRewardIsCreditedOncePerTransaction()
+        {
+            var wallet = game.Get<IWallet>();
+            var logic = game.Get<KiipOffersLogic>();
+            int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+            // The network unlocks 5 bucks, reports the same transaction again (signed anew), then
+            // unlocks 3 more.
+            Kiip.TestContentUnlocked(new Kiip.Content("Level Up", 5, "kiip-t1", "sig-1"));
+            Kiip.TestContentUnlocked(new Kiip.Content("Level Up", 5, "kiip-t1", "sig-2"));
+            Kiip.TestContentUnlocked(new Kiip.Content("Level Up", 3, "kiip-t2", "sig-2"));
+            game.Frames(2);
+
+            Assert.Equal(bucks + 8, wallet.GetAmountOf(CurrencyType.FitBucks));
+            var history = ((IPersistent<GalraLio.MyGym.Data.Offers.OffersSaveModel>)logic).Serialize().offersHistory;
+            Assert.Equal(new[] { "kiip-t1", "kiip-t2" }, history.Select(h => h.content.TransactionId).TakeLast(2));
+        }
+    }
+}
