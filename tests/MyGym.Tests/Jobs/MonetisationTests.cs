@@ -332,11 +332,12 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
-        public void MissingCoinsAreOfferedForBucksAndBoughtWithThem()
+        public void MissingCoinsAreBoughtWithBucksAndThenThePurchaseFinishes()
         {
             var wallet = game.Get<IWallet>();
             var storage = game.Get<IStorage>();
             var profile = game.Get<IPlayerProfileManager>();
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
             var item = game.Get<ShoppingProvider>().DefaultShop.GetItems<SportResourceShopItem>().First(i => i.StorableType.Id == "Sport_01");
             int coins = wallet.GetAmountOf(CurrencyType.Coins);
             int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
@@ -346,28 +347,35 @@ namespace MyGym.Tests.Jobs
             wallet.Add(new Coins(20));
             wallet.Add(new FitBucks(100));
             int bucksPrice = new Coins(30).ToFitBucks().Amount;
+            var view = new SportResourcesShopItemViewModel { Data = item };
             try
             {
                 // The shop item's buy button: the coins are short, so the game offers the missing
-                // 30 coins for bucks (PurchaseCommand), in the bucks window, whose art is not here.
+                // 30 coins for bucks (PurchaseCommand) in the bucks window; nothing is spent yet.
                 Assert.Equal(30, profile.GetPriceShortage(item.Price).Coins().Amount);
-                try
-                {
-                    game.Get<TryToBuySportResourceSignal>().Dispatch(new SportResourcesShopItemViewModel { Data = item });
-                }
-                catch (Exception e) when (Drawing(e) && e.StackTrace.Contains("BuyCurrenciesForBucks"))
-                {
-                }
-                // Nothing is spent before the player confirms.
+                game.Get<TryToBuySportResourceSignal>().Dispatch(view);
                 Assert.Equal(20, wallet.GetAmountOf(CurrencyType.Coins));
                 Assert.Equal(bucks + 100, wallet.GetAmountOf(CurrencyType.FitBucks));
                 Assert.Equal(count, storage.GetResourcesCount(item.StorableType));
 
-                // Bought with bucks: the missing coins cost their bucks price, and the price is paid.
-                Assert.True(profile.SpendMoney(item.Price, new GalraLio.MyGym.Core.Analytics.SpendingInfo("SportResource", "Sport_01"), out int converted, true));
-                Assert.Equal(bucksPrice, converted);
-                Assert.Equal(0, wallet.GetAmountOf(CurrencyType.Coins));
+                // The player confirms: the bucks are spent, the 30 coins given, and the resource
+                // bought with them; the shop opens on it (a window with no art here).
+                var windows = Heard(game.Get<WindowWithOptionsRequest>(), () =>
+                {
+                    try
+                    {
+                        gui.confirmWithBucks.OnConfirm();
+                    }
+                    catch (Exception e) when (e.ToString().Contains("WindowManager.ShowWindowById"))
+                    {
+                    }
+                });
+                game.Frames(2);
                 Assert.Equal(bucks + 100 - bucksPrice, wallet.GetAmountOf(CurrencyType.FitBucks));
+                Assert.Equal(0, wallet.GetAmountOf(CurrencyType.Coins));
+                Assert.Equal(count + 1, storage.GetResourcesCount(item.StorableType));
+                Assert.True(view.SkipAvailable);
+                Assert.Contains(windows, w => w.Item1 is GalraLio.MyGym.View.UI.WindowTypes.XShop);
             }
             finally
             {
