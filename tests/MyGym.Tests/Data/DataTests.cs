@@ -15,8 +15,10 @@ namespace MyGym.Tests.Data
     {
         static DataTests()
         {
-            // As GlobalContext does before any table is read.
-            Storable.StorablesFactory = new StorablesFactory();
+            // As GlobalContext does before any table is read; the game's own, when it runs in this
+            // process already, is kept (its storables are those its tables hold).
+            if (Storable.StorablesFactory == null)
+                Storable.StorablesFactory = new StorablesFactory();
         }
 
         [Fact]

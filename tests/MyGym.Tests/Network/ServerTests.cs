@@ -28,9 +28,14 @@ namespace MyGym.Tests.Network
     {
         private readonly Process server;
         private readonly string url;
+        /// <summary>The settings asset is loaded once per process: its hosts go back to the game's after each test.</summary>
+        private readonly NetworkSettings settings = new NetworkSettings();
+        private readonly List<string> gameHosts;
 
         public ServerTests()
         {
+            settings.Prepare();
+            gameHosts = settings.Data.hosts;
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "MyGym.sln")))
                 dir = dir.Parent;
@@ -47,6 +52,7 @@ namespace MyGym.Tests.Network
 
         public void Dispose()
         {
+            settings.Data.hosts = gameHosts;
             if (!server.HasExited)
                 server.Kill();
             server.Dispose();
