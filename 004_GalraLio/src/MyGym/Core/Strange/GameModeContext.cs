@@ -148,6 +148,7 @@ namespace GalraLio.MyGym.Core.Strange {
             injectionBinder.Bind<Logic.Shop.ICashier>().To<Logic.Shop.Cashier>().ToSingleton();
             injectionBinder.Bind<Logic.Shop.IInAppModifierProvider>().To<Logic.Shop.InAppModifierProvider>().ToSingleton();
             injectionBinder.Bind<LogicAdvertisements>().ToSingleton();
+            injectionBinder.Bind<KiipOffersLogic>().ToSingleton();
             injectionBinder.Bind<Logic.Estate.Facade.EquipmentRegistry>().ToSingleton();
             // Each piece of equipment is its own instance, made by the equipment manager.
             injectionBinder.Bind<Logic.Estate.Equipment>().To<Logic.Estate.Equipment>();
@@ -271,6 +272,10 @@ namespace GalraLio.MyGym.Core.Strange {
             commandBinder.Bind<LevelUpSignal>().To<Commands.Game.ShowLevelUpWindowComand>();
             commandBinder.Bind<ExerciseSkipRequested>().To<Commands.Game.Person.SkipExerciseCommand>();
             commandBinder.Bind<TryToBuyInAppItem>().To<TryToBuyInAppItemCommand>();
+            // The store (of the application) reports failed purchases; this scene's shop handles them.
+            commandBinder.Bind<PurchaseFailed>().To<PurchaseFailedCommand>();
+            // A purchase the store still holds from an earlier session is resumed once the game runs.
+            commandBinder.Bind<GameStarted>().To<CheckPendingProductCommand>();
 
             // A visit to another gym reads this scene's profile before the scene is unloaded; the
             // scene is then loaded again in demo mode.
