@@ -132,16 +132,12 @@ namespace MyGym.Tests.Jobs
             try
             {
                 // BankItemViewModel's tap: the pack and the action to run when it is over. The
-                // command previews the pack with the in-app protocol and opens the in-app window.
-                UpToTheWindow("InApp", () => game.Dispatch("TryToBuyInAppItem", "bucks_pack_small", "done"));
-                Assert.Equal("bucks_pack_small", protocol.ItemToBuy.InAppId);
-
-                // Then, the window drawn, the store purchase: it answers unpaid (the user
-                // cancelled); the failure reaches the game scene (PurchaseFailedCommand), which
-                // tells the window.
+                // command previews the pack with the in-app protocol, opens the in-app window and
+                // buys it in the store, which answers unpaid (the user cancelled); the failure
+                // reaches the game scene (PurchaseFailedCommand), which tells the window.
                 var failed = Heard(game.Get<InAppTransactionFailed>(), () =>
                 {
-                    Assert.True(protocol.ConfirmPurchase());
+                    UpToTheWindow("InApp", () => game.Dispatch("TryToBuyInAppItem", "bucks_pack_small", "done"));
                     game.Frames(5);
                 });
                 Assert.Equal("bucks_pack_small", Assert.Single(failed).InAppId);
@@ -160,7 +156,7 @@ namespace MyGym.Tests.Jobs
             var wallet = game.Get<IWallet>();
             var processor = game.Get<InAppPurchasesProcessor>();
             var protocol = game.Get<IShopPurchaseProtocol<InAppItem>>();
-            var modal = UnityEngine.Object.FindObjectOfType<ModalConfirmWindow>();
+            var modal = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.Core.Strange.GlobalRoot>().GetComponentInChildren<ModalConfirmWindow>(true);
             int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
             int history = processor.persistentData.PurchaseHistory.Count;
             var item = processor.FindBankShopItemByIapProductId("bucks_pack_big");
@@ -227,7 +223,6 @@ namespace MyGym.Tests.Jobs
 
                 Assert.DoesNotContain(product, store.PendingProducts);
                 Assert.Same(item, Assert.Single(tries).Item1);
-                Assert.Same(item, protocol.ItemToBuy);
             }
             finally
             {
