@@ -90,7 +90,7 @@ namespace HeadlessPlayer
                     // its prefabs: the explosion's particles and the pop-up with a reward's icon
                     // and amount.
                     new Node("VisualRewarder", new[] { typeof(RectTransform), typeof(GalraLio.MyGym.View.Rewards.VisualRewarderView) },
-                        new Node("Explosion", new[] { typeof(ParticleSystem), typeof(ParticleSystemRenderer) }),
+                        new Node("Explosion", typeof(ParticleSystem)),
                         new Node("PopUp", new[] { typeof(RectTransform), typeof(CanvasGroup), typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp) },
                             new Node("element", typeof(RectTransform),
                                 new Node("Icon", new[] { typeof(RectTransform), typeof(UnityEngine.UI.Image) }),
