@@ -169,7 +169,7 @@ namespace MyGym.Tests.Jobs
             wheel.ResetTimer();
         }
 
-        [Fact(Skip = "The gift's reward flies to its counter through the scene's VisualRewarderView, which the Player's City1 does not hold on this branch")]
+        [Fact]
         public void XmasGiftsArePlacedUnderTheTreeAndUnpackedForRewards()
         {
             var xmas = (XmasLogic)game.Get<IXmasLogic>();
