@@ -273,7 +273,7 @@ namespace MyGym.Tests.Jobs
             Assert.Contains("ChristmasGift", mail);
         }
 
-        [Fact(Skip = "The save on pause stops at the profile's copy of the ad manager's state (Advertisements.instance), an object of the loader scene that the Player does not hold on this branch")]
+        [Fact]
         public void PauseSchedulesTheRemindersAndResumeClearsThem()
         {
             var wheel = game.Get<LogicWheelOfFortune>();
@@ -284,6 +284,10 @@ namespace MyGym.Tests.Jobs
                 wheel.IncViews();
                 wheel.GiveRewardForSpin(wheel.Spin(), true);
             }
+            // A frame makes the engine's context current, as on the Player's thread: the save on
+            // pause posts to the server in an async method, whose end the runner's context would
+            // wait for while no frame runs.
+            game.Frames(1);
             int from = game.Output.Length;
             try
             {
