@@ -446,5 +446,38 @@ namespace MyGym.Tests.Jobs
             Assert.Contains("Profile%20ID%3a%20" + ProfileId, line, StringComparison.OrdinalIgnoreCase);
             Assert.Contains("&body=Hello", line);
         }
+
+        [Fact]
+        public void FirstFacebookConnectGivesTheBonusOnce()
+        {
+            // Row 18: FacebookBonusListener pays the balance's fit bucks when Facebook first logs
+            // in and syncs (the Friends window's button), and marks the profile so it pays once.
+            var profile = game.Get<IPlayerProfileManager>();
+            var wallet = game.Get<IWallet>();
+            var facebook = game.Get<ISocialManager>().Get<FacebookNetwork>();
+            int reward = GalraLio.MyGym.Data.DataTables.instance.balanceData.Social.facebookConnectReward;
+            Assert.True(reward > 0);
+            profile.wasFBConnected = false;
+            int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+            var before = GiveConsent();
+            try
+            {
+                var window = View<FriendsWindowViewModel>();
+                window.TryConnectFacebook();
+                WaitUntil(() => profile.wasFBConnected, "no bonus for the first connect: " + facebook.State);
+                Assert.Equal(bucks + reward, wallet.GetAmountOf(CurrencyType.FitBucks));
+                UnityEngine.Object.Destroy(window.gameObject);
+
+                // A later connect pays nothing.
+                var again = facebook.LoginAndSync(game.Get<IUserLegal>());
+                WaitUntil(() => again.IsCompleted, "the second connect did not end");
+                Assert.Equal(SocialNetworkState.LoggedInAndSynced, facebook.State);
+                Assert.Equal(bucks + reward, wallet.GetAmountOf(CurrencyType.FitBucks));
+            }
+            finally
+            {
+                RestoreLegal(before);
+            }
+        }
     }
 }
