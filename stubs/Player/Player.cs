@@ -413,6 +413,23 @@ namespace HeadlessPlayer
                 var field = list.GetType().GetField("itemPrefab");
                 if (field != null && field.GetValue(list) == null) field.SetValue(list, ListItem(list.GetType()));
             }
+            // The HUD's person panel holds the visitor's and the trainer's panels.
+            foreach (var panel in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDPersonPanel>(true)))
+            {
+                foreach (var sub in new[] { ("visitor", typeof(GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDVisitorPanel)), ("trainer", typeof(GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDTrainerPanel)) })
+                {
+                    var holder = panel.transform.Find(sub.Item1)?.gameObject ?? Child(panel, sub.Item1);
+                    ViewItems.Make(holder, sub.Item2);
+                    holder.AddComponent(sub.Item2);
+                }
+                // The trainer's panel's four client slots.
+                for (int i = 0; i < 4; i++)
+                {
+                    var slot = Child(panel.transform.Find("trainer"), "TrainerClientSlot_" + i);
+                    ViewItems.Make(slot, typeof(GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView));
+                    slot.AddComponent<GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView>();
+                }
+            }
             foreach (var popUp in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.RewardsPopUp>(true)))
                 typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp).GetField("element", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popUp, popUp.transform.Find("element").gameObject);
             Link(made);
@@ -434,6 +451,7 @@ namespace HeadlessPlayer
                     typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic)
                         .SetValue(setup, Enum.Parse(typeof(GalraLio.MyGym.Data.Room.RoomType), conductor.name));
                     typeof(GalraLio.MyGym.View.Rooms.RoomConductor).GetField("roomSetupData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(conductor, setup);
+                    PersonZones(conductor, setup);
                 }
             }
             return made;
@@ -472,6 +490,8 @@ namespace HeadlessPlayer
                         if ((field.IsPublic || field.GetCustomAttribute<SerializeField>() != null) && typeof(ScriptableObject).IsAssignableFrom(field.FieldType) &&
                             !field.FieldType.IsAbstract && field.GetValue(component) == null)
                             field.SetValue(component, ScriptableObject.CreateInstance(field.FieldType));
+            foreach (var manager in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationCharacterManagerBase>())
+                Characters(manager);
             var characters = child.GetComponent<GalraLio.MyGym.Presentation.Facades.PresentationCharacterManagerGame>();
             if (characters != null)
             {
@@ -480,6 +500,115 @@ namespace HeadlessPlayer
                 holder.prefab = JuicerOrderIcon();
             }
             return prefab;
+        }
+
+        /// <summary>
+        /// The character presenter's scene content: its characters setup data set (an asset), one
+        /// entry for each kind of person (matched by the person class's name), whose prefab is a
+        /// blank character (from Resources) with its actor, navigation agent and animator, blank
+        /// body part variations and the animation categories the actor sets; the actors' settings
+        /// and the overhead icons' prefabs. Values made up for this build.
+        /// </summary>
+        private static void Characters(GalraLio.MyGym.Presentation.Facades.PresentationCharacterManagerBase presenter)
+        {
+            var set = ScriptableObject.CreateInstance<GalraLio.MyGym.View.Actors.Setup.CharactersSetupDataSet>();
+            set.charactersSetupData = typeof(GalraLio.MyGym.Logic.Persons.Person).Assembly.GetTypes()
+                .Where(t => typeof(GalraLio.MyGym.Logic.Persons.Person).IsAssignableFrom(t) && !t.IsAbstract)
+                .Select(t => CharacterSetup(t, t.Name))
+                // The trainers' portraits are asked for by the trainer's info interface.
+                .Append(CharacterSetup(typeof(GalraLio.MyGym.Logic.Persons.PersonTrainer), nameof(GalraLio.MyGym.Data.Person.Info.IPersonTrainerInfo)))
+                .ToArray();
+            var type = typeof(GalraLio.MyGym.Presentation.Facades.PresentationCharacterManagerBase);
+            type.GetField("CharactersSetupDataSet", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, set);
+            presenter.ActorSettings = new GalraLio.MyGym.View.Actors.Settings.CharacterActorSettings
+            {
+                movementSpeeds = new[] { 1.5f, 2.5f, 4f },
+                portraitMaterialPolicyName = string.Empty,
+            };
+            type.GetField("CharacterOverheadIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
+            type.GetField("CharTrainClientOverheadIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
+            type.GetField("CharacterOverheadAnimatedIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionAnimatedIcon>("SingleActionAnimatedIcon", typeof(UnityEngine.UI.Button)));
+            type.GetField("CharacterOverheadFadingIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.AnimatedActionIcon>("AnimatedActionIcon", typeof(UnityEngine.UI.Button)));
+            type.GetField("CharacterOverheadIconWithRewardMultiplierPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIconWithRewardMultiplier>("SingleActionIconWithRewardMultiplier", typeof(UnityEngine.UI.Button)));
+            type.GetField("HintTextIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>("HintTextIcon"));
+        }
+
+        /// <summary>
+        /// The setup data of one kind of person (by a type name), with its blank character prefab: a
+        /// trainer's or passer-by's actor for those, a visitor's for the others.
+        /// </summary>
+        private static GalraLio.MyGym.View.Actors.Setup.CharacterSetupData CharacterSetup(Type person, string typeName)
+        {
+            var prefab = Resources.Load<GameObject>("Player/Character" + person.Name);
+            if (prefab.GetComponent<GalraLio.MyGym.View.Actors.CharacterActor>() == null)
+            {
+                prefab.AddComponent<UnityEngine.AI.NavMeshAgent>();
+                prefab.AddComponent<UnityEngine.AI.NavMeshObstacle>().enabled = false;
+                prefab.AddComponent<Animator>();
+                prefab.AddComponent<GalraLio.MyGym.View.NavigationHelpers.NavigationController>();
+                prefab.AddComponent<GalraLio.MyGym.View.Actors.OverheadUI.CharacterOverheadWorldPositionProvider>();
+                prefab.AddComponent(person == typeof(GalraLio.MyGym.Logic.Persons.PersonTrainer) ? typeof(GalraLio.MyGym.View.Actors.CharacterTrainerActor)
+                    : person == typeof(GalraLio.MyGym.Logic.Persons.PersonPasserby) ? typeof(GalraLio.MyGym.View.Actors.CharacterPasserbyActor)
+                    : typeof(GalraLio.MyGym.View.Actors.CharacterVisitorActor));
+                Link(new[] { prefab });
+            }
+            // Blank body part variations: one set per head mood or body type, each with a blank mesh
+            // for every mesh id of the costumes table.
+            int meshes = GalraLio.MyGym.Data.DataTables.instance.costumes.Select(c => c.meshId + 1).DefaultIfEmpty(1).Max();
+            var part = Resources.Load<GameObject>("Player/CharacterBodyPart");
+            GalraLio.MyGym.View.Actors.Setup.CharacterSetupData.BodyPart BodyPart(Type variations) => new GalraLio.MyGym.View.Actors.Setup.CharacterSetupData.BodyPart
+            {
+                appearanceSets = Enum.GetNames(variations).Select(_ =>
+                {
+                    var list = ScriptableObject.CreateInstance<GalraLio.MyGym.CustomAssets.Lists.GameObjectsList>();
+                    list.array = Enumerable.Repeat(part, meshes).ToArray();
+                    return list;
+                }).ToArray(),
+                baseMaterials = new Material[0],
+                clothMaterialParameterName = string.Empty,
+            };
+            var categories = new[]
+            {
+                GalraLio.MyGym.View.Actors.Helpers.CharacterBodyController.animCategoryIdlePassive,
+                GalraLio.MyGym.View.Actors.Helpers.CharacterBodyController.animCategoryIdleComplete,
+                GalraLio.MyGym.View.Actors.Helpers.CharacterBodyController.animCategorySocial,
+                GalraLio.MyGym.View.Actors.Helpers.CharacterBodyController.animCategoryEquipment,
+                GalraLio.MyGym.View.Actors.Helpers.CharacterBodyController.animCategoryWalking,
+            };
+            return new GalraLio.MyGym.View.Actors.Setup.CharacterSetupData
+            {
+                characterTypeKey = new GalraLio.MyGym.View.Actors.Setup.CharacterTypeKey { matchType = GalraLio.MyGym.View.Actors.Setup.CharacterTypeKeyMatchType.TypeNameMatch, typeName = typeName },
+                characterPrefab = prefab,
+                bodyParts = new[] { BodyPart(typeof(GalraLio.MyGym.Data.Person.PersonAppearance.VisibleMood)), BodyPart(typeof(GalraLio.MyGym.Data.Person.PersonAppearance.BodyType)), BodyPart(typeof(GalraLio.MyGym.Data.Person.PersonAppearance.BodyType)) },
+                animationCategoryParameter = "Category",
+                animationSelectorParameter = "Animation",
+                animationForceSwitchParameter = "ForceSwitch",
+                animationsSetup = categories.Select((name, i) => new GalraLio.MyGym.View.Actors.Setup.CharacterSetupData.AnimationsSetupData
+                {
+                    name = name,
+                    mode = GalraLio.MyGym.View.Actors.Setup.CharacterSetupData.AnimationsSetupData.Mode.SetSelectorParameterIndex,
+                    categoryParameterValue = i + 1,
+                }).ToArray(),
+                normalWalkNavigationAreas = new[] { "Walkable" },
+                transferNavigationAreas = new[] { "Walkable" },
+            };
+        }
+
+        /// <summary>
+        /// The zones of a room where persons come in, wait, train and go (points in the room's
+        /// space; every room has every person's zones, the queue's places in a row outside), and the
+        /// limits of the gym's and the juice bar's visitors. Values made up for this build.
+        /// </summary>
+        private static void PersonZones(GalraLio.MyGym.View.Rooms.RoomConductor conductor, GalraLio.MyGym.Data.Room.RoomSetupData setup)
+        {
+            var names = new[] { "visitor", "juicer", "trainer", "sportsman", "passerby" }
+                .SelectMany(p => new[] { p + "_spawn", p + "_despawn", p + "_lobby", p + "_spawn_tutorial", p + "_lobby_tutorial", p + "_idle" });
+            conductor.zones = names.Select((name, i) => new GalraLio.MyGym.View.Rooms.RoomZone { name = name, position = name.Contains("_spawn") || name.Contains("_despawn") ? new Vector2(-1f, 1f + i % 6) : new Vector2(2f + i % 6, 2f + i % 6) })
+                .Concat(Enumerable.Range(0, 4).Select(i => new GalraLio.MyGym.View.Rooms.RoomZone { name = "queue_" + i, position = new Vector2(-2f - i, 1f) }))
+                .ToArray();
+            if (setup.roomType != GalraLio.MyGym.Data.Room.RoomType.Club && setup.roomType != GalraLio.MyGym.Data.Room.RoomType.JuiceBar) return;
+            foreach (var value in new[] { ("roomLimit", (object)3), ("queueLimit", 2), ("queueRunPlaces", 1), ("queueSpawnChance", 2f) })
+                typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField(value.Item1, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setup, value.Item2);
         }
 
         /// <summary>
