@@ -288,6 +288,9 @@ namespace MyGym.Tests.Jobs
             // pause posts to the server in an async method, whose end the runner's context would
             // wait for while no frame runs.
             game.Frames(1);
+            // The device's notification manager, behind the game's UnifiedNotificationsService.
+            var device = (UnifiedNotifications.Private.DesktopNotificationsServiceManager)typeof(UnifiedNotifications.UnifiedNotificationsService)
+                .GetProperty("manager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
             int from = game.Output.Length;
             try
             {
@@ -295,12 +298,14 @@ namespace MyGym.Tests.Jobs
                 string scheduled = game.Output.Substring(from);
                 Assert.Contains("[Notifications] scheduled WheelOfFortuneAvailable", scheduled);
                 Assert.Contains("[Notifications] scheduled DailyActive", scheduled);
+                Assert.Contains("WheelOfFortuneAvailable", device.PendingIds);
             }
             finally
             {
                 game.Dispatch("ApplicationPausedSignal", "false");
                 wheel.ResetTimer();
             }
+            Assert.Empty(device.PendingIds);
         }
 
         [Fact]
