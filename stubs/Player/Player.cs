@@ -439,6 +439,13 @@ namespace HeadlessPlayer
             return made;
         }
 
+        /// <summary>The logic that GameModeContext binds in full play only.</summary>
+        private static readonly Type[] MainGameOnly =
+        {
+            typeof(GalraLio.MyGym.Logic.SportAgency.Facade.LogicSportAgency), typeof(GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade.SportLaneQuestLogic),
+            typeof(GalraLio.MyGym.Logic.Facades.SportsmanTrainingLogic), typeof(GalraLio.MyGym.Logic.Notifications.LogicNotifications),
+        };
+
         /// <summary>
         /// The presenters' prefab of a game mode, which PresenterSpawner puts into the scene: one
         /// object holding all the game's presenters, save those named for the other mode (they
@@ -451,6 +458,8 @@ namespace HeadlessPlayer
             if (prefab.transform.childCount > 0) return prefab;
             var presenters = typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).Assembly.GetTypes()
                 .Where(t => typeof(GalraLio.MyGym.Presentation.Base.BasePresenter).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.Name.EndsWith(otherMode, StringComparison.Ordinal))
+                // A friend's gym holds no presenter of a logic bound in full play only.
+                .Where(t => mode == "Game" || !t.GetProperties().Any(p => p.Name == "logic" && MainGameOnly.Contains(p.PropertyType)))
                 // The providers first (rooms, characters, equipment…): the others use them from their own Awake and Start.
                 .OrderBy(t => t.GetInterfaces().Any(i => i.Namespace == "GalraLio.MyGym.Presentation.Providers") ? 0 : 1);
             var child = new GameObject("Presenters");

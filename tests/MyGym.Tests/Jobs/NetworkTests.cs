@@ -379,7 +379,7 @@ namespace MyGym.Tests.Jobs
             Assert.DoesNotContain(messaging.Queue.Messages, m => m.Id == gift.Id);
         }
 
-        [Fact(Skip = "The visit snapshots the player's own save (Saver.CreateSave), which reads the loader scene's Advertisements; with it, the save's JSON (RoomCoordinates.SizeRotated loop) crashes the test host when the game writes a save")]
+        [Fact]
         public void VisitAFriendsGymLikeItRepairForThemAndComeBack()
         {
             // Rows 21, 22 and 23 (a friend's gym): a friend's gym opens read-only in demo mode
@@ -387,11 +387,6 @@ namespace MyGym.Tests.Jobs
             // friend asked help for; then the player's own gym comes back.
             var model = game.Get<Game>();
             int coins = game.Get<IWallet>().GetAmountOf(CurrencyType.Coins);
-            // The ads service of the loader scene, whose state the snapshot of the player's own
-            // save reads (the Player's scene has no such object).
-            var ads = GalraLio.MyGym.Core.Advertisements.Advertisements.instance == null
-                ? new GameObject("Advertisements").AddComponent<GalraLio.MyGym.Core.Advertisements.Advertisements>()
-                : null;
             var friend = OtherPlayer();
             UploadGym(friend);
             const int brokenId = 7;
@@ -403,7 +398,10 @@ namespace MyGym.Tests.Jobs
             {
                 WaitUntil(() => model.IsInDemoMode && model.GameStateGameCount > loads, "the friend's gym did not open");
                 Assert.Equal(friend.ProfileId, game.Get<GalraLio.MyGym.Logic.Rooms.GymOwner>().Owner.ProfileId);
-                Assert.Equal(500, game.Get<IWallet>().GetAmountOf(CurrencyType.Coins));
+                // The friend's profile, read-only: a friend's gym keeps no wallet of its own.
+                var profile = game.Get<IPlayerProfileManager>();
+                Assert.IsType<GalraLio.MyGym.Logic.PlayerProfile.Facade.LogicPlayerProfileDemo>(profile);
+                Assert.Equal(500, ((IPersistent<ProfileSaveModel>)profile).Serialize().data.coins);
 
                 // Row 22: the likes panel shows the gym's likes; the player's like is sent as
                 // the panel goes.
@@ -430,9 +428,10 @@ namespace MyGym.Tests.Jobs
                 loads = model.GameStateGameCount;
                 game.Dispatch("SwitchBackToMyGym");
                 for (int i = 0; i < 600 && !(model.IsInMainMode && model.GameStateGameCount > loads); i++) game.Frames(1);
-                if (ads != null) UnityEngine.Object.Destroy(ads.gameObject);
             }
             Assert.True(model.IsInMainMode && model.GameStateGameCount > loads, "the player's gym did not come back");
+            // The own gym's start is played to its end, as after any reload.
+            game.Settle();
             Assert.Equal(coins, game.Get<IWallet>().GetAmountOf(CurrencyType.Coins));
         }
 
