@@ -46,8 +46,9 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
 			view.Show();
 			PrepareLevelUpWindow();
 			// The base level-up reward is granted only from this hide callback, so every close
-			// path, ad or not, goes through it.
-			view.OnHide_Callback = OnLevelUpClosed;
+			// path, ad or not, goes through it. A level-up while the window still shows adds its
+			// callback to the earlier one's, so the earlier command is closed and released too.
+			view.OnHide_Callback += OnLevelUpClosed;
 			// These three handlers are removed in OnLevelUpClosed; adding one here without
 			// removing it there would leave a handler pointing at a cleared view.
 			Advertisements.Advertisements.instance.onRewardedVideoWatched += UpdateAdView;
