@@ -422,7 +422,15 @@ namespace HeadlessPlayer
                     ViewItems.Make(holder, sub.Item2);
                     holder.AddComponent(sub.Item2);
                 }
-                // The trainer's panel's four client slots.
+                // The visitor's panel's three task slots (with their tier stars) and the trainer's panel's four client slots.
+                for (int i = 0; i < GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDVisitorPanel.TasksCount; i++)
+                {
+                    var task = Child(panel.transform.Find("visitor"), "task" + i);
+                    ViewItems.Make(task, typeof(GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDGenericCharacterPanelIcon));
+                    for (int star = 1; star <= GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDGenericCharacterPanelIcon.MaxTier; star++)
+                        Child(task.transform, "tier" + star).AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericViewItem>();
+                    task.AddComponent<GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDGenericCharacterPanelIcon>();
+                }
                 for (int i = 0; i < 4; i++)
                 {
                     var slot = Child(panel.transform.Find("trainer"), "TrainerClientSlot_" + i);
@@ -531,6 +539,9 @@ namespace HeadlessPlayer
             type.GetField("CharacterOverheadFadingIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.AnimatedActionIcon>("AnimatedActionIcon", typeof(UnityEngine.UI.Button)));
             type.GetField("CharacterOverheadIconWithRewardMultiplierPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIconWithRewardMultiplier>("SingleActionIconWithRewardMultiplier", typeof(UnityEngine.UI.Button)));
             type.GetField("HintTextIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presenter, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>("HintTextIcon"));
+            // A blank selection cursor for each cursor type.
+            presenter.GetType().GetField("cursorPrefabs", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(presenter,
+                Enum.GetNames(typeof(GalraLio.MyGym.View.Actors.CharacterCursorType)).Select(name => Resources.Load<GameObject>("Player/CharacterCursor" + name)).ToArray());
         }
 
         /// <summary>

@@ -383,7 +383,7 @@ namespace MyGym.Tests.Jobs
 
         // Row 44: the HUD skip panel's skip of a person's exercise (bucks) → ExerciseSkipRequested
         // → SkipExerciseCommand leaves two seconds of it. The person is made from saved data, as
-        // the person manager loads one: a new one can't get its character here (no character art).
+        // the person manager loads one.
         [Fact]
         public void SkippingAPersonsExerciseForBucksLeavesTwoSecondsOfIt()
         {
@@ -412,6 +412,82 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(bucks - cost, Bucks);
             Assert.InRange(person.TimeLeft, 0, 2);
             Assert.InRange(person.exerciseTotalTime, 1, 10);
+        }
+    
+        /// <summary>
+        /// A visitor who has come into the gym and stands with a new quest: spawned as the gym's
+        /// queue job spawns one when the gym has room (the job itself, started by the first
+        /// tutorial's step, would go on spawning into the other tests).
+        /// </summary>
+        private GalraLio.MyGym.Logic.Persons.PersonVisitor ArrivedVisitor()
+        {
+            var persons = (GalraLio.MyGym.Logic.Persons.IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>();
+            var presenter = UnityEngine.Object.FindObjectOfType<PresentationCharacterManagerGame>();
+            var before = persons.persons.Keys.ToList();
+            game.Get<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(RoomType.Club).Spawn(GalraLio.MyGym.Logic.Persons.Person.EntranceMode.ImmediateEntranceFast);
+            var visitor = persons.persons.Values.OfType<GalraLio.MyGym.Logic.Persons.PersonVisitor>().Single(v => !before.Contains(v.id));
+            Assert.NotNull(presenter.GetCharacterActorBy(visitor.id));
+            for (int i = 0; i < 600 && visitor.state != GalraLio.MyGym.Data.Person.PersonState.Idle; i++) game.Frames(1);
+            Assert.Equal(GalraLio.MyGym.Data.Person.PersonState.Idle, visitor.state);
+            Assert.False(visitor.visitorQuest.Completed);
+            return visitor;
+        }
+
+        // Row 43: a visitor comes in with its character; the player selects it (the character
+        // presenter) and sends it to machines that fit its objectives (the exercise selector's
+        // request to the equipment manager; each machine's assembly and exercise are skipped for
+        // bucks); its quest completes, its panel offers the claim, and the presenter's claim pays
+        // the quest's coins and experience.
+        [Fact]
+        public void VisitorTrainedOnItsObjectivesIsClaimedThroughThePresenterForCoinsAndExperience()
+        {
+            var presenter = UnityEngine.Object.FindObjectOfType<PresentationCharacterManagerGame>();
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var equipment = (EquipmentManagerBase)game.Get<IEquipmentManager>();
+            var visitor = ArrivedVisitor();
+            var quest = visitor.visitorQuest;
+            game.Get<IWallet>().Add(1000.Of<FitBucks>());
+
+            for (int step = 0; step < 20 && !quest.Completed; step++)
+            {
+                Assert.True(presenter.SelectCharacter(visitor.id));
+                Assert.Equal(visitor.id, game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>().selectedCharacterId);
+                var objective = quest.Objectives.First(o => !o.Completed);
+                var estate = GalraLio.MyGym.Data.DataTables.instance.estateTypes.Values.First(e => objective.CanUseEquipment(e));
+                int tier = objective.Exercise != null ? System.Array.IndexOf(estate.exercisesIds, objective.Exercise.id) : 0;
+                int machine = equipment.CreateEquipment(estate.id, new EquipmentPlacement(2 + 2 * step, 6, 0));
+                equipment.Equipments[machine].Skippable.TrySkipAsync(null);
+                game.Frames(2);
+                int done = objective.IterationsDone;
+                Assert.True(equipment.UseEquipmentRequest(machine, visitor.id, tier));
+                for (int i = 0; i < 600 && visitor.state != GalraLio.MyGym.Data.Person.PersonState.Workout; i++) game.Frames(1);
+                visitor.TrySkipAsync(null);
+                for (int i = 0; i < 300 && visitor.state != GalraLio.MyGym.Data.Person.PersonState.ExerciseComplete; i++) game.Frames(1);
+                Assert.Equal(done + 1, objective.IterationsDone);
+            }
+            Assert.True(quest.Completed);
+
+            Assert.True(presenter.SelectCharacter(visitor.id));
+            game.Frames(2);
+            Assert.True(gui.hud.personPanel.visitor.genericView.GetActive("btnClaim"));
+            var profile = game.Get<ILogicPlayerProfile>();
+            int level = profile.level, experience = profile.experience, coins = Coins;
+            int coinsReward = quest.Reward.coins.CalculateTotalReward().Amount, experienceReward = quest.Reward.experience.baseReward;
+            Assert.True(coinsReward > 0 && experienceReward > 0);
+
+            presenter.ClaimQuest(visitor.id);
+            game.Frames(2);
+            Assert.True(quest.Claimed);
+            Assert.Equal(coins + coinsReward, Coins);
+            if (profile.level == level) Assert.Equal(experience + experienceReward, profile.experience);
+            else gui.levelUp.Hide();
+
+            // The visitor leaves the gym (or, chosen to, stays on as a sportsman).
+            var persons = (GalraLio.MyGym.Logic.Persons.IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>();
+            for (int i = 0; i < 900 && persons.persons.TryGetValue(visitor.id, out var person) && person is GalraLio.MyGym.Logic.Persons.PersonVisitor; i++) game.Frames(1);
+            Assert.False(persons.persons.TryGetValue(visitor.id, out var stayed) && stayed is GalraLio.MyGym.Logic.Persons.PersonVisitor);
+            // The machines bought for it may start the equipment tutorial.
+            game.FinishTutorials();
         }
     }
 }
