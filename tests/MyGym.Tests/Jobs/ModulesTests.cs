@@ -98,7 +98,7 @@ namespace MyGym.Tests.Jobs
             game.Get<ChangeSaveBehaviour>().Dispatch(SaveBehaviour.SaveEnabled, SaveBlockingContext.TrainerSequence);
         }
 
-        [Fact(Skip = "A trainer comes into the scene through the character presenter, whose character prefab the Player's City1 does not give on this branch")]
+        [Fact]
         public void IdleTrainerEarningsAreClaimedOnce()
         {
             AnyTrainer();
