@@ -10,7 +10,16 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.SportAgency.Facade;
 using GalraLio.MyGym.Logic.Storables;
+using GalraLio.MyGym.Data.Quests.SportQuest;
+using GalraLio.MyGym.Logic.Facades;
+using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade;
+using GalraLio.MyGym.Logic.Rewards.Types;
+using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.View.UI;
+using GalraLio.MyGym.View.UI.Quests;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace MyGym.Tests.Jobs
 {
@@ -118,6 +127,57 @@ namespace MyGym.Tests.Jobs
             Assert.NotSame(renewal, agency.timerBuySlots);
             Assert.InRange(agency.timerBuySlots.SecondsToFinish, 4 * 3600 - 5, 4 * 3600);
             Assert.Equal(4, agency.slotsBuy.Count);
+        }
+
+        [Fact]
+        public void SportLaneQuest_ClaimBuysTheMissingSportsmen_ThenTheCooldownIsSkippedIntoANewRound()
+        {
+            var lane = game.Get<SportLaneQuestLogic>();
+            var board = Object.FindObjectOfType<GUIRoot>().sportLaneQuest;
+            Give(new Cost(Cost.CostType.BucksOnly, 300));
+            if (lane.CurrentStateSkippable != null) SkipLaneCooldown(lane, board);
+
+            // The board's claim button (the presenter's selected quest, the first) and the
+            // bucks window's confirm for the sportsmen that are missing.
+            var quest = lane.CurrentLaneQuest.GetQuest(0);
+            var shortage = quest.GetSporsmenShortage(game.Get<LogicSportsmen>());
+            int coins = wallet.GetAmountOf(CurrencyType.Coins), bucks = wallet.GetAmountOf(CurrencyType.FitBucks), level = profile.level;
+            board.genericView.GetComponent<Button>("claimButton").onClick.Invoke();
+            if (shortage.Length > 0) Object.FindObjectOfType<GUIRoot>().confirmWithBucks.OnConfirm();
+            game.Frames(2);
+
+            Assert.True(quest.Claimed);
+            // The reward's experience may bring a level up, whose reward comes in coins too.
+            int reward = quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Coin).Sum(r => r.count);
+            if (profile.level == level) Assert.Equal(coins + reward, wallet.GetAmountOf(CurrencyType.Coins));
+            else Assert.True(wallet.GetAmountOf(CurrencyType.Coins) >= coins + reward);
+            var sequence = lane.SequenceReward as CurrencyReward;
+            Assert.Equal(bucks - LogicSportsmen.GetSportsmanCost(shortage).value
+                         + quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Fitbucks).Sum(r => r.count)
+                         + (sequence != null && sequence.CurrencyType == CurrencyType.FitBucks ? sequence.Currency.Amount : 0),
+                         wallet.GetAmountOf(CurrencyType.FitBucks));
+
+            // The rest of the round claimed, the cooldown comes; its skip starts a new round.
+            for (int i = 1; lane.CurrentStateSkippable == null && i < lane.CurrentLaneQuest.GetQuestList().Count; i++)
+                lane.Claim(i, lane.CurrentLaneQuest.GetQuest(i).GetSporsmenShortage(game.Get<LogicSportsmen>()));
+            Assert.NotNull(lane.CurrentStateSkippable);
+            SkipLaneCooldown(lane, board);
+            Assert.NotEmpty(lane.CurrentLaneQuest.GetQuestList());
+            Assert.DoesNotContain(lane.CurrentLaneQuest.GetQuestList(), q => q.Claimed);
+            game.Dispatch("WindowHideRequest");
+        }
+
+        /// <summary>The board's skip button on the cooldown, paid with bucks; the next round opens.</summary>
+        private void SkipLaneCooldown(SportLaneQuestLogic lane, SportLaneQuestView board)
+        {
+            var cooldown = lane.CurrentStateSkippable;
+            int bucks = wallet.GetAmountOf(CurrencyType.FitBucks), cost = cooldown.SkipCost.FitBucks().Amount;
+            Assert.True(cost > 0);
+            board.genericView.GetComponent<Button>("skipCooldownButton").onClick.Invoke();
+            game.Frames(2);
+            Assert.Equal(bucks - cost, wallet.GetAmountOf(CurrencyType.FitBucks));
+            lane.FinishCooldownStateIfCan();
+            Assert.Null(lane.CurrentStateSkippable);
         }
 
         private T Unlocked<T>(RoomType room, int level)
