@@ -669,6 +669,8 @@ namespace HeadlessPlayer
             if (prefab.GetComponent(item) != null) return prefab;
             prefab.AddComponent<RectTransform>();
             if (ViewItems.IsGenericView(item)) ViewItems.Make(prefab, item);
+            // The parts the cost list's mediator sets on its rows.
+            if (list == typeof(GalraLio.MyGym.View.UI.CostViewSubList)) ViewItems.Make(prefab, list);
             // The parts a level-up slot finds below it by name.
             if (item == typeof(LevelUpUnlockItem))
             {
@@ -772,6 +774,8 @@ namespace HeadlessPlayer
                 // The game's generic UI views find their named items through the UIGenericView
                 // that the scene puts beside them, before they wake.
                 if (ViewItems.IsGenericView(component)) ViewItems.Make(go, component);
+                if (PresenterButtons.TryGetValue(component, out var buttons)) Buttons(go, buttons);
+                if (component == typeof(GalraLio.MyGym.View.UI.BuyWithResourcesView)) BuyHeaders(go);
                 go.AddComponent(component);
                 // A scene's one camera is its main camera.
                 if (component == typeof(Camera)) go.tag = "MainCamera";
@@ -855,6 +859,57 @@ namespace HeadlessPlayer
 
         /// <summary>How deep blank child objects are made below the scene's own objects.</summary>
         private const int MaxPlaceholderDepth = 3;
+
+        /// <summary>
+        /// The buttons of views that a presenter binds by name (genericView.SetButtonCallback)
+        /// where the view's own code does not name them: the sportsmen window's capacity and sell
+        /// buttons (PresentationSportsmen), the resources buy window's buy button
+        /// (PresentationBuyHelper).
+        /// </summary>
+        private static readonly Dictionary<Type, string[]> PresenterButtons = new Dictionary<Type, string[]>
+        {
+            { typeof(GalraLio.MyGym.View.UI.SportsmenView), new[] { "btnIncCapacity", "btnSell" } },
+            { typeof(GalraLio.MyGym.View.UI.BuyWithResourcesView), new[] { "btnBuy" } },
+        };
+
+        private static void Buttons(GameObject view, string[] names)
+        {
+            foreach (var name in names)
+            {
+                var item = view.transform.Find(name)?.gameObject;
+                if (item == null)
+                {
+                    item = Child(view.transform, name);
+                    item.AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericViewItem>();
+                }
+                if (item.GetComponent<UnityEngine.UI.Button>() == null) item.AddComponent<UnityEngine.UI.Button>();
+            }
+        }
+
+        /// <summary>
+        /// The resources buy window's headers (BuyWithResourcesView.IsolateHeader), sub-views with
+        /// the texts their presenters set: the storage's, the gym's and the sportsmen limit's.
+        /// </summary>
+        private static void BuyHeaders(GameObject view)
+        {
+            var headers = new Dictionary<string, string[]>
+            {
+                { "expandStorage", new[] { "from", "to", "diff" } },
+                { "expandGym", new[] { "newSize", "newStyle" } },
+                { "expandSportsmenLimit", new[] { "newSize", "sportsmansDescription" } },
+            };
+            foreach (var header in headers)
+            {
+                var sub = Child(view.transform, header.Key);
+                sub.AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericView>();
+                foreach (var text in header.Value)
+                {
+                    var item = Child(sub.transform, text);
+                    item.AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericViewItem>();
+                    item.AddComponent<UnityEngine.UI.Text>();
+                }
+            }
+        }
 
         private static GameObject Child(Component parent, string name)
         {

@@ -10,8 +10,11 @@ using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Rooms.Facade;
 using GalraLio.MyGym.Logic.SportAgency.Facade;
 using GalraLio.MyGym.Logic.Storables;
+using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
 using GalraLio.MyGym.Logic.Facades;
+using GalraLio.MyGym.Logic.Persons;
+using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Shop.Items;
@@ -130,6 +133,49 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
+        public void SportClub_CapacityIsBoughtWithResources_AndAVisitorWhoseQuestSaysSoBecomesASportsman()
+        {
+            var sportsmen = Unlocked<LogicSportsmen>(RoomType.SportClub, 4);
+            var gui = Object.FindObjectOfType<GUIRoot>();
+            Assert.True(sportsmen.CanExpand());
+            int next = sportsmen.nextCapacity;
+            var cost = sportsmen.expandCost;
+            foreach (var resource in cost.resources) storage.AddResource(resource.Key, resource.Value, true, Gift);
+            var stored = cost.resources.ToDictionary(r => r.Key, r => storage.GetResourcesCount(r.Key));
+
+            // The sportsmen window's capacity button (once the camera's moves, at most a second
+            // each, have ended): the camera goes to the sport club and the buy window opens, whose
+            // buy button pays.
+            game.Frames(40);
+            gui.sportsmen.genericView.GetComponent<Button>("btnIncCapacity").onClick.Invoke();
+            game.Frames(90);
+            gui.buyWithResources.genericView.GetComponent<Button>("btnBuy").onClick.Invoke();
+            Assert.Equal(next, sportsmen.GetSportsmenCapacity());
+            foreach (var resource in cost.resources) Assert.Equal(stored[resource.Key] - resource.Value, storage.GetResourcesCount(resource.Key));
+
+            // A visitor whose quest draws the sportsman (the quest manager's chance) claims it at
+            // its end (the overhead icon): he goes over to the sport club, without the coins.
+            var persons = game.Get<IPersonManager>();
+            var visitor = persons.CreateVisitor(RoomType.Club, Person.EntranceMode.ImmediateEntrance);
+            for (int i = 0; i < 300 && visitor.state != PersonState.Idle; i++) game.Frames(1);
+            Assert.Equal(PersonState.Idle, visitor.state);
+            var quest = visitor.visitorQuest;
+            quest.ShouldBecomeSportsman = true;
+            for (int i = 0; i < 100 && !quest.Completed; i++)
+            {
+                var objective = quest.Objectives.First(o => !o.Completed);
+                quest.CompleteStep(objective.Exercise ?? DataTables.instance.exercises.Values.First(e => e.equipment != null && quest.CanUseEquipment(e.equipment, e.tier)), 0);
+            }
+            int members = sportsmen.members.Count(), coins = wallet.GetAmountOf(CurrencyType.Coins);
+            Object.FindObjectOfType<PresentationCharacterManagerGame>().ClaimQuest(visitor.id);
+            game.Frames(2);
+            Assert.True(quest.Claimed);
+            Assert.Equal(members + 1, sportsmen.members.Count());
+            Assert.IsType<PersonSportsman>(persons.GetPerson(visitor.id));
+            Assert.Equal(coins, wallet.GetAmountOf(CurrencyType.Coins));
+        }
+
+        [Fact]
         public void SportLaneQuest_ClaimBuysTheMissingSportsmen_ThenTheCooldownIsSkippedIntoANewRound()
         {
             var lane = game.Get<SportLaneQuestLogic>();
@@ -195,6 +241,8 @@ namespace MyGym.Tests.Jobs
                 game.Frames(2);
                 Assert.Equal(SkipResult.Skipped, skip.Result);
             }
+            // The tutorials that the unlock or the levels start, followed to their end.
+            game.FinishTutorials();
             Assert.True(building.ExpandLevel > 0);
             return game.Get<T>();
         }

@@ -99,6 +99,9 @@ namespace GalraLio.MyGym.View.UI.Quests
                         case SportQuestRewardType.Fitbucks:
                             rewards[i].icon = SingletonResource<GUICollections>.instance.GetSpriteBucks();
                             break;
+                        case SportQuestRewardType.Platinum:
+                            rewards[i].icon = Icons.Currencies.IconByType(Logic.Currencies.CurrencyType.Platinum);
+                            break;
                         default:
                             throw new ArgumentOutOfRangeException();
                     }
