@@ -48,6 +48,7 @@ namespace HeadlessPlayer
         /// <summary>The board's name, which is also the tag the game finds it by.</summary>
         private const string SportLaneQuestBoard = "SportLaneQuestBoard";
         private const float FrameTime = 1f / 30f;
+        private const string SportEquipmentSlot = "SportEquipmentSlot";
 
         /// <summary>
         /// The scenes of the build: each one's root objects, with the component of each object and
@@ -101,7 +102,9 @@ namespace HeadlessPlayer
                     // its GameObjectsArray, the gym's own first: one for each kind the room
                     // manager makes (RoomFactory), each named for its RoomType.
                     new Node(GalraLio.MyGym.Presentation.Facades.RoomsPresenterBase.roomsRootObjectName, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
-                        Room(GalraLio.MyGym.Data.Room.RoomType.Club),
+                        Room(GalraLio.MyGym.Data.Room.RoomType.Club,
+                            // The sport equipment's slot (static, locked until bought; set in BuildScene).
+                            new Node(SportEquipmentSlot, new[] { typeof(GalraLio.MyGym.View.Actors.EquipmentWorkstationActor), typeof(MeshRenderer), typeof(GalraLio.MyGym.View.Actors.OverheadUI.EquipmentOverheadWorldPositionProvider) })),
                         Room(GalraLio.MyGym.Data.Room.RoomType.City),
                         Room(GalraLio.MyGym.Data.Room.RoomType.SportClub),
                         Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar))),
@@ -117,9 +120,9 @@ namespace HeadlessPlayer
         /// A room object: its view and its conductor, whose setup data (set in BuildScene) is
         /// of the RoomType the object is named for, with the other values as RoomSetupData gives.
         /// </summary>
-        private static Node Room(GalraLio.MyGym.Data.Room.RoomType type)
+        private static Node Room(GalraLio.MyGym.Data.Room.RoomType type, params Node[] children)
         {
-            return new Node(type.ToString(), new[] { typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView), typeof(GalraLio.MyGym.View.Rooms.RoomConductor) });
+            return new Node(type.ToString(), new[] { typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView), typeof(GalraLio.MyGym.View.Rooms.RoomConductor) }, children);
         }
 
         private static readonly Stopwatch Clock = Stopwatch.StartNew();
@@ -416,6 +419,16 @@ namespace HeadlessPlayer
             foreach (var popUp in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.RewardsPopUp>(true)))
                 typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp).GetField("element", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popUp, popUp.transform.Find("element").gameObject);
             Link(made);
+            // The slot holds the first sport equipment of the shop's table, a blank of one cell; it
+            // stands in its room's object (the one the scene gives the room's conductor).
+            foreach (var slot in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Actors.EquipmentActor>(true)).Where(a => a.name == SportEquipmentSlot))
+            {
+                slot.estateType = GalraLio.MyGym.Data.DataTables.instance.sportEquipment.First().Id;
+                slot.size = new GalraLio.MyGym.Rooms.RoomCoordinates(1, 1);
+                slot.initiallyLocked = true;
+                slot.editable = false;
+                slot.transform.SetParent(slot.transform.parent.GetComponent<GalraLio.MyGym.View.Rooms.RoomConductor>().roomObject.transform, false);
+            }
             foreach (var spawner in made.SelectMany(r => r.GetComponentsInChildren<PresenterSpawner>(true)))
             {
                 typeof(PresenterSpawner).GetField("mainGamePrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spawner, Presenters("Game", "Demo"));
@@ -463,6 +476,9 @@ namespace HeadlessPlayer
                 equipment.repairPrefabs = new GalraLio.MyGym.Presentation.Facades.RepairPrefab[0];
                 equipment.hintTextIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>("HintTextIcon");
                 equipment.equipmentOverheadIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button));
+                // The placement panel over a machine being placed (its confirm, cancel, rotate and sell buttons).
+                if (equipment is GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerGame game)
+                    game.equipmentPlacementIcon.prefab = PlacementIcon();
             }
             // The assets the presenters refer to (data sets of art that is not here) are blank
             // ones, as Unity loads them; the juicers' order icon is a blank icon prefab.
@@ -500,6 +516,24 @@ namespace HeadlessPlayer
         }
 
         /// <summary>
+        /// The placement panel over a machine being placed, a prefab (an asset, blank from
+        /// Resources): its overhead icon and its four buttons, each on its own child.
+        /// </summary>
+        private static GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon PlacementIcon()
+        {
+            var prefab = Resources.Load<GameObject>("Player/EquipmentPlacementIcon");
+            var icon = prefab.GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon>();
+            if (icon != null) return icon;
+            prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>();
+            icon = prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon>();
+            foreach (var button in new[] { "confirmButton", "cancelButton", "rotateButton", "sellButton" })
+                typeof(GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon).GetField(button, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(icon, Child(prefab.transform, button).AddComponent<UnityEngine.UI.Button>());
+            Link(new[] { prefab });
+            return icon;
+        }
+
+        /// <summary>
         /// The equipment presenter's actor prefab lists (assets, blank from Resources), one for each
         /// EstateType subtype in its order: at each resource id a blank actor of one cell (a size
         /// made up for this build) with its model's renderer, a decor actor for decor and a
@@ -519,6 +553,8 @@ namespace HeadlessPlayer
                         : prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentWorkstationActor>();
                     actor.size = new GalraLio.MyGym.Rooms.RoomCoordinates(1, 1);
                     prefab.AddComponent<MeshRenderer>();
+                    // The point its overhead icons (the placement panel) stand on.
+                    prefab.AddComponent<GalraLio.MyGym.View.Actors.OverheadUI.EquipmentOverheadWorldPositionProvider>();
                     Link(new[] { prefab });
                 }
                 var list = ScriptableObject.CreateInstance<GalraLio.MyGym.CustomAssets.Lists.GameObjectsList>();
