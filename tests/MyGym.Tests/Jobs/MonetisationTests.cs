@@ -324,6 +324,30 @@ namespace MyGym.Tests.Jobs
             // window with the pending offer.
             UpToTheWindow("SpecialOffers", () => Command<CheckForAvailableOffersCommand>(game.Get<IInjectionBinder>()).Execute());
             game.Get<OffersWindowClosed>().Dispatch();
+
+            // The offer's Buy in that window (its view, whose prefab has no art here) sends its pack
+            // to the store, which answers unpaid: nothing is given and the offer stays active.
+            var view = new UnityEngine.GameObject("Offer").AddComponent<GalraLio.MyGym.View.UI.Windows.Offers.OfferViewModel>();
+            game.Get<IInjectionBinder>().injector.Inject(view, false);
+            view.Init(offer, null);
+            var wallet = game.Get<IWallet>();
+            int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
+            try
+            {
+                var failed = Heard(game.Get<InAppTransactionFailed>(), () =>
+                {
+                    UpToTheWindow("InApp", view.Buy);
+                    game.Frames(5);
+                });
+                Assert.Equal("bucks_pack_big_promo", Assert.Single(failed).InAppId);
+                Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
+                Assert.Equal(SpecialOfferState.Activated, offer.State);
+            }
+            finally
+            {
+                game.Get<IShopPurchaseProtocol<InAppItem>>().CancelPurchase();
+                UnityEngine.Object.Destroy(view.gameObject);
+            }
         }
 
         [Fact]
