@@ -2,6 +2,7 @@ using System.Linq;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Data.SportAgency;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.JuiceBar.Facade;
@@ -110,6 +111,43 @@ namespace MyGym.Tests.Jobs
             Assert.True(juiceBar.BuyShortageOfFruits(recipe));
             float next = juiceBar.Orders.Max(o => o.Time.SecondsToFinish);
             Assert.InRange(next - first, (float)recipe.make_time.TotalSeconds - 1, (float)recipe.make_time.TotalSeconds + 1);
+        }
+
+        [Fact]
+        public void SportAgency_AnOfferIsBoughtForCoins_AndASportsmanSoldPaysHalfAgainHisPrice()
+        {
+            var sportsmen = Unlocked<LogicSportsmen>(RoomType.SportClub, DataTables.instance.balanceData.Agency.startLevel);
+            var agency = game.Get<LogicSportAgency>();
+            Assert.True(agency.CanUseMyFeature.CanUse);
+            Give(new Cost(Cost.CostType.CoinsOnly, 20000));
+            int Coins() => wallet.GetAmountOf(CurrencyType.Coins);
+            int Members() => sportsmen.members.Count(m => m.state != PersonState.Leaving && m.state != PersonState.Sentenced);
+
+            // An offer's buy button (PresentationSportAgency.OnBuyClick): paid, and he comes in.
+            int idx = agency.slotsBuy.FindIndex(s => !s.isSold);
+            var offer = agency.slotsBuy[idx];
+            int coins = Coins(), members = Members();
+            agency.Buy_Click(idx);
+            game.Frames(2);
+            Assert.True(offer.isSold);
+            Assert.Equal(coins - offer.cost.value, Coins());
+            Assert.Equal(members + 1, Members());
+
+            // A sportsman picked for a sell slot, the slot's sell button; when its timer ends,
+            // the claim pays the sale.
+            var bought = sportsmen.members.Single(m => m.name == offer.name);
+            for (int i = 0; i < 300 && bought.state != PersonState.Idle; i++) game.Frames(1);
+            Assert.True(agency.SendSportsmanToSlot(offer.type));
+            int slot = agency.slotsSell.FindIndex(s => s.state == SportAgencySellSlot.State.Sell);
+            agency.Sell_Click(slot);
+            game.Frames(2);
+            Assert.Equal(members, Members());
+            agency.slotsSell[slot].timer.FastForward(SportAgencySellSlot.SellTimeSeconds + 1);
+            agency.SellTimeOut(slot);
+            coins = Coins();
+            agency.SellClaim_Click(slot);
+            Assert.Equal(coins + agency.SportsmanPrice(offer.type), Coins());
+            Assert.True(agency.slotsSell[slot].isFree);
         }
 
         [Fact]

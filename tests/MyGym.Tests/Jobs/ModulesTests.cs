@@ -99,6 +99,22 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
+        public void TrainerRenamedInItsInfoWindowTakesTheNewName()
+        {
+            var trainer = AnyTrainer();
+            game.Get<GalraLio.MyGym.Core.Strange.Signals.WindowWithOptionsRequest>().Dispatch(
+                new GalraLio.MyGym.View.UI.WindowTypes.TrainerInfoWindowType(), new GalraLio.MyGym.View.UI.Trainers.TrainerInfoWindowOptions(trainer));
+            game.Frames(3);
+            var card = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.Trainers.Windows.TrainerInfoWindowViewModel>();
+            Assert.Equal(trainer.name, card.NameOfPerson);
+
+            // The name field's edit: the rename signal reaches the trainers' presenter.
+            card.NameOfPerson = trainer.name + " Jr";
+            Assert.Equal(card.NameOfPerson, trainer.name);
+            game.Dispatch("WindowHideRequest");
+        }
+
+        [Fact]
         public void IdleTrainerEarningsAreClaimedOnce()
         {
             AnyTrainer();
