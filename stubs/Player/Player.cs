@@ -607,8 +607,9 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The zones of a room where persons come in, wait, train and go (points in the room's
-        /// space; every room has every person's zones, the queue's places in a row outside), and the
-        /// limits of the gym's and the juice bar's visitors. Values made up for this build.
+        /// space; every room has every person's zones, the queue's places in a row outside), the
+        /// limits of the gym's and the juice bar's visitors, and the juice bar's stools. Values made
+        /// up for this build.
         /// </summary>
         private static void PersonZones(GalraLio.MyGym.View.Rooms.RoomConductor conductor, GalraLio.MyGym.Data.Room.RoomSetupData setup)
         {
@@ -618,6 +619,23 @@ namespace HeadlessPlayer
                 .Concat(Enumerable.Range(0, 4).Select(i => new GalraLio.MyGym.View.Rooms.RoomZone { name = "queue_" + i, position = new Vector2(-2f - i, 1f) }))
                 .ToArray();
             if (setup.roomType != GalraLio.MyGym.Data.Room.RoomType.Club && setup.roomType != GalraLio.MyGym.Data.Room.RoomType.JuiceBar) return;
+            // The juice bar's stools (its static equipment), of the estate type its juicers drink at.
+            if (setup.roomType == GalraLio.MyGym.Data.Room.RoomType.JuiceBar)
+            {
+                var drink = GalraLio.MyGym.Data.DataTables.instance.juiceRecipes.Select(r => r.exercise_id).FirstOrDefault();
+                var stoolType = GalraLio.MyGym.Data.DataTables.instance.estateTypes.Values.FirstOrDefault(e => e.exercisesIds.Contains(drink));
+                for (int i = 0; stoolType != null && i < 3; i++)
+                {
+                    var stool = Child(conductor.roomObject != null ? conductor.roomObject.transform : conductor.transform, "JuiceBarStool_" + i);
+                    stool.transform.localPosition = new Vector3(2f + 2f * i, 0f, 2f);
+                    stool.AddComponent<MeshRenderer>();
+                    var actor = stool.AddComponent<GalraLio.MyGym.View.Actors.EquipmentWorkstationActor>();
+                    actor.estateType = stoolType.id;
+                    actor.size = new GalraLio.MyGym.Rooms.RoomCoordinates(1, 1);
+                    actor.editable = false;
+                    Link(new[] { stool });
+                }
+            }
             foreach (var value in new[] { ("roomLimit", (object)3), ("queueLimit", 2), ("queueRunPlaces", 1), ("queueSpawnChance", 2f) })
                 typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField(value.Item1, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setup, value.Item2);
         }
@@ -735,6 +753,9 @@ namespace HeadlessPlayer
             item.SetParent(row.transform, false);
             ViewItems.Make(item.gameObject, typeof(GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIconItem));
             item.gameObject.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIconItem>();
+            // The order's reward, shown on the icon.
+            var reward = Child(prefab.transform, "reward");
+            reward.AddComponent<GalraLio.MyGym.View.UI.QuestRewardView>();
             return prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon>();
         }
 

@@ -489,5 +489,52 @@ namespace MyGym.Tests.Jobs
             // The machines bought for it may start the equipment tutorial.
             game.FinishTutorials();
         }
+            // Row 47: a juicer comes into the juice bar with its character (as the bar's queue job
+        // brings one, once the player's level opens a recipe) and sits on a stool with its order;
+        // the player selects it (the character presenter) and drags the order onto its icon: the
+        // order's juices leave the storage; the presenter's claim pays the order's coins.
+        [Fact]
+        public void JuicersOrderIsServedFromStorageAndPaysItsCoins()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var recipes = GalraLio.MyGym.Data.DataTables.instance.juiceRecipes;
+            while (game.Get<IPlayerProfileManager>().level < recipes.Min(r => r.level))
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            var persons = (GalraLio.MyGym.Logic.Persons.IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>();
+            var presenter = UnityEngine.Object.FindObjectOfType<PresentationCharacterManagerGame>();
+            var before = persons.persons.Keys.ToList();
+            game.Get<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(RoomType.JuiceBar).Spawn(GalraLio.MyGym.Logic.Persons.Person.EntranceMode.ImmediateEntranceFast);
+            var juicer = persons.persons.Values.OfType<GalraLio.MyGym.Logic.Persons.PersonJuicer>().Single(v => !before.Contains(v.id));
+            Assert.NotNull(presenter.GetCharacterActorBy(juicer.id));
+            var manager = game.Get<LogicQuests>().juiceQuests;
+            for (int i = 0; i < 600 && !(manager.GetQuest(juicer.id) is var order && order != null && order.Objectives.Count > 0 && juicer.state == GalraLio.MyGym.Data.Person.PersonState.Workout); i++) game.Frames(1);
+            var quest = manager.GetQuest(juicer.id);
+            Assert.NotEmpty(quest.Objectives);
+
+            var storage = game.Get<IStorage>();
+            foreach (var objective in quest.Objectives)
+                game.Get<IPlayerProfileManager>().AddResource(objective.Juice, objective.Amount, GalraLio.MyGym.Core.Analytics.SpendingInfo.Empty, true);
+            var stock = quest.Objectives.Select(o => storage.GetResourcesCount(o.Juice)).ToList();
+            int coins = Coins, reward = quest.Reward.coins.CalculateTotalReward().Amount;
+            Assert.True(presenter.SelectCharacter(juicer.id));
+            var icon = GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon.instance;
+            icon.dragHandler.OnBeginDrag(null);
+            icon.dropHandler.OnDrop(null);
+            icon.dragHandler.OnEndDrag(null);
+            Assert.True(quest.Completed);
+            for (int i = 0; i < quest.Objectives.Count; i++)
+                Assert.Equal(stock[i] - quest.Objectives.Where(o => o.Juice == quest.Objectives[i].Juice).Sum(o => o.Amount), storage.GetResourcesCount(quest.Objectives[i].Juice));
+
+            // The tap on the juicer's icon claims it (the presenter's claim).
+            presenter.ClaimQuest(juicer.id);
+            game.Frames(2);
+            Assert.True(quest.Claimed);
+            Assert.Equal(coins + reward, Coins);
+            for (int i = 0; i < 900 && persons.persons.ContainsKey(juicer.id); i++) game.Frames(1);
+            game.FinishTutorials();
+        }
     }
 }
