@@ -103,7 +103,7 @@ namespace MyGym.Tests.Jobs
         /// logic looks), and the placement panel's confirm pays its coins and sport resources and
         /// unlocks the slot.
         /// </summary>
-        [Fact(Skip = "Passes alone; the sport club it opens breaks a later reload of the shared game: the sportsmen restored into the blank SportClub room have no spawn zone there (PresentationCharacterManagerBase.DoCreateCharacter)")]
+        [Fact]
         public void BoughtSportEquipmentUnlocksItsSlotForItsPrice()
         {
             var item = game.Get<ShoppingProvider>().DefaultShop.GetItems<SportEquipShopItem>().First();
@@ -118,6 +118,8 @@ namespace MyGym.Tests.Jobs
                 sportClub.Skippable?.TrySkipAsync(null);
                 game.Frames(2);
                 Assert.Equal(1, sportClub.ExpandLevel);
+                // The sport club's opening starts its tutorial.
+                game.FinishTutorials();
             }
             foreach (var resource in item.Price.Resources)
                 Profile.AddResource(resource.Type, resource.Amount, new SpendingInfo("Test", "Test"), true);
