@@ -758,6 +758,14 @@ namespace HeadlessPlayer
                 Link(new[] { prefab });
                 return prefab;
             }
+            // A trainer's row of the trainers' list holds its four client slots, as the HUD's trainer panel.
+            if (item == typeof(GalraLio.MyGym.View.UI.Trainers.TrainersViewItem))
+                for (int i = 0; i < 4; i++)
+                {
+                    var slot = Child(prefab.transform, "TrainerClientSlot_" + i);
+                    ViewItems.Make(slot, typeof(GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView));
+                    slot.AddComponent<GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView>();
+                }
             prefab.AddComponent(item);
             Link(new[] { prefab });
             return prefab;

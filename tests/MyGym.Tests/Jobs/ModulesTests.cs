@@ -334,5 +334,38 @@ namespace MyGym.Tests.Jobs
             // The spending router hands it to the analytics platforms (Firebase's log here).
             Assert.Matches("spend_virtual_currency.*Coins.*7", game.Output.Substring(from));
         }
+
+        // Row 58: a visitor comes in and is selected (the character presenter); its person panel's
+        // assign button remembers it and opens the trainers' list, whose assign button hands it to
+        // a hired trainer: it becomes the trainer's client and trains with him.
+        [Fact]
+        public void VisitorAssignedFromItsPanelBecomesTheTrainersClient()
+        {
+            var trainer = AnyTrainer();
+            var trainers = game.Get<LogicTrainers>();
+            var persons = game.Get<IPersonManager>();
+            var presenter = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.Presentation.Facades.PresentationCharacterManagerGame>();
+            var gui = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.GUIRoot>();
+            var before = persons.persons.Keys.ToList();
+            game.Get<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(RoomType.Club).Spawn(Person.EntranceMode.ImmediateEntranceFast);
+            var visitor = persons.persons.Values.OfType<PersonVisitor>().Single(v => !before.Contains(v.id));
+            for (int i = 0; i < 600 && visitor.state != GalraLio.MyGym.Data.Person.PersonState.Idle; i++) game.Frames(1);
+            int clients = trainer.clients.Count(c => c.assigned);
+
+            Assert.True(presenter.SelectCharacter(visitor.id));
+            gui.hud.personPanel.visitor.OnAssignTrainer();
+            Assert.Same(visitor, trainers.VisitorToAssign);
+            var row = gui.trainers.list.items[trainers.Trainers.ToList().IndexOf(trainer)];
+            row.genericView.GetComponent<UnityEngine.UI.Button>("btnAssign").onClick.Invoke();
+            game.Frames(2);
+
+            Assert.Null(trainers.VisitorToAssign);
+            Assert.Equal(clients + 1, trainer.clients.Count(c => c.assigned));
+            var client = trainer.clients.Last(c => c.assigned).client;
+            Assert.Equal(visitor.id, client.id);
+            Assert.True(trainer.IsTrainingClient(client.id));
+            gui.trainers.Hide();
+            game.FinishTutorials();
+        }
     }
 }
