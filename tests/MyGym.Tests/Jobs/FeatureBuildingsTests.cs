@@ -1,6 +1,7 @@
 using System.Linq;
 using GalraLio.MyGym.Core.Analytics;
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Data.SportAgency;
 using GalraLio.MyGym.Logic.Common.SkipLogic;
@@ -13,12 +14,14 @@ using GalraLio.MyGym.Logic.SportAgency.Facade;
 using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Quests.SportQuest;
+using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Quests;
 using UnityEngine.UI;
@@ -249,6 +252,38 @@ namespace MyGym.Tests.Jobs
             Assert.NotEmpty(lane.CurrentLaneQuest.GetQuestList());
             Assert.DoesNotContain(lane.CurrentLaneQuest.GetQuestList(), q => q.Claimed);
             game.Dispatch("WindowHideRequest");
+        }
+
+        [Fact]
+        public void SportsmanTraining_TheExerciseSpendsItsResource_AndTheSportsmanEndsItOfTheHigherType()
+        {
+            var sportsmen = Unlocked<LogicSportsmen>(RoomType.SportClub, 4);
+            var training = game.Get<SportsmanTrainingLogic>();
+            var exercise = training.GetExercisesForEquip(301).Single(e => e.exerciseTier == 0);
+            var equipment = game.Get<IEquipmentManager>();
+            // The machine bought from the shop, its assembly skipped for bucks.
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(exercise.equipmentId, new EquipmentPlacement(new RoomCoordinates(2, 4), 0));
+            var machine = equipment.Equipments[id];
+            Give(new Cost(Cost.CostType.BucksOnly, 200));
+            machine.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+            Assert.Equal(EquipmentState.Idle, machine.state);
+            var sportsman = sportsmen.GetMember(sportsmen.CreateSportsman(exercise.trainFrom, PersonAppearance.Gender.Male, Gift));
+            for (int i = 0; i < 300 && sportsman.state != PersonState.Idle; i++) game.Frames(1);
+            storage.AddResource(exercise.needResource, 1, true, Gift);
+            int resources = storage.GetResourcesCount(exercise.needResource);
+
+            // The exercise picked in the training view of the selected machine, then the
+            // sportsman's skip for bucks (the HUD skip panel) once he works out.
+            Assert.True(training.Train(exercise, machine.id, sportsman.id));
+            Assert.Equal(resources - 1, storage.GetResourcesCount(exercise.needResource));
+            for (int i = 0; i < 300 && sportsman.state != PersonState.Workout; i++) game.Frames(1);
+            var skip = sportsman.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+            Assert.Equal(SkipResult.Skipped, skip.Result);
+            // The skip leaves two seconds of the exercise.
+            for (int i = 0; i < 150 && sportsman.state == PersonState.Workout; i++) game.Frames(1);
+            Assert.Equal(exercise.trainTo, sportsman.sportsmanType);
         }
 
         /// <summary>The board's skip button on the cooldown, paid with bucks; the next round opens.</summary>
