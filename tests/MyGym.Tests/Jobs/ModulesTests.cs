@@ -159,10 +159,9 @@ namespace MyGym.Tests.Jobs
             Assert.False(wheel.CanSpin());
         }
 
-        [Fact]
-        public void WheelOfFortuneCooldownAfterTheLastSpinAndFreeSpins()
+        /// <summary>Every spin of a fresh round used, each after its ad.</summary>
+        private static void SpinAllAfterAds(LogicWheelOfFortune wheel)
         {
-            var wheel = game.Get<LogicWheelOfFortune>();
             wheel.ResetTimer();
             wheel.RandomizeItems();
             for (int i = 0; i < wheel.SpinsMax; i++)
@@ -170,6 +169,13 @@ namespace MyGym.Tests.Jobs
                 wheel.IncViews();
                 wheel.GiveRewardForSpin(wheel.Spin(), true);
             }
+        }
+
+        [Fact]
+        public void WheelOfFortuneCooldownAfterTheLastSpinAndFreeSpins()
+        {
+            var wheel = game.Get<LogicWheelOfFortune>();
+            SpinAllAfterAds(wheel);
             Assert.NotNull(wheel.Timer);
             Assert.False(wheel.IsTimerFinished);
             wheel.IncViews();
@@ -293,13 +299,7 @@ namespace MyGym.Tests.Jobs
         public void PauseSchedulesTheRemindersAndResumeClearsThem()
         {
             var wheel = game.Get<LogicWheelOfFortune>();
-            wheel.ResetTimer();
-            wheel.RandomizeItems();
-            for (int i = 0; i < wheel.SpinsMax; i++)
-            {
-                wheel.IncViews();
-                wheel.GiveRewardForSpin(wheel.Spin(), true);
-            }
+            SpinAllAfterAds(wheel);
             // A frame makes the engine's context current, as on the Player's thread: the save on
             // pause posts to the server in an async method, whose end the runner's context would
             // wait for while no frame runs.

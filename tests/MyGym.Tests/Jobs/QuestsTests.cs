@@ -414,6 +414,17 @@ namespace MyGym.Tests.Jobs
             Assert.InRange(person.exerciseTotalTime, 1, 10);
         }
     
+        /// <summary>A person of type T spawned into the room as its queue job spawns one, come in with its character.</summary>
+        private T Spawned<T>(RoomType room) where T : GalraLio.MyGym.Logic.Persons.Person
+        {
+            var persons = (GalraLio.MyGym.Logic.Persons.IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>();
+            var before = persons.persons.Keys.ToList();
+            game.Get<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(room).Spawn(GalraLio.MyGym.Logic.Persons.Person.EntranceMode.ImmediateEntranceFast);
+            var person = persons.persons.Values.OfType<T>().Single(v => !before.Contains(v.id));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<PresentationCharacterManagerGame>().GetCharacterActorBy(person.id));
+            return person;
+        }
+
         /// <summary>
         /// A visitor who has come into the gym and stands with a new quest: spawned as the gym's
         /// queue job spawns one when the gym has room (the job itself, started by the first
@@ -421,12 +432,7 @@ namespace MyGym.Tests.Jobs
         /// </summary>
         private GalraLio.MyGym.Logic.Persons.PersonVisitor ArrivedVisitor()
         {
-            var persons = (GalraLio.MyGym.Logic.Persons.IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>();
-            var presenter = UnityEngine.Object.FindObjectOfType<PresentationCharacterManagerGame>();
-            var before = persons.persons.Keys.ToList();
-            game.Get<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(RoomType.Club).Spawn(GalraLio.MyGym.Logic.Persons.Person.EntranceMode.ImmediateEntranceFast);
-            var visitor = persons.persons.Values.OfType<GalraLio.MyGym.Logic.Persons.PersonVisitor>().Single(v => !before.Contains(v.id));
-            Assert.NotNull(presenter.GetCharacterActorBy(visitor.id));
+            var visitor = Spawned<GalraLio.MyGym.Logic.Persons.PersonVisitor>(RoomType.Club);
             for (int i = 0; i < 600 && visitor.state != GalraLio.MyGym.Data.Person.PersonState.Idle; i++) game.Frames(1);
             Assert.Equal(GalraLio.MyGym.Data.Person.PersonState.Idle, visitor.state);
             Assert.False(visitor.visitorQuest.Completed);
@@ -503,12 +509,8 @@ namespace MyGym.Tests.Jobs
                 LevelUp();
                 gui.levelUp.Hide();
             }
-            var persons = (GalraLio.MyGym.Logic.Persons.IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>();
+            var juicer = Spawned<GalraLio.MyGym.Logic.Persons.PersonJuicer>(RoomType.JuiceBar);
             var presenter = UnityEngine.Object.FindObjectOfType<PresentationCharacterManagerGame>();
-            var before = persons.persons.Keys.ToList();
-            game.Get<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(RoomType.JuiceBar).Spawn(GalraLio.MyGym.Logic.Persons.Person.EntranceMode.ImmediateEntranceFast);
-            var juicer = persons.persons.Values.OfType<GalraLio.MyGym.Logic.Persons.PersonJuicer>().Single(v => !before.Contains(v.id));
-            Assert.NotNull(presenter.GetCharacterActorBy(juicer.id));
             var manager = game.Get<LogicQuests>().juiceQuests;
             for (int i = 0; i < 600 && !(manager.GetQuest(juicer.id) is var order && order != null && order.Objectives.Count > 0 && juicer.state == GalraLio.MyGym.Data.Person.PersonState.Workout); i++) game.Frames(1);
             var quest = manager.GetQuest(juicer.id);
@@ -533,7 +535,7 @@ namespace MyGym.Tests.Jobs
             game.Frames(2);
             Assert.True(quest.Claimed);
             Assert.Equal(coins + reward, Coins);
-            for (int i = 0; i < 900 && persons.persons.ContainsKey(juicer.id); i++) game.Frames(1);
+            for (int i = 0; i < 900 && ((GalraLio.MyGym.Logic.Persons.IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>()).persons.ContainsKey(juicer.id); i++) game.Frames(1);
             game.FinishTutorials();
         }
     }
