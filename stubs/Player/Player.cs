@@ -389,6 +389,7 @@ namespace HeadlessPlayer
             return new[]
             {
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.AchievementsHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.KiipOffersHudButton),
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.JuiceBarHudButton),
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SportClubHudButton),
             }.Select(t => new Node(t.Name, t)).ToArray();
@@ -443,6 +444,7 @@ namespace HeadlessPlayer
             }
             foreach (var popUp in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.RewardsPopUp>(true)))
                 typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp).GetField("element", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popUp, popUp.transform.Find("element").gameObject);
+            ViewParts(made);
             Link(made);
             // The slot holds the first sport equipment of the shop's table, a blank of one cell; it
             // stands in its room's object (the one the scene gives the room's conductor).
@@ -532,6 +534,7 @@ namespace HeadlessPlayer
                     .GetField("juicerOrderIcon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(characters);
                 holder.prefab = JuicerOrderIcon();
             }
+            foreach (var juiceBar in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame>()) JuiceCloudHolder(juiceBar);
             return prefab;
         }
 
@@ -847,6 +850,139 @@ namespace HeadlessPlayer
             icon = prefab.AddComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>();
             Link(new[] { prefab });
             return icon;
+        }
+
+        /// <summary>
+        /// The parts that the GUI root's views find below them by name or type when they wake and
+        /// start (their prefabs' children, whose art is not here), blank.
+        /// </summary>
+        private static void ViewParts(GameObject[] made)
+        {
+            foreach (var panel in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.Skip.SkipPanel>(true))) SkipPanelParts(panel);
+            foreach (var confirm in made.SelectMany(r => r.GetComponentsInChildren<ConfirmWnd>(true))) ConfirmWndParts(confirm);
+            foreach (var tutorial in made.SelectMany(r => r.GetComponentsInChildren<TutorialMsgView>(true))) TutorialMsgParts(tutorial);
+            foreach (var dbg in made.SelectMany(r => r.GetComponentsInChildren<DbgView>(true))) DbgViewParts(dbg);
+            foreach (var juice in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Juice.MakeJuiceView>(true))) MakeJuiceParts(juice);
+            foreach (var tooltip in made.SelectMany(r => r.GetComponentsInChildren<TooltipView>(true))) TooltipParts(tooltip);
+            foreach (var fx in made.SelectMany(r => r.GetComponentsInChildren<UiFx>(true))) UiFxParts(fx);
+            // The point over the juice bar that its cloud of ready juices stands at.
+            foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.RoomConductor>(true)).Where(c => c.name == GalraLio.MyGym.Data.Room.RoomType.JuiceBar.ToString()))
+                Child(room, "JuiceCloud").AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuiceCloud>();
+        }
+
+        /// <summary>The skip panel's button, which pops in by its tween.</summary>
+        private static void SkipPanelParts(GalraLio.MyGym.View.UI.HUD.Skip.SkipPanel panel)
+        {
+            Child(panel, "SkipBtn").AddComponent<GalraLio.MyGym.View.Actions.LeanTweenTransform>();
+        }
+
+        /// <summary>
+        /// The confirm window's paint picture, from which it makes the one it shows (the one its
+        /// field keeps until then is the prefab's).
+        /// </summary>
+        private static void ConfirmWndParts(ConfirmWnd confirm)
+        {
+            confirm.wallFloorPrefab = WallFloorItem();
+            confirm.wallFloorHasPaint = confirm.wallFloorPrefab.GetComponent<GalraLio.MyGym.View.UI.Shop.ShopScrollViewItemWallFloor>();
+        }
+
+        /// <summary>The images of the five shadow parts around the highlighted rect.</summary>
+        private static void TutorialMsgParts(TutorialMsgView view)
+        {
+            foreach (var part in new[] { "leftShadowPart", "rightShadowPart", "topShadowPart", "bottomShadowPart", "centerShadowPart" })
+                view.transform.Find(part).gameObject.AddComponent<UnityEngine.UI.Image>();
+        }
+
+        /// <summary>
+        /// The debug panel's own controls: those of its serialized fields (camera tuning, the
+        /// sportsmen toggle), the delete button's image, the level and resources steppers' text and
+        /// buttons, and each notification panel's slider and value text.
+        /// </summary>
+        private static void DbgViewParts(DbgView view)
+        {
+            foreach (var field in typeof(DbgView).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                         .Where(f => f.GetCustomAttribute<SerializeField>() != null && typeof(Component).IsAssignableFrom(f.FieldType)))
+                field.SetValue(view, Child(view, field.Name).AddComponent(field.FieldType));
+            view.transform.Find("languageDropdown").gameObject.AddComponent<UnityEngine.UI.Dropdown>();
+            var delete = view.transform.Find("BtnDeleteSave");
+            delete.GetComponent<UnityEngine.UI.Button>().targetGraphic = delete.gameObject.AddComponent<UnityEngine.UI.Image>();
+            foreach (var stepper in new[] { "ProfileLvl", "Resources" })
+            {
+                var control = view.transform.Find(stepper);
+                Child(control, "Txt").AddComponent<UnityEngine.UI.Text>();
+                Child(control, "BtnDec").AddComponent<UnityEngine.UI.Button>();
+                Child(control, "BtnInc").AddComponent<UnityEngine.UI.Button>();
+            }
+            foreach (var panel in view.transform.Cast<Transform>().Where(t => t.name.StartsWith("notificationPanel_", StringComparison.Ordinal)).ToList())
+            {
+                Child(panel, "Slider").AddComponent<UnityEngine.UI.Slider>();
+                Child(panel, "DenominatorValue").AddComponent<UnityEngine.UI.Text>();
+            }
+        }
+
+        /// <summary>
+        /// The juice bar window's first recipe and first order (templates it copies), its recipe
+        /// details (a frame holding one ingredient's icon and count) and its drop target.
+        /// </summary>
+        private static void MakeJuiceParts(GalraLio.MyGym.View.UI.Juice.MakeJuiceView view)
+        {
+            var recipe = view.transform.Find("recipe1").gameObject;
+            ViewItems.Make(recipe, typeof(JuiceRecipeItemView));
+            recipe.AddComponent<JuiceRecipeItemView>();
+            var order = view.transform.Find("order1").gameObject;
+            ViewItems.Make(order, typeof(GalraLio.MyGym.View.UI.Juice.MakeJuiceOrderItemView));
+            order.AddComponent<GalraLio.MyGym.View.UI.Juice.MakeJuiceOrderItemView>();
+            var details = Child(view, "recipeDetails");
+            ViewItems.Make(details, typeof(GalraLio.MyGym.View.UI.Juice.JuiceRecipeDetailsView));
+            var ingredient = Child(Child(details.transform, "bg").transform, "Ingredient").transform;
+            Child(ingredient, "Icon").AddComponent<UnityEngine.UI.Image>();
+            Child(ingredient, "Count").AddComponent<UnityEngine.UI.Text>();
+            view.recipeDetails = details.AddComponent<GalraLio.MyGym.View.UI.Juice.JuiceRecipeDetailsView>();
+            Child(view, "JuiceDropHandler").AddComponent<GalraLio.MyGym.View.UI.Juice.JuiceDropHandler>();
+        }
+
+        /// <summary>
+        /// The juice bar presenter's cloud of ready juices over the bar, a prefab (an asset, blank
+        /// from Resources): its overhead icon, the button that claims them and the juice image it
+        /// copies for each, with its show and hide tweens.
+        /// </summary>
+        private static void JuiceCloudHolder(GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame juiceBar)
+        {
+            var holder = (GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView.Holder)typeof(GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame)
+                .GetField("juiceCloudView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(juiceBar);
+            var prefab = Resources.Load<GameObject>("Player/BarJuiceCloudView");
+            holder.prefab = prefab.GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView>();
+            if (holder.prefab != null) return;
+            prefab.AddComponent<RectTransform>();
+            prefab.AddComponent<UnityEngine.UI.Button>();
+            prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>();
+            ViewItems.Make(prefab, typeof(GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView));
+            var item = prefab.transform.Find("item").gameObject;
+            item.AddComponent<UnityEngine.UI.Image>();
+            item.AddComponent<GalraLio.MyGym.View.Actions.LeanTweenTransform>().tweens = new[]
+            {
+                new GalraLio.MyGym.View.Actions.LeanTweenTransform.Tween { onComplete = new UnityEngine.Events.UnityEvent() },
+                new GalraLio.MyGym.View.Actions.LeanTweenTransform.Tween { onComplete = new UnityEngine.Events.UnityEvent() },
+            };
+            item.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudViewItem>();
+            holder.prefab = prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView>();
+            Link(new[] { prefab });
+        }
+
+        /// <summary>The tooltip's own canvas (which gives it the GUI camera) and its fade group.</summary>
+        private static void TooltipParts(TooltipView view)
+        {
+            view.gameObject.AddComponent<Canvas>();
+            view.gameObject.AddComponent<CanvasGroup>();
+        }
+
+        /// <summary>The reward effects' header, copied for each currency: its fade group, icon and value text.</summary>
+        private static void UiFxParts(UiFx fx)
+        {
+            var header = fx.transform.Find("header");
+            header.gameObject.AddComponent<CanvasGroup>();
+            Child(header, "Icon").AddComponent<UnityEngine.UI.Image>();
+            Child(header, "Value").AddComponent<UnityEngine.UI.Text>();
         }
 
         private static GameObject Make(Node node, Transform parent)
