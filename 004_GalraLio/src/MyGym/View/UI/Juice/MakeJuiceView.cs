@@ -231,13 +231,13 @@ namespace GalraLio.MyGym.View.UI.Juice
 
         public void SubscribeOnDrop(Action val)
         {
-            JuiceDropHandler dropHandler = GetComponentInChildren<JuiceDropHandler>();
+            JuiceDropHandler dropHandler = GetComponentInChildren<JuiceDropHandler>(true);
             dropHandler.OnDropCallback = val;
         }
 
         public void SubscribeOnDrag(Action begin, Action end)
         {
-            JuiceDragHandler[] dragHandlers = GetComponentsInChildren<JuiceDragHandler>();
+            JuiceDragHandler[] dragHandlers = GetComponentsInChildren<JuiceDragHandler>(true);
             foreach (var dragHandler in dragHandlers)
             {
                 dragHandler.OnDragBeginCallback = begin;
