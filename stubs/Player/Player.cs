@@ -147,6 +147,7 @@ namespace HeadlessPlayer
             Engine.SceneBuilder = BuildScene;
             AddWindowPrefabs();
             AddTutorialPrefabs();
+            AddCutScenePrefabs();
             SceneManager.LoadScene(LoaderScene);
         }
 
@@ -347,6 +348,48 @@ namespace HeadlessPlayer
         }
 
         /// <summary>
+        /// The cut scene prefabs of the Resources "Scenarios/CutScenes" folder (their animation,
+        /// whose events end them, and their steps, set up in the editor, are not here): for each
+        /// cut scene the game's code runs (CutScenesDirector.Run), an asset (blank, from Resources)
+        /// with an Animator and the cut scene of that id, the car's of its own class.
+        /// </summary>
+        private static void AddCutScenePrefabs()
+        {
+            var cutScenes = new Dictionary<string, Type>
+            {
+                [GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene.NewTrainer] = typeof(GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene),
+                ["Car"] = typeof(GalraLio.MyGym.Logic.Tutorial.CutScenes.CarCutScene),
+            };
+            foreach (var cutScene in cutScenes)
+            {
+                var prefab = Resources.Load<GameObject>("Player/CutScenes/" + cutScene.Key);
+                if (prefab.GetComponent(cutScene.Value) != null) continue;
+                prefab.AddComponent<Animator>();
+                ((GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene)prefab.AddComponent(cutScene.Value)).id = cutScene.Key;
+                Link(new[] { prefab });
+                Resources.AddPrefab("Scenarios/CutScenes/" + cutScene.Key, prefab);
+            }
+        }
+
+        /// <summary>
+        /// What the cut scenes and the tutorial sequences they run take from the scene: the GUI
+        /// root's own camera, which draws the UI (GUIRoot takes it from its children, a cut scene
+        /// turns it off while it plays; not the scene's main camera, and made after the scene's
+        /// references are linked, so they keep the main camera), and the images of the tutorial
+        /// message's shadow parts (it colours them).
+        /// </summary>
+        private static void AddCutSceneParts(GameObject[] made)
+        {
+            foreach (var gui in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.GUIRoot>(true)))
+                Child(gui, "UICamera").AddComponent<Camera>();
+            foreach (var message in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.TutorialMsgView>(true)))
+            {
+                foreach (var part in message.GetComponentsInChildren<RectTransform>(true).Where(t => t.name.EndsWith("ShadowPart", StringComparison.Ordinal) && t.GetComponent<UnityEngine.UI.Image>() == null))
+                    part.gameObject.AddComponent<UnityEngine.UI.Image>();
+            }
+        }
+
+        /// <summary>
         /// The components of a UI view's object: its RectTransform, a window's view model (the one
         /// its class names), which it takes from its own object, then the view.
         /// </summary>
@@ -444,6 +487,7 @@ namespace HeadlessPlayer
             foreach (var popUp in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.RewardsPopUp>(true)))
                 typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp).GetField("element", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popUp, popUp.transform.Find("element").gameObject);
             Link(made);
+            AddCutSceneParts(made);
             // The slot holds the first sport equipment of the shop's table, a blank of one cell; it
             // stands in its room's object (the one the scene gives the room's conductor).
             foreach (var slot in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Actors.EquipmentActor>(true)).Where(a => a.name == SportEquipmentSlot))

@@ -18,6 +18,7 @@ using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Trainers.Facade;
+using GalraLio.MyGym.Logic.Tutorial.CutScenes;
 using GalraLio.MyGym.Modules;
 using GalraLio.MyGym.Modules.Xmas;
 using GalraLio.MyGym.Modules.Xmas.Logic;
@@ -80,22 +81,60 @@ namespace MyGym.Tests.Jobs
             Assert.NotNull(game.Get<LogicIdleTrainer>().Configs);
         }
 
+        // Row 58: the hire is paid, then the NewTrainer cut scene runs (the scenario runner holds
+        // it) and the saves go on again. The cut scene's step (PerformLegacySequenceStep, set up in
+        // its prefab) runs TutorSequenceNewTrainer, which runs the car's cut scene, brings the
+        // trainer in and offers to rename him; the cut scenes' animations end them.
         [Fact]
-        public void TrainerHireIsPaidThenTheNewTrainerCutSceneRuns()
+        public void TrainerHireIsPaidThenTheNewTrainerCutSceneBringsHimIn()
         {
+            game.FinishTutorials();
             var trainers = game.Get<LogicTrainers>();
             var wallet = game.Get<IWallet>();
+            var runner = game.Get<GalraLio.MyGym.Logic.Scenarios.IScenarioRunner>();
             var price = trainers.HireCost.ToItemPrice().Currencies.Single();
             wallet.Add(price);
             int balance = wallet.GetAmountOf(price.Type);
+            int count = trainers.Trainers.Count();
+            var saves = new List<SaveBehaviour>();
+            Action<SaveBehaviour, SaveBlockingContext> listener = (behaviour, context) => { if (context == SaveBlockingContext.TrainerSequence) saves.Add(behaviour); };
+            game.Get<ChangeSaveBehaviour>().AddListener(listener);
+            bool hired = false;
+            try
+            {
+                trainers.HireTrainer(() => hired = true, () => { });
+            }
+            finally
+            {
+                game.Get<ChangeSaveBehaviour>().RemoveListener(listener);
+            }
 
-            // The hire is paid, then the NewTrainer cut scene runs: an animated prefab, not in this
-            // build, so the hire stops there (its sequence brings the trainer in).
-            var noCutScene = Assert.Throws<InvalidOperationException>(() => trainers.HireTrainer(() => { }, () => { }));
-            Assert.Contains(nameof(GalraLio.MyGym.Logic.Scenarios.CutScenes.CutScenesDirector.Run), noCutScene.StackTrace);
+            Assert.True(hired);
             Assert.Equal(balance - price.Amount, wallet.GetAmountOf(price.Type));
-            // As the cut scene's sequence does at its end.
-            game.Get<ChangeSaveBehaviour>().Dispatch(SaveBehaviour.SaveEnabled, SaveBlockingContext.TrainerSequence);
+            Assert.Equal(new[] { SaveBehaviour.SaveDisabled, SaveBehaviour.SaveEnabled }, saves);
+            var newTrainer = UnityEngine.Object.FindObjectsOfType<CutScene>().Single(c => c.Id == CutScene.NewTrainer);
+            Assert.True(runner.IsAnyScenarioRunning);
+
+            // The cut scene's step, entered as its state machine enters it.
+            var step = new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = "TutorSequenceNewTrainer" };
+            step.OnEnter();
+            for (int i = 0; i < 900 && !step.Finished; i++) game.Frames(1);
+            Assert.True(step.Finished);
+            Assert.Equal(count + 1, trainers.Trainers.Count());
+            // Their animations' last events end the cut scenes, the car's (run by the sequence) first.
+            var car = UnityEngine.Object.FindObjectsOfType<CutScene>().Single(c => c.Id == "Car");
+            foreach (var cutScene in new[] { car, newTrainer })
+            {
+                cutScene.SwitchToGameCamera();
+                cutScene.SceneEnd();
+            }
+            game.Frames(1);
+            Assert.False(runner.IsAnyScenarioRunning);
+            Assert.Equal(balance - price.Amount, wallet.GetAmountOf(price.Type));
+            // The rename is offered (the sequence's last step); the player declines it.
+            var offer = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.GUIRoot>().confirmWnd;
+            Assert.Equal(GalraLio.MyGym.View.UI.ConfirmWnd.ConfirmTypes.Custom, offer.CurType);
+            offer.Hide();
         }
 
         [Fact]
