@@ -372,21 +372,15 @@ namespace HeadlessPlayer
         }
 
         /// <summary>
-        /// What the cut scenes and the tutorial sequences they run take from the scene: the GUI
-        /// root's own camera, which draws the UI (GUIRoot takes it from its children, a cut scene
-        /// turns it off while it plays; not the scene's main camera, and made after the scene's
-        /// references are linked, so they keep the main camera), and the images of the tutorial
-        /// message's shadow parts (it colours them).
+        /// What the cut scenes take from the scene: the GUI root's own camera, which draws the UI
+        /// (GUIRoot takes it from its children, a cut scene turns it off while it plays; not the
+        /// scene's main camera, and made after the scene's references are linked, so they keep
+        /// the main camera).
         /// </summary>
         private static void AddCutSceneParts(GameObject[] made)
         {
             foreach (var gui in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.GUIRoot>(true)))
                 Child(gui, "UICamera").AddComponent<Camera>();
-            foreach (var message in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.TutorialMsgView>(true)))
-            {
-                foreach (var part in message.GetComponentsInChildren<RectTransform>(true).Where(t => t.name.EndsWith("ShadowPart", StringComparison.Ordinal) && t.GetComponent<UnityEngine.UI.Image>() == null))
-                    part.gameObject.AddComponent<UnityEngine.UI.Image>();
-            }
         }
 
         /// <summary>
