@@ -443,6 +443,7 @@ namespace HeadlessPlayer
             }
             foreach (var popUp in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.RewardsPopUp>(true)))
                 typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp).GetField("element", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popUp, popUp.transform.Find("element").gameObject);
+            CustomizeParts(made);
             Link(made);
             // The slot holds the first sport equipment of the shop's table, a blank of one cell; it
             // stands in its room's object (the one the scene gives the room's conductor).
@@ -827,6 +828,54 @@ namespace HeadlessPlayer
             cell = prefab.AddComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.UnblockableCell>();
             Link(new[] { prefab });
             return cell;
+        }
+
+        /// <summary>
+        /// The parts the customize window (GymCustomizeWindow) paints with: the camera's pivot (its
+        /// parent, CameraSetup) and zoom curves, which set it 5 units from the pivot looking down at
+        /// 50 degrees on the floor it picks tiles on (values chosen for this build), and its UI
+        /// camera (CameraController.uiCamera), which sees the UI's world points as screen points;
+        /// each block-grid room's floor canvas (BlockGridRoomView.floorCanvas, where its
+        /// FloorBuilder lays the tiles) with the selected tile's border; and the window's list of
+        /// interior items (GymCustomizeViewModel.poolPreset, a prefab part): a scroll view with its
+        /// Viewport/Content, its first item slot (a DraggableItemWrapper holding an
+        /// InteriorDraggable) and three slots in all.
+        /// </summary>
+        private static void CustomizeParts(GameObject[] made)
+        {
+            foreach (var camera in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.CameraHelpers.CameraController>(true)))
+            {
+                typeof(GalraLio.MyGym.View.CameraHelpers.CameraController).GetField("cameraSetupTransform", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, camera.transform.parent);
+                camera.cameraZoom.zoomDistanceCurve = new AnimationCurve(new Keyframe(0f, 5f));
+                camera.cameraZoom.zoomRotationCurve = new AnimationCurve(new Keyframe(0f, 50f));
+                var ui = Child(camera.transform.root, "UI Camera").AddComponent<Camera>();
+                ui.orthographic = true;
+                ui.orthographicSize = Screen.height / 2f;
+                ui.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, -10f);
+                typeof(GalraLio.MyGym.View.CameraHelpers.CameraController).GetField("uiCamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, ui);
+            }
+            foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
+            {
+                var canvas = Child(room, "FloorCanvas").AddComponent<Canvas>();
+                var border = Child(canvas, "FloorSelection");
+                var borderRoot = Child(border.transform, "Border");
+                typeof(GalraLio.MyGym.View.Selections.SelectionBorder).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(border.AddComponent<GalraLio.MyGym.View.Selections.FloorSelectionBorder>(), borderRoot.transform);
+                typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("floorCanvas", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, canvas);
+            }
+            var window = Resources.Load<GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel>("Windows/GymCustomizeWindow");
+            var presetField = typeof(GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel).GetField("poolPreset", BindingFlags.Instance | BindingFlags.NonPublic);
+            var preset = window == null ? null : (GalraLio.Shared.Views.UI.PooledScrollRect)presetField.GetValue(window);
+            if (preset == null || preset.transform.Find("Viewport") != null) return;
+            var content = Child(Child(preset, "Viewport").transform, "Content").AddComponent<RectTransform>();
+            var slot = Child(content, "Item");
+            slot.AddComponent<RectTransform>();
+            slot.AddComponent<CanvasGroup>();
+            slot.AddComponent<GalraLio.Shared.Views.UI.DraggableItemWrapper>().Content = content;
+            var item = Child(slot.transform, "Draggable");
+            item.AddComponent<RectTransform>();
+            item.AddComponent<GalraLio.Shared.Views.UI.InteriorDraggable>();
+            typeof(GalraLio.Shared.Views.UI.PooledScrollRect).GetField("wrappersCount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(preset, 3);
         }
 
         /// <summary>

@@ -20,7 +20,9 @@ using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.Utils;
+using HedgehogTeam.EasyTouch;
 using strange.extensions.injector.api;
+using UnityEngine;
 using Xunit;
 
 namespace MyGym.Tests.Jobs
@@ -242,29 +244,80 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 36 as the customize window buys a floor (the cashier its painting mode calls): it
-        /// is paid once, and once owned it is applied again without a charge.
+        /// Job 36 as the player paints the Club's floor: the shop's customize button opens the
+        /// customize window on its floor mode; a tap on the floor selects a tile, an unowned floor
+        /// dragged out of the window's list onto it is offered, and the offer's confirm pays it once
+        /// and lays it there. Owned, a tap on it lays it on another tapped tile with no offer and no
+        /// charge. (The game counts no interior in the style points.)
         /// </summary>
         [Fact]
-        public void InteriorIsPaidOnceThenOwned()
+        public void FloorIsBoughtOnceThroughTheCustomizeWindowThenLaidForFree()
         {
-            Give(10000.Of<Coins>());
             var floor = game.Get<ShoppingProvider>().DefaultShop.GetItems<FloorShopItem>()
                 .First(f => !f.AlreadyBought && f.Price.IsCoinsOnly() && f.Price.Coins().Amount > 0);
-            var cashier = game.Get<ICashier>();
-            int coins = Wallet.GetAmountOf(CurrencyType.Coins);
+            LevelUpTo(floor.Price.Level);
+            Give(10000.Of<Coins>());
+            var rooms = game.Get<IRoomManager>();
+            var view = rooms.GetView(RoomType.Club);
+            var modal = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.Core.Strange.GlobalRoot>().GetComponentInChildren<GalraLio.MyGym.View.UI.ModalConfirmWindow>(true);
+            game.Get<WindowRequestSignal>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.XShop());
+            game.Frames(10);
+            game.Dispatch("ShopWindowViewModel.Customize");
+            game.Frames(30);
+            try
+            {
+                var item = UnityEngine.Object.FindObjectsOfType<GalraLio.Shared.Views.UI.InteriorDraggable>().Single(d => d.ItemViewModel.Data == floor);
+                var itemAt = (Vector2)item.transform.position;
+                var tileAt = (Vector2)UnityEngine.Camera.main.WorldToScreenPoint(view.HomeFocusPosition);
+                var tile = TapFloor(tileAt);
+                int coins = Wallet.GetAmountOf(CurrencyType.Coins);
 
-            var bought = cashier.TryToBuy(floor, true);
-            game.Frames(1);
+                // Out of the list sideways, then onto the selected tile, and let go.
+                var drag = new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt));
+                drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, itemAt + new Vector2(100, 0)));
+                drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, tileAt));
+                drag.OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, tileAt));
+                game.Frames(2);
+                Assert.True(modal.isShown);
+                game.Dispatch("ModalConfirmWindow.OnConfirmClick");
+                game.Frames(2);
 
-            Assert.True(bought.Result);
-            Assert.True(floor.AlreadyBought);
-            Assert.Equal(coins - floor.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+                Assert.Equal(coins - floor.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+                Assert.True(floor.AlreadyBought);
+                Assert.Equal(floor.Id, FloorOf(tile));
 
-            var again = cashier.TryToBuy(floor, true);
-            game.Frames(1);
-            Assert.False(again.Result);
-            Assert.Equal(coins - floor.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+                var next = TapFloor(tileAt + new Vector2(60, 0));
+                Assert.NotEqual(tile, next);
+                new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt))
+                    .OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, itemAt));
+                game.Frames(2);
+
+                Assert.False(modal.isShown);
+                Assert.Equal(floor.Id, FloorOf(next));
+                Assert.Equal(coins - floor.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+            }
+            finally
+            {
+                if (modal.isShown) modal.OnCancelClick();
+                game.Get<WindowHideRequest>().Dispatch();
+                game.Frames(2);
+            }
+
+            // A tap on the floor, as the input sends it on; the tile the floor painter selected.
+            RoomCoordinates TapFloor(Vector2 at)
+            {
+                game.Get<GalraLio.MyGym.View.Inputs.UserTappedOnScreen>().Dispatch(Touch(EasyTouch.EvtType.On_SimpleTap, at));
+                return view.FloorPainter.SelectedTile;
+            }
+
+            Gesture Touch(EasyTouch.EvtType type, Vector2 at) => new Gesture { type = type, position = at };
+
+            // The floor item the Club keeps (and saves) for a tile of its floor.
+            int FloorOf(RoomCoordinates at)
+            {
+                var block = rooms.Get(RoomType.Club).Blocks.Single(b => b.Coordinates == view.GetBlockIndex(at));
+                return block.Serialize().floorTiles[at.y % block.Size.y * block.Size.x + at.x % block.Size.x];
+            }
         }
 
         /// <summary>

@@ -166,6 +166,7 @@ namespace GalraLio.MyGym.Core.Strange {
             // The scene's interaction hub, and the getters of world, look-at and spawn positions
             // for the people.
             injectionBinder.Bind<CoreInteraction.IInteractionHubReceiver>().Bind<CoreInteraction.InteractionHub>().To<CoreInteraction.InteractionHub>().ToSingleton();
+            injectionBinder.Bind<CoreInteraction.ISelector>().Bind<CoreInteraction.ISelectorConfigurator>().To<CoreInteraction.Selector>().ToSingleton();
             injectionBinder.Bind<View.Actors.DestinationConverters.IWorldPositionGetter>().To<View.Actors.DestinationConverters.WorldPositionGetter>().ToSingleton();
             injectionBinder.Bind<View.Actors.DestinationConverters.WorldPositionGetterFactory>().ToSingleton();
             injectionBinder.Bind<View.Actors.DestinationConverters.ILookAtPositionGetter>().To<View.Actors.DestinationConverters.LookAtPositionGetter>().ToSingleton();

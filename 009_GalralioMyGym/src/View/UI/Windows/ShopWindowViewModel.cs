@@ -116,7 +116,7 @@ namespace GalraLio.MyGym.View.UI.Windows
 
         protected override RoomType RoomToCustomize
         {
-            get { return RoomType.City; }
+            get { return RoomType.Club; }
         }
 
         protected override Logic.Shop.Facade.Shop Shop

@@ -46,7 +46,7 @@ namespace GalraLio.Shared.Views.UI
 
 		public virtual void FinishDrag(IUiDragGoal goal)
 		{
-			if (!IsDragging)
+			if (!IsDragging && totalDeltaCheckDone)
 				return;
 
 			if (draggingParent != null && originalParent != null)

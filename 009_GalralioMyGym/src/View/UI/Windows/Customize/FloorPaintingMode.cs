@@ -205,6 +205,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize
 		{
 			// Clears the selection when the mode ends.
 			painter.Select(RoomCoordinates.InvalidPosition);
+			base.CleanUp();
 		}
 	}
 }

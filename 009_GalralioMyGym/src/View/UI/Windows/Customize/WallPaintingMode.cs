@@ -138,6 +138,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
             // Clears the sector highlight when leaving wall mode, in addition to resetting zoom in
             // the base class.
             builder.Deselect();
+            base.CleanUp();
         }
     }
 }
