@@ -147,6 +147,7 @@ namespace HeadlessPlayer
             Engine.SceneBuilder = BuildScene;
             AddWindowPrefabs();
             AddTutorialPrefabs();
+            AddQuestRowPrefabs();
             SceneManager.LoadScene(LoaderScene);
         }
 
@@ -347,6 +348,16 @@ namespace HeadlessPlayer
         }
 
         /// <summary>
+        /// The rows that the sport quest windows' lists (made by UIViewSubListFactory) load from
+        /// the Resources "UI/ListViewItems" folder: an objective's row and a reward's row.
+        /// </summary>
+        private static void AddQuestRowPrefabs()
+        {
+            Resources.AddPrefab("UI/ListViewItems/QuestObjectiveItem", ListItem(typeof(GalraLio.MyGym.View.UI.Base.UIViewSubList<GalraLio.MyGym.View.UI.Quests.LaneQuestObjectiveItem>)));
+            Resources.AddPrefab("UI/ListViewItems/QuestRewardItem", ListItem(typeof(GalraLio.MyGym.View.UI.Quests.LaneQuestRewardsList)));
+        }
+
+        /// <summary>
         /// The components of a UI view's object: its RectTransform, a window's view model (the one
         /// its class names), which it takes from its own object, then the view.
         /// </summary>
@@ -483,6 +494,7 @@ namespace HeadlessPlayer
         {
             typeof(GalraLio.MyGym.Logic.SportAgency.Facade.LogicSportAgency), typeof(GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade.SportLaneQuestLogic),
             typeof(GalraLio.MyGym.Logic.Facades.SportsmanTrainingLogic), typeof(GalraLio.MyGym.Logic.Notifications.LogicNotifications),
+            typeof(GalraLio.MyGym.Logic.Facades.SportTimeQuestLogic),
         };
 
         /// <summary>

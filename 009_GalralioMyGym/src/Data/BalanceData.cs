@@ -330,6 +330,8 @@ namespace GalraLio.MyGym.Data
                 /// </summary>
                 [JsonProperty("category")] public readonly string category = string.Empty;
                 [JsonProperty("availableAsSportLaneQuestReward")] public readonly bool availableAsSportLaneQuestReward = false;
+                [JsonProperty("availableAsSportTimeQuestReward")] public readonly bool availableAsSportTimeQuestReward = false;
+                [JsonProperty("disabled")] public readonly bool disabled = false;
             }
 
             /// <summary>

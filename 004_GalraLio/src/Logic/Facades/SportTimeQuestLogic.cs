@@ -2,51 +2,57 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BridgeBinder;
-using Core;
-using Core.Analytics;
-using Core.EventSystem;
-using Data;
-using Data.BalanceData.StorageBalance;
-using Data.DataTableCaches;
-using Data.MapObjects;
-using Data.Person;
-using Data.PlayerProfile;
-using Data.Quests.SportQuest;
-using Data.Room;
-using Data.Sport;
-using Logic.Facades.Inventory;
-using Logic.Facades.Map;
-using Logic.FacadesBase;
-using Logic.Helpers.Map;
-using Logic.PlayerProfile.Events;
-using Logic.Quests.Base;
-using Logic.Quests.SportQuest;
-using Logic.Quests.SportQuest.SportLaneQuest.Facade;
-using Logic.Rooms.Events;
-using Logic.Serialization;
-using Logic.Utils;
-using Presentation.Anomalies;
-using Presentation.Facades;
+using GalraLio.MyGym.Core.Analytics;
+using GalraLio.MyGym.Core.EventSystem;
+using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Person;
+using GalraLio.MyGym.Data.Quests.SportQuest;
+using GalraLio.MyGym.Data.Sport;
+using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
+using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.FacadesBase;
+using GalraLio.MyGym.Logic.Player.Wallet;
+using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.PlayerProfile.Events;
+using GalraLio.MyGym.Logic.Quests.SportQuest;
+using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade;
+using GalraLio.MyGym.Logic.Rewards;
+using GalraLio.MyGym.Logic.Rewards.Types;
+using GalraLio.MyGym.Logic.Rooms;
+using GalraLio.MyGym.Logic.Rooms.Events;
+using GalraLio.MyGym.Logic.Rooms.Facade;
+using GalraLio.MyGym.Logic.Rooms.Types;
+using GalraLio.MyGym.Logic.Serialization;
+using GalraLio.MyGym.Logic.Storables;
+using GalraLio.MyGym.Presentation.Facades;
+using GalraLio.Utils;
 using UnityEngine;
 
-namespace Logic.Facades
+namespace GalraLio.MyGym.Logic.Facades
 {
   [AddComponentMenu("Kingdom/Logic/Facades/Sport Time Quest")]
   [BindBridgeInterface(typeof (SportTimeQuestPresenter))]
-  public class SportTimeQuestLogic : BaseLogicFacade, IPersistent
+  public class SportTimeQuestLogic : LogicComponent<SportTimeQuestPresenter, SportTimeQuestLogic>, IPersistent<TimeQuestSaveModel>
   {
     private SingleSportTimeQuest questBuffer;
-    private TimeQuestPersistentData persistent = new TimeQuestPersistentData();
+    private TimeQuestSaveModel persistent = new TimeQuestSaveModel();
+
+    [Inject] public IPlayerProfileManager PlayerProfile { get; set; }
+    [Inject] public IWallet Wallet { get; set; }
+    [Inject] public IRewarder Rewarder { get; set; }
+    [Inject] public IStorage Storage { get; set; }
+    [Inject] public LogicSportsmen LogicSportsmen { get; set; }
+    [Inject] public IRoomManager RoomManager { get; set; }
 
     public event Action onQuestCompleted;
 
     public event Action onQuestClaimed;
 
-    public event Action<string, RoomData, IRoomSetupDataInfo> onRoomSizeUpdated;
+    public event Action<Room> onRoomSizeUpdated;
 
     public event Action<int> onLevelUp;
 
-    public LogicSportsmen sportsmanManager => gameCore.personManager.sportsmen;
+    public LogicSportsmen sportsmanManager => LogicSportsmen;
 
     public SingleSportTimeQuest quest
     {
@@ -66,22 +72,24 @@ namespace Logic.Facades
       get
       {
         // The sport club must be expanded at least once before the level requirement is checked.
-        if (gameCore.roomManager.GetRoomExpandStage(gameCore.roomManager.GetRoomNameOfType(RoomType.SportClub)) <= 0)
+        if (RoomManager.Get<SportClubRoom>().ExpandLevel <= 0)
           return new CanUseFeatureResult(CanUseFeatureResult.ResultType.DependencyLocked);
-        return playerProfile.level >= DataTables.instance.balanceData.Quests.TimeQuests.startLevel ? new CanUseFeatureResult(CanUseFeatureResult.ResultType.CanUse) : new CanUseFeatureResult(CanUseFeatureResult.ResultType.LockedNeededLevel, DataTables.instance.balanceData.Quests.TimeQuests.startLevel);
+        return PlayerProfile.level >= DataTables.instance.balanceData.Quests.TimeQuests.startLevel ? new CanUseFeatureResult(CanUseFeatureResult.ResultType.CanUse) : new CanUseFeatureResult(CanUseFeatureResult.ResultType.LockedNeededLevel, DataTables.instance.balanceData.Quests.TimeQuests.startLevel);
       }
     }
 
-    private void Start()
+    protected override void Start()
     {
-      // Static events hold this handler until it is removed in OnDestroy.
-      StaticEvent<RoomSizeUpdatedEvent.Delegate, string, RoomData, IRoomSetupDataInfo>.Event += OnRoomSizeUpdated;
+      base.Start();
+      // Static events hold this handler until it is removed in CleanUp.
+      StaticEvent<RoomSizeUpdatedEvent.Delegate, Room>.Event += OnRoomSizeUpdated;
       StaticEvent<LevelUpEvent.Delegate, int>.Event += OnLevelUp;
     }
 
-    private void OnDestroy()
+    protected override void CleanUp()
     {
-      StaticEvent<RoomSizeUpdatedEvent.Delegate, string, RoomData, IRoomSetupDataInfo>.Event -= OnRoomSizeUpdated;
+      base.CleanUp();
+      StaticEvent<RoomSizeUpdatedEvent.Delegate, Room>.Event -= OnRoomSizeUpdated;
       StaticEvent<LevelUpEvent.Delegate, int>.Event -= OnLevelUp;
     }
 
@@ -90,7 +98,7 @@ namespace Logic.Facades
       // Sums the shortfall per objective, counting only sportsmen that are Idle, Entering or
       // ExerciseComplete. Max clamps each term so a surplus of one type never offsets another:
       // goals 3 and 2 with 1 and 5 on hand give 2 + 0 = 2.
-      return quest.objectives.Sum(o => Mathf.Max(0, o.iterationsGoal - sportsmanManager.GetSportsmanCount((SportsmanType?) o.sportsmanType, null, PersonState.Idle, PersonState.Entering, PersonState.ExerciseComplete)));
+      return quest.Objectives.Sum(o => Mathf.Max(0, o.IterationsGoal - sportsmanManager.GetSportsmanCount((SportsmanType?) o.sportsmanType, null, PersonState.Idle, PersonState.Entering, PersonState.ExerciseComplete)));
     }
 
     public int GetIterationsDone(SportObjectiveLogic<SportObjectiveData> questObjective)
@@ -114,7 +122,7 @@ namespace Logic.Facades
       persistent.objectivesData = GenerateRandomQuestObjectivesData();
       // Saved on this frame so a freshly rolled quest survives a restart instead of being
       // re-rolled.
-      gameCore.ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
+      ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
       return InitQuestFromPersistent();
     }
 
@@ -125,29 +133,33 @@ namespace Logic.Facades
       if (persistent.objectivesData == null || persistent.questsData == null)
         return null;
       var singleSportTimeQuest = new SingleSportTimeQuest(persistent.questsData);
+      // The quest's completion and claim signals come from the context, one of each shared by
+      // the time quests; a listener is added once (the same handler of this logic is not added
+      // twice).
+      Binder.injector.Inject(singleSportTimeQuest, false);
       foreach (var questData in persistent.objectivesData)
         singleSportTimeQuest.AddObjective(new SportObjectiveLogic<SportObjectiveData>(questData, GetIterationsDone));
-      singleSportTimeQuest.objectives.Sort();
-      singleSportTimeQuest.OnQuestClaimed_Callback += a =>
+      singleSportTimeQuest.Objectives.Sort();
+      singleSportTimeQuest.QuestClaimed.AddListener(a =>
       {
         var onQuestClaimed = this.onQuestClaimed;
         if (onQuestClaimed == null)
           return;
         onQuestClaimed();
-      };
-      singleSportTimeQuest.OnQuestCompleted_Callback += a =>
+      });
+      singleSportTimeQuest.QuestCompleted.AddListener(a =>
       {
         var onQuestCompleted = this.onQuestCompleted;
         if (onQuestCompleted == null)
           return;
         onQuestCompleted();
-      };
+      });
       return singleSportTimeQuest;
     }
 
     private SportObjectiveData[] GenerateRandomQuestObjectivesData()
     {
-      var list = DataTables.instance.sportExercises.Where(e => e.leverRequired <= playerProfile.level).Select(e => e.trainTo).Distinct().ToList();
+      var list = DataTables.instance.sportExercises.Where(e => e.leverRequired <= PlayerProfile.level).Select(e => e.trainTo).Distinct().ToList();
       // Sportsman_0 is always present, so the pool is never empty at the start.
       list.Add(SportsmanType.Sportsman_0);
       var sportObjectiveDataList = new List<SportObjectiveData>();
@@ -193,7 +205,7 @@ namespace Logic.Facades
           list1.Remove(questRewardType);
         // Each reward amount is 1 to 3.
         var num2 = UnityEngine.Random.Range(1, 4);
-        var resourceType = ResourceType.None;
+        var resourceType = Storable.Unknown;
         if (questRewardType == SportQuestRewardType.Resource)
         {
           // Each resource type is drawn once per quest. The Resource type itself stays in the
@@ -223,21 +235,21 @@ namespace Logic.Facades
       // Flat 10 bucks per missing sportsman, so 2 missing costs 20. With none missing the price is
       // 0.
       var num1 = neededSportsmensCount * 10;
-      if (num1 > playerProfile.fitBucks)
+      if (num1 > Wallet.GetAmountOf(CurrencyType.FitBucks))
         throw new NeedMoreBucksException();
       // Generated quests hold each resource type at most once, so ToDictionary meets no duplicate
       // keys.
       var dictionary = quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Resource).ToDictionary(r => r.itemId, r => r.count);
       // Storage is checked before any sportsman is removed or any currency spent, so a full
       // storage leaves the player's state unchanged.
-      if (dictionary != null && dictionary.Count > 0 && !gameCore.playerProfile.storage.CanAcceptResourcesCompletely(dictionary))
+      if (dictionary != null && dictionary.Count > 0 && !Storage.CanAcceptResourcesCompletely(dictionary))
       {
-        StaticEvent<ResolveEvents.StorageIsFull.Delegate, bool>.Send(false);
+        StaticEvent<StorageIsFull.Delegate, bool>.Send(false);
         throw new NeedMoreStorageException();
       }
-      foreach (var questObjective in quest.objectives)
-        sportsmanManager.RemoveSportsmen(questObjective.sportsmanType, questObjective.iterationsGoal, new Analytics.MoneyInfo("TimeQuest", questObjective.sportsmanType.ToString()));
-      if (!playerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, num1), new Analytics.MoneyInfo("TimeQuest", quest.questTypeId)))
+      foreach (var questObjective in quest.Objectives)
+        sportsmanManager.RemoveSportsmen(questObjective.sportsmanType, questObjective.IterationsGoal, new SpendingInfo("TimeQuest", questObjective.sportsmanType.ToString()));
+      if (!PlayerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, num1).ToItemPrice(), new SpendingInfo("TimeQuest", quest.questTypeId)))
         throw new NoBucksException();
       foreach (var sportQuestReward in quest.rewards)
       {
@@ -245,16 +257,16 @@ namespace Logic.Facades
         switch (reward.rewardType)
         {
           case SportQuestRewardType.Coin:
-            playerProfile.AddCoins(reward.count, new Analytics.MoneyInfo("TimeQuest", quest.questTypeId));
+            Rewarder.GiveReward(new CurrencyReward(reward.count.Of<Coins>(), new SpendingInfo("TimeQuest", quest.questTypeId), false));
             continue;
           case SportQuestRewardType.FitPoints:
-            playerProfile.AddFitPoints(reward.count);
+            PlayerProfile.AddFitPoints(reward.count);
             continue;
           case SportQuestRewardType.Resource:
-            playerProfile.storage.AddResource(reward.itemId, reward.count, true, new Analytics.MoneyInfo("TimeQuest", reward.itemId.ToString()));
+            PlayerProfile.AddResource(reward.itemId, reward.count, new SpendingInfo("TimeQuest", reward.itemId.ToString()), true);
             continue;
           case SportQuestRewardType.Experience:
-            playerProfile.AddExperience(reward.count, false);
+            PlayerProfile.AddExperience(reward.count);
             continue;
           default:
             continue;
@@ -270,36 +282,38 @@ namespace Logic.Facades
     {
       if (quest == null)
         throw new NullReferenceException();
-      // Needs both the quest completed and every objective covered by available sportsmen.
-      if (!quest.completed)
+      // Needs both the quest completed and every objective covered by available sportsmen. An
+      // objective's progress is its sportsmen on hand (IterationsDone); the quest's Completed
+      // counts only the steps that ForceComplete stores.
+      if (!quest.Objectives.All(o => o.IterationsDone >= o.IterationsGoal))
         throw new QuestNotCompletedException();
       if (GetNeededSportsmensCount(quest) > 0)
         throw new NeedMoreSportsmensException();
       // Same storage check as the purchase path, done before sportsmen are removed.
       var dictionary = quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Resource).ToDictionary(r => r.itemId, r => r.count);
-      if (dictionary != null && dictionary.Count > 0 && !gameCore.playerProfile.storage.CanAcceptResourcesCompletely(dictionary))
+      if (dictionary != null && dictionary.Count > 0 && !Storage.CanAcceptResourcesCompletely(dictionary))
       {
-        StaticEvent<ResolveEvents.StorageIsFull.Delegate, bool>.Send(false);
+        StaticEvent<StorageIsFull.Delegate, bool>.Send(false);
         throw new NeedMoreStorageException();
       }
-      foreach (var questObjective in quest.objectives)
-        sportsmanManager.RemoveSportsmen(questObjective.sportsmanType, questObjective.iterationsGoal, new Analytics.MoneyInfo("TimeQuest", questObjective.sportsmanType.ToString()));
+      foreach (var questObjective in quest.Objectives)
+        sportsmanManager.RemoveSportsmen(questObjective.sportsmanType, questObjective.IterationsGoal, new SpendingInfo("TimeQuest", questObjective.sportsmanType.ToString()));
       foreach (var q in quest.rewards)
       {
         var sportQuestReward = q;
         switch (sportQuestReward.rewardType)
         {
           case SportQuestRewardType.Coin:
-            playerProfile.AddCoins(sportQuestReward.count, new Analytics.MoneyInfo("TimeQuest", quest.questTypeId));
+            Rewarder.GiveReward(new CurrencyReward(sportQuestReward.count.Of<Coins>(), new SpendingInfo("TimeQuest", quest.questTypeId), false));
             continue;
           case SportQuestRewardType.FitPoints:
-            playerProfile.AddFitPoints(sportQuestReward.count);
+            PlayerProfile.AddFitPoints(sportQuestReward.count);
             continue;
           case SportQuestRewardType.Resource:
-            playerProfile.storage.AddResource(sportQuestReward.itemId, sportQuestReward.count, true, new Analytics.MoneyInfo("TimeQuest", sportQuestReward.itemId.ToString()));
+            PlayerProfile.AddResource(sportQuestReward.itemId, sportQuestReward.count, new SpendingInfo("TimeQuest", sportQuestReward.itemId.ToString()), true);
             continue;
           case SportQuestRewardType.Experience:
-            playerProfile.AddExperience(sportQuestReward.count, false);
+            PlayerProfile.AddExperience(sportQuestReward.count);
             continue;
           default:
             continue;
@@ -316,24 +330,26 @@ namespace Logic.Facades
       // flat 10 bucks completes it.
       if (newQuestTimer != null && !(newQuestTimer.secondsToFinish >= 0.0))
         return;
-      if (!playerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, 10), new Analytics.MoneyInfo("Skip", "TimeQuest")))
+      if (!PlayerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, 10).ToItemPrice(), new SpendingInfo("Skip", "TimeQuest")))
         throw new NoBucksException();
       quest.newQuestTimer.Complete();
     }
 
     public string propertyName => propertyType.Name;
 
-    public Type propertyType => typeof (TimeQuestPersistentData);
+    public Type propertyType => typeof (TimeQuestSaveModel);
+
+    public Priority LoadPriority => Priority.Simple;
 
     void IPersistent.InitDefaultData()
     {
     }
 
-    public bool Deserialize(object obj)
+    public bool Deserialize(TimeQuestSaveModel obj)
     {
-      if (!(obj is TimeQuestPersistentData))
+      if (!(obj is TimeQuestSaveModel))
         return false;
-      persistent = (TimeQuestPersistentData) obj;
+      persistent = (TimeQuestSaveModel) obj;
       // Set through the setter so loading never triggers generation.
       quest = InitQuestFromPersistent();
       return true;
@@ -342,7 +358,7 @@ namespace Logic.Facades
     /// <summary>
     /// Returns the live object, so later generation changes what the next save writes.
     /// </summary>
-    public object Serialize() => persistent;
+    public TimeQuestSaveModel Serialize() => persistent;
 
     public void OnPreLoad()
     {
@@ -352,7 +368,7 @@ namespace Logic.Facades
     {
     }
 
-    public void OnPostLoad(TimeSpan timePassedSinceSave)
+    public void OnPostLoad(TimeSpan timePassedSinceSave, DateTime loadTimeUTC)
     {
       if (quest == null || quest.newQuestTimer == null)
         return;
@@ -365,18 +381,12 @@ namespace Logic.Facades
     {
     }
 
-    private void OnRoomSizeUpdated(string roomName, RoomData roomData, IRoomSetupDataInfo roomSetupDataInfo)
+    private void OnRoomSizeUpdated(Room room)
     {
       var roomSizeUpdated = this.onRoomSizeUpdated;
       if (roomSizeUpdated == null)
         return;
-      roomSizeUpdated(roomName, roomData, roomSetupDataInfo);
-    }
-
-    private class TimeQuestPersistentData
-    {
-      public SportTimeQuestData questsData;
-      public SportObjectiveData[] objectivesData;
+      roomSizeUpdated(room);
     }
   }
 

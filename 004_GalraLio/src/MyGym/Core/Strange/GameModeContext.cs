@@ -160,7 +160,8 @@ namespace GalraLio.MyGym.Core.Strange {
                          (typeof(Logic.Quests.Visitor.VisitorQuestLogic), typeof(Data.Quests.Visitor.VisitorQuestData)),
                          (typeof(Logic.Quests.Juicer.JuiceQuestLogic), typeof(Data.Quests.Juicer.JuiceQuestData)),
                          (typeof(Logic.Quests.DailyQuest.DailyQuest), typeof(Data.Quests.DailyQuest.DailyQuestData)),
-                         (typeof(Logic.Quests.SportQuest.SportLaneQuest.SingleSportLaneQuest), typeof(Data.Quests.SportQuest.SportLaneQuestData)) })
+                         (typeof(Logic.Quests.SportQuest.SportLaneQuest.SingleSportLaneQuest), typeof(Data.Quests.SportQuest.SportLaneQuestData)),
+                         (typeof(Logic.Quests.SportQuest.SportQuest<Data.Quests.SportQuest.SportTimeQuestData, Logic.Quests.SportQuest.SportObjectiveLogic<Data.Quests.SportQuest.SportObjectiveData>, Data.Quests.SportQuest.SportObjectiveData>), typeof(Data.Quests.SportQuest.SportTimeQuestData)) })
                 foreach (var signal in new[] { typeof(QuestCompleted<,>), typeof(QuestClaimed<,>), typeof(QuestTimeRunOut<,>), typeof(QuestSeen<,>) })
                     injectionBinder.Bind(signal.MakeGenericType(quest.Item1, quest.Item2)).ToSingleton();
             // The scene's interaction hub, and the getters of world, look-at and spawn positions
@@ -242,6 +243,7 @@ namespace GalraLio.MyGym.Core.Strange {
                 // no binding.
                 injectionBinder.Bind<Logic.SportAgency.Facade.LogicSportAgency>().ToSingleton();
                 injectionBinder.Bind<SportLaneQuestLogic>().ToSingleton();
+                injectionBinder.Bind<SportTimeQuestLogic>().ToSingleton();
                 injectionBinder.Bind<SportsmanTrainingLogic>().ToSingleton();
                 injectionBinder.Bind<Logic.Notifications.LogicNotifications>().ToSingleton();
                 injectionBinder.Bind<LogicWheelOfFortune>().ToSingleton();

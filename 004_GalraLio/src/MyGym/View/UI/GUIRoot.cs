@@ -125,6 +125,8 @@ namespace GalraLio.MyGym.View.UI {
 
 		public SportLaneQuestView sportLaneQuest { get; private set; }
 
+		public SportTimeQuestView sportTimeQuest { get; private set; }
+
 		public SportsmenAgencyView sportsmenAgency { get; private set; }
 
 

@@ -38,29 +38,39 @@ namespace GalraLio.MyGym.View.UI.Quests
         public TimerFloat currentStateTimer;
 
         protected BaseSportQuestInfoViewData(SingleSportLaneQuest quest, LogicSportsmen sportsmanManager)
+            : this(quest.Objectives, quest.Claimed, quest.rewards, sportsmanManager)
+        {
+        }
+
+        protected BaseSportQuestInfoViewData(SingleSportTimeQuest quest, LogicSportsmen sportsmanManager)
+            : this(quest.Objectives, quest.Claimed, quest.rewards, sportsmanManager)
+        {
+        }
+
+        private BaseSportQuestInfoViewData(System.Collections.Generic.List<SportObjectiveLogic<SportObjectiveData>> questObjectives, bool questClaimed, SportQuestReward[] questRewards, LogicSportsmen sportsmanManager)
         {
             isBuyButtonInteractable = true;
             isObjectivesCountShowing = true;
             // Sums the shortfall per objective, each clamped at 0; sportsmen waiting in the queue
             // are left out here but counted in the per-objective display below. No objectives
             // counts as complete.
-            var remainingCount = (quest.Objectives == null || quest.Objectives.Count <= 0)
+            var remainingCount = (questObjectives == null || questObjectives.Count <= 0)
                 ? 0
-                : quest.Objectives.Sum(o => Mathf.Max(0, o.IterationsGoal - sportsmanManager.GetSportsmanCount(o.sportsmanType, null,
+                : questObjectives.Sum(o => Mathf.Max(0, o.IterationsGoal - sportsmanManager.GetSportsmanCount(o.sportsmanType, null,
                     PersonState.Idle, PersonState.Entering, PersonState.ExerciseComplete)));
 
             isCompleted = remainingCount <= 0;
 
-            questName = !quest.Claimed ? Loc.Get("laneQuestRequiredPros") : Loc.Get("laneQuestParticipated");
+            questName = !questClaimed ? Loc.Get("laneQuestRequiredPros") : Loc.Get("laneQuestParticipated");
             buyButtonText = "CLAIM";
-            isHelpButtonEnabled = !isCompleted && !quest.Claimed;
-            isClaimButtonEnabled = !quest.Claimed;
-            objectivesCount = quest.ObjectivesCount;
-            isQuestClaimed = quest.Claimed;
+            isHelpButtonEnabled = !isCompleted && !questClaimed;
+            isClaimButtonEnabled = !questClaimed;
+            objectivesCount = questObjectives.Count;
+            isQuestClaimed = questClaimed;
             objectives = new SportQuestObjectiveViewData[objectivesCount];
             for (var i = 0; i < objectivesCount; i++)
             {
-                var objective = quest.Objectives[i];
+                var objective = questObjectives[i];
                 var sportsmenCount = sportsmanManager.GetSportsmanCount(objective.sportsmanType, null,
                     PersonState.Idle, PersonState.Entering, PersonState.InQueue, PersonState.ExerciseComplete);
                 var goal = objective.IterationsGoal;
@@ -68,27 +78,27 @@ namespace GalraLio.MyGym.View.UI.Quests
                 {
                     icon = SingletonResource<GUICollections>.instance.sportsmenIcons.items[(int)objective.sportsmanType].sprite,
                     countText = string.Format("<color={0}>{1}/{2}</color>",
-                        sportsmenCount < goal && !quest.Claimed ? "#ff8c8dFF" : "#A7E500FF",
-                        !quest.Claimed ? sportsmenCount : goal,
+                        sportsmenCount < goal && !questClaimed ? "#ff8c8dFF" : "#A7E500FF",
+                        !questClaimed ? sportsmenCount : goal,
                         goal)
                 };
             }
 
             // Without rewards, rewardsCount stays 0 and rewards stays null.
-            if (quest.rewards != null)
+            if (questRewards != null)
             {
-                rewardsCount = quest.rewards.Length;
+                rewardsCount = questRewards.Length;
                 rewards = new SportQuestRewardViewData[rewardsCount];
                 for (var i = 0; i < rewardsCount; i++)
                 {
                     rewards[i] = new SportQuestRewardViewData();
-                    switch (quest.rewards[i].rewardType)
+                    switch (questRewards[i].rewardType)
                     {
                         case SportQuestRewardType.Coin:
                             rewards[i].icon = SingletonResource<GUICollections>.instance.GetSpriteCoins();
                             break;
                         case SportQuestRewardType.Resource:
-                            rewards[i].icon = Storable.GetIcon(quest.rewards[i].itemId);
+                            rewards[i].icon = Storable.GetIcon(questRewards[i].itemId);
                             break;
                         case SportQuestRewardType.Experience:
                             rewards[i].icon = SingletonResource<GUICollections>.instance.GetSpriteExp();
@@ -105,7 +115,7 @@ namespace GalraLio.MyGym.View.UI.Quests
                         default:
                             throw new ArgumentOutOfRangeException();
                     }
-                    rewards[i].countTxt = quest.rewards[i].count.ToString();
+                    rewards[i].countTxt = questRewards[i].count.ToString();
                 }
             }
         }

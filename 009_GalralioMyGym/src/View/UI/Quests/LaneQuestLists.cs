@@ -16,6 +16,15 @@ namespace GalraLio.MyGym.View.UI.Quests
     /// </summary>
     public class LaneQuestRewardsList : UIViewSubList<LaneQuestRewardItem>
     {
+        public void SetReward(BaseSportQuestInfoViewData<SportTimeQuestData, SportObjectiveLogic<SportObjectiveData>, SportObjectiveData> viewData)
+        {
+            UpdateItemsCount(viewData.rewardsCount);
+            for (var i = 0; i < viewData.rewardsCount; i++)
+            {
+                this[i].SetReward(viewData, i);
+            }
+        }
+
         public void SetReward(BaseSportQuestInfoViewData<SportLaneQuestData, SportObjectiveLogic<SportObjectiveData>, SportObjectiveData> viewData)
         {
             UpdateItemsCount(viewData.rewardsCount);

@@ -10,7 +10,7 @@ using GalraLio.MyGym.View.UI;
 
 namespace GalraLio.MyGym.Logic.Quests.SportQuest
 {
-    public class SportQuest<TQuestData, TObjectiveLogic, TObjectiveData> : BaseQuestLogicWithObjectives<TQuestData,
+    public class SportQuest<TQuestData, TObjectiveLogic, TObjectiveData> : BaseQuestLogicWithObjectives<SportQuest<TQuestData, TObjectiveLogic, TObjectiveData>, TQuestData,
             TObjectiveLogic, TObjectiveData>, IComparable<SportQuest<TQuestData, TObjectiveLogic, TObjectiveData>>
         where TQuestData : SportQuestData
         where TObjectiveLogic : SportObjectiveLogic<TObjectiveData>
@@ -44,7 +44,7 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest
             }
         }
 
-        public void AddObjective(TObjectiveLogic objectiveLogic)
+        public new void AddObjective(TObjectiveLogic objectiveLogic)
         {
             base.AddObjective(objectiveLogic); 
         }
