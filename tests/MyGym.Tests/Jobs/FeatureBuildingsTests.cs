@@ -24,6 +24,7 @@ using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Quests;
+using GalraLio.Utils;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -284,6 +285,98 @@ namespace MyGym.Tests.Jobs
             // The skip leaves two seconds of the exercise.
             for (int i = 0; i < 150 && sportsman.state == PersonState.Workout; i++) game.Frames(1);
             Assert.Equal(exercise.trainTo, sportsman.sportsmanType);
+        }
+
+        [Fact]
+        public void SportTimeQuest_ClaimPaysTheRewardsTakesTheSportsmen_AndStartsTheWaitForTheNextQuest()
+        {
+            var logic = TimeQuestOpen();
+            var sportsmen = game.Get<LogicSportsmen>();
+            var quest = logic.quest;
+            int OnHand(SportsmanType type) => sportsmen.GetSportsmanCount(type, null, PersonState.Idle, PersonState.Entering, PersonState.ExerciseComplete);
+            int Members(SportsmanType type) => sportsmen.members.Count(m => m.sportsmanType == type && m.state != PersonState.Leaving && m.state != PersonState.Sentenced);
+            foreach (var objective in quest.Objectives)
+                for (int i = OnHand(objective.sportsmanType); i < objective.IterationsGoal; i++)
+                    sportsmen.CreateSportsman(objective.sportsmanType, PersonAppearance.Gender.Male, Gift);
+            Assert.Equal(0, logic.GetNeededSportsmensCount(quest));
+            var members = quest.Objectives.ToDictionary(o => o.sportsmanType, o => Members(o.sportsmanType));
+            var resources = quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Resource).ToList();
+            var stock = resources.Select(r => storage.GetResourcesCount(r.itemId)).ToList();
+            int points = profile.GetFitPointsCount();
+
+            // The time quest window's claim button (SportTimeQuestPresenter), nobody missing.
+            var view = Object.FindObjectOfType<GUIRoot>().sportTimeQuest;
+            view.Show();
+            game.Frames(2);
+            view.genericView.GetComponent<Button>("claimButton").onClick.Invoke();
+            game.Frames(2);
+
+            Assert.True(quest.Claimed);
+            foreach (var objective in quest.Objectives)
+                Assert.Equal(members[objective.sportsmanType] - objective.IterationsGoal, Members(objective.sportsmanType));
+            for (int i = 0; i < resources.Count; i++)
+                Assert.Equal(stock[i] + resources[i].count, storage.GetResourcesCount(resources[i].itemId));
+            Assert.Equal(points + quest.rewards.Where(r => r.rewardType == SportQuestRewardType.FitPoints).Sum(r => r.count), profile.GetFitPointsCount());
+            Assert.InRange(quest.newQuestTimer.secondsToFinish, 55, 60);
+            Assert.Same(quest, logic.quest);
+            view.Hide();
+            game.Dispatch("WindowHideRequest");
+            UntilGone(sportsmen.members.Where(m => m.state == PersonState.Leaving).ToList());
+        }
+
+        [Fact]
+        public void SportTimeQuest_MissingSportsmenAreBoughtAtTenBucksEach_AndTheWaitIsSkippedForTen()
+        {
+            var logic = TimeQuestOpen();
+            var quest = logic.quest;
+            var first = quest.Objectives[0].sportsmanType;
+            game.Get<LogicSportsmen>().RemoveSportsmen(first, game.Get<LogicSportsmen>().GetSportsmanCount(first), Gift);
+            int price = 10 * logic.GetNeededSportsmensCount(quest);
+            Assert.True(price >= 10);
+            int Bucks() => wallet.GetAmountOf(CurrencyType.FitBucks);
+            wallet.Add((price - 1).Of<FitBucks>());
+            wallet.Spend((Bucks() - (price - 1)).Of<FitBucks>());
+
+            Assert.Throws<NeedMoreBucksException>(() => logic.BuyCompleteAndClaim());
+            Assert.Equal(price - 1, Bucks());
+            Assert.False(quest.Claimed);
+
+            wallet.Add(1.Of<FitBucks>());
+            logic.BuyCompleteAndClaim();
+            Assert.True(quest.Claimed);
+            Assert.Equal(0, Bucks());
+
+            wallet.Add(10.Of<FitBucks>());
+            logic.SkipTimer();
+            Assert.Equal(0, Bucks());
+            Assert.Equal(0, quest.newQuestTimer.secondsToFinish);
+            Assert.NotSame(quest, logic.quest);
+            Assert.False(logic.quest.Claimed);
+            game.Dispatch("WindowHideRequest");
+            UntilGone(game.Get<LogicSportsmen>().members.Where(m => m.state == PersonState.Leaving).ToList());
+        }
+
+        /// <summary>
+        /// The time quest once its level is reached and the sport club unlocked; a claimed quest
+        /// whose wait has run out gives way to the next one when read.
+        /// </summary>
+        private SportTimeQuestLogic TimeQuestOpen()
+        {
+            var logic = Unlocked<SportTimeQuestLogic>(RoomType.SportClub, DataTables.instance.balanceData.Quests.TimeQuests.startLevel);
+            Assert.True(logic.canUseMyFeature.CanUse);
+            logic.quest.newQuestTimer?.FastForward(60);
+            return logic;
+        }
+
+        /// <summary>
+        /// The sportsmen that a claim sent away, followed out of the club (on their way they show
+        /// as idle for a while), so that no other test counts them.
+        /// </summary>
+        private void UntilGone(System.Collections.Generic.List<PersonSportsman> leaving)
+        {
+            var sportsmen = game.Get<LogicSportsmen>();
+            for (int i = 0; i < 600 && sportsmen.members.Any(leaving.Contains); i++) game.Frames(1);
+            Assert.DoesNotContain(sportsmen.members, leaving.Contains);
         }
 
         /// <summary>The board's skip button on the cooldown, paid with bucks; the next round opens.</summary>
