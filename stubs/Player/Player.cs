@@ -386,10 +386,12 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The rows that the sport quest windows' lists (made by UIViewSubListFactory) load from
-        /// the Resources "UI/ListViewItems" folder: an objective's row and a reward's row.
+        /// the Resources "UI/ListViewItems" folder: a quest name's row, an objective's row and a
+        /// reward's row.
         /// </summary>
         private static void AddQuestRowPrefabs()
         {
+            Resources.AddPrefab("UI/ListViewItems/QuestNameItem", ListItem(typeof(GalraLio.MyGym.View.UI.Quests.LaneQuestNamesList)));
             Resources.AddPrefab("UI/ListViewItems/QuestObjectiveItem", ListItem(typeof(GalraLio.MyGym.View.UI.Base.UIViewSubList<GalraLio.MyGym.View.UI.Quests.LaneQuestObjectiveItem>)));
             Resources.AddPrefab("UI/ListViewItems/QuestRewardItem", ListItem(typeof(GalraLio.MyGym.View.UI.Quests.LaneQuestRewardsList)));
         }
