@@ -494,6 +494,13 @@ namespace HeadlessPlayer
             }
             foreach (var popUp in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.RewardsPopUp>(true)))
                 typeof(GalraLio.MyGym.View.Rewards.RewardsPopUp).GetField("element", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popUp, popUp.transform.Find("element").gameObject);
+            // The initial localization's language list and texts, the tables of the Resources
+            // "BalanceTables" folder.
+            foreach (var localization in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.Data.Localization.InitialLocalizationDataProvider>(true)))
+            {
+                typeof(GalraLio.MyGym.Data.Localization.InitialLocalizationDataProvider).GetField("languagesData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(localization, Resources.Load<TextAsset>("BalanceTables/LocalizationLanguages"));
+                typeof(GalraLio.MyGym.Data.Localization.InitialLocalizationDataProvider).GetField("localizationData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(localization, Resources.Load<TextAsset>("BalanceTables/Localization"));
+            }
             ViewParts(made);
             CustomizeParts(made);
             Link(made);
