@@ -237,12 +237,24 @@ namespace MyGym.Tests.Jobs
             // Row 15: the save goes to the server copy of the profile through the game's online
             // save worker (as WriteSaveCommand sends it) and comes back through the save pipeline
             // (as ProcessSavesCommand reads it at a usual start).
-            var online = new ServerSaveIoWorker { ServerApi = game.Get<IServerApi>() };
-            Assert.True(Wait(online.Write(game.Get<LocallySavedData>().ClientId, PackedGym(4321))));
+            // The running game's own saves are held meanwhile (and one on its way lands first),
+            // so none of them replaces the pushed copy between the push and the pull.
+            var behaviour = game.Get<ChangeSaveBehaviour>();
+            behaviour.Dispatch(SaveBehaviour.SaveDisabled, SaveBlockingContext.Reloading);
+            try
+            {
+                game.Frames(30);
+                var online = new ServerSaveIoWorker { ServerApi = game.Get<IServerApi>() };
+                Assert.True(Wait(online.Write(game.Get<LocallySavedData>().ClientId, PackedGym(4321))));
 
-            var pulled = Wait(game.Get<SavePipeline>().GetSaveModelAsync(online));
-            Assert.False(pulled.HasErrors || pulled.IsEmpty);
-            Assert.Equal(4321, pulled.SaveModel.Components.OfType<ProfileSaveModel>().Single().data.coins);
+                var pulled = Wait(game.Get<SavePipeline>().GetSaveModelAsync(online));
+                Assert.False(pulled.HasErrors || pulled.IsEmpty);
+                Assert.Equal(4321, pulled.SaveModel.Components.OfType<ProfileSaveModel>().Single().data.coins);
+            }
+            finally
+            {
+                behaviour.Dispatch(SaveBehaviour.SaveEnabled, SaveBlockingContext.Reloading);
+            }
         }
 
         [Fact]
