@@ -18,11 +18,13 @@ using GalraLio.MyGym.Logic.Storables;
 using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.Actors;
+using GalraLio.MyGym.View.UI;
 using GalraLio.MyGym.View.UI.Windows;
 using GalraLio.Utils;
 using HedgehogTeam.EasyTouch;
 using strange.extensions.injector.api;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace MyGym.Tests.Jobs
@@ -354,22 +356,38 @@ namespace MyGym.Tests.Jobs
             Assert.False(club.TryExpandRequest(block));
         }
 
-        /// <summary>Job 41, the call the storage upgrade window's buy button makes.</summary>
+        /// <summary>
+        /// Job 41: the storage window's upgrade opens the upgrade window, whose buy button raises
+        /// the capacity one step for its resources; opened again, its button buys that one step
+        /// again, and only that (the player has bucks for more).
+        /// </summary>
         [Fact]
-        public void StorageUpgradeRaisesCapacityForItsResources()
+        public void StorageUpgradeWindowBuysOneStepForItsResourcesEachTime()
         {
             var storage = game.Get<IStorage>();
-            var cost = storage.CapacityUpgradeCost;
-            foreach (var resource in cost.resources)
-                Profile.AddResource(resource.Key, resource.Value, new SpendingInfo("Test", "Test"), true);
-            var held = cost.resources.ToDictionary(r => r.Key, r => storage.GetResourcesCount(r.Key));
-            int next = storage.CapacityNext;
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var profileView = UnityEngine.Object.FindObjectOfType<BasePresenter>().playerProfileInteractionProvider;
+            Give(1000.Of<FitBucks>());
+            for (int i = 0; i < 2; i++)
+            {
+                var cost = storage.CapacityUpgradeCost;
+                foreach (var resource in cost.resources)
+                    Profile.AddResource(resource.Key, resource.Value, new SpendingInfo("Test", "Test"), true);
+                var held = cost.resources.ToDictionary(r => r.Key, r => storage.GetResourcesCount(r.Key));
+                int next = storage.CapacityNext;
 
-            Assert.True(storage.BuyNextUpgrade());
+                profileView.WarnStorageIsFull(false);
+                game.Frames(40);
+                gui.buyWithResources.genericView.GetComponent<Button>("btnBuy").onClick.Invoke();
+                game.Frames(2);
 
-            Assert.Equal(next, storage.Capacity);
-            foreach (var resource in cost.resources)
-                Assert.Equal(held[resource.Key] - resource.Value, storage.GetResourcesCount(resource.Key));
+                Assert.Equal(next, storage.Capacity);
+                foreach (var resource in cost.resources)
+                    Assert.Equal(held[resource.Key] - resource.Value, storage.GetResourcesCount(resource.Key));
+                gui.buyWithResources.Hide();
+                gui.confirmWnd.Hide();
+                game.Frames(2);
+            }
         }
 
         /// <summary>

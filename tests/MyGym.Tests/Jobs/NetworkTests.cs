@@ -368,6 +368,12 @@ namespace MyGym.Tests.Jobs
                 Assert.True(window.MyRecord.IsMe);
                 Assert.Contains(window.AllRecords, r => r.IsMe && r.PlayerPlace == window.MyRecord.PlayerPlace);
                 Assert.Equal(1, window.FirstPlace);
+
+                // Around the player, one of the first ten: the page starts at the first place.
+                Assert.InRange(window.MyRecord.PlayerPlace, 1, 10);
+                window.LoadAroundPlayer();
+                WaitUntil(() => !window.IsLoading, "the leaderboard did not load");
+                Assert.Equal(1, window.FirstPlace);
             }
             finally
             {

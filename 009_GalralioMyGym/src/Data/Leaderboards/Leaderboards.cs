@@ -29,7 +29,7 @@ namespace GalraLio.MyGym.Data.Leaderboards
 
         public async void RequestLeaderboard(int firstPlace, bool friendsOnly)
         {
-            int index = Math.Max(0, firstPlace);
+            int index = Math.Max(1, firstPlace);
             LeaderboardData data = null;
             try
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace GalraLio.MyGym.View.UI.Base
@@ -19,6 +20,7 @@ namespace GalraLio.MyGym.View.UI.Base
 
         private readonly Dictionary<string, Transform> items = new Dictionary<string, Transform>();
         private readonly Dictionary<string, UIGenericView> subViews = new Dictionary<string, UIGenericView>();
+        private readonly Dictionary<Button, UnityAction> buttonCallbacks = new Dictionary<Button, UnityAction>();
         private Transform findSiblingsParent;
         private bool initialized;
 
@@ -208,7 +210,16 @@ namespace GalraLio.MyGym.View.UI.Base
             var button = GetComponent<Button>(alias);
             if (button != null && callback != null)
             {
-                button.onClick.AddListener(() => callback());
+                // A callback set again replaces the one set before (a window shown again for
+                // another purchase calls only the new one).
+                UnityAction previous;
+                if (buttonCallbacks.TryGetValue(button, out previous))
+                {
+                    button.onClick.RemoveListener(previous);
+                }
+                UnityAction call = () => callback();
+                buttonCallbacks[button] = call;
+                button.onClick.AddListener(call);
             }
         }
 
