@@ -58,6 +58,9 @@ namespace HeadlessPlayer
         {
             [LoaderScene] = new[]
             {
+                // The holder of the application services, kept across scene loads (its views are
+                // the loader scene's).
+                new Node("PersistentCore", typeof(GalraLio.MyGym.Core.PersistentCore)),
                 new Node("GlobalRoot", typeof(GlobalRoot),
                     new Node("UnityEventsListener", typeof(UnityEventsListener)),
                     new Node("InitialLocalization", typeof(InitialLocalizationDataProvider)),
@@ -487,9 +490,7 @@ namespace HeadlessPlayer
                 }
                 for (int i = 0; i < 4; i++)
                 {
-                    var slot = Child(panel.transform.Find("trainer"), "TrainerClientSlot_" + i);
-                    ViewItems.Make(slot, typeof(GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView));
-                    slot.AddComponent<GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView>();
+                    ClientSlot(Child(panel.transform.Find("trainer"), "TrainerClientSlot_" + i));
                 }
             }
             foreach (var popUp in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rewards.RewardsPopUp>(true)))
@@ -595,6 +596,13 @@ namespace HeadlessPlayer
                 holder.prefab = JuicerOrderIcon();
             }
             foreach (var juiceBar in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame>()) JuiceCloudHolder(juiceBar);
+            // The icons over a trainer: his level-up button and his experience particles.
+            foreach (var trainers in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationTrainers>())
+            {
+                var type = typeof(GalraLio.MyGym.Presentation.Facades.PresentationTrainers);
+                type.GetField("characterOverheadTrainerLevelUpPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trainers, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
+                type.GetField("characterOverheadTrainerXPPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trainers, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("TrainerXPIcon", typeof(UnityEngine.UI.Button), typeof(GalraLio.MyGym.View.UI.Trainers.TrainerParticlesXP)));
+            }
             return prefab;
         }
 
@@ -733,6 +741,18 @@ namespace HeadlessPlayer
         /// asset, blank from Resources): its overhead icon, the parts it is found with and its
         /// own blank parts.
         /// </summary>
+        /// <summary>A trainer's client slot: its view's named parts and its three task marks, to do and done.</summary>
+        private static void ClientSlot(GameObject slot)
+        {
+            ViewItems.Make(slot, typeof(GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView));
+            for (int task = 1; task <= 3; task++)
+            {
+                Child(slot.transform, "task" + task).AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericViewItem>();
+                Child(slot.transform, "taskDone" + task).AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericViewItem>();
+            }
+            slot.AddComponent<GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView>();
+        }
+
         private static T Icon<T>(string name, params Type[] parts) where T : Component
         {
             var prefab = Resources.Load<GameObject>("Player/" + name);
@@ -825,9 +845,7 @@ namespace HeadlessPlayer
             if (item == typeof(GalraLio.MyGym.View.UI.Trainers.TrainersViewItem))
                 for (int i = 0; i < 4; i++)
                 {
-                    var slot = Child(prefab.transform, "TrainerClientSlot_" + i);
-                    ViewItems.Make(slot, typeof(GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView));
-                    slot.AddComponent<GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView>();
+                    ClientSlot(Child(prefab.transform, "TrainerClientSlot_" + i));
                 }
             prefab.AddComponent(item);
             Link(new[] { prefab });

@@ -138,6 +138,23 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
+        public void TrainerWithTheExperienceForHisNextLevelIsLeveledUpFromHisOverheadIcon()
+        {
+            // Row 58: a trainer gains experience with his clients; once it makes his next level,
+            // his overhead icon offers the level-up, and a tap on it raises his level.
+            var trainer = AnyTrainer();
+            int level = trainer.level;
+            for (int i = 0; i < 1000 && !trainer.canLevelUp; i++) trainer.AddExp(10);
+            Assert.True(trainer.canLevelUp);
+            game.Frames(2);
+
+            var actor = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.Presentation.Facades.PresentationCharacterManagerGame>().GetCharacterActorBy(trainer.id);
+            actor.overheadUIIcon.GetComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>().onClick.Invoke();
+            game.Frames(2);
+            Assert.Equal(level + 1, trainer.level);
+        }
+
+        [Fact]
         public void TrainerRenamedInItsInfoWindowTakesTheNewName()
         {
             var trainer = AnyTrainer();

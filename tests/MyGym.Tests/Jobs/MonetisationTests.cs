@@ -400,6 +400,51 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
+        public void ALevelUpInPlayIsAGoodMomentSavedWithTheOffersNetwork()
+        {
+            // Row 32: from the offers' start level, a level-up in play is a moment saved with the
+            // offers network, which answers (with nothing unlocked here).
+            var profile = game.Get<IPlayerProfileManager>();
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var offers = game.Get<GalraLio.MyGym.Core.Offers.IOffers>();
+            int saved = 0;
+            GalraLio.MyGym.Core.Offers.SaveMomentFinishedEvent counter = result => saved++;
+            offers.onSaveMomentFinished += counter;
+            try
+            {
+                do
+                {
+                    int level = profile.level;
+                    for (int i = 0; i < 1000 && profile.level == level; i++) profile.AddExperience(10);
+                    game.Frames(2);
+                    gui.levelUp.Hide();
+                    game.Frames(2);
+                }
+                while (profile.level < GalraLio.MyGym.Data.DataTables.instance.balanceData.Offers.startLevel);
+                Assert.True(saved > 0);
+            }
+            finally
+            {
+                offers.onSaveMomentFinished -= counter;
+            }
+        }
+
+        [Fact]
+        public void NotEnoughCoinsDialogConfirmOpensTheBank()
+        {
+            // Row 27's way in from a shortfall: the not-enough-money dialog's confirm opens the bank
+            // (and reports it to analytics).
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            gui.NeedMoneyMsg(new ItemPrice(new Coins(1000000)));
+            game.Frames(2);
+            gui.confirmWnd.genericView.GetComponent<UnityEngine.UI.Button>("btnConfirm").onClick.Invoke();
+            game.Frames(2);
+            Assert.IsType<GalraLio.MyGym.View.UI.WindowTypes.Bank>(gui.windows.CurrentWindow?.Type);
+            game.Dispatch("WindowHideRequest");
+            game.Frames(2);
+        }
+
+        [Fact]
         public void AKiipRewardIsCreditedOncePerTransaction()
         {
             var wallet = game.Get<IWallet>();

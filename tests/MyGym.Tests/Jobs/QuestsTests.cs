@@ -476,6 +476,13 @@ namespace MyGym.Tests.Jobs
             Assert.True(presenter.SelectCharacter(visitor.id));
             game.Frames(2);
             Assert.True(gui.hud.personPanel.visitor.genericView.GetActive("btnClaim"));
+            // Deselected, the visitor's panel closes; selected again, it opens.
+            presenter.DeselectCharacter(visitor.id);
+            game.Frames(2);
+            Assert.False(gui.hud.personPanel.visitor.gameObject.activeSelf);
+            Assert.True(presenter.SelectCharacter(visitor.id));
+            game.Frames(2);
+            Assert.True(gui.hud.personPanel.visitor.gameObject.activeSelf);
             var profile = game.Get<ILogicPlayerProfile>();
             int level = profile.level, experience = profile.experience, coins = Coins;
             int coinsReward = quest.Reward.coins.CalculateTotalReward().Amount, experienceReward = quest.Reward.experience.baseReward;

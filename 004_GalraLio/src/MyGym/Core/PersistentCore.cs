@@ -38,11 +38,14 @@ namespace GalraLio.MyGym.Core
     {
         public static PersistentCore instance { get; private set; }
 
-        public static GameMode gameMode { get; private set; } = GameMode.MainGame;
+        /// <summary>The application's game, set by the application context: the mode and the state are its own.</summary>
+        public static Game game { private get; set; }
+
+        public static GameMode gameMode => game != null ? game.Mode : GameMode.MainGame;
 
         public static DemoLevelSource demoLevelSource { get; private set; } = DemoLevelSource.FromFile;
 
-        public static GlobalState globalState { get; private set; } = GlobalState.Loading;
+        public static GlobalState globalState => game != null && game.HasStarted ? GlobalState.Game : GlobalState.Loading;
 
         private static bool reloadScheduled;
 
@@ -112,7 +115,6 @@ namespace GalraLio.MyGym.Core
         /// </summary>
         public void NotifyGameStarted(bool isFreshInstall, Action onComplete)
         {
-            globalState = GlobalState.Game;
             onGameStarted?.Invoke(isFreshInstall);
             if (splashScreenView != null)
             {
@@ -145,7 +147,7 @@ namespace GalraLio.MyGym.Core
         /// </summary>
         public static void ScheduleGameModeSwitching(GameMode mode, DemoLevelSource source)
         {
-            gameMode = mode;
+            game?.SwitchGameMode(mode);
             demoLevelSource = source;
             ScheduleFullReload();
         }
@@ -162,7 +164,6 @@ namespace GalraLio.MyGym.Core
         private void Reload()
         {
             onWillRestartGame?.Invoke(gameMode, demoLevelSource);
-            globalState = GlobalState.Loading;
             if (splashScreenView != null)
             {
                 splashScreenView.Show(null, true);

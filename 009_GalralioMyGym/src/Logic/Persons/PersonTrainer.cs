@@ -356,6 +356,7 @@ namespace GalraLio.MyGym.Logic.Persons
             }
 
             expLevel.AddExp(exp, true);
+            CharacterExperienceUpdatedEvent.Send(this, exp);
         }
 
 

@@ -94,6 +94,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		protected override void Start()
 		{
+			base.Start();
 			gui.hud.personPanel.visitor.OnAssignTrainer = () =>
 			{
 				logic.RememberSelectedVisitor();

@@ -56,6 +56,10 @@ namespace GalraLio.MyGym.Core.Strange {
         }
 
         public override void Launch() {
+            // The loader scene's holder of the application services reads the game's mode and
+            // state from the game bound here, and reports to the analytics bound here.
+            PersistentCore.game = injectionBinder.GetInstance<Game>();
+            UnityEngine.Object.FindObjectOfType<PersistentCore>().Analytics = injectionBinder.GetInstance<IAnalytics>();
             injectionBinder.GetInstance<AppStarted>().Dispatch();
         }
 

@@ -83,6 +83,7 @@ namespace GalraLio.MyGym.View.UI.HUD.PersonPanel
         public void OnCharacterDeselected()
         {
             portrait = null;
+            gameObject.SetActive(false);
         }
     }
 }

@@ -128,10 +128,11 @@ namespace GalraLio.MyGym.View.UI.HUD.PersonPanel
             genericView.SetActive("sportsman", shouldBecomeSportsman);
         }
 
-        /// <summary>Hides the portrait; the panel itself is hidden by HUDPersonPanel.</summary>
+        /// <summary>Hides the portrait and the panel (HUDPersonPanel shows it again for the next selection).</summary>
         public void OnCharacterDeselected()
         {
             portrait = null;
+            gameObject.SetActive(false);
         }
     }
 }

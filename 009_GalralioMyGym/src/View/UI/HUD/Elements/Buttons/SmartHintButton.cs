@@ -42,7 +42,6 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
             }
 
             SetShown(false);
-            Init();
             Subscribe();
         }
 
@@ -58,6 +57,8 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 
         protected void TryShow()
         {
+            // The hint shows what the subclass holds when it is shown.
+            Init();
             if (!IsShown)
             {
                 SetShown(true);
