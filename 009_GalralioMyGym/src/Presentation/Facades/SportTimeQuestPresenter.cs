@@ -18,9 +18,6 @@ namespace GalraLio.MyGym.Presentation.Facades
 	{
 		SportTimeQuestView View => gui.sportTimeQuest;
 
-		[Inject]
-		public LogicSportsmen LogicSportsmen { get; set; }
-
 		public override void Subscribe(SportTimeQuestLogic timeQuestLogic)
 		{
 			base.Subscribe(timeQuestLogic);
@@ -85,7 +82,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 		{
 			var quest = logic.quest;
 			if (quest != null)
-				View.SetQuestInfo(new SportTimeQuestInfoViewData(quest, LogicSportsmen));
+				View.SetQuestInfo(new SportTimeQuestInfoViewData(quest, logic.sportsmanManager));
 		}
 	}
 }
