@@ -1,10 +1,15 @@
-// Stand-in for Firebase Remote Config (Firebase.RemoteConfig): there is no remote service here, so
-// a fetch completes with nothing new and every value comes from the defaults the game sets.
+// Stand-in for Firebase Remote Config (Firebase.RemoteConfig): the remote values are those of the
+// JSON file named by MYGYM_REMOTE_CONFIG_PATH (an object of keys; a value that is no string is
+// taken as its JSON text), read at each fetch and seen once activated; with no file named, a fetch
+// brings nothing and every value comes from the defaults the game sets. A file that can't be read
+// fails the fetch.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace Firebase.RemoteConfig
@@ -44,7 +49,8 @@ namespace Firebase.RemoteConfig
     public static class FirebaseRemoteConfig
     {
         static readonly Dictionary<string, string> defaults = new Dictionary<string, string>();
-        static bool fetchedPending;
+        static Dictionary<string, string> fetched;
+        static Dictionary<string, string> active = new Dictionary<string, string>();
 
         public static ConfigSettings Settings { get; set; } = new ConfigSettings();
 
@@ -54,28 +60,42 @@ namespace Firebase.RemoteConfig
                 defaults[p.Key] = Convert.ToString(p.Value, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Completes at once: no remote service answers, so nothing new is fetched.</summary>
+        /// <summary>Completes at once with the values of the remote config file (none when no file is named).</summary>
         public static Task FetchAsync() { return FetchAsync(TimeSpan.FromHours(12)); }
 
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
-            fetchedPending = true;
+            var values = new Dictionary<string, string>();
+            var path = Environment.GetEnvironmentVariable("MYGYM_REMOTE_CONFIG_PATH");
+            try
+            {
+                if (!string.IsNullOrEmpty(path))
+                    using (var json = JsonDocument.Parse(File.ReadAllText(path)))
+                        foreach (var p in json.RootElement.EnumerateObject())
+                            values[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText();
+            }
+            catch (Exception e)
+            {
+                return Task.FromException(new FirebaseException(1, "Remote config " + path + " not read: " + e.Message, e));
+            }
+            fetched = values;
             return Task.CompletedTask;
         }
 
-        /// <summary>True once after each completed fetch; the fetched set is empty, so the defaults stay.</summary>
+        /// <summary>True once after each completed fetch: the fetched values become the active ones.</summary>
         public static bool ActivateFetched()
         {
-            bool had = fetchedPending;
-            fetchedPending = false;
-            return had;
+            if (fetched == null) return false;
+            active = fetched;
+            fetched = null;
+            return true;
         }
 
-        public static IEnumerable<string> Keys { get { return defaults.Keys.ToList(); } }
+        public static IEnumerable<string> Keys { get { return defaults.Keys.Union(active.Keys).ToList(); } }
 
         public static IEnumerable<string> GetKeysByPrefix(string prefix)
         {
-            return defaults.Keys.Where(k => string.IsNullOrEmpty(prefix) || k.StartsWith(prefix, StringComparison.Ordinal)).ToList();
+            return Keys.Where(k => string.IsNullOrEmpty(prefix) || k.StartsWith(prefix, StringComparison.Ordinal)).ToList();
         }
 
         public static ConfigValue GetValue(string key) { return GetValue(key, null); }
@@ -83,6 +103,7 @@ namespace Firebase.RemoteConfig
         public static ConfigValue GetValue(string key, string configNamespace)
         {
             string v;
+            if (active.TryGetValue(key, out v)) return new ConfigValue(v, ValueSource.RemoteValue);
             return defaults.TryGetValue(key, out v) ? new ConfigValue(v, ValueSource.DefaultValue) : new ConfigValue(string.Empty, ValueSource.StaticValue);
         }
     }

@@ -24,7 +24,16 @@ namespace MyGym.Tests.Jobs
     /// </summary>
     public sealed class GameFixture : IDisposable
     {
-        public readonly string DataPath = Path.Combine(Path.GetTempPath(), "mygym-game-" + Guid.NewGuid().ToString("N"));
+        /// <summary>The test's folder: the game's data and cache folders and its remote config.</summary>
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "mygym-game-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// The remote config the game fetches at its start: the Xmas event's gifts are unpacked a
+        /// week longer than the local default says.
+        /// </summary>
+        public const string RemoteConfig = "{ \"Xmas_Timeline\": { \"startOfEvent\": \"2026-12-01T00:00:00Z\", \"softEndOfEvent\": \"2027-01-07T00:00:00Z\", \"hardEndOfEvent\": \"2027-01-21T00:00:00Z\" } }";
+
+        public string DataPath => Path.Combine(folder, "data");
         private readonly Process server;
         private readonly StringWriter log = new StringWriter();
 
@@ -37,6 +46,10 @@ namespace MyGym.Tests.Jobs
         public GameFixture()
         {
             Environment.SetEnvironmentVariable("MYGYM_PERSISTENT_DATA_PATH", DataPath);
+            Environment.SetEnvironmentVariable("MYGYM_CACHE_PATH", Path.Combine(folder, "cache"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "remote-config.json"), RemoteConfig);
+            Environment.SetEnvironmentVariable("MYGYM_REMOTE_CONFIG_PATH", Path.Combine(folder, "remote-config.json"));
             var console = TextWriter.Synchronized(log);
             Console.SetOut(console);
             Console.SetError(console);
@@ -109,7 +122,7 @@ namespace MyGym.Tests.Jobs
             Engine.Pause(true);
             Engine.Quit();
             if (server != null && !server.HasExited) server.Kill();
-            if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
         }
     }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using GalraLio;
 using GalraLio.MyGym.Core.Network;
+using GalraLio.MyGym.Core.Network.Core;
 using GalraLio.MyGym.Core.Network.Friends;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data.Room;
@@ -308,6 +309,27 @@ namespace MyGym.Tests.Jobs
             }
         }
 
+        // Rows 69, 61: the remote config (GameFixture.RemoteConfig) moves the event's hard end a
+        // week past the local default's (14 January): the game's ApplyFetchedConfigsCommand filled
+        // the Xmas config from it, so on the 15th gifts are still unpacked.
+        [Fact]
+        public void XmasPhasesMovedInTheRemoteConfigOverrideTheLocalOnes()
+        {
+            var timeline = game.Get<XmasTimeline>();
+            Assert.Equal(new DateTime(2027, 1, 21), timeline.Config.HardEndOfEvent);
+            var clock = timeline.DateTime;
+            try
+            {
+                timeline.DateTime = new FixedClock { Now = new DateTime(2027, 1, 15) };
+                Assert.True(timeline.ItsTimeToUnpackGifts);
+                Assert.False(timeline.ItsTimeToReceiveGifts);
+            }
+            finally
+            {
+                timeline.DateTime = clock;
+            }
+        }
+
         [Fact]
         public void XmasShopSellsForEventCurrencies()
         {
@@ -332,7 +354,8 @@ namespace MyGym.Tests.Jobs
         {
             // A friend: another player registered with the server.
             string friendClient = Guid.NewGuid().ToString("N").Substring(0, 24);
-            using var http = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:5080") };
+            // The server's address, as the game reads it from its network settings.
+            using var http = new HttpClient { BaseAddress = new Uri(game.Get<NetworkSettings>().Data.bootHost) };
             var login = http.PostAsync("/api/login/" + friendClient, new StringContent("{}")).Result;
             string friendProfile = (string)JObject.Parse(login.Content.ReadAsStringAsync().Result).SelectToken("..profile_id");
             var friend = new Player(new FriendInfo { profileId = friendProfile, name = "Friend", isFriend = true });
