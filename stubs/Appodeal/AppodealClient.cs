@@ -1,6 +1,6 @@
 // Stand-in for the Appodeal Unity plugin's client layer (AppodealAds.Unity.Common and .Android):
-// the client interface and its Android client; there is no ad network here, so no ad is ever
-// loaded or ready.
+// the client interface and its Android client, whose ad network serves a blank ad of every type,
+// always loaded.
 namespace AppodealAds.Unity.Common
 {
     public interface IAppodealAdsClient
@@ -15,7 +15,7 @@ namespace AppodealAds.Unity.Android
 
     public class AndroidAppodealClient : IAppodealAdsClient
     {
-        /// <summary>No ad network is reachable, so no ad type is ever loaded.</summary>
-        public bool isLoaded(int adTypes) { return false; }
+        /// <summary>The blank ad of every type is loaded.</summary>
+        public bool isLoaded(int adTypes) { return true; }
     }
 }

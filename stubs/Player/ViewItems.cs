@@ -2,7 +2,8 @@
 // items a view's code asks its UIGenericView for (genericView.SetText("txtTip", ...)), read from
 // the string literals its compiled code passes to UIGenericView's alias methods, each made as a
 // child object marked as an item, with the components that the lookup for it asks for (save one
-// whose result the code keeps to test, as an item may lack it: e.g. a tween the scene configures).
+// whose result the code keeps to test, as an item may lack it: e.g. a tween the scene configures;
+// a control, such as a button, is there).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -134,9 +135,10 @@ namespace HeadlessPlayer
                         called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
                     {
                         var item = pending.Pop();
-                        // A lookup whose result is kept in a local (to be tested) may find nothing.
+                        // A lookup whose result is kept in a local (to be tested) may find nothing,
+                        // but a control (a button the view wires) is there.
                         var kept = i < il.Length && Codes.TryGetValue(il[i], out var next) && next.Name.StartsWith("stloc", StringComparison.Ordinal);
-                        if (!kept) item.Types.AddRange(Components(info));
+                        item.Types.AddRange(Components(info).Where(type => !kept || typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type)));
                         items.Add(item);
                         if (produced == typeof(UIGenericView))
                         {

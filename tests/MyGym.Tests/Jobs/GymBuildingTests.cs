@@ -161,28 +161,31 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 39 on a machine built as a confirmed purchase builds it: its assembly is skipped for
-        /// bucks through the skippable the presenter hands the skip panel (the style reward's
-        /// popup that follows has no view in this scene), and the upgrade waits for its level,
-        /// then raises the tier for coins.
+        /// Job 39 on a machine built as a confirmed purchase builds it: its assembly, within the
+        /// ads' threshold, is skipped for a rewarded video (Job 29; from the ads' skip level)
+        /// through the skippable the presenter hands the skip panel (the style reward's popup
+        /// that follows has no view in this scene), and the upgrade waits for its level, then
+        /// raises the tier for coins.
         /// </summary>
         [Fact]
-        public void EquipmentAssemblySkipsForBucksAndUpgradesAtItsLevel()
+        public void EquipmentAssemblySkipsForAnAdWatchedAndUpgradesAtItsLevel()
         {
             Give(10000.Of<Coins>());
             Give(100.Of<FitBucks>());
+            LevelUpTo(DataTables.instance.AdvertisementBalance.skipsStartLevel);
             var equipment = game.Get<IEquipmentManager>();
             int id = ((EquipmentManagerBase)equipment).CreateEquipment(2, new EquipmentPlacement(new RoomCoordinates(1, 1), 0));
             var machine = equipment.FindEquipmentById(id);
             Assert.Equal(EquipmentState.Assembling, machine.state);
 
             int bucks = Wallet.GetAmountOf(CurrencyType.FitBucks);
-            int skipCost = machine.Skippable.SkipCost.FitBucks().Amount;
             machine.Skippable.TrySkipAsync(null);
+            // The ad is on screen; watched to its end (a later frame), it skips the assembly.
+            Assert.Equal(EquipmentState.Assembling, machine.state);
             game.Frames(2);
 
             Assert.Equal(EquipmentState.Idle, machine.state);
-            Assert.Equal(bucks - skipCost, Wallet.GetAmountOf(CurrencyType.FitBucks));
+            Assert.Equal(bucks, Wallet.GetAmountOf(CurrencyType.FitBucks));
 
             var next = DataTables.instance.equipmentUpgrades[new EquipmentUpgradeInfo.Key(2, 1)];
             if (Profile.level < next.unlockLevel)

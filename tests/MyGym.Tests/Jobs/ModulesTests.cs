@@ -201,8 +201,16 @@ namespace MyGym.Tests.Jobs
             wheel.RandomizeItems();
             Assert.Equal(12, wheel.Items.Count);
             Assert.False(wheel.CanSpin());
-            wheel.IncViews();
+            // The window offers a video; watched to its end (a later frame), it gives a spin.
+            game.Get<WindowRequestSignal>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.WheelOfFortuneWindowType());
+            game.Frames(2);
+            var window = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.WheelOfFortune.WOFWindowViewModel>();
+            Assert.True(window.BtnWatchAdEnable);
+            window.WatchAd();
+            Assert.False(wheel.CanSpin());
+            game.Frames(2);
             Assert.True(wheel.CanSpin());
+            game.Dispatch("WindowHideRequest");
 
             Assert.InRange(wheel.Spin(), 0, 11);
             // The wheel's view stops on a coins prize.

@@ -33,7 +33,7 @@ namespace MyGym.Tests.Jobs
     /// <summary>
     /// Monetisation (JOBS rows 26–33): the in-app store, bank purchases, pending purchases, ads,
     /// special offers, Kiip offers and buying a shortfall with bucks. The store has no billing: every
-    /// purchase answers unpaid, and the server never verifies a receipt; no ad is ever ready.
+    /// purchase answers unpaid, and the server never verifies a receipt; every ad shown is watched.
     /// </summary>
     [Collection("Game")]
     public class MonetisationTests
@@ -232,29 +232,17 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
-        public void ARewardedVideoWithNoAdReadyGivesNoRewardAndTheSkipFallsBackToBucks()
+        public void ATimerSkippedWithoutAnAdCostsBucksAndIsRefusedWithout()
         {
             var wallet = game.Get<IWallet>();
-            var ads = (IAdsInteractionProvider)UnityEngine.Object.FindObjectOfType<PresentationAdvertisements>();
             int bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
-            int coins = wallet.GetAmountOf(CurrencyType.Coins);
 
-            // No ad is ever ready: nothing to show, the callback never runs, nothing is given.
-            bool called = false;
-            Assert.False(ads.ShowRewardedVideo((watched, reward) => called = true, "Rewarded"));
-            Assert.False(ads.ShowRewardedVideo(watched => called = true, "Rewarded"));
-            game.Frames(2);
-            Assert.False(called);
-            Assert.False(game.Get<GalraLio.MyGym.Logic.Core.Game>().NoReloadAfterPause);
-            Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
-            Assert.Equal(coins, wallet.GetAmountOf(CurrencyType.Coins));
-
-            // A timer that an ad could skip: with no ad the skip costs bucks (5 for 300 s at 6
-            // a minute), and is refused to a player who has none.
+            // A timer that no ad may skip: the skip costs bucks (5 for 300 s at 6 a minute), and
+            // is refused to a player who has none.
             var skip = game.Get<ISkipStrategy>();
             var settings = new CustomSkipSettings
             {
-                AllowSkipForAdvertisement = true,
+                AllowSkipForAdvertisement = false,
                 AdvertisementPlacement = "Rewarded",
                 AdvertisementSkipThreshold = 600,
                 SkipCostPerMinute = 6,
@@ -279,20 +267,26 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
-        public void TheAdsStartAndWithNoAdNoInterstitialOrPromoIsShown()
+        public void TheAdsStartWithAVideoAndAPromoReadyAndTheNetworkShowsNoInterstitial()
         {
             var ads = GalraLio.MyGym.Core.Advertisements.Advertisements.instance;
             var logic = game.Get<LogicAdvertisements>();
             // InitAdvertisementsCommand, of the game scene's start after the legal check: the
             // networks get their ids from the platform and start with the player's level.
             Command<InitAdvertisementsCommand>(game.Get<IInjectionBinder>()).Execute();
+            game.Frames(1);
 
             Assert.NotNull(ads);
-            Assert.False(ads.IsRewardedVideoAvailable("Rewarded", true));
+            Assert.True(ads.IsRewardedVideoAvailable("Rewarded", true));
+            // The Unity Ads network (UnityAdsScript) offers no interstitial.
             Assert.False(ads.IsInterstitialAvailable("FriendVisit"));
             Assert.False(ads.ShowInterstitial("FriendVisit"));
             Assert.False(logic.RequestShowInterstitial("FriendVisit"));
-            Assert.True(logic.ShowPromoAsync("Promo").Wait(1000));
+            // A promo is shown and ends on a later frame.
+            var promo = logic.ShowPromoAsync("Promo");
+            Assert.False(promo.IsCompleted);
+            game.Frames(2);
+            Assert.True(promo.IsCompleted);
         }
 
         [Fact]

@@ -115,6 +115,25 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(coins + reward, Coins);
         }
 
+        // Rows 50, 29: the level-up window offers its video; watched to its end (a later frame),
+        // it pays the level's reward doubled and closes the window.
+        [Fact]
+        public void LevelUpRewardIsDoubledForARewardedVideoWatched()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            int coins = Coins;
+            LevelUp();
+            game.Frames(2);
+            int reward = game.Get<ILogicPlayerProfile>().levelUpReward.value;
+            Assert.True(gui.levelUp.genericView.GetActive("btnVideo"));
+
+            Tap(gui.levelUp.genericView, "btnVideo");
+            Assert.True(gui.levelUp.isVisible);
+            game.Frames(2);
+            Assert.False(gui.levelUp.isVisible);
+            Assert.Equal(coins + 2 * reward, Coins);
+        }
+
         // Row 46: a tap on today's item of the daily bonus calendar credits its reward once.
         [Fact]
         public void DailyBonusTapOnTodayCreditsTheRewardOnce()
