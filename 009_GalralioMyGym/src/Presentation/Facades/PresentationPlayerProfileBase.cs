@@ -3,6 +3,7 @@ using GalraLio.MyGym.Presentation.Base;
 using GalraLio.MyGym.Presentation.Facades.Interfaces;
 using GalraLio.MyGym.Presentation.Facades.Interfaces.PlayerProfile;
 using GalraLio.MyGym.Presentation.Providers;
+using GalraLio.Utils;
 
 namespace GalraLio.MyGym.Presentation.Facades
 {
@@ -52,6 +53,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 		{
 			base.Start();
 			Core.EventSystem.StaticEvent<Logic.PlayerProfile.Events.LevelUpEvent.Delegate, int>.Event += OnLevelUp;
+			gui.dbgView.onAddMoneyEvent += (coins, bucks) => { Wallet.Add(coins.Of<Logic.Currencies.Coins>()); Wallet.Add(bucks.Of<Logic.Currencies.FitBucks>()); };
+			gui.dbgView.btnAddExpToLevel.onClick.AddListener(() => ((Logic.PlayerProfile.IPlayerProfileManager)logic).AddExperience(logic.expLevels.ExpByLvl(logic.level) - logic.experience));
+			gui.dbgView.onPerformSaveGameDelete += ResetAccount.Dispatch;
 		}
 
 		protected override void OnDestroy()

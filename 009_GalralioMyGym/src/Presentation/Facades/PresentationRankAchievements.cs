@@ -37,6 +37,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 			base.Subscribe(logic);
 
 			gui.rankLvlUp.OnClaim = logic.OnClaimLevelUp;
+			gui.dbgView.OnSyncAchievementsCallback = logic.SyncAllAchievements;
 		}
 
 		/// <summary>
