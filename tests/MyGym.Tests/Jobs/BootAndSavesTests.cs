@@ -2,15 +2,20 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Core.Saves.Conflicts;
 using GalraLio.MyGym.Logic.Core.Saves.Data;
+using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
+using GalraLio.MyGym.Logic.Core.Saves.Packers;
+using GalraLio.MyGym.Logic.Core.Saves.Parsers;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.View.UI;
 using MyGym.Tests.Start;
 using UnityEngine.Headless;
 using Xunit;
@@ -229,6 +234,108 @@ namespace MyGym.Tests.Jobs
             Assert.True(Count(game.Output, "GlobalState = Game") > started, game.Output);
             Assert.True(Count(game.Output, "adding to loaded news") > loaded, game.Output);
             Assert.True(game.Get<Game>().HasStarted);
+        }
+
+        [Fact]
+        public void ReloadLaunchesTheSaveThePlayerChooses()
+        {
+            // Rows 6 and 11: a full reload reads the device's and the server's saves again; when
+            // one has more experience and the other is newer, the conflict window asks which to
+            // keep, and the game is launched from the one chosen, not before.
+            var model = game.Get<Game>();
+            var behaviour = game.Get<ChangeSaveBehaviour>();
+            // The running game's own saves are held, so none replaces the two put in place.
+            behaviour.Dispatch(SaveBehaviour.SaveDisabled, SaveBlockingContext.Reloading);
+            var conflict = UnityEngine.Object.FindObjectOfType<OverlayUi>().saveConflict;
+            try
+            {
+                game.Frames(30);
+                int experience = game.Get<ISaver>().CreateSave().Result.Meta().Exp;
+                Assert.True(new LocalSaveWorker().Write(null, Packed(DateTime.UtcNow.AddHours(-1), experience + 10)).Result);
+                var online = new ServerSaveIoWorker { ServerApi = game.Get<IServerApi>() };
+                var pushed = online.Write(game.Get<LocallySavedData>().ClientId, Packed(DateTime.UtcNow, experience + 3));
+                for (int i = 0; i < 600 && !pushed.IsCompleted; i++) game.Frames(1);
+                Assert.True(pushed.Result);
+
+                int loads = model.GameStateGameCount;
+                game.Get<ReloadGameCompletely>().Dispatch();
+                var useCloud = conflict.genericView.GetComponent<UnityEngine.UI.Selectable>("btnUseCloud");
+                // The conflict window holds its buttons back for a moment when it shows.
+                for (int i = 0; i < 600 && useCloud.interactable; i++) game.Frames(1);
+                for (int i = 0; i < 600 && !useCloud.interactable; i++) game.Frames(1);
+                Assert.True(useCloud.interactable, "no save conflict shown");
+                // While the window waits, the game scene loads but no save is launched.
+                for (int i = 0; i < 300 && model.GameStateGameCount == loads; i++) game.Frames(1);
+                Assert.Equal(loads, model.GameStateGameCount);
+
+                conflict.genericView.GetComponent<UnityEngine.UI.Button>("btnUseCloud").onClick.Invoke();
+                for (int i = 0; i < 600 && model.GameStateGameCount == loads; i++) game.Frames(1);
+                Assert.True(model.GameStateGameCount > loads, game.Output);
+                game.Settle();
+                Assert.Equal(experience + 3, game.Get<ISaver>().CreateSave().Result.Meta().Exp);
+            }
+            finally
+            {
+                behaviour.Dispatch(SaveBehaviour.SaveEnabled, SaveBlockingContext.Reloading);
+            }
+        }
+
+        [Fact]
+        public void UnreadableSavesHoldTheStartBehindTheSupportDialog()
+        {
+            // Rows 11 and 25: when neither the device's save nor the server's copy can be read,
+            // the start stops at the dialog whose button mails support; no save is launched.
+            var model = game.Get<Game>();
+            var behaviour = game.Get<ChangeSaveBehaviour>();
+            behaviour.Dispatch(SaveBehaviour.SaveDisabled, SaveBlockingContext.Reloading);
+            var online = new ServerSaveIoWorker { ServerApi = game.Get<IServerApi>() };
+            string clientId = game.Get<LocallySavedData>().ClientId;
+            game.Frames(30);
+            var save = File.ReadAllBytes(SavePath);
+            int loads = model.GameStateGameCount;
+            try
+            {
+                var damaged = System.Text.Encoding.UTF8.GetBytes("damaged save");
+                File.WriteAllBytes(SavePath, damaged);
+                var pushed = online.Write(clientId, damaged);
+                for (int i = 0; i < 600 && !pushed.IsCompleted; i++) game.Frames(1);
+                Assert.True(pushed.Result);
+
+                int launches = Count(game.Output, "Loading step 'Launching'");
+                var dialog = UnityEngine.Object.FindObjectOfType<OverlayUi>().modalConfirmWindow;
+                game.Get<ReloadGameCompletely>().Dispatch();
+                for (int i = 0; i < 600 && !dialog.isShown; i++) game.Frames(1);
+                Assert.True(dialog.isShown, "no support dialog shown");
+                game.Frames(300);
+                Assert.Equal(launches, Count(game.Output, "Loading step 'Launching'"));
+                Assert.Equal(loads, model.GameStateGameCount);
+
+                int mails = Count(game.Output, "Application.OpenURL: mailto:");
+                dialog.genericView.GetComponent<UnityEngine.UI.Button>("btnConfirm").onClick.Invoke();
+                Assert.Equal(mails + 1, Count(game.Output, "Application.OpenURL: mailto:"));
+            }
+            finally
+            {
+                // The saves are mended and the held launch is given the save, as the next start
+                // of the app would read it.
+                File.WriteAllBytes(SavePath, save);
+                var pushed = online.Write(clientId, save);
+                for (int i = 0; i < 600 && !pushed.IsCompleted; i++) game.Frames(1);
+                behaviour.Dispatch(SaveBehaviour.SaveEnabled, SaveBlockingContext.Reloading);
+                game.Get<SaveHolder>().SetSave(new LocalSaveData(game.Get<SavePipeline>().GetSaveModelAsync(new LocalSaveWorker()).Result));
+                for (int i = 0; i < 600 && model.GameStateGameCount == loads; i++) game.Frames(1);
+                game.Settle();
+            }
+            Assert.True(model.GameStateGameCount > loads, game.Output);
+        }
+
+        /// <summary>The running game's save, packed as written, with the date and the profile's experience given.</summary>
+        private byte[] Packed(DateTime date, int experience)
+        {
+            var parser = game.Get<ISaveParser>();
+            var components = parser.FromJson(parser.ToJson(game.Get<ISaver>().CreateSave().Result)).Components;
+            components.OfType<ProfileSaveModel>().Single().data.experience = experience;
+            return game.Get<ISavePacker>().Pack(parser.ToJson(new SaveModel(new SerializationHeader(date), components)));
         }
 
         [Fact]

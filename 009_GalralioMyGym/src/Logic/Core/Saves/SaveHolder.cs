@@ -16,11 +16,14 @@ namespace GalraLio.MyGym.Logic.Core.Saves
         public bool HasSnapshot => snapshot != null;
 
         /// <summary>
-        /// Completes when a save has been set; a save set later replaces the one held.
+        /// Completes when a save has been set; a save set later replaces the one held. The save
+        /// goes to one launch, so the next launch waits for the save set for it.
         /// </summary>
-        public Task<SaveData> RetreiveAsync()
+        public async Task<SaveData> RetreiveAsync()
         {
-            return current.Task;
+            SaveData save = await current.Task;
+            current = new TaskCompletionSource<SaveData>();
+            return save;
         }
 
         public void SetSave(SaveData save)

@@ -65,9 +65,10 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
                 PerformingLoadingStep.Dispatch(LoadingStep.Error);
                 ModalConfirmWindow.QueueModalConfirmMessage(Loc.Get("SaveGameLoadingFailedHeader"), Loc.Get("StartupErrorSaveParsinfError"),
                     () => ContactSupportRequest.Dispatch(SupportRequest.SaveLoadingFailed), Loc.Get("idSupport"));
-                // Retained without release and with no save set, so loading stays halted behind
+                // Retained without release and with no save set, so the launch stays halted behind
                 // the support dialog.
                 Retain();
+                return;
             }
 
             // The manual solver lets the player pick a save; this awaits their choice.
