@@ -1,14 +1,25 @@
 // Stand-in for the Unity player: builds the scenes (the root objects the game's code expects to
-// find), runs frames with advancing time, and turns typed lines into the taps of a player.
+// find), runs frames with advancing time, and turns typed lines into the taps of a player (Input.cs).
 //
 // Input, one line at a time (from the keyboard, a file or a pipe; '#' starts a comment):
 //   frames N                 runs N frames of 1/30 s each, paced in real time
 //   SignalName arg ...       dispatches that signal (the instance of the running context) with
 //                            its values as text: numbers, true/false, enum names, text (in double
-//                            quotes when it has spaces), and for a game object the id that the
-//                            game's own lookup takes (e.g. a person's id); a callback is a no-op
+//                            quotes when it has spaces), for an abstract or base type the name of
+//                            a class of it (e.g. Settings for a WindowType), and for a game object
+//                            the id that the game's own lookup takes (e.g. a person's id); a
+//                            callback is a no-op
 //   ViewClass.Method arg ... a tap on a control bound to that method of the view on screen (e.g.
-//                            TermsOfUseWindowViewModel.OnAccepted)
+//                            TermsOfUseWindowViewModel.OnAccepted); ViewClass.Member[i].Method
+//                            calls it on an item below the view (e.g. a list's row view model)
+//   tap NAME | tap CLASS ID  a finger's tap on the active object of that name, path end
+//                            (HUD/ShopHudButton), view item alias or component class, or on the
+//                            active actor of that class with that id (EquipmentWorkstationActor 3)
+//   hold FRAMES NAME|CLASS ID  the same, held down for FRAMES frames (a long press)
+//   drag SOURCE onto TARGET  a finger's drag from one object (NAME or CLASS ID) onto another
+//   type NAME TEXT           the text typed into that input field, then its edit ended
+//   pause SECONDS            the app in the background for that long (no frame runs)
+//   look                     what the screen shows: windows, the HUD's values, the actors
 //   quit                     leaves the app as Unity does (pause, then quit)
 // At the end of the input the app quits the same way.
 //
@@ -22,19 +33,14 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.IO;
-using System.Linq.Expressions;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Text.Json;
 using System.Threading;
 using BridgeBinder;
 using GalraLio.MyGym.Core.Strange;
 using GalraLio.MyGym.Data.Localization;
 using GalraLio.MyGym.View.UI;
-using strange.extensions.context.impl;
-using strange.extensions.injector.api;
-using strange.extensions.signal.api;
 using UnityEngine;
 using UnityEngine.Headless;
 using UnityEngine.SceneManagement;
@@ -42,7 +48,7 @@ using Object = UnityEngine.Object;
 
 namespace HeadlessPlayer
 {
-    public static class Program
+    public static partial class Program
     {
         private const string LoaderScene = "Loader";
         /// <summary>The board's name, which is also the tag the game finds it by.</summary>
@@ -147,6 +153,8 @@ namespace HeadlessPlayer
         /// <summary>Opens the loader scene, as Unity does when the app starts.</summary>
         public static void Load()
         {
+            // A phone's: a touch screen, which the typed taps touch (Input.cs).
+            UnityEngine.Input.touchSupported = true;
             Engine.SceneBuilder = BuildScene;
             AddWindowPrefabs();
             AddTutorialPrefabs();
@@ -168,7 +176,7 @@ namespace HeadlessPlayer
                 try
                 {
                     if (words[0] == "frames") RunFrames(words.Count == 2 ? int.Parse(words[1], CultureInfo.InvariantCulture) : throw new ArgumentException("frames N"));
-                    else Dispatch(words[0], words.Skip(1).ToList());
+                    else Do(words);
                 }
                 catch (Exception e)
                 {
@@ -1263,145 +1271,6 @@ namespace HeadlessPlayer
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
             return go;
-        }
-
-        // ------------------------------------------------------------------ taps
-
-        /// <summary>The injection binders of the running contexts, the game scene's first.</summary>
-        private static IEnumerable<IInjectionBinder> Binders()
-        {
-            var game = Object.FindObjectOfType<GameModeRoot>();
-            if (game != null && game.context is CrossContext g) yield return g.injectionBinder;
-            var global = Object.FindObjectOfType<GlobalRoot>();
-            if (global != null && global.context is CrossContext a) yield return a.injectionBinder;
-        }
-
-        public static object Resolve(Type type)
-        {
-            foreach (var binder in Binders())
-            {
-                try
-                {
-                    return binder.GetInstance(type);
-                }
-                catch (InjectionException)
-                {
-                }
-            }
-            return null;
-        }
-
-        public static void Dispatch(string name, List<string> args)
-        {
-            if (name.Contains('.'))
-            {
-                Tap(name, args);
-                return;
-            }
-            var types = typeof(GlobalRoot).Assembly.GetTypes()
-                .Where(t => t.Name == name && typeof(IBaseSignal).IsAssignableFrom(t) && !t.IsAbstract)
-                .ToArray();
-            if (types.Length == 0) throw new ArgumentException("the game declares no signal " + name);
-
-            var signal = types.Select(Resolve).FirstOrDefault(s => s != null) as IBaseSignal;
-            if (signal == null) throw new InvalidOperationException("no running context binds " + name);
-
-            var parameters = signal.GetTypes();
-            if (parameters.Count != args.Count)
-            {
-                throw new ArgumentException(name + " takes " + parameters.Count + " value(s): " +
-                                            string.Join(" ", parameters.Select(p => p.Name)));
-            }
-
-            var values = parameters.Select((type, i) => FromText(args[i], type)).ToArray();
-            var dispatch = signal.GetType().GetMethods()
-                .First(m => m.Name == "Dispatch" && m.GetParameters().Length == values.Length &&
-                            !(values.Length == 1 && m.GetParameters()[0].ParameterType == typeof(object[])));
-            dispatch.Invoke(signal, values);
-        }
-
-        /// <summary>
-        /// A tap on a control that the scene binds to a method of a view (as a button is bound to
-        /// its view model's method): "ViewClass.Method", on the active object of that class.
-        /// </summary>
-        private static void Tap(string name, List<string> args)
-        {
-            var dot = name.LastIndexOf('.');
-            string viewName = name.Substring(0, dot), methodName = name.Substring(dot + 1);
-            var types = typeof(GlobalRoot).Assembly.GetTypes().Where(t => t.Name == viewName && typeof(Component).IsAssignableFrom(t)).ToArray();
-            if (types.Length == 0) throw new ArgumentException("the game declares no view " + viewName);
-            var find = typeof(Object).GetMethod(nameof(Object.FindObjectOfType), Type.EmptyTypes);
-            var view = types.Select(t => find.MakeGenericMethod(t).Invoke(null, null)).FirstOrDefault(v => v != null);
-            if (view == null) throw new InvalidOperationException("no " + viewName + " is on screen");
-            var method = view.GetType().GetMethods().FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Count);
-            if (method == null) throw new ArgumentException(viewName + " has no method " + methodName + " of " + args.Count + " value(s)");
-            method.Invoke(view, method.GetParameters().Select((p, i) => FromText(args[i], p.ParameterType)).ToArray());
-        }
-
-        private static object FromText(string text, Type type)
-        {
-            if (type == typeof(string)) return text;
-            if (type.IsEnum) return Enum.Parse(type, text, true);
-            if (type == typeof(bool)) return bool.Parse(text);
-            if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-            if (typeof(Delegate).IsAssignableFrom(type))
-            {
-                var parameters = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-                return Expression.Lambda(type, Expression.Empty(), parameters).Compile();
-            }
-            return Lookup(type, text);
-        }
-
-        /// <summary>
-        /// A game object by its id: through a running service's method that returns that type
-        /// from an id (e.g. GetPerson(int id)), else through the type's constructor from an id.
-        /// </summary>
-        private static object Lookup(Type type, string id)
-        {
-            var lookups = typeof(GlobalRoot).Assembly.GetTypes()
-                .SelectMany(t => t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-                .Where(m => type.IsAssignableFrom(m.ReturnType) && m.GetParameters().Length == 1 && IsId(m.GetParameters()[0].ParameterType))
-                .OrderBy(m => m.Name.StartsWith("Get", StringComparison.Ordinal) || m.Name.StartsWith("Find", StringComparison.Ordinal) ? 0 : 1);
-            foreach (var method in lookups)
-            {
-                var service = Resolve(method.DeclaringType);
-                if (service == null) continue;
-                var found = method.Invoke(service, new[] { FromText(id, method.GetParameters()[0].ParameterType) });
-                if (found != null) return found;
-            }
-
-            var constructor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == 1 && IsId(c.GetParameters()[0].ParameterType));
-            if (constructor != null) return constructor.Invoke(new[] { FromText(id, constructor.GetParameters()[0].ParameterType) });
-            throw new ArgumentException("no " + type.Name + " with id " + id);
-        }
-
-        private static bool IsId(Type type)
-        {
-            return type == typeof(string) || type == typeof(int) || type == typeof(long);
-        }
-
-        /// <summary>Words separated by spaces; double quotes keep spaces in a word.</summary>
-        private static List<string> Split(string line)
-        {
-            var words = new List<string>();
-            var word = new StringBuilder();
-            bool quoted = false, any = false;
-            foreach (var c in line.Trim())
-            {
-                if (!quoted && c == '#') break;
-                if (c == '"') { quoted = !quoted; any = true; continue; }
-                if (!quoted && char.IsWhiteSpace(c))
-                {
-                    if (any) words.Add(word.ToString());
-                    word.Clear();
-                    any = false;
-                    continue;
-                }
-                word.Append(c);
-                any = true;
-            }
-            if (any) words.Add(word.ToString());
-            return words;
         }
     }
 }

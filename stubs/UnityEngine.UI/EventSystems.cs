@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine's event system (UnityEngine.EventSystems): the event data
 // classes, the handler interfaces, EventSystem (no input module and no raycasters that hit
-// anything: RaycastAll finds nothing), EventTrigger (calls its entries when its handler methods are
-// called) and ExecuteEvents (calls a handler interface on the enabled components of an object).
+// anything: RaycastAll finds nothing; the player stand-in sends a touch's events itself),
+// EventTrigger (calls its entries when its handler methods are called) and ExecuteEvents (calls a
+// handler interface on the enabled components of an object, or of the first object up its
+// parents that has one).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -28,8 +30,18 @@ namespace UnityEngine.EventSystems
 
         public List<GameObject> hovered = new List<GameObject>();
         public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 delta { get; set; }
+        public int clickCount { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
+        public GameObject pointerEnter { get; set; }
+        /// <summary>The object that took the press (its down handler, else its click handler).</summary>
+        public GameObject pointerPress { get; set; }
+        /// <summary>The object that takes the drag events of this press.</summary>
+        public GameObject pointerDrag { get; set; }
+        public bool dragging { get; set; }
+        public bool eligibleForClick { get; set; }
         public bool useDragThreshold { get; set; }
     }
 
@@ -173,6 +185,11 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
+        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get; } = (h, e) => h.OnInitializePotentialDrag((PointerEventData)e);
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, e) => h.OnBeginDrag((PointerEventData)e);
+        public static EventFunction<IDragHandler> dragHandler { get; } = (h, e) => h.OnDrag((PointerEventData)e);
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, e) => h.OnEndDrag((PointerEventData)e);
+        public static EventFunction<IDropHandler> dropHandler { get; } = (h, e) => h.OnDrop((PointerEventData)e);
 
         /// <summary>
         /// Calls the function on every active and enabled component of the target that implements
@@ -196,6 +213,36 @@ namespace UnityEngine.EventSystems
                 catch (Exception e) { Debug.LogException(e); }
             }
             return handlers.Count > 0;
+        }
+
+        /// <summary>
+        /// Whether the object has an active and enabled component that implements T.
+        /// </summary>
+        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
+        {
+            if (go == null || !go.activeInHierarchy) return false;
+            foreach (var c in go.GetComponents<Component>())
+            {
+                var b = c as Behaviour;
+                if (c is T && (b == null || b.isActiveAndEnabled)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>The object itself or the first of its parents that can handle T; null when none can.</summary>
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (var t = root == null ? null : root.transform; t != null; t = t.parent)
+                if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
+            return null;
+        }
+
+        /// <summary>Executes the function on the object or the first of its parents that handles it; returns that object, or null.</summary>
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (var t = root == null ? null : root.transform; t != null; t = t.parent)
+                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
+            return null;
         }
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): Screen, Input, SystemInfo and QualitySettings of a
 // headless player. The screen has a fixed size that a test or the player stand-in may change; the
-// input state is held here and may be set by the player stand-in (nothing is pressed by default).
+// input state is held here and may be set by the player stand-in (nothing is pressed by default;
+// its one finger, SetTouch, is a touch and the mouse's left button, as Unity simulates the mouse
+// with touches).
 using System;
 using System.Collections.Generic;
 
@@ -43,9 +45,44 @@ namespace UnityEngine
         public static bool mousePresent { get; set; }
         public static bool touchSupported { get; set; }
         public static string inputString { get; set; } = "";
-        /// <summary>No touch screen headless.</summary>
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds: no touches headless"); }
+        static readonly List<Touch> s_Touches = new List<Touch>();
+
+        /// <summary>The fingers on the screen: none, or the player stand-in's one (SetTouch).</summary>
+        public static int touchCount { get { return s_Touches.Count; } }
+        public static Touch GetTouch(int index)
+        {
+            if (index < 0 || index >= s_Touches.Count) throw new ArgumentException("Index out of bounds.");
+            return s_Touches[index];
+        }
+
+        /// <summary>
+        /// Puts the player stand-in's finger on the screen at a point, moves it there when it is
+        /// already down, or lifts it (null). Unity simulates the mouse with touches: the finger is
+        /// also the mouse's left button, and the mouse is where the finger is.
+        /// </summary>
+        public static void SetTouch(Vector2? position)
+        {
+            if (position == null)
+            {
+                if (s_Touches.Count == 0) return;
+                s_Touches.Clear();
+                SetKey(KeyCode.Mouse0, false);
+                return;
+            }
+            var at = position.Value;
+            bool began = s_Touches.Count == 0;
+            var touch = new Touch
+            {
+                fingerId = 0,
+                position = at,
+                deltaPosition = began ? Vector2.zero : at - s_Touches[0].position,
+                phase = began ? TouchPhase.Began : TouchPhase.Moved
+            };
+            s_Touches.Clear();
+            s_Touches.Add(touch);
+            mousePosition = at;
+            if (began) SetKey(KeyCode.Mouse0, true);
+        }
         public static bool anyKey { get { return s_Held.Count > 0 || s_Buttons.Count > 0; } }
 
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
@@ -77,6 +114,9 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_Down.Clear(); s_Up.Clear(); s_ButtonsDown.Clear(); s_ButtonsUp.Clear();
+            // A finger that stays down is still in the next frame.
+            for (int i = 0; i < s_Touches.Count; i++)
+                s_Touches[i] = new Touch { fingerId = s_Touches[i].fingerId, position = s_Touches[i].position, phase = TouchPhase.Stationary };
         }
     }
 
