@@ -65,9 +65,10 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 34: the shop card's signal takes the camera to the Club, the equipment presenter
-        /// shows the item's actor in a free cell there, and the placement panel's confirm pays the
-        /// price and builds the machine where the preview stood (its assembly starts).
+        /// Job 34: the buy of the shop's equipment card (as the player taps it) takes the camera
+        /// to the Club, the equipment presenter shows the item's actor in a free cell there, and
+        /// the placement panel's confirm pays the price and builds the machine where the preview
+        /// stood (its assembly starts).
         /// </summary>
         [Fact]
         public void BoughtEquipmentIsPreviewedInTheClubThenPlacedAndPaid()
@@ -78,7 +79,12 @@ namespace MyGym.Tests.Jobs
             var equipment = game.Get<IEquipmentManager>();
             var before = equipment.Equipments.Keys.ToList();
 
-            game.Get<TryToBuyDecorOrEquipSignal>().Dispatch(item);
+            game.Get<WindowRequestSignal>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.XShop());
+            game.Frames(10);
+            game.Dispatch("ShopWindowViewModel.ShowEquipment");
+            var cards = UnityEngine.Object.FindObjectOfType<ShopWindowViewModel>().CurrentItems;
+            int card = cards.IndexOf(cards.OfType<EquipmentShopItemViewModel>().Single(c => c.Data == item));
+            game.Dispatch("ShopWindowViewModel.CurrentItems[" + card + "].OnBuyClicked");
             game.Frames(30);
 
             var presenter = UnityEngine.Object.FindObjectOfType<BasePresenter>();

@@ -63,7 +63,10 @@ namespace GalraLio.MyGym.View.UI.Windows
         public override List<ShopItemViewModel> GetItems(Logic.Shop.Facade.Shop shop, ShoppingProvider shoppingProvider)
         {
             // Each call creates new view models, so earlier cards are not updated by later calls.
-            return shop.GetItems<T>().Select(item => CreateViewModel(shoppingProvider, item)).ToList();
+            // Each card is injected (its buy signals), as the bank's are.
+            var models = shop.GetItems<T>().Select(item => CreateViewModel(shoppingProvider, item)).ToList();
+            models.ForEach(model => shop.Binder.injector.Inject(model));
+            return models;
         }
 
     }
