@@ -785,14 +785,14 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The equipment presenter's actor prefab lists (assets, blank from Resources), one for each
-        /// EstateType subtype in its order: at each resource id a blank actor of one cell (a size
-        /// made up for this build) with its model's renderer, a decor actor for decor and a
-        /// workstation actor otherwise.
+        /// EstateType subtype value in its order (a value of two names has one): at each resource
+        /// id a blank actor of one cell (a size made up for this build) with its model's renderer,
+        /// a decor actor for decor and a workstation actor otherwise.
         /// </summary>
         private static GalraLio.MyGym.CustomAssets.Lists.GameObjectsList[] EquipmentPrefabs()
         {
             const int resourceIds = 16;
-            return Enum.GetValues(typeof(GalraLio.MyGym.Data.Estate.EstateType.Subtype)).Cast<GalraLio.MyGym.Data.Estate.EstateType.Subtype>().Select(subtype =>
+            return Enum.GetValues(typeof(GalraLio.MyGym.Data.Estate.EstateType.Subtype)).Cast<GalraLio.MyGym.Data.Estate.EstateType.Subtype>().Distinct().Select(subtype =>
             {
                 var prefab = Resources.Load<GameObject>("Player/Equipment" + subtype);
                 var actor = prefab.GetComponent<GalraLio.MyGym.View.Actors.EquipmentActor>();
@@ -1175,6 +1175,7 @@ namespace HeadlessPlayer
                         if (match == null && depth < MaxPlaceholderDepth && !field.FieldType.IsAbstract)
                         {
                             var child = Child(component, field.Name);
+                            if (ViewItems.IsGenericView(field.FieldType)) ViewItems.Make(child, field.FieldType);
                             match = typeof(Transform).IsAssignableFrom(field.FieldType) && field.FieldType.IsInstanceOfType(child.transform)
                                 ? child.transform
                                 : child.AddComponent(field.FieldType);

@@ -134,8 +134,12 @@ namespace HeadlessPlayer
                         called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
                     {
                         var item = pending.Pop();
-                        // A lookup whose result is kept in a local (to be tested) may find nothing.
-                        var kept = i < il.Length && Codes.TryGetValue(il[i], out var next) && next.Name.StartsWith("stloc", StringComparison.Ordinal);
+                        // A lookup whose result is kept in a local (to be tested) may find nothing;
+                        // not one stored only to be returned (a branch to the return follows).
+                        OpCode next = default;
+                        var kept = i < il.Length && Codes.TryGetValue(il[i], out next) && next.Name.StartsWith("stloc", StringComparison.Ordinal);
+                        int after = kept ? i + next.Size + OperandSize(next, il, i + next.Size) : il.Length;
+                        if (after < il.Length && (il[after] == OpCodes.Br_S.Value || il[after] == OpCodes.Br.Value)) kept = false;
                         if (!kept) item.Types.AddRange(Components(info));
                         items.Add(item);
                         if (produced == typeof(UIGenericView))

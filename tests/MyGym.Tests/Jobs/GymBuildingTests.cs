@@ -200,6 +200,59 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Jobs 38 and 39 as the player taps an idle machine: the HUD's exercise selector comes
+        /// with the machine's exercises and its upgrade badge; the badge opens the upgrade window,
+        /// whose button raises the tier for coins.
+        /// </summary>
+        [Fact]
+        public void TappedIdleMachineShowsTheExerciseSelectorAndItsUpgrade()
+        {
+            var next = DataTables.instance.equipmentUpgrades[new EquipmentUpgradeInfo.Key(2, 1)];
+            LevelUpTo(next.unlockLevel);
+            Give(10000.Of<Coins>());
+            Give(100.Of<FitBucks>());
+            var equipment = game.Get<IEquipmentManager>();
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(2, new EquipmentPlacement(new RoomCoordinates(3, 1), 0));
+            var machine = equipment.FindEquipmentById(id);
+            machine.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+            Assert.Equal(EquipmentState.Idle, machine.state);
+            // The skip selects the built machine; a tap on the floor lets it go.
+            equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
+            game.Frames(2);
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var selector = gui.hud.exerciseSelectorPanel;
+            Assert.False(selector.IsShown);
+            try
+            {
+                var actor = UnityEngine.Object.FindObjectsOfType<EquipmentActor>().Single(a => ((IEquipmentActor)a).id == id);
+                ((UnityEngine.EventSystems.IPointerClickHandler)actor).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                game.Frames(2);
+
+                Assert.True(selector.IsShown);
+                Assert.True(selector.exercise1.gameObject.activeSelf);
+                Assert.True(selector.upgradeIcon.gameObject.activeSelf);
+                Assert.True(selector.upgradeIcon.genericView.transform.Find("UpgradeAvailable").gameObject.activeSelf);
+
+                selector.genericView.GetComponent<Button>("upgrade").onClick.Invoke();
+                game.Frames(2);
+                Assert.True(gui.upgradeEquipment.isVisible);
+                int coins = Wallet.GetAmountOf(CurrencyType.Coins);
+                gui.upgradeEquipment.genericView.GetComponent<Button>("btnUpgrade").onClick.Invoke();
+                game.Frames(2);
+
+                Assert.Equal(1, machine.upgradeLevel);
+                Assert.Equal(coins - next.costAmount, Wallet.GetAmountOf(CurrencyType.Coins));
+            }
+            finally
+            {
+                gui.upgradeEquipment.Hide();
+                equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
+                game.Frames(2);
+            }
+        }
+
+        /// <summary>
         /// Job 38's move up to the HUD's edit mode (its panels have no art here): a machine's actor
         /// set down on a free cell hands its placement to the equipment manager, which keeps it.
         /// </summary>

@@ -14,13 +14,17 @@ namespace GalraLio.MyGym.Data.Estate
     [Newtonsoft.Json.JsonConverter(typeof(Logic.Serialization.Converters.EstateTypeJsonConverter))]
     public class EstateType
     {
+        /// <summary>
+        /// Equipment and Training are names of the generic item, a training machine: the callers
+        /// read one as the other (e.g. an idle Generic machine shows its Training selector).
+        /// </summary>
         public enum Subtype
         {
             Generic,
-            Equipment,
+            Equipment = Generic,
+            Training = Generic,
             ActiveDecor,
             Decor,
-            Training,
             Sport,
             Door,
             Gadget,
