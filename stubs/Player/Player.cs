@@ -436,7 +436,10 @@ namespace HeadlessPlayer
             }
         }
 
-        /// <summary>The HUD's elements that the presenters take from it (HUD.Get): one object for each.</summary>
+        /// <summary>
+        /// The HUD's elements that the presenters take from it (HUD.Get): one object for each; and
+        /// the owner's repair panel with its view model, which shows itself for a broken machine.
+        /// </summary>
         private static Node[] HudElements()
         {
             return new[]
@@ -445,7 +448,9 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.KiipOffersHudButton),
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.JuiceBarHudButton),
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SportClubHudButton),
-            }.Select(t => new Node(t.Name, t)).ToArray();
+            }.Select(t => new Node(t.Name, t))
+                .Append(new Node("RepairPanel", new[] { typeof(GalraLio.MyGym.View.UI.HUD.Repair.RepairPanelViewModel), typeof(GalraLio.MyGym.View.UI.HUD.Repair.RepairPanel) }))
+                .ToArray();
         }
 
         private static GameObject[] BuildScene(string name)

@@ -13,17 +13,25 @@ using GalraLio.MyGym.Core.Social.Networks;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
+using GalraLio.MyGym.Data.Estate;
+using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.PlayerProfile;
+using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Core.Saves.Data;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using GalraLio.MyGym.Logic.Core.Saves.Parsers;
 using GalraLio.MyGym.Logic.Currencies;
+using GalraLio.MyGym.Logic.Estate.Facade;
 using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Serialization;
+using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Network.Messages;
+using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.Strange.Commands.Technical;
+using GalraLio.MyGym.View.Actors;
+using GalraLio.MyGym.View.UI.HUD.Repair;
 using GalraLio.MyGym.View.UI.Windows.Friends;
 using GalraLio.Utils;
 using Newtonsoft.Json;
@@ -451,6 +459,61 @@ namespace MyGym.Tests.Jobs
             // The own gym's start is played to its end, as after any reload.
             game.Settle();
             Assert.Equal(coins, game.Get<IWallet>().GetAmountOf(CurrencyType.Coins));
+        }
+
+        [Fact]
+        public void OwnersRepairPanelAsksFriendsForHelpAndTheirFixComesBack()
+        {
+            // Row 23 (the player's own gym): a machine worn out by its exercises breaks; tapped, it
+            // brings the HUD's repair panel, whose "ask friends" posts the request and "share"
+            // passes it on; a friend's repair answers it and the fix comes back in the mailbox.
+            StartSession();
+            var friend = OtherPlayer();
+            var equipment = game.Get<IEquipmentManager>();
+            game.Get<IPlayerProfileManager>().AddPriceAsReward(new ItemPrice(100.Of<FitBucks>()), new GalraLio.MyGym.Core.Analytics.SpendingInfo("Test", "Test"), false);
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(1, new EquipmentPlacement(new RoomCoordinates(4, 1), 0));
+            var machine = equipment.FindEquipmentById(id);
+            machine.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+            equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
+            var exercise = machine.estateType.exercises.Last();
+            for (int i = 0; i < 200 && machine.state == EquipmentState.Idle; i++)
+            {
+                machine.SchedulePendingExercise();
+                machine.StartPendingExercise(PersonData.InvalidId, exercise, 1);
+                machine.EndExercise();
+            }
+            Assert.Equal(EquipmentState.Broken, machine.state);
+
+            var panel = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.GUIRoot>().hud.GetComponentInChildren<RepairPanelViewModel>(true);
+            var go = panel.gameObject;
+            Assert.False(go.activeSelf);
+            try
+            {
+                var actor = UnityEngine.Object.FindObjectsOfType<EquipmentActor>().Single(a => ((IEquipmentActor)a).id == id);
+                ((UnityEngine.EventSystems.IPointerClickHandler)actor).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                game.Frames(2);
+                Assert.True(go.activeSelf);
+                Assert.Equal(id, panel.EquipmentId);
+                Assert.False(panel.HelpAlreadyRequested);
+
+                panel.AskForHelp();
+                WaitUntil(() => panel.HelpAlreadyRequested, "the help request was not sent");
+                Assert.Equal(EquipmentState.BrokenHelpRequested, machine.state);
+                // Its share button tells the friends and closes the panel.
+                panel.ShareRequest();
+                Assert.False(go.activeSelf);
+
+                Assert.True(Wait(friend.ProvideHelpAsync(ProfileId, id)).IsOk);
+                game.Dispatch("RefreshMessages");
+                WaitUntil(() => machine.state == EquipmentState.BrokenHelpReceived, "the friend's fix did not come back");
+                Assert.Equal(friend.ProfileId, machine.LatestFixedMessage.ProfileId);
+            }
+            finally
+            {
+                equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
+                game.Frames(2);
+            }
         }
 
         [Fact]

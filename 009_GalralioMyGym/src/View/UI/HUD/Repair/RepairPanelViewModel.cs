@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using Common.Analytics.KParameters;
-using Common.Analytics.TheGame.Events;
 using JetBrains.Annotations;
 using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Logic.Estate.Facade;
@@ -10,12 +8,9 @@ using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.Data.PlayerProfile;
-using GalraLio.MyGym.Data.Social;
 using GalraLio.MyGym.Logic.Rooms;
-using GalraLio.MyGym.Logic.Social;
 using GalraLio.MyGym.View.Actors;
 using GalraLio.MyGym.View.UI.HUD.Elements;
-using GalraLio.MyGym.View.UI.HUD.Menu.Mailbox;
 using UnityEngine;
 
 namespace GalraLio.MyGym.View.UI.HUD.Repair
