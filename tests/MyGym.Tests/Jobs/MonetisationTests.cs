@@ -295,8 +295,8 @@ namespace MyGym.Tests.Jobs
             Assert.True(logic.ShowPromoAsync("Promo").Wait(1000));
         }
 
-        [Fact]
-        public void AtLevelFiveTheStarterOfferStartsAndItsWindowIsAskedFor()
+        /// <summary>The starter offer, which the level-up to 5 starts.</summary>
+        private SpecialOffer StarterOffer()
         {
             var provider = game.Get<SpecialOffersProvider>();
             var offer = provider.GetAvailableOffersByType(OfferType.Generic).OfType<SpecialOffer>().FirstOrDefault(o => o.Id == "offer_starter");
@@ -313,6 +313,14 @@ namespace MyGym.Tests.Jobs
                 }
                 offer = provider.GetAvailableOffersByType(OfferType.Generic).OfType<SpecialOffer>().Single(o => o.Id == "offer_starter");
             }
+            return offer;
+        }
+
+        [Fact]
+        public void AtLevelFiveTheStarterOfferStartsAndItsWindowIsAskedFor()
+        {
+            var provider = game.Get<SpecialOffersProvider>();
+            var offer = StarterOffer();
 
             // The offer's level condition is met: it is active, saved so, and sold as its pack.
             Assert.Equal(SpecialOfferState.Activated, offer.State);
@@ -347,6 +355,43 @@ namespace MyGym.Tests.Jobs
             {
                 game.Get<IShopPurchaseProtocol<InAppItem>>().CancelPurchase();
                 UnityEngine.Object.Destroy(view.gameObject);
+            }
+        }
+
+        [Fact]
+        public void TheHudsOfferButtonShowsWhileItsOfferRunsAndOpensTheOffersWindow()
+        {
+            // Row 31 from the HUD: the scene's button for generic offers (shown in every game and
+            // HUD mode, as the scene sets it) comes while the starter offer runs, with its time
+            // left, and its tap asks for the offers window.
+            var offer = StarterOffer();
+            var hud = UnityEngine.Object.FindObjectOfType<GUIRoot>().hud;
+            var go = new UnityEngine.GameObject("SpecialOfferHudButton");
+            go.transform.SetParent(hud.transform, false);
+            var button = go.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SpecialOfferHudButton>();
+            var timer = new UnityEngine.GameObject("timer").AddComponent<UnityEngine.UI.Text>();
+            timer.transform.SetParent(go.transform, false);
+            var element = typeof(GalraLio.MyGym.View.UI.HUD.Elements.HudElement);
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            foreach (var modes in new[] { element.GetField("gameModes", flags), element.GetField("hudModes", flags) })
+                modes.SetValue(button, Enum.ToObject(modes.FieldType, -1));
+            button.GetType().GetField("type", flags).SetValue(button, offer.Type);
+            button.GetType().GetField("timer", flags).SetValue(button, timer);
+            game.Frames(2);
+            try
+            {
+                button.TryShow(true);
+                game.Frames(1);
+
+                Assert.True(go.activeSelf);
+                Assert.NotEmpty(timer.text);
+                UpToTheWindow("SpecialOffers", () => go.GetComponent<UnityEngine.UI.Button>().onClick.Invoke());
+            }
+            finally
+            {
+                game.Get<OffersWindowClosed>().Dispatch();
+                UnityEngine.Object.Destroy(go);
+                game.Frames(1);
             }
         }
 
