@@ -444,7 +444,10 @@ namespace HeadlessPlayer
             }
         }
 
-        /// <summary>The HUD's elements that the presenters take from it (HUD.Get): one object for each.</summary>
+        /// <summary>
+        /// The HUD's elements that the presenters take from it (HUD.Get): one object for each; and
+        /// the owner's repair panel with its view model, which shows itself for a broken machine.
+        /// </summary>
         private static Node[] HudElements()
         {
             return new[]
@@ -453,7 +456,9 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.KiipOffersHudButton),
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.JuiceBarHudButton),
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SportClubHudButton),
-            }.Select(t => new Node(t.Name, t)).ToArray();
+            }.Select(t => new Node(t.Name, t))
+                .Append(new Node("RepairPanel", new[] { typeof(GalraLio.MyGym.View.UI.HUD.Repair.RepairPanelViewModel), typeof(GalraLio.MyGym.View.UI.HUD.Repair.RepairPanel) }))
+                .ToArray();
         }
 
         private static GameObject[] BuildScene(string name)
@@ -793,14 +798,14 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The equipment presenter's actor prefab lists (assets, blank from Resources), one for each
-        /// EstateType subtype in its order: at each resource id a blank actor of one cell (a size
-        /// made up for this build) with its model's renderer, a decor actor for decor and a
-        /// workstation actor otherwise.
+        /// EstateType subtype value in its order (a value of two names has one): at each resource
+        /// id a blank actor of one cell (a size made up for this build) with its model's renderer,
+        /// a decor actor for decor and a workstation actor otherwise.
         /// </summary>
         private static GalraLio.MyGym.CustomAssets.Lists.GameObjectsList[] EquipmentPrefabs()
         {
             const int resourceIds = 16;
-            return Enum.GetValues(typeof(GalraLio.MyGym.Data.Estate.EstateType.Subtype)).Cast<GalraLio.MyGym.Data.Estate.EstateType.Subtype>().Select(subtype =>
+            return Enum.GetValues(typeof(GalraLio.MyGym.Data.Estate.EstateType.Subtype)).Cast<GalraLio.MyGym.Data.Estate.EstateType.Subtype>().Distinct().Select(subtype =>
             {
                 var prefab = Resources.Load<GameObject>("Player/Equipment" + subtype);
                 var actor = prefab.GetComponent<GalraLio.MyGym.View.Actors.EquipmentActor>();
@@ -1183,6 +1188,7 @@ namespace HeadlessPlayer
                         if (match == null && depth < MaxPlaceholderDepth && !field.FieldType.IsAbstract)
                         {
                             var child = Child(component, field.Name);
+                            if (ViewItems.IsGenericView(field.FieldType)) ViewItems.Make(child, field.FieldType);
                             match = typeof(Transform).IsAssignableFrom(field.FieldType) && field.FieldType.IsInstanceOfType(child.transform)
                                 ? child.transform
                                 : child.AddComponent(field.FieldType);
