@@ -65,6 +65,36 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Job 40: the unlock window of a locked room (the juice bar's, as its HUD button shows
+        /// it; no picture of the room is here) takes the room's title and price, and its unlock
+        /// button asks for that room's unlock.
+        /// </summary>
+        [Fact]
+        public void TheUnlockWindowTakesTheLockedRoomAndItsButtonAsksForItsUnlock()
+        {
+            var presenter = UnityEngine.Object.FindObjectOfType<BasePresenter>();
+            var view = new GameObject("Unlock").AddComponent<GalraLio.MyGym.View.UI.UnlockWindow.UnlockWindowViewModel>();
+            game.Get<IInjectionBinder>().injector.Inject(view, false);
+            try
+            {
+                var asked = new System.Collections.Generic.List<RoomType>();
+                view.SetData(new GalraLio.MyGym.View.UI.Quests.GymUnlockViewData(RoomType.JuiceBar, "Juice bar", "Unlock it", new Cost(Cost.CostType.CoinsOnly, 100), presenter.playerProfileInteractionProvider),
+                    room =>
+                    {
+                        asked.Add(room);
+                        return System.Threading.Tasks.Task.FromResult(true);
+                    });
+                Assert.Equal("Juice bar", view.Title);
+                view.OnUnlockClick();
+                Assert.Equal(new[] { RoomType.JuiceBar }, asked);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(view.gameObject);
+            }
+        }
+
+        /// <summary>
         /// Job 34: the buy of the shop's equipment card (as the player taps it) takes the camera
         /// to the Club, the equipment presenter shows the item's actor in a free cell there, and
         /// the placement panel's confirm pays the price and builds the machine where the preview

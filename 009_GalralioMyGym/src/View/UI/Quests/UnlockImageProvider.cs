@@ -13,9 +13,9 @@ namespace GalraLio.MyGym.View.UI.Quests
         
         public LazyImageContainer GetImageFor(RoomType roomType)
         {
-            // The dictionary indexer throws KeyNotFoundException for a room type that was never
-            // set.
-            return containers[roomType];
+            // A room type that was never set has no image (null).
+            containers.TryGetValue(roomType, out var container);
+            return container;
         }
 
         public void SetImageFor(RoomType roomType, LazyImageContainer imageContainer)
