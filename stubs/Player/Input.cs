@@ -616,7 +616,8 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// What the screen shows: the windows open (with their buttons), the HUD's values and
-        /// buttons, and each active actor with its class, id and state (and the icon over it).
+        /// buttons, the city's openers and the add-ons' objects (with the icons over them), and
+        /// each active actor with its class, id and state (and the icon over it).
         /// </summary>
         private static void Look()
         {
@@ -653,9 +654,30 @@ namespace HeadlessPlayer
             }
             Console.WriteLine("look: HUD: " + (values.Count == 0 ? "not shown" : string.Join(", ", values)) + (hud != null && hud.gameObject.activeInHierarchy ? Buttons(hud.gameObject) : ""));
 
+            // The city's buildings that open a feature and the add-ons' objects, with the icons over them.
+            var city = Object.FindObjectsOfType<MonoBehaviour>()
+                .Where(c => c.gameObject.activeInHierarchy && (c is GalraLio.MyGym.Presentation.Openers.FeatureOpener || c.name.EndsWith("[Module-installed]", StringComparison.Ordinal)))
+                .Select(c => c.gameObject).Distinct()
+                .Select(g => g.name + " (" + string.Join(", ", g.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(GlobalRoot).Assembly).Select(c => c.GetType().Name))
+                             + string.Concat(IconsOver(g).Select(i => "; icon " + NameOf(i.gameObject))) + ")")
+                .ToList();
+            Console.WriteLine("look: city: " + (city.Count == 0 ? "none" : string.Join(", ", city)));
+
             var actors = Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.gameObject.activeInHierarchy && IdOf(c, false) != null && Joined(c)).ToList();
             Console.WriteLine("look: actors: " + (actors.Count == 0 ? "none" : actors.Count.ToString(CultureInfo.InvariantCulture)));
             foreach (var actor in actors) Console.WriteLine("look:   " + actor.GetType().Name + " " + IdOf(actor, false) + ": " + StateOf(actor));
+        }
+
+        /// <summary>The active overhead icons an object's components hold (in their icon holders).</summary>
+        private static IEnumerable<OverheadUIIcon> IconsOver(GameObject go)
+        {
+            return go.GetComponents<MonoBehaviour>()
+                .SelectMany(c => c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Select(f => f.GetValue(c))
+                    .Concat(c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(p => p.GetIndexParameters().Length == 0 && typeof(OverheadIconInstanceHolder).IsAssignableFrom(p.PropertyType)).Select(p => p.GetValue(c))))
+                .OfType<OverheadIconInstanceHolder>()
+                .Select(h => h.icon)
+                .Where(i => i != null && i.gameObject.activeInHierarchy)
+                .Distinct();
         }
 
         private static string TypeName(UIBaseView view)

@@ -19,7 +19,8 @@
 //   drag SOURCE onto TARGET  a finger's drag from one object (NAME or CLASS ID) onto another
 //   type NAME TEXT           the text typed into that input field, then its edit ended
 //   pause SECONDS            the app in the background for that long (no frame runs)
-//   look                     what the screen shows: windows, the HUD's values, the actors
+//   look                     what the screen shows: windows, the HUD's values, the city's
+//                            openers and the add-ons' objects, the actors
 //   quit                     leaves the app as Unity does (pause, then quit)
 // At the end of the input the app quits the same way.
 //
@@ -55,6 +56,8 @@ namespace HeadlessPlayer
         private const string SportLaneQuestBoard = "SportLaneQuestBoard";
         private const float FrameTime = 1f / 30f;
         private const string SportEquipmentSlot = "SportEquipmentSlot";
+        /// <summary>The child of a building that its overhead icon stands on (the storage's, the sport agency's).</summary>
+        private const string IconAttachment = "icon_attachment";
 
         /// <summary>
         /// The scenes of the build: each one's root objects, with the component of each object and
@@ -71,9 +74,10 @@ namespace HeadlessPlayer
                     new Node("UnityEventsListener", typeof(UnityEventsListener)),
                     new Node("InitialLocalization", typeof(InitialLocalizationDataProvider)),
                     new Node("Splash", typeof(SplashScreenView)),
+                    // The dialogs shown over everything, hidden until shown (their Show activates them).
                     new Node("Overlay", typeof(OverlayUi),
-                        new Node("ModalConfirmWindow", typeof(ModalConfirmWindow)),
-                        new Node("SaveConflict", typeof(SaveConflictView)))),
+                        new Node("ModalConfirmWindow", typeof(ModalConfirmWindow)) { Active = false },
+                        new Node("SaveConflict", typeof(SaveConflictView)) { Active = false })),
                 // The ad manager, kept across scene loads; the profile saves its state.
                 new Node("Advertisements", typeof(GalraLio.MyGym.Core.Advertisements.Advertisements)),
             },
@@ -83,13 +87,34 @@ namespace HeadlessPlayer
                     new Node("_GUIRoot", typeof(GUIRoot), ViewsNamedBy(typeof(GUIRoot))),
                     new Node("OverheadUI", new[] { typeof(Canvas), typeof(GalraLio.MyGym.View.UI.OverheadUI.OverheadUIManager) }),
                     new Node("CameraSetup", typeof(Transform),
-                        new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController) })),
+                        // Its raycaster finds the scene's objects under a finger (a machine moved in edit mode).
+                        new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController), typeof(UnityEngine.EventSystems.PhysicsRaycaster) })),
+                    // The UI's event system and the drags and taps on the scene (EasyTouch's
+                    // gestures to the camera's and the interior's drag modes).
+                    new Node("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)),
+                    new Node("DragController", typeof(GalraLio.MyGym.View.Inputs.DragController)),
                     new Node("BridgeBinder", typeof(BridgeBinder.BridgeBinder)),
                     new Node("PresenterSpawner", typeof(PresenterSpawner)),
                     // The city's mailbox, which the news are shown at, with the point its overhead
                     // icon stands on (its icon's prefab is set in BuildScene).
                     new Node("Mailbox", new[] { typeof(Animator), typeof(GalraLio.MyGym.View.News.MailboxCityObject), typeof(GalraLio.MyGym.Presentation.Openers.NewsOpener) },
                         new Node("OverheadPos", typeof(Transform))),
+                    // The city's buildings that open a feature when tapped (their overhead icons'
+                    // prefabs and the coming-soon windows are set in CityParts): the HQ, with the
+                    // point its icon stands on; the storage, with its icon's point; the sport
+                    // agency (found by its tag), with its icon's point; the wheel of fortune (its
+                    // 3D view with its animator, found by its name), with its icons' point; the
+                    // beach and the stadium, coming soon.
+                    new Node("HQ", typeof(GalraLio.MyGym.Presentation.Openers.HqOpener),
+                        new Node("OverheadPos", typeof(Transform))),
+                    new Node("Storage", new[] { typeof(GalraLio.MyGym.View.StorageCityObject), typeof(GalraLio.MyGym.Logic.Storables.Views.StorageOpener) },
+                        new Node(IconAttachment, typeof(Transform))),
+                    new Node(GalraLio.MyGym.Presentation.Openers.SportAgencyOpener.sportAgencyTag, typeof(GalraLio.MyGym.Presentation.Openers.SportAgencyOpener),
+                        new Node(IconAttachment, typeof(Transform))),
+                    new Node("WheelOfFortuneBase", new[] { typeof(Animator), typeof(GalraLio.MyGym.View.WheelOfFortune.WheelOfFortuneView3d), typeof(GalraLio.MyGym.View.WheelOfFortune.WheelOfFortuneOpener) },
+                        new Node("OverheadPos", typeof(Transform))),
+                    new Node("Beach", typeof(GalraLio.MyGym.Presentation.Openers.ComingSoonOpener)),
+                    new Node("Stadium", typeof(GalraLio.MyGym.Presentation.Openers.ComingSoonOpener)),
                     // The running scenarios (tutorials), whose views the game's context injects.
                     new Node("Active Scenarios", typeof(Transform)),
                     // The UI that the windows shown over the whole screen go in (WindowManager
@@ -160,6 +185,8 @@ namespace HeadlessPlayer
             AddTutorialPrefabs();
             AddCutScenePrefabs();
             AddQuestRowPrefabs();
+            AddModuleInstallers();
+            WindowParts();
             SceneManager.LoadScene(LoaderScene);
         }
 
@@ -279,6 +306,8 @@ namespace HeadlessPlayer
             public readonly string Name;
             public readonly Type[] Components;
             public readonly Node[] Children;
+            /// <summary>False for an object the scene keeps inactive until the game shows it.</summary>
+            public bool Active { get; set; } = true;
 
             public Node(string name, Type component, params Node[] children) : this(name, new[] { component }, children)
             {
@@ -444,7 +473,14 @@ namespace HeadlessPlayer
             }
         }
 
-        /// <summary>The HUD's elements that the presenters take from it (HUD.Get): one object for each.</summary>
+        /// <summary>
+        /// The HUD's elements (HUD.Get and the HUD's own showing and hiding reach them): one object
+        /// for each button, the two currency buttons (coins, bucks) and the settings button (a
+        /// SimpleHudWindowOpener) named for what they open, the daily quests' and daily bonus'
+        /// buttons in the grid the daily bonus button lays out again, the visited gym's owner card
+        /// (hidden until the HUD shows it in a visited gym) holding its likes panel, and the
+        /// friend's repair panel. Where each shows is set in HudParts.
+        /// </summary>
         private static Node[] HudElements()
         {
             return new[]
@@ -453,8 +489,33 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.KiipOffersHudButton),
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.JuiceBarHudButton),
                 typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SportClubHudButton),
-            }.Select(t => new Node(t.Name, t)).ToArray();
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.ShopHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.StorageHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.FriendsHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.VisitorQuestsHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.TrainersHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.JuiceBarShopHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SpecialOfferHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SkipAllHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.BackHudButton),
+                typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.CheatsHudButton),
+            }.Select(t => new Node(t.Name, t)).Concat(new[]
+            {
+                new Node(CoinsButton, typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.CurrencyHudButton)),
+                new Node(FitBucksButton, typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.CurrencyHudButton)),
+                new Node(SettingsButton, typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener)),
+                new Node("DailyButtons", typeof(UnityEngine.UI.GridLayoutGroup),
+                    new Node(nameof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.DailyQuestsHudButton), typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.DailyQuestsHudButton)),
+                    new Node(nameof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.DailyBonusHudButton), typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.DailyBonusHudButton))),
+                new Node("GymOwner", new[] { typeof(GalraLio.MyGym.View.UI.HUD.Elements.GymOwnerViewModel), typeof(GalraLio.MyGym.View.UI.HUD.Elements.GymOwnerHudElement) },
+                    new Node("LikesPanel", typeof(GalraLio.MyGym.View.UI.HUD.Elements.LikesPanelViewModel))) { Active = false },
+                new Node("FriendRepairPanel", new[] { typeof(GalraLio.MyGym.View.UI.HUD.Repair.FriendRepairPanelViewModel), typeof(GalraLio.MyGym.View.UI.HUD.Repair.FriendRepairPanel) }),
+            }).ToArray();
         }
+
+        private const string CoinsButton = "CoinsHudButton";
+        private const string FitBucksButton = "FitBucksHudButton";
+        private const string SettingsButton = "SettingsHudButton";
 
         private static GameObject[] BuildScene(string name)
         {
@@ -468,7 +529,7 @@ namespace HeadlessPlayer
             var made = roots.Select(node => Make(node, null)).ToArray();
             foreach (var mailbox in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.News.MailboxCityObject>(true)))
             {
-                var holder = new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon("MailboxIcon") };
+                var holder = new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>("MailboxIcon") };
                 typeof(GalraLio.MyGym.View.News.MailboxCityObject).GetField("iconHolder", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mailbox, holder);
             }
             foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
@@ -512,6 +573,9 @@ namespace HeadlessPlayer
             }
             ViewParts(made);
             CustomizeParts(made);
+            CityParts(made);
+            HudParts(made);
+            GuiParts(made);
             Link(made);
             AddCutSceneParts(made);
             // The slot holds the first sport equipment of the shop's table, a blank of one cell; it
@@ -545,7 +609,226 @@ namespace HeadlessPlayer
                     PersonZones(conductor, setup);
                 }
             }
+            FruitTrees(made);
             return made;
+        }
+
+        /// <summary>
+        /// The city's openers' parts: the HQ's overhead icon, the storage's and the sport agency's,
+        /// the wheel's and its timer's (a prefab each, blank from Resources), the sport agency's
+        /// tag, by which it is found, and the windows the beach and the stadium show as coming soon.
+        /// </summary>
+        private static void CityParts(GameObject[] made)
+        {
+            foreach (var wheel in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.WheelOfFortune.WheelOfFortuneView3d>(true)))
+            {
+                var type = typeof(GalraLio.MyGym.View.WheelOfFortune.WheelOfFortuneView3d);
+                type.GetField("iconHolder", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wheel,
+                    new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>("WheelIcon") });
+                type.GetField("timerOverhead", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wheel,
+                    new GalraLio.MyGym.View.UI.HUD.TimerIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.TimerIcon>("WheelTimerIcon") });
+            }
+            foreach (var hq in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.Presentation.Openers.HqOpener>(true)))
+                typeof(GalraLio.MyGym.Presentation.Openers.HqOpener).GetField("_iconHolder", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(hq, new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>("HqIcon") });
+            foreach (var storage in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.Logic.Storables.Views.StorageOpener>(true)))
+                typeof(GalraLio.MyGym.Logic.Storables.Views.StorageOpener).GetField("overheadIcon", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(storage, new GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon.Holder { prefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)) });
+            foreach (var agency in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.Presentation.Openers.SportAgencyOpener>(true)))
+            {
+                agency.tag = GalraLio.MyGym.Presentation.Openers.SportAgencyOpener.sportAgencyTag;
+                agency.overheadIcon = new GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon.Holder { prefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)) };
+            }
+            var comingSoon = new Dictionary<string, Type>
+            {
+                ["Beach"] = typeof(GalraLio.MyGym.View.UI.WindowTypes.BeachLocked),
+                ["Stadium"] = typeof(GalraLio.MyGym.View.UI.WindowTypes.StadiumLocked),
+            };
+            foreach (var opener in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.Presentation.Openers.ComingSoonOpener>(true)))
+                typeof(GalraLio.MyGym.Presentation.Openers.ComingSoonOpener).GetField("windowType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(opener, comingSoon[opener.name].FullName);
+        }
+
+        /// <summary>
+        /// Where the HUD's elements show (their game modes, HUD modes and level, set in the editor;
+        /// values chosen for this build): the own gym's buttons in its club view, the juice bar
+        /// shop's in the juice bar's, the currency buttons in every room view, the back button in
+        /// every view of both gyms (its own rule shows it in a visited gym and while editing), the
+        /// owner card in a visited gym's club view; at any level (the game's own rules gate them).
+        /// The parts an element's fields name are its own blank children (the daily quests' count
+        /// in a holder of its own, which it hides while there are none); the currency buttons open
+        /// the bank on their currency, the settings button the settings window. The HUD's back
+        /// button (which the currency buttons press) is in its bottom right corner.
+        /// </summary>
+        private static void HudParts(GameObject[] made)
+        {
+            const GalraLio.MyGym.View.UI.HUD.HUDMode rooms = GalraLio.MyGym.View.UI.HUD.HUDMode.Club | GalraLio.MyGym.View.UI.HUD.HUDMode.SportClub
+                | GalraLio.MyGym.View.UI.HUD.HUDMode.JuiceBar | GalraLio.MyGym.View.UI.HUD.HUDMode.JuiceCafe;
+            foreach (var hud in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.HUD>(true)))
+                hud.transform.Find("BtnBack")?.SetParent(hud.transform.Find("BotRight") ?? Child(hud, "BotRight").transform, false);
+            var type = typeof(GalraLio.MyGym.View.UI.HUD.Elements.HudElement);
+            foreach (var element in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.Elements.HudElement>(true)))
+            {
+                var back = element is GalraLio.MyGym.View.UI.HUD.Elements.Buttons.BackHudButton;
+                type.GetField("gameModes", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(element,
+                    element is GalraLio.MyGym.View.UI.HUD.Elements.GymOwnerHudElement ? GalraLio.MyGym.View.UI.HUD.Elements.GameMode.Visit
+                    : back ? GalraLio.MyGym.View.UI.HUD.Elements.GameMode.Main | GalraLio.MyGym.View.UI.HUD.Elements.GameMode.Visit
+                    : GalraLio.MyGym.View.UI.HUD.Elements.GameMode.Main);
+                type.GetField("hudModes", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(element,
+                    element is GalraLio.MyGym.View.UI.HUD.Elements.Buttons.JuiceBarShopHudButton ? GalraLio.MyGym.View.UI.HUD.HUDMode.JuiceBar | GalraLio.MyGym.View.UI.HUD.HUDMode.JuiceCafe
+                    : element is GalraLio.MyGym.View.UI.HUD.Elements.Buttons.CurrencyHudButton ? rooms
+                    : back ? rooms | GalraLio.MyGym.View.UI.HUD.HUDMode.Editing | GalraLio.MyGym.View.UI.HUD.HUDMode.Customize
+                    : GalraLio.MyGym.View.UI.HUD.HUDMode.Club);
+                if (element is GalraLio.MyGym.View.UI.HUD.Elements.Buttons.DailyQuestsHudButton daily)
+                    typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.DailyQuestsHudButton).GetField("questsCount", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(daily, Child(Child(daily, "Counter").transform, "questsCount").AddComponent<UnityEngine.UI.Text>());
+                if (element is GalraLio.MyGym.View.UI.HUD.Elements.Buttons.CurrencyHudButton currency)
+                    typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.CurrencyHudButton).GetField("currency", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(currency, currency.name == CoinsButton ? GalraLio.MyGym.Logic.Currencies.CurrencyType.Coins : GalraLio.MyGym.Logic.Currencies.CurrencyType.FitBucks);
+                if (element is GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener settings && settings.name == SettingsButton)
+                    typeof(GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SimpleHudWindowOpener).GetField("windowType", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(settings, typeof(GalraLio.MyGym.View.UI.WindowTypes.Settings).FullName);
+                OwnParts(element);
+            }
+        }
+
+        /// <summary>
+        /// The parts the GUI root's windows that the HUD and the HQ open read when they open and
+        /// start: the bank's grid of packs, which it sizes to fit, and the achievements' scroll
+        /// view, which scrolls their list of items (a UI object, whose position it sets).
+        /// </summary>
+        private static void GuiParts(GameObject[] made)
+        {
+            foreach (var bank in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.BankWindow>(true)))
+                Child(bank, "Packs").AddComponent<UnityEngine.UI.GridLayoutGroup>();
+            foreach (var achievements in made.SelectMany(r => r.GetComponentsInChildren<RankAchievmentsView>(true)))
+            {
+                Child(achievements, "Scroll").AddComponent<UnityEngine.UI.ScrollRect>().content = achievements.transform.Find("items").gameObject.AddComponent<RectTransform>();
+            }
+        }
+
+        /// <summary>
+        /// The parts a component's empty serialized fields name (components and objects), each its
+        /// own blank child named for the field.
+        /// </summary>
+        private static void OwnParts(Component component)
+        {
+            for (var type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                             .Where(f => (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && f.GetCustomAttribute<InjectAttribute>() == null && !f.IsInitOnly))
+                {
+                    if (field.FieldType == typeof(GameObject) && field.GetValue(component) as GameObject == null)
+                        field.SetValue(component, Child(component, field.Name));
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(component) as Component == null)
+                        field.SetValue(component, typeof(Transform).IsAssignableFrom(field.FieldType) ? (object)Child(component, field.Name).transform : Child(component, field.Name).AddComponent(field.FieldType));
+                }
+        }
+
+        /// <summary>
+        /// The juice bar's fruit trees, in its room object, each named for its tree of the fruit
+        /// trees table (the juice bar presenter finds them by name), in a row behind the stools,
+        /// with the state machine that plays their fruits (blank: its animation is not here).
+        /// </summary>
+        private static void FruitTrees(GameObject[] made)
+        {
+            foreach (var conductor in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.RoomConductor>(true)).Where(c => c.name == GalraLio.MyGym.Data.Room.RoomType.JuiceBar.ToString()))
+            {
+                var trees = GalraLio.MyGym.Data.DataTables.instance.fruitTrees.Select(t => t.name).ToList();
+                for (int i = 0; i < trees.Count; i++)
+                {
+                    var tree = Child(conductor.roomObject != null ? conductor.roomObject.transform : conductor.transform, trees[i]);
+                    tree.transform.localPosition = new Vector3(2f + 2f * i, 0f, 5f);
+                    tree.AddComponent<GalraLio.MyGym.View.Actors.FruitTreeActor>();
+                    Child(tree.transform, "Fsm").AddComponent<PlayMakerFSM>();
+                    Link(new[] { tree });
+                }
+            }
+        }
+
+        /// <summary>
+        /// The parts the HQ window (a prefab, opened from the city's HQ) reads when it opens: its
+        /// categories (staff, leaderboards, achievements; each opens its window).
+        /// </summary>
+        private static void WindowParts()
+        {
+            var hq = Resources.Load<GameObject>("Windows/HqWindow");
+            if (hq != null && hq.GetComponentInChildren<HqCategoryViewModel>(true) == null)
+            {
+                foreach (var category in new[] { PlayMakerWindowType.Trainers, PlayMakerWindowType.Leaderboard, PlayMakerWindowType.RankAchievements })
+                    Child(hq.transform, category.ToString()).AddComponent<HqCategoryViewModel>().WindowToOpen = category;
+            }
+        }
+
+        /// <summary>
+        /// The add-ons' scene objects, which InstantiateSceneObjectsFromModulesCommand puts into the
+        /// game scene from the Resources "Installers/&lt;add-on&gt;" assets (a SceneObjectInstaller
+        /// each, made here, as the prefabs it refers to are not here): the Xmas add-on's tree and
+        /// Santa, each a prefab (blank, from Resources) in the city.
+        /// </summary>
+        private static void AddModuleInstallers()
+        {
+            var objects = new Dictionary<string, GameObject[]>
+            {
+                ["Addons.Xmas"] = new[] { XmasTree(), Santa() },
+            };
+            var placement = typeof(GalraLio.MyGym.Modules.SceneObjectInstaller).GetNestedType("ObjectPlacement", BindingFlags.NonPublic);
+            foreach (var addon in objects)
+            {
+                var placements = Array.CreateInstance(placement, addon.Value.Length);
+                for (int i = 0; i < addon.Value.Length; i++)
+                {
+                    var item = Activator.CreateInstance(placement, true);
+                    placement.GetField("Path").SetValue(item, "City1");
+                    placement.GetField("GameObject").SetValue(item, addon.Value[i]);
+                    placements.SetValue(item, i);
+                }
+                var installer = ScriptableObject.CreateInstance<GalraLio.MyGym.Modules.SceneObjectInstaller>();
+                typeof(GalraLio.MyGym.Modules.SceneObjectInstaller).GetField("objects", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(installer, placements);
+                Resources.AddAsset("Installers/" + addon.Key, installer);
+            }
+        }
+
+        /// <summary>
+        /// The Xmas tree: its view, the point its icon stands on, its gift spawner's and restorer's
+        /// state machines, its animator, and an overhead icon (a button) for each of its states.
+        /// </summary>
+        private static GameObject XmasTree()
+        {
+            var prefab = Resources.Load<GameObject>("Player/XmasTree");
+            if (prefab.GetComponent<GalraLio.MyGym.Modules.Xmas.Tree.TreeView>() != null) return prefab;
+            var tree = prefab.AddComponent<GalraLio.MyGym.Modules.Xmas.Tree.TreeView>();
+            OwnParts(tree);
+            typeof(GalraLio.MyGym.Modules.Xmas.Tree.TreeView).GetField("overheadIcons", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tree,
+                Enum.GetValues(typeof(GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon)).Cast<GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon>()
+                    .Where(state => state != GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon.NoIcon)
+                    .Select(state => new GalraLio.MyGym.Modules.Xmas.Tree.TreeStateOverheadIcon { State = state, Prefab = PlainIcon("XmasTreeIcon" + state, typeof(UnityEngine.UI.Button)) })
+                    .ToList());
+            Link(new[] { prefab });
+            return prefab;
+        }
+
+        /// <summary>Santa: his view, the point his icon stands on and his icon (a button).</summary>
+        private static GameObject Santa()
+        {
+            var prefab = Resources.Load<GameObject>("Player/Santa");
+            if (prefab.GetComponent<GalraLio.MyGym.Modules.Xmas.Santa.SantaView>() != null) return prefab;
+            var santa = prefab.AddComponent<GalraLio.MyGym.Modules.Xmas.Santa.SantaView>();
+            santa.iconAnchor = Child(santa, "iconAnchor").transform;
+            typeof(GalraLio.MyGym.Modules.Xmas.Santa.SantaView).GetField("iconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(santa, PlainIcon("SantaIcon", typeof(UnityEngine.UI.Button)));
+            Link(new[] { prefab });
+            return prefab;
+        }
+
+        /// <summary>A plain overhead icon (a prefab, blank from Resources) with the parts it is found with.</summary>
+        private static GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon PlainIcon(string name, params Type[] parts)
+        {
+            var prefab = Resources.Load<GameObject>("Player/" + name);
+            var icon = prefab.GetComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>();
+            if (icon != null) return icon;
+            prefab.AddComponent<RectTransform>();
+            foreach (var part in parts) prefab.AddComponent(part);
+            icon = prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>();
+            Link(new[] { prefab });
+            return icon;
         }
 
         /// <summary>The logic that GameModeContext binds in full play only.</summary>
@@ -583,8 +866,12 @@ namespace HeadlessPlayer
                 equipment.hintTextIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>("HintTextIcon");
                 equipment.equipmentOverheadIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button));
                 // The placement panel over a machine being placed (its confirm, cancel, rotate and sell buttons).
+                // The spinner shown over a machine pressed long enough to be moved.
                 if (equipment is GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerGame game)
+                {
                     game.equipmentPlacementIcon.prefab = PlacementIcon();
+                    game.spinningWheelOverheadIcon.prefab = PlainIcon("SpinningWheelIcon").transform;
+                }
             }
             // The assets the presenters refer to (data sets of art that is not here) are blank
             // ones, as Unity loads them; the juicers' order icon is a blank icon prefab.
@@ -603,7 +890,13 @@ namespace HeadlessPlayer
                     .GetField("juicerOrderIcon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(characters);
                 holder.prefab = JuicerOrderIcon();
             }
-            foreach (var juiceBar in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame>()) JuiceCloudHolder(juiceBar);
+            // The juice bar's cloud of ready juices, and the icon over its fruit trees (their fruits, their unlock).
+            foreach (var juiceBar in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame>())
+            {
+                JuiceCloudHolder(juiceBar);
+                typeof(GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame).GetField("fruitTreeOverheadIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(juiceBar, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
+            }
             // The icons over a trainer: his level-up button and his experience particles.
             foreach (var trainers in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationTrainers>())
             {
@@ -970,10 +1263,10 @@ namespace HeadlessPlayer
         /// An overhead icon's prefab (an asset, blank from Resources): the icon, its button and its
         /// picture.
         /// </summary>
-        private static GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon OverheadIcon(string name)
+        private static T OverheadIcon<T>(string name) where T : GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon
         {
             var prefab = Resources.Load<GameObject>("Player/" + name);
-            var icon = prefab.GetComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>();
+            var icon = prefab.GetComponent<T>();
             if (icon != null) return icon;
             prefab.AddComponent<RectTransform>();
             prefab.AddComponent<UnityEngine.UI.Button>();
@@ -981,7 +1274,7 @@ namespace HeadlessPlayer
             var image = new GameObject("Image");
             image.transform.SetParent(prefab.transform, false);
             image.AddComponent<UnityEngine.UI.Image>();
-            icon = prefab.AddComponent<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>();
+            icon = prefab.AddComponent<T>();
             Link(new[] { prefab });
             return icon;
         }
@@ -1137,6 +1430,7 @@ namespace HeadlessPlayer
                 if (node.Name == SportLaneQuestBoard) go.tag = SportLaneQuestBoard;
             }
             foreach (var child in node.Children) Make(child, go.transform);
+            if (!node.Active) go.SetActive(false);
             return go;
         }
 
@@ -1144,7 +1438,8 @@ namespace HeadlessPlayer
         /// The references a scene file keeps between its objects: a serialized field of a
         /// component type that is empty gets the scene's object of that type, else (as the
         /// scene's own child objects, whose art is not here) a blank child object holding a new
-        /// component of that type; an empty game-object field gets a blank child object; an empty
+        /// component of that type, its own (another field does not take it); an empty game-object
+        /// field gets a blank child object; an empty
         /// text, array or list gets an empty one, as Unity's loading gives.
         /// </summary>
         private static void Link(GameObject[] roots)
@@ -1186,7 +1481,6 @@ namespace HeadlessPlayer
                             match = typeof(Transform).IsAssignableFrom(field.FieldType) && field.FieldType.IsInstanceOfType(child.transform)
                                 ? child.transform
                                 : child.AddComponent(field.FieldType);
-                            components.Add(match);
                             pending.Enqueue(new KeyValuePair<Component, int>(match, depth + 1));
                         }
                         if (match != null) field.SetValue(component, match);

@@ -6,8 +6,8 @@
 // Unity gives, see ScriptableObject; an asset it refers to may be written inside it as an
 // object); art that is not there (sprites, prefabs, textures, materials, clips, meshes...) gives
 // a blank placeholder object, and a missing TextAsset or ScriptableObject gives null, as in
-// Unity; a prefab that the player stand-in puts at a path (AddPrefab) is given from there. A
-// loaded asset is kept, so loading it again gives the same object.
+// Unity; a prefab or another asset that the player stand-in puts at a path (AddPrefab, AddAsset)
+// is given from there. A loaded asset is kept, so loading it again gives the same object.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,6 +43,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<(string, Type), Object> s_Cache = new Dictionary<(string, Type), Object>();
         static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+        static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
 
         /// <summary>
         /// A prefab of the build at a path (the player stand-in makes them, as the build's prefab
@@ -50,6 +51,12 @@ namespace UnityEngine
         /// lists it in its folder.
         /// </summary>
         public static void AddPrefab(string path, GameObject prefab) { s_Prefabs[Clean(path)] = prefab; }
+
+        /// <summary>
+        /// An asset of the build at a path that is not a prefab (a ScriptableObject that refers to
+        /// prefabs, which its JSON cannot): Load gives it for its type.
+        /// </summary>
+        public static void AddAsset(string path, Object asset) { s_Assets[Clean(path)] = asset; }
 
         /// <summary>The folder assets are read from.</summary>
         public static string Root
@@ -139,6 +146,8 @@ namespace UnityEngine
         {
             string name = Path.GetFileName(path);
             GameObject prefab;
+            Object asset;
+            if (s_Assets.TryGetValue(path, out asset)) return type.IsInstanceOfType(asset) ? asset : null;
             if (s_Prefabs.TryGetValue(path, out prefab))
                 return type == typeof(GameObject) || type == typeof(Object) ? prefab : typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
             if (type == typeof(Object) || type == typeof(TextAsset))

@@ -344,6 +344,31 @@ namespace MyGym.Tests.Jobs
             }
         }
 
+        // Row 29: the HUD's special offer button (of the generic offers) shows while such an offer
+        // is available, and its tap asks for the offers window with that type.
+        [Fact]
+        public void TheHudsSpecialOfferButtonShowsWithAnOfferAndOpensTheOffersWindow()
+        {
+            if (!game.Get<SpecialOffersProvider>().GetAvailableOffersByType(OfferType.Generic).Any())
+            {
+                try
+                {
+                    game.Dispatch("LevelUpSignal", "5");
+                }
+                catch (Exception e) when (Drawing(e))
+                {
+                }
+            }
+            var hud = UnityEngine.Object.FindObjectOfType<GUIRoot>().hud;
+            var button = hud.Get<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SpecialOfferHudButton>();
+            hud.RequestUpdateHUD();
+            game.Frames(2);
+            Assert.True(button.gameObject.activeSelf);
+
+            UpToTheWindow("SpecialOffers", () => button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke());
+            game.Get<OffersWindowClosed>().Dispatch();
+        }
+
         [Fact]
         public void MissingCoinsAreBoughtWithBucksAndThenThePriceIsPaid()
         {

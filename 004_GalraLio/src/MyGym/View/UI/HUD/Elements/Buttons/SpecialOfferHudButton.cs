@@ -27,7 +27,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
         
         #region Injects
         [Inject]
-        public ISpecialOffersProvider SpecialOffers { get; set; }
+        public IOffersProvider SpecialOffers { get; set; }
         [Inject]
         public SpecialOfferStateChanged SpecialOfferStateChanged { get; set; }
         [Inject]
@@ -63,7 +63,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
         
         private void UpdateOffer()
         {
-            info = SpecialOffers.GetAvailableOffersByType(type).FirstOrDefault();
+            info = SpecialOffers.GetAvailableOffersByType(type).OfType<SpecialOffer>().FirstOrDefault();
         }
 
         /// <summary>
