@@ -421,15 +421,13 @@ namespace MyGym.Tests.Jobs
                 Assert.IsType<GalraLio.MyGym.Logic.PlayerProfile.Facade.LogicPlayerProfileDemo>(profile);
                 Assert.Equal(500, ((IPersistent<ProfileSaveModel>)profile).Serialize().data.coins);
 
-                // Row 22: the likes panel shows the gym's likes; the player's like is sent as
-                // the panel goes.
-                var likes = View<GalraLio.MyGym.View.UI.HUD.Elements.LikesPanelViewModel>();
+                // Row 22: the HUD's likes panel shows the gym's likes; the player's like is sent
+                // as the panel goes with the friend's gym (below).
+                var likes = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.HUD.Elements.LikesPanelViewModel>();
                 WaitUntil(() => likes.LikesAvailable, "no likes shown");
                 Assert.Equal(0, likes.Likes);
                 likes.AlreadyLiked = true;
                 Assert.Equal(1, likes.Likes);
-                UnityEngine.Object.Destroy(likes.gameObject);
-                WaitUntil(() => Wait(friend.GetLikesAsync(friend.ProfileId)).Result.Likes == 1, "the like did not reach the server");
 
                 // Row 23: each tap on the friend's repair panel adds to the repair; at 100 % the
                 // help is sent and the friend gets the fix in their mailbox.
@@ -443,11 +441,13 @@ namespace MyGym.Tests.Jobs
             }
             finally
             {
+                // The HUD's back button, as the player leaves the friend's gym.
                 loads = model.GameStateGameCount;
-                game.Dispatch("SwitchBackToMyGym");
+                UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.GUIRoot>().hud.Get<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.BackHudButton>().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
                 for (int i = 0; i < 600 && !(model.IsInMainMode && model.GameStateGameCount > loads); i++) game.Frames(1);
             }
             Assert.True(model.IsInMainMode && model.GameStateGameCount > loads, "the player's gym did not come back");
+            WaitUntil(() => Wait(friend.GetLikesAsync(friend.ProfileId)).Result.Likes == 1, "the like did not reach the server");
             // The own gym's start is played to its end, as after any reload.
             game.Settle();
             Assert.Equal(coins, game.Get<IWallet>().GetAmountOf(CurrencyType.Coins));

@@ -241,13 +241,14 @@ namespace GalraLio.MyGym.Core.Strange {
             // (A visit to another gym is bound by the game scene: it reads the player's profile.)
 
             // Back from a friend's gym, or to a save restored from the cloud: the snapshot is put
-            // back.
+            // back. The friend's gym goes before the mode switches (its views send what they
+            // owe the friend as they go: the like).
             BindSignal<SwitchBackToMyGym>()
                 .To<ShowSplashCommand>()
                 .To<CloseWindowsCommand>()
                 .To<RestoreSaveCommand>()
-                .To<SwitchToMainModeCommand>()
                 .To<UnloadMainSceneCommand>()
+                .To<SwitchToMainModeCommand>()
                 .To<StartMainSceneLoading>()
                 .InSequence();
 
@@ -255,8 +256,8 @@ namespace GalraLio.MyGym.Core.Strange {
                 .To<ShowSplashCommand>()
                 .To<CloseWindowsCommand>()
                 .To<RestoreSaveCommand>()
-                .To<SwitchToMainModeCommand>()
                 .To<UnloadMainSceneCommand>()
+                .To<SwitchToMainModeCommand>()
                 .To<StartMainSceneLoading>()
                 .InSequence();
 
