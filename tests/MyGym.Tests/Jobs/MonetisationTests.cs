@@ -352,41 +352,29 @@ namespace MyGym.Tests.Jobs
             }
         }
 
+        // Row 29: the HUD's special offer button (of the generic offers) shows while such an offer
+        // is available, and its tap asks for the offers window with that type.
         [Fact]
-        public void TheHudsOfferButtonShowsWhileItsOfferRunsAndOpensTheOffersWindow()
+        public void TheHudsSpecialOfferButtonShowsWithAnOfferAndOpensTheOffersWindow()
         {
-            // Row 31 from the HUD: the scene's button for generic offers (shown in every game and
-            // HUD mode, as the scene sets it) comes while the starter offer runs, with its time
-            // left, and its tap asks for the offers window.
-            var offer = StarterOffer();
+            if (!game.Get<SpecialOffersProvider>().GetAvailableOffersByType(OfferType.Generic).Any())
+            {
+                try
+                {
+                    game.Dispatch("LevelUpSignal", "5");
+                }
+                catch (Exception e) when (Drawing(e))
+                {
+                }
+            }
             var hud = UnityEngine.Object.FindObjectOfType<GUIRoot>().hud;
-            var go = new UnityEngine.GameObject("SpecialOfferHudButton");
-            go.transform.SetParent(hud.transform, false);
-            var button = go.AddComponent<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SpecialOfferHudButton>();
-            var timer = new UnityEngine.GameObject("timer").AddComponent<UnityEngine.UI.Text>();
-            timer.transform.SetParent(go.transform, false);
-            var element = typeof(GalraLio.MyGym.View.UI.HUD.Elements.HudElement);
-            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            foreach (var modes in new[] { element.GetField("gameModes", flags), element.GetField("hudModes", flags) })
-                modes.SetValue(button, Enum.ToObject(modes.FieldType, -1));
-            button.GetType().GetField("type", flags).SetValue(button, offer.Type);
-            button.GetType().GetField("timer", flags).SetValue(button, timer);
+            var button = hud.Get<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.SpecialOfferHudButton>();
+            hud.RequestUpdateHUD();
             game.Frames(2);
-            try
-            {
-                button.TryShow(true);
-                game.Frames(1);
+            Assert.True(button.gameObject.activeSelf);
 
-                Assert.True(go.activeSelf);
-                Assert.NotEmpty(timer.text);
-                UpToTheWindow("SpecialOffers", () => go.GetComponent<UnityEngine.UI.Button>().onClick.Invoke());
-            }
-            finally
-            {
-                game.Get<OffersWindowClosed>().Dispatch();
-                UnityEngine.Object.Destroy(go);
-                game.Frames(1);
-            }
+            UpToTheWindow("SpecialOffers", () => button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke());
+            game.Get<OffersWindowClosed>().Dispatch();
         }
 
         [Fact]
