@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in stand-in that signs in one
-// made-up local user (no real account, no network) and answers the Graph API paths the game asks
-// (/me, /me/permissions, /me/friends, /{id}/picture) from that user; app events are logged to the
-// console.
+// made-up local user (no real account, no network; env MYGYM_FACEBOOK_USER gives a device another
+// id) and answers the Graph API paths the game asks (/me, /me/permissions, /me/friends,
+// /{id}/picture) from that user; app events are logged to the console.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -66,7 +66,8 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        const string LocalUserId = "fb-local-player-0001";
+        /// <summary>The device's user: the id env MYGYM_FACEBOOK_USER names (another device's), else the made-up one.</summary>
+        static readonly string LocalUserId = Environment.GetEnvironmentVariable("MYGYM_FACEBOOK_USER") is string id && id.Length > 0 ? id : "fb-local-player-0001";
         const string LocalUserName = "Local Player";
 
         public static bool IsInitialized { get; private set; }

@@ -314,8 +314,9 @@ namespace MyGymServer
                 var p = store.ByClient(c["cid"]);
                 if (p == null) return Reply.Status(404);
                 var known = new HashSet<Profile>(store.FriendsOf(p));
+                // Players with a social profile: the client tells players apart by their network id.
                 var found = store.State.Profiles.Values
-                    .Where(q => q != p && !known.Contains(q) && !q.ConsentRevoked && !string.IsNullOrEmpty(q.Save))
+                    .Where(q => q != p && !known.Contains(q) && !q.ConsentRevoked && !string.IsNullOrEmpty(q.Save) && q.Networks.Count > 0)
                     .OrderByDescending(q => q.ProfileSaved).Take(Suggestions)
                     .Select(q => FriendInfo(p, q)).ToList();
                 return Reply.Ok(new Dictionary<string, object>

@@ -329,10 +329,11 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void FollowAndUnfollowAnotherPlayer()
         {
-            // Row 19: a player with a gym is suggested; following makes them a followee on the
-            // server and in the friends list, unfollowing takes them out.
+            // Row 19: a player with a gym and a social profile is suggested; following makes them
+            // a followee on the server and in the friends list, unfollowing takes them out.
             var other = OtherPlayer();
             UploadGym(other);
+            Assert.True(Wait(other.LinkSocialNetworkAsync(SocialNetworkType.Facebook, "fb-" + Guid.NewGuid().ToString("N"), "Other")).IsOk);
             var friends = (NetworkFriendsManager)game.Get<IFriendsManager>();
             var updates = new List<List<Player>>();
             Action<List<Player>> listener = list => updates.Add(list);
@@ -357,6 +358,32 @@ namespace MyGym.Tests.Jobs
             finally
             {
                 game.Get<SocialFriendsUpdated>().RemoveListener(listener);
+            }
+        }
+
+        [Fact]
+        public void FindFriendsShowsEverySuggestedPlayer()
+        {
+            // Row 19: the friends window's find tab holds a row for each player the server
+            // suggests (the window tells players apart by their social network id).
+            for (int i = 0; i < 4; i++)
+            {
+                var other = OtherPlayer();
+                UploadGym(other);
+                if (i < 2) Assert.True(Wait(other.LinkSocialNetworkAsync(SocialNetworkType.Facebook, "fb-" + Guid.NewGuid().ToString("N"), "Other")).IsOk);
+            }
+            var friends = (NetworkFriendsManager)game.Get<IFriendsManager>();
+            Wait(friends.RefreshFriendsFromServer());
+            var window = View<FriendsWindowViewModel>();
+            try
+            {
+                window.CurrentTab = (int)FriendsTabType.FindFriends;
+                var suggested = friends.Friends.Where(p => p.Type == PlayerType.Stranger).Select(p => p.ProfileId).OrderBy(id => id);
+                Assert.Equal(suggested, window.VisibleItems.Select(v => v.Player.ProfileId).OrderBy(id => id));
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(window.gameObject);
             }
         }
 
