@@ -401,6 +401,8 @@ namespace MyGym.Tests.Jobs
                 string scheduled = game.Output.Substring(from);
                 Assert.Contains("[Notifications] scheduled WheelOfFortuneAvailable", scheduled);
                 Assert.Contains("[Notifications] scheduled DailyActive", scheduled);
+                // A reminder reads its text, not its id.
+                Assert.DoesNotContain(" - WheelOfFortuneAvailable", scheduled);
                 Assert.Contains("WheelOfFortuneAvailable", device.PendingIds);
             }
             finally
