@@ -400,6 +400,64 @@ namespace MyGym.Tests.Jobs
             quests.RemoveQuest(quest);
         }
 
+        // Rule of a new visitor's quest: a machine kind stays on offer while the visitors wanting
+        // it are at most one more than the gym's machines of it (VisitorQuestsManager's relevance):
+        // with two treadmills in the gym and two visitors wanting one, a third may ask for it.
+        [Fact]
+        public void ANewVisitorMayAskForAMachineTheGymHasMoreOf()
+        {
+            var quests = game.Get<LogicQuests>().visitorQuests;
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            if (game.Get<IPlayerProfileManager>().level < 2)
+            {
+                LevelUp();
+                gui.levelUp.Hide();
+            }
+            var kinds = GalraLio.MyGym.Data.DataTables.instance.estateTypes.Values
+                .Where(e => e.itemType == EstateType.Subtype.Equipment && e.exercisesIds.Length > 0).ToList();
+            var treadmill = kinds.OrderBy(e => e.levelRequirement).First();
+            var equipment = (EquipmentManagerBase)game.Get<IEquipmentManager>();
+            for (int i = 0; i < 2; i++)
+            {
+                game.Get<IWallet>().Add(100.Of<FitBucks>());
+                int machine = equipment.CreateEquipment(treadmill.id, new EquipmentPlacement(140 + 2 * i, 120, 0));
+                equipment.Equipments[machine].Skippable.TrySkipAsync(null);
+                game.Frames(2);
+                Assert.Equal(GalraLio.MyGym.Data.Estate.EquipmentState.Idle, equipment.Equipments[machine].state);
+            }
+
+            // Two visitors want the treadmill, which is offered; the other kinds are wanted by
+            // two more visitors than the gym has of them, so they are not.
+            var added = new System.Collections.Generic.List<GalraLio.MyGym.Logic.Quests.Visitor.VisitorQuestLogic>();
+            int visitor = 960;
+            foreach (var kind in kinds)
+                while (quests.Quests.Count(q => q.HasUncompletedExerciseOnEquipment(kind.id)) < (kind == treadmill ? 2
+                    : equipment.GetEquipmentsCount(kind.id, EstateType.Subtype.Training, RoomType.Club, null) + 2))
+                    added.Add(quests.GeneratePredefinedQuest(new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(visitor++),
+                        new System.Collections.Generic.List<GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestObjectiveData>
+                        {
+                            new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestObjectiveData
+                            {
+                                type = GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestType.Exercise,
+                                exercise = kind.exercises[0],
+                                iterationsGoal = 1
+                            }
+                        }));
+            try
+            {
+                int before = game.Output.Length;
+                var quest = quests.GenerateRandomQuest(new GalraLio.MyGym.Data.Quests.Visitor.VisitorQuestData(visitor), 1);
+                added.Add(quest);
+                Assert.DoesNotContain("RandomEquip : filteredEquip.Count (0)", game.Output.Substring(before));
+                Assert.Equal(treadmill.id, quest.Objectives.First().Exercise.equipment.id);
+            }
+            finally
+            {
+                foreach (var quest in added)
+                    quests.RemoveQuest(quest);
+            }
+        }
+
         // Row 44: the HUD skip panel's skip of a person's exercise (bucks) → ExerciseSkipRequested
         // → SkipExerciseCommand leaves two seconds of it. The person is made from saved data, as
         // the person manager loads one.

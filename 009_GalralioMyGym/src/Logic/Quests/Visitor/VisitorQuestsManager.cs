@@ -164,7 +164,7 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
         }
 
         /// <summary>
-        /// Counts equipment in the sports club in every listed state, so equipment that is still
+        /// Counts equipment in the club (the visitors' room) in every listed state, so equipment that is still
         /// being assembled is left out of the count.
         /// </summary>
         int GetEquipNotAssemblingCount(int equipId)
@@ -180,7 +180,7 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
                 EquipmentState.WorkPending
             };
 
-            return EquipmentManager.GetEquipmentsCount(equipId, EstateType.Subtype.Training, RoomType.SportClub, null, arr);
+            return EquipmentManager.GetEquipmentsCount(equipId, EstateType.Subtype.Training, RoomType.Club, null, arr);
         }
 
         int GetVisitorsCountWantingThisEquip(int equipId)
