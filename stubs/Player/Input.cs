@@ -654,11 +654,11 @@ namespace HeadlessPlayer
             }
             Console.WriteLine("look: HUD: " + (values.Count == 0 ? "not shown" : string.Join(", ", values)) + (hud != null && hud.gameObject.activeInHierarchy ? Buttons(hud.gameObject) : ""));
 
-            // The city's buildings that open a feature and the add-ons' objects, with the icons over them.
+            // The city's buildings that open a feature (or a window, by their click trigger) and the add-ons' objects, with the icons over them.
             var city = Object.FindObjectsOfType<MonoBehaviour>()
-                .Where(c => c.gameObject.activeInHierarchy && (c is GalraLio.MyGym.Presentation.Openers.FeatureOpener || c.name.EndsWith("[Module-installed]", StringComparison.Ordinal)))
+                .Where(c => c.gameObject.activeInHierarchy && (c is GalraLio.MyGym.Presentation.Openers.FeatureOpener || c is EventTrigger || c.name.EndsWith("[Module-installed]", StringComparison.Ordinal)))
                 .Select(c => c.gameObject).Distinct()
-                .Select(g => g.name + " (" + string.Join(", ", g.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(GlobalRoot).Assembly).Select(c => c.GetType().Name))
+                .Select(g => g.name + " (" + string.Join(", ", g.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(GlobalRoot).Assembly || c.GetType() == typeof(EventTrigger) && g.GetComponent<GalraLio.MyGym.Presentation.Openers.FeatureOpener>() == null).Select(c => c.GetType().Name))
                              + string.Concat(IconsOver(g).Select(i => "; icon " + NameOf(i.gameObject))) + ")")
                 .ToList();
             Console.WriteLine("look: city: " + (city.Count == 0 ? "none" : string.Join(", ", city)));
