@@ -1552,7 +1552,8 @@ namespace HeadlessPlayer
                         var match = components.FirstOrDefault(c => c != component && field.FieldType.IsInstanceOfType(c));
                         if (match == null && depth < MaxPlaceholderDepth && !field.FieldType.IsAbstract)
                         {
-                            var child = Child(component, field.Name);
+                            // The object named for the field where the component's view has one (an item it names).
+                            var child = component.transform.Find(field.Name)?.gameObject ?? Child(component, field.Name);
                             if (ViewItems.IsGenericView(field.FieldType)) ViewItems.Make(child, field.FieldType);
                             match = typeof(Transform).IsAssignableFrom(field.FieldType) && field.FieldType.IsInstanceOfType(child.transform)
                                 ? child.transform
