@@ -1371,10 +1371,21 @@ namespace HeadlessPlayer
 
         private const string JuiceBarCounter = "JuiceBarCounter";
 
-        /// <summary>The skip panel's button, which pops in by its tween.</summary>
+        /// <summary>
+        /// The skip panel's skip icon, beside it, and its button, which pops in by its tween, with
+        /// the icon's parts: the bucks' and the ad's pictures, the cost, the button's text, the
+        /// time left, its bar and the activity's name.
+        /// </summary>
         private static void SkipPanelParts(GalraLio.MyGym.View.UI.HUD.Skip.SkipPanel panel)
         {
-            Child(panel, "SkipBtn").AddComponent<GalraLio.MyGym.View.Actions.LeanTweenTransform>();
+            var button = Child(panel, "SkipBtn");
+            button.AddComponent<GalraLio.MyGym.View.Actions.LeanTweenTransform>();
+            button.AddComponent<UnityEngine.UI.Button>();
+            foreach (var image in new[] { "FitBucksIcon", "AdvertisementIcon" }) Child(button.transform, image).AddComponent<UnityEngine.UI.Image>();
+            foreach (var text in new[] { "SkipCostTxt", "SkipTxt" }) Child(button.transform, text).AddComponent<UnityEngine.UI.Text>();
+            foreach (var text in new[] { "DurationTxt", "ActivityName" }) Child(panel, text).AddComponent<UnityEngine.UI.Text>();
+            Child(panel, "Duration").AddComponent<UnityEngine.UI.Slider>();
+            panel.gameObject.AddComponent<GalraLio.MyGym.View.UI.HUD.Skip.SkipIcon>();
         }
 
         /// <summary>
