@@ -704,7 +704,17 @@ namespace HeadlessPlayer
             const GalraLio.MyGym.View.UI.HUD.HUDMode rooms = GalraLio.MyGym.View.UI.HUD.HUDMode.Club | GalraLio.MyGym.View.UI.HUD.HUDMode.SportClub
                 | GalraLio.MyGym.View.UI.HUD.HUDMode.JuiceBar | GalraLio.MyGym.View.UI.HUD.HUDMode.JuiceCafe;
             foreach (var hud in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.HUD>(true)))
+            {
                 hud.transform.Find("BtnBack")?.SetParent(hud.transform.Find("BotRight") ?? Child(hud, "BotRight").transform, false);
+                // The points of the screen (anchors, from its bottom left) that the camera brings
+                // what it focuses on to, beside a panel: a quarter of its width from the left and
+                // from the right.
+                foreach (var point in new[] { ("FocusPointLeft025", 0.25f), ("FocusPointRight025", 0.75f) })
+                {
+                    var rect = Child(hud, point.Item1).AddComponent<RectTransform>();
+                    rect.anchorMin = rect.anchorMax = new Vector2(point.Item2, 0.5f);
+                }
+            }
             var type = typeof(GalraLio.MyGym.View.UI.HUD.Elements.HudElement);
             foreach (var element in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.Elements.HudElement>(true)))
             {
