@@ -1450,6 +1450,8 @@ namespace HeadlessPlayer
         {
             var recipe = view.transform.Find("recipe1").gameObject;
             ViewItems.Make(recipe, typeof(JuiceRecipeItemView));
+            // Its picture is dragged onto the blender, and lets the drop through while it is.
+            recipe.transform.Find("icon").gameObject.AddComponent<CanvasGroup>();
             recipe.AddComponent<JuiceRecipeItemView>();
             var order = view.transform.Find("order1").gameObject;
             ViewItems.Make(order, typeof(GalraLio.MyGym.View.UI.Juice.MakeJuiceOrderItemView));
