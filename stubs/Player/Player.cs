@@ -1175,7 +1175,8 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The item prefab of a list view (UIBaseViewList of an item type), an asset (blank from
-        /// Resources): the item, with the named parts its code asks for.
+        /// Resources): the item, with the named parts its code asks for, and the button a tap on
+        /// the row clicks.
         /// </summary>
         private static GameObject ListItem(Type list)
         {
@@ -1185,6 +1186,7 @@ namespace HeadlessPlayer
             var prefab = Resources.Load<GameObject>("Player/" + item.FullName);
             if (prefab.GetComponent(item) != null) return prefab;
             prefab.AddComponent<RectTransform>();
+            prefab.AddComponent<UnityEngine.UI.Button>();
             if (ViewItems.IsGenericView(item)) ViewItems.Make(prefab, item);
             // The parts the cost list's mediator sets on its rows.
             if (list == typeof(GalraLio.MyGym.View.UI.CostViewSubList)) ViewItems.Make(prefab, list);
