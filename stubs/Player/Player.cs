@@ -1379,6 +1379,14 @@ namespace HeadlessPlayer
                 click.callback.AddListener(_ => makeJuice.ShowByCityClick());
                 Child(room, JuiceBarCounter).AddComponent<UnityEngine.EventSystems.EventTrigger>().triggers.Add(click);
             }
+            // The sport lane quest board: a tap on it shows its window (as the counter's).
+            foreach (var board in made.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == SportLaneQuestBoard))
+            {
+                var laneQuest = made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Quests.SportLaneQuestView>(true)).First();
+                var click = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerClick };
+                click.callback.AddListener(_ => laneQuest.ShowByCityClick());
+                board.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>().triggers.Add(click);
+            }
         }
 
         private const string JuiceBarCounter = "JuiceBarCounter";
