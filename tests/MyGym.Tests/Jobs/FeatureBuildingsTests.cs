@@ -260,8 +260,7 @@ namespace MyGym.Tests.Jobs
         {
             var sportsmen = Unlocked<LogicSportsmen>(RoomType.SportClub, 4);
             var training = game.Get<SportsmanTrainingLogic>();
-            // The sport equipment (estate 201, the one of subtype Sport), whose training view lists its exercises.
-            var exercise = training.GetExercisesForEquip(201).Single(e => e.exerciseTier == 0);
+            var exercise = training.GetExercisesForEquip(301).Single(e => e.exerciseTier == 0);
             var equipment = game.Get<IEquipmentManager>();
             // The machine bought from the shop, its assembly skipped for bucks.
             int id = ((EquipmentManagerBase)equipment).CreateEquipment(exercise.equipmentId, new EquipmentPlacement(new RoomCoordinates(2, 4), 0));
