@@ -1,7 +1,9 @@
 // Stand-in for the named child items that the scene files hold under each generic UI view: the
 // items a view's code asks its UIGenericView for (genericView.SetText("txtTip", ...)), read from
 // the string literals its compiled code passes to UIGenericView's alias methods, each made as a
-// child object marked as an item, with the components that the lookup for it asks for (save one
+// child object marked as an item (below its sub-view, where the code asks a sub-view for it, kept
+// in a field or not; an alias may also be a text of an array that the class keeps in a field, as a
+// tabbed list's tab names), with the components that the lookup for it asks for (save one
 // whose result the code keeps to test, as an item may lack it: e.g. a tween the scene configures;
 // a control, such as a button, is there).
 using System;
@@ -63,14 +65,42 @@ namespace HeadlessPlayer
             public readonly List<Type> Types = new List<Type>();
         }
 
+        /// <summary>
+        /// What the class's methods share through its fields: the sub-views kept in a field (by
+        /// alias), the texts of an array kept in a field, and the components of the alias calls
+        /// that take their alias from such an array (tabsGenericAliases).
+        /// </summary>
+        private sealed class Fields
+        {
+            public readonly Dictionary<(Module, int), string> SubViews = new Dictionary<(Module, int), string>();
+            public readonly Dictionary<(Module, int), List<string>> Texts = new Dictionary<(Module, int), List<string>>();
+            public readonly Dictionary<(Module, int), List<Type>> TextUses = new Dictionary<(Module, int), List<Type>>();
+        }
+
+        private static (Module, int) Key(FieldInfo field) => (field.Module, field.MetadataToken);
+
         /// <summary>The aliases asked for by the class, its game base classes and their nested classes.</summary>
         private static IEnumerable<Item> Asked(Type component)
         {
             var items = new List<Item>();
-            for (var type = component; type != null && type.Assembly == component.Assembly; type = type.BaseType)
-                foreach (var t in WithNested(type))
-                    foreach (var method in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        Scan(method, items);
+            var fields = new Fields();
+            // Twice: the second walk knows the fields that a method other than the reading one sets.
+            for (int pass = 0; pass < 2; pass++)
+            {
+                items.Clear();
+                for (var type = component; type != null && type.Assembly == component.Assembly; type = type.BaseType)
+                    foreach (var t in WithNested(type))
+                        foreach (var method in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            Scan(method, items, fields);
+            }
+            foreach (var texts in fields.Texts)
+                if (fields.TextUses.TryGetValue(texts.Key, out var types))
+                    foreach (var text in texts.Value)
+                    {
+                        var item = new Item { Alias = text };
+                        item.Types.AddRange(types.Distinct());
+                        items.Add(item);
+                    }
             // Sub-views first, so their own items go below them.
             return items.OrderBy(i => i.Owner == null ? 0 : 1);
         }
@@ -87,14 +117,16 @@ namespace HeadlessPlayer
         /// next UIGenericView call taking an alias; that call's component lookups name the
         /// components of the item, and a call giving a UIGenericView makes the item a sub-view.
         /// </summary>
-        private static void Scan(MethodBase method, List<Item> items)
+        private static void Scan(MethodBase method, List<Item> items, Fields fields)
         {
             var body = method.GetMethodBody();
             if (body == null) return;
             var il = body.GetILAsByteArray();
             var pending = new Stack<Item>();
             bool expect = false;
-            string owner = null, literal = null;
+            string owner = null, literal = null, made = null;
+            List<string> texts = null;
+            var read = new List<(Module, int)>();
             for (int i = 0; i < il.Length;)
             {
                 short value = il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i];
@@ -105,11 +137,19 @@ namespace HeadlessPlayer
                 i += OperandSize(code, il, i);
 
                 Type produced = null;
+                string subView = made;
+                made = null;
                 if (code == OpCodes.Ldstr)
                 {
+                    texts?.Add(method.Module.ResolveString(operand));
                     if (expect) pending.Push(new Item { Alias = method.Module.ResolveString(operand), Owner = owner });
                     else literal = method.Module.ResolveString(operand);
                     expect = false;
+                    continue;
+                }
+                if (code == OpCodes.Newarr)
+                {
+                    texts = method.Module.ResolveType(operand, Generic(method.DeclaringType), Generic(method)) == typeof(string) ? new List<string>() : null;
                     continue;
                 }
                 if (code.OperandType == OperandType.InlineMethod)
@@ -119,6 +159,7 @@ namespace HeadlessPlayer
                     catch (ArgumentException) { continue; }
                     var info = called as MethodInfo;
                     produced = info?.ReturnType;
+                    texts = null;
                     // A text handed to the view's own method that passes it on as an alias, or
                     // naming a child that the view takes a component from.
                     var passed = literal != null && called.DeclaringType?.Assembly == method.Module.Assembly ? PassedOn(called) : null;
@@ -135,6 +176,7 @@ namespace HeadlessPlayer
                         called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
                     {
                         var item = pending.Pop();
+                        made = item.Alias;
                         // A lookup whose result is kept in a local (to be tested) may find nothing,
                         // but a control (a button the view wires) is there; not one stored only to
                         // be returned (a branch to the return follows).
@@ -152,11 +194,36 @@ namespace HeadlessPlayer
                             continue;
                         }
                     }
+                    // An alias taken from an array of texts that the method read from a field.
+                    else if (called.DeclaringType == typeof(UIGenericView) && pending.Count == 0 && read.Count > 0 &&
+                        called.GetParameters().FirstOrDefault()?.ParameterType == typeof(string))
+                        foreach (var field in read)
+                        {
+                            if (!fields.TextUses.TryGetValue(field, out var types)) fields.TextUses[field] = types = new List<Type>();
+                            types.AddRange(Components(info));
+                        }
                 }
                 else if (code.OperandType == OperandType.InlineField)
                 {
-                    try { produced = method.Module.ResolveField(operand, Generic(method.DeclaringType), Generic(method)).FieldType; }
+                    FieldInfo field = null;
+                    try { field = method.Module.ResolveField(operand, Generic(method.DeclaringType), Generic(method)); }
                     catch (ArgumentException) { }
+                    produced = field?.FieldType;
+                    if (field != null && (code == OpCodes.Stfld || code == OpCodes.Stsfld))
+                    {
+                        // A sub-view kept in a field, or an array of texts.
+                        if (subView != null && produced == typeof(UIGenericView)) fields.SubViews[Key(field)] = subView;
+                        if (texts != null && produced == typeof(string[])) fields.Texts[Key(field)] = texts;
+                        texts = null;
+                        continue;
+                    }
+                    if (field != null && produced == typeof(string[])) read.Add(Key(field));
+                    if (field != null && produced == typeof(UIGenericView) && fields.SubViews.TryGetValue(Key(field), out var alias))
+                    {
+                        expect = true;
+                        owner = alias;
+                        continue;
+                    }
                 }
                 else if (code.Name.StartsWith("ldloc", StringComparison.Ordinal))
                 {
