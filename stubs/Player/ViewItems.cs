@@ -3,9 +3,9 @@
 // the string literals its compiled code passes to UIGenericView's alias methods, each made as a
 // child object marked as an item (below its sub-view, where the code asks a sub-view for it, kept
 // in a field or not; an alias may also be a text of an array that the class keeps in a field, as a
-// tabbed list's tab names), with the components that the lookup for it asks for (save one
-// whose result the code keeps to test, as an item may lack it: e.g. a tween the scene configures;
-// a control, such as a button, is there).
+// tabbed list's tab names, then toggles of one group), with the components that the lookup for it
+// asks for (save one whose result the code keeps to test, as an item may lack it: e.g. a tween the
+// scene configures; a control, such as a button, is there).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +49,8 @@ namespace HeadlessPlayer
                     if (IsGenericView(type)) Make(child.gameObject, type);
                     child.gameObject.AddComponent(type);
                 }
+                // The toggles named by one array are the view's tabs: one of them on at a time.
+                if (item.Tab) child.GetComponent<UnityEngine.UI.Toggle>().group = view.GetComponent<UnityEngine.UI.ToggleGroup>() ?? view.gameObject.AddComponent<UnityEngine.UI.ToggleGroup>();
             }
         }
 
@@ -62,6 +64,7 @@ namespace HeadlessPlayer
         private sealed class Item
         {
             public string Alias, Owner;
+            public bool Tab;
             public readonly List<Type> Types = new List<Type>();
         }
 
@@ -97,7 +100,7 @@ namespace HeadlessPlayer
                 if (fields.TextUses.TryGetValue(texts.Key, out var types))
                     foreach (var text in texts.Value)
                     {
-                        var item = new Item { Alias = text };
+                        var item = new Item { Alias = text, Tab = types.Contains(typeof(UnityEngine.UI.Toggle)) };
                         item.Types.AddRange(types.Distinct());
                         items.Add(item);
                     }
