@@ -20,6 +20,7 @@ using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Presentation.Facades;
 using GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade;
 using GalraLio.MyGym.Logic.Rewards.Types;
+using GalraLio.MyGym.Logic.Shop.Facade;
 using GalraLio.MyGym.Logic.Shop.Items;
 using GalraLio.MyGym.Rooms;
 using GalraLio.MyGym.View.UI;
@@ -260,9 +261,10 @@ namespace MyGym.Tests.Jobs
         {
             var sportsmen = Unlocked<LogicSportsmen>(RoomType.SportClub, 4);
             var training = game.Get<SportsmanTrainingLogic>();
-            var exercise = training.GetExercisesForEquip(301).Single(e => e.exerciseTier == 0);
+            // The sport equipment of the shop's card, its assembly skipped for bucks.
+            var bought = game.Get<ShoppingProvider>().DefaultShop.GetItems<SportEquipShopItem>().First();
+            var exercise = training.GetExercisesForEquip(bought.Id).Single(e => e.exerciseTier == 0);
             var equipment = game.Get<IEquipmentManager>();
-            // The machine bought from the shop, its assembly skipped for bucks.
             int id = ((EquipmentManagerBase)equipment).CreateEquipment(exercise.equipmentId, new EquipmentPlacement(new RoomCoordinates(2, 4), 0));
             var machine = equipment.Equipments[id];
             Give(new Cost(Cost.CostType.BucksOnly, 200));
