@@ -86,9 +86,13 @@ namespace HeadlessPlayer
                 new Node("City1", typeof(GameModeRoot),
                     new Node("_GUIRoot", typeof(GUIRoot), ViewsNamedBy(typeof(GUIRoot))),
                     new Node("OverheadUI", new[] { typeof(Canvas), typeof(GalraLio.MyGym.View.UI.OverheadUI.OverheadUIManager) }),
-                    new Node("CameraSetup", typeof(Transform),
+                    // The camera's pivot, the point it looks at, which comes into the rooms' trigger
+                    // volumes as the camera moves (a point collider on a kinematic body, set in
+                    // CameraParts); it starts in front of the gym, outside them (the game activates
+                    // the gym itself once the rooms are built).
+                    new Node("CameraSetup", new[] { typeof(BoxCollider), typeof(Rigidbody) },
                         // Its raycaster finds the scene's objects under a finger (a machine moved in edit mode).
-                        new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController), typeof(UnityEngine.EventSystems.PhysicsRaycaster) })),
+                        new Node("Main Camera", new[] { typeof(Camera), typeof(GalraLio.MyGym.View.CameraHelpers.CameraController), typeof(UnityEngine.EventSystems.PhysicsRaycaster) })) { Position = new Vector3(0f, 0f, -12f) },
                     // The UI's event system and the drags and taps on the scene (EasyTouch's
                     // gestures to the camera's and the interior's drag modes).
                     new Node("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)),
@@ -134,7 +138,8 @@ namespace HeadlessPlayer
                     new Node("Sound", new[] { typeof(AudioSource), typeof(AudioSource), typeof(AudioSource), typeof(GalraLio.MyGym.View.Sound) }),
                     // The rooms (under the game's context, which injects their views), listed in
                     // its GameObjectsArray, the gym's own first: one for each kind the room
-                    // manager makes (RoomFactory), each named for its RoomType.
+                    // manager makes (RoomFactory), each named for its RoomType, the gym and the
+                    // city at the scene's centre, the sport club and the juice bar on either side.
                     new Node(GalraLio.MyGym.Presentation.Facades.RoomsPresenterBase.roomsRootObjectName, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                         Room(GalraLio.MyGym.Data.Room.RoomType.Club,
                             // The sport equipment's slot (static, locked until bought; set in BuildScene).
@@ -151,13 +156,42 @@ namespace HeadlessPlayer
         };
 
         /// <summary>
-        /// A room object: its view and its conductor (which the view requires), whose setup data
-        /// (set in BuildScene) is of the RoomType the object is named for, with the other values as
-        /// RoomSetupData gives.
+        /// A room object: its view and its conductor (which the view requires), whose setup data (set in BuildScene) is
+        /// of the RoomType the object is named for, with the other values as RoomSetupData gives;
+        /// where it stands and, but for the city (which the passers-by walk, not the camera), its
+        /// trigger volume, which tells its view when the camera's pivot comes in and goes out (set
+        /// in RoomZones). Places and sizes chosen for this build.
         /// </summary>
         private static Node Room(GalraLio.MyGym.Data.Room.RoomType type, params Node[] children)
         {
-            return new Node(type.ToString(), typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView), children);
+            var zone = type == GalraLio.MyGym.Data.Room.RoomType.City ? new Node[0] : new[] { new Node(RoomZone, new[] { typeof(BoxCollider), typeof(GalraLio.MyGym.View.Actions.TriggerHandler) }) };
+            return new Node(type.ToString(), typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView), children.Concat(zone).ToArray())
+            {
+                Position = type == GalraLio.MyGym.Data.Room.RoomType.SportClub ? new Vector3(RoomsApart, 0f, 0f)
+                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceBar ? new Vector3(-RoomsApart, 0f, 0f) : Vector3.zero,
+            };
+        }
+
+        private const string RoomZone = "RoomZone";
+        private const float RoomsApart = 30f;
+
+        /// <summary>
+        /// Each room's trigger volume: a box around the room's floor and the places its persons
+        /// stand and queue at (PersonZones), which calls its view's RoomZoneTriggerEnter and
+        /// RoomZoneTriggerExit (the scene file's event listeners).
+        /// </summary>
+        private static void RoomZones(GameObject[] made)
+        {
+            foreach (var handler in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Actions.TriggerHandler>(true)).Where(h => h.name == RoomZone))
+            {
+                var box = handler.GetComponent<BoxCollider>();
+                box.isTrigger = true;
+                box.center = new Vector3(1f, 0f, 1f);
+                box.size = new Vector3(20f, 20f, 20f);
+                var room = handler.transform.parent.GetComponent<GalraLio.MyGym.View.Rooms.RoomView>();
+                handler.onTriggerEnter.AddListener(room.RoomZoneTriggerEnter);
+                handler.onTriggerExit.AddListener(room.RoomZoneTriggerExit);
+            }
         }
 
         private static readonly Stopwatch Clock = Stopwatch.StartNew();
@@ -309,6 +343,8 @@ namespace HeadlessPlayer
             public readonly Node[] Children;
             /// <summary>False for an object the scene keeps inactive until the game shows it.</summary>
             public bool Active { get; set; } = true;
+            /// <summary>Where it stands in its parent.</summary>
+            public Vector3 Position { get; set; }
 
             public Node(string name, Type component, params Node[] children) : this(name, new[] { component }, children)
             {
@@ -613,6 +649,7 @@ namespace HeadlessPlayer
                 }
             }
             FruitTrees(made);
+            RoomZones(made);
             return made;
         }
 
@@ -1017,13 +1054,22 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The zones of a room where persons come in, wait, train and go (points in the room's
-        /// space; every room has every person's zones, the queue's places in a row outside), the
-        /// limits of the gym's and the juice bar's visitors, and the juice bar's stools. Values made
-        /// up for this build.
+        /// space; each room has the zones of the persons it is for, which the game finds by name
+        /// in the first room holding them: the gym its visitors' and trainers', the juice bar its
+        /// juicers', the sport club its sportsmen's, the city its passers-by's; and the queue's
+        /// places in a row outside), the limits of the gym's and the juice bar's visitors, and the
+        /// juice bar's stools. Values made up for this build.
         /// </summary>
         private static void PersonZones(GalraLio.MyGym.View.Rooms.RoomConductor conductor, GalraLio.MyGym.Data.Room.RoomSetupData setup)
         {
-            var names = new[] { "visitor", "juicer", "trainer", "sportsman", "passerby" }
+            var persons = new Dictionary<GalraLio.MyGym.Data.Room.RoomType, string[]>
+            {
+                [GalraLio.MyGym.Data.Room.RoomType.Club] = new[] { "visitor", "trainer" },
+                [GalraLio.MyGym.Data.Room.RoomType.JuiceBar] = new[] { "juicer" },
+                [GalraLio.MyGym.Data.Room.RoomType.SportClub] = new[] { "sportsman" },
+                [GalraLio.MyGym.Data.Room.RoomType.City] = new[] { "passerby" },
+            };
+            var names = persons[setup.roomType]
                 .SelectMany(p => new[] { p + "_spawn", p + "_despawn", p + "_lobby", p + "_spawn_tutorial", p + "_lobby_tutorial", p + "_idle" });
             conductor.zones = names.Select((name, i) => new GalraLio.MyGym.View.Rooms.RoomZone { name = name, position = name.Contains("_spawn") || name.Contains("_despawn") ? new Vector2(-1f, 1f + i % 6) : new Vector2(2f + i % 6, 2f + i % 6) })
                 .Concat(Enumerable.Range(0, 4).Select(i => new GalraLio.MyGym.View.Rooms.RoomZone { name = "queue_" + i, position = new Vector2(-2f - i, 1f) }))
@@ -1242,6 +1288,7 @@ namespace HeadlessPlayer
             foreach (var camera in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.CameraHelpers.CameraController>(true)))
             {
                 typeof(GalraLio.MyGym.View.CameraHelpers.CameraController).GetField("cameraSetupTransform", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, camera.transform.parent);
+                CameraParts(camera);
                 camera.cameraZoom.zoomDistanceCurve = new AnimationCurve(new Keyframe(0f, 5f));
                 camera.cameraZoom.zoomRotationCurve = new AnimationCurve(new Keyframe(0f, 50f));
                 var ui = Child(camera.transform.root, "UI Camera").AddComponent<Camera>();
@@ -1272,6 +1319,20 @@ namespace HeadlessPlayer
             item.AddComponent<RectTransform>();
             item.AddComponent<GalraLio.Shared.Views.UI.InteriorDraggable>();
             typeof(GalraLio.Shared.Views.UI.PooledScrollRect).GetField("wrappersCount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(preset, 3);
+        }
+
+        /// <summary>
+        /// How the camera's pivot moves (values chosen for this build): anywhere within 60 units of
+        /// the scene's centre (the rooms are 30 apart), closing on its goal a good part of the way
+        /// each frame; the pivot is a point collider on a kinematic body, which the rooms' trigger
+        /// volumes take in.
+        /// </summary>
+        private static void CameraParts(GalraLio.MyGym.View.CameraHelpers.CameraController camera)
+        {
+            typeof(GalraLio.MyGym.View.CameraHelpers.CameraController).GetField("cameraMovementRadius", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, 2f * RoomsApart);
+            camera.cameraMove.smoothness = 20f;
+            camera.transform.parent.GetComponent<BoxCollider>().size = Vector3.zero;
+            camera.transform.parent.GetComponent<Rigidbody>().isKinematic = true;
         }
 
         /// <summary>
@@ -1462,6 +1523,7 @@ namespace HeadlessPlayer
         {
             var go = new GameObject(node.Name);
             if (parent != null) go.transform.SetParent(parent, false);
+            go.transform.localPosition = node.Position;
             foreach (var component in node.Components)
             {
                 if (component == typeof(Transform)) continue;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Canvas, CanvasGroup, AudioSource, ParticleSystem
-// with the modules the game touches, and Collider, as plain holders of their settings.
+// with the modules the game touches, and Collider (box and trigger), Rigidbody, as plain holders of their
+// settings.
 using System;
 
 namespace UnityEngine
@@ -102,6 +103,32 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        /// <summary>A trigger takes no hits but tells the objects entering and leaving it (Engine's trigger contacts).</summary>
+        public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        /// <summary>The rigidbody it moves with: its object's or a parent's.</summary>
+        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+    }
+
+    /// <summary>A box collider: its box (center and size in its object's space) in the world, axis-aligned.</summary>
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var scale = transform.lossyScale;
+                return new Bounds(transform.TransformPoint(center), new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), Mathf.Abs(size.z * scale.z)));
+            }
+        }
+    }
+
+    /// <summary>A body the physics moves (or, kinematic, its object's transform does): its colliders' contacts with triggers are told.</summary>
+    public class Rigidbody : Component
+    {
+        public bool isKinematic { get; set; }
     }
 }

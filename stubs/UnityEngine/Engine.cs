@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the headless player loop. Keeps the live objects,
 // sends the lifecycle messages by reflection as Unity does (Awake, OnEnable, Start, Update,
-// LateUpdate, OnDisable, OnDestroy, OnApplicationPause, OnApplicationQuit), runs coroutines and
+// LateUpdate, OnDisable, OnDestroy, OnApplicationPause, OnApplicationQuit, and a physics step's
+// OnTriggerEnter/OnTriggerExit), runs coroutines and
 // Invoke calls, copies objects for Instantiate, and carries out Destroy and scene loads.
 using System;
 using System.Collections;
@@ -224,6 +225,8 @@ namespace UnityEngine.Headless
 
             // Start, before the first Update of each behaviour
             RunPendingStarts();
+            // the physics step, before Update: its trigger contacts
+            RunTriggerContacts();
 
             foreach (var mb in s_Behaviours.ToArray())
                 if (mb.m_Started && mb.isActiveAndEnabled) Call(mb, "Update");
@@ -240,6 +243,40 @@ namespace UnityEngine.Headless
             RunDestroyQueue();
             Input.EndFrame();
             s_Behaviours.RemoveAll(b => b.m_Destroyed);
+        }
+
+        static readonly HashSet<(Collider, Collider)> s_TriggerContacts = new HashSet<(Collider, Collider)>();
+
+        /// <summary>Tells the objects of a trigger and of a collider that moves with a rigidbody (or of two
+        /// triggers, one with a rigidbody) when their boxes come to overlap (OnTriggerEnter) and when they
+        /// part (OnTriggerExit), as the physics step does; a collider disabled, inactive or destroyed leaves
+        /// its contacts untold.</summary>
+        static void RunTriggerContacts()
+        {
+            var colliders = FindObjects(typeof(Collider), false).Cast<Collider>().Where(c => c.enabled).ToList();
+            var moving = colliders.Where(c => c.attachedRigidbody != null).ToList();
+            var touching = new HashSet<(Collider, Collider)>();
+            if (moving.Count > 0)
+            {
+                var bounds = colliders.ToDictionary(c => c, c => c.bounds);
+                foreach (var a in moving)
+                    foreach (var b in colliders)
+                        if (a != b && (a.isTrigger || b.isTrigger) && !touching.Contains((b, a)) && bounds[a].Intersects(bounds[b]))
+                            touching.Add((a, b));
+            }
+            var live = new HashSet<Collider>(colliders);
+            var parted = s_TriggerContacts.Where(p => !touching.Contains(p) && live.Contains(p.Item1) && live.Contains(p.Item2)).ToList();
+            var entered = touching.Where(p => !s_TriggerContacts.Contains(p)).ToList();
+            s_TriggerContacts.Clear();
+            s_TriggerContacts.UnionWith(touching);
+            foreach (var p in parted) TellContact(p, "OnTriggerExit");
+            foreach (var p in entered) TellContact(p, "OnTriggerEnter");
+        }
+
+        static void TellContact((Collider, Collider) contact, string message)
+        {
+            foreach (var mb in contact.Item1.gameObject.GetComponents<MonoBehaviour>()) if (mb.isActiveAndEnabled) Call(mb, message, contact.Item2);
+            foreach (var mb in contact.Item2.gameObject.GetComponents<MonoBehaviour>()) if (mb.isActiveAndEnabled) Call(mb, message, contact.Item1);
         }
 
         static void Guard(Action a)
@@ -301,6 +338,7 @@ namespace UnityEngine.Headless
             s_DestroyQueue.Clear();
             s_FrameStartActions.Clear();
             s_Deferred.Clear();
+            s_TriggerContacts.Clear();
             s_Defer = 0;
             s_Context.Clear();
             QuitRequested = false;

@@ -74,6 +74,12 @@ namespace UnityEngine
             return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
         }
 
+        public bool Intersects(Bounds bounds)
+        {
+            var a = min; var b = max; var c = bounds.min; var d = bounds.max;
+            return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
+        }
+
         public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
         public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
         public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }

@@ -278,7 +278,8 @@ namespace MyGym.Tests.Jobs
             // sportsman's skip for bucks (the HUD skip panel) once he works out.
             Assert.True(training.Train(exercise, machine.id, sportsman.id));
             Assert.Equal(resources - 1, storage.GetResourcesCount(exercise.needResource));
-            for (int i = 0; i < 300 && sportsman.state != PersonState.Workout; i++) game.Frames(1);
+            // He walks from the sport club to the machine in the gym.
+            for (int i = 0; i < 1200 && sportsman.state != PersonState.Workout; i++) game.Frames(1);
             var skip = sportsman.Skippable.TrySkipAsync(null);
             game.Frames(2);
             Assert.Equal(SkipResult.Skipped, skip.Result);

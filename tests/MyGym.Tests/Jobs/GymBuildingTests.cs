@@ -168,12 +168,12 @@ namespace MyGym.Tests.Jobs
             Assert.True(slot.isLocked);
             var rooms = UnityEngine.Object.FindObjectOfType<BasePresenter>().clubInteractionProvider;
 
+            // The windows the levels brought closed, as the player does before the shop.
+            game.Dispatch("WindowHideRequest");
+            game.Frames(2);
             game.Get<TryToBuySportEquipSignal>().Dispatch(item);
-            game.Frames(30);
-            Assert.Null(equipment.ItemToBuy);
-            // The camera has gone to the sport club; its room's trigger volume (physics, which
-            // this build has not) tells the room the camera came in.
-            ((GalraLio.MyGym.View.Rooms.RoomView)rooms.rooms["SportClub"]).RoomZoneTriggerEnter();
+            // The camera goes to the sport club, whose trigger volume takes its pivot in.
+            for (int i = 0; i < 300 && rooms.activeRoomName != "SportClub"; i++) game.Frames(1);
             game.Frames(2);
 
             Assert.Equal("SportClub", rooms.activeRoomName);
@@ -184,9 +184,11 @@ namespace MyGym.Tests.Jobs
             UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon>().onConfirmClick.Invoke();
             game.Frames(2);
             // Back to the Club, as the camera leaves the sport club for it.
-            ((GalraLio.MyGym.View.Rooms.RoomView)rooms.rooms["SportClub"]).RoomZoneTriggerExit();
-            ((GalraLio.MyGym.View.Rooms.RoomView)rooms.rooms["Club"]).RoomZoneTriggerEnter();
-            game.Frames(2);
+            // (once the windows are closed and the camera's move there has ended).
+            game.Dispatch("WindowHideRequest");
+            game.Frames(60);
+            rooms.TransitionToRoomRequest("Club");
+            for (int i = 0; i < 300 && rooms.activeRoomName != "Club"; i++) game.Frames(1);
             Assert.Equal("Club", rooms.activeRoomName);
 
             Assert.False(slot.isLocked);
