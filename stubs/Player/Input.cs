@@ -320,6 +320,7 @@ namespace HeadlessPlayer
         {
             if (words.Count == 1) return Find(words[0]);
             if (words.Count == 2) return Actor(words[0], words[1]);
+            if (words.Count == 3) return Actor(words[0], words[2], words[1]);
             throw new ArgumentException(usage);
         }
 
@@ -375,13 +376,17 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The active actor of that class (or of a class derived from it) whose id is ID; for an
-        /// overhead icon's class, the icon over the actor whose id is ID.
+        /// overhead icon's class, the icon over the actor whose id is ID (with OWNERCLASS, over the
+        /// actor of that class only: a visitor and a machine may share an id).
         /// </summary>
-        private static GameObject Actor(string className, string id)
+        private static GameObject Actor(string className, string id, string ownerClass = null)
         {
-            if (!GameTypes().Any(t => t.Name == className && typeof(Component).IsAssignableFrom(t)))
-                throw new ArgumentException("the game declares no component class " + className);
-            var found = Object.FindObjectsOfType<Component>().Where(c => c.gameObject.activeInHierarchy && ClassNames(c.GetType()).Contains(className) && Joined(c)).ToList();
+            foreach (var name in new[] { className, ownerClass }.Where(n => n != null))
+                if (!GameTypes().Any(t => t.Name == name && typeof(Component).IsAssignableFrom(t)))
+                    throw new ArgumentException("the game declares no component class " + name);
+            var found = Object.FindObjectsOfType<Component>().Where(c => c.gameObject.activeInHierarchy && ClassNames(c.GetType()).Contains(className) && Joined(c)
+                && (ownerClass == null || c.GetComponent<OverheadUIIcon>()?.Owner is Component owner && ClassNames(owner.GetType()).Contains(ownerClass))).ToList();
+            if (ownerClass != null) className += " over a " + ownerClass;
             if (found.Count == 0) throw new InvalidOperationException("no " + className + " is on screen");
             var match = found.FirstOrDefault(c => Convert.ToString(IdOf(c), CultureInfo.InvariantCulture) == id);
             if (match != null) return match.gameObject;
