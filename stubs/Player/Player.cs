@@ -796,7 +796,9 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The parts the HQ window (a prefab, opened from the city's HQ) reads when it opens: its
-        /// categories (staff, leaderboards, achievements; each opens its window).
+        /// categories (staff, leaderboards, achievements; each opens its window); the wheel of
+        /// fortune window's wheel, which its view model spins (12 slots as the wheel's table, one
+        /// curve; values chosen for this build).
         /// </summary>
         private static void WindowParts()
         {
@@ -805,6 +807,14 @@ namespace HeadlessPlayer
             {
                 foreach (var category in new[] { PlayMakerWindowType.Trainers, PlayMakerWindowType.Leaderboard, PlayMakerWindowType.RankAchievements })
                     Child(hq.transform, category.ToString()).AddComponent<HqCategoryViewModel>().WindowToOpen = category;
+            }
+            var wof = Resources.Load<GameObject>("Windows/WOFWindow");
+            if (wof != null && wof.GetComponentInChildren<GalraLio.MyGym.View.WheelOfFortune.SpinWheel>(true) == null)
+            {
+                var wheel = Child(wof.transform, "Wheel").AddComponent<GalraLio.MyGym.View.WheelOfFortune.SpinWheel>();
+                typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("wheelSize", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wheel, 12);
+                typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("animationCurves", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(wheel, new List<AnimationCurve> { new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) });
             }
         }
 

@@ -196,12 +196,15 @@ namespace MyGym.Tests.Jobs
         public void WheelOfFortuneSpinAfterAnAdCreditsThePrize()
         {
             var wheel = game.Get<LogicWheelOfFortune>();
-            var wallet = game.Get<IWallet>();
             wheel.ResetTimer();
             wheel.RandomizeItems();
             Assert.Equal(12, wheel.Items.Count);
             Assert.False(wheel.CanSpin());
-            // The window offers a video; watched to its end (a later frame), it gives a spin.
+            // The window offers a video (from the videos' start level, one level a time as a
+            // level-up's listeners allow); watched to its end (a later frame), it gives a spin.
+            var profile = game.Get<IPlayerProfileManager>();
+            for (int i = 0; i < 10 && profile.level < GalraLio.MyGym.Data.DataTables.instance.RewardedVideoGlobalsConfig.StartLevel; i++)
+                Record.Exception(() => profile.AddExperience(GalraLio.MyGym.Data.DataTables.instance.playerLevels[profile.level].exp));
             game.Get<WindowRequestSignal>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.WheelOfFortuneWindowType());
             game.Frames(2);
             var window = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.WheelOfFortune.WOFWindowViewModel>();
@@ -210,17 +213,16 @@ namespace MyGym.Tests.Jobs
             Assert.False(wheel.CanSpin());
             game.Frames(2);
             Assert.True(wheel.CanSpin());
-            game.Dispatch("WindowHideRequest");
 
-            Assert.InRange(wheel.Spin(), 0, 11);
-            // The wheel's view stops on a coins prize.
-            int idx = wheel.Items.FindIndex(item => item.Reward is CurrencyReward c && c.CurrencyType == CurrencyType.Coins);
-            int prize = ((CurrencyReward)wheel.Items[idx].Reward).Currency.Amount;
-            int coins = wallet.GetAmountOf(CurrencyType.Coins);
-            wheel.GiveRewardForSpin(idx, true);
-
-            Assert.Equal(coins + prize, wallet.GetAmountOf(CurrencyType.Coins));
+            // The window's spin turns its wheel, which stops on the logic's prize and credits it.
+            int collected = System.Text.RegularExpressions.Regex.Matches(game.Output, "WheelOfFortune Collect").Count;
+            window.Spin();
+            for (int i = 0; i < 600 && wheel.SpinsMade == 0; i++) game.Frames(1);
             Assert.Equal(1, wheel.SpinsMade);
+            Assert.True(window.ShowPrizeAnimation);
+            Assert.Equal(collected + 1, System.Text.RegularExpressions.Regex.Matches(game.Output, "WheelOfFortune Collect").Count);
+            window.OnPrizeReceived();
+            game.Dispatch("WindowHideRequest");
             Assert.False(wheel.CanSpin());
         }
 

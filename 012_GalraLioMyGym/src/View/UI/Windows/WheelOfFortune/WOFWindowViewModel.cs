@@ -37,7 +37,7 @@ namespace GalraLio.MyGym.View.UI.Windows.WheelOfFortune
         private bool isReady = false; //can spin and is not spinning now
         private bool isSpinning = false;
         private Mode currentMode = Mode.NoAd;
-        private SpinWheel spinWheel;
+        private View.WheelOfFortune.SpinWheel spinWheel;
 
         #region Binding fields
         [Inject]
@@ -276,7 +276,7 @@ namespace GalraLio.MyGym.View.UI.Windows.WheelOfFortune
 
 
         //wheel of fortune UI item
-        private SpinWheel wheel
+        private View.WheelOfFortune.SpinWheel wheel
         {
             get { return this.spinWheel; }
             set
@@ -342,7 +342,7 @@ namespace GalraLio.MyGym.View.UI.Windows.WheelOfFortune
             // This must be set before UpdateView, which calls PreventWindowClose on it.
             _windowManager = GUIRoot.instance.windows;
             UpdateView();
-            wheel = GetComponentInChildren<SpinWheel>();
+            wheel = GetComponentInChildren<View.WheelOfFortune.SpinWheel>();
             WheelOfFortuneSpinFinished.AddListener(OnItemSelected);
             SetUpItems();
         }
