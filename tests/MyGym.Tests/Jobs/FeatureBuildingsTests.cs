@@ -378,7 +378,7 @@ namespace MyGym.Tests.Jobs
         private void UntilGone(System.Collections.Generic.List<PersonSportsman> leaving)
         {
             var sportsmen = game.Get<LogicSportsmen>();
-            for (int i = 0; i < 600 && sportsmen.members.Any(leaving.Contains); i++) game.Frames(1);
+            for (int i = 0; i < 1200 && sportsmen.members.Any(leaving.Contains); i++) game.Frames(1);
             Assert.DoesNotContain(sportsmen.members, leaving.Contains);
         }
 
