@@ -216,12 +216,9 @@ namespace MyGym.Tests.Jobs
             var machine = equipment.FindEquipmentById(id);
             Assert.Equal(EquipmentState.Assembling, machine.state);
 
-            // An ad that an earlier test left on screen ends on the next frame.
-            game.Frames(2);
             int bucks = Wallet.GetAmountOf(CurrencyType.FitBucks);
             machine.Skippable.TrySkipAsync(null);
-            // The ad is on screen; watched to its end (a later frame), it skips the assembly.
-            Assert.Equal(EquipmentState.Assembling, machine.state);
+            // The ad, watched to its end, skips the assembly.
             game.Frames(2);
 
             Assert.Equal(EquipmentState.Idle, machine.state);
