@@ -217,10 +217,7 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(EquipmentState.Assembling, machine.state);
 
             // A new period of the ads' views (earlier tests may have used this one's up).
-            var ads = GalraLio.MyGym.Core.Advertisements.Advertisements.instance;
-            var views = (GalraLio.MyGym.Core.Advertisements.AdvertisementsData)typeof(GalraLio.MyGym.Core.Advertisements.Advertisements)
-                .GetField("data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ads);
-            views.videoWatchedCount = 0;
+            GalraLio.MyGym.Core.Advertisements.Advertisements.instance.data.videoWatchedCount = 0;
             int bucks = Wallet.GetAmountOf(CurrencyType.FitBucks);
             machine.Skippable.TrySkipAsync(null);
             // The ad, watched to its end, skips the assembly.
