@@ -798,7 +798,9 @@ namespace HeadlessPlayer
         /// The parts the HQ window (a prefab, opened from the city's HQ) reads when it opens: its
         /// categories (staff, leaderboards, achievements; each opens its window); the wheel of
         /// fortune window's wheel, which its view model spins (12 slots as the wheel's table, one
-        /// curve; values chosen for this build).
+        /// curve; values chosen for this build); the special offers window's generic offer, a
+        /// prefab of its own (an asset, blank from Resources, not a child of the window), which the
+        /// window copies for the offer it shows.
         /// </summary>
         private static void WindowParts()
         {
@@ -815,6 +817,16 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("wheelSize", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wheel, 12);
                 typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("animationCurves", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(wheel, new List<AnimationCurve> { new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) });
+            }
+            var offers = Resources.Load<GalraLio.MyGym.View.UI.Windows.Offers.SpecialOffersViewModel>("Windows/SpecialOffersWindow");
+            var offerField = typeof(GalraLio.MyGym.View.UI.Windows.Offers.SpecialOffersViewModel).GetField("genericOfferPrefab", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (offers != null && offerField.GetValue(offers) is Component template && template.transform.parent == offers.transform)
+            {
+                Object.DestroyImmediate(template.gameObject);
+                var offer = Resources.Load<GameObject>("Player/GenericOffer");
+                offer.AddComponent<RectTransform>();
+                offerField.SetValue(offers, offer.AddComponent<GalraLio.MyGym.View.UI.Windows.Offers.OfferViewModel>());
+                Link(new[] { offer });
             }
         }
 
