@@ -32,8 +32,11 @@ namespace GalraLio.MyGym.View.UI.Windows
         public override void BeforeClose()
         {
             base.BeforeClose();
-            // Runs after the base close steps, so the callback sees the window already closing.
-            optsOnCloseAction?.Invoke();
+            // Runs after the base close steps, so the callback sees the window already closing;
+            // once (a callback that closes windows comes back here through CloseWindows).
+            var onClose = optsOnCloseAction;
+            optsOnCloseAction = null;
+            onClose?.Invoke();
         }
 
         public override void OnBackgroundClick()
