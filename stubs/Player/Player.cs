@@ -744,10 +744,20 @@ namespace HeadlessPlayer
         /// <summary>
         /// The parts the GUI root's windows that the HUD and the HQ open read when they open and
         /// start: the bank's grid of packs, which it sizes to fit, and the achievements' scroll
-        /// view, which scrolls their list of items (a UI object, whose position it sets).
+        /// view, which scrolls their list of items (a UI object, whose position it sets); the daily
+        /// quests window's panels, one for each item its list gets (its collection binding's
+        /// template), each a flipping panel whose Flip the quest's Flip event calls (the template's
+        /// event binding).
         /// </summary>
         private static void GuiParts(GameObject[] made)
         {
+            foreach (var daily in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.Quests.DailyQuestsWindowViewModel>(true)))
+                daily.DailyQuests.CollectionChanged += (list, change) =>
+                {
+                    if (change.Action != UnityWeld.Binding.NotifyCollectionChangedAction.Add) return;
+                    var panel = Child(daily, "DailyQuest" + change.NewStartingIndex).AddComponent<GalraLio.MyGym.View.UI.Windows.Quests.FlippingPanel>();
+                    new UnityWeld.Binding.EventWatcher(panel, change.NewItems[0], "Flip", "Flip").Connect();
+                };
             foreach (var bank in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.BankWindow>(true)))
                 Child(bank, "Packs").AddComponent<UnityEngine.UI.GridLayoutGroup>();
             foreach (var achievements in made.SelectMany(r => r.GetComponentsInChildren<RankAchievmentsView>(true)))
