@@ -747,10 +747,11 @@ namespace HeadlessPlayer
         /// view, which scrolls their list of items (a UI object, whose position it sets); the daily
         /// quests window's panels, one for each item its list gets (its collection binding's
         /// template), each a flipping panel whose Flip the quest's Flip event calls (the template's
-        /// event binding).
+        /// event binding); the settings window's legal text pop-up.
         /// </summary>
         private static void GuiParts(GameObject[] made)
         {
+            foreach (var settings in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.General.SettingsWindowViewModel>(true))) LegalTextPopUp(settings);
             foreach (var daily in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.Quests.DailyQuestsWindowViewModel>(true)))
                 daily.DailyQuests.CollectionChanged += (list, change) =>
                 {
@@ -810,7 +811,8 @@ namespace HeadlessPlayer
         /// fortune window's wheel, which its view model spins (12 slots as the wheel's table, one
         /// curve; values chosen for this build); the special offers window's generic offer, a
         /// prefab of its own (an asset, blank from Resources, not a child of the window), which the
-        /// window copies for the offer it shows.
+        /// window copies for the offer it shows; the terms of use and settings windows' legal text
+        /// pop-ups.
         /// </summary>
         private static void WindowParts()
         {
@@ -828,6 +830,8 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("animationCurves", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(wheel, new List<AnimationCurve> { new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) });
             }
+            LegalTextPopUp(Resources.Load<GalraLio.MyGym.Core.Legal.Views.TermsOfUseWindowViewModel>("Windows/TermsOfUseWindow"));
+            LegalTextPopUp(Resources.Load<GalraLio.MyGym.View.UI.Windows.General.SettingsWindowViewModel>("Windows/SettingsWindow"));
             var offers = Resources.Load<GalraLio.MyGym.View.UI.Windows.Offers.SpecialOffersViewModel>("Windows/SpecialOffersWindow");
             var offerField = typeof(GalraLio.MyGym.View.UI.Windows.Offers.SpecialOffersViewModel).GetField("genericOfferPrefab", BindingFlags.Instance | BindingFlags.NonPublic);
             if (offers != null && offerField.GetValue(offers) is Component template && template.transform.parent == offers.transform)
@@ -838,6 +842,22 @@ namespace HeadlessPlayer
                 offerField.SetValue(offers, offer.AddComponent<GalraLio.MyGym.View.UI.Windows.Offers.OfferViewModel>());
                 Link(new[] { offer });
             }
+        }
+
+        /// <summary>
+        /// The legal text pop-up of a window whose view model asks for a legal text (the terms of
+        /// use', the settings'): its view model, which ShowText fades in with the text, bound to the
+        /// window view model's LegalTextRequested event (the prefab's event binding).
+        /// </summary>
+        private static void LegalTextPopUp(Component window)
+        {
+            if (window == null || window.GetComponentInChildren<GalraLio.MyGym.Core.Legal.Views.LegalTextPopUpViewModel>(true) != null) return;
+            var popUp = Child(window, "LegalTextPopUp");
+            popUp.AddComponent<CanvasGroup>();
+            popUp.AddComponent<GalraLio.MyGym.Core.Legal.Views.LegalTextPopUpViewModel>();
+            var binding = popUp.AddComponent<UnityWeld.Binding.ViewModelEventBinding>();
+            binding.viewModelEventName = window.GetType().Name + ".LegalTextRequested";
+            binding.uiMethodName = nameof(GalraLio.MyGym.Core.Legal.Views.LegalTextPopUpViewModel) + "." + nameof(GalraLio.MyGym.Core.Legal.Views.LegalTextPopUpViewModel.ShowText);
         }
 
         /// <summary>
