@@ -1376,13 +1376,15 @@ namespace HeadlessPlayer
         /// <summary>
         /// How the camera's pivot moves (values chosen for this build): anywhere within 60 units of
         /// the scene's centre (the rooms are 30 apart), closing on its goal a good part of the way
-        /// each frame; the pivot is a point collider on a kinematic body, which the rooms' trigger
+        /// each frame, and a finger's drag on the screen pans it as far as the floor moved under
+        /// the finger; the pivot is a point collider on a kinematic body, which the rooms' trigger
         /// volumes take in.
         /// </summary>
         private static void CameraParts(GalraLio.MyGym.View.CameraHelpers.CameraController camera)
         {
             typeof(GalraLio.MyGym.View.CameraHelpers.CameraController).GetField("cameraMovementRadius", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, 2f * RoomsApart);
             camera.cameraMove.smoothness = 20f;
+            camera.cameraMove.moveMultiplier = 1f;
             camera.transform.parent.GetComponent<BoxCollider>().size = Vector3.zero;
             camera.transform.parent.GetComponent<Rigidbody>().isKinematic = true;
         }
