@@ -1422,6 +1422,7 @@ namespace HeadlessPlayer
             foreach (var juice in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Juice.MakeJuiceView>(true))) MakeJuiceParts(juice);
             foreach (var tooltip in made.SelectMany(r => r.GetComponentsInChildren<TooltipView>(true))) TooltipParts(tooltip);
             foreach (var fx in made.SelectMany(r => r.GetComponentsInChildren<UiFx>(true))) UiFxParts(fx);
+            foreach (var training in made.SelectMany(r => r.GetComponentsInChildren<SportsmanTrainingView>(true))) SportsmanTrainingParts(training);
             // The point over the juice bar that its cloud of ready juices stands at, and its
             // counter, where the juices are made: a tap on it shows the juice window (its click
             // trigger's listener, as the scene file's, calls the window's ShowByCityClick).
@@ -1555,6 +1556,23 @@ namespace HeadlessPlayer
             item.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudViewItem>();
             holder.prefab = prefab.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView>();
             Link(new[] { prefab });
+        }
+
+        /// <summary>
+        /// The sportsman training window's exercise cards, which it lists in its field (three, as
+        /// many as the sport equipment's exercises in the table), each with the named parts it
+        /// fills and its train button.
+        /// </summary>
+        private static void SportsmanTrainingParts(SportsmanTrainingView view)
+        {
+            view.exerciceViews = Enumerable.Range(0, 3).Select(i =>
+            {
+                var card = Child(view, "exercise" + i);
+                ViewItems.Make(card, typeof(SportsmanTrainingExerciceView));
+                var exercise = card.AddComponent<SportsmanTrainingExerciceView>();
+                exercise.trainButton = Child(card.transform, "trainButton").AddComponent<UnityEngine.UI.Button>();
+                return exercise;
+            }).ToArray();
         }
 
         /// <summary>The tooltip's own canvas (which gives it the GUI camera) and its fade group.</summary>
