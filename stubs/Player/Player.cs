@@ -139,14 +139,16 @@ namespace HeadlessPlayer
                     // The rooms (under the game's context, which injects their views), listed in
                     // its GameObjectsArray, the gym's own first: one for each kind the room
                     // manager makes (RoomFactory), each named for its RoomType, the gym and the
-                    // city at the scene's centre, the sport club and the juice bar on either side.
+                    // city at the scene's centre, the sport club and the juice bar on either side,
+                    // the juice bar add-on's cafe (whose floor its shop paints) in the juice bar.
                     new Node(GalraLio.MyGym.Presentation.Facades.RoomsPresenterBase.roomsRootObjectName, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                         Room(GalraLio.MyGym.Data.Room.RoomType.Club,
                             // The sport equipment's slot (static, locked until bought; set in BuildScene).
                             new Node(SportEquipmentSlot, new[] { typeof(GalraLio.MyGym.View.Actors.EquipmentWorkstationActor), typeof(MeshRenderer), typeof(GalraLio.MyGym.View.Actors.OverheadUI.EquipmentOverheadWorldPositionProvider) })),
                         Room(GalraLio.MyGym.Data.Room.RoomType.City),
                         Room(GalraLio.MyGym.Data.Room.RoomType.SportClub),
-                        Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar))),
+                        Room(GalraLio.MyGym.Data.Room.RoomType.JuiceBar),
+                        Room(GalraLio.MyGym.Data.Room.RoomType.JuiceCafe))),
                 // The sport lane quest board, found by its tag, with its planks in a GameObjectsArray.
                 new Node(SportLaneQuestBoard, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                     new Node("Plank1", typeof(GalraLio.MyGym.View.Actions.LeanTweenTransform)),
@@ -158,17 +160,17 @@ namespace HeadlessPlayer
         /// <summary>
         /// A room object: its view and its conductor (which the view requires), whose setup data (set in BuildScene) is
         /// of the RoomType the object is named for, with the other values as RoomSetupData gives;
-        /// where it stands and, but for the city (which the passers-by walk, not the camera), its
-        /// trigger volume, which tells its view when the camera's pivot comes in and goes out (set
+        /// where it stands and, but for the city (which the passers-by walk, not the camera) and the
+        /// juice cafe (in the juice bar, whose volume the camera is in), its trigger volume, which tells its view when the camera's pivot comes in and goes out (set
         /// in RoomZones). Places and sizes chosen for this build.
         /// </summary>
         private static Node Room(GalraLio.MyGym.Data.Room.RoomType type, params Node[] children)
         {
-            var zone = type == GalraLio.MyGym.Data.Room.RoomType.City ? new Node[0] : new[] { new Node(RoomZone, new[] { typeof(BoxCollider), typeof(GalraLio.MyGym.View.Actions.TriggerHandler) }) };
+            var zone = type == GalraLio.MyGym.Data.Room.RoomType.City || type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe ? new Node[0] : new[] { new Node(RoomZone, new[] { typeof(BoxCollider), typeof(GalraLio.MyGym.View.Actions.TriggerHandler) }) };
             return new Node(type.ToString(), typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView), children.Concat(zone).ToArray())
             {
                 Position = type == GalraLio.MyGym.Data.Room.RoomType.SportClub ? new Vector3(RoomsApart, 0f, 0f)
-                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceBar ? new Vector3(-RoomsApart, 0f, 0f) : Vector3.zero,
+                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceBar || type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe ? new Vector3(-RoomsApart, 0f, 0f) : Vector3.zero,
             };
         }
 
@@ -1120,6 +1122,7 @@ namespace HeadlessPlayer
                 [GalraLio.MyGym.Data.Room.RoomType.JuiceBar] = new[] { "juicer" },
                 [GalraLio.MyGym.Data.Room.RoomType.SportClub] = new[] { "sportsman" },
                 [GalraLio.MyGym.Data.Room.RoomType.City] = new[] { "passerby" },
+                [GalraLio.MyGym.Data.Room.RoomType.JuiceCafe] = new string[0],
             };
             var names = persons[setup.roomType]
                 .SelectMany(p => new[] { p + "_spawn", p + "_despawn", p + "_lobby", p + "_spawn_tutorial", p + "_lobby_tutorial", p + "_idle" });
