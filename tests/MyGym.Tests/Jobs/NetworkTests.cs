@@ -544,6 +544,37 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
+        public void DebugPanelsFastBreakageWearsAUsedMachineByItsFastCosts()
+        {
+            // Row 23: the debug panel's fast equipment breakage makes each exercise cost the
+            // DebugHacks' fast costs (30–60 HP), so that a machine breaks within a few uses.
+            var dbg = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.GUIRoot>().dbgView;
+            var equipment = game.Get<IEquipmentManager>();
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(1, new EquipmentPlacement(new RoomCoordinates(6, 1), 0));
+            var machine = equipment.FindEquipmentById(id);
+            machine.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+            equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
+            var exercise = machine.estateType.exercises.Last();
+            var cost = GalraLio.MyGym.Logic.DebugHacks.fastEquipmentBreakageCosts[machine.estateType.GetExerciseTier(exercise)];
+            int health = machine.health;
+            dbg.gameObject.SetActive(true);
+            try
+            {
+                dbg.fastEquipmentBreakage.isOn = true;
+                machine.SchedulePendingExercise();
+                machine.StartPendingExercise(PersonData.InvalidId, exercise, 1);
+                machine.EndExercise();
+                Assert.InRange(health - machine.health, cost.minHPCost, cost.maxHPCost);
+            }
+            finally
+            {
+                GalraLio.MyGym.Logic.DebugHacks.fastEquipmentBreakage = false;
+                dbg.gameObject.SetActive(false);
+            }
+        }
+
+        [Fact]
         public void ContactSupportOpensAMailWithTheProfileAndVersion()
         {
             // Row 25: the settings window's mail button dispatches ContactSupportRequest.

@@ -65,7 +65,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
         public override Resource repairCost => RepairCost;
         public override int repairResourcesAvailable => Storage.GetResourcesCount(RepairCost.Type);
         public override int maxSameEquipmentCount => maxSameCount;
-        public override EquipmentUseHPCosts[] useHPCosts => equipmentUseHPCosts;
+        public override EquipmentUseHPCosts[] useHPCosts => DebugHacks.fastEquipmentBreakage ? DebugHacks.fastEquipmentBreakageCosts : equipmentUseHPCosts;
         public override int initialHP => equipmentInitialHP;
         public override int minHP => equipmentMinHP;
         public override int maxHP => equipmentMaxHP;
