@@ -969,6 +969,9 @@ namespace HeadlessPlayer
                 equipment.repairPrefabs = new GalraLio.MyGym.Presentation.Facades.RepairPrefab[0];
                 equipment.hintTextIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.HintTextIcon>("HintTextIcon");
                 equipment.equipmentOverheadIconPrefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button));
+                // The icon over a machine a friend has fixed (his avatar, a tap takes the fix).
+                typeof(GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerBase).GetField("fixedEquipIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(equipment, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.FixedEquipIcon>("FixedEquipIcon", typeof(UnityEngine.UI.Button)));
                 // The placement panel over a machine being placed (its confirm, cancel, rotate and sell buttons).
                 // The spinner shown over a machine pressed long enough to be moved.
                 if (equipment is GalraLio.MyGym.Presentation.Facades.PresentationEquipmentManagerGame game)
