@@ -1112,7 +1112,7 @@ namespace HeadlessPlayer
         /// in the first room holding them: the gym its visitors' and trainers', the juice bar its
         /// juicers', the sport club its sportsmen's, the city its passers-by's; and the queue's
         /// places in a row outside), the limits of the gym's and the juice bar's visitors, and the
-        /// juice bar's stools. Values made up for this build.
+        /// juice bar's stools and their trays. Values made up for this build.
         /// </summary>
         private static void PersonZones(GalraLio.MyGym.View.Rooms.RoomConductor conductor, GalraLio.MyGym.Data.Room.RoomSetupData setup)
         {
@@ -1135,8 +1135,11 @@ namespace HeadlessPlayer
             {
                 var drink = GalraLio.MyGym.Data.DataTables.instance.juiceRecipes.Select(r => r.exercise_id).FirstOrDefault();
                 var stoolType = GalraLio.MyGym.Data.DataTables.instance.estateTypes.Values.FirstOrDefault(e => e.exercisesIds.Contains(drink));
+                // The trays where a served juice stands (the presenter's points, named for each stool).
+                var trays = Child(conductor, "_JuiceTrays");
                 for (int i = 0; stoolType != null && i < 3; i++)
                 {
+                    Child(trays.transform, "JuiceBarStool_" + i);
                     var stool = Child(conductor.roomObject != null ? conductor.roomObject.transform : conductor.transform, "JuiceBarStool_" + i);
                     stool.transform.localPosition = new Vector3(2f + 2f * i, 0f, 2f);
                     stool.AddComponent<MeshRenderer>();
