@@ -573,8 +573,15 @@ namespace HeadlessPlayer
                 var holder = new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>("MailboxIcon") };
                 typeof(GalraLio.MyGym.View.News.MailboxCityObject).GetField("iconHolder", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mailbox, holder);
             }
+            // Each room's unblockable cell, and its expand (unlock) icon and expand timer icon over its icon point.
             foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
+            {
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("UnblockableCellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, UnblockableCell());
+                typeof(GalraLio.MyGym.View.Rooms.RoomView).GetField("expandOverheadIcon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
+                    new GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon.Holder { prefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(room.name + "ExpandIcon", typeof(UnityEngine.UI.Button)) });
+                typeof(GalraLio.MyGym.View.Rooms.RoomView).GetField("expandPendingOverheadIcon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
+                    new GalraLio.MyGym.View.UI.HUD.TimerIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.TimerIcon>(room.name + "ExpandTimerIcon") });
+            }
             foreach (var list in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Base.UIBaseView>(true)))
             {
                 var field = list.GetType().GetField("itemPrefab");
