@@ -573,8 +573,15 @@ namespace HeadlessPlayer
                 var holder = new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>("MailboxIcon") };
                 typeof(GalraLio.MyGym.View.News.MailboxCityObject).GetField("iconHolder", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mailbox, holder);
             }
+            // Each room's unblockable cell, and its expand (unlock) icon and expand timer icon over its icon point.
             foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
+            {
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("UnblockableCellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, UnblockableCell());
+                typeof(GalraLio.MyGym.View.Rooms.RoomView).GetField("expandOverheadIcon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
+                    new GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon.Holder { prefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(room.name + "ExpandIcon", typeof(UnityEngine.UI.Button)) });
+                typeof(GalraLio.MyGym.View.Rooms.RoomView).GetField("expandPendingOverheadIcon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
+                    new GalraLio.MyGym.View.UI.HUD.TimerIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.TimerIcon>(room.name + "ExpandTimerIcon") });
+            }
             foreach (var list in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Base.UIBaseView>(true)))
             {
                 var field = list.GetType().GetField("itemPrefab");
@@ -1115,7 +1122,7 @@ namespace HeadlessPlayer
         /// in the first room holding them: the gym its visitors' and trainers', the juice bar its
         /// juicers', the sport club its sportsmen's, the city its passers-by's; and the queue's
         /// places in a row outside), the limits of the gym's and the juice bar's visitors, and the
-        /// juice bar's stools. Values made up for this build.
+        /// juice bar's stools and their trays. Values made up for this build.
         /// </summary>
         private static void PersonZones(GalraLio.MyGym.View.Rooms.RoomConductor conductor, GalraLio.MyGym.Data.Room.RoomSetupData setup)
         {
@@ -1138,8 +1145,11 @@ namespace HeadlessPlayer
             {
                 var drink = GalraLio.MyGym.Data.DataTables.instance.juiceRecipes.Select(r => r.exercise_id).FirstOrDefault();
                 var stoolType = GalraLio.MyGym.Data.DataTables.instance.estateTypes.Values.FirstOrDefault(e => e.exercisesIds.Contains(drink));
+                // The trays where a served juice stands (the presenter's points, named for each stool).
+                var trays = Child(conductor, "_JuiceTrays");
                 for (int i = 0; stoolType != null && i < 3; i++)
                 {
+                    Child(trays.transform, "JuiceBarStool_" + i);
                     var stool = Child(conductor.roomObject != null ? conductor.roomObject.transform : conductor.transform, "JuiceBarStool_" + i);
                     stool.transform.localPosition = new Vector3(2f + 2f * i, 0f, 2f);
                     stool.AddComponent<MeshRenderer>();
