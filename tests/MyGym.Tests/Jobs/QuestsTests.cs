@@ -622,5 +622,51 @@ namespace MyGym.Tests.Jobs
             for (int i = 0; i < 900 && ((GalraLio.MyGym.Logic.Persons.IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>()).persons.ContainsKey(juicer.id); i++) game.Frames(1);
             game.FinishTutorials();
         }
+
+        // Row 48: a claimed daily quest's cooldown skipped draws a new quest at random; from level 6
+        // on, the draw must not take the enum's old DailyQuest type (009 renamed it BackPack; it has
+        // no quest class), which threw in DailyQuest.Create and left the claimed quest in place.
+        [Fact]
+        public void ANewDailyQuestDrawnAtRandomIsOneTheGameCanMake()
+        {
+            var quest = OpenDailyQuest();
+            var manager = game.Get<LogicQuests>().DailyQuests;
+            // The draw's first picks (a claimable daily bonus, a VideoAd not claimed this hour) put
+            // aside for the test, and given back after it.
+            var bonus = game.Get<LogicQuests>().DailyBonus;
+            var bonusData = typeof(GalraLio.MyGym.Logic.Quests.DailyBonus.DailyBonusLogic)
+                .GetField("persistentData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(bonus);
+            var data = bonusData.GetType().GetField("data").GetValue(bonusData);
+            var accepted = data.GetType().GetField("acceptedByUser");
+            var wasAccepted = accepted.GetValue(data);
+            var lastClaimed = new System.Collections.Generic.Dictionary<DailyQuestType, double>(manager.LastClaimed);
+            accepted.SetValue(data, true);
+            manager.LastClaimed[DailyQuestType.VideoAd] = System.TimeSpan.FromTicks(System.DateTime.UtcNow.Ticks).TotalSeconds;
+            try
+            {
+            var generator = new DailyQuestGenerator();
+            game.Get<strange.extensions.injector.api.IInjectionBinder>().injector.Inject(generator, false);
+            // The generator sees level 8 (the game's own level is left as it is for the other tests).
+            var profile = System.Reflection.DispatchProxy.Create<IPlayerProfileManager, LevelEight>();
+            ((LevelEight)(object)profile).Real = generator.PlayerProfile;
+            generator.PlayerProfile = profile;
+            for (int i = 0; i < 200; i++)
+                Assert.NotEqual(DailyQuestType.DailyQuest, generator.ReCreateQuest(quest).DailyQuestType);
+            }
+            finally
+            {
+                accepted.SetValue(data, wasAccepted);
+                manager.LastClaimed = lastClaimed;
+            }
+        }
+
+        /// <summary>A player profile at level 8, the rest the game's own.</summary>
+        public class LevelEight : System.Reflection.DispatchProxy
+        {
+            public IPlayerProfileManager Real;
+
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+                => method.Name == "get_level" ? 8 : method.Invoke(Real, args);
+        }
     }
 }

@@ -404,7 +404,8 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
                 do
                 {
                     var rndQuestType = (DailyQuestType) fIterator;
-                    if (GetDailyQuestMinLevel(rndQuestType) <= this.PlayerProfile.level)
+                    // DailyQuest is the old name of BackPack (DailyTypeConvertor): no quest is made of it.
+                    if (rndQuestType != DailyQuestType.DailyQuest && GetDailyQuestMinLevel(rndQuestType) <= this.PlayerProfile.level)
                     {
                         rndQuestTypes.Add(rndQuestType);
                     }
