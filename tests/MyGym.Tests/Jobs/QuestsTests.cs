@@ -644,14 +644,14 @@ namespace MyGym.Tests.Jobs
             manager.LastClaimed[DailyQuestType.VideoAd] = System.TimeSpan.FromTicks(System.DateTime.UtcNow.Ticks).TotalSeconds;
             try
             {
-            var generator = new DailyQuestGenerator();
-            game.Get<strange.extensions.injector.api.IInjectionBinder>().injector.Inject(generator, false);
-            // The generator sees level 8 (the game's own level is left as it is for the other tests).
-            var profile = System.Reflection.DispatchProxy.Create<IPlayerProfileManager, LevelEight>();
-            ((LevelEight)(object)profile).Real = generator.PlayerProfile;
-            generator.PlayerProfile = profile;
-            for (int i = 0; i < 200; i++)
-                Assert.NotEqual(DailyQuestType.DailyQuest, generator.ReCreateQuest(quest).DailyQuestType);
+                var generator = new DailyQuestGenerator();
+                game.Get<strange.extensions.injector.api.IInjectionBinder>().injector.Inject(generator, false);
+                // The generator sees level 8 (the game's own level is left as it is for the other tests).
+                var profile = System.Reflection.DispatchProxy.Create<IPlayerProfileManager, LevelEight>();
+                ((LevelEight)(object)profile).Real = generator.PlayerProfile;
+                generator.PlayerProfile = profile;
+                for (int i = 0; i < 200; i++)
+                    Assert.NotEqual(DailyQuestType.DailyQuest, generator.ReCreateQuest(quest).DailyQuestType);
             }
             finally
             {
