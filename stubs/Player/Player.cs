@@ -158,11 +158,12 @@ namespace HeadlessPlayer
         };
 
         /// <summary>
-        /// A room object: its view and its conductor (which the view requires), whose setup data (set in BuildScene) is
-        /// of the RoomType the object is named for, with the other values as RoomSetupData gives;
-        /// where it stands and, but for the city (which the passers-by walk, not the camera) and the
-        /// juice cafe (in the juice bar, whose volume the camera is in), its trigger volume, which tells its view when the camera's pivot comes in and goes out (set
-        /// in RoomZones). Places and sizes chosen for this build.
+        /// A room object: its view and its conductor (which the view requires), whose setup data
+        /// (set in BuildScene) is of the RoomType the object is named for, with the other values as
+        /// RoomSetupData gives; where it stands and, but for the city (which the passers-by walk,
+        /// not the camera) and the juice cafe (in the juice bar, whose volume the camera is in),
+        /// its trigger volume, which tells its view when the camera's pivot comes in and goes out
+        /// (set in RoomZones). Places and sizes chosen for this build.
         /// </summary>
         private static Node Room(GalraLio.MyGym.Data.Room.RoomType type, params Node[] children)
         {

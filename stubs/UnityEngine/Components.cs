@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Canvas, CanvasGroup, AudioSource, ParticleSystem
-// with the modules the game touches, and Collider (box and trigger), Rigidbody, as plain holders of their
-// settings.
+// with the modules the game touches, Collider (box and trigger) and Rigidbody, as plain holders of
+// their settings.
 using System;
 
 namespace UnityEngine

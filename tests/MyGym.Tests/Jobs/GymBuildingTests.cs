@@ -183,8 +183,8 @@ namespace MyGym.Tests.Jobs
             int coins = Wallet.GetAmountOf(CurrencyType.Coins);
             UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.OverheadUI.Components.EquipmentPlacementIcon>().onConfirmClick.Invoke();
             game.Frames(2);
-            // Back to the Club, as the camera leaves the sport club for it.
-            // (once the windows are closed and the camera's move there has ended).
+            // Back to the Club, as the camera leaves the sport club for it (once the windows are
+            // closed and the camera's move there has ended).
             game.Dispatch("WindowHideRequest");
             game.Frames(60);
             rooms.TransitionToRoomRequest("Club");
@@ -220,7 +220,8 @@ namespace MyGym.Tests.Jobs
             GalraLio.MyGym.Core.Advertisements.Advertisements.instance.data.videoWatchedCount = 0;
             int bucks = Wallet.GetAmountOf(CurrencyType.FitBucks);
             machine.Skippable.TrySkipAsync(null);
-            // The ad, watched to its end, skips the assembly.
+            // The ad is on screen; watched to its end (a later frame), it skips the assembly.
+            Assert.Equal(EquipmentState.Assembling, machine.state);
             game.Frames(2);
 
             Assert.Equal(EquipmentState.Idle, machine.state);
