@@ -27,9 +27,10 @@ namespace UnityEngine
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
-        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
-        public float sqrMagnitude { get { return x * x + y * y + z * z; } }
-        public Vector3 normalized { get { return Normalize(this); } }
+        // A saved vector holds its x, y and z only, as the engine's JSON converters write it.
+        [Newtonsoft.Json.JsonIgnore] public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+        [Newtonsoft.Json.JsonIgnore] public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+        [Newtonsoft.Json.JsonIgnore] public Vector3 normalized { get { return Normalize(this); } }
 
         public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
         public void Normalize() { this = Normalize(this); }
