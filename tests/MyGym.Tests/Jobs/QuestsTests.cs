@@ -660,6 +660,30 @@ namespace MyGym.Tests.Jobs
             }
         }
 
+        // Row 48: the starter "Equipment" daily quest (StartedQuestConfigs: its machine given as
+        // Data) counts an exercise ended on a machine of that kind; its related id, which the
+        // quest compares with the machine's, was left 0, so it never counted.
+        [Fact]
+        public void StarterEquipmentDailyQuestCountsAnExerciseOnItsMachine()
+        {
+            var generator = new DailyQuestGenerator();
+            game.Get<strange.extensions.injector.api.IInjectionBinder>().injector.Inject(generator, false);
+            // The starter quests are made only while the player has no daily quest: made here as Create makes them.
+            var config = GalraLio.MyGym.Data.DataTables.instance.DailyQuestSettings.StartedQuestConfigs.First(c => c.Type == DailyQuestType.Equipment);
+            var data = (DailyQuestData)typeof(DailyQuestGenerator)
+                .GetMethod("GenerateQuestData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(generator, new object[] { config.Type, 0.1f, 0, config.GetQuestGradeConfig(0) });
+            var quest = GalraLio.MyGym.Logic.Quests.DailyQuest.DailyQuest.Create(data);
+            var machine = new GalraLio.MyGym.Logic.Estate.Equipment();
+            machine.Init(new EquipmentData(9999, data.equipment, RoomType.Club, 100));
+            // The exercise-ended event as the quest receives it (sent to all, it would reach the game's other listeners).
+            typeof(GalraLio.MyGym.Logic.Quests.DailyQuest.Types.EquipmentDailyQuest)
+                .GetMethod("OnCharacterEndedExerciseEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(quest, new object[] { null, machine, data.equipment.exercises[0],
+                    GalraLio.MyGym.Data.Person.ExerciseInitiator.Player, GalraLio.MyGym.Logic.Persons.ExerciseFlags.None });
+            Assert.Equal(1, quest.IterationsDone);
+        }
+
         /// <summary>A player profile at level 8, the rest the game's own.</summary>
         public class LevelEight : System.Reflection.DispatchProxy
         {

@@ -220,6 +220,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
                 {
                     case JOp.Data:
                         data.equipment = DataTables.estateTypes[questConfig.Equipment.Data[0]];
+                        data.relatedId = data.equipment.id;
                         break;
                     
                     case JOp.Range:
