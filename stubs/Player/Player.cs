@@ -902,12 +902,26 @@ namespace HeadlessPlayer
         /// <summary>
         /// The Xmas tree: its view, the point its icon stands on, its gift spawner's and restorer's
         /// state machines, its animator, and an overhead icon (a button) for each of its states.
+        /// The state machines are prefabs of their own (blank, from Resources: the stand-in's
+        /// machine keeps its graph out of a copy of the tree): the spawner, at "ADD N GIFTS" and
+        /// "ADD GIFT", places the gifts given under the tree (SaveCollectedGift, once for each gift
+        /// the tree can hold: the logic places those waiting and no more; the gifts' falling and
+        /// looks are not here); the restorer's gift arrays are as long as the tree's gifts.
         /// </summary>
         private static GameObject XmasTree()
         {
             var prefab = Resources.Load<GameObject>("Player/XmasTree");
             if (prefab.GetComponent<GalraLio.MyGym.Modules.Xmas.Tree.TreeView>() != null) return prefab;
             var tree = prefab.AddComponent<GalraLio.MyGym.Modules.Xmas.Tree.TreeView>();
+            int gifts = new GalraLio.MyGym.Modules.Xmas.XmasConfig().GiftsLimit;
+            var spawner = Resources.Load<GameObject>("Player/XmasGiftSpawner").AddComponent<PlayMakerFSM>();
+            spawner.Fsm.AddState("Waiting");
+            spawner.Fsm.AddState("PlaceGifts", Enumerable.Range(0, gifts).Select(_ => (HutongGames.PlayMaker.FsmStateAction)new GalraLio.MyGym.Modules.Xmas.Tree.SaveCollectedGift { viewId = 0 }).ToArray());
+            foreach (var given in new[] { "ADD N GIFTS", "ADD GIFT" }) spawner.Fsm.AddGlobalTransition(given, "PlaceGifts");
+            var restorer = Resources.Load<GameObject>("Player/XmasGiftRestorer").AddComponent<PlayMakerFSM>();
+            foreach (var array in new[] { "GiftPosV3Array", "GiftRotV3Array", "GiftType" }) restorer.FsmVariables.GetFsmArray(array).Values = new object[gifts];
+            typeof(GalraLio.MyGym.Modules.Xmas.Tree.TreeView).GetField("giftSpawner", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tree, spawner);
+            typeof(GalraLio.MyGym.Modules.Xmas.Tree.TreeView).GetField("giftRestorer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tree, restorer);
             OwnParts(tree);
             typeof(GalraLio.MyGym.Modules.Xmas.Tree.TreeView).GetField("overheadIcons", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tree,
                 Enum.GetValues(typeof(GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon)).Cast<GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon>()
