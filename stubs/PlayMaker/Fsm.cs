@@ -3,7 +3,8 @@
 // each frame until they call Finish, OnExit when left); Fsm.Event switches state by the state's
 // transitions (or the global ones), and a state whose actions have all finished sends FINISHED.
 // The FSM variables (FsmFloat, FsmInt, ...) hold values by name. States are built in code
-// (AddState/AddTransition), since no PlayMaker assets exist here.
+// (AddState/AddTransition), since no PlayMaker assets exist here; a copy of a PlayMakerFSM
+// (Instantiate) gets the graph, as Unity's does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -99,6 +100,19 @@ namespace HutongGames.PlayMaker
         }
 
         public FsmState GetState(string stateName) { return states.FirstOrDefault(s => s.Name == stateName); }
+
+        /// <summary>Takes the graph of another machine (a prefab's, in a copy of it): its states with new
+        /// actions of the same classes and public fields, their transitions and the global ones.</summary>
+        internal void CopyGraph(Fsm source)
+        {
+            foreach (var s in source.states)
+            {
+                var state = AddState(s.Name, s.Actions.Select(a => a.Copy()).ToArray());
+                foreach (var t in s.Transitions) state.AddTransition(t.FsmEvent.Name, t.ToState);
+            }
+            globalTransitions.AddRange(source.globalTransitions);
+            StartState = source.StartState;
+        }
 
         /// <summary>Enters the start state.</summary>
         public void Start()
@@ -213,6 +227,14 @@ namespace HutongGames.PlayMaker
         public void Finish()
         {
             Finished = true;
+        }
+
+        /// <summary>A new action of this class with this one's public fields (those Unity keeps).</summary>
+        internal FsmStateAction Copy()
+        {
+            var copy = (FsmStateAction)Activator.CreateInstance(GetType());
+            foreach (var f in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)) f.SetValue(copy, f.GetValue(this));
+            return copy;
         }
     }
 

@@ -551,6 +551,8 @@ namespace UnityEngine.Headless
                 var pairs = new List<KeyValuePair<Component, Component>>();
                 root = CopyTree(src, map, pairs);
                 foreach (var p in pairs) CopyFields(p.Key, p.Value, map);
+                // a state machine's graph is copied with it, as Unity's copy of a PlayMakerFSM has it
+                foreach (var p in pairs) if (p.Key is PlayMakerFSM fsm) ((PlayMakerFSM)p.Value).Fsm.CopyGraph(fsm.Fsm);
                 root.name = src.name + "(Clone)";
                 if (position.HasValue)
                 {
