@@ -447,9 +447,23 @@ namespace HeadlessPlayer
                 if (prefab.GetComponent(cutScene.Value) != null) continue;
                 prefab.AddComponent<Animator>();
                 ((GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene)prefab.AddComponent(cutScene.Value)).id = cutScene.Key;
+                if (cutScene.Key == GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene.NewTrainer) NewTrainerGraph(prefab);
                 Link(new[] { prefab });
                 Resources.AddPrefab("Scenarios/CutScenes/" + cutScene.Key, prefab);
             }
+        }
+
+        /// <summary>
+        /// The new trainer's cut scene: a state machine that runs the trainer's arrival (the legacy
+        /// sequence of that id, whose car scene has the cameras: this scene does not switch them, or
+        /// the car's would give back the blank view it saved) and then ends the scene.
+        /// </summary>
+        private static void NewTrainerGraph(GameObject prefab)
+        {
+            typeof(GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene).GetField("SwitchCameraOnStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene>(), false);
+            var graph = prefab.AddComponent<PlayMakerFSM>().Fsm;
+            graph.AddState("Arrival", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = "TutorSequenceNewTrainer" }).AddTransition("FINISHED", "End");
+            graph.AddState("End", new GalraLio.MyGym.Logic.Scenarios.CutScenes.FinishScenario());
         }
 
         /// <summary>

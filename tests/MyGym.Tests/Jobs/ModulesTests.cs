@@ -83,9 +83,10 @@ namespace MyGym.Tests.Jobs
         }
 
         // Row 58: the hire is paid, then the NewTrainer cut scene runs (the scenario runner holds
-        // it) and the saves go on again. The cut scene's step (PerformLegacySequenceStep, set up in
-        // its prefab) runs TutorSequenceNewTrainer, which runs the car's cut scene, brings the
-        // trainer in and offers to rename him; the cut scenes' animations end them.
+        // it) and the saves go on again. The cut scene's state machine runs its step
+        // (PerformLegacySequenceStep) for TutorSequenceNewTrainer, which runs the car's cut scene,
+        // brings the trainer in and offers to rename him, and then finishes the scene; the car's
+        // animation ends the car's.
         [Fact]
         public void TrainerHireIsPaidThenTheNewTrainerCutSceneBringsHimIn()
         {
@@ -116,19 +117,14 @@ namespace MyGym.Tests.Jobs
             var newTrainer = UnityEngine.Object.FindObjectsOfType<CutScene>().Single(c => c.Id == CutScene.NewTrainer);
             Assert.True(runner.IsAnyScenarioRunning);
 
-            // The cut scene's step, entered as its state machine enters it.
-            var step = new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = "TutorSequenceNewTrainer" };
-            step.OnEnter();
-            for (int i = 0; i < 900 && !step.Finished; i++) game.Frames(1);
-            Assert.True(step.Finished);
+            // The cut scene's state machine runs the sequence and then finishes the scene.
+            for (int i = 0; i < 900 && newTrainer; i++) game.Frames(1);
+            Assert.False(newTrainer);
             Assert.Equal(count + 1, trainers.Trainers.Count());
-            // Their animations' last events end the cut scenes, the car's (run by the sequence) first.
+            // The last events of the car's animation end the car's cut scene (run by the sequence).
             var car = UnityEngine.Object.FindObjectsOfType<CutScene>().Single(c => c.Id == "Car");
-            foreach (var cutScene in new[] { car, newTrainer })
-            {
-                cutScene.SwitchToGameCamera();
-                cutScene.SceneEnd();
-            }
+            car.SwitchToGameCamera();
+            car.SceneEnd();
             game.Frames(1);
             Assert.False(runner.IsAnyScenarioRunning);
             Assert.Equal(balance - price.Amount, wallet.GetAmountOf(price.Type));
