@@ -836,7 +836,8 @@ namespace HeadlessPlayer
         /// curve; values chosen for this build); the special offers window's generic offer, a
         /// prefab of its own (an asset, blank from Resources, not a child of the window), which the
         /// window copies for the offer it shows; the terms of use and settings windows' legal text
-        /// pop-ups.
+        /// pop-ups; the trainer info window's name field ("name", bound both ways to the trainer's
+        /// name, which its end of edit sets).
         /// </summary>
         private static void WindowParts()
         {
@@ -853,6 +854,16 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("wheelSize", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wheel, 12);
                 typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("animationCurves", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(wheel, new List<AnimationCurve> { new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) });
+            }
+            var trainerInfo = Resources.Load<GalraLio.MyGym.Trainers.Windows.TrainerInfoWindowViewModel>("Windows/TrainerInfoWindow");
+            if (trainerInfo != null && trainerInfo.GetComponentInChildren<UnityEngine.UI.InputField>(true) == null)
+            {
+                var name = Child(trainerInfo, "name");
+                name.AddComponent<UnityEngine.UI.InputField>();
+                var binding = name.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
+                binding.viewModelPropertyName = "TrainerInfoWindowViewModel.NameOfPerson";
+                binding.uiPropertyName = "InputField.text";
+                binding.uiEventName = "InputField.onEndEdit";
             }
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.Core.Legal.Views.TermsOfUseWindowViewModel>("Windows/TermsOfUseWindow"));
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.View.UI.Windows.General.SettingsWindowViewModel>("Windows/SettingsWindow"));
