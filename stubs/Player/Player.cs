@@ -1051,10 +1051,11 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame).GetField("fruitTreeOverheadIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(juiceBar, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
             }
-            // The icons over a trainer: his level-up button and his experience particles.
+            // The icons over a trainer: his level-up button, his refused (bored) icon and his experience particles.
             foreach (var trainers in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationTrainers>())
             {
                 var type = typeof(GalraLio.MyGym.Presentation.Facades.PresentationTrainers);
+                type.GetField("characterOverheadIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trainers, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
                 type.GetField("characterOverheadTrainerLevelUpPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trainers, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
                 type.GetField("characterOverheadTrainerXPPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trainers, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("TrainerXPIcon", typeof(UnityEngine.UI.Button), typeof(GalraLio.MyGym.View.UI.Trainers.TrainerParticlesXP)));
             }
