@@ -409,12 +409,16 @@ namespace HeadlessPlayer
         /// The tutorial prefabs of the Resources "Scenarios/Tutorials" folder (their steps, set up in
         /// the editor, are not here): for each tutorial class of the game, an asset (blank, from
         /// Resources) holding it, named for the class, for the game's own gym (Lina's gym tutorial
-        /// for a visited gym; values chosen for this build).
+        /// for a visited gym; values chosen for this build). A tutorial with the id of a legacy
+        /// sequence that PerformLegacySequenceStep runs holds a state machine that runs it and then
+        /// completes the tutorial (CompleteTutorialStep).
         /// </summary>
         private static void AddTutorialPrefabs()
         {
             var sequence = typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.TutorialSequence);
             var mode = sequence.GetField("Mode", BindingFlags.Instance | BindingFlags.NonPublic);
+            var legacy = ((IEnumerable<GalraLio.MyGym.Logic.Tutorial.TutorSequenceBase>)typeof(GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep)
+                .GetField("sequences", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep())).Select(s => s.ID).ToList();
             // The add-ons' tutorials are in their own folders, which their installers register.
             foreach (var tutorial in sequence.Assembly.GetTypes().Where(t => sequence.IsAssignableFrom(t) && !t.IsAbstract && !(t.Namespace ?? "").Contains(".Modules.")))
             {
@@ -423,6 +427,13 @@ namespace HeadlessPlayer
                 var component = prefab.AddComponent(tutorial);
                 var demo = tutorial == typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.LinaGymTutorialSequence);
                 mode.SetValue(component, Enum.Parse(mode.FieldType, demo ? "DemoLevel" : "MainGame"));
+                var id = ((GalraLio.MyGym.Logic.Scenarios.Tutorial.TutorialSequence)component).Id;
+                if (legacy.Contains(id))
+                {
+                    var graph = prefab.AddComponent<PlayMakerFSM>().Fsm;
+                    graph.AddState("Sequence", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = id }).AddTransition("FINISHED", "Complete");
+                    graph.AddState("Complete", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.CompleteTutorialStep());
+                }
                 Link(new[] { prefab });
                 Resources.AddPrefab("Scenarios/Tutorials/" + tutorial.Name, prefab);
             }
