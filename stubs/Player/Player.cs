@@ -1062,6 +1062,15 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame).GetField("fruitTreeOverheadIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(juiceBar, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
             }
+            // The tutorial's arrows: the one put on a UI target, and the overhead one over a scene object.
+            foreach (var tutorial in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationTutorial>())
+            {
+                var type = typeof(GalraLio.MyGym.Presentation.Facades.PresentationTutorial);
+                type.GetField("tutorialArrowPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tutorial, Resources.Load<GameObject>("Player/TutorialArrow"));
+                var overhead = Resources.Load<GameObject>("Player/TutorialOverheadArrow");
+                if (overhead.GetComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>() == null) Link(new[] { overhead.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>().gameObject });
+                type.GetField("overheadIconArrowPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tutorial, overhead);
+            }
             // The icons over a trainer: his level-up button, his refused (bored) icon and his experience particles.
             foreach (var trainers in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationTrainers>())
             {
