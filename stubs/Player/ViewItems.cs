@@ -39,7 +39,8 @@ namespace HeadlessPlayer
                 var child = Find(parent, item.Alias);
                 if (child == null)
                 {
-                    child = new GameObject(item.Alias).transform;
+                    // an item of a UI view is a UI object (a RectTransform), as the tutorial's frame around it reads
+                    child = new GameObject(item.Alias, parent is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes).transform;
                     child.SetParent(parent, false);
                     if (!item.Types.Contains(typeof(UIGenericView))) child.gameObject.AddComponent<UIGenericViewItem>();
                 }
