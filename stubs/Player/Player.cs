@@ -409,12 +409,16 @@ namespace HeadlessPlayer
         /// The tutorial prefabs of the Resources "Scenarios/Tutorials" folder (their steps, set up in
         /// the editor, are not here): for each tutorial class of the game, an asset (blank, from
         /// Resources) holding it, named for the class, for the game's own gym (Lina's gym tutorial
-        /// for a visited gym; values chosen for this build).
+        /// for a visited gym; values chosen for this build). A tutorial with the id of a legacy
+        /// sequence that PerformLegacySequenceStep runs holds a state machine that runs it and then
+        /// completes the tutorial (CompleteTutorialStep).
         /// </summary>
         private static void AddTutorialPrefabs()
         {
             var sequence = typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.TutorialSequence);
             var mode = sequence.GetField("Mode", BindingFlags.Instance | BindingFlags.NonPublic);
+            var legacy = ((IEnumerable<GalraLio.MyGym.Logic.Tutorial.TutorSequenceBase>)typeof(GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep)
+                .GetField("sequences", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep())).Select(s => s.ID).ToList();
             // The add-ons' tutorials are in their own folders, which their installers register.
             foreach (var tutorial in sequence.Assembly.GetTypes().Where(t => sequence.IsAssignableFrom(t) && !t.IsAbstract && !(t.Namespace ?? "").Contains(".Modules.")))
             {
@@ -423,6 +427,13 @@ namespace HeadlessPlayer
                 var component = prefab.AddComponent(tutorial);
                 var demo = tutorial == typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.LinaGymTutorialSequence);
                 mode.SetValue(component, Enum.Parse(mode.FieldType, demo ? "DemoLevel" : "MainGame"));
+                var id = ((GalraLio.MyGym.Logic.Scenarios.Tutorial.TutorialSequence)component).Id;
+                if (legacy.Contains(id))
+                {
+                    var graph = prefab.AddComponent<PlayMakerFSM>().Fsm;
+                    graph.AddState("Sequence", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = id }).AddTransition("FINISHED", "Complete");
+                    graph.AddState("Complete", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.CompleteTutorialStep());
+                }
                 Link(new[] { prefab });
                 Resources.AddPrefab("Scenarios/Tutorials/" + tutorial.Name, prefab);
             }
@@ -447,9 +458,23 @@ namespace HeadlessPlayer
                 if (prefab.GetComponent(cutScene.Value) != null) continue;
                 prefab.AddComponent<Animator>();
                 ((GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene)prefab.AddComponent(cutScene.Value)).id = cutScene.Key;
+                if (cutScene.Key == GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene.NewTrainer) NewTrainerGraph(prefab);
                 Link(new[] { prefab });
                 Resources.AddPrefab("Scenarios/CutScenes/" + cutScene.Key, prefab);
             }
+        }
+
+        /// <summary>
+        /// The new trainer's cut scene: a state machine that runs the trainer's arrival (the legacy
+        /// sequence of that id, whose car scene has the cameras: this scene does not switch them, or
+        /// the car's would give back the blank view it saved) and then ends the scene.
+        /// </summary>
+        private static void NewTrainerGraph(GameObject prefab)
+        {
+            typeof(GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene).GetField("SwitchCameraOnStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<GalraLio.MyGym.Logic.Tutorial.CutScenes.CutScene>(), false);
+            var graph = prefab.AddComponent<PlayMakerFSM>().Fsm;
+            graph.AddState("Arrival", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = "TutorSequenceNewTrainer" }).AddTransition("FINISHED", "End");
+            graph.AddState("End", new GalraLio.MyGym.Logic.Scenarios.CutScenes.FinishScenario());
         }
 
         /// <summary>
@@ -822,7 +847,8 @@ namespace HeadlessPlayer
         /// curve; values chosen for this build); the special offers window's generic offer, a
         /// prefab of its own (an asset, blank from Resources, not a child of the window), which the
         /// window copies for the offer it shows; the terms of use and settings windows' legal text
-        /// pop-ups.
+        /// pop-ups; the trainer info window's name field ("name", bound both ways to the trainer's
+        /// name, which its end of edit sets).
         /// </summary>
         private static void WindowParts()
         {
@@ -839,6 +865,16 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("wheelSize", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wheel, 12);
                 typeof(GalraLio.MyGym.View.WheelOfFortune.SpinWheel).GetField("animationCurves", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(wheel, new List<AnimationCurve> { new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) });
+            }
+            var trainerInfo = Resources.Load<GalraLio.MyGym.Trainers.Windows.TrainerInfoWindowViewModel>("Windows/TrainerInfoWindow");
+            if (trainerInfo != null && trainerInfo.GetComponentInChildren<UnityEngine.UI.InputField>(true) == null)
+            {
+                var name = Child(trainerInfo, "name");
+                name.AddComponent<UnityEngine.UI.InputField>();
+                var binding = name.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
+                binding.viewModelPropertyName = "TrainerInfoWindowViewModel.NameOfPerson";
+                binding.uiPropertyName = "InputField.text";
+                binding.uiEventName = "InputField.onEndEdit";
             }
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.Core.Legal.Views.TermsOfUseWindowViewModel>("Windows/TermsOfUseWindow"));
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.View.UI.Windows.General.SettingsWindowViewModel>("Windows/SettingsWindow"));
@@ -902,12 +938,26 @@ namespace HeadlessPlayer
         /// <summary>
         /// The Xmas tree: its view, the point its icon stands on, its gift spawner's and restorer's
         /// state machines, its animator, and an overhead icon (a button) for each of its states.
+        /// The state machines are prefabs of their own (blank, from Resources: the stand-in's
+        /// machine keeps its graph out of a copy of the tree): the spawner, at "ADD N GIFTS" and
+        /// "ADD GIFT", places the gifts given under the tree (SaveCollectedGift, once for each gift
+        /// the tree can hold: the logic places those waiting and no more; the gifts' falling and
+        /// looks are not here); the restorer's gift arrays are as long as the tree's gifts.
         /// </summary>
         private static GameObject XmasTree()
         {
             var prefab = Resources.Load<GameObject>("Player/XmasTree");
             if (prefab.GetComponent<GalraLio.MyGym.Modules.Xmas.Tree.TreeView>() != null) return prefab;
             var tree = prefab.AddComponent<GalraLio.MyGym.Modules.Xmas.Tree.TreeView>();
+            int gifts = new GalraLio.MyGym.Modules.Xmas.XmasConfig().GiftsLimit;
+            var spawner = Resources.Load<GameObject>("Player/XmasGiftSpawner").AddComponent<PlayMakerFSM>();
+            spawner.Fsm.AddState("Waiting");
+            spawner.Fsm.AddState("PlaceGifts", Enumerable.Range(0, gifts).Select(_ => (HutongGames.PlayMaker.FsmStateAction)new GalraLio.MyGym.Modules.Xmas.Tree.SaveCollectedGift { viewId = 0 }).ToArray());
+            foreach (var given in new[] { "ADD N GIFTS", "ADD GIFT" }) spawner.Fsm.AddGlobalTransition(given, "PlaceGifts");
+            var restorer = Resources.Load<GameObject>("Player/XmasGiftRestorer").AddComponent<PlayMakerFSM>();
+            foreach (var array in new[] { "GiftPosV3Array", "GiftRotV3Array", "GiftType" }) restorer.FsmVariables.GetFsmArray(array).Values = new object[gifts];
+            typeof(GalraLio.MyGym.Modules.Xmas.Tree.TreeView).GetField("giftSpawner", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tree, spawner);
+            typeof(GalraLio.MyGym.Modules.Xmas.Tree.TreeView).GetField("giftRestorer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tree, restorer);
             OwnParts(tree);
             typeof(GalraLio.MyGym.Modules.Xmas.Tree.TreeView).GetField("overheadIcons", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tree,
                 Enum.GetValues(typeof(GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon)).Cast<GalraLio.MyGym.Modules.Xmas.Tree.XmasTreeIcon>()
@@ -1012,10 +1062,20 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.Presentation.Facades.PresentationJuiceBarGame).GetField("fruitTreeOverheadIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(juiceBar, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
             }
-            // The icons over a trainer: his level-up button and his experience particles.
+            // The tutorial's arrows: the one put on a UI target, and the overhead one over a scene object.
+            foreach (var tutorial in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationTutorial>())
+            {
+                var type = typeof(GalraLio.MyGym.Presentation.Facades.PresentationTutorial);
+                type.GetField("tutorialArrowPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tutorial, Resources.Load<GameObject>("Player/TutorialArrow"));
+                var overhead = Resources.Load<GameObject>("Player/TutorialOverheadArrow");
+                if (overhead.GetComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>() == null) Link(new[] { overhead.AddComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>().gameObject });
+                type.GetField("overheadIconArrowPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tutorial, overhead);
+            }
+            // The icons over a trainer: his level-up button, his refused (bored) icon and his experience particles.
             foreach (var trainers in child.GetComponents<GalraLio.MyGym.Presentation.Facades.PresentationTrainers>())
             {
                 var type = typeof(GalraLio.MyGym.Presentation.Facades.PresentationTrainers);
+                type.GetField("characterOverheadIconPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trainers, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
                 type.GetField("characterOverheadTrainerLevelUpPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trainers, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("SingleActionIcon", typeof(UnityEngine.UI.Button)));
                 type.GetField("characterOverheadTrainerXPPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trainers, Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>("TrainerXPIcon", typeof(UnityEngine.UI.Button), typeof(GalraLio.MyGym.View.UI.Trainers.TrainerParticlesXP)));
             }
