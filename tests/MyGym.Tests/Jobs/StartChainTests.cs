@@ -162,10 +162,16 @@ namespace MyGym.Tests.Jobs
         {
             var profile = game.Get<ILogicPlayerProfile>();
             profile.alreadyRateUs = false;
+            // The start chain's rate-us step goes on when it hears of the window's close.
+            var closed = new List<WindowType>();
+            Action<WindowType> onClosed = closed.Add;
+            game.Get<WindowClosed>().AddListener(onClosed);
             game.Get<WindowRequestSignal>().Dispatch(new RateUs());
             game.Frames(15);
             game.Dispatch("RateUsViewModel.RateUs");
             game.Frames(15);
+            game.Get<WindowClosed>().RemoveListener(onClosed);
+            Assert.Contains(closed, type => type is RateUs);
             Assert.True(profile.alreadyRateUs);
             Assert.Contains("Application.OpenURL: " + game.Get<IStoreUrlProvider>().StoreUrl, game.Output);
             Assert.Null(Object.FindObjectOfType<RateUsViewModel>());

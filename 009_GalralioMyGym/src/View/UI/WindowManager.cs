@@ -41,6 +41,10 @@ namespace GalraLio.MyGym.View.UI
         public IAnalytics Analytics { get; set; }
         [Inject]
         public Windows.IWindowPrefabProvider WindowPrefabProvider { get; set; }
+        [Inject]
+        public Core.Strange.Signals.WindowOpened WindowOpened { get; set; }
+        [Inject]
+        public Core.Strange.Signals.WindowClosed WindowClosed { get; set; }
         
         public event OnWindowOpened_Delegate OnWindowOpened_Callback;
         public event OnWindowOpened_Delegate2 OnWindowOpenedEvent;
@@ -306,6 +310,7 @@ namespace GalraLio.MyGym.View.UI
 			     OnWindowOpened_Callback?.Invoke(w.isModal,w.hideOverhead);
 
 				 OnWindowOpenedEvent?.Invoke(type, w);
+				 WindowOpened.Dispatch(type);
 
 			     Sound.instance.WindowOpen(1f);
 
@@ -321,6 +326,7 @@ namespace GalraLio.MyGym.View.UI
 			// the guard is released.
 			if (last.IsNot<NoWindow>()) {
 				OnWindowCloseEvent?.Invoke(last);
+				WindowClosed.Dispatch(last);
 			}
 	    }
 
