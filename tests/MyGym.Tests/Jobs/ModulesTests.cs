@@ -188,6 +188,19 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(coins + reward, wallet.GetAmountOf(CurrencyType.Coins));
         }
 
+        // Earnings left unclaimed are a delayed reward, paid at the next start from the save.
+        [Fact]
+        public void IdleTrainerEarningsLeftUnclaimedKeepTheirAmountInTheSave()
+        {
+            var rewarder = new GalraLio.MyGym.Logic.Rewards.RewarderSaveModel();
+            rewarder.DelayRewards.Add("idle", new GalraLio.MyGym.Logic.Rewards.Data.Types.CurrencyRewardData(new Coins(20), null, false));
+            var parser = new GalraLio.MyGym.Logic.Core.Saves.Parsers.SaveParser();
+            var saved = parser.FromJson(parser.ToJson(new GalraLio.MyGym.Logic.Core.Saves.Data.SaveModel(new GalraLio.MyGym.Logic.Core.Saves.Data.SerializationHeader(DateTime.UtcNow), new List<GalraLio.MyGym.Logic.Core.Saves.Data.Components.IComponentSave> { rewarder })));
+
+            var data = saved.Components.OfType<GalraLio.MyGym.Logic.Rewards.RewarderSaveModel>().Single().DelayRewards["idle"];
+            Assert.Equal(20, ((Coins)((GalraLio.MyGym.Logic.Rewards.Data.Types.CurrencyRewardData)data).Currency).Amount);
+        }
+
         [Fact]
         public void WheelOfFortuneSpinAfterAnAdCreditsThePrize()
         {

@@ -8,6 +8,8 @@ namespace GalraLio.MyGym.Logic.Currencies
     /// </summary>
     public abstract class Currency<TSelf> : ICurrency, IHasAmount where TSelf : Currency<TSelf>, new()
 	{
+		// Written back from a save (a delayed reward's currency) through JsonProperty, the setter being private.
+		[Newtonsoft.Json.JsonProperty]
 		public int Amount { get; private set; }
 		public abstract CurrencyType Type { get; }
 		public abstract float BucksExchangeRate { get; }
