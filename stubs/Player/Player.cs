@@ -782,7 +782,10 @@ namespace HeadlessPlayer
         /// view, which scrolls their list of items (a UI object, whose position it sets); the daily
         /// quests window's panels, one for each item its list gets (its collection binding's
         /// template), each a flipping panel whose Flip the quest's Flip event calls (the template's
-        /// event binding); the settings window's legal text pop-up.
+        /// event binding); the daily quests window's parts and its backpack's, their own (the claim
+        /// button with the canvas group its fade-in reads, hidden until the backpack opens; its
+        /// click claims), the backpack opening and its bar moving as the view model's events say
+        /// (the prefab's event bindings); the settings window's legal text pop-up.
         /// </summary>
         private static void GuiParts(GameObject[] made)
         {
@@ -794,6 +797,22 @@ namespace HeadlessPlayer
                     var panel = Child(daily, "DailyQuest" + change.NewStartingIndex).AddComponent<GalraLio.MyGym.View.UI.Windows.Quests.FlippingPanel>();
                     new UnityWeld.Binding.EventWatcher(panel, change.NewItems[0], "Flip", "Flip").Connect();
                 };
+            foreach (var window in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.Quests.DailyQuestsWindow>(true)))
+            {
+                OwnParts(window);
+                var backpack = window.GetComponentInChildren<GalraLio.MyGym.View.UI.Quests.BackPackView>(true);
+                OwnParts(backpack);
+                var claim = backpack.transform.Find("claimButton").gameObject;
+                claim.AddComponent<CanvasGroup>();
+                claim.SetActive(false);
+                claim.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(backpack.OnClaimClicked);
+                var daily = window.GetComponent<GalraLio.MyGym.View.UI.Windows.Quests.DailyQuestsWindowViewModel>();
+                new UnityWeld.Binding.EventWatcher(backpack, daily, "OpenBackpack", "StartBackpackOpening").Connect();
+                new UnityWeld.Binding.EventWatcher(backpack, daily, "BackpackRefreshed", "OnBackpackUpdated").Connect();
+                // The open clip (not here): its event as the animator is set to its open state.
+                var animator = backpack.transform.Find("presentAnimator").GetComponent<Animator>();
+                daily.OpenBackpack += quest => { if (animator.GetBool("isAtOpenState")) backpack.OnBackpackOpenedEvent(); };
+            }
             foreach (var bank in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.BankWindow>(true)))
                 Child(bank, "Packs").AddComponent<UnityEngine.UI.GridLayoutGroup>();
             foreach (var achievements in made.SelectMany(r => r.GetComponentsInChildren<RankAchievmentsView>(true)))
