@@ -198,7 +198,7 @@ namespace UnityEngine.AI
             Vector3 dir = to / dist;
             m_Velocity = dir * m_Speed;
             // The last step ends just inside the stopping distance (on the destination when it is 0).
-            Vector3 next = m_Speed * dt < dist - m_StoppingDistance
+            Vector3 next = m_Speed * dt < dist - Math.Max(m_StoppingDistance, 1e-4f)
                 ? pos + dir * (m_Speed * dt)
                 : m_Destination - dir * (m_StoppingDistance * 0.99f);
             if (updatePosition) transform.position = next;
