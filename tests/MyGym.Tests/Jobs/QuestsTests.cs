@@ -605,6 +605,9 @@ namespace MyGym.Tests.Jobs
                 game.Get<IPlayerProfileManager>().AddResource(objective.Juice, objective.Amount, GalraLio.MyGym.Core.Analytics.SpendingInfo.Empty, true);
             var stock = quest.Objectives.Select(o => storage.GetResourcesCount(o.Juice)).ToList();
             int coins = Coins, reward = quest.Reward.coins.CalculateTotalReward().Amount;
+            // Deselected with its order open (its icon hidden first, then the order's view told) and selected again.
+            Assert.True(presenter.SelectCharacter(juicer.id));
+            presenter.DeselectCharacter(juicer.id);
             Assert.True(presenter.SelectCharacter(juicer.id));
             var icon = GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon.instance;
             icon.dragHandler.OnBeginDrag(null);

@@ -78,7 +78,7 @@ namespace GalraLio.MyGym.Presentation.Quests
             // every objective is covered by stock.
             bool canRewardClaimed = UpdateViewItems(orderView.itemsCopy, quest.Objectives);
             orderView.arrowOn = canRewardClaimed;
-            orderView.GetComponentInChildren<QuestRewardView>().SetRewards(quest.Reward);
+            orderView.GetComponentInChildren<QuestRewardView>(true).SetRewards(quest.Reward);
         }
 
         private bool UpdateViewItems(JuicerOrderIconItem[] viewItems, System.Collections.Generic.List<JuiceQuestObjectiveLogic> items)
