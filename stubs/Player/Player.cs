@@ -957,11 +957,11 @@ namespace HeadlessPlayer
         /// <summary>
         /// The Xmas tree: its view, the point its icon stands on, its gift spawner's and restorer's
         /// state machines, its animator, and an overhead icon (a button) for each of its states.
-        /// The state machines are prefabs of their own (blank, from Resources: the stand-in's
-        /// machine keeps its graph out of a copy of the tree): the spawner, at "ADD N GIFTS" and
-        /// "ADD GIFT", places the gifts given under the tree (SaveCollectedGift, once for each gift
-        /// the tree can hold: the logic places those waiting and no more; the gifts' falling and
-        /// looks are not here); the restorer's gift arrays are as long as the tree's gifts.
+        /// The state machines are prefabs of their own (blank, from Resources; a copy of a machine
+        /// takes its graph but not its variables, the restorer's arrays): the spawner, at "ADD N
+        /// GIFTS" and "ADD GIFT", places the gifts given under the tree (SaveCollectedGift, once for
+        /// each gift the tree can hold: the logic places those waiting and no more; the gifts'
+        /// falling and looks are not here); the restorer's gift arrays are as long as the tree's gifts.
         /// </summary>
         private static GameObject XmasTree()
         {

@@ -9,11 +9,16 @@ using GalraLio.MyGym.Core.Network.Friends;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Core.Saves;
+using GalraLio.MyGym.Logic.Core.Saves.Data;
+using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
+using GalraLio.MyGym.Logic.Core.Saves.Parsers;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Facades;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Player.Wallet;
 using GalraLio.MyGym.Logic.PlayerProfile;
+using GalraLio.MyGym.Logic.Rewards;
+using GalraLio.MyGym.Logic.Rewards.Data.Types;
 using GalraLio.MyGym.Logic.Rewards.Types;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Logic.Serialization;
@@ -192,13 +197,13 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void IdleTrainerEarningsLeftUnclaimedKeepTheirAmountInTheSave()
         {
-            var rewarder = new GalraLio.MyGym.Logic.Rewards.RewarderSaveModel();
-            rewarder.DelayRewards.Add("idle", new GalraLio.MyGym.Logic.Rewards.Data.Types.CurrencyRewardData(new Coins(20), null, false));
-            var parser = new GalraLio.MyGym.Logic.Core.Saves.Parsers.SaveParser();
-            var saved = parser.FromJson(parser.ToJson(new GalraLio.MyGym.Logic.Core.Saves.Data.SaveModel(new GalraLio.MyGym.Logic.Core.Saves.Data.SerializationHeader(DateTime.UtcNow), new List<GalraLio.MyGym.Logic.Core.Saves.Data.Components.IComponentSave> { rewarder })));
+            var rewarder = new RewarderSaveModel();
+            rewarder.DelayRewards.Add("idle", new CurrencyRewardData(new Coins(20), null, false));
+            var parser = new SaveParser();
+            var saved = parser.FromJson(parser.ToJson(new SaveModel(new SerializationHeader(DateTime.UtcNow), new List<IComponentSave> { rewarder })));
 
-            var data = saved.Components.OfType<GalraLio.MyGym.Logic.Rewards.RewarderSaveModel>().Single().DelayRewards["idle"];
-            Assert.Equal(20, ((Coins)((GalraLio.MyGym.Logic.Rewards.Data.Types.CurrencyRewardData)data).Currency).Amount);
+            var data = (CurrencyRewardData)saved.Components.OfType<RewarderSaveModel>().Single().DelayRewards["idle"];
+            Assert.Equal(20, ((Coins)data.Currency).Amount);
         }
 
         [Fact]
