@@ -228,14 +228,16 @@ namespace MyGym.Tests.Jobs
             game.Dispatch("SettingsWindowViewModel.ChooseLanguage");
             var settings = Object.FindObjectOfType<SettingsWindowViewModel>();
             Assert.Equal((int)SettingsWindow.Tab.Localization, settings.Tab);
-            Assert.Equal(Loc.instance.allSupportedLanguages.Select(Loc.instance.GetLocalisationLanguageName), settings.Languages.Select(item => item.Name));
+            Assert.Equal(new[] { "English", "Deutsch" }, settings.Languages.Select(item => item.Name));
             // What a language's item does before it reloads the gym (ReloadGym, GlobalContext's
             // reload sequence): Loc takes the language from the full tables and keeps the choice.
             var chosen = Loc.instance.allSupportedLanguages.Last();
             Loc.instance.SetLanguage(chosen.localizationId, settings.LocalizationDataProvider);
             Assert.Equal(chosen.localizationId, PlayerPrefs.GetString(Loc.LanguagePrefsKey));
             Assert.Equal(chosen.localizationId, Loc.instance.currentLanguageInfo.localizationId);
-            Assert.NotEqual("idContinue", Loc.Get("idContinue"));
+            Assert.Equal("Weiter", Loc.Get("idContinue"));
+            Loc.instance.SetLanguage("en", settings.LocalizationDataProvider);
+            Assert.Equal("Continue", Loc.Get("idContinue"));
             Assert.Same(game.Get<ReloadGym>(), settings.ReloadGym);
             game.Get<WindowHideRequest>().Dispatch();
             game.Frames(5);
