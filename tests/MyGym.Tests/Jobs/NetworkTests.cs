@@ -535,6 +535,14 @@ namespace MyGym.Tests.Jobs
                 game.Dispatch("RefreshMessages");
                 WaitUntil(() => machine.state == EquipmentState.BrokenHelpReceived, "the friend's fix did not come back");
                 Assert.Equal(friend.ProfileId, machine.LatestFixedMessage.ProfileId);
+
+                // The fixed icon's tap confirms the fix: the machine is ready again and the fix
+                // leaves the mailbox, so the next start does not read it again.
+                game.Frames(2);
+                UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.OverheadUI.Components.FixedEquipIcon>().OnClick.Invoke();
+                Assert.Equal(EquipmentState.Idle, machine.state);
+                WaitUntil(() => !Wait(game.Get<IServerApi>().GetAllMessages(DateTime.MinValue)).Result.messages.OfType<EquipmentFixedMessage>()
+                    .Any(m => m.EquipmentId == id), "the fix stayed in the mailbox");
             }
             finally
             {

@@ -48,10 +48,10 @@ namespace GalraLio.MyGym.Network.Messages
 
         private void OnEquipmentStateChanged(IEquipmentInfo equipmentInfo, EquipmentState oldState)
         {
-            // Only the change from help received to working for this equipment ends the message;
-            // other changes leave the listener in place.
+            // Only the change from help received to idle (the confirmed fix) for this equipment ends
+            // the message; other changes leave the listener in place.
             if (equipmentInfo.id == EquipmentId &&
-                equipmentInfo.state == EquipmentState.Working &&
+                equipmentInfo.state == EquipmentState.Idle &&
                 oldState == EquipmentState.BrokenHelpReceived)
             {
                 EquipmentStateChanged.RemoveListener(OnEquipmentStateChanged);
