@@ -1,7 +1,8 @@
 // Stand-in for the game's server: a small local web server that answers the game's boot file and
 // its api/... requests (login, profile sync, friends, followers, likes, social links, mailboxes,
 // repair help, leaderboards, Xmas gifts) from what clients posted to it (see Store.cs). Purchase
-// receipts are never verified. The save is kept as the client packed it and is not read.
+// receipts are not verified, but when a test's own call (POST /test/receipts/verified) set them so.
+// The save is kept as the client packed it and is not read.
 //
 // Usage: Server [--urls http://127.0.0.1:PORT | --port PORT | PORT] [--data FOLDER]
 // Port 0 (the default) picks a free port. The first line on stdout is the base URL it listens on;
@@ -84,6 +85,8 @@ namespace MyGymServer
 
         static readonly JsonSerializerOptions Out = new JsonSerializerOptions { PropertyNamingPolicy = null };
         static Store store;
+        /// <summary>Whether receipts are verified: false but when a test set it (/test/receipts/...).</summary>
+        static bool receiptsVerified;
 
         public static async Task Main(string[] args)
         {
@@ -238,7 +241,10 @@ namespace MyGymServer
                 store.Delete(p);
                 return Reply.Ok(null, true);
             });
-            Map(app, "POST", "/api/verify/{cid}", c => Reply.Status(204)); // receipts are never verified
+            // A receipt is not verified (204) unless a test's own call set receipts verified.
+            Map(app, "POST", "/api/verify/{cid}", c => Reply.Status(receiptsVerified && store.ByClient(c["cid"]) != null && c.Body.ValueKind != JsonValueKind.Undefined ? 200 : 204));
+            // Test-only (the game never sends it): POST /test/receipts/verified or /refused.
+            Map(app, "POST", "/test/receipts/{answer}", c => { receiptsVerified = c["answer"] == "verified"; return Reply.Ok(); });
             Map(app, "POST", "/api/admin/getcid", c =>
             {
                 var p = store.ByProfile(c.Str("pid"));

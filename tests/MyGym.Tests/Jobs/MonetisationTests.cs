@@ -33,7 +33,8 @@ namespace MyGym.Tests.Jobs
     /// <summary>
     /// Monetisation (JOBS rows 26–33): the in-app store, bank purchases, pending purchases, ads,
     /// special offers, Kiip offers and buying a shortfall with bucks. The store has no billing: every
-    /// purchase answers unpaid, and the server never verifies a receipt; every ad shown is watched.
+    /// purchase answers unpaid, and the server verifies no receipt, unless a test sets them so; every
+    /// ad shown is watched.
     /// </summary>
     [Collection("Game")]
     public class MonetisationTests
@@ -122,7 +123,7 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
-        public void ABankPackGoesToTheStoreAndTheUnpaidPurchaseGivesNothing()
+        public void ABankPackGoesToTheStoreUnpaidGivesNothingPaidAndVerifiedItsBucksComeAfterItsSave()
         {
             var wallet = game.Get<IWallet>();
             var processor = game.Get<InAppPurchasesProcessor>();
@@ -143,11 +144,50 @@ namespace MyGym.Tests.Jobs
                 Assert.Equal("bucks_pack_small", Assert.Single(failed).InAppId);
                 Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
                 Assert.Equal(history, processor.persistentData.PurchaseHistory.Count);
+
+                // Paid (the store's test switch) and verified (the server's, set by the test's own
+                // call): the purchase goes through the transactional save; the InApp window holds
+                // the pack's bucks and pays them when it closes, after that save is written.
+                StandardPurchasingModule.TestPurchasesSucceed = true;
+                ServerReceipts("verified");
+                game.Dispatch("WindowHideRequest");
+                game.Frames(2);
+                var item = processor.FindBankShopItemByIapProductId("bucks_pack_small");
+                List<Transaction> saves = null;
+                var bought = Heard(game.Get<InAppTransactionSuccessful>(), () => saves = Heard(game.Get<TransactionalSaveRequested>(), () =>
+                {
+                    UpToTheWindow("InApp", () => game.Dispatch("TryToBuyInAppItem", "bucks_pack_small", "done"));
+                    // The window's animation view, which its prefab binds and the Player's window lacks.
+                    var window = UnityEngine.Object.FindObjectOfType<InAppSuccessfulWindowViewModel>();
+                    window.AnimationView = window.gameObject.AddComponent<InAppSuccessfulWindowAnimationView>();
+                    for (int i = 0; i < 300 && processor.persistentData.PurchaseHistory.Count == history; i++) game.Frames(1);
+                }));
+                Assert.Same(item, Assert.Single(bought));
+                Assert.True(Assert.Single(saves).IsSuccessful);
+                Assert.Equal("bucks_pack_small", processor.persistentData.PurchaseHistory.Last().inAppId);
+                Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
+                UnityEngine.Object.FindObjectOfType<InAppSuccessfulWindowViewModel>().CloseWindow();
+                int credited = bucks + item.Currencies.Single().Amount;
+                for (int i = 0; i < 300 && wallet.GetAmountOf(CurrencyType.FitBucks) != credited; i++) game.Frames(1);
+                Assert.Equal(credited, wallet.GetAmountOf(CurrencyType.FitBucks));
             }
             finally
             {
+                StandardPurchasingModule.TestPurchasesSucceed = false;
+                ServerReceipts("refused");
                 protocol.CancelPurchase();
+                // The other tests play a player who never paid (a payer is shown fewer videos).
+                processor.persistentData.PurchaseHistory.RemoveRange(history, processor.persistentData.PurchaseHistory.Count - history);
+                GalraLio.MyGym.Core.Advertisements.Advertisements.instance.SetupInAppsCount(history);
             }
+        }
+
+        /// <summary>The server stand-in's receipt check, set by the test's own call.</summary>
+        private void ServerReceipts(string answer)
+        {
+            using var http = new System.Net.Http.HttpClient();
+            var host = game.Get<GalraLio.MyGym.Core.Network.Core.NetworkSettings>().Data.hosts[0];
+            Assert.True(http.PostAsync(host + "/test/receipts/" + answer, null).Result.IsSuccessStatusCode);
         }
 
         [Fact]
