@@ -352,6 +352,41 @@ namespace MyGym.Tests.Jobs
             }
         }
 
+        // Rows 5, 31: at level 8 the winter offer (Xmas currencies in its content) shows in the
+        // offers window, and each offer's Close goes on to the next, then closes the window.
+        [Fact]
+        public void AtLevelEightTheWinterOfferShowsItsXmasCurrenciesAndItsCloseEndsTheWindow()
+        {
+            StarterOffer();
+            try
+            {
+                game.Dispatch("LevelUpSignal", "8");
+            }
+            catch (Exception e) when (Drawing(e))
+            {
+            }
+            var winter = game.Get<SpecialOffersProvider>().GetAvailableOffersByType(OfferType.Season).OfType<SpecialOffer>().Single();
+            Assert.Contains(winter.ShopItem.Currencies, c => c.Type == CurrencyType.Xmas18Candies && c.Amount == 50);
+
+            int closed = 0;
+            Action onClosed = () => closed++;
+            game.Get<OffersWindowClosed>().AddListener(onClosed);
+            try
+            {
+                var offers = new GalraLio.MyGym.View.UI.WindowTypes.SpecialOffers();
+                game.Get<WindowWithOptionsRequest>().Dispatch(offers, new GalraLio.MyGym.View.UI.Windows.Offers.SpecialOffersWindowOptions { Offers = new[] { OfferType.Season } });
+                game.Frames(15);
+                game.Dispatch("OfferViewModel.Close");
+                game.Frames(15);
+                Assert.Equal(1, closed);
+                Assert.Null(UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.Offers.SpecialOffersWindow>());
+            }
+            finally
+            {
+                game.Get<OffersWindowClosed>().RemoveListener(onClosed);
+            }
+        }
+
         // Row 29: the HUD's special offer button (of the generic offers) shows while such an offer
         // is available, and its tap asks for the offers window with that type.
         [Fact]

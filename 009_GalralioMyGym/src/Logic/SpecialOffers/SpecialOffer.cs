@@ -87,7 +87,9 @@ namespace GalraLio.MyGym.Logic.SpecialOffers
                 {
                     if (IapStore.GetProductInfo(inAppId, out var productInfo))
                     {
-                        yield return new OfferShopItem(this, productInfo, inAppId, info.Contents[i++]);
+                        var item = new OfferShopItem(this, productInfo, inAppId, info.Contents[i++]);
+                        Binder.injector.Inject(item, false);
+                        yield return item;
                     }
                 }
             }
