@@ -166,8 +166,13 @@ namespace MyGym.Tests.Jobs
             var closed = new List<WindowType>();
             Action<WindowType> onClosed = closed.Add;
             game.Get<WindowClosed>().AddListener(onClosed);
+            // Asked for a frame after another window (the leaderboard), which shows first: the
+            // rate-us window still opens, over it.
+            game.Get<WindowRequestSignal>().Dispatch(new Leaderboard());
+            game.Frames(1);
             game.Get<WindowRequestSignal>().Dispatch(new RateUs());
             game.Frames(15);
+            Assert.NotNull(Object.FindObjectOfType<RateUsViewModel>());
             game.Dispatch("RateUsViewModel.RateUs");
             game.Frames(15);
             game.Get<WindowClosed>().RemoveListener(onClosed);

@@ -167,12 +167,13 @@ namespace GalraLio.MyGym.View.UI
 				}
 
 			    // The window starts at zero scale and is shown 0.05 seconds later, so it is hidden
-			    // until ShowWithOptions applies its appearance.
+			    // until ShowWithOptions applies its appearance; it counts as open from then on, so a
+			    // window shown in between does not close it first.
 			    wnd.transform.localScale = Vector3.zero;
 
-			    openWindowsFromResources.Add(wnd);
 			    DG.Tweening.DOVirtual.DelayedCall(0.05f, () =>
 			    {
+				    openWindowsFromResources.Add(wnd);
 				    wnd.ShowWithOptions(options);
 			    });
 			    
