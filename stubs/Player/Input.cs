@@ -445,8 +445,10 @@ namespace HeadlessPlayer
         {
             var pointer = Press(target);
             RunFrames(Math.Max(1, holdFrames));
+            // read as the finger lifts, before the click: a handler may turn its own button off
+            var refused = Refused(pointer, target);
             Release(pointer, target, holdFrames == 0);
-            Refused(pointer, target);
+            if (refused != null) Console.Error.WriteLine(refused);
         }
 
         /// <summary>
@@ -583,14 +585,15 @@ namespace HeadlessPlayer
             });
         }
 
-        /// <summary>Why a tap did nothing, when the object refused it or nothing on it takes one.</summary>
-        private static void Refused(PointerEventData pointer, GameObject target)
+        /// <summary>Why a tap will do nothing, when the object refuses it or nothing on it takes one; else null.</summary>
+        private static string Refused(PointerEventData pointer, GameObject target)
         {
             var selectable = pointer.pointerPress != null ? pointer.pointerPress.GetComponent<Selectable>() : null;
             if (selectable != null && (selectable is Button || selectable is Toggle) && !selectable.IsInteractable())
-                Console.Error.WriteLine("Player: " + PathOf(pointer.pointerPress) + ": its " + selectable.GetType().Name.ToLowerInvariant() + " is not interactable");
-            else if (pointer.pointerPress == null && pointer.pointerDrag == null)
-                Console.Error.WriteLine("Player: nothing on " + PathOf(target) + " takes a tap (no button, toggle or pointer handler); the touch went to the screen there");
+                return "Player: " + PathOf(pointer.pointerPress) + ": its " + selectable.GetType().Name.ToLowerInvariant() + " is not interactable";
+            if (pointer.pointerPress == null && pointer.pointerDrag == null)
+                return "Player: nothing on " + PathOf(target) + " takes a tap (no button, toggle or pointer handler); the touch went to the screen there";
+            return null;
         }
 
         // ------------------------------------------------------------------ fields, pause, look
