@@ -47,6 +47,9 @@ namespace HeadlessPlayer
                 foreach (var type in item.Types)
                 {
                     if (child.GetComponent(type) != null) continue;
+                    // a base class made for an earlier call (a Selectable) gives way to the class asked now (its Button): one control
+                    var made = child.GetComponents<Component>().FirstOrDefault(c => !(c is Transform) && c.GetType() != type && c.GetType().IsAssignableFrom(type));
+                    if (made != null) UnityEngine.Object.DestroyImmediate(made);
                     if (IsGenericView(type)) Make(child.gameObject, type);
                     child.gameObject.AddComponent(type);
                 }

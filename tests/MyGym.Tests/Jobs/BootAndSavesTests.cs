@@ -259,16 +259,19 @@ namespace MyGym.Tests.Jobs
 
                 int loads = model.GameStateGameCount;
                 game.Get<ReloadGameCompletely>().Dispatch();
-                var useCloud = conflict.genericView.GetComponent<UnityEngine.UI.Selectable>("btnUseCloud");
-                // The conflict window holds its buttons back for a moment when it shows.
+                var useCloud = conflict.genericView.GetComponent<UnityEngine.UI.Button>("btnUseCloud");
+                // The conflict window holds its buttons back for a moment when it shows: a tap
+                // then chooses nothing.
                 for (int i = 0; i < 600 && useCloud.interactable; i++) game.Frames(1);
+                useCloud.OnPointerClick(null);
+                Assert.True(conflict.gameObject.activeSelf, "a save was chosen in the window's rest");
                 for (int i = 0; i < 600 && !useCloud.interactable; i++) game.Frames(1);
                 Assert.True(useCloud.interactable, "no save conflict shown");
                 // While the window waits, the game scene loads but no save is launched.
                 for (int i = 0; i < 300 && model.GameStateGameCount == loads; i++) game.Frames(1);
                 Assert.Equal(loads, model.GameStateGameCount);
 
-                conflict.genericView.GetComponent<UnityEngine.UI.Button>("btnUseCloud").onClick.Invoke();
+                useCloud.OnPointerClick(null);
                 for (int i = 0; i < 600 && model.GameStateGameCount == loads; i++) game.Frames(1);
                 Assert.True(model.GameStateGameCount > loads, game.Output);
                 game.Settle();
