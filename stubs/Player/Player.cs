@@ -409,9 +409,9 @@ namespace HeadlessPlayer
         /// The tutorial prefabs of the Resources "Scenarios/Tutorials" folder (their steps, set up in
         /// the editor, are not here): for each tutorial class of the game, an asset (blank, from
         /// Resources) holding it, named for the class, for the game's own gym (Lina's gym tutorial
-        /// for a visited gym; values chosen for this build). A tutorial with the id of a legacy
-        /// sequence that PerformLegacySequenceStep runs holds a state machine that runs it and then
-        /// completes the tutorial (CompleteTutorialStep).
+        /// for a visited gym; values chosen for this build), with a state machine that completes the
+        /// tutorial (CompleteTutorialStep): at once (no steps here), or, for a tutorial with the id of
+        /// a legacy sequence that PerformLegacySequenceStep runs, once that sequence has run.
         /// </summary>
         private static void AddTutorialPrefabs()
         {
@@ -428,12 +428,9 @@ namespace HeadlessPlayer
                 var demo = tutorial == typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.LinaGymTutorialSequence);
                 mode.SetValue(component, Enum.Parse(mode.FieldType, demo ? "DemoLevel" : "MainGame"));
                 var id = ((GalraLio.MyGym.Logic.Scenarios.Tutorial.TutorialSequence)component).Id;
-                if (legacy.Contains(id))
-                {
-                    var graph = prefab.AddComponent<PlayMakerFSM>().Fsm;
-                    graph.AddState("Sequence", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = id }).AddTransition("FINISHED", "Complete");
-                    graph.AddState("Complete", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.CompleteTutorialStep());
-                }
+                var graph = prefab.AddComponent<PlayMakerFSM>().Fsm;
+                if (legacy.Contains(id)) graph.AddState("Sequence", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = id }).AddTransition("FINISHED", "Complete");
+                graph.AddState("Complete", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.CompleteTutorialStep());
                 Link(new[] { prefab });
                 Resources.AddPrefab("Scenarios/Tutorials/" + tutorial.Name, prefab);
             }

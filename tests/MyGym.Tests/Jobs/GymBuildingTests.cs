@@ -168,9 +168,10 @@ namespace MyGym.Tests.Jobs
             Assert.True(slot.isLocked);
             var rooms = UnityEngine.Object.FindObjectOfType<BasePresenter>().clubInteractionProvider;
 
-            // The windows the levels brought closed, as the player does before the shop.
+            // The windows the levels brought closed, as the player does before the shop, and the
+            // camera's last move ended (the camera takes no other move while one runs).
             game.Dispatch("WindowHideRequest");
-            game.Frames(2);
+            game.Frames(30);
             game.Get<TryToBuySportEquipSignal>().Dispatch(item);
             // The camera goes to the sport club, whose trigger volume takes its pivot in.
             for (int i = 0; i < 300 && rooms.activeRoomName != "SportClub"; i++) game.Frames(1);

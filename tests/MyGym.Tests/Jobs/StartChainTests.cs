@@ -120,7 +120,7 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
-        public void ForcedTutorialRunsBlockingSavesUntilCompleted()
+        public void ForcedTutorialRunsBlockingSavesUntilItsPrefabCompletesIt()
         {
             var tutorial = game.Get<LogicTutorial>();
             var blocking = new List<SaveBehaviour>();
@@ -133,15 +133,14 @@ namespace MyGym.Tests.Jobs
             try
             {
                 game.Dispatch("ForceTutorialStart", "SecondVisitorTutorialSequence");
-                game.Frames(5);
                 Assert.True(tutorial.IsTutorialRunning<SecondVisitorTutorialSequence>());
                 Assert.True(tutorial.IsAnyTutorialRunning);
                 var running = Object.FindObjectOfType<SecondVisitorTutorialSequence>();
                 Assert.Equal("Active Scenarios", running.transform.parent.name);
                 Assert.Equal(new[] { SaveBehaviour.SaveDisabled }, blocking);
 
-                // Its last step completes it: saves go on, it is recorded as finished and gone.
-                tutorial.CompleteCurrentTutorial();
+                // Its prefab holds no steps here: its state machine's last step completes it when
+                // it runs: saves go on, it is recorded as finished and gone.
                 game.Frames(5);
                 Assert.Equal(new[] { SaveBehaviour.SaveDisabled, SaveBehaviour.SaveEnabled }, blocking);
                 Assert.Equal(1, finished);
