@@ -409,11 +409,53 @@ namespace MyGym.Tests.Jobs
                 var skip = building.TrySkipAsync();
                 game.Frames(2);
                 Assert.Equal(SkipResult.Skipped, skip.Result);
+                if (room == RoomType.JuiceBar) JuiceBarTutorialPlayed();
             }
             // The tutorials that the unlock or the levels start, followed to their end.
             game.FinishTutorials();
             Assert.True(building.ExpandLevel > 0);
             return game.Get<T>();
+        }
+
+        /// <summary>
+        /// Row 63: the juice bar's unlock starts its tutorial by itself, whose first step takes the
+        /// camera over from the unlock's own move to the bar; it is played to its end as the
+        /// player does: a juice made and skipped, the window closed, its juicer served, the tree
+        /// picked, the juicer's reward claimed.
+        /// </summary>
+        private void JuiceBarTutorialPlayed()
+        {
+            var gui = Object.FindObjectOfType<GUIRoot>();
+            var juiceBar = game.Get<LogicJuiceBar>();
+            for (int i = 0; i < 300 && !gui.makeJuice.isVisible; i++) game.Frames(1);
+            Assert.True(gui.makeJuice.isVisible);
+            game.Frames(5);
+            Assert.True(juiceBar.Make(DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1)));
+            game.Frames(30);
+            juiceBar.TrySkipAsync(0);
+            game.Frames(30);
+            gui.makeJuice.Hide();
+            var persons = (IPersonManager)game.Get<GalraLio.MyGym.Logic.Persons.Facade.ILogicPersonManager>();
+            PersonJuicer juicer = null;
+            for (int i = 0; i < 900 && !((juicer = persons.persons.Values.OfType<PersonJuicer>().LastOrDefault()) != null && juicer.state == PersonState.Workout); i++) game.Frames(1);
+            game.Frames(30);
+            var presenter = Object.FindObjectOfType<PresentationCharacterManagerGame>();
+            Assert.True(presenter.SelectCharacter(juicer.id));
+            game.Frames(30);
+            var icon = GalraLio.MyGym.View.UI.OverheadUI.Components.Juice.JuicerOrderIcon.instance;
+            icon.dragHandler.OnBeginDrag(null);
+            icon.dropHandler.OnDrop(null);
+            icon.dragHandler.OnEndDrag(null);
+            game.Frames(60);
+            var tree = juiceBar.FruitTrees.Values.First(t => t.NumFruits > 0);
+            juiceBar.CollectFruitsFromTree(tree.Definition.name);
+            game.Frames(150);
+            presenter.ClaimQuest(juicer.id);
+            game.Frames(5);
+            Assert.Contains("[Tutorial] Sequence TutorSequenceJuiceBar finished!", game.Output);
+            Assert.True(game.Get<GalraLio.MyGym.Logic.Tutorial.LogicTutorial>().IsTutorialFinished<GalraLio.MyGym.Logic.Scenarios.Tutorial.Sequences.JuiceBarTutorialSequence>());
+            // The tree grown back, as the tutorial found it, for the tests after it.
+            while (!tree.IsAtCap) tree.TrySkipAsync(GalraLio.MyGym.Logic.Common.SkipLogic.Settings.FreeSkipSettings.Instance);
         }
 
         /// <summary>

@@ -122,7 +122,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
             AddStep().DebugName("Move Camera")
                 .ShowBlockRect(false)
                 .Do(() => Presenter.LockCamera(true))
-                .Do(() => View.CameraHelpers.CameraController.instance.Animate(new View.CameraHelpers.CameraMovement { Position = Presenter.GetRoomView(RoomType.JuiceBar).HomeFocusPosition, Rotation = 0, Zoom = 0.8f, OnComplete = (bool result) => cameraMovementComplete.Invoke() }))
+                .Do(() => View.CameraHelpers.CameraController.instance.Animate(new View.CameraHelpers.CameraMovement { Position = Presenter.GetRoomView(RoomType.JuiceBar).HomeFocusPosition, Rotation = 0, Zoom = 0.8f, OnComplete = (bool result) => cameraMovementComplete.Invoke() }, true))
                 .Until(cameraMovementComplete)
                 ;
 
