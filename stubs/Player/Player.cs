@@ -1237,7 +1237,8 @@ namespace HeadlessPlayer
                     Link(new[] { stool });
                 }
             }
-            foreach (var value in new[] { ("roomLimit", (object)3), ("queueLimit", 2), ("queueRunPlaces", 1), ("queueSpawnChance", 2f) })
+            // The juice bar's tutorial seats a juicer of its own: the bar brings none while a tutorial runs.
+            foreach (var value in new[] { ("roomLimit", (object)3), ("queueLimit", 2), ("queueRunPlaces", 1), ("queueSpawnChance", 2f), ("noSpawnInTutorial", setup.roomType == GalraLio.MyGym.Data.Room.RoomType.JuiceBar) })
                 typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField(value.Item1, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setup, value.Item2);
         }
 
