@@ -215,18 +215,23 @@ namespace MyGym.Tests.Jobs
             gui.rankAchievements.Hide();
         }
 
-        // Row 45: the daily quest panel's tap on a done quest claims its reward; the skip of the
-        // cooldown that follows (bucks) brings a new quest in its place.
+        // Row 45: a daily quest done while the daily quests window is open shows as done in it;
+        // the panel's tap claims its reward; the skip of the cooldown that follows (bucks) brings
+        // a new quest in its place.
         [Fact]
         public void DailyQuestClaimPaysAndSkippingTheCooldownReplacesTheQuest()
         {
             var quest = OpenDailyQuest();
+            game.Get<WindowRequestSignal>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.DailyQuests());
+            game.Frames(15);
+            var panels = UnityEngine.Object.FindObjectOfType<DailyQuestsWindowViewModel>().DailyQuests.OfType<DailyQuestViewModel>().ToList();
+            var ready = panels.Where(p => p.IsReadyToClaim).ToList();
             quest.CompleteSteps(quest.IterationsGoal - quest.IterationsDone);
 
-            var panel = new DailyQuestViewModel(quest);
+            var panel = panels.Single(p => p.IsReadyToClaim && !ready.Contains(p));
+            game.Get<WindowHideRequest>().Dispatch();
             // The panel's flip runs its callback halfway, as the view's animation does.
             panel.Flip += halfway => halfway();
-            Assert.True(panel.IsReadyToClaim);
             int coins = Coins;
             int reward = quest.Reward.RewardItems.OfType<CurrencyQuestRewardItem>()
                 .Where(r => r.BaseReward.Type == CurrencyType.Coins).Sum(r => r.CalculateTotalReward().Amount);

@@ -299,6 +299,15 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 			}
 		}
 
+		/// <summary>The panel of a quest done while it is shown reads the quest's state again.</summary>
+		public void OnDailyQuestCompleted(Logic.Quests.DailyQuest.DailyQuest completed)
+		{
+			if (Quest == completed)
+			{
+				UpdateState();
+			}
+		}
+
 		[field: NonSerialized]
 		public event PropertyChangedEventHandler PropertyChanged;
 

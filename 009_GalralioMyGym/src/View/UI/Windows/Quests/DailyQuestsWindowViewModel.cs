@@ -35,6 +35,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 		[Inject] public NextDayDetector NextDayDetector { get; set; }
 		[Inject] public NewDayStarted NewDayStarted { get; set; }
 		[Inject] public QuestClaimed<Logic.Quests.DailyQuest.DailyQuest, DailyQuestData> QuestClaimed { get; set; }
+		[Inject] public QuestCompleted<Logic.Quests.DailyQuest.DailyQuest, DailyQuestData> QuestCompleted { get; set; }
 		[Inject] public WindowRequestSignal WindowRequestSignal { get; set; }
 
 		private float _positionY;
@@ -197,6 +198,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 			ResetBackPackView();
 			NewDayStarted.AddListener(NewDayHandler);
 			QuestClaimed.AddListener(OnDailyQuestClaimed);
+			QuestCompleted.AddListener(OnDailyQuestCompleted);
 			DailyQuestReplaced.AddListener(OnDailyQuestReplaced);
 
 			var generalQuests = LogicQuests.DailyQuests.Quests
@@ -254,6 +256,14 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 				$"{BackpackQuest.Grade + 1}/{DataTables.instance.DailyQuestSettings.GetConfig(DailyQuestType.BackPack).maxGrade}";
 		}
 
+		private void OnDailyQuestCompleted(Logic.Quests.DailyQuest.DailyQuest dailyQuest)
+		{
+			foreach (var panel in DailyQuests.OfType<DailyQuestViewModel>())
+			{
+				panel.OnDailyQuestCompleted(dailyQuest);
+			}
+		}
+
 		private void OnDailyQuestClaimed(Logic.Quests.DailyQuest.DailyQuest dailyQuest)
 		{
 			if (BackpackQuest == null)
@@ -272,6 +282,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 			// Null checks cover the case where injection never happened before the object is
 			// destroyed.
 			QuestClaimed?.RemoveListener(OnDailyQuestClaimed);
+			QuestCompleted?.RemoveListener(OnDailyQuestCompleted);
 			DailyQuestReplaced?.RemoveListener(OnDailyQuestReplaced);
 			NewDayStarted?.RemoveListener(NewDayHandler);
 			base.OnDestroy();
