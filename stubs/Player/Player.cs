@@ -1424,7 +1424,8 @@ namespace HeadlessPlayer
         /// 50 degrees on the floor it picks tiles on (values chosen for this build), and its UI
         /// camera (CameraController.uiCamera), which sees the UI's world points as screen points;
         /// each block-grid room's floor canvas (BlockGridRoomView.floorCanvas, where its
-        /// FloorBuilder lays the tiles) with the selected tile's border; and the window's list of
+        /// FloorBuilder lays the tiles) with the selected tile's border and the selected wall's,
+        /// and its wall parts (BlockGridRoomView.wallParts, WallParts); and the window's list of
         /// interior items (GymCustomizeViewModel.poolPreset, a prefab part): a scroll view with its
         /// Viewport/Content, its first item slot (a DraggableItemWrapper holding an
         /// InteriorDraggable) and three slots in all.
@@ -1451,6 +1452,10 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.Selections.SelectionBorder).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(border.AddComponent<GalraLio.MyGym.View.Selections.FloorSelectionBorder>(), borderRoot.transform);
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("floorCanvas", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, canvas);
+                var wallBorder = Child(canvas, "WallSelection");
+                typeof(GalraLio.MyGym.View.Selections.SelectionBorder).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(wallBorder.AddComponent<GalraLio.MyGym.View.Selections.WallSelectionBorder>(), Child(wallBorder.transform, "Border").transform);
+                typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("wallParts", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, WallParts(room.GetComponent<GalraLio.MyGym.View.Rooms.RoomConductor>()));
             }
             var window = Resources.Load<GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel>("Windows/GymCustomizeWindow");
             var presetField = typeof(GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel).GetField("poolPreset", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -1465,6 +1470,34 @@ namespace HeadlessPlayer
             item.AddComponent<RectTransform>();
             item.AddComponent<GalraLio.Shared.Views.UI.InteriorDraggable>();
             typeof(GalraLio.Shared.Views.UI.PooledScrollRect).GetField("wrappersCount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(preset, 3);
+        }
+
+        /// <summary>
+        /// A block-grid room's wall parts (prefabs, blank from Resources), one for each kind of
+        /// border its OuterWallsBuilder builds around the unlocked blocks (each must have its part,
+        /// which the builder removes again as the room grows): a full wall, its part standing at
+        /// the block's middle and turned to the side it closes, has its wall sector (the paint's
+        /// surface, with its sprite renderer and a box that takes the rays at it) along the side,
+        /// half a block high; corners and gaps are blank parts. Sizes chosen for this build.
+        /// </summary>
+        private static GalraLio.MyGym.View.Rooms.BlockGridRoom.WallPrefab[] WallParts(GalraLio.MyGym.View.Rooms.RoomConductor conductor)
+        {
+            float side = conductor.RoomSetupDataInfo.blockSize * (conductor.coordsMapper.cellSize > 0 ? conductor.coordsMapper.cellSize : GalraLio.MyGym.View.Rooms.CoordsMapper.defaultCellSize);
+            return Enum.GetValues(typeof(GalraLio.Shared.Utils.BorderType)).Cast<GalraLio.Shared.Utils.BorderType>().Select(border =>
+            {
+                var prefab = Resources.Load<GameObject>("Player/Wall" + border);
+                var part = prefab.GetComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallPart>();
+                if (part == null && border == GalraLio.Shared.Utils.BorderType.Full)
+                {
+                    var sector = Child(prefab.transform, "WallSector");
+                    sector.transform.localPosition = new Vector3(0f, side / 4f, side / 2f);
+                    sector.AddComponent<SpriteRenderer>();
+                    sector.AddComponent<GalraLio.MyGym.View.TiledSpriteRenderer>();
+                    sector.AddComponent<BoxCollider>().size = new Vector3(side, side / 2f, side / 20f);
+                    sector.AddComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallSector>();
+                }
+                return new GalraLio.MyGym.View.Rooms.BlockGridRoom.WallPrefab { border = border, prefab = part ?? prefab.AddComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallPart>() };
+            }).ToArray();
         }
 
         /// <summary>

@@ -110,7 +110,7 @@ namespace UnityEngine
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
 
-    /// <summary>A box collider: its box (center and size in its object's space) in the world, axis-aligned.</summary>
+    /// <summary>A box collider: its box (center and size in its object's space); its bounds, the world box around its corners.</summary>
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -120,8 +120,10 @@ namespace UnityEngine
         {
             get
             {
-                var scale = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(center), new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), Mathf.Abs(size.z * scale.z)));
+                var box = new Bounds(transform.TransformPoint(center), Vector3.zero);
+                for (int corner = 0; corner < 8; corner++)
+                    box.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((corner & 1) * 2 - 1, (corner & 2) - 1, (corner & 4) / 2 - 1))));
+                return box;
             }
         }
     }

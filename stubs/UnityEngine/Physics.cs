@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): Physics (no physics world headless: rays hit
-// nothing), RaycastHit, LayerMask with Unity's built-in layer names, and the 2D box collider.
+// Stand-in for the Unity engine (UnityEngine): Physics (rays against the colliders' boxes),
+// RaycastHit, LayerMask with Unity's built-in layer names, and the 2D box collider.
 using System;
+using System.Linq;
+using UnityEngine.Headless;
 
 namespace UnityEngine
 {
@@ -12,10 +14,36 @@ namespace UnityEngine
         public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
-    /// <summary>No physics world headless: a ray hits nothing.</summary>
+    /// <summary>The physics' queries against the colliders' boxes (their world bounds).</summary>
     public static class Physics
     {
-        public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
+        /// <summary>Every active, enabled collider (no trigger) whose box the ray goes through, nearest first.</summary>
+        public static RaycastHit[] RaycastAll(Ray ray)
+        {
+            var hits = Engine.FindObjects(typeof(Collider), false).Cast<Collider>().Where(c => c.enabled && !c.isTrigger)
+                .Select(c => new { collider = c, distance = Enter(ray, c.bounds) }).Where(h => h.distance >= 0f).OrderBy(h => h.distance);
+            return hits.Select(h => new RaycastHit { collider = h.collider, distance = h.distance, point = ray.GetPoint(h.distance) }).ToArray();
+        }
+
+        /// <summary>Where the ray enters the box (0 from inside it), or -1 where it misses (the slabs' test).</summary>
+        static float Enter(Ray ray, Bounds box)
+        {
+            float near = 0f, far = float.MaxValue;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float origin = ray.origin[axis], direction = ray.direction[axis], min = box.min[axis], max = box.max[axis];
+                if (Math.Abs(direction) < 1e-8f)
+                {
+                    if (origin < min || origin > max) return -1f;
+                    continue;
+                }
+                float a = (min - origin) / direction, b = (max - origin) / direction;
+                near = Math.Max(near, Math.Min(a, b));
+                far = Math.Min(far, Math.Max(a, b));
+                if (near > far) return -1f;
+            }
+            return near;
+        }
     }
 
     [Serializable]

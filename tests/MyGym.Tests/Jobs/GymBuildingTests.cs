@@ -347,14 +347,17 @@ namespace MyGym.Tests.Jobs
         /// customize window on its floor mode; a tap on the floor selects a tile, an unowned floor
         /// dragged out of the window's list onto it is offered, and the offer's confirm pays it once
         /// and lays it there. Owned, a tap on it lays it on another tapped tile with no offer and no
-        /// charge. (The game counts no interior in the style points.)
+        /// charge. The walls tab the same with a wall paint on the Club's wall sectors (the
+        /// selected one first). (The game counts no interior in the style points.)
         /// </summary>
         [Fact]
-        public void FloorIsBoughtOnceThroughTheCustomizeWindowThenLaidForFree()
+        public void FloorAndWallAreBoughtOnceThroughTheCustomizeWindowThenLaidForFree()
         {
             var floor = game.Get<ShoppingProvider>().DefaultShop.GetItems<FloorShopItem>()
                 .First(f => !f.AlreadyBought && f.Price.IsCoinsOnly() && f.Price.Coins().Amount > 0);
-            LevelUpTo(floor.Price.Level);
+            var wall = game.Get<ShoppingProvider>().DefaultShop.GetItems<WallShopItem>()
+                .First(w => !w.AlreadyBought && w.Price.IsCoinsOnly() && w.Price.Coins().Amount > 0);
+            LevelUpTo(Math.Max(floor.Price.Level, wall.Price.Level));
             Give(10000.Of<Coins>());
             var rooms = game.Get<IRoomManager>();
             var view = rooms.GetView(RoomType.Club);
@@ -385,7 +388,8 @@ namespace MyGym.Tests.Jobs
                 Assert.True(floor.AlreadyBought);
                 Assert.Equal(floor.Id, FloorOf(tile));
 
-                var next = TapFloor(tileAt + new Vector2(60, 0));
+                // The first tile of the Club's floor (the first block is never locked).
+                var next = TapFloor(UnityEngine.Camera.main.WorldToScreenPoint(view.RoomObject.transform.TransformPoint(new Vector3(0.02f, 0f, 0.02f))));
                 Assert.NotEqual(tile, next);
                 new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt))
                     .OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, itemAt));
@@ -394,6 +398,36 @@ namespace MyGym.Tests.Jobs
                 Assert.False(modal.isShown);
                 Assert.Equal(floor.Id, FloorOf(next));
                 Assert.Equal(coins - floor.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+
+                game.Dispatch("GymCustomizeViewModel.set_CurrentTab", "1");
+                game.Frames(30);
+                var walls = view.WallsBuilder;
+                var sector = walls.SelectedSector;
+                item = UnityEngine.Object.FindObjectsOfType<GalraLio.Shared.Views.UI.InteriorDraggable>().Single(d => d.ItemViewModel.Data == wall);
+                itemAt = item.transform.position;
+                var sectorAt = (Vector2)UnityEngine.Camera.main.WorldToScreenPoint(sector.transform.position);
+                coins = Wallet.GetAmountOf(CurrencyType.Coins);
+                drag = new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt));
+                drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, itemAt + new Vector2(100, 0)));
+                drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, sectorAt));
+                drag.OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, sectorAt));
+                game.Frames(2);
+                Assert.True(modal.isShown);
+                game.Dispatch("ModalConfirmWindow.OnConfirmClick");
+                game.Frames(2);
+
+                Assert.Equal(coins - wall.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+                Assert.Equal(wall.Id, WallOf(sector));
+                var other = walls.Sectors.First(s => s != sector && s.Id.Rotation == sector.Id.Rotation);
+                game.Get<GalraLio.MyGym.View.Inputs.UserTappedOnScreen>().Dispatch(Touch(EasyTouch.EvtType.On_SimpleTap, UnityEngine.Camera.main.WorldToScreenPoint(other.transform.position)));
+                Assert.Same(other, walls.SelectedSector);
+                new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt))
+                    .OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, itemAt));
+                game.Frames(2);
+
+                Assert.False(modal.isShown);
+                Assert.Equal(wall.Id, WallOf(other));
+                Assert.Equal(coins - wall.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
             }
             finally
             {
@@ -417,6 +451,10 @@ namespace MyGym.Tests.Jobs
                 var block = rooms.Get(RoomType.Club).Blocks.Single(b => b.Coordinates == view.GetBlockIndex(at));
                 return block.Serialize().floorTiles[at.y % block.Size.y * block.Size.x + at.x % block.Size.x];
             }
+
+            // The wall paint the Club keeps (and saves) for a sector of its walls.
+            int WallOf(GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallSector sector) =>
+                rooms.Get(RoomType.Club).Blocks.Single(b => b.Coordinates == sector.Id.RoomBlock).Serialize().walls[sector.Id.SerializedValue()];
         }
 
         /// <summary>
