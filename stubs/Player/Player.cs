@@ -161,17 +161,22 @@ namespace HeadlessPlayer
         /// A room object: its view and its conductor (which the view requires), whose setup data
         /// (set in BuildScene) is of the RoomType the object is named for, with the other values as
         /// RoomSetupData gives; where it stands and, but for the city (which the passers-by walk,
-        /// not the camera) and the juice cafe (in the juice bar, whose volume the camera is in),
-        /// its trigger volume, which tells its view when the camera's pivot comes in and goes out
-        /// (set in RoomZones). Places and sizes chosen for this build.
+        /// not the camera), its trigger volume, which tells its view when the camera's pivot comes
+        /// in and goes out (set in RoomZones). The rooms whose logic lays blocks of floor (the
+        /// gym's ClubRoom, the cafe's JuiceCafeRoom) have a block-grid view; the others a
+        /// linear-expand view, with the point its icons stand on at expand level 0 and its part
+        /// for each further level (set in BuildScene). Places and sizes chosen for this build.
         /// </summary>
         private static Node Room(GalraLio.MyGym.Data.Room.RoomType type, params Node[] children)
         {
-            var zone = type == GalraLio.MyGym.Data.Room.RoomType.City || type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe ? new Node[0] : new[] { new Node(RoomZone, new[] { typeof(BoxCollider), typeof(GalraLio.MyGym.View.Actions.TriggerHandler) }) };
-            return new Node(type.ToString(), typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView), children.Concat(zone).ToArray())
+            var zone = type == GalraLio.MyGym.Data.Room.RoomType.City ? new Node[0] : new[] { new Node(RoomZone, new[] { typeof(BoxCollider), typeof(GalraLio.MyGym.View.Actions.TriggerHandler) }) };
+            bool blocks = type == GalraLio.MyGym.Data.Room.RoomType.Club || type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe;
+            var icons = blocks ? new Node[0] : new[] { new Node(IconAttachment, typeof(Transform)) };
+            return new Node(type.ToString(), blocks ? typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView) : typeof(GalraLio.MyGym.View.Rooms.LinearExpandRoom.LinearExpandRoomView), children.Concat(zone).Concat(icons).ToArray())
             {
                 Position = type == GalraLio.MyGym.Data.Room.RoomType.SportClub ? new Vector3(RoomsApart, 0f, 0f)
-                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceBar || type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe ? new Vector3(-RoomsApart, 0f, 0f) : Vector3.zero,
+                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceBar ? new Vector3(-RoomsApart, 0f, 0f)
+                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe ? new Vector3(-RoomsApart, 0f, RoomsApart) : Vector3.zero,
             };
         }
 
@@ -596,10 +601,18 @@ namespace HeadlessPlayer
                 var holder = new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>("MailboxIcon") };
                 typeof(GalraLio.MyGym.View.News.MailboxCityObject).GetField("iconHolder", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mailbox, holder);
             }
-            // Each room's unblockable cell, and its expand (unlock) icon and expand timer icon over its icon point.
+            // Each block-grid room's unblockable cell; each linear-expand room's part for each
+            // expand level after the first (partRoots[n-1] for level n, as many as the room's rows
+            // of the expand table), with the point its icons stand on at that level; each room's
+            // expand (unlock) icon and expand timer icon over its icon point.
             foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
-            {
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("UnblockableCellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, UnblockableCell());
+            foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.LinearExpandRoom.LinearExpandRoomView>(true)))
+                typeof(GalraLio.MyGym.View.Rooms.LinearExpandRoom.LinearExpandRoomView).GetField("partRoots", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
+                    Enumerable.Range(1, GalraLio.MyGym.Data.DataTables.instance.expand.Keys.Count(k => k.roomName == room.name))
+                        .Select(level => Child(Child(room, "Part" + level).transform, IconAttachment).transform.parent).ToArray());
+            foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.RoomView>(true)))
+            {
                 typeof(GalraLio.MyGym.View.Rooms.RoomView).GetField("expandOverheadIcon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
                     new GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon.Holder { prefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(room.name + "ExpandIcon", typeof(UnityEngine.UI.Button)) });
                 typeof(GalraLio.MyGym.View.Rooms.RoomView).GetField("expandPendingOverheadIcon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
@@ -676,6 +689,9 @@ namespace HeadlessPlayer
                     var setup = new GalraLio.MyGym.Data.Room.RoomSetupData();
                     typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic)
                         .SetValue(setup, Enum.Parse(typeof(GalraLio.MyGym.Data.Room.RoomType), conductor.name));
+                    // A linear-expand room grows by its levels, not by blocks.
+                    if (conductor.GetComponent<GalraLio.MyGym.View.Rooms.LinearExpandRoom.LinearExpandRoomView>() != null)
+                        typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField("expandMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setup, GalraLio.MyGym.Data.Room.RoomExpandMode.Linear);
                     typeof(GalraLio.MyGym.View.Rooms.RoomConductor).GetField("roomSetupData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(conductor, setup);
                     PersonZones(conductor, setup);
                 }

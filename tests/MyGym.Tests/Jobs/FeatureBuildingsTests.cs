@@ -35,7 +35,7 @@ namespace MyGym.Tests.Jobs
     /// <summary>
     /// The feature buildings of shared/JOBS.md (rows 52–57), played through the facades their
     /// presenters call, taken from the running game. A building is unlocked as the player does it:
-    /// the level through experience, the room through its unlock and the unlock window's skip.
+    /// the level through experience, the room through the icons over it (GameFixture.UnlockThroughItsIcons).
     /// </summary>
     [Collection("Game")]
     public class FeatureBuildingsTests
@@ -403,12 +403,7 @@ namespace MyGym.Tests.Jobs
             if (building.ExpandLevel == 0)
             {
                 Give(new Cost(Cost.CostType.CoinsOnly, 5000));
-                Give(new Cost(Cost.CostType.BucksOnly, 100));
-                // The unlock window's button, then its skip (RoomsPresenterGame.OnGymUnlockPressed).
-                Assert.True(building.TryUnlockRequest());
-                var skip = building.TrySkipAsync();
-                game.Frames(2);
-                Assert.Equal(SkipResult.Skipped, skip.Result);
+                game.UnlockThroughItsIcons(room);
                 if (room == RoomType.JuiceBar) JuiceBarTutorialPlayed();
             }
             // The tutorials that the unlock or the levels start, followed to their end.

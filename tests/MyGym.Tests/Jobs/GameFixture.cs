@@ -98,6 +98,41 @@ namespace MyGym.Tests.Jobs
             }
         }
 
+        /// <summary>
+        /// A locked room (its level reached, its price in hand) unlocked as the player does it,
+        /// through the icons over it: the expand icon's tap shows the unlock window, whose button
+        /// pays and starts the unlock's timer; the timer icon's tap shows the window again, waiting
+        /// (with its skip); the time run out, the complete icon's tap ends the unlock.
+        /// </summary>
+        public void UnlockThroughItsIcons(GalraLio.MyGym.Data.Room.RoomType type)
+        {
+            var room = Get<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().Get(type);
+            var view = (UnityEngine.Component)Get<GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager>().GetView(type);
+            FinishTutorials();
+            Program.RunFrames(2);
+            TapIconOver<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(view);
+            Object.FindObjectOfType<GalraLio.MyGym.View.UI.UnlockWindow.UnlockWindowViewModel>().OnUnlockClick();
+            Program.RunFrames(2);
+            Assert.NotNull(room.Skippable);
+            Dispatch("WindowHideRequest");
+            Program.RunFrames(2);
+
+            TapIconOver<GalraLio.MyGym.View.UI.HUD.TimerIcon>(view);
+            Assert.True(Object.FindObjectOfType<GalraLio.MyGym.View.UI.UnlockWindow.UnlockWindowViewModel>().IsInWaitingMode);
+            Dispatch("WindowHideRequest");
+            Program.RunFrames((int)(room.TimeLeft * 30f) + 60);
+            TapIconOver<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(view);
+            Assert.Equal(1, room.ExpandLevel);
+        }
+
+        /// <summary>A tap on the icon of that class shown over the object.</summary>
+        private static void TapIconOver<T>(UnityEngine.Component owner) where T : UnityEngine.Component
+        {
+            Object.FindObjectsOfType<T>().Single(i => i.GetComponent<GalraLio.MyGym.View.UI.OverheadUI.OverheadUIIcon>().Owner == owner)
+                .GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Program.RunFrames(2);
+        }
+
         /// <summary>The instance that the running contexts bind to T (the game scene's first).</summary>
         public T Get<T>()
         {

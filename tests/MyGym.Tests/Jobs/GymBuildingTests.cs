@@ -151,16 +151,9 @@ namespace MyGym.Tests.Jobs
             LevelUpTo(Math.Max(item.Price.Level, sportClub.GetNextExpandLevel()));
             Give(10000.Of<Coins>());
             // The sport club is opened first, as the player does before its shop.
-            if (sportClub.ExpandLevel == 0)
-            {
-                Give(100.Of<FitBucks>());
-                Assert.True(sportClub.TryUnlockRequest());
-                sportClub.Skippable?.TrySkipAsync(null);
-                game.Frames(2);
-                Assert.Equal(1, sportClub.ExpandLevel);
-                // The sport club's opening starts its tutorial.
-                game.FinishTutorials();
-            }
+            if (sportClub.ExpandLevel == 0) game.UnlockThroughItsIcons(RoomType.SportClub);
+            // The sport club's opening starts its tutorial.
+            game.FinishTutorials();
             foreach (var resource in item.Price.Resources)
                 Profile.AddResource(resource.Type, resource.Amount, new SpendingInfo("Test", "Test"), true);
             var equipment = game.Get<IEquipmentManager>();

@@ -114,6 +114,8 @@ namespace GalraLio.MyGym.View.Rooms.LinearExpandRoom
             switch (expandAvailabilityState)
             {
                 case ExpandAvailabilityState.ExpandAvailable:
+                case ExpandAvailabilityState.ExpandPending:
+                case ExpandAvailabilityState.ExpandComplete:
                 {
                     // If initial room unlock, there's no need showing request dialog
                     if (expandLevel == 0)
