@@ -140,7 +140,7 @@ namespace HeadlessPlayer
                     // its GameObjectsArray, the gym's own first: one for each kind the room
                     // manager makes (RoomFactory), each named for its RoomType, the gym and the
                     // city at the scene's centre, the sport club and the juice bar on either side,
-                    // the juice bar add-on's cafe (whose floor its shop paints) in the juice bar.
+                    // the juice bar add-on's cafe (whose floor its shop paints) behind the juice bar.
                     new Node(GalraLio.MyGym.Presentation.Facades.RoomsPresenterBase.roomsRootObjectName, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                         Room(GalraLio.MyGym.Data.Room.RoomType.Club,
                             // The sport equipment's slot (static, locked until bought; set in BuildScene).

@@ -86,6 +86,68 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(juices + 1, storage.GetResourcesCount(recipe.id));
         }
 
+        /// <summary>
+        /// Row 52, the juice bar add-on's shop: the camera taken to the juice cafe (open from the
+        /// start, as its data says), the cafe takes it in and is the active room; there the shop's
+        /// customize paints the cafe's floor: a floor of that shop dragged onto a tapped tile of the
+        /// cafe is offered, paid and laid, the window staying open.
+        /// </summary>
+        [Fact]
+        public void JuiceCafe_AFloorOfTheJuiceBarShopIsBoughtAndLaidThere()
+        {
+            var floor = game.Get<ShoppingProvider>().Get<GalraLio.MyGym.Modules.JuiceBar.Shopping.JuiceBarShop>().GetItems<FloorShopItem>()
+                .First(f => !f.AlreadyBought && f.Price.IsCoinsOnly() && f.Price.Coins().Amount > 0);
+            ReachLevel(floor.Price.Level);
+            Give(new Cost(Cost.CostType.CoinsOnly, 5000));
+            var rooms = Object.FindObjectOfType<GalraLio.MyGym.Presentation.Base.BasePresenter>().clubInteractionProvider;
+            var cafe = game.Get<IRoomManager>().GetView(RoomType.JuiceCafe);
+            var modal = Object.FindObjectOfType<GalraLio.MyGym.Core.Strange.GlobalRoot>().GetComponentInChildren<GalraLio.MyGym.View.UI.ModalConfirmWindow>(true);
+            // The tutorials and windows that others left closed, as the player does first.
+            game.FinishTutorials();
+            game.Dispatch("WindowHideRequest");
+            game.Frames(2);
+            rooms.TransitionToRoomRequest("JuiceCafe");
+            for (int i = 0; i < 300 && rooms.activeRoomName != "JuiceCafe"; i++) game.Frames(1);
+            Assert.Equal("JuiceCafe", rooms.activeRoomName);
+            game.Get<GalraLio.MyGym.Core.Strange.Signals.WindowRequestSignal>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.JuiceBarShopWindowType());
+            game.Frames(10);
+            game.Dispatch("JuiceBarShopWindowViewModel.Customize");
+            game.Frames(30);
+            try
+            {
+                var item = Object.FindObjectsOfType<GalraLio.Shared.Views.UI.InteriorDraggable>().Single(d => d.ItemViewModel.Data == floor);
+                var itemAt = (UnityEngine.Vector2)item.transform.position;
+                var tileAt = (UnityEngine.Vector2)UnityEngine.Camera.main.WorldToScreenPoint(cafe.HomeFocusPosition);
+                game.Get<GalraLio.MyGym.View.Inputs.UserTappedOnScreen>().Dispatch(Touch(HedgehogTeam.EasyTouch.EasyTouch.EvtType.On_SimpleTap, tileAt));
+                var tile = cafe.FloorPainter.SelectedTile;
+                int coins = game.Get<IWallet>().GetAmountOf(CurrencyType.Coins);
+                var drag = new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(HedgehogTeam.EasyTouch.EasyTouch.EvtType.On_TouchStart, itemAt));
+                drag.OnDrag(Touch(HedgehogTeam.EasyTouch.EasyTouch.EvtType.On_Drag, itemAt + new UnityEngine.Vector2(100, 0)));
+                drag.OnDrag(Touch(HedgehogTeam.EasyTouch.EasyTouch.EvtType.On_Drag, tileAt));
+                drag.OnTouchUp(Touch(HedgehogTeam.EasyTouch.EasyTouch.EvtType.On_TouchUp, tileAt));
+                game.Frames(2);
+                Assert.True(modal.isShown);
+                game.Dispatch("ModalConfirmWindow.OnConfirmClick");
+                game.Frames(2);
+
+                Assert.Equal(coins - floor.Price.Coins().Amount, game.Get<IWallet>().GetAmountOf(CurrencyType.Coins));
+                Assert.True(floor.AlreadyBought);
+                Assert.Equal(tile, cafe.FloorPainter.SelectedTile);
+                Assert.Equal("JuiceCafe", rooms.activeRoomName);
+                Assert.NotNull(Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel>());
+            }
+            finally
+            {
+                if (modal.isShown) modal.OnCancelClick();
+                game.Dispatch("WindowHideRequest");
+                game.Frames(2);
+                rooms.TransitionToRoomRequest("Club");
+                for (int i = 0; i < 300 && rooms.activeRoomName != "Club"; i++) game.Frames(1);
+            }
+
+            HedgehogTeam.EasyTouch.Gesture Touch(HedgehogTeam.EasyTouch.EasyTouch.EvtType type, UnityEngine.Vector2 at) => new HedgehogTeam.EasyTouch.Gesture { type = type, position = at };
+        }
+
         [Fact]
         public void JuiceBar_RecipeShortOfFruitsIsRefused_AndTheShortageIsBoughtWithBucksIntoAnOrder()
         {
