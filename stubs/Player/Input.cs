@@ -671,10 +671,25 @@ namespace HeadlessPlayer
                 .ToList();
             Console.WriteLine("look: city: " + (city.Count == 0 ? "none" : string.Join(", ", city)));
 
+            // The rooms: the active one, each room's expand level, the icons over it and what is
+            // painted on its walls and floor tiles (a shop item's sprite, Content/Walls/ID or
+            // Content/Floors/ID, not the blank one).
+            var roomManager = Resolve(typeof(GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager)) as GalraLio.MyGym.Logic.Rooms.Facade.IRoomManager;
+            var rooms = Object.FindObjectsOfType<GalraLio.MyGym.View.Rooms.RoomView>().Where(r => r.RoomConductor != null && roomManager != null)
+                .Select(r => r.name + " (" + (r.IsActivated ? "active, " : "") + "expand level " + roomManager.Get(r.RoomConductor.RoomSetupDataInfo.roomType).ExpandLevel
+                             + string.Concat(IconsOver(r.gameObject).Select(i => "; icon " + NameOf(i.gameObject)))
+                             + string.Concat(r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallSector>().Where(w => Painted(w.Sprite)).Select(w => "; wall " + w.transform.parent.name + " paint " + w.Sprite.name))
+                             + string.Concat(r.GetComponentsInChildren<Image>().Where(t => t.name.StartsWith("#", StringComparison.Ordinal) && Painted(t.sprite)).GroupBy(t => t.sprite.name)
+                                 .Select(g => "; floor " + string.Join(" ", g.Select(t => t.name)) + " paint " + g.Key)) + ")")
+                .ToList();
+            Console.WriteLine("look: rooms: " + (rooms.Count == 0 ? "none" : string.Join(", ", rooms)));
+
             var actors = Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.gameObject.activeInHierarchy && IdOf(c, false) != null && Joined(c)).ToList();
             Console.WriteLine("look: actors: " + (actors.Count == 0 ? "none" : actors.Count.ToString(CultureInfo.InvariantCulture)));
             foreach (var actor in actors) Console.WriteLine("look:   " + actor.GetType().Name + " " + IdOf(actor, false) + ": " + StateOf(actor));
         }
+
+        private static bool Painted(Sprite sprite) => sprite != null && int.TryParse(sprite.name, out _);
 
         /// <summary>The active overhead icons an object's components hold (in their icon holders).</summary>
         private static IEnumerable<OverheadUIIcon> IconsOver(GameObject go)

@@ -74,8 +74,8 @@ namespace HeadlessPlayer
                     new Node("UnityEventsListener", typeof(UnityEventsListener)),
                     new Node("InitialLocalization", typeof(InitialLocalizationDataProvider)),
                     new Node("Splash", typeof(SplashScreenView)),
-                    // The dialogs shown over everything, hidden until shown (their Show activates them).
-                    new Node("Overlay", typeof(OverlayUi),
+                    // The dialogs shown over everything (a canvas), hidden until shown (their Show activates them).
+                    new Node("Overlay", new[] { typeof(Canvas), typeof(OverlayUi) },
                         new Node("ModalConfirmWindow", typeof(ModalConfirmWindow)) { Active = false },
                         new Node("SaveConflict", typeof(SaveConflictView)) { Active = false })),
                 // The ad manager, kept across scene loads; the profile saves its state.
@@ -1441,7 +1441,8 @@ namespace HeadlessPlayer
         /// camera (CameraController.uiCamera), which sees the UI's world points as screen points;
         /// each block-grid room's floor canvas (BlockGridRoomView.floorCanvas, where its
         /// FloorBuilder lays the tiles) with the selected tile's border and the selected wall's,
-        /// and its wall parts (BlockGridRoomView.wallParts, WallParts); and the window's list of
+        /// its floor's blank sprite (defaultFloorSprite, which a cancelled paint goes back to) and
+        /// its wall parts (BlockGridRoomView.wallParts, WallParts); and the window's list of
         /// interior items (GymCustomizeViewModel.poolPreset, a prefab part): a scroll view with its
         /// Viewport/Content, its first item slot (a DraggableItemWrapper holding an
         /// InteriorDraggable) and three slots in all.
@@ -1468,6 +1469,7 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.Selections.SelectionBorder).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(border.AddComponent<GalraLio.MyGym.View.Selections.FloorSelectionBorder>(), borderRoot.transform);
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("floorCanvas", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, canvas);
+                typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("defaultFloorSprite", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, Resources.Load<Sprite>("Player/FloorSprite"));
                 var wallBorder = Child(canvas, "WallSelection");
                 typeof(GalraLio.MyGym.View.Selections.SelectionBorder).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(wallBorder.AddComponent<GalraLio.MyGym.View.Selections.WallSelectionBorder>(), Child(wallBorder.transform, "Border").transform);
@@ -1493,8 +1495,9 @@ namespace HeadlessPlayer
         /// border its OuterWallsBuilder builds around the unlocked blocks (each must have its part,
         /// which the builder removes again as the room grows): a full wall, its part standing at
         /// the block's middle and turned to the side it closes, has its wall sector (the paint's
-        /// surface, with its sprite renderer and a box that takes the rays at it) along the side,
-        /// half a block high; corners and gaps are blank parts. Sizes chosen for this build.
+        /// surface, with its sprite renderer, its own blank sprite, which a cancelled paint goes
+        /// back to, and a box that takes the rays at it) along the side, half a block high;
+        /// corners and gaps are blank parts. Sizes chosen for this build.
         /// </summary>
         private static GalraLio.MyGym.View.Rooms.BlockGridRoom.WallPrefab[] WallParts(GalraLio.MyGym.View.Rooms.RoomConductor conductor)
         {
@@ -1508,7 +1511,8 @@ namespace HeadlessPlayer
                     var sector = Child(prefab.transform, "WallSector");
                     sector.transform.localPosition = new Vector3(0f, side / 4f, side / 2f);
                     sector.AddComponent<SpriteRenderer>();
-                    sector.AddComponent<GalraLio.MyGym.View.TiledSpriteRenderer>();
+                    typeof(GalraLio.MyGym.View.TiledSpriteRenderer).GetField("_sprite", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(sector.AddComponent<GalraLio.MyGym.View.TiledSpriteRenderer>(), Resources.Load<Sprite>("Player/WallSprite"));
                     sector.AddComponent<BoxCollider>().size = new Vector3(side, side / 2f, side / 20f);
                     sector.AddComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallSector>();
                 }

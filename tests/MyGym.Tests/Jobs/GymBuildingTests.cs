@@ -400,11 +400,15 @@ namespace MyGym.Tests.Jobs
                 itemAt = item.transform.position;
                 var sectorAt = (Vector2)UnityEngine.Camera.main.WorldToScreenPoint(sector.transform.position);
                 coins = Wallet.GetAmountOf(CurrencyType.Coins);
-                drag = new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt));
-                drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, itemAt + new Vector2(100, 0)));
-                drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, sectorAt));
-                drag.OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, sectorAt));
+                // The offer refused first: the wall goes back to its own sprite, nothing is paid.
+                var blank = sector.Sprite;
+                DragOnto(sectorAt);
+                Assert.True(modal.isShown);
+                modal.OnCancelClick();
                 game.Frames(2);
+                Assert.Same(blank, sector.Sprite);
+                Assert.Equal(coins, Wallet.GetAmountOf(CurrencyType.Coins));
+                DragOnto(sectorAt);
                 Assert.True(modal.isShown);
                 game.Dispatch("ModalConfirmWindow.OnConfirmClick");
                 game.Frames(2);
@@ -421,6 +425,16 @@ namespace MyGym.Tests.Jobs
                 Assert.False(modal.isShown);
                 Assert.Equal(wall.Id, WallOf(other));
                 Assert.Equal(coins - wall.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+
+                // The wall paint out of the list sideways, onto the point, and let go.
+                void DragOnto(Vector2 to)
+                {
+                    var drag = new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt));
+                    drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, itemAt + new Vector2(100, 0)));
+                    drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, to));
+                    drag.OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, to));
+                    game.Frames(2);
+                }
             }
             finally
             {
