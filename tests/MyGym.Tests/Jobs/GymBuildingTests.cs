@@ -316,6 +316,8 @@ namespace MyGym.Tests.Jobs
             Give(100.Of<FitBucks>());
             var shop = game.Get<ShoppingProvider>();
             var item = shop.DefaultShop.GetItems<SportResourceShopItem>().First();
+            // A cooldown that another test's buy left running ended, so this buy starts its own.
+            shop.RemoveTimerForItem(item);
             var card = new SportResourcesShopItemViewModel { Data = item };
             int count = item.Count, coins = Wallet.GetAmountOf(CurrencyType.Coins);
 
