@@ -74,8 +74,8 @@ namespace HeadlessPlayer
                     new Node("UnityEventsListener", typeof(UnityEventsListener)),
                     new Node("InitialLocalization", typeof(InitialLocalizationDataProvider)),
                     new Node("Splash", typeof(SplashScreenView)),
-                    // The dialogs shown over everything, hidden until shown (their Show activates them).
-                    new Node("Overlay", typeof(OverlayUi),
+                    // The dialogs shown over everything (a canvas), hidden until shown (their Show activates them).
+                    new Node("Overlay", new[] { typeof(Canvas), typeof(OverlayUi) },
                         new Node("ModalConfirmWindow", typeof(ModalConfirmWindow)) { Active = false },
                         new Node("SaveConflict", typeof(SaveConflictView)) { Active = false })),
                 // The ad manager, kept across scene loads; the profile saves its state.
@@ -140,7 +140,7 @@ namespace HeadlessPlayer
                     // its GameObjectsArray, the gym's own first: one for each kind the room
                     // manager makes (RoomFactory), each named for its RoomType, the gym and the
                     // city at the scene's centre, the sport club and the juice bar on either side,
-                    // the juice bar add-on's cafe (whose floor its shop paints) in the juice bar.
+                    // the juice bar add-on's cafe (whose floor its shop paints) behind the juice bar.
                     new Node(GalraLio.MyGym.Presentation.Facades.RoomsPresenterBase.roomsRootObjectName, typeof(GalraLio.MyGym.View.PrefabResources.GameObjectsArray),
                         Room(GalraLio.MyGym.Data.Room.RoomType.Club,
                             // The sport equipment's slot (static, locked until bought; set in BuildScene).
@@ -161,17 +161,22 @@ namespace HeadlessPlayer
         /// A room object: its view and its conductor (which the view requires), whose setup data
         /// (set in BuildScene) is of the RoomType the object is named for, with the other values as
         /// RoomSetupData gives; where it stands and, but for the city (which the passers-by walk,
-        /// not the camera) and the juice cafe (in the juice bar, whose volume the camera is in),
-        /// its trigger volume, which tells its view when the camera's pivot comes in and goes out
-        /// (set in RoomZones). Places and sizes chosen for this build.
+        /// not the camera), its trigger volume, which tells its view when the camera's pivot comes
+        /// in and goes out (set in RoomZones). The rooms whose logic lays blocks of floor (the
+        /// gym's ClubRoom, the cafe's JuiceCafeRoom) have a block-grid view; the others a
+        /// linear-expand view, with the point its icons stand on at expand level 0 and its part
+        /// for each further level (set in BuildScene). Places and sizes chosen for this build.
         /// </summary>
         private static Node Room(GalraLio.MyGym.Data.Room.RoomType type, params Node[] children)
         {
-            var zone = type == GalraLio.MyGym.Data.Room.RoomType.City || type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe ? new Node[0] : new[] { new Node(RoomZone, new[] { typeof(BoxCollider), typeof(GalraLio.MyGym.View.Actions.TriggerHandler) }) };
-            return new Node(type.ToString(), typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView), children.Concat(zone).ToArray())
+            var zone = type == GalraLio.MyGym.Data.Room.RoomType.City ? new Node[0] : new[] { new Node(RoomZone, new[] { typeof(BoxCollider), typeof(GalraLio.MyGym.View.Actions.TriggerHandler) }) };
+            bool blocks = type == GalraLio.MyGym.Data.Room.RoomType.Club || type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe;
+            var icons = blocks ? new Node[0] : new[] { new Node(IconAttachment, typeof(Transform)) };
+            return new Node(type.ToString(), blocks ? typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView) : typeof(GalraLio.MyGym.View.Rooms.LinearExpandRoom.LinearExpandRoomView), children.Concat(zone).Concat(icons).ToArray())
             {
                 Position = type == GalraLio.MyGym.Data.Room.RoomType.SportClub ? new Vector3(RoomsApart, 0f, 0f)
-                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceBar || type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe ? new Vector3(-RoomsApart, 0f, 0f) : Vector3.zero,
+                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceBar ? new Vector3(-RoomsApart, 0f, 0f)
+                    : type == GalraLio.MyGym.Data.Room.RoomType.JuiceCafe ? new Vector3(-RoomsApart, 0f, RoomsApart) : Vector3.zero,
             };
         }
 
@@ -596,10 +601,18 @@ namespace HeadlessPlayer
                 var holder = new GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon.Holder { prefab = OverheadIcon<GalraLio.MyGym.View.UI.HUD.GenericOverheadIcon>("MailboxIcon") };
                 typeof(GalraLio.MyGym.View.News.MailboxCityObject).GetField("iconHolder", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mailbox, holder);
             }
-            // Each room's unblockable cell, and its expand (unlock) icon and expand timer icon over its icon point.
+            // Each block-grid room's unblockable cell; each linear-expand room's part for each
+            // expand level after the first (partRoots[n-1] for level n, as many as the room's rows
+            // of the expand table), with the point its icons stand on at that level; each room's
+            // expand (unlock) icon and expand timer icon over its icon point.
             foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView>(true)))
-            {
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("UnblockableCellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, UnblockableCell());
+            foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.LinearExpandRoom.LinearExpandRoomView>(true)))
+                typeof(GalraLio.MyGym.View.Rooms.LinearExpandRoom.LinearExpandRoomView).GetField("partRoots", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
+                    Enumerable.Range(1, GalraLio.MyGym.Data.DataTables.instance.expand.Keys.Count(k => k.roomName == room.name))
+                        .Select(level => Child(Child(room, "Part" + level).transform, IconAttachment).transform.parent).ToArray());
+            foreach (var room in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Rooms.RoomView>(true)))
+            {
                 typeof(GalraLio.MyGym.View.Rooms.RoomView).GetField("expandOverheadIcon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
                     new GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon.Holder { prefab = Icon<GalraLio.MyGym.View.UI.OverheadUI.Components.SingleActionIcon>(room.name + "ExpandIcon", typeof(UnityEngine.UI.Button)) });
                 typeof(GalraLio.MyGym.View.Rooms.RoomView).GetField("expandPendingOverheadIcon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room,
@@ -676,6 +689,9 @@ namespace HeadlessPlayer
                     var setup = new GalraLio.MyGym.Data.Room.RoomSetupData();
                     typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic)
                         .SetValue(setup, Enum.Parse(typeof(GalraLio.MyGym.Data.Room.RoomType), conductor.name));
+                    // A linear-expand room grows by its levels, not by blocks.
+                    if (conductor.GetComponent<GalraLio.MyGym.View.Rooms.LinearExpandRoom.LinearExpandRoomView>() != null)
+                        typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField("expandMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setup, GalraLio.MyGym.Data.Room.RoomExpandMode.Linear);
                     typeof(GalraLio.MyGym.View.Rooms.RoomConductor).GetField("roomSetupData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(conductor, setup);
                     PersonZones(conductor, setup);
                 }
@@ -1424,7 +1440,9 @@ namespace HeadlessPlayer
         /// 50 degrees on the floor it picks tiles on (values chosen for this build), and its UI
         /// camera (CameraController.uiCamera), which sees the UI's world points as screen points;
         /// each block-grid room's floor canvas (BlockGridRoomView.floorCanvas, where its
-        /// FloorBuilder lays the tiles) with the selected tile's border; and the window's list of
+        /// FloorBuilder lays the tiles) with the selected tile's border and the selected wall's,
+        /// its floor's blank sprite (defaultFloorSprite, which a cancelled paint goes back to) and
+        /// its wall parts (BlockGridRoomView.wallParts, WallParts); and the window's list of
         /// interior items (GymCustomizeViewModel.poolPreset, a prefab part): a scroll view with its
         /// Viewport/Content, its first item slot (a DraggableItemWrapper holding an
         /// InteriorDraggable) and three slots in all.
@@ -1451,6 +1469,11 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.View.Selections.SelectionBorder).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(border.AddComponent<GalraLio.MyGym.View.Selections.FloorSelectionBorder>(), borderRoot.transform);
                 typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("floorCanvas", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, canvas);
+                typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("defaultFloorSprite", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, Resources.Load<Sprite>("Player/FloorSprite"));
+                var wallBorder = Child(canvas, "WallSelection");
+                typeof(GalraLio.MyGym.View.Selections.SelectionBorder).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(wallBorder.AddComponent<GalraLio.MyGym.View.Selections.WallSelectionBorder>(), Child(wallBorder.transform, "Border").transform);
+                typeof(GalraLio.MyGym.View.Rooms.BlockGridRoom.BlockGridRoomView).GetField("wallParts", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(room, WallParts(room.GetComponent<GalraLio.MyGym.View.Rooms.RoomConductor>()));
             }
             var window = Resources.Load<GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel>("Windows/GymCustomizeWindow");
             var presetField = typeof(GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel).GetField("poolPreset", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -1465,6 +1488,36 @@ namespace HeadlessPlayer
             item.AddComponent<RectTransform>();
             item.AddComponent<GalraLio.Shared.Views.UI.InteriorDraggable>();
             typeof(GalraLio.Shared.Views.UI.PooledScrollRect).GetField("wrappersCount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(preset, 3);
+        }
+
+        /// <summary>
+        /// A block-grid room's wall parts (prefabs, blank from Resources), one for each kind of
+        /// border its OuterWallsBuilder builds around the unlocked blocks (each must have its part,
+        /// which the builder removes again as the room grows): a full wall, its part standing at
+        /// the block's middle and turned to the side it closes, has its wall sector (the paint's
+        /// surface, with its sprite renderer, its own blank sprite, which a cancelled paint goes
+        /// back to, and a box that takes the rays at it) along the side, half a block high;
+        /// corners and gaps are blank parts. Sizes chosen for this build.
+        /// </summary>
+        private static GalraLio.MyGym.View.Rooms.BlockGridRoom.WallPrefab[] WallParts(GalraLio.MyGym.View.Rooms.RoomConductor conductor)
+        {
+            float side = conductor.RoomSetupDataInfo.blockSize * (conductor.coordsMapper.cellSize > 0 ? conductor.coordsMapper.cellSize : GalraLio.MyGym.View.Rooms.CoordsMapper.defaultCellSize);
+            return Enum.GetValues(typeof(GalraLio.Shared.Utils.BorderType)).Cast<GalraLio.Shared.Utils.BorderType>().Select(border =>
+            {
+                var prefab = Resources.Load<GameObject>("Player/Wall" + border);
+                var part = prefab.GetComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallPart>();
+                if (part == null && border == GalraLio.Shared.Utils.BorderType.Full)
+                {
+                    var sector = Child(prefab.transform, "WallSector");
+                    sector.transform.localPosition = new Vector3(0f, side / 4f, side / 2f);
+                    sector.AddComponent<SpriteRenderer>();
+                    typeof(GalraLio.MyGym.View.TiledSpriteRenderer).GetField("_sprite", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(sector.AddComponent<GalraLio.MyGym.View.TiledSpriteRenderer>(), Resources.Load<Sprite>("Player/WallSprite"));
+                    sector.AddComponent<BoxCollider>().size = new Vector3(side, side / 2f, side / 20f);
+                    sector.AddComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallSector>();
+                }
+                return new GalraLio.MyGym.View.Rooms.BlockGridRoom.WallPrefab { border = border, prefab = part ?? prefab.AddComponent<GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallPart>() };
+            }).ToArray();
         }
 
         /// <summary>

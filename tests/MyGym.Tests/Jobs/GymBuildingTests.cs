@@ -151,16 +151,9 @@ namespace MyGym.Tests.Jobs
             LevelUpTo(Math.Max(item.Price.Level, sportClub.GetNextExpandLevel()));
             Give(10000.Of<Coins>());
             // The sport club is opened first, as the player does before its shop.
-            if (sportClub.ExpandLevel == 0)
-            {
-                Give(100.Of<FitBucks>());
-                Assert.True(sportClub.TryUnlockRequest());
-                sportClub.Skippable?.TrySkipAsync(null);
-                game.Frames(2);
-                Assert.Equal(1, sportClub.ExpandLevel);
-                // The sport club's opening starts its tutorial.
-                game.FinishTutorials();
-            }
+            if (sportClub.ExpandLevel == 0) game.UnlockThroughItsIcons(RoomType.SportClub);
+            // The sport club's opening starts its tutorial.
+            game.FinishTutorials();
             foreach (var resource in item.Price.Resources)
                 Profile.AddResource(resource.Type, resource.Amount, new SpendingInfo("Test", "Test"), true);
             var equipment = game.Get<IEquipmentManager>();
@@ -323,6 +316,8 @@ namespace MyGym.Tests.Jobs
             Give(100.Of<FitBucks>());
             var shop = game.Get<ShoppingProvider>();
             var item = shop.DefaultShop.GetItems<SportResourceShopItem>().First();
+            // A cooldown that another test's buy left running ended, so this buy starts its own.
+            shop.RemoveTimerForItem(item);
             var card = new SportResourcesShopItemViewModel { Data = item };
             int count = item.Count, coins = Wallet.GetAmountOf(CurrencyType.Coins);
 
@@ -347,14 +342,17 @@ namespace MyGym.Tests.Jobs
         /// customize window on its floor mode; a tap on the floor selects a tile, an unowned floor
         /// dragged out of the window's list onto it is offered, and the offer's confirm pays it once
         /// and lays it there. Owned, a tap on it lays it on another tapped tile with no offer and no
-        /// charge. (The game counts no interior in the style points.)
+        /// charge. The walls tab the same with a wall paint on the Club's wall sectors (the
+        /// selected one first). (The game counts no interior in the style points.)
         /// </summary>
         [Fact]
-        public void FloorIsBoughtOnceThroughTheCustomizeWindowThenLaidForFree()
+        public void FloorAndWallAreBoughtOnceThroughTheCustomizeWindowThenLaidForFree()
         {
             var floor = game.Get<ShoppingProvider>().DefaultShop.GetItems<FloorShopItem>()
                 .First(f => !f.AlreadyBought && f.Price.IsCoinsOnly() && f.Price.Coins().Amount > 0);
-            LevelUpTo(floor.Price.Level);
+            var wall = game.Get<ShoppingProvider>().DefaultShop.GetItems<WallShopItem>()
+                .First(w => !w.AlreadyBought && w.Price.IsCoinsOnly() && w.Price.Coins().Amount > 0);
+            LevelUpTo(Math.Max(floor.Price.Level, wall.Price.Level));
             Give(10000.Of<Coins>());
             var rooms = game.Get<IRoomManager>();
             var view = rooms.GetView(RoomType.Club);
@@ -385,7 +383,8 @@ namespace MyGym.Tests.Jobs
                 Assert.True(floor.AlreadyBought);
                 Assert.Equal(floor.Id, FloorOf(tile));
 
-                var next = TapFloor(tileAt + new Vector2(60, 0));
+                // The first tile of the Club's floor (the first block is never locked).
+                var next = TapFloor(UnityEngine.Camera.main.WorldToScreenPoint(view.RoomObject.transform.TransformPoint(new Vector3(0.02f, 0f, 0.02f))));
                 Assert.NotEqual(tile, next);
                 new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt))
                     .OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, itemAt));
@@ -394,6 +393,50 @@ namespace MyGym.Tests.Jobs
                 Assert.False(modal.isShown);
                 Assert.Equal(floor.Id, FloorOf(next));
                 Assert.Equal(coins - floor.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+
+                game.Dispatch("GymCustomizeViewModel.set_CurrentTab", "1");
+                game.Frames(30);
+                var walls = view.WallsBuilder;
+                var sector = walls.SelectedSector;
+                item = UnityEngine.Object.FindObjectsOfType<GalraLio.Shared.Views.UI.InteriorDraggable>().Single(d => d.ItemViewModel.Data == wall);
+                itemAt = item.transform.position;
+                var sectorAt = (Vector2)UnityEngine.Camera.main.WorldToScreenPoint(sector.transform.position);
+                coins = Wallet.GetAmountOf(CurrencyType.Coins);
+                // The offer refused first: the wall goes back to its own sprite, nothing is paid.
+                var blank = sector.Sprite;
+                DragOnto(sectorAt);
+                Assert.True(modal.isShown);
+                modal.OnCancelClick();
+                game.Frames(2);
+                Assert.Same(blank, sector.Sprite);
+                Assert.Equal(coins, Wallet.GetAmountOf(CurrencyType.Coins));
+                DragOnto(sectorAt);
+                Assert.True(modal.isShown);
+                game.Dispatch("ModalConfirmWindow.OnConfirmClick");
+                game.Frames(2);
+
+                Assert.Equal(coins - wall.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+                Assert.Equal(wall.Id, WallOf(sector));
+                var other = walls.Sectors.First(s => s != sector && s.Id.Rotation == sector.Id.Rotation);
+                game.Get<GalraLio.MyGym.View.Inputs.UserTappedOnScreen>().Dispatch(Touch(EasyTouch.EvtType.On_SimpleTap, UnityEngine.Camera.main.WorldToScreenPoint(other.transform.position)));
+                Assert.Same(other, walls.SelectedSector);
+                new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt))
+                    .OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, itemAt));
+                game.Frames(2);
+
+                Assert.False(modal.isShown);
+                Assert.Equal(wall.Id, WallOf(other));
+                Assert.Equal(coins - wall.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
+
+                // The wall paint out of the list sideways, onto the point, and let go.
+                void DragOnto(Vector2 to)
+                {
+                    var drag = new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt));
+                    drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, itemAt + new Vector2(100, 0)));
+                    drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, to));
+                    drag.OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, to));
+                    game.Frames(2);
+                }
             }
             finally
             {
@@ -417,6 +460,10 @@ namespace MyGym.Tests.Jobs
                 var block = rooms.Get(RoomType.Club).Blocks.Single(b => b.Coordinates == view.GetBlockIndex(at));
                 return block.Serialize().floorTiles[at.y % block.Size.y * block.Size.x + at.x % block.Size.x];
             }
+
+            // The wall paint the Club keeps (and saves) for a sector of its walls.
+            int WallOf(GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallSector sector) =>
+                rooms.Get(RoomType.Club).Blocks.Single(b => b.Coordinates == sector.Id.RoomBlock).Serialize().walls[sector.Id.SerializedValue()];
         }
 
         /// <summary>
