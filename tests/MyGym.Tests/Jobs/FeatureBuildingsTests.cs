@@ -101,6 +101,8 @@ namespace MyGym.Tests.Jobs
             Give(new Cost(Cost.CostType.CoinsOnly, 5000));
             var rooms = Object.FindObjectOfType<GalraLio.MyGym.Presentation.Base.BasePresenter>().clubInteractionProvider;
             var cafe = game.Get<IRoomManager>().GetView(RoomType.JuiceCafe);
+            string ClubFloors() => string.Join(",", game.Get<IRoomManager>().Get(RoomType.Club).Blocks.SelectMany(b => b.Serialize().floorTiles));
+            var clubFloors = ClubFloors();
             var modal = Object.FindObjectOfType<GalraLio.MyGym.Core.Strange.GlobalRoot>().GetComponentInChildren<GalraLio.MyGym.View.UI.ModalConfirmWindow>(true);
             // The tutorials and windows that others left closed, as the player does first.
             game.FinishTutorials();
@@ -133,6 +135,7 @@ namespace MyGym.Tests.Jobs
                 Assert.Equal(coins - floor.Price.Coins().Amount, game.Get<IWallet>().GetAmountOf(CurrencyType.Coins));
                 Assert.True(floor.AlreadyBought);
                 Assert.Equal(tile, cafe.FloorPainter.SelectedTile);
+                Assert.Equal(clubFloors, ClubFloors());
                 Assert.Equal("JuiceCafe", rooms.activeRoomName);
                 Assert.NotNull(Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel>());
             }

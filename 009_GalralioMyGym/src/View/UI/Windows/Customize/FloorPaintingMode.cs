@@ -32,7 +32,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize
 		public override void Start()
 		{
 			base.Start();
-			Room = RoomManager.Get<ClubRoom>();
+			Room = RoomManager.Get(ViewModel.Room);
 			RoomView = RoomManager.GetView(ViewModel.Room);
 			painter = RoomView.FloorPainter;
 			CenterCameraIfNeeded();
