@@ -798,7 +798,8 @@ namespace HeadlessPlayer
         /// event binding); the daily quests window's parts and its backpack's, their own (the claim
         /// button with the canvas group its fade-in reads, hidden until the backpack opens; its
         /// click claims), the backpack opening and its bar moving as the view model's events say
-        /// (the prefab's event bindings); the settings window's legal text pop-up.
+        /// (the prefab's event bindings); the settings window's legal text pop-up; the visited
+        /// gym's likes panel's like toggle and count.
         /// </summary>
         private static void GuiParts(GameObject[] made)
         {
@@ -825,6 +826,22 @@ namespace HeadlessPlayer
                 // The open clip (not here): its event as the animator is set to its open state.
                 var animator = backpack.transform.Find("presentAnimator").GetComponent<Animator>();
                 daily.OpenBackpack += quest => { if (animator.GetBool("isAtOpenState")) backpack.OnBackpackOpenedEvent(); };
+            }
+            // The visited gym's likes panel: its like toggle, bound both ways to the view model's
+            // AlreadyLiked (the like itself), and its count, bound to Likes (the prefab's bindings).
+            foreach (var likes in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.Elements.LikesPanelViewModel>(true)))
+            {
+                var like = Child(likes, "LikeToggle");
+                like.AddComponent<UnityEngine.UI.Toggle>();
+                var liked = like.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
+                liked.viewModelPropertyName = "LikesPanelViewModel.AlreadyLiked";
+                liked.uiPropertyName = "Toggle.isOn";
+                liked.uiEventName = "Toggle.onValueChanged";
+                var count = Child(likes, "likesCount");
+                count.AddComponent<UnityEngine.UI.Text>();
+                var counted = count.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
+                counted.viewModelPropertyName = "LikesPanelViewModel.Likes";
+                counted.uiPropertyName = "Text.text";
             }
             foreach (var bank in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.BankWindow>(true)))
                 Child(bank, "Packs").AddComponent<UnityEngine.UI.GridLayoutGroup>();

@@ -461,7 +461,7 @@ namespace MyGym.Tests.Jobs
                 var likes = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.HUD.Elements.LikesPanelViewModel>();
                 WaitUntil(() => likes.LikesAvailable, "no likes shown");
                 Assert.Equal(0, likes.Likes);
-                likes.AlreadyLiked = true;
+                likes.GetComponentInChildren<UnityEngine.UI.Toggle>().isOn = true;
                 Assert.Equal(1, likes.Likes);
 
                 // Row 23: each tap on the friend's repair panel adds to the repair; at 100 % the
