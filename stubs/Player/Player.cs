@@ -799,7 +799,7 @@ namespace HeadlessPlayer
         /// button with the canvas group its fade-in reads, hidden until the backpack opens; its
         /// click claims), the backpack opening and its bar moving as the view model's events say
         /// (the prefab's event bindings); the settings window's legal text pop-up; the visited
-        /// gym's likes panel's like toggle and count.
+        /// gym's likes panel's like toggle and count; the friends window's tab toggles.
         /// </summary>
         private static void GuiParts(GameObject[] made)
         {
@@ -842,6 +842,19 @@ namespace HeadlessPlayer
                 var counted = count.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
                 counted.viewModelPropertyName = "LikesPanelViewModel.Likes";
                 counted.uiPropertyName = "Text.text";
+            }
+            // The friends window's tabs: a toggle group with a toggle for each tab, in the order of
+            // the tab types, bound both ways to the view model's CurrentTab (the prefab's binding).
+            foreach (var friends in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.Friends.FriendsWindowViewModel>(true)))
+            {
+                var tabs = Child(friends, "Tabs");
+                var group = tabs.AddComponent<GalraLio.MyGym.View.Actions.ToggleGroupWithEvents>();
+                foreach (var tab in new[] { GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.Friends, GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.Followers, GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.FindFriends })
+                    Child(group, tab + "Tab").AddComponent<UnityEngine.UI.Toggle>().group = group;
+                var tabbed = tabs.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
+                tabbed.viewModelPropertyName = "FriendsWindowViewModel.CurrentTab";
+                tabbed.uiPropertyName = "ToggleGroupWithEvents.CurrentIndex";
+                tabbed.uiEventName = "ToggleGroupWithEvents.OnToggledItemIndexChanged";
             }
             foreach (var bank in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.BankWindow>(true)))
                 Child(bank, "Packs").AddComponent<UnityEngine.UI.GridLayoutGroup>();

@@ -374,16 +374,20 @@ namespace MyGym.Tests.Jobs
             }
             var friends = (NetworkFriendsManager)game.Get<IFriendsManager>();
             Wait(friends.RefreshFriendsFromServer());
-            var window = View<FriendsWindowViewModel>();
+            // The GUI root's friends window, its find-friends tab tapped.
+            game.Dispatch("WindowRequestSignal", "FriendsList");
+            game.Frames(2);
+            var window = UnityEngine.Object.FindObjectOfType<FriendsWindowViewModel>();
             try
             {
-                window.CurrentTab = (int)FriendsTabType.FindFriends;
+                window.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "FindFriendsTab").isOn = true;
                 var suggested = friends.Friends.Where(p => p.Type == PlayerType.Stranger).Select(p => p.ProfileId).OrderBy(id => id);
                 Assert.Equal(suggested, window.VisibleItems.Select(v => v.Player.ProfileId).OrderBy(id => id));
             }
             finally
             {
-                UnityEngine.Object.Destroy(window.gameObject);
+                game.Dispatch("WindowHideRequest");
+                game.Frames(2);
             }
         }
 
