@@ -910,7 +910,7 @@ namespace HeadlessPlayer
         /// prefab of its own (an asset, blank from Resources, not a child of the window), which the
         /// window copies for the offer it shows; the terms of use and settings windows' legal text
         /// pop-ups; the trainer info window's name field ("name", bound both ways to the trainer's
-        /// name, which its end of edit sets).
+        /// name, which its end of edit sets); the InApp window's animation view.
         /// </summary>
         private static void WindowParts()
         {
@@ -937,6 +937,16 @@ namespace HeadlessPlayer
                 binding.viewModelPropertyName = "TrainerInfoWindowViewModel.NameOfPerson";
                 binding.uiPropertyName = "InputField.text";
                 binding.uiEventName = "InputField.onEndEdit";
+            }
+            // The InApp window's animation view, which hands itself to the view model's AnimationView
+            // (the prefab's binding).
+            var inApp = Resources.Load<GalraLio.MyGym.View.UI.Windows.InAppSuccessfulWindowViewModel>("Windows/InAppSuccessfulWindow");
+            if (inApp != null && inApp.GetComponent<GalraLio.MyGym.View.UI.Windows.InAppSuccessfulWindowAnimationView>() == null)
+            {
+                OwnParts(inApp.gameObject.AddComponent<GalraLio.MyGym.View.UI.Windows.InAppSuccessfulWindowAnimationView>());
+                var animation = inApp.gameObject.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
+                animation.viewModelPropertyName = "InAppSuccessfulWindowAnimationView.AnimationView";
+                animation.uiPropertyName = "InAppSuccessfulWindowViewModel.AnimationView";
             }
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.Core.Legal.Views.TermsOfUseWindowViewModel>("Windows/TermsOfUseWindow"));
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.View.UI.Windows.General.SettingsWindowViewModel>("Windows/SettingsWindow"));

@@ -1,7 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a store with no billing. UnityPurchasing.Initialize
 // answers the listener's OnInitialized on the next frame with the products the game configured
-// (made-up prices, in USD), and every purchase answers unpaid on the next frame:
-// OnPurchaseFailed(product, UserCancelled). Only a test may set StandardPurchasingModule.TestPurchasesSucceed,
+// (made-up prices, in USD), and every purchase answers unpaid a second (30 frames) later, as the
+// player cancels the store's purchase sheet: OnPurchaseFailed(product, UserCancelled). Only a test may set StandardPurchasingModule.TestPurchasesSucceed,
 // which makes purchases go through ProcessPurchase with a made-up receipt instead.
 using System;
 using System.Collections;
@@ -277,8 +277,9 @@ namespace UnityEngine.Purchasing
                 }
                 if (!StandardPurchasingModule.TestPurchasesSucceed)
                 {
-                    // No billing: the purchase is never paid.
-                    Engine.AtFrameStart(() => m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled));
+                    // No billing: the purchase is never paid; the player cancels the store's purchase
+                    // sheet a second (30 frames) after it shows.
+                    AfterFrames(30, () => m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled));
                     return;
                 }
                 string transactionId = "TEST." + (++m_Transactions).ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -291,6 +292,8 @@ namespace UnityEngine.Purchasing
                         m_Pending.Remove(product);
                 });
             }
+
+            static void AfterFrames(int frames, Action answer) { Engine.AtFrameStart(frames > 1 ? () => AfterFrames(frames - 1, answer) : answer); }
 
             public void ConfirmPendingPurchase(Product product)
             {

@@ -139,27 +139,24 @@ namespace MyGym.Tests.Jobs
                 var failed = Heard(game.Get<InAppTransactionFailed>(), () =>
                 {
                     UpToTheWindow("InApp", () => game.Dispatch("TryToBuyInAppItem", "bucks_pack_small", "done"));
-                    game.Frames(5);
+                    game.Frames(40);
                 });
                 Assert.Equal("bucks_pack_small", Assert.Single(failed).InAppId);
                 Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
                 Assert.Equal(history, processor.persistentData.PurchaseHistory.Count);
+                // The window, which waited for the store's answer, closes itself.
+                Assert.Null(UnityEngine.Object.FindObjectOfType<InAppSuccessfulWindowViewModel>());
 
                 // Paid (the store's test switch) and verified (the server's, set by the test's own
                 // call): the purchase goes through the transactional save; the InApp window holds
                 // the pack's bucks and pays them when it closes, after that save is written.
                 StandardPurchasingModule.TestPurchasesSucceed = true;
                 ServerReceipts("verified");
-                game.Dispatch("WindowHideRequest");
-                game.Frames(2);
                 var item = processor.FindBankShopItemByIapProductId("bucks_pack_small");
                 List<Transaction> saves = null;
                 var bought = Heard(game.Get<InAppTransactionSuccessful>(), () => saves = Heard(game.Get<TransactionalSaveRequested>(), () =>
                 {
                     UpToTheWindow("InApp", () => game.Dispatch("TryToBuyInAppItem", "bucks_pack_small", "done"));
-                    // The window's animation view, which its prefab binds and the Player's window lacks.
-                    var window = UnityEngine.Object.FindObjectOfType<InAppSuccessfulWindowViewModel>();
-                    window.AnimationView = window.gameObject.AddComponent<InAppSuccessfulWindowAnimationView>();
                     for (int i = 0; i < 300 && processor.persistentData.PurchaseHistory.Count == history; i++) game.Frames(1);
                 }));
                 Assert.Same(item, Assert.Single(bought));
@@ -245,7 +242,7 @@ namespace MyGym.Tests.Jobs
             {
                 Assert.True(protocol.InitPreview(item));
                 Assert.True(protocol.ConfirmPurchase());
-                game.Frames(3);
+                game.Frames(35);
             }).ForEach(failure => product = failure.Item1);
             Assert.NotNull(product);
 
@@ -379,7 +376,7 @@ namespace MyGym.Tests.Jobs
                 var failed = Heard(game.Get<InAppTransactionFailed>(), () =>
                 {
                     UpToTheWindow("InApp", view.Buy);
-                    game.Frames(5);
+                    game.Frames(35);
                 });
                 Assert.Equal("bucks_pack_big_promo", Assert.Single(failed).InAppId);
                 Assert.Equal(bucks, wallet.GetAmountOf(CurrencyType.FitBucks));
