@@ -72,7 +72,7 @@ namespace UnityWeld.Binding
     }
 
     /// <summary>
-    /// Base of the bindings: connected while enabled (from Start on). End points are written "TypeName.MemberName";
+    /// Base of the bindings: connected from Start until destroyed. End points are written "TypeName.MemberName";
     /// the view model is the nearest component of that type on this object or a parent, the view
     /// the component of that type on this object.
     /// </summary>
@@ -81,13 +81,11 @@ namespace UnityWeld.Binding
         public abstract void Connect();
         public abstract void Disconnect();
 
-        bool started;
-
-        // First connected in Start, so a binding made in code can have its end points set after
-        // AddComponent; connected again each time it is re-enabled.
-        protected virtual void Start() { started = true; Connect(); }
-        protected virtual void OnEnable() { if (started) Connect(); }
-        protected virtual void OnDisable() { Disconnect(); }
+        // Connected in Start, so a binding made in code can have its end points set after
+        // AddComponent, and kept while its object is inactive, until it is destroyed (a pop-up's
+        // binding shows it again after its own close deactivated it).
+        protected virtual void Start() { Connect(); }
+        protected virtual void OnDestroy() { Disconnect(); }
 
         protected void ParseViewModelEndPointReference(string endPointReference, out string memberName, out object viewModel)
         {

@@ -209,9 +209,18 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
-        public void SettingsOpenTheGamesPages()
+        public void SettingsShowLegalTextsAndOpenTheGamesPages()
         {
             OpenSettings();
+            // Two legal texts in one session, each in the window's pop-up, which its Ok hides.
+            var popUp = Object.FindObjectOfType<SettingsWindow>().GetComponentInChildren<LegalTextPopUpViewModel>(true);
+            foreach (var text in new[] { "OpenPrivacyPolicy", "OpenTermsOfUse" })
+            {
+                game.Dispatch("SettingsWindowViewModel." + text);
+                Assert.True(popUp.gameObject.activeSelf, text);
+                popUp.Ok();
+                game.Frames(15);
+            }
             game.Dispatch("SettingsWindowViewModel.OpenGalraLioPage");
             Assert.Contains("Application.OpenURL: http://gamestudio.example/", game.Output);
             game.Dispatch("SettingsWindowViewModel.OpenInstagramPage");
