@@ -798,7 +798,8 @@ namespace HeadlessPlayer
         /// event binding); the daily quests window's parts and its backpack's, their own (the claim
         /// button with the canvas group its fade-in reads, hidden until the backpack opens; its
         /// click claims), the backpack opening and its bar moving as the view model's events say
-        /// (the prefab's event bindings); the settings window's legal text pop-up.
+        /// (the prefab's event bindings); the settings window's legal text pop-up; the visited
+        /// gym's likes panel's like toggle and count; the friends window's tab toggles.
         /// </summary>
         private static void GuiParts(GameObject[] made)
         {
@@ -825,6 +826,35 @@ namespace HeadlessPlayer
                 // The open clip (not here): its event as the animator is set to its open state.
                 var animator = backpack.transform.Find("presentAnimator").GetComponent<Animator>();
                 daily.OpenBackpack += quest => { if (animator.GetBool("isAtOpenState")) backpack.OnBackpackOpenedEvent(); };
+            }
+            // The visited gym's likes panel: its like toggle, bound both ways to the view model's
+            // AlreadyLiked (the like itself), and its count, bound to Likes (the prefab's bindings).
+            foreach (var likes in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.Elements.LikesPanelViewModel>(true)))
+            {
+                var like = Child(likes, "LikeToggle");
+                like.AddComponent<UnityEngine.UI.Toggle>();
+                var liked = like.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
+                liked.viewModelPropertyName = "LikesPanelViewModel.AlreadyLiked";
+                liked.uiPropertyName = "Toggle.isOn";
+                liked.uiEventName = "Toggle.onValueChanged";
+                var count = Child(likes, "likesCount");
+                count.AddComponent<UnityEngine.UI.Text>();
+                var counted = count.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
+                counted.viewModelPropertyName = "LikesPanelViewModel.Likes";
+                counted.uiPropertyName = "Text.text";
+            }
+            // The friends window's tabs: a toggle group with a toggle for each tab, in the order of
+            // the tab types, bound both ways to the view model's CurrentTab (the prefab's binding).
+            foreach (var friends in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.Friends.FriendsWindowViewModel>(true)))
+            {
+                var tabs = Child(friends, "Tabs");
+                var group = tabs.AddComponent<GalraLio.MyGym.View.Actions.ToggleGroupWithEvents>();
+                foreach (var tab in new[] { GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.Friends, GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.Followers, GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.FindFriends })
+                    Child(group, tab + "Tab").AddComponent<UnityEngine.UI.Toggle>().group = group;
+                var tabbed = tabs.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
+                tabbed.viewModelPropertyName = "FriendsWindowViewModel.CurrentTab";
+                tabbed.uiPropertyName = "ToggleGroupWithEvents.CurrentIndex";
+                tabbed.uiEventName = "ToggleGroupWithEvents.OnToggledItemIndexChanged";
             }
             foreach (var bank in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.BankWindow>(true)))
                 Child(bank, "Packs").AddComponent<UnityEngine.UI.GridLayoutGroup>();
@@ -880,7 +910,7 @@ namespace HeadlessPlayer
         /// prefab of its own (an asset, blank from Resources, not a child of the window), which the
         /// window copies for the offer it shows; the terms of use and settings windows' legal text
         /// pop-ups; the trainer info window's name field ("name", bound both ways to the trainer's
-        /// name, which its end of edit sets).
+        /// name, which its end of edit sets); the InApp window's animation view.
         /// </summary>
         private static void WindowParts()
         {
@@ -907,6 +937,16 @@ namespace HeadlessPlayer
                 binding.viewModelPropertyName = "TrainerInfoWindowViewModel.NameOfPerson";
                 binding.uiPropertyName = "InputField.text";
                 binding.uiEventName = "InputField.onEndEdit";
+            }
+            // The InApp window's animation view, which hands itself to the view model's AnimationView
+            // (the prefab's binding).
+            var inApp = Resources.Load<GalraLio.MyGym.View.UI.Windows.InAppSuccessfulWindowViewModel>("Windows/InAppSuccessfulWindow");
+            if (inApp != null && inApp.GetComponent<GalraLio.MyGym.View.UI.Windows.InAppSuccessfulWindowAnimationView>() == null)
+            {
+                OwnParts(inApp.gameObject.AddComponent<GalraLio.MyGym.View.UI.Windows.InAppSuccessfulWindowAnimationView>());
+                var animation = inApp.gameObject.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
+                animation.viewModelPropertyName = "InAppSuccessfulWindowAnimationView.AnimationView";
+                animation.uiPropertyName = "InAppSuccessfulWindowViewModel.AnimationView";
             }
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.Core.Legal.Views.TermsOfUseWindowViewModel>("Windows/TermsOfUseWindow"));
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.View.UI.Windows.General.SettingsWindowViewModel>("Windows/SettingsWindow"));

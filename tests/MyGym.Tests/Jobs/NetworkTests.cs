@@ -374,16 +374,20 @@ namespace MyGym.Tests.Jobs
             }
             var friends = (NetworkFriendsManager)game.Get<IFriendsManager>();
             Wait(friends.RefreshFriendsFromServer());
-            var window = View<FriendsWindowViewModel>();
+            // The GUI root's friends window, its find-friends tab tapped.
+            game.Dispatch("WindowRequestSignal", "FriendsList");
+            game.Frames(2);
+            var window = UnityEngine.Object.FindObjectOfType<FriendsWindowViewModel>();
             try
             {
-                window.CurrentTab = (int)FriendsTabType.FindFriends;
+                window.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "FindFriendsTab").isOn = true;
                 var suggested = friends.Friends.Where(p => p.Type == PlayerType.Stranger).Select(p => p.ProfileId).OrderBy(id => id);
                 Assert.Equal(suggested, window.VisibleItems.Select(v => v.Player.ProfileId).OrderBy(id => id));
             }
             finally
             {
-                UnityEngine.Object.Destroy(window.gameObject);
+                game.Dispatch("WindowHideRequest");
+                game.Frames(2);
             }
         }
 
@@ -461,7 +465,7 @@ namespace MyGym.Tests.Jobs
                 var likes = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.HUD.Elements.LikesPanelViewModel>();
                 WaitUntil(() => likes.LikesAvailable, "no likes shown");
                 Assert.Equal(0, likes.Likes);
-                likes.AlreadyLiked = true;
+                likes.GetComponentInChildren<UnityEngine.UI.Toggle>().isOn = true;
                 Assert.Equal(1, likes.Likes);
 
                 // Row 23: each tap on the friend's repair panel adds to the repair; at 100 % the
