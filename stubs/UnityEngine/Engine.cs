@@ -317,7 +317,8 @@ namespace UnityEngine.Headless
             Time.Pass(seconds);
         }
 
-        /// <summary>Sends OnApplicationQuit, then destroys every object (OnDisable, OnDestroy).</summary>
+        /// <summary>Sends OnApplicationQuit, then destroys every object (OnDisable, OnDestroy): the loaded
+        /// scenes' first, those kept across loads (DontDestroyOnLoad) last.</summary>
         public static void Quit()
         {
             foreach (var mb in s_Behaviours.ToArray())
@@ -348,7 +349,7 @@ namespace UnityEngine.Headless
 
         static void DestroyAll()
         {
-            foreach (var go in s_Objects.ToArray())
+            foreach (var go in s_Objects.OrderBy(g => g.m_Scene == SceneManager.DontDestroyScene).ToArray())
                 if (!go.m_Destroyed && go.transform.parent == null) DestroyNow(go);
             foreach (var a in s_Assets.ToArray()) if (!a.m_Destroyed) DestroyNow(a);
         }

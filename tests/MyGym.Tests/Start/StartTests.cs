@@ -20,7 +20,8 @@ namespace MyGym.Tests.Start
             var data = Path.Combine(Path.GetTempPath(), "mygym-start-" + Guid.NewGuid().ToString("N"));
             try
             {
-                var first = Play(data);
+                // Level 5 through the debug panel (its level-up taps).
+                var first = Play(data, "frames 450", "GUIRoot.dbgView.gameObject.SetActive true", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "quit");
                 // First start: no save and no client yet, so the initial sequence prepares a save.
                 int connected = first.IndexOf("Loading step 'Connected'", StringComparison.Ordinal);
                 int scene = first.IndexOf("Loading step 'LoadingScene'", StringComparison.Ordinal);
@@ -37,7 +38,10 @@ namespace MyGym.Tests.Start
                 Assert.True(File.Exists(save), first);
                 var written = File.GetLastWriteTimeUtc(save);
 
-                var second = Play(data);
+                // Today's bonus claimed, level 8's new daily quest is a video-ad quest, which lets go
+                // of the ads manager (kept across scene loads) at quit.
+                var second = Play(data, "frames 450", "tap DailyBonusHudButton", "tap item_0", "GUIRoot.dbgView.gameObject.SetActive true", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "quit");
+                Assert.DoesNotContain("VideoAdDailyQuest.Unsubscribe", second);
                 // Second start: the usual sequence reads the local and remote saves, and the game
                 // is launched from the save (the news it kept come back) and saves again at quit.
                 int downloaded = second.IndexOf("Loading step 'Downloaded'", StringComparison.Ordinal);
