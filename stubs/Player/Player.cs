@@ -698,6 +698,11 @@ namespace HeadlessPlayer
             }
             FruitTrees(made);
             RoomZones(made);
+            // The GUI root's windows and pop-ups go under itself (its own fallback), not under the
+            // scene's first Transform that Link gives an empty field: a window is torn down with the GUI.
+            foreach (var g in made.SelectMany(r => r.GetComponentsInChildren<GUIRoot>(true)))
+                foreach (var parent in new[] { "windowsParent", "popupsParent" })
+                    typeof(GUIRoot).GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(g, g.transform);
             return made;
         }
 

@@ -40,8 +40,9 @@ namespace MyGym.Tests.Start
 
                 // Today's bonus claimed, level 8's new daily quest is a video-ad quest, which lets go
                 // of the ads manager (kept across scene loads) at quit.
-                var second = Play(data, "frames 450", "tap DailyBonusHudButton", "tap item_0", "GUIRoot.dbgView.gameObject.SetActive true", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "quit");
+                var second = Play(data, "frames 450", "tap DailyBonusHudButton", "tap item_0", "GUIRoot.dbgView.gameObject.SetActive true", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "tap BtnAddExpToLevel", "tap btnClose", "WindowRequestSignal GymCustomize", "frames 30", "quit");
                 Assert.DoesNotContain("VideoAdDailyQuest.Unsubscribe", second);
+                Assert.DoesNotContain("GymPaintingMode.CleanUp", second);
                 // Second start: the usual sequence reads the local and remote saves, and the game
                 // is launched from the save (the news it kept come back) and saves again at quit.
                 int downloaded = second.IndexOf("Loading step 'Downloaded'", StringComparison.Ordinal);
