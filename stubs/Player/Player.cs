@@ -662,6 +662,10 @@ namespace HeadlessPlayer
             GuiParts(made);
             Link(made);
             AddCutSceneParts(made);
+            // A HUD panel's hide (its slide-out, not here) ends with the panel off: SlidingPanel.Hide
+            // leaves that to its onHide (the prefab's call).
+            foreach (var panel in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.SlidingPanel>(true)))
+                panel.onHide.AddListener(() => panel.gameObject.SetActive(false));
             // The slot holds the first sport equipment of the shop's table, a blank of one cell; it
             // stands in its room's object (the one the scene gives the room's conductor).
             foreach (var slot in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.Actors.EquipmentActor>(true)).Where(a => a.name == SportEquipmentSlot))

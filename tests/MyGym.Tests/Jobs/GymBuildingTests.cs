@@ -237,7 +237,8 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Jobs 38 and 39 as the player taps an idle machine: the HUD's exercise selector comes
+        /// Jobs 38 and 39 as the player taps a machine: while it assembles, the HUD's skip panel
+        /// ends its timer and goes; idle, the HUD's exercise selector comes
         /// with the machine's exercises and its upgrade badge; the badge opens the upgrade window,
         /// whose button raises the tier for coins.
         /// </summary>
@@ -251,18 +252,22 @@ namespace MyGym.Tests.Jobs
             var equipment = game.Get<IEquipmentManager>();
             int id = ((EquipmentManagerBase)equipment).CreateEquipment(2, new EquipmentPlacement(new RoomCoordinates(3, 1), 0));
             var machine = equipment.FindEquipmentById(id);
-            machine.Skippable.TrySkipAsync(null);
+            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
+            var actor = UnityEngine.Object.FindObjectsOfType<EquipmentActor>().Single(a => ((IEquipmentActor)a).id == id);
+            ((UnityEngine.EventSystems.IPointerClickHandler)actor).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            game.Frames(2);
+            // Row 39: the skip panel's button ends the machine's timer, and the panel goes.
+            gui.hud.skipPanel.transform.Find("SkipBtn").GetComponent<Button>().onClick.Invoke();
             game.Frames(2);
             Assert.Equal(EquipmentState.Idle, machine.state);
+            Assert.False(gui.hud.skipPanel.gameObject.activeSelf);
             // The skip selects the built machine; a tap on the floor lets it go.
             equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
             game.Frames(2);
-            var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
             var selector = gui.hud.exerciseSelectorPanel;
             Assert.False(selector.IsShown);
             try
             {
-                var actor = UnityEngine.Object.FindObjectsOfType<EquipmentActor>().Single(a => ((IEquipmentActor)a).id == id);
                 ((UnityEngine.EventSystems.IPointerClickHandler)actor).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
                 game.Frames(2);
 
