@@ -803,7 +803,8 @@ namespace HeadlessPlayer
         /// button with the canvas group its fade-in reads, hidden until the backpack opens; its
         /// click claims), the backpack opening and its bar moving as the view model's events say
         /// (the prefab's event bindings); the settings window's legal text pop-up; the visited
-        /// gym's likes panel's like toggle and count; the friends window's tab toggles.
+        /// gym's likes panel's like toggle and count; the owner's repair panel's ask button; the
+        /// friends window's tab toggles.
         /// </summary>
         private static void GuiParts(GameObject[] made)
         {
@@ -846,6 +847,14 @@ namespace HeadlessPlayer
                 var counted = count.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
                 counted.viewModelPropertyName = "LikesPanelViewModel.Likes";
                 counted.uiPropertyName = "Text.text";
+            }
+            // The owner's repair panel's ask button: its click asks friends for help (the prefab's
+            // event binding); it is off once help is asked (HelpAlreadyRequested, the prefab's binding).
+            foreach (var repair in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.Repair.RepairPanelViewModel>(true)))
+            {
+                var ask = Child(repair, "btnAskForHelp");
+                ask.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(repair.AskForHelp);
+                repair.PropertyChanged += (model, change) => { if (change.PropertyName == nameof(repair.HelpAlreadyRequested)) ask.SetActive(!repair.HelpAlreadyRequested); };
             }
             // The friends window's tabs: a toggle group with a toggle for each tab, in the order of
             // the tab types, bound both ways to the view model's CurrentTab (the prefab's binding).

@@ -528,9 +528,12 @@ namespace MyGym.Tests.Jobs
                 Assert.Equal(id, panel.EquipmentId);
                 Assert.False(panel.HelpAlreadyRequested);
 
-                panel.AskForHelp();
+                var ask = go.transform.Find("btnAskForHelp").gameObject;
+                ask.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
                 WaitUntil(() => panel.HelpAlreadyRequested, "the help request was not sent");
                 Assert.Equal(EquipmentState.BrokenHelpRequested, machine.state);
+                // Asked once, the ask button goes: no second request.
+                Assert.False(ask.activeSelf);
                 // Its share button tells the friends and closes the panel.
                 panel.ShareRequest();
                 Assert.False(go.activeSelf);
