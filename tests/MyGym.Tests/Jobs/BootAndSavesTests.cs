@@ -96,10 +96,11 @@ namespace MyGym.Tests.Jobs
             int saves = 0;
             var ready = game.Get<SaveReady>();
             Action<SaveData, Transaction> counter = (data, transaction) => saves++;
-            ready.AddListener(counter);
             var behaviour = game.Get<ChangeSaveBehaviour>();
             var requested = game.Get<SaveRequested>();
+            // A save the game asked for before (a server's answer may come at any time) is written first.
             game.Frames(1);
+            ready.AddListener(counter);
             try
             {
                 behaviour.Dispatch(SaveBehaviour.SaveDisabled, SaveBlockingContext.TrainerSequence);
