@@ -374,12 +374,7 @@ namespace MyGym.Tests.Jobs
                 var tile = TapFloor(tileAt);
                 int coins = Wallet.GetAmountOf(CurrencyType.Coins);
 
-                // Out of the list sideways, then onto the selected tile, and let go.
-                var drag = new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt));
-                drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, itemAt + new Vector2(100, 0)));
-                drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, tileAt));
-                drag.OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, tileAt));
-                game.Frames(2);
+                DragOnto(tileAt);
                 Assert.True(modal.isShown);
                 game.Dispatch("ModalConfirmWindow.OnConfirmClick");
                 game.Frames(2);
@@ -391,9 +386,7 @@ namespace MyGym.Tests.Jobs
                 // The first tile of the Club's floor (the first block is never locked).
                 var next = TapFloor(UnityEngine.Camera.main.WorldToScreenPoint(view.RoomObject.transform.TransformPoint(new Vector3(0.02f, 0f, 0.02f))));
                 Assert.NotEqual(tile, next);
-                new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt))
-                    .OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, itemAt));
-                game.Frames(2);
+                TapItem();
 
                 Assert.False(modal.isShown);
                 Assert.Equal(floor.Id, FloorOf(next));
@@ -425,21 +418,27 @@ namespace MyGym.Tests.Jobs
                 var other = walls.Sectors.First(s => s != sector && s.Id.Rotation == sector.Id.Rotation);
                 game.Get<GalraLio.MyGym.View.Inputs.UserTappedOnScreen>().Dispatch(Touch(EasyTouch.EvtType.On_SimpleTap, UnityEngine.Camera.main.WorldToScreenPoint(other.transform.position)));
                 Assert.Same(other, walls.SelectedSector);
-                new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt))
-                    .OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, itemAt));
-                game.Frames(2);
+                TapItem();
 
                 Assert.False(modal.isShown);
                 Assert.Equal(wall.Id, WallOf(other));
                 Assert.Equal(coins - wall.Price.Coins().Amount, Wallet.GetAmountOf(CurrencyType.Coins));
 
-                // The wall paint out of the list sideways, onto the point, and let go.
+                // The item out of the list sideways, onto the point, and let go.
                 void DragOnto(Vector2 to)
                 {
                     var drag = new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt));
                     drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, itemAt + new Vector2(100, 0)));
                     drag.OnDrag(Touch(EasyTouch.EvtType.On_Drag, to));
                     drag.OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, to));
+                    game.Frames(2);
+                }
+
+                // A tap on the item in the list (pressed and let go where it is).
+                void TapItem()
+                {
+                    new Galralio.FairyChef.Controllers.Modes.DraggingUiElementMode(item, Touch(EasyTouch.EvtType.On_TouchStart, itemAt))
+                        .OnTouchUp(Touch(EasyTouch.EvtType.On_TouchUp, itemAt));
                     game.Frames(2);
                 }
             }
