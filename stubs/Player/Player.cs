@@ -843,15 +843,10 @@ namespace HeadlessPlayer
             {
                 var like = Child(likes, "LikeToggle");
                 like.AddComponent<UnityEngine.UI.Toggle>();
-                var liked = like.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
-                liked.viewModelPropertyName = "LikesPanelViewModel.AlreadyLiked";
-                liked.uiPropertyName = "Toggle.isOn";
-                liked.uiEventName = "Toggle.onValueChanged";
+                BindBothWays(like, "LikesPanelViewModel.AlreadyLiked", "Toggle.isOn", "Toggle.onValueChanged");
                 var count = Child(likes, "likesCount");
                 count.AddComponent<UnityEngine.UI.Text>();
-                var counted = count.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
-                counted.viewModelPropertyName = "LikesPanelViewModel.Likes";
-                counted.uiPropertyName = "Text.text";
+                BindOneWay(count, "LikesPanelViewModel.Likes", "Text.text");
             }
             // The owner's repair panel's ask button: its click asks friends for help (the prefab's
             // event binding); it is off once help is asked (HelpAlreadyRequested, the prefab's binding).
@@ -869,10 +864,7 @@ namespace HeadlessPlayer
                 var group = tabs.AddComponent<GalraLio.MyGym.View.Actions.ToggleGroupWithEvents>();
                 foreach (var tab in new[] { GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.Friends, GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.Followers, GalraLio.MyGym.View.UI.Windows.Friends.FriendsTabType.FindFriends })
                     Child(group, tab + "Tab").AddComponent<UnityEngine.UI.Toggle>().group = group;
-                var tabbed = tabs.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
-                tabbed.viewModelPropertyName = "FriendsWindowViewModel.CurrentTab";
-                tabbed.uiPropertyName = "ToggleGroupWithEvents.CurrentIndex";
-                tabbed.uiEventName = "ToggleGroupWithEvents.OnToggledItemIndexChanged";
+                BindBothWays(tabs, "FriendsWindowViewModel.CurrentTab", "ToggleGroupWithEvents.CurrentIndex", "ToggleGroupWithEvents.OnToggledItemIndexChanged");
             }
             foreach (var bank in made.SelectMany(r => r.GetComponentsInChildren<GalraLio.MyGym.View.UI.Windows.BankWindow>(true)))
                 Child(bank, "Packs").AddComponent<UnityEngine.UI.GridLayoutGroup>();
@@ -951,10 +943,7 @@ namespace HeadlessPlayer
             {
                 var name = Child(trainerInfo, "name");
                 name.AddComponent<UnityEngine.UI.InputField>();
-                var binding = name.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
-                binding.viewModelPropertyName = "TrainerInfoWindowViewModel.NameOfPerson";
-                binding.uiPropertyName = "InputField.text";
-                binding.uiEventName = "InputField.onEndEdit";
+                BindBothWays(name, "TrainerInfoWindowViewModel.NameOfPerson", "InputField.text", "InputField.onEndEdit");
             }
             // The InApp window's animation view, which hands itself to the view model's AnimationView
             // (the prefab's binding).
@@ -962,9 +951,7 @@ namespace HeadlessPlayer
             if (inApp != null && inApp.GetComponent<GalraLio.MyGym.View.UI.Windows.InAppSuccessfulWindowAnimationView>() == null)
             {
                 OwnParts(inApp.gameObject.AddComponent<GalraLio.MyGym.View.UI.Windows.InAppSuccessfulWindowAnimationView>());
-                var animation = inApp.gameObject.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
-                animation.viewModelPropertyName = "InAppSuccessfulWindowAnimationView.AnimationView";
-                animation.uiPropertyName = "InAppSuccessfulWindowViewModel.AnimationView";
+                BindOneWay(inApp.gameObject, "InAppSuccessfulWindowAnimationView.AnimationView", "InAppSuccessfulWindowViewModel.AnimationView");
             }
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.Core.Legal.Views.TermsOfUseWindowViewModel>("Windows/TermsOfUseWindow"));
             LegalTextPopUp(Resources.Load<GalraLio.MyGym.View.UI.Windows.General.SettingsWindowViewModel>("Windows/SettingsWindow"));
@@ -1945,6 +1932,24 @@ namespace HeadlessPlayer
                     item.AddComponent<UnityEngine.UI.Text>();
                 }
             }
+        }
+
+        /// <summary>A prefab's binding of a view model's property to a UI property, one way.</summary>
+        private static void BindOneWay(GameObject go, string viewModelProperty, string uiProperty)
+        {
+            var binding = go.AddComponent<UnityWeld.Binding.OneWayPropertyBinding>();
+            binding.viewModelPropertyName = viewModelProperty;
+            binding.uiPropertyName = uiProperty;
+        }
+
+        /// <summary>A prefab's binding of a view model's property to a UI property, both ways (the UI's
+        /// event hands its changes back).</summary>
+        private static void BindBothWays(GameObject go, string viewModelProperty, string uiProperty, string uiEvent)
+        {
+            var binding = go.AddComponent<UnityWeld.Binding.TwoWayPropertyBinding>();
+            binding.viewModelPropertyName = viewModelProperty;
+            binding.uiPropertyName = uiProperty;
+            binding.uiEventName = uiEvent;
         }
 
         private static GameObject Child(Component parent, string name)
