@@ -90,7 +90,7 @@ namespace MyGym.Tests.Jobs
         /// Row 52, the juice bar add-on's shop: the camera taken to the juice cafe (open from the
         /// start, as its data says), the cafe takes it in and is the active room; there the shop's
         /// customize paints the cafe's floor: a floor of that shop dragged onto a tapped tile of the
-        /// cafe is offered, paid and laid, the window staying open.
+        /// cafe is offered, paid and laid in the cafe's saved blocks, the window staying open.
         /// </summary>
         [Fact]
         public void JuiceCafe_AFloorOfTheJuiceBarShopIsBoughtAndLaidThere()
@@ -136,6 +136,7 @@ namespace MyGym.Tests.Jobs
                 Assert.True(floor.AlreadyBought);
                 Assert.Equal(tile, cafe.FloorPainter.SelectedTile);
                 Assert.Equal(clubFloors, ClubFloors());
+                Assert.Contains(floor.Id, game.Get<IRoomManager>().Get(RoomType.JuiceCafe).Serialize().blocks.SelectMany(b => b.floorTiles));
                 Assert.Equal("JuiceCafe", rooms.activeRoomName);
                 Assert.NotNull(Object.FindObjectOfType<GalraLio.MyGym.View.UI.Windows.Customize.GymCustomizeViewModel>());
             }

@@ -395,6 +395,24 @@ namespace GalraLio.MyGym.Logic.Rooms
             Debug.LogError($"Room {Type} does not support floor painting");
         }
 
+        protected void PaintFloors(List<FloorPaintStep> changes)
+        {
+            foreach (var change in changes)
+            {
+                var coords = change.Coordinates;
+                // Paint coordinates are in tiles. The view turns them into a block index, and
+                // steps that land outside any block are skipped.
+                var block = Blocks.FirstOrDefault(roomBlock => roomBlock.Coordinates == RoomManager.GetView(Type).GetBlockIndex(coords));
+                if (block != null)
+                {
+                    // The modulo turns room tile coordinates into a position inside the block,
+                    // which is FloorTilesCount tiles wide.
+                    var floorCoordinates = new RoomCoordinates(coords.x % SetupData.FloorTilesCount, coords.y % SetupData.FloorTilesCount);
+                    block.PaintFloor(floorCoordinates, change.To.Id);
+                }
+            }
+        }
+
         public virtual void CommitWallChanges(List<WallPaintStep> changes)
         {
             Debug.LogError($"Room {Type} does not support wall painting");

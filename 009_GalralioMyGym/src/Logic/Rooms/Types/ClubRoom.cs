@@ -26,20 +26,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Types
 
 		public override void CommitFloorChanges(List<FloorPaintStep> changes)
 		{
-			foreach (var change in changes)
-			{
-				var coords = change.Coordinates;
-				// Paint coordinates are in tiles. The view turns them into a block index, and
-				// steps that land outside any block are skipped.
-				var block = Blocks.FirstOrDefault(roomBlock => roomBlock.Coordinates == RoomManager.GetView(Type).GetBlockIndex(coords));
-				if (block != null)
-				{
-					// The modulo turns room tile coordinates into a position inside the block,
-					// which is FloorTilesCount tiles wide.
-					var floorCoordinates = new RoomCoordinates(coords.x % SetupData.FloorTilesCount, coords.y % SetupData.FloorTilesCount);
-					block.PaintFloor(floorCoordinates, change.To.Id);
-				}
-			}
+			PaintFloors(changes);
 
 			// One save is dispatched after the whole batch of changes, not after each step.
 			SaveRequested.Dispatch(SaveType.OnThisFrame);

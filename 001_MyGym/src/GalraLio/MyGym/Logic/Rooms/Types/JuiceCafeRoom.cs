@@ -1,10 +1,17 @@
+using System.Collections.Generic;
+using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Rooms;
+using GalraLio.MyGym.View.Rooms.BlockGridRoom;
 
 namespace GalraLio.MyGym.Logic.Rooms.Types
 {
     public class JuiceCafeRoom : Room
     {
+        [Inject]
+        public SaveRequested SaveRequested { get; set; }
+
         public JuiceCafeRoom(IRoomSetupDataInfo rsdi, RoomData data) : base(rsdi, data)
         {
         }
@@ -21,6 +28,12 @@ namespace GalraLio.MyGym.Logic.Rooms.Types
             Blocks.Add(new RoomBlock(new RoomCoordinates(0, 1), blockShift));
             Blocks.Add(new RoomBlock(new RoomCoordinates(1, 0), blockShift));
             Blocks.Add(new RoomBlock(new RoomCoordinates(1, 1), blockShift));
+        }
+
+        public override void CommitFloorChanges(List<FloorPaintStep> changes)
+        {
+            PaintFloors(changes);
+            SaveRequested.Dispatch(SaveType.OnThisFrame);
         }
     }
 }
