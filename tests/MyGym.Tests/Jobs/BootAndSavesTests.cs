@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Data.Person;
+using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Core.Saves.Conflicts;
@@ -11,6 +13,9 @@ using GalraLio.MyGym.Logic.Core.Saves.Data;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using GalraLio.MyGym.Logic.Core.Saves.Parsers;
+using GalraLio.MyGym.Logic.Estate.Facade;
+using GalraLio.MyGym.Logic.Persons;
+using GalraLio.MyGym.Logic.Persons.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.Serialization;
 using GalraLio.MyGym.Logic.Shop.Facade;
@@ -282,6 +287,50 @@ namespace MyGym.Tests.Jobs
             {
                 behaviour.Dispatch(SaveBehaviour.SaveEnabled, SaveBlockingContext.Reloading);
             }
+        }
+
+        [Fact]
+        public void LaunchFromASaveWhoseSeatedJuicerEndedItsExerciseWhileTheGameWasClosed()
+        {
+            // Rows 3, 11 and 52: a juicer sat on a juice bar stool at the last quit, on its drink's
+            // end, which ran out while the game was closed; the next start ends it at the load,
+            // launches the game, and the juicer leaves.
+            var model = game.Get<Game>();
+            var behaviour = game.Get<ChangeSaveBehaviour>();
+            behaviour.Dispatch(SaveBehaviour.SaveDisabled, SaveBlockingContext.Reloading);
+            int id;
+            try
+            {
+                game.Frames(30);
+                id = ((IPersonManager)game.Get<ILogicPersonManager>()).CreateJuicer(RoomType.JuiceBar, Person.EntranceMode.NoMove).id;
+                var parser = game.Get<ISaveParser>();
+                var components = parser.FromJson(parser.ToJson(game.Get<ISaver>().CreateSave().Result)).Components;
+                var stool = game.Get<IEquipmentManager>().Equipments.Values.First(e => e.roomName == RoomType.JuiceBar);
+                var juicer = components.OfType<CharactersSaveModel>().Single().PersonsData.Single(p => p.id == id);
+                juicer.state = PersonState.Workout;
+                juicer.workoutEquipmentId = stool.id;
+                juicer.workoutExercise = stool.estateType.exercises.Last();
+                juicer.exerciseTotalTime = (float)juicer.workoutExercise.duration.TotalSeconds;
+                juicer.exerciseEndTime = DateTime.UtcNow.AddSeconds(-30);
+                var save = game.Get<ISavePacker>().Pack(parser.ToJson(new SaveModel(new SerializationHeader(DateTime.UtcNow.AddSeconds(-40)), components)));
+                Assert.True(new LocalSaveWorker().Write(null, save).Result);
+                var pushed = new ServerSaveIoWorker { ServerApi = game.Get<IServerApi>() }.Write(game.Get<LocallySavedData>().ClientId, save);
+                for (int i = 0; i < 600 && !pushed.IsCompleted; i++) game.Frames(1);
+                Assert.True(pushed.Result);
+
+                int loads = model.GameStateGameCount;
+                game.Get<ReloadGameCompletely>().Dispatch();
+                for (int i = 0; i < 900 && model.GameStateGameCount == loads; i++) game.Frames(1);
+                Assert.True(model.GameStateGameCount > loads, game.Output);
+            }
+            finally
+            {
+                behaviour.Dispatch(SaveBehaviour.SaveEnabled, SaveBlockingContext.Reloading);
+            }
+            game.Settle();
+            var persons = ((IPersonManager)game.Get<ILogicPersonManager>()).persons;
+            for (int i = 0; i < 1800 && persons.ContainsKey(id); i++) game.Frames(1);
+            Assert.False(persons.ContainsKey(id));
         }
 
         [Fact]

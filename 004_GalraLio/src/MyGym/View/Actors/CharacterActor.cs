@@ -1127,7 +1127,7 @@ namespace GalraLio.MyGym.View.Actors
 
 		protected int originalLayer;
 
-		protected Destination movementDestination;
+		protected Destination movementDestination = new CoordinatesDestination(RoomCoordinates.Zero);
 
 		protected Vector3 movementWorldPosition;
 
