@@ -416,7 +416,9 @@ namespace HeadlessPlayer
         /// Resources) holding it, named for the class, for the game's own gym (Lina's gym tutorial
         /// for a visited gym; values chosen for this build), with a state machine that completes the
         /// tutorial (CompleteTutorialStep): at once (no steps here), or, for a tutorial with the id of
-        /// a legacy sequence that PerformLegacySequenceStep runs, once that sequence has run.
+        /// a legacy sequence that PerformLegacySequenceStep runs, once that sequence has run; those
+        /// of levels 1 and 2 first start the visitor queues (StartQueuesFillingStep), which the room
+        /// manager leaves to the tutorials below level 3.
         /// </summary>
         private static void AddTutorialPrefabs()
         {
@@ -435,6 +437,8 @@ namespace HeadlessPlayer
                 var id = ((GalraLio.MyGym.Logic.Scenarios.Tutorial.TutorialSequence)component).Id;
                 var graph = prefab.AddComponent<PlayMakerFSM>().Fsm;
                 if (legacy.Contains(id)) graph.AddState("Sequence", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = id }).AddTransition("FINISHED", "Complete");
+                if (tutorial == typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.InitialTutorialSequence) || tutorial == typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.SecondVisitorTutorialSequence))
+                    graph.AddState("Queues", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.StartQueuesFillingStep()).AddTransition("FINISHED", "Complete");
                 graph.AddState("Complete", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.CompleteTutorialStep());
                 Link(new[] { prefab });
                 Resources.AddPrefab("Scenarios/Tutorials/" + tutorial.Name, prefab);

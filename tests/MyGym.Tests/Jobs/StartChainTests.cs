@@ -9,7 +9,10 @@ using GalraLio.MyGym.Core.Strange.Commands.Game;
 using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Core.Strange.Signals.Tutorial;
 using GalraLio.MyGym.Data;
+using GalraLio.MyGym.Data.Person;
+using GalraLio.MyGym.Data.Room;
 using GalraLio.MyGym.Logic.Core.Saves;
+using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Logic.Serialization;
@@ -154,6 +157,19 @@ namespace MyGym.Tests.Jobs
                 game.Get<OnTutorialFinished>().RemoveListener(onFinished);
                 if (tutorial.IsAnyTutorialRunning) tutorial.CompleteCurrentTutorial();
             }
+        }
+
+        // Rows 43, 63: below level 3 the room manager leaves the visitors' queues to the
+        // tutorials; the first start's tutorial (tutorials on, level 1) starts them as it ends, so
+        // visitors come by themselves and wait in the Club's queue (no test sends one there).
+        [Fact]
+        public void FirstStartsTutorialEndsWithVisitorsComingIntoTheClubsQueue()
+        {
+            Assert.True(game.Get<LogicTutorial>().IsTutorialFinished<InitialTutorialSequence>());
+            var persons = game.Get<IPersonManager>();
+            bool Queued() => persons.persons.Values.Any(p => p is PersonVisitor && p.roomType == RoomType.Club && p.state == PersonState.InQueue);
+            for (int i = 0; i < 1800 && !Queued(); i++) game.Frames(1);
+            Assert.True(Queued());
         }
 
         [Fact]
