@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -303,16 +304,16 @@ namespace MyGym.Tests.Jobs
             {
                 game.Frames(30);
                 id = ((IPersonManager)game.Get<ILogicPersonManager>()).CreateJuicer(RoomType.JuiceBar, Person.EntranceMode.NoMove).id;
-                var parser = game.Get<ISaveParser>();
-                var components = parser.FromJson(parser.ToJson(game.Get<ISaver>().CreateSave().Result)).Components;
                 var stool = game.Get<IEquipmentManager>().Equipments.Values.First(e => e.roomName == RoomType.JuiceBar);
-                var juicer = components.OfType<CharactersSaveModel>().Single().PersonsData.Single(p => p.id == id);
-                juicer.state = PersonState.Workout;
-                juicer.workoutEquipmentId = stool.id;
-                juicer.workoutExercise = stool.estateType.exercises.Last();
-                juicer.exerciseTotalTime = (float)juicer.workoutExercise.duration.TotalSeconds;
-                juicer.exerciseEndTime = DateTime.UtcNow.AddSeconds(-30);
-                var save = game.Get<ISavePacker>().Pack(parser.ToJson(new SaveModel(new SerializationHeader(DateTime.UtcNow.AddSeconds(-40)), components)));
+                var save = Packed(DateTime.UtcNow.AddSeconds(-40), components =>
+                {
+                    var juicer = components.OfType<CharactersSaveModel>().Single().PersonsData.Single(p => p.id == id);
+                    juicer.state = PersonState.Workout;
+                    juicer.workoutEquipmentId = stool.id;
+                    juicer.workoutExercise = stool.estateType.exercises.Last();
+                    juicer.exerciseTotalTime = (float)juicer.workoutExercise.duration.TotalSeconds;
+                    juicer.exerciseEndTime = DateTime.UtcNow.AddSeconds(-30);
+                });
                 Assert.True(new LocalSaveWorker().Write(null, save).Result);
                 var pushed = new ServerSaveIoWorker { ServerApi = game.Get<IServerApi>() }.Write(game.Get<LocallySavedData>().ClientId, save);
                 for (int i = 0; i < 600 && !pushed.IsCompleted; i++) game.Frames(1);
@@ -383,11 +384,15 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>The running game's save, packed as written, with the date and the profile's experience given.</summary>
-        private byte[] Packed(DateTime date, int experience)
+        private byte[] Packed(DateTime date, int experience) =>
+            Packed(date, components => components.OfType<ProfileSaveModel>().Single().data.experience = experience);
+
+        /// <summary>The running game's save, packed as written, with the date given and its components changed.</summary>
+        private byte[] Packed(DateTime date, Action<List<IComponentSave>> change)
         {
             var parser = game.Get<ISaveParser>();
             var components = parser.FromJson(parser.ToJson(game.Get<ISaver>().CreateSave().Result)).Components;
-            components.OfType<ProfileSaveModel>().Single().data.experience = experience;
+            change(components);
             return game.Get<ISavePacker>().Pack(parser.ToJson(new SaveModel(new SerializationHeader(date), components)));
         }
 
