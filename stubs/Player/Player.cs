@@ -417,8 +417,9 @@ namespace HeadlessPlayer
         /// for a visited gym; values chosen for this build), with a state machine that completes the
         /// tutorial (CompleteTutorialStep): at once (no steps here), or, for a tutorial with the id of
         /// a legacy sequence that PerformLegacySequenceStep runs, once that sequence has run; those
-        /// of levels 1 and 2 first start the visitor queues (StartQueuesFillingStep), which the room
-        /// manager leaves to the tutorials below level 3.
+        /// of levels 1 and 2 start the visitor queues (StartQueuesFillingStep), which the room
+        /// manager leaves to the tutorials below level 3, and end when the player leaves their
+        /// level, which is played while they run.
         /// </summary>
         private static void AddTutorialPrefabs()
         {
@@ -438,11 +439,26 @@ namespace HeadlessPlayer
                 var graph = prefab.AddComponent<PlayMakerFSM>().Fsm;
                 if (legacy.Contains(id)) graph.AddState("Sequence", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.PerformLegacySequenceStep { SequenceId = id }).AddTransition("FINISHED", "Complete");
                 if (tutorial == typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.InitialTutorialSequence) || tutorial == typeof(GalraLio.MyGym.Logic.Scenarios.Tutorial.SecondVisitorTutorialSequence))
-                    graph.AddState("Queues", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.StartQueuesFillingStep()).AddTransition("FINISHED", "Complete");
+                {
+                    // Their level is played while they run: the HUD and the saves free, not blocking.
+                    foreach (var flag in new[] { "blockHud", "blockSave", "isBlocking" })
+                        sequence.GetField(flag, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, false);
+                    graph.AddState("Queues", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.StartQueuesFillingStep()).AddTransition("FINISHED", "Level");
+                    graph.AddState("Level", new WaitForLevelUpStep()).AddTransition("FINISHED", "Complete");
+                }
                 graph.AddState("Complete", new GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.CompleteTutorialStep());
                 Link(new[] { prefab });
                 Resources.AddPrefab("Scenarios/Tutorials/" + tutorial.Name, prefab);
             }
+        }
+
+        /// <summary>
+        /// The step of the level 1 and 2 tutorials' prefabs that waits for the player to leave the
+        /// level (the game's LevelUpSignal); their guiding steps are not here.
+        /// </summary>
+        public class WaitForLevelUpStep : GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.WaitForSignalStep<GalraLio.MyGym.Core.Strange.Signals.LevelUpSignal, int>
+        {
+            protected override void OnSignal(int level) => Finish();
         }
 
         /// <summary>

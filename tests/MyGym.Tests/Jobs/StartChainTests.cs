@@ -11,8 +11,10 @@ using GalraLio.MyGym.Core.Strange.Signals.Tutorial;
 using GalraLio.MyGym.Data;
 using GalraLio.MyGym.Data.Person;
 using GalraLio.MyGym.Data.Room;
+using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Persons;
+using GalraLio.MyGym.Logic.Persons.Facade;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Logic.Serialization;
@@ -53,10 +55,10 @@ namespace MyGym.Tests.Jobs
             int consent = game.Output.IndexOf("Showing GalraLio.MyGym.View.UI.WindowTypes.LegalConsent", StringComparison.Ordinal);
             int accepted = game.Output.IndexOf("Consent to process personal data: True", StringComparison.Ordinal);
             Assert.True(terms >= 0 && consent > terms && accepted > consent, game.Output);
-            // The splash is gone, the first tutorial was started (and followed to its end), and
+            // The splash is gone, the first tutorial was started (it runs through level 1), and
             // the news were checked: the mailbox shows the unread welcome news.
             Assert.Null(Object.FindObjectOfType<SplashScreenView>());
-            Assert.True(game.Get<LogicTutorial>().IsTutorialFinished<InitialTutorialSequence>());
+            Assert.True(game.Get<LogicTutorial>().IsTutorialRunning<InitialTutorialSequence>());
             var mailbox = Object.FindObjectOfType<MailboxCityObject>();
             Assert.True(mailbox.GetComponent<Animator>().GetBool("HasUnreadMessages"));
         }
@@ -135,10 +137,10 @@ namespace MyGym.Tests.Jobs
             game.Get<OnTutorialFinished>().AddListener(onFinished);
             try
             {
-                game.Dispatch("ForceTutorialStart", "SecondVisitorTutorialSequence");
-                Assert.True(tutorial.IsTutorialRunning<SecondVisitorTutorialSequence>());
+                game.Dispatch("ForceTutorialStart", "ThirdLevelExercisesTutorial");
+                Assert.True(tutorial.IsTutorialRunning<ThirdLevelExercisesTutorialSequence>());
                 Assert.True(tutorial.IsAnyTutorialRunning);
-                var running = Object.FindObjectOfType<SecondVisitorTutorialSequence>();
+                var running = Object.FindObjectOfType<ThirdLevelExercisesTutorialSequence>();
                 Assert.Equal("Active Scenarios", running.transform.parent.name);
                 Assert.Equal(new[] { SaveBehaviour.SaveDisabled }, blocking);
 
@@ -148,8 +150,8 @@ namespace MyGym.Tests.Jobs
                 Assert.Equal(new[] { SaveBehaviour.SaveDisabled, SaveBehaviour.SaveEnabled }, blocking);
                 Assert.Equal(1, finished);
                 Assert.False(tutorial.IsAnyTutorialRunning);
-                Assert.True(tutorial.IsTutorialFinished<SecondVisitorTutorialSequence>());
-                Assert.Null(Object.FindObjectOfType<SecondVisitorTutorialSequence>());
+                Assert.True(tutorial.IsTutorialFinished<ThirdLevelExercisesTutorialSequence>());
+                Assert.Null(Object.FindObjectOfType<ThirdLevelExercisesTutorialSequence>());
             }
             finally
             {
@@ -160,16 +162,32 @@ namespace MyGym.Tests.Jobs
         }
 
         // Rows 43, 63: below level 3 the room manager leaves the visitors' queues to the
-        // tutorials; the first start's tutorial (tutorials on, level 1) starts them as it ends, so
-        // visitors come by themselves and wait in the Club's queue (no test sends one there).
+        // tutorials; the first start's tutorial (tutorials on, level 1) starts them and runs until
+        // the level's end, so visitors come by themselves and wait in the Club's queue (no test
+        // sends one there), and at a second start at level 1 it runs again and new ones come.
         [Fact]
-        public void FirstStartsTutorialEndsWithVisitorsComingIntoTheClubsQueue()
+        public void FirstStartsTutorialBringsVisitorsIntoTheClubsQueueAtEveryStartOfItsLevel()
         {
-            Assert.True(game.Get<LogicTutorial>().IsTutorialFinished<InitialTutorialSequence>());
+            Assert.True(game.Get<LogicTutorial>().IsTutorialRunning<InitialTutorialSequence>());
             var persons = game.Get<IPersonManager>();
             bool Queued() => persons.persons.Values.Any(p => p is PersonVisitor && p.roomType == RoomType.Club && p.state == PersonState.InQueue);
             for (int i = 0; i < 1800 && !Queued(); i++) game.Frames(1);
             Assert.True(Queued());
+
+            var model = game.Get<Game>();
+            int loads = model.GameStateGameCount, last = persons.persons.Keys.Max();
+            game.Get<ReloadGameCompletely>().Dispatch();
+            for (int i = 0; i < 900 && model.GameStateGameCount == loads; i++) game.Frames(1);
+            game.Settle();
+            Assert.Equal(1, game.Get<ILogicPlayerProfile>().level);
+            Assert.True(game.Get<LogicTutorial>().IsTutorialRunning<InitialTutorialSequence>());
+            persons = game.Get<IPersonManager>();
+            // A visitor of the Club kicked: the queue moves and a new one comes.
+            var idle = persons.persons.Values.First(p => p is PersonVisitor && p.roomType == RoomType.Club && p.state == PersonState.Idle);
+            Assert.True(game.Get<ILogicPersonManager>().KickRequest(idle.id));
+            bool Came() => persons.persons.Values.Any(p => p is PersonVisitor && p.roomType == RoomType.Club && p.id > last);
+            for (int i = 0; i < 3600 && !Came(); i++) game.Frames(1);
+            Assert.True(Came());
         }
 
         [Fact]
