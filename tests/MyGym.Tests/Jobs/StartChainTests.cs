@@ -15,6 +15,7 @@ using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Persons;
 using GalraLio.MyGym.Logic.Persons.Facade;
+using GalraLio.MyGym.Logic.PlayerProfile;
 using GalraLio.MyGym.Logic.PlayerProfile.Facade;
 using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 using GalraLio.MyGym.Logic.Serialization;
@@ -164,9 +165,10 @@ namespace MyGym.Tests.Jobs
         // Rows 43, 63: below level 3 the room manager leaves the visitors' queues to the
         // tutorials; the first start's tutorial (tutorials on, level 1) starts them and runs until
         // the level's end, so visitors come by themselves and wait in the Club's queue (no test
-        // sends one there), and at a second start at level 1 it runs again and new ones come.
+        // sends one there), at a second start at level 1 it runs again and new ones come, and the
+        // level-up ends it.
         [Fact]
-        public void FirstStartsTutorialBringsVisitorsIntoTheClubsQueueAtEveryStartOfItsLevel()
+        public void FirstStartsTutorialBringsVisitorsAtEveryStartOfLevelOneAndEndsAtItsLevelUp()
         {
             Assert.True(game.Get<LogicTutorial>().IsTutorialRunning<InitialTutorialSequence>());
             var persons = game.Get<IPersonManager>();
@@ -188,6 +190,15 @@ namespace MyGym.Tests.Jobs
             bool Came() => persons.persons.Values.Any(p => p is PersonVisitor && p.roomType == RoomType.Club && p.id > last);
             for (int i = 0; i < 3600 && !Came(); i++) game.Frames(1);
             Assert.True(Came());
+
+            // The level's end ends it, and the next start: level 2's daily quests' (blank here,
+            // ended at once), then level 2's own, which runs.
+            var tutorial = game.Get<LogicTutorial>();
+            game.Get<IPlayerProfileManager>().AddExperience(DataTables.instance.playerLevels[1].exp);
+            game.Frames(30);
+            Assert.True(tutorial.IsTutorialFinished<InitialTutorialSequence>());
+            Assert.True(tutorial.IsTutorialFinished<DailyQuestTutorialSequence>());
+            Assert.True(tutorial.IsTutorialRunning<SecondVisitorTutorialSequence>());
         }
 
         [Fact]
