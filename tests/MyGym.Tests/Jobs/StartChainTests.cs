@@ -191,7 +191,7 @@ namespace MyGym.Tests.Jobs
             for (int i = 0; i < 3600 && !Came(); i++) game.Frames(1);
             Assert.True(Came());
 
-            // The level's end ends it, and the next start: level 2's daily quests' (blank here,
+            // The level's end ends it, and the next ones start: level 2's daily quests' (blank here,
             // ended at once), then level 2's own, which runs.
             var tutorial = game.Get<LogicTutorial>();
             game.Get<IPlayerProfileManager>().AddExperience(DataTables.instance.playerLevels[1].exp);
