@@ -47,8 +47,12 @@ namespace GalraLio.MyGym.Modules.Xmas
                 if (shopConfig.InheritFromDefaultShop)
                 {
                     // Inherited offers are swapped for the default floor shop entry with the same
-                    // Id and ignore their own fields; if no Id matches, null is added.
-                    result.Add(DataTables.FloorShop.FirstOrDefault(config => config.Id == shopConfig.Id));
+                    // Id and ignore their own fields; if no Id matches, the offer is skipped.
+                    var defaultConfig = DataTables.FloorShop.FirstOrDefault(config => config.Id == shopConfig.Id);
+                    if (defaultConfig != null)
+                    {
+                        result.Add(defaultConfig);
+                    }
                 }
                 else
                 {
