@@ -67,7 +67,7 @@ namespace BridgeBinder
 					try
 					{
 
-						var addMethod = eventInfo.GetAddMethod();
+						var addMethod = eventInfo.GetAddMethod(true);
 						// Without an add accessor nothing is subscribed, yet the method still
 						// counts as bound.
 						if(addMethod != null)
@@ -132,7 +132,7 @@ namespace BridgeBinder
 					try
 					{
 
-						var removeMethod = eventInfo.GetRemoveMethod();
+						var removeMethod = eventInfo.GetRemoveMethod(true);
 						if(removeMethod != null)
 							removeMethod.Invoke(bindToComponent, new object[] { delegateHandler });
 					}
