@@ -22,9 +22,9 @@ namespace Logic.Core
             UnityEngine.Debug.LogFormat("App persistent data path is: '{0}'", Application.persistentDataPath);
 
             Serialization.SaveGame.LoadResult result= LoadSaveGame();
-            // On Success, GameStartedJob is not started here. On Skipped, isGameStarted is already
-            // true when the job runs.
-            if(result == Serialization.SaveGame.LoadResult.Skipped || result == Serialization.SaveGame.LoadResult.Failed)
+            // On Success or Skipped, isGameStarted is already true when the job runs. On Failed,
+            // GameStartedJob is not started here.
+            if(result == Serialization.SaveGame.LoadResult.Skipped || result == Serialization.SaveGame.LoadResult.Success)
             {
                 StartCoroutine(GameStartedJob(false));
             }
@@ -87,7 +87,7 @@ namespace Logic.Core
                 }
                 return result;
             }
-            // With no SaveGame the result is Failed, so Start still starts the game but no failure
+            // With no SaveGame the result is Failed, so Start does not start the game and no failure
             // modal is shown.
             return Serialization.SaveGame.LoadResult.Failed;
         }
