@@ -326,9 +326,9 @@ namespace GalraLio.MyGym.Logic.Facades
     public void SkipTimer()
     {
       var newQuestTimer = quest.newQuestTimer;
-      // Returns without charging when a timer exists and has already run past zero. Otherwise a
-      // flat 10 bucks completes it.
-      if (newQuestTimer != null && !(newQuestTimer.secondsToFinish >= 0.0))
+      // Returns without charging when there is no timer or it has already run past zero. Otherwise
+      // a flat 10 bucks completes it.
+      if (newQuestTimer == null || !(newQuestTimer.secondsToFinish >= 0.0))
         return;
       if (!PlayerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, 10).ToItemPrice(), new SpendingInfo("Skip", "TimeQuest")))
         throw new NoBucksException();
