@@ -227,7 +227,7 @@ namespace Logic.Persons
         {
             foreach (var t in clients_)
             {
-                if (t.client.id == client.id)
+                if (t.client != null && t.client.id == client.id)
                 {
                     t.client.trainer = null;
                     t.client = null;
