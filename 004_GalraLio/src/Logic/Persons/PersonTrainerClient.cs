@@ -105,12 +105,18 @@ namespace Logic.Persons
 
         public override bool ClaimQuestRequest()
         {
-            // Experience and release happen before the base claim and regardless of its result; a
+            // Experience and release happen only after the base claim succeeds; a
             // null trainer throws here.
-            trainer.AddExp(visitorQuest.trainerExp);
+            var quest = visitorQuest;
+            if (quest == null || !base.ClaimQuestRequest())
+            {
+                return false;
+            }
+
+            trainer.AddExp(quest.trainerExp);
             trainer.UnassignClient(this);
 
-            return base.ClaimQuestRequest();
+            return true;
         }
         # endregion
         
