@@ -51,7 +51,7 @@ namespace Logic.Persons.Tasks
             : base(person)
         {
             this.destination = destination;
-            this.movementSettingsInfo = new MovementSettings(movementSettingsInfo);
+            this.movementSettingsInfo = new MovementSettings(mode, movementSettingsInfo.blendAnimations, movementSettingsInfo.priorityDelta, movementSettingsInfo.numRetries, movementSettingsInfo.retryDelay);
             this.noInterrupt = noInterrupt;
             this.returnBackModeTimeLeft = 0.0f;
 
@@ -65,7 +65,7 @@ namespace Logic.Persons.Tasks
             : base(person)
         {
             this.destination = destination;
-            this.movementSettingsInfo = new MovementSettings(movementSettingsInfo);
+            this.movementSettingsInfo = new MovementSettings(mode, movementSettingsInfo.blendAnimations, movementSettingsInfo.priorityDelta, numRetries, movementSettingsInfo.retryDelay);
             this.noInterrupt = noInterrupt;
             this.returnBackModeTimeLeft = 0.0f;
 
@@ -79,7 +79,7 @@ namespace Logic.Persons.Tasks
             : base(person)
         {
             this.destination = destination;
-            this.movementSettingsInfo = new MovementSettings(movementSettingsInfo);
+            this.movementSettingsInfo = new MovementSettings(movementSettingsInfo.mode, movementSettingsInfo.blendAnimations, movementSettingsInfo.priorityDelta, numRetries, movementSettingsInfo.retryDelay);
             this.noInterrupt = noInterrupt;
             this.returnBackModeTimeLeft = 0.0f;
 
@@ -167,7 +167,9 @@ namespace Logic.Persons.Tasks
                                 if(numRetriesLeft > 0)
                                     numRetriesLeft--;
 
+                                int retriesLeft = numRetriesLeft;
                                 Prepare();
+                                numRetriesLeft = retriesLeft;
                                 SendCharacter();
                             }
                             else
