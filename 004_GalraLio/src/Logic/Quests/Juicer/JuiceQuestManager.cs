@@ -282,6 +282,7 @@ namespace Logic.Quests.Juicer
                 } else {
                     // A missing quest list becomes empty so later adds and saves have a list.
                     this.persistentData.questsData = new List<JuiceQuestData>(initialQuestsCapacity);
+                    if (this.persistentData.questsObjectiveData == null) this.persistentData.questsObjectiveData = new List<PersistentData.JuiceQuestObjectiveDataWrapper>(initialQuestsObjectivesCapacity);
                 }
                 return true;
             }
