@@ -30,11 +30,15 @@ namespace Logic.Serialization.Converters
                 if (persistentField != null)
                 {
                     object persistentValue = persistentField.GetValue(value);
-                    // When the field is null and nulls are ignored, nothing is written, so the
-                    // property that owns this object gets no value.
+                    // When the field is null and nulls are ignored, an explicit null is written so
+                    // the property that owns this object still gets a value.
                     if (persistentValue != null || serializer.NullValueHandling == NullValueHandling.Include)
                     {
                         serializer.Serialize(writer, persistentValue);
+                    }
+                    else
+                    {
+                        writer.WriteNull();
                     }
                 }
                 else throw new InvalidOperationException(
