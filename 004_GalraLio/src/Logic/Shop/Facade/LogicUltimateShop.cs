@@ -417,7 +417,10 @@ namespace Logic.Shop.Facade
 					return true;
 				}
 				else
+				{
 					Debug.LogError("Can't add buyed resource " + item.id + " to storage");
+					gameCore.playerProfile.AddReward(item.cost, moneyInfo);
+				}
 			}
 
 			return false;
