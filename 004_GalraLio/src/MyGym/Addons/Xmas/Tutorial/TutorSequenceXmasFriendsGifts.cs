@@ -59,7 +59,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
             {
                 // Outside the tree-tutorial period or outside main mode, it is needed only once
                 // the initial part is complete. Otherwise it needs the minimum level, a finished
-                // tree tutorial, and a stage of NotStarted or DemoModePartComplete.
+                // tree tutorial, and a stage of Initial or DemoModePartComplete.
                 return
                     !Timeline.ItsTimeToPresentChristmassTreeTutorial ||
                     !Game.IsInMainMode
@@ -68,7 +68,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
                         : PlayerProfile.level >= Config.MinLevelToParticipate &&
                           Logic.IsTutorialFinished<TutorSequenceXmasTree>() &&
                           (XMasTutorialSharedState.FriendsGiftsTutorialStage ==
-                            FriendsGiftsTutorialStage.NotStarted ||
+                            FriendsGiftsTutorialStage.Initial ||
                             XMasTutorialSharedState.FriendsGiftsTutorialStage ==
                             FriendsGiftsTutorialStage.DemoModePartComplete);
             }
@@ -98,12 +98,12 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 
         public override void Start()
         {
-            // With NotStarted the visit-a-friend walkthrough is built; any other stage in main
+            // With Initial the visit-a-friend walkthrough is built; any other stage in main
             // mode gets only the step that re-enables saving.
             if (Game.IsInMainMode)
             {
                 if (XMasTutorialSharedState.FriendsGiftsTutorialStage ==
-                    FriendsGiftsTutorialStage.NotStarted)
+                    FriendsGiftsTutorialStage.Initial)
                 {
                     AddStep()
                         .DebugName("Greeting 1")
