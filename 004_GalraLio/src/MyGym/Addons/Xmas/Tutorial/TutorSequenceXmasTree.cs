@@ -102,9 +102,10 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 					 .LockCameraForStep()
 					 .ShowRect(() => (RectTransform)overheadUIButton.transform, false)
 					 .Do(() => {
-							// Clearing the listeners removes the icon's own handling, so
+							// The icon's own click event is set aside until the tap, so
 							// OnClickTreeIcon calls TapOnTree itself.
-							overheadUIButton.onClick.RemoveAllListeners();
+							originalOnClick = overheadUIButton.onClick;
+							overheadUIButton.onClick = new Button.ButtonClickedEvent();
 							overheadUIButton.onClick.AddListener(OnClickTreeIcon);
 					 })
 					 .Until(treeClicked);
@@ -147,11 +148,14 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 		private readonly UnityEvent treeClicked = new UnityEvent();
 
 		private Button overheadUIButton = null;
+		private Button.ButtonClickedEvent originalOnClick = null;
 
 		private void OnClickTreeIcon()
 		{
 			treeClicked.Invoke();
 			overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+			overheadUIButton.onClick = originalOnClick;
+			originalOnClick = null;
 			overheadUIButton = null;
 			Coroutiner.DelayedInvoke(() =>
 			{
