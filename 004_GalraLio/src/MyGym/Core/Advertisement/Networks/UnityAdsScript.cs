@@ -37,8 +37,8 @@ namespace GalraLio.MyGym.Core.Advertisement.Networks
             // The previous callback is cleared first, so a refused request cannot later receive
             // the result of an earlier ad.
             this.callback = null;
-            // Availability is checked against the placement when one is given, yet the ad below is
-            // always shown for zoneId.
+            // Availability is checked against the placement when one is given, and the ad below is
+            // shown for that same placement, or for zoneId when none is given.
             if (placement == null ? IsRewardedVideoAvailable() : IsRewardedVideoAvailable(placement))
             {
                 this.callback  = callback;
@@ -47,7 +47,7 @@ namespace GalraLio.MyGym.Core.Advertisement.Networks
 
                 // Request a Rewarded Ad
                 videoAvailableNotified = false;
-                UnityEngine.Advertisements.Advertisement.Show(zoneId, showOptions);
+                UnityEngine.Advertisements.Advertisement.Show(placement ?? zoneId, showOptions);
                 return true;
             }
             return false;
