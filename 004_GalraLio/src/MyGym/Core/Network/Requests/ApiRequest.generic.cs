@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using BestHTTP;
@@ -87,7 +88,7 @@ namespace GalraLio.MyGym.Core.Network.Requests
                 try
                 {
                     // Primitive responses are the raw body text converted, e.g. "42" to int 42.
-                    Result = (TResponse) Convert.ChangeType(request.Response.DataAsText, responseType);
+                    Result = (TResponse) Convert.ChangeType(request.Response.DataAsText, responseType, CultureInfo.InvariantCulture);
                     processingStatus = GenericNetworkStatus.OK;
                 }
                 catch (Exception e)
