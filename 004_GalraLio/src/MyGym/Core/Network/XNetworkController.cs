@@ -231,11 +231,11 @@ namespace GalraLio.MyGym.Core.Network
 
         public async void DownloadFriendSaveFromServer(string friendProfileId, string friendSaveGameFileName, bool silentErrors, OnDownloadFriendSaveComplete onComplete)
         {
-            var result = await DownloadFriendSaveFromServerAsync(friendProfileId, friendSaveGameFileName);
+            var result = await DownloadFriendSaveFromServerAsync(friendProfileId, friendSaveGameFileName, silentErrors);
             onComplete(result);
         }
 
-        private async Task<DownloadFriendSaveStatus> DownloadFriendSaveFromServerAsync(string friendProfileId, string friendSaveGameFileName)
+        private async Task<DownloadFriendSaveStatus> DownloadFriendSaveFromServerAsync(string friendProfileId, string friendSaveGameFileName, bool silentErrors)
         {
             var fileInfo = new FileInfo(friendSaveGameFileName);
 
@@ -243,7 +243,7 @@ namespace GalraLio.MyGym.Core.Network
             var loginStatus = await Session.Login(false, false, false);
             if (loginStatus != LoginStatus.OK)
             {
-                await ReportErrorAsync(loginStatus, Loc.Get("CannotDownloadFriendsSaveGame"), false);
+                await ReportErrorAsync(loginStatus, Loc.Get("CannotDownloadFriendsSaveGame"), false, silentErrors);
                 return DownloadFriendSaveStatus.Failed;
             }
 
@@ -259,7 +259,7 @@ namespace GalraLio.MyGym.Core.Network
                 if (!response.IsOk)
                 {
                     PersistentCore.instance.Analytics.GameEvent("Friend SaveGame Download Failed", "Status", response.ToString());
-                    await ReportErrorAsync(response.GenericStatus, Loc.Get("CannotDownloadFriendsSaveGame"), false);
+                    await ReportErrorAsync(response.GenericStatus, Loc.Get("CannotDownloadFriendsSaveGame"), false, silentErrors);
                     return DownloadFriendSaveStatus.Failed;
                 }
                 fileInfo.Refresh();
@@ -391,6 +391,7 @@ namespace GalraLio.MyGym.Core.Network
             // mainSaveGameFileInfo to null also makes the loop break out.
             if (cancellationTokenSource != null)
                 cancellationTokenSource.Cancel();
+            inGameSaveUploadTask = null;
             saveGameUpdateNotified = false;
             mainSaveGameFileInfo = null;
             Session.Logout();
