@@ -32,7 +32,7 @@ namespace GalraLio.MyGym.Core
             // Element 0 is now a new default int, so 0 is logged.
             Debug.Log("Should be empty: " + strArray[0]);
 
-            Debug.Log("Should be null:" + SomeClasses[0]);
+            Debug.Log("Should be null:" + SomeClasses?[0]);
             
             prop = t.GetProperty("SomeClasses", BindingFlags.Public | BindingFlags.Instance);
             method = GetParserMethodForTypeOf(prop);
