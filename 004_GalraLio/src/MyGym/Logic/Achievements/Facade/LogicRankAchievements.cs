@@ -397,8 +397,12 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 			if (idx < tasks.Count)
 			{
 				var item = tasks[idx];
-				// Claiming the same task again pays the reward again; nothing here checks the
-				// claimed flag first.
+				// A task pays its reward only once, and only after it is completed.
+				if (item.claimed || !item.completed)
+				{
+					Debug.LogError("LogicRankAchievement::OnCliam task not claimable");
+					return;
+				}
 				item.claimed = true;
 				playerProfile.AddFitBucks(item.reward, new MoneyInfo("Achievement Complete", "task_" +  idx.ToString()), true, false);
 				// Ranks up once the last task is claimed. With no tasks for a rank, 0 == 0 is true
