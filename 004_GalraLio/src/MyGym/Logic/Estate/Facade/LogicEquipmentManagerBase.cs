@@ -335,8 +335,8 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 		{
 			if (!success)
 			{
-				equipments.Clear();
 				Reinit();
+				equipments.Clear();
 				PostLoadCleanup();
 			}
 
