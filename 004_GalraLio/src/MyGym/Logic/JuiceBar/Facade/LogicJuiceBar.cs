@@ -166,9 +166,9 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
                     return new CanUseFeatureResult(CanUseFeatureResult.ResultType.Pending);
                 }
                 int nextExpandUnlockLevel = gameCore.roomManager.GetNextExpandUnlockLevel(roomName);
-                // A level strictly above the next expand level counts as unlockable. An equal
+                // A level at or above the next expand level counts as unlockable. A lower
                 // level reports LockedNeededLevel with that level.
-                return gameCore.playerProfile.level > nextExpandUnlockLevel ? new CanUseFeatureResult(CanUseFeatureResult.ResultType.AvailableForUnlock) : new CanUseFeatureResult(CanUseFeatureResult.ResultType.LockedNeededLevel, nextExpandUnlockLevel);
+                return gameCore.playerProfile.level >= nextExpandUnlockLevel ? new CanUseFeatureResult(CanUseFeatureResult.ResultType.AvailableForUnlock) : new CanUseFeatureResult(CanUseFeatureResult.ResultType.LockedNeededLevel, nextExpandUnlockLevel);
             }
             return new CanUseFeatureResult(CanUseFeatureResult.ResultType.CanUse);
         }
