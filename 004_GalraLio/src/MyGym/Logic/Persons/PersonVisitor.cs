@@ -302,8 +302,11 @@ namespace GalraLio.MyGym.Logic.Persons {
 			}
 			
 			// Reads the reward before the quest is removed and cleared below.
-			var rewardType = visitorQuest.Reward.rewardType;
-			personManager.gameCore.quests.visitorQuests.RemoveQuest(visitorQuest);
+			QuestRewardType? rewardType = null;
+			if (visitorQuest != null) {
+				rewardType = visitorQuest.Reward.rewardType;
+				personManager.gameCore.quests.visitorQuests.RemoveQuest(visitorQuest);
+			}
 			visitorQuest = null;
 			data.visitorQuestData = null;
 
