@@ -374,9 +374,11 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
                     numRetriesLeft -= 1;
                 }
 
-                // Prepare resets retryLeft and, on purpose, numRetriesLeft as well; the decrement
-                // above is therefore undone on each resend.
+                // Prepare resets retryLeft and numRetriesLeft as well, so the decremented count is
+                // kept across it.
+                int retriesLeft = numRetriesLeft;
                 Prepare();
+                numRetriesLeft = retriesLeft;
                 SendCharacter();
             }
             else
