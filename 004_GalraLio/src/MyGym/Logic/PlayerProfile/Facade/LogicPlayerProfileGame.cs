@@ -292,6 +292,8 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
 
         public override bool CanSpend(Cost cost, bool forceFitBucks = false)
         {
+            if (cost == null)
+                return true;
             // BucksOnly cannot be converted further, so combining it with forceFitBucks is
             // rejected.
             if (cost.type == Cost.CostType.BucksOnly)
@@ -304,7 +306,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
             }
 
             // With forced conversion, the answer depends only on whether bucks cover the converted
-            // price. This check runs before the null test, so a null cost reaches
+            // price. A null cost has already returned true above, so it never reaches
             // GetExtraBucksPrice here.
             if (forceFitBucks)
                 return storage.GetExtraBucksPrice(cost, null, true).value <= persistentData.data.fitBucks;
