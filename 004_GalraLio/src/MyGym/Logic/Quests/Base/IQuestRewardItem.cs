@@ -125,7 +125,7 @@ namespace GalraLio.MyGym.Logic.Quests.Base
 			// The bonus is rolled again on every call, so each read of PlayerReward can give a
 			// different amount.
 			return Currency<T>.Create( BaseReward.Amount
-				+ UnityEngine.Random.Range( BonusMinReward, BonusMaxReward ) );
+				+ UnityEngine.Random.Range( BonusMinReward, BonusMaxReward + 1 ) );
 		}
 
 		public override IQuestRewardItem CombineWith( IQuestRewardItem another )
