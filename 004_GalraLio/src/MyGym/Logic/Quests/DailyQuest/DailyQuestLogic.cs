@@ -163,8 +163,8 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
 				case DailyQuestType.VisitorQuest:
 					return Loc.Get("dailyQuestTypeVisitorQuestQuestTitle");
 				case DailyQuestType.DailyQuest:
-					// This case returns the key itself and does not pass it through Loc.Get.
-					return "dailyQuestTypeDailyQuestQuestTitle";
+					// This case passes the key through Loc.Get like the others.
+					return Loc.Get("dailyQuestTypeDailyQuestQuestTitle");
 				case DailyQuestType.ClaimDailyReward:
 					return Loc.Get("dailyQuestTypeClaimDailyRewardQuestTitle");
 				case DailyQuestType.VideoAd:
