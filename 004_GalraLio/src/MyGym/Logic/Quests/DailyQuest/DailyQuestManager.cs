@@ -512,7 +512,11 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
                 // refresh the view, doesn't send analytics and doesn't play a sound. It still
                 // reaches the base claim and the save below.
                 if (dq.DailyQuestType == DailyQuestType.DailyQuest)
+                {
+                    base.OnQuestClaimed(quest);
+                    ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
                     return;
+                }
 
                 // Each claimed quest of another type advances the DailyQuest-type quest by one
                 // step.
