@@ -23,9 +23,9 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
         public WindowWithOptionsRequest WindowWithOptionsRequest { get; set; }
         public override DailyQuestType DailyQuestType => DailyQuestType.BuyEquip;
         /// <summary>
-        /// Uses the target equipment's localisation id as the format argument.
+        /// Uses the target equipment's localised name as the format argument.
         /// </summary>
-        public override string Title => Loc.Get("daiyleQuestbuyEquip", data.equipment.locNameId);
+        public override string Title => Loc.Get("daiyleQuestbuyEquip", Loc.Get(data.equipment.locNameId));
         public override Sprite Icon => null;
 
         public override void Subscribe()
