@@ -69,6 +69,9 @@ namespace GalraLio.MyGym.Logic.Quests.Juicer
             {
                 persistentData = (PersistentData) obj;
 
+                if (persistentData.questsObjectiveData == null)
+                    persistentData.questsObjectiveData = new List<PersistentData.JuiceQuestObjectiveDataWrapper>(initialQuestsObjectivesCapacity);
+
                 if (persistentData.questsData != null)
                 {
                     foreach (var questData in persistentData.questsData)
