@@ -162,7 +162,7 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade
                     // small a count throws.
                     if (shortage > 0 &&
                         (ignoredShortage == null ||
-                         ignoredShortage.Any(x => x.sportsmanType == objective.sportsmanType) &&
+                         !ignoredShortage.Any(x => x.sportsmanType == objective.sportsmanType) ||
                          shortage > ignoredShortage.First(x => x.sportsmanType == objective.sportsmanType)
                              .count))
                         throw new NeedMoreSportsmensException();
