@@ -51,9 +51,10 @@ namespace GalraLio.MyGym.Logic.Quests.Tutorial
 				.Do(() =>
 				{
 					// The visitor is looked up when the step runs, not when Start runs. It can be
-					// null if the quest ended, and then visitor.id throws.
+					// null if the quest ended, and then no character is selected.
 					visitor = GetMultiObjectivesVisitor();
-					gameCore.personManager.SelectCharacterRequest(visitor.id);
+					if (visitor != null)
+						gameCore.personManager.SelectCharacterRequest(visitor.id);
 				})
 				.ShowOverheadArrowAt(delegate() { return presenter.gui.hud.personPanel.visitor.transform; },
 					new Vector3(-225f, -200f, 0), new Vector3(0, 0, 180))
