@@ -478,6 +478,8 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
             if (obj is VisitorQuestsManager.PersistentData)
             {
                 persistentData = (VisitorQuestsManager.PersistentData)obj;
+                if (persistentData.questsObjectiveData == null)
+                    persistentData.questsObjectiveData = new List<PersistentData.VisitorQuestObjectiveDataWrapper>(initialQuestsObjectivesCapacity);
                 if (persistentData.questsData != null)
                 {
                     foreach (var questData in persistentData.questsData)
