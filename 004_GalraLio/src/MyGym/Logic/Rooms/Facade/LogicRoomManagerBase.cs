@@ -520,11 +520,11 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
                         {
                             roomData.blocks[k] = new RoomData.RoomBlock();
                         }
-                        // Side length in cells needed to hold the saved size, plus one. Example: a
-                        // saved size of 7x5 gives max(7,5)+1 = 8 cells.
-                        int num = Mathf.Max(roomData.currentSize.x, roomData.currentSize.y) + 1;
+                        // Side length in cells needed to hold the saved size. Example: a
+                        // saved size of 7x5 gives max(7,5) = 7 cells.
+                        int num = Mathf.Max(roomData.currentSize.x, roomData.currentSize.y);
                         // Ceiling division of that side by blockSize gives the side in blocks,
-                        // then it is squared into a block count. Example: 8 cells with blockSize 3
+                        // then it is squared into a block count. Example: 7 cells with blockSize 3
                         // gives 2 + 1 = 3 blocks per side, so 9 blocks.
                         int num2 = num / setupInfo.Value.blockSize + ((num % setupInfo.Value.blockSize > 0) ? 1 : 0);
                         num2 *= num2;
