@@ -39,6 +39,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
         protected KeyValuePair<string, RoomData>? wallFloorPreviewRoom;
         protected IEnumerator roomsExpandAvailabilityUpdatedJob;
         protected List<string> runningQueues = new List<string>(LogicRoomManagerBase.initialRoomDataCapacity);
+        private List<IEnumerator> queueJobs = new List<IEnumerator>();
 
         public override bool isEditMode { get { return gameCore.equipmentManager.isInEditMode; } }
         public override InteriorShopItem itemToBuy { get { return itemToBuy_; } }
@@ -78,6 +79,13 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
                 Coroutiner.StopCoroutine(roomsExpandAvailabilityUpdatedJob);
                 roomsExpandAvailabilityUpdatedJob = null;
             }
+
+            foreach (var job in queueJobs)
+            {
+                Coroutiner.StopCoroutine(job);
+            }
+            queueJobs.Clear();
+            runningQueues.Clear();
         }
 
         public override void FinishEditMode()
@@ -397,7 +405,9 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
                     && !runningQueues.Contains(rsdi.name))
                 {
                     runningQueues.Add(rsdi.name);
-                    Coroutiner.StartCoroutine(QueueFillAndEntranceJob(rsdi));
+                    var job = QueueFillAndEntranceJob(rsdi);
+                    queueJobs.Add(job);
+                    Coroutiner.StartCoroutine(job);
                 }
 
                 return true;
@@ -612,7 +622,9 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
                     && !runningQueues.Contains(rsdi.name))
                 {
                     runningQueues.Add(rsdi.name);
-                    Coroutiner.StartCoroutine(QueueFillAndEntranceJob(rsdi));
+                    var job = QueueFillAndEntranceJob(rsdi);
+                    queueJobs.Add(job);
+                    Coroutiner.StartCoroutine(job);
                 }
             }
         }
