@@ -463,12 +463,12 @@ namespace GalraLio.MyGym.Logic.Rooms {
                     }
                 }
 
-                // Uses the warmup rate once the queue limit is reached, and the normal rate while
+                // Uses the normal rate once the queue limit is reached, and the warmup rate while
                 // still filling it.
                 yield return new WaitForSeconds(
                     numberOfPersonsSpawned >= SetupData.autoFillUpQueueLimit
-                        ? warmupSpawnCheckRate
-                        : spawnCheckRate);
+                        ? spawnCheckRate
+                        : warmupSpawnCheckRate);
             }
         }
     }
