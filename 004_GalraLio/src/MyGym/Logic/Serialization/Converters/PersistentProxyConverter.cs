@@ -22,10 +22,13 @@ namespace GalraLio.MyGym.Logic.Serialization.Converters
 				var persistentField = type.GetField(persistentProxyAttrib.persistentFieldName, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
 				if (persistentField != null) {
 					var persistentFieldValue = persistentField.GetValue(value);
-					// A null field value is left out unless the serializer's settings include
-					// nulls.
+					// A null field value is written as a JSON null, because the property name
+					// may already have been written.
 					if (persistentFieldValue != null || serializer.NullValueHandling == NullValueHandling.Include) {
 						serializer.Serialize(writer, persistentFieldValue);
+					}
+					else {
+						writer.WriteNull();
 					}
 				}
 				else {
@@ -45,7 +48,7 @@ namespace GalraLio.MyGym.Logic.Serialization.Converters
 
 					// Only a JSON object is accepted as the proxied value.
 					if (reader.TokenType == JsonToken.StartObject) {
-						object persistentObject = serializer.Deserialize(reader, objectType);
+						object persistentObject = serializer.Deserialize(reader, persistentField.FieldType);
 						// Reuses the instance being populated when there is one. Otherwise the
 						// type needs a parameterless constructor for Activator.
 						object deserializedObject = existingValue == null ? Activator.CreateInstance(type: objectType) : existingValue;
