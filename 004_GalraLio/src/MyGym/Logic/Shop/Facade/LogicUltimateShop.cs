@@ -126,8 +126,8 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
         public bool TryBuy(SportResourceShopItem item)
         {
             var moneyInfo = new MoneyInfo("SportResource", ((ResourceType)item.Id).ToString());
-            // Money is spent before the resource is added; if AddResource fails the money is not
-            // refunded and only an error is logged.
+            // Money is spent before the resource is added; if AddResource fails the money is
+            // returned and an error is logged.
             if (gameCore.playerProfile.SpendMoney(item.Cost, moneyInfo))
             {
                 if (gameCore.playerProfile.storage.AddResource((ResourceType) item.Id, 1, forceBuySportResource: ForceBuySportResource, moneyInfo: new MoneyInfo("Shop", ((ResourceType) item.Id).ToString())))
@@ -137,6 +137,7 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 
                     return true;
                 }
+                gameCore.playerProfile.AddReward(item.Cost, moneyInfo);
                 Debug.LogError("Can't add buyed resource " + item.Id + " to storage");
             }
             return false;
