@@ -45,18 +45,15 @@ namespace GalraLio.MyGym.Logic.Tutorial.CutScenes {
         }
 
         public void Play() {
-            // Scenes that keep the game camera return here without activating the object or
-            // starting the animator.
-            if (!SwitchCameraOnStart) {
-                return;
-            }
-
+            // Scenes that keep the game camera skip the camera switch but still play.
             // Saved before zeroing so SwitchToGameCamera can restore exactly what was rendered.
             savedCameraCullingMask =
                 CameraController.instance.CameraCullingMask;
-            CameraController.instance.CameraCullingMask = 0;
-            cameraTransitionTransform = transform.Find(CameraTransitionName);
-            guiCameraOn = false;
+            if (SwitchCameraOnStart) {
+                CameraController.instance.CameraCullingMask = 0;
+                cameraTransitionTransform = transform.Find(CameraTransitionName);
+                guiCameraOn = false;
+            }
 
             gameObject.SetActive(true);
             animator.enabled = true;
