@@ -83,6 +83,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
                 SkipCostPerMinute = 0.5f
             };
             this.equipment = equipment;
+            StaticEvent<EquipmentBirthEvent.Delegate, Equipment, bool>.Event -= OnEquipmentBirth;
             // The field is set before the restart so that IsNeeded returns true.
             Logic.StartNeededSequences();
         }
