@@ -63,6 +63,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
 			{
 				TrySubscribe();
 				TryUnsubscribe();
+				complete = true;
 			}
 		}
 		
@@ -75,6 +76,9 @@ namespace GalraLio.MyGym.Logic.Tutorial
 				// Delay is counted after the one-frame wait.
 				yield return new WaitForSeconds(startDelay);
 			}
+
+			if (complete)
+				yield break;
 			
 			TrySubscribe();
 
@@ -106,7 +110,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
 					// below does nothing because of the guard.
 					yield return new WaitUntil(() =>
 					{
-						var res = untilFuncs();
+						var res = complete || untilFuncs();
 						return res;
 					});
 					Complete(false);
@@ -190,7 +194,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
 			// Events raised before the step starts do not count.
 			UnityAction action = () => { Complete(false); };
 			Do(() => finishOnEvent.AddListener(action));
-			DoAtFinish(() => finishOnEvent.RemoveListener(action));
+			Subscribe(() => { }, () => finishOnEvent.RemoveListener(action));
 			return this;
 		}
 
@@ -200,7 +204,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
 
 			UnityAction<T> action = (_) => { Complete(false); };
 			Do(() => finishOnEvent.AddListener(action));
-			DoAtFinish(() => finishOnEvent.RemoveListener(action));
+			Subscribe(() => { }, () => finishOnEvent.RemoveListener(action));
 			return this;
 		}
 
@@ -212,7 +216,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
 			}
 			else
 			{
-				untilFuncs += condition;
+				var previous = untilFuncs;
+				untilFuncs = () => previous() && condition();
 			}
 			return this;
 		}
