@@ -14,10 +14,10 @@ namespace GalraLio.MyGym.Network.Messages
 
         public bool IsMine => Core.PersistentCore.gameMode == Core.GameMode.MainGame;
         /// <summary>
-        /// Earliest date among held messages, or DateTime.MinValue when empty so the first fetch
+        /// Latest date among held messages, or DateTime.MinValue when empty so the first fetch
         /// asks for everything since the start.
         /// </summary>
-        public DateTime LastMessageTime => !Messages.Any() ? DateTime.MinValue : Messages.Min(message => message.Date);
+        public DateTime LastMessageTime => !Messages.Any() ? DateTime.MinValue : Messages.Max(message => message.Date);
 
         public List<Message> Messages => messages;
 
@@ -25,6 +25,11 @@ namespace GalraLio.MyGym.Network.Messages
         {
             foreach (Message message in messages)
             {
+                // The server also returns messages dated at LastMessageTime, so a message whose id
+                // is already held is skipped.
+                if (Messages.Any(msg => msg.Id == message.Id))
+                    continue;
+
                 // Inject before OnMessageArrived so the message's injected members are set when it
                 // reacts.
                 Binder.injector.Inject(message, false);
