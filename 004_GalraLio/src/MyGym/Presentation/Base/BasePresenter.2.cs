@@ -173,9 +173,11 @@ namespace GalraLio.MyGym.Presentation.Base
 
 			if (myView != null)
 			{
-				// The listener is removed from this presenter's own view, not from the agency or
-				// shop window it was added to.
+				// The listener is removed from this presenter's own view and from the agency and
+				// shop windows it was added to.
 				myView.OnHideHandler.RemoveListener(GoBackToMyView);
+				gui.sportsmenAgency.OnHideHandler.RemoveListener(GoBackToMyView);
+				gui.xshop.OnHideHandler.RemoveListener(GoBackToMyView);
 
 				logicFacade.DelayedInvoke(() =>
 				{
