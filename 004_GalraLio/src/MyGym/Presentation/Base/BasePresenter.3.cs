@@ -107,7 +107,7 @@ namespace GalraLio.MyGym.Presentation.Base
             var view = GetView();
             if (view != null)
             {
-                view.OnHideHandler.RemoveListener(GoBackToMyView);
+                gui.sportsmenAgency.OnHideHandler.RemoveListener(GoBackToMyView);
 
                 // Deferred so that the closing window has finished before checking whether another
                 // window took the screen; the view is only reshown if none is open.
