@@ -111,6 +111,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
             logic.onQuestsUpdated -= ScheduleUpdateQuestView;
             logic.onRoomSizeUpdated -= OnRoomUpdated;
+            logic.OnExerciseFinish -= OnExerciseFinished;
             // Clearing logic here means no handler that reads logic may run after Unsubscribe.
             logic = null;
         }
@@ -209,11 +210,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             UpdateOverheadUI();
             UpdateBoardPlanks();
 
-            logic.OnExerciseFinish += () =>
-            {
-                UpdateBoardPlanks();
-                UpdateOverheadUI();
-            };
+            logic.OnExerciseFinish += OnExerciseFinished;
 
             // The cooldown state finishes immediately only while the window is visible. Otherwise
             // the manager sets a flag and waits for FinishCooldownStateIfCan.
@@ -473,7 +470,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         public void UpdateBoardPlanks()
         {
-            if (laneQuest == null)
+            if (laneQuest == null || questPlanksOnBoard == null)
             {
                 return;
             }
@@ -482,8 +479,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
             var quests = laneQuest.GetQuestList();
 
-            // This assumes Start found board planks. Without a board, questPlanksOnBoard is null
-            // and this loop throws.
+            // Without a board, questPlanksOnBoard is null and nothing is updated above.
             for (var i = 0; i < questPlanksOnBoard.Length; i++)
             {
                 var plank = questPlanksOnBoard[i];
@@ -549,6 +545,12 @@ namespace GalraLio.MyGym.Presentation.Facades
                     overheadIcon.icon.gameObject.SetActive(canUseJob);
                 }
             }
+        }
+
+        private void OnExerciseFinished()
+        {
+            UpdateBoardPlanks();
+            UpdateOverheadUI();
         }
 
         private void OnOverheadUIClick()
