@@ -35,6 +35,7 @@ namespace GalraLio.MyGym.Presentation.Quests
     {
         private VisitorQuestsView view;
         private IEnumerator updateViewJob;
+        private readonly Dictionary<VisitorQuestsViewItem, VisitorQuestLogic> skipQuests = new Dictionary<VisitorQuestsViewItem, VisitorQuestLogic>();
         public event Action<int> SelectVisitorById;
 
         [Inject] public VisitorQuestsUpdated VisitorQuestsUpdated { get; set; }
@@ -372,6 +373,12 @@ namespace GalraLio.MyGym.Presentation.Quests
 
             List<VisitorQuestLogic> questsList = logic.quests;
 
+            foreach (var pair in skipQuests)
+            {
+                pair.Key.skipHandler -= pair.Value.OnTrySkipQuest;
+            }
+            skipQuests.Clear();
+
             view.UpdateItemsCount(questsList.Count);
 
             for (int questIdx = 0; questIdx < questsList.Count; questIdx++)
@@ -387,6 +394,7 @@ namespace GalraLio.MyGym.Presentation.Quests
                     viewItem.skipPrice = quest.PriceToSkip().value;
                     // The handler is added on every rebuild of a timer item.
                     viewItem.skipHandler += quest.OnTrySkipQuest;
+                    skipQuests[viewItem] = quest;
                 }
                 else
                 {
