@@ -41,6 +41,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
 						}
 
 						Finish();
+						return;
 					}
 				}
 			}
