@@ -22,7 +22,12 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
 						Equipment equipment = GetTargetEquip();
 
 						// GetTargetEquip returns null when the visitor can use no equipment, and
-						// this line then throws.
+						// the step then finishes without a target.
+						if (equipment == null)
+						{
+								Finish();
+								return;
+						}
 						IEquipmentActor actor = Presenter.equipmentInteractionProvider.GetEquipmentActor(equipment.id);
 						equip.Value = actor.gameObject;
 
