@@ -27,7 +27,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.UI
         {
             base.OnExit();
             // If the step exits before the button is found, backHudButton is still null here.
-            backHudButton.IsSuspended = false;
+            if (backHudButton != null) backHudButton.IsSuspended = false;
         }
     }
 }
