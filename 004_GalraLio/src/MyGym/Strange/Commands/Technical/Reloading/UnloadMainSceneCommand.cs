@@ -30,7 +30,7 @@ namespace GalraLio.MyGym.Strange.Commands.Technical.Reloading
             // All tweens are cancelled so none of them touch objects that are being destroyed.
             LeanTween.cancelAll();
 
-            await SceneManager.UnloadSceneAsync("City1");
+            await SceneManager.UnloadSceneAsync(AppSettings.Data.MainSceneName);
             Release();
         }
 
