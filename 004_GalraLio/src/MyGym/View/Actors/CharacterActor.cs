@@ -647,6 +647,24 @@ namespace GalraLio.MyGym.View.Actors
 			IEquipmentActor equipmentActor = equipmentInteractionProvider.GetEquipmentActor(equipmentId);
 			if (equipmentActor == null)
 			{
+				if (runningExercise)
+				{
+					if (shadowRenderer != null)
+					{
+						shadowRenderer.gameObject.SetActive(true);
+					}
+					if (navMeshObstacle != null)
+					{
+						navMeshObstacle.enabled = false;
+					}
+					eventRedirectionTarget = null;
+					SetIdle();
+					if (navMeshAgent != null)
+					{
+						navMeshAgent.enabled = true;
+					}
+					runningExercise = false;
+				}
 				yield break;
 			}
 			// Order matters here: shadow, obstacle and redirect are undone before the actor walks
