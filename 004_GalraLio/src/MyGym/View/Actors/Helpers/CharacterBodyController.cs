@@ -41,7 +41,7 @@ namespace GalraLio.MyGym.View.Actors.Helpers {
             // Reuse path: only the variation matching the current mood or body type gets its
             // material refreshed and stays active, and every other variation is hidden.
             if (this.bodyParts != null) {
-                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head].Length, k = 0; k < j; k++) {
+                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head].Length, k = 0; k < j; k++) {
                     GameObject headVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head][k];
                     if (headVariation != null) {
                         if (k == (int)appearance.visibleMood) {
@@ -50,7 +50,7 @@ namespace GalraLio.MyGym.View.Actors.Helpers {
                         headVariation.SetActive(k == (int)appearance.visibleMood);
                     }
                 }
-                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].Length, k = 0; k < j; k++) {
+                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].Length, k = 0; k < j; k++) {
                     GameObject torsoVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso][k];
                     if (torsoVariation != null) {
                         if (k == (int)appearance.bodyType) {
@@ -59,7 +59,7 @@ namespace GalraLio.MyGym.View.Actors.Helpers {
                         torsoVariation.SetActive(k == (int)appearance.bodyType);
                     }
                 }
-                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].Length, k = 0; k < j; k++) {
+                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].Length, k = 0; k < j; k++) {
                     GameObject legsVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs][k];
                     if (legsVariation != null) {
                         if (k == (int)appearance.bodyType) {
@@ -99,7 +99,7 @@ namespace GalraLio.MyGym.View.Actors.Helpers {
                     Bounds bounds = headRenderer.bounds;
                     // The centre is replaced by the renderer's local position relative to this
                     // object, and the size stays from the world-space bounds.
-                    bounds.center = headRenderer.transform.localPosition - this.gameObject.transform.localPosition;
+                    bounds.center = this.gameObject.transform.InverseTransformPoint(headRenderer.transform.position);
                     return bounds;
                 }
             }
