@@ -15,6 +15,10 @@ namespace GalraLio.MyGym.View
         [SortingLayer] public int sortinglLayer;
         public Renderer[] orderedRenderers;
 
+        private static int nextBlockStart;
+        [System.NonSerialized] private int blockStart = -1;
+        [System.NonSerialized] private int blockLength;
+
         private void OnEnable()
         {
             SetOrdering();
@@ -29,17 +33,22 @@ namespace GalraLio.MyGym.View
         {
             if (orderedRenderers != null && orderedRenderers.Length > 0)
             {
-                // Instance IDs can be negative, so the absolute value keeps orders positive and
-                // each object gets its own block.
-                var layerStartRange = Mathf.Abs(gameObject.GetInstanceID());
+                // Each object gets its own block of consecutive orders, taken after the blocks
+                // already handed out, so blocks never overlap and stay small.
+                if (blockStart < 0 || blockLength < orderedRenderers.Length)
+                {
+                    blockStart = nextBlockStart;
+                    blockLength = orderedRenderers.Length;
+                    nextBlockStart += blockLength;
+                }
 
                 for (var i = 0; i < orderedRenderers.Length; i++)
                 {
                     var orderedRenderer = orderedRenderers[i];
                     orderedRenderer.sortingLayerID = sortinglLayer;
-                    // Block start times list length plus index; e.g. ID 7 with 3 renderers gives
-                    // 21, 22, 23. Large IDs can exceed the order's range.
-                    orderedRenderer.sortingOrder = layerStartRange * orderedRenderers.Length + i;
+                    // Block start plus index; e.g. a block starting at 21 with 3 renderers gives
+                    // 21, 22, 23.
+                    orderedRenderer.sortingOrder = blockStart + i;
                 }
             }
         }
