@@ -451,8 +451,8 @@ namespace GalraLio.MyGym.View.CameraHelpers
             isAutoRotate = true;
             var rotAngleOffset = 45;
             // Every auto-rotate target is shifted by 45 degrees. Callers pass the angle without
-            // it. The mouse drag in DetectCameraMove also goes through here, so its inertia target
-            // carries the same offset.
+            // it. The mouse drag in DetectCameraMove sets its inertia target directly, without the
+            // offset.
             targetAutoRotateAngle = angle + rotAngleOffset;
         }
 
@@ -758,7 +758,8 @@ namespace GalraLio.MyGym.View.CameraHelpers
 
                 if (!isAutoRotate && !isAutoZoom)
                 {
-                    AutoRotateTo(curRotationAngle + mouseAxis * cameraRotation.inertion);
+                    isAutoRotate = true;
+                    targetAutoRotateAngle = curRotationAngle + mouseAxis * cameraRotation.inertion;
                 }
             }
 
