@@ -117,6 +117,8 @@ namespace UnityEngine.AI
         public Vector3 destination { get { return m_Path != null ? m_Destination : transform.position; } set { SetDestination(value); } }
         public Vector3 steeringTarget { get { return m_Path != null ? m_Destination : transform.position; } }
         public Vector3 velocity { get { return m_Path != null ? m_Velocity : Vector3.zero; } }
+        /// <summary>The distance left along the straight path; 0 with no path.</summary>
+        public float remainingDistance { get { return m_Path != null ? Vector3.Distance(transform.position, m_Destination) : 0f; } }
 
         public bool SetDestination(Vector3 target)
         {

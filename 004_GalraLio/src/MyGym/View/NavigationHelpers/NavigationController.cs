@@ -148,9 +148,9 @@ namespace GalraLio.MyGym.View.NavigationHelpers
             // Common state check
             bool hasPath = navMeshAgent.hasPath;
             bool isPathPending = navMeshAgent.pathPending;
-            // A straight line to the destination is used instead of the agent's remainingDistance,
-            // so the value is defined even while the path is pending.
-            float remainingDistance = Vector3.Distance(navMeshAgent.destination, transform.position);
+            // The agent's remainingDistance along the path is used. Its value counts only while the
+            // path is not pending.
+            float remainingDistance = navMeshAgent.remainingDistance;
 
             // Arrival needs the agent to stay within stopping distance for stoppingDecisionTime,
             // not just reach it for a single frame.
@@ -431,8 +431,7 @@ namespace GalraLio.MyGym.View.NavigationHelpers
                         // Period was over.
                         // We should calculate the current velocity.
                         float realDetectionTime = stuckDetectionTime - stuckDetectionTimeLeft;
-                        // Distance to the destination is measured in a straight line, so a detour
-                        // that keeps it almost constant also counts as slow progress.
+                        // Distance to the destination is measured along the agent's path.
                         float realPassedDistance = Math.Abs(previousRemainingDistance - remainingDistance);
                         // realDetectionTime is always above zero here, because the period starts
                         // at stuckDetectionTime and is only checked after it drops to zero or
