@@ -76,6 +76,13 @@ namespace GalraLio.MyGym.View.Rewards
                 return;
             }
 
+            // With no particles to fly the reward is granted at once, with no animation.
+            if (visuals.ParticlesCount <= 0)
+            {
+                reward.Give();
+                return;
+            }
+
             // Fixes the target position before any item is spawned.
             rewardGoal.OnAnimationStart();
 
