@@ -1050,7 +1050,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
                         for (int i1 = 0; i1 < SiblingBlocksSide.Length; ++i1)
                         {
                             RoomCoordinates side = GetCoordinatesForSide(rtd.blockCoords, SiblingBlocksSide[i1]);
-                            if (side.IsInConstraints(maxDimensions) && blocksRuntimeData[GetBlockIdxForRoomCoordinates(maxDimensions, side)].unlocked)
+                            if (!rtd.unlocked && side.IsInConstraints(maxDimensions) && blocksRuntimeData[GetBlockIdxForRoomCoordinates(maxDimensions, side)].unlocked)
                             {
                                 isMatch = true;
                                 break;
