@@ -161,7 +161,7 @@ namespace GalraLio.MyGym.View.Rooms.LinearExpandRoom
 					if(attachmentPoint != null)
 					{
 						// Position icon as appropriate.
-						if(expandOverheadIcon != null)
+						if(expandOverheadIcon != null && expandOverheadIcon.icon != null)
 						{
 							// A new provider replaces the old one on every resize, so the icon
 							// follows the attachment point of the current part rather than the
@@ -172,7 +172,7 @@ namespace GalraLio.MyGym.View.Rooms.LinearExpandRoom
 							expandOverheadIcon.icon.worldPositionProvider.enabled = isActivated || expandLevel == 0;						
 						}
 
-						if(expandPendingOverheadIcon != null)
+						if(expandPendingOverheadIcon != null && expandPendingOverheadIcon.icon != null)
 						{
 							expandPendingOverheadIcon.icon.worldPositionProvider = new DynamicWorldPositionProvider(attachmentPoint, true);
 							expandPendingOverheadIcon.icon.worldPositionProvider.enabled = isActivated || expandLevel == 0;							
