@@ -480,13 +480,16 @@ namespace GalraLio.MyGym.View.Rooms
 
             // left wall
 
+            var leftWallOffset = currentSize.x - wallSize.y;
+            var leftFloorOffset = currentSize.x - orientedSize.x;
+
             afterWallCollision = false;
 
             for (int i = 0; i < currentSize.y - wallSize.y; i++)
             {
-                if (!wallOccupationMap.IsOccupied(topOffset, i, rotatedWallOrientedSize.x, rotatedWallOrientedSize.y))
+                if (!wallOccupationMap.IsOccupied(leftWallOffset, i, rotatedWallOrientedSize.x, rotatedWallOrientedSize.y))
                 {
-                    if (occupiesFloorSpace && occupationMap.IsOccupied(bottomOffset, i, orientedSize.x, orientedSize.y))
+                    if (occupiesFloorSpace && occupationMap.IsOccupied(leftFloorOffset, i, orientedSize.x, orientedSize.y))
                     {
                         afterWallCollision = false;
 
@@ -494,7 +497,7 @@ namespace GalraLio.MyGym.View.Rooms
                     }
                     else
                     {
-                        result.position.x = bottomOffset;
+                        result.position.x = leftFloorOffset;
                         result.position.y = i + (afterWallCollision ? margin : 0);
                         result.heading = 3;
                         return result;
@@ -521,7 +524,7 @@ namespace GalraLio.MyGym.View.Rooms
         {
             var sizeOriented = size.GetOrientedSize(heading);
                     
-            if (!position.IsInConstraints(size, currentSize))
+            if (!position.IsInConstraints(sizeOriented, currentSize))
             {
                 result = default(RoomCoordinates);
                 
