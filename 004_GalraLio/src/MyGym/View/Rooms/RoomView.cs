@@ -577,6 +577,9 @@ namespace GalraLio.MyGym.View.Rooms
                     // floor events.
                     if (pointerRouter.gameObject.CompareTag(roomFloorTag))
                     {
+                        pointerRouter.onPointerClick -= OnFloorPointerClick;
+                        pointerRouter.onPointerDown -= OnFloorPointerDown;
+                        pointerRouter.onPointerUp -= OnFloorPointerUp;
                         pointerRouter.onPointerClick += OnFloorPointerClick;
                         pointerRouter.onPointerDown += OnFloorPointerDown;
                         pointerRouter.onPointerUp += OnFloorPointerUp;
