@@ -271,10 +271,12 @@ namespace GalraLio.MyGym.View.UI
 
         void OnConfirmClick()
         {
-            // Shop is cleared too, so a confirmed prompt cannot later trigger a stale shop action.
+            // Shop and cancel are cleared too, so a confirmed prompt cannot later trigger a stale
+            // shop or cancel action.
             var on = OnConfirm;
             OnConfirm = null;
             OnOpenShop = null;
+            OnCancel = null;
 
             if (on != null)
             {
