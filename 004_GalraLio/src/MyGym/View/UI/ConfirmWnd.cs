@@ -530,9 +530,8 @@ namespace GalraLio.MyGym.View.UI
 
 		void Update()
 		{
-			// GetKey is true on every frame the key is held, so this can fire several times during
-			// one press.
-			if(Input.GetKey(KeyCode.Escape))
+			// GetKeyDown is true only on the frame the key goes down, so this fires once per press.
+			if(Input.GetKeyDown(KeyCode.Escape))
 				OnCancelClick();
 		}
 	}
