@@ -25,6 +25,15 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 			NewItemsCountUpdated.AddListener(OnNewItemsUpdated);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (NewItemsCountUpdated != null)
+			{
+				NewItemsCountUpdated.RemoveListener(OnNewItemsUpdated);
+			}
+		}
+
 		private void OnNewItemsUpdated(int count)
 		{
 			// Shown only for a positive count; zero or a negative count hides it.
