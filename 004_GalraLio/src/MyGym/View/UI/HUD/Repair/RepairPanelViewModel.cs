@@ -37,7 +37,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
         public int ResourcesAvailable { get { return resourcesAvailable; } set { if (resourcesAvailable == value) return; resourcesAvailable = value; OnPropertyChanged(@"ResourcesString"); OnPropertyChanged(@"IsEnoughResources"); OnPropertyChanged(@"ResourcesAvailable"); } }
         public int ResourcesCost { get { return resourcesCost; } set { if (resourcesCost == value) return; resourcesCost = value; OnPropertyChanged(@"ResourcesString"); OnPropertyChanged(@"IsEnoughResources"); OnPropertyChanged(@"ResourcesCost"); } }
         [Binding]
-        public string ResourcesString { get { return string.Format(@"<color={0}>{1}</color>/{2}", ResourcesAvailable >= ResourcesCost ? "#FFFFFFFF" : "#FF9696FF", ResourcesCost, ResourcesAvailable); } }
+        public string ResourcesString { get { return string.Format(@"<color={0}>{1}</color>/{2}", ResourcesAvailable >= ResourcesCost ? "#FFFFFFFF" : "#FF9696FF", ResourcesAvailable, ResourcesCost); } }
         [Binding]
         public int FitBucksCost { get { return fitBucksCost; } set { if (fitBucksCost == value) return; fitBucksCost = value; OnPropertyChanged(@"FitBucksCost"); } }
         [Binding]
