@@ -253,9 +253,9 @@ namespace GalraLio.MyGym.View.UI
         [Binding]
         public void LoadAroundPlayer()
         {
-            // Asks for a page that starts ten places above the player's own place, then centres
-            // the list once it loads.
-            Load(MyRecord.PlayerPlace - 10, IsFriendsOnly, true);
+            // Asks for a page that starts ten places above the player's own place, but no higher
+            // than place 1, then centres the list once it loads.
+            Load(Mathf.Max(1, MyRecord.PlayerPlace - 10), IsFriendsOnly, true);
         }
 
         // Implementation
