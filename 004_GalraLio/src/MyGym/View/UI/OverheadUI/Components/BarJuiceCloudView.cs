@@ -133,6 +133,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
                 if (i.gameObject.activeSelf)
                     itemsToShow++;
             }
+            itemsToShow = Mathf.Min(itemsToShow, prevItemsCount);
 
             for (int i = 0; i < itemsToShow; i++)
             {
