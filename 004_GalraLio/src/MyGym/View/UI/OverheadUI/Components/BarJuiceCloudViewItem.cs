@@ -53,6 +53,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
         public Vector3 idleTweenScale = Vector3.one * 0.7f;
         [HideInInspector] public float idleTweenDelay;
         private LTDescr tween;
+        private bool visibilityRequested;
 
         private void Awake()
         {
@@ -64,14 +65,18 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
 
         private void Start()
         {
-            // Start in an invisible state
-            gameObject.SetActive(false);
+            // Start in an invisible state unless it has already been shown
+            if (!visibilityRequested)
+            {
+                gameObject.SetActive(false);
+            }
         }
 
         private void SetVisibility(bool value)
         {
-            if (visibility != value)
+            if (visibilityRequested != value)
             {
+                visibilityRequested = value;
                 if (value)
                 {
                     VisibilityTurnedOn();
@@ -86,6 +91,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
         private void VisibilityTurnedOn()
         {
             // The cloud ends up active at full scale.
+            LeanTween.cancel(leanTweenTransform.gameObject);
             transform.localScale = Vector3.zero;
             gameObject.SetActive(true);
             transform.localScale = Vector3.one;
@@ -120,7 +126,10 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
 
         private void VisibilityTurnedOffAnimEnded()
         {
-            gameObject.SetActive(false);
+            if (!visibilityRequested)
+            {
+                gameObject.SetActive(false);
+            }
         }
     }
 }
