@@ -79,7 +79,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
 			{
 				// Destroy is deferred to the end of the frame, but the reference is cleared at
 				// once.
-				UnityEngine.Object.Destroy(instance);
+				UnityEngine.Object.Destroy(instance.gameObject);
 				instance = default(IconViewT);
 			}
 			icon = null;
