@@ -62,7 +62,10 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
             {
                 Debug.LogFormat("Some icons are still active! Count: {0}.", icons.Count);
             }
-            OverheadUIManager.instance = null;
+            if (OverheadUIManager.instance == this)
+            {
+                OverheadUIManager.instance = null;
+            }
         }
 
         private void OnEnable()
@@ -140,9 +143,9 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
                         // Hide icon if its not visible (well actually move it to very far away position)
                         var position = icon.Transform.position;
 
-                        // Only icons with z at or below zero are moved away; a z above zero marks
-                        // an icon as placed and is left for sorting.
-                        if (!(position.z > 0.0f))
+                        // Every hidden icon is moved away; one already at the far position is
+                        // left there.
+                        if (position.z != -1000000f)
                         {
                             icon.Transform.position = new Vector3(0.0f, 0.0f, -1000000f);
                         }
