@@ -49,6 +49,7 @@ namespace GalraLio.MyGym.View.UI.Quests
 
         private IEnumerator SetProgressAnimated(float newValue)
         {
+            newValue = Mathf.Clamp(newValue, slider.minValue, slider.maxValue);
             var delta = newValue - slider.value;
             if (delta == 0)
             {
@@ -56,10 +57,10 @@ namespace GalraLio.MyGym.View.UI.Quests
                 yield break;
             }
             var sign = delta > 0 ? 1 : -1;
-            // Steps until the remaining difference changes sign, that is, once the target is
+            // Steps until the remaining difference reaches zero or changes sign, that is, once the target is
             // reached or passed. Then the value snaps to the target. For example, going from 0.2
             // to 0.7 moves 0.01 per frame, which takes about 50 frames.
-            while ((newValue - slider.value > 0 ? 1 : -1) == sign)
+            while ((newValue - slider.value) * sign > 0)
             {
                 slider.value += delta/50f;
                 yield return new WaitForEndOfFrame();
