@@ -89,6 +89,7 @@ namespace GalraLio.MyGym.View.UI.Quests
 			}
 			else
 			{
+				waitForNewQuestTimer = null;
 				genericView.SetText("manQuote", "To be the Best\nYou Have to be Fast");
 				genericView.SetText("timeText", "1d");
 				objectivesList.SetObjectives(viewData);
