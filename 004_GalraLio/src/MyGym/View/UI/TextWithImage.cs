@@ -58,7 +58,7 @@ namespace GalraLio.MyGym.View.UI
 
 		void Reset()
 		{
-			foreach(Transform child in txtTemplate.transform)
+			foreach(Transform child in containerRect)
 			{
 				GameObject.Destroy(child.gameObject);
 			}
