@@ -217,6 +217,7 @@ namespace GalraLio.MyGym.View.UI
 
             private Vector2 centerBuffer;
             private Vector2 sizeBuffer;
+            private bool isBufferSet;
 
             private TutorialShadowTargeter()
             {
@@ -299,18 +300,18 @@ namespace GalraLio.MyGym.View.UI
             }
 
             /// <summary>
-            /// Both buffers start at zero, so a zero center with zero size reports no change on the
-            /// first check.
+            /// The first check always reports a change, even for a zero center with zero size.
             /// </summary>
             public bool WasUpdated()
             {
                 Vector2 rectCenter = rectScreenCenter;
                 Vector2 size = rectSize;
 
-                if (centerBuffer != rectCenter || sizeBuffer != size)
+                if (!isBufferSet || centerBuffer != rectCenter || sizeBuffer != size)
                 {
                     centerBuffer = rectCenter;
                     sizeBuffer = size;
+                    isBufferSet = true;
 
                     return true;
                 }
