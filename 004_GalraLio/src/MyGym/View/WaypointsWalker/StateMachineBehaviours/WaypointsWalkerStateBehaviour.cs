@@ -129,9 +129,9 @@ namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours {
                         break;
                 }
                 Vector3 pos = Vector3.MoveTowards(waypointsWalker.transform.position, target_w.position, delta);
-                float distance = Vector3.Distance(pos, waypointsWalker.transform.position);
-                // No movement this frame means the target is reached, so the walker advances
-                // instead.
+                float distance = Vector3.Distance(waypointsWalker.transform.position, target_w.position);
+                // Being at the target position means the target is reached, so the walker
+                // advances instead.
                 if(distance > Mathf.Epsilon) {
                     // Setting new position
                     waypointsWalker.transform.position = pos;
