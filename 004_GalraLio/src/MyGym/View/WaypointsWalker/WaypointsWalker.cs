@@ -132,13 +132,13 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
             if(currentRoute_ >= 0 && previousWaypointIndex_ >= 0 && targetWaypointIndex_ >= 0) {
                 if(routes != null && routes.Length > 0) {
                     WaypointsRouteDefinition curRoute = routes[currentRoute_];
-                    if(curRoute != null) {
+                    if(curRoute != null && targetWaypointIndex_ < curRoute.waypointsList.Length) {
                         Waypoint p = curRoute.waypointsList[previousWaypointIndex_];
                         Waypoint t = curRoute.waypointsList[targetWaypointIndex_];
                         // Only a moved previous or target waypoint triggers the check; the walker
                         // is then steered to the nearest point on the new segment.
-                        if((p != null && t != null && p.transform.hasChanged) || (t.transform.hasChanged)) {
-                            if(Vector3.Distance(t.transform.position, transform.position) > Mathf.Epsilon) {
+                        if(p != null && t != null && ((p.transform != null && p.transform.hasChanged) || (t.transform != null && t.transform.hasChanged))) {
+                            if(Vector3.Distance(t.position, transform.position) > Mathf.Epsilon) {
                                 Vector3 tPos = transform.position;
 
                                 Vector3 closest = FindClosestPointOnLine(p.position, t.position, tPos);
@@ -165,7 +165,8 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
                             foreach(var wp in routes[currentRoute_].waypointsList) {
                                 // Flags are cleared for the whole route so later moves are
                                 // detected afresh.
-                                wp.transform.hasChanged = false;
+                                if(wp.transform != null)
+                                    wp.transform.hasChanged = false;
                             }
                         }
                     }
@@ -256,14 +257,15 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
         // Set walker to first waypoint
         private void SetToStartWaypoint() {
             // Position
-            transform.position = routes[currentRoute_].waypointsList[previousWaypointIndex_].transform.position;
+            transform.position = routes[currentRoute_].waypointsList[previousWaypointIndex_].position;
 
             // Rotation
-            transform.rotation = routes[currentRoute_].waypointsList[targetWaypointIndex_].transform.rotation;
+            transform.rotation = routes[currentRoute_].waypointsList[targetWaypointIndex_].rotation;
 
             // Reset transforms changed flags
             foreach(var wp in routes[currentRoute_].waypointsList) {
-                wp.transform.hasChanged = false;
+                if(wp.transform != null)
+                    wp.transform.hasChanged = false;
             }
         }
 
