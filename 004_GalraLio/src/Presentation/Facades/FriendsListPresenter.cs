@@ -127,8 +127,8 @@ namespace Presentation.Facades
 			}else
 			{
 				bool isLogged = logic.IsSocialNetworkLoggedIn(NetworkType.Facebook);
-				view.SetInviteButtonActive(!isLogged);
-				view.SetConnectButtonActive(isLogged);
+				view.SetInviteButtonActive(isLogged);
+				view.SetConnectButtonActive(!isLogged);
 			}
 		}
 
