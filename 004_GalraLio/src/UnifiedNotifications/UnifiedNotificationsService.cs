@@ -40,7 +40,7 @@ namespace UnifiedNotifications
         {
             if (manager != null)
             {
-                manager.CancelLocalNotification(id, true, true);
+                manager.CancelLocalNotification(id, cancelPending, cancelShown);
             }
         }
 
@@ -48,7 +48,7 @@ namespace UnifiedNotifications
         {
             if (manager != null)
             {
-                manager.ClearLocalNotifications(true, true);
+                manager.ClearLocalNotifications(cancelPending, cancelShown);
             }
         }
         #endregion Public
