@@ -354,14 +354,16 @@ namespace View.Rooms {
       }
 
       // #3 vertical
+      var wallMaxX = currentSize.x - wallSize.y;
+      var floorMaxX = currentSize.x - size.y;
       skip = true;
       for (var y = 0; y < currentSize.y - wallSize.y; y++) {
-        if (wallOccupationMap.IsOccupied(wallMaxY, y, wallSizeWithMarginRotated.x, wallSizeWithMarginRotated.y) == false) {
-          if (occupiesFloorSpace && occupationMap.IsOccupied(floorMaxY, y, sizeRotated.x, sizeRotated.y)) {
+        if (wallOccupationMap.IsOccupied(wallMaxX, y, wallSizeWithMarginRotated.x, wallSizeWithMarginRotated.y) == false) {
+          if (occupiesFloorSpace && occupationMap.IsOccupied(floorMaxX, y, sizeRotated.x, sizeRotated.y)) {
             skip = true;
             continue;
           }
-          result.position.x = floorMaxY;
+          result.position.x = floorMaxX;
           result.position.y = y + (skip ? 0 : sizeHalfDifference);
           result.heading = 3;
           return result;
