@@ -74,6 +74,7 @@ namespace View.Rooms.SideBySideExpandRoom
         /// </summary>
         public void Update(RoomCoordinates maxSize, RoomCoordinates size, bool animate, float cellSize = defaultCellSize) {
             _maxSizeCells = new Vector2(maxSize.x, maxSize.y);
+            _cellSize = cellSize;
             var size_ = new Vector2(size.x, size.y);
             if(_sizeCells != size_) {
                 if(animate) {
@@ -91,6 +92,10 @@ namespace View.Rooms.SideBySideExpandRoom
                     }).id;
                 } else {
                     // Without animation, both callbacks fire once, synchronously.
+                    if(sizeAnimationTweenId != 0) {
+                        LeanTween.cancel(sizeAnimationTweenId);
+                        sizeAnimationTweenId = 0;
+                    }
                     UpdateSizes(size_);
                     UpdateSizesComplete();
                 }
