@@ -49,11 +49,19 @@ namespace GalraLio.MyGym.View.UI.Base
 
             // The Image on this object is preferred; a child Image is used only when there is none
             // here.
-            Image image = GetComponent<Image>() ?? GetComponentInChildren<Image>();
+            Image image = GetComponent<Image>();
+            if (image == null)
+            {
+                image = GetComponentInChildren<Image>();
+            }
 
             // An existing EventTrigger is reused so entries set elsewhere stay; this adds three
             // more on each Awake.
-            EventTrigger eventTrigger = image.GetComponent<EventTrigger>() ?? image.gameObject.AddComponent<EventTrigger>();
+            EventTrigger eventTrigger = image.GetComponent<EventTrigger>();
+            if (eventTrigger == null)
+            {
+                eventTrigger = image.gameObject.AddComponent<EventTrigger>();
+            }
 
             eventTrigger.triggers.Add(
                 UIBaseHintableListItem.GenerateEntry(
