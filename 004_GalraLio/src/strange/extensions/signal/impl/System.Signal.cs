@@ -75,13 +75,11 @@ namespace strange.extensions.signal.impl
                 return;
             }
 
-            // One-time listeners are never removed here; while no permanent listener exists, their
-            // dictionary entry also stays.
-            if (Listener != null)
-            {
-                Listener -= wrappersDictionary[callback];
-                wrappersDictionary.Remove(callback);
-            }
+            // The wrapper is removed from both permanent and one-time listeners, along with its
+            // dictionary entry.
+            Listener -= wrappersDictionary[callback];
+            OnceListener -= wrappersDictionary[callback];
+            wrappersDictionary.Remove(callback);
         }
 
         public override List<Type> GetTypes()
@@ -109,8 +107,14 @@ namespace strange.extensions.signal.impl
                 OnceListener(type1);
             }
 
-            // One-time listeners are cleared after every dispatch, but their dictionary entries
-            // stay, so AddListener with the same callback later throws on the duplicate key.
+            // One-time listeners are cleared after every dispatch, together with their dictionary entries.
+            if (OnceListener != null)
+            {
+                foreach (Delegate d in OnceListener.GetInvocationList())
+                {
+                    wrappersDictionary.Remove((Action<T>) d);
+                }
+            }
             OnceListener = null;
 
             object[] args = { type1 };
@@ -145,6 +149,7 @@ namespace strange.extensions.signal.impl
         {
             Listener = null;
             OnceListener = null;
+            wrappersDictionary.Clear();
             base.RemoveAllListeners(); //call this to pool the class
         }
 
