@@ -92,10 +92,11 @@ namespace GalraLio.MyGym.Core.Assets
 				
 				AddOnCompleteCallback(onComplete);
 				
-				if (!loadRequest.isDone)
-					yield return loadRequest;
+				UnityEngine.ResourceRequest request = loadRequest;
+				if (!request.isDone)
+					yield return request;
 				
-				base.Resource = loadRequest.asset;
+				base.Resource = request.asset;
 				loadRequest = null;
 				
 				// The queue is cleared before invoking, so a callback that starts another load
