@@ -38,13 +38,12 @@ namespace GalraLio.MyGym.Core.Custom
 
             if (emitterModule.Ready) return;
             emitterModule.Ready = true;
-            // A waiting module starts as soon as any one of its guard bits belongs to a ready
-            // module; it does not wait for all of them.
+            // A waiting module starts only once every module named by its guard bits is ready.
             var set = FlowBinder.Modules.Where(entry => entry.Value.IsSet(emitterModule.Id) && !entry.Value.HasStart);
             foreach (var item in set)
             {
                 var nextModule = item.Value;
-                if (FlowBinder.Modules.Any(entry => nextModule.IsSet(entry.Value.Id) && entry.Value.Ready))
+                if (!FlowBinder.Modules.Any(entry => nextModule.IsSet(entry.Value.Id) && !entry.Value.Ready))
                 {
                     nextModule.HasStart = true;
                     var t = injectionBinder.GetInstance(nextModule.Emitter) as Signal;
