@@ -125,7 +125,7 @@ namespace GalraLio.MyGym.Core.Network.Core
 
             // Passes if any Content-Type value contains the expected one, so parameters like a
             // charset suffix are tolerated.
-            if (rh.contentType != null && request.Response.GetHeaderValues("Content-Type").All(s => !s.Contains(rh.contentType)))
+            if (rh.contentType != null && (request.Response.GetHeaderValues("Content-Type")?.All(s => !s.Contains(rh.contentType)) ?? true))
             {
                 Debug.LogError($"REST request {requestInfo}. Wrong response Content-Type header. Response code: {request.Response.StatusCode}. "
                                + $"Expected Content-Type: '{rh.contentType}', server returned: '{request.Response.GetFirstHeaderValue("Content-Type")}'.");
