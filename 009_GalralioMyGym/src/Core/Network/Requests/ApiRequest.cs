@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -158,7 +159,7 @@ namespace GalraLio.MyGym.Core.Network.Requests
             {
                 try
                 {
-                    Result = (TResponse) Convert.ChangeType(request.Response.DataAsText, responseType);
+                    Result = (TResponse) Convert.ChangeType(request.Response.DataAsText, responseType, CultureInfo.InvariantCulture);
                     return GenericNetworkStatus.OK;
                 }
                 catch (Exception ex)
