@@ -153,7 +153,8 @@ namespace GalraLio.MyGym.Core.Social.Networks
         /// <inheritdoc cref="SocialNetwork.GetUserDataAsync"/>
         public override async Task<UserData> GetUserDataAsync()
         {
-            // The first successful result is kept and returned later without checking the login.
+            // The first successful result is kept and returned later without checking the login,
+            // until SignOut clears it.
             if (userData != null)
             {
                 return userData;
@@ -250,6 +251,8 @@ namespace GalraLio.MyGym.Core.Social.Networks
         public override void SignOut()
         {
             FB.LogOut();
+            userData = null;
+            base.SignOut();
         }
     }
 }
