@@ -47,6 +47,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
             }
             else
             {
+                WindowClosed.RemoveListener(OnWindowClosed);
                 Release();
             }
         }
