@@ -50,7 +50,8 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
                 if (!response.IsOk)
                 {
                     Debug.LogError($"Error while converting Pid to Cid");
-                    // On failure the command is left retained and the client id is not set.
+                    // On failure the command is released and the client id is not set.
+                    Release();
                     return;
                 }
 
