@@ -30,7 +30,7 @@ namespace GalraLio.MyGym.Core
             info.SetValue(this, ParsedData);
             
             Debug.Log("Should be empty: " + strArray[0]);
-            Debug.Log("Should be null:" + SomeClasses[0]);
+            Debug.Log("Should be null:" + SomeClasses?[0]);
 
             var info2 = t.GetProperty("SomeClasses", BindingFlags.Instance | BindingFlags.Public);
             var parserMethod2 = GetParserMethodForTypeOf(info2);
