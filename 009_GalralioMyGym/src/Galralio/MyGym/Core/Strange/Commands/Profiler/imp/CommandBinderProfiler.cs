@@ -29,7 +29,8 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Profiler.imp
                 if (usePooling && pools.ContainsKey(type))
                 {
                     pools[type].ReturnInstance(command);
-                    stopWatchExecute(command);
+                    if (!activeCommands.Contains(command) && !activeSequences.ContainsKey(command))
+                        stopWatchExecute(command);
                 }
 
                 if (activeCommands.Contains(command))
