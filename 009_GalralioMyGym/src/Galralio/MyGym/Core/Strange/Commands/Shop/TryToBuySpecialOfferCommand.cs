@@ -42,6 +42,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Shop
                 Offer.PendingIAP = true;
 
                 TryToBuyInAppItem.Dispatch(_offerShopItem, Callback);
+                Release();
             }
             else
             {
