@@ -137,6 +137,15 @@ namespace GalraLio.MyGym.View.UI.Windows.UserReport
             UserReporting.ThumbnailView.AddListener(TextureHandler);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            // Detaches from the service, which outlives this window.
+            UserReporting.ChangeState.RemoveListener(StateHandler);
+            UserReporting.Progress.RemoveListener(ProgressHandler);
+            UserReporting.ThumbnailView.RemoveListener(TextureHandler);
+        }
+
         protected override void Start()
         {
             base.Start();
