@@ -11,10 +11,10 @@ namespace GalraLio.View.UI.Utils {
                 // A null value leaves every label unchanged.
                 if (value == null) return;
                 const int max = 8000;
-                // Short text goes to the first label only, and the other labels keep what they
-                // had.
+                // Short text goes to the first label only, and the other labels are cleared.
                 if (value.Length <= max) {
                     texts[0].text = value;
+                    for (int i = 1; i < texts.Count; ++i) texts[i].text = string.Empty;
                 } else {
                     // The text is split evenly, and the last label takes the remainder. For
                     // example, 10001 characters over 3 labels gives 3333, 3333 and 3335.
