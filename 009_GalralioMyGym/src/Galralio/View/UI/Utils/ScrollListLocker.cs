@@ -12,6 +12,7 @@ namespace GalraLio.View.UI.Utils {
         [Header("Settings"), SerializeField, EditorAssigned] private float delay = 0.6f;
         [SerializeField, EditorAssigned] private bool isHorizontal;
         private bool isLocked;
+        private Tween unlockTween;
         //Ссылка на объект скроллирования
         private ScrollRect scrollView;
 
@@ -24,8 +25,9 @@ namespace GalraLio.View.UI.Utils {
                 return isLocked;
             }
             set {
+                unlockTween?.Kill();
                 if (!value) {
-                    DOVirtual.DelayedCall(delay, () => isLocked = false);
+                    unlockTween = DOVirtual.DelayedCall(delay, () => isLocked = false);
                 } else {
                     isLocked = true;
                 }
