@@ -469,7 +469,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                 // The sell price is never below 1, even with no base price and no upgrades.
                 sellPrice = Mathf.Max(1, sellPrice);
 
-                switch (iCurrency.Type)
+                switch (iCurrency?.Type)
                 {
                     case CurrencyType.Coins: return sellPrice.Of<Coins>();
                     case CurrencyType.FitBucks: return sellPrice.Of<FitBucks>();
