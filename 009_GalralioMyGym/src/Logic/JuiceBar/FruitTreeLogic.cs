@@ -79,7 +79,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar
 
         public System.DateTime EndTime => DateTime.UtcNow + TimeSpan.FromSeconds(TimeLeft);
 
-        public float TotalTime => (float)Definition.regenTime.TotalSeconds / Definition.maxFruits;
+        public float TotalTime => (float)Definition.regenTime.TotalSeconds;
 
         public float TimeLeft => RegenNextTimeLeft;
 
