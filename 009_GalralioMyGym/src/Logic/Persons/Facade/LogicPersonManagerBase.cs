@@ -807,7 +807,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             }
             else
             {
-                Debug.LogErrorFormat("Can't find sport costume for {sportsmanType={0}; gender={1}; bodyPart=Torso}, skip setting appearance for this", sportsmanType, gender);
+                Debug.LogErrorFormat("Can't find sport costume for {{sportsmanType={0}; gender={1}; bodyPart=Torso}}, skip setting appearance for this", sportsmanType, gender);
             }
             if (legs != null)
             {
@@ -815,7 +815,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             }
             else
             {
-                Debug.LogErrorFormat("Can't find sport costume for {sportsmanType={0}; gender={1}; bodyPart=Legs}, skip setting appearance for this", sportsmanType, gender);
+                Debug.LogErrorFormat("Can't find sport costume for {{sportsmanType={0}; gender={1}; bodyPart=Legs}}, skip setting appearance for this", sportsmanType, gender);
             }
         }
 
