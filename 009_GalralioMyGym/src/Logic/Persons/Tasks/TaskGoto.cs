@@ -213,9 +213,9 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks {
         bool NextTry(float dt) {
             if (numRetriesLeft != 0) {
                 if (retryLeft <= 0) {
-                    if (numRetriesLeft > 0)
-                        numRetriesLeft--;
+                    int retries = numRetriesLeft > 0 ? numRetriesLeft - 1 : numRetriesLeft;
                     Prepare();
+                    numRetriesLeft = retries;
                     SendCharacter();
                     
                 } else {
