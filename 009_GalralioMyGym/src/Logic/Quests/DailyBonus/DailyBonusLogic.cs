@@ -272,12 +272,15 @@ namespace GalraLio.MyGym.Logic.Quests.DailyBonus
 
         /// <summary>
         /// Builds the calendar only on the level-up that first crosses the lowest table level;
-        /// wasAvailable is set only on post-load.
+        /// wasAvailable is set on post-load and by that level-up.
         /// </summary>
         private void OnLevelUp(int level)
         {
             if (!wasAvailable && IsAvailableByLevel())
+            {
+                wasAvailable = true;
                 Generate();
+            }
         }
 
         public void OnCloseByUserClick()
