@@ -45,7 +45,7 @@ namespace GalraLio.MyGym.Logic.Rewards.Lootboxes
         public bool StorageIsFull =>
             IsReadyToCollect
             && LogicQuests.DailyQuests.Quests
-                .First(quest => quest.DailyQuestType.Equals(DailyQuestType.BackPack))
+                .FirstOrDefault(quest => quest.DailyQuestType.Equals(DailyQuestType.BackPack))
                 ?.RewardResource.Sum(entry => entry.Value) > Storage.Capacity - Storage.CountTotal;
 
         /// <summary>
