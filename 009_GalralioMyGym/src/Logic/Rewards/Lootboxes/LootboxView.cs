@@ -59,7 +59,7 @@ namespace GalraLio.MyGym.Logic.Rewards.Lootboxes
 
         public virtual void SetIsReadyToCollect(bool value)
         {
-            IsReadyToCollect = true;
+            IsReadyToCollect = value;
             _presentAnimator.SetBool(AnimatorIdleStateName, value);
         }
 
