@@ -302,9 +302,8 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 			var rooms = bms.RoomsSetupDataInfo.ToArray();
 			var firstRoomLiId = rooms[0].name;
 			foreach(var rsdi in rooms){
-				// Compares stored keys with the type name, so it only matches when setup names
-				// equal type names.
-				if (Rooms.Keys.All(name => !name.Equals(rsdi.roomType.ToString()))){
+				// Skips room types that already have a prepared room, whatever their setup names.
+				if (Rooms.Values.All(room => room.Type != rsdi.roomType)){
 					PrepareRooom(rsdi.roomType, null);
 				}
 
