@@ -11,7 +11,7 @@ namespace GalraLio.MyGym.Logic.Rooms
     {
         [Inject] public Game Game {get; set;}
 
-        public bool HasOwner => Game.IsInMainMode;
+        public bool HasOwner => !Game.IsInMainMode;
 
         public Player Owner
         {
