@@ -92,6 +92,8 @@ namespace GalraLio.MyGym.Logic.Rooms
 
         public List<RoomBlock> Blocks { get; } = new List<RoomBlock>();
 
+        readonly List<RoomCoordinates> pendingBlocks = new List<RoomCoordinates>();
+
         protected Room()
         {
         }
@@ -278,6 +280,12 @@ namespace GalraLio.MyGym.Logic.Rooms
                     return false;
                 }
 
+                if (pendingBlocks.Any(pending => pending == coordinates))
+                {
+                    Debug.LogError($"Cannot expand room {Name}, block is already being unlocked.");
+                    return false;
+                }
+
                 // attempt to spend
                 var cost = GetExpandCost();
 
@@ -300,12 +308,24 @@ namespace GalraLio.MyGym.Logic.Rooms
 
         async Task Unblock(RoomCoordinates coordinates)
         {
-            var newBlock = new RoomBlock(coordinates, RoomCoordinates.One * SetupData.FloorTilesCount);
-            await newBlock.PrepareResources(ResourcesProvider);
-            Blocks.Add(newBlock);
-            ExpandLevel++;
+            pendingBlocks.Add(coordinates);
+            try
+            {
+                var newBlock = new RoomBlock(coordinates, RoomCoordinates.One * SetupData.FloorTilesCount);
+                await newBlock.PrepareResources(ResourcesProvider);
+                Blocks.Add(newBlock);
+                ExpandLevel++;
 
-            OnExpandOrUnlockComplete?.Invoke(this);
+                OnExpandOrUnlockComplete?.Invoke(this);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            finally
+            {
+                pendingBlocks.RemoveAll(pending => pending == coordinates);
+            }
         }
 
         public virtual bool TryUnlockRequest()
