@@ -21,11 +21,15 @@ namespace GalraLio.MyGym.Logic.Serialization.Converters
                 if ( fieldInfo != null )
                 {
                     object fieldValue = fieldInfo.GetValue(value);
-                    // A null field value is left out only when NullValueHandling is Ignore;
-                    // otherwise null is written.
+                    // A null field value is written as null, since a value must always follow
+                    // the property name.
                     if (fieldValue != null || serializer.NullValueHandling != NullValueHandling.Ignore)
                     {
                         serializer.Serialize(writer, fieldValue);
+                    }
+                    else
+                    {
+                        writer.WriteNull();
                     }
                 }
                 else
