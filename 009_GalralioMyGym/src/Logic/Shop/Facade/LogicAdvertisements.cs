@@ -107,10 +107,11 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 						SendRewardedVideoAnalytics(placement, eCpm);
 					}
 
-					// With no currency name the callback is never called, so the caller gets no
-					// result at all.
+					// With no currency name the callback still runs, with a None cost that carries no
+					// reward amount of its own.
 					if (currencyName == null)
 					{
+						callback(result == ShowResult.Finished, new Data.Cost(Data.Cost.CostType.None, 0, 1));
 						return;
 					}
 
