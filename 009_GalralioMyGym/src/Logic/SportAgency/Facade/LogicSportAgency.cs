@@ -420,8 +420,9 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
             data = obj;
 
             // запускаем таймеры
-            UpdateTimerCoroutine();
-            // A null save starts the loop anyway; with a null timer it refreshes straight away.
+            if (data != null)
+                UpdateTimerCoroutine();
+            // A null save starts no loop; it starts once default data is created.
             return data != null;
         }
 
