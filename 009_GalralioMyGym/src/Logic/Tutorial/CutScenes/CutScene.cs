@@ -53,19 +53,20 @@ namespace GalraLio.MyGym.Logic.Tutorial.CutScenes
 
         public void Play()
         {
-            // With camera switching off, Play does nothing at all: the animator is not started and
-            // the scene stays inactive.
-            if (!SwitchCameraOnStart)
-            {
-                return;
-            }
+            // With camera switching off, the game camera and GUI camera are left as they are.
             // The game camera's mask is cleared so it renders nothing while the cutscene camera is
             // active; SwitchToGameCamera restores the saved mask.
             savedCameraCullingMask = camera.CameraCullingMask;
-            camera.CameraCullingMask = 0;
+            if (SwitchCameraOnStart)
+            {
+                camera.CameraCullingMask = 0;
+            }
             // May be null if the child is missing; the transform copy at the end is then skipped.
             cameraTransitionTransform = transform.Find(CameraTransitionName);
-            guiCameraOn = false;
+            if (SwitchCameraOnStart)
+            {
+                guiCameraOn = false;
+            }
             gameObject.SetActive(true);
             animator.enabled = true;
             // Rebind resets the animator so a replay starts from the first frame.
