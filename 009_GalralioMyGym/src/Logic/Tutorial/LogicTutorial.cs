@@ -473,9 +473,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
 
                 if (untilFuncs != null && !complete)
                 {
-                    // Several Until(Func) conditions are combined into one multicast delegate, and
-                    // calling it returns only the last condition's result, so only the most
-                    // recently added condition is waited on.
+                    // Several Until(Func) conditions are combined into one delegate that returns
+                    // true only when every added condition is true.
                     yield return new WaitUntil(() => untilFuncs());
                     Complete(false);
                 }
@@ -608,7 +607,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
             }
             else
             {
-                untilFuncs += condition;
+                var previous = untilFuncs;
+                untilFuncs = () => previous() && condition();
             }
 
             return this;
