@@ -57,9 +57,9 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
 
         public override bool IsNeeded
         {
-            // Needed whenever the sport club's ExpandLevel is anything but 1, while Init refuses
-            // to run above 1, so together they pass only below 1.
-            get { return RoomManager.Get<SportClubRoom>().ExpandLevel != 1; }
+            // Needed only while the sport club's ExpandLevel is 1, just unlocked; Init refuses to
+            // run above 1.
+            get { return RoomManager.Get<SportClubRoom>().ExpandLevel == 1; }
         }
 
         public override bool NeedBlockGameSave
