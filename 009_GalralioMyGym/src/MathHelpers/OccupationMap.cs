@@ -30,18 +30,18 @@ namespace MathHelpers {
             }
         }
 
-        // note: resizing loses occupation information
+        // note: resizing keeps the counts of the cells that both sizes share; the rest are lost
         public void Resize(int sizeX, int sizeY) {
             // A non-positive size drops the map, and valid becomes false.
             if (sizeX > 0 && sizeY > 0) {
                 if (map != null) {
                     var new_map = new int[sizeX, sizeY];
-                    int old_X = map.GetLength(0), new_X = new_map.GetLength(0);
-                    int minX = Math.Min(old_X, new_X);
-                    int minY = Math.Min(map.GetLength(1), new_map.GetLength(1));
+                    int old_Y = map.GetLength(1), new_Y = new_map.GetLength(1);
+                    int minX = Math.Min(map.GetLength(0), new_map.GetLength(0));
+                    int minY = Math.Min(old_Y, new_Y);
 
-                    for (int y = 0; y < minY; y++) 
-                        Array.Copy(map, y*old_X, new_map, y*new_X, minX);
+                    for (int x = 0; x < minX; x++) 
+                        Array.Copy(map, x*old_Y, new_map, x*new_Y, minY);
 
                     map = new_map;
                 }
