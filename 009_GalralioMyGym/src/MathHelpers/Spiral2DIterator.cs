@@ -19,7 +19,9 @@ namespace MathHelpers {
             if (X <= 0 || Y <= 0) yield break;
 
             int x = 0, y = 0, i = 0, dx = 0, dy = -1;
-            int t = System.Math.Max(X, Y);
+            // The square is one cell wider than the rectangle: a square of even side t only
+            // reaches -(t / 2 - 1)..t / 2, so X = 4 needs t = 5 to reach -2.
+            int t = System.Math.Max(X, Y) + 1;
             int maxI = t * t;
             // The range is uneven for even sizes: X = 4 gives -2..1, while X = 3 gives -1..1.
             int maxX = X / 2 - (X + 1) % 2;
