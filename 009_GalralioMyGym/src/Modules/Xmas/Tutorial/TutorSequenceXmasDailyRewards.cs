@@ -58,7 +58,11 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         {
             // The plane is horizontal and passes through the world origin, at y = 0.
             var floorPlane = new UnityEngine.Plane(Vector3.up, Vector3.zero);
-            var projectedAnchorPos = Vector3.zero;
+            // MoveCamera takes its target when the step is built, so the anchor is computed here as well.
+            var initialRay = new Ray(christmasTreeView.transform.position + new Vector3(0, 0.2f, 0), Camera.main.transform.forward);
+            var projectedAnchorPos = floorPlane.Raycast(initialRay, out var initialDist)
+                ? initialRay.GetPoint(initialDist)
+                : christmasTreeView.iconAnchor.position;
             
             AddStep().DebugName("Camera Movement").ShowBlockRect(false)
                 .Do(() =>
