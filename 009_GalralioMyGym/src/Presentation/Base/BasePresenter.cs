@@ -270,10 +270,11 @@ namespace GalraLio.MyGym.Presentation.Base
 
             if (myView != null)
             {
-                myView.OnHideHandler.RemoveListener(GoBackToMyView);
+                gui.sportsmenAgency.OnHideHandler.RemoveListener(GoBackToMyView);
+                gui.xshop.OnHideHandler.RemoveListener(GoBackToMyView);
                 logicFacade.DelayedInvoke(() =>
                 {
-                    if(gui.windows.GetCurrentType() is View.UI.WindowTypes.NoWindow) return;
+                    if(gui.windows.GetCurrentType().IsNot<View.UI.WindowTypes.NoWindow>()) return;
                     myView.Show();
                 });
             }
