@@ -9,10 +9,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 	public class ExerciseSelectorClickInteractionEvent : IInteractionEvent<IEquipmentActor>
 	{
 		/// <summary>
-		/// EventData has no setter, so it stays at its default unless a constructor assigns it, and
-		/// none is declared here.
+		/// EventData is assigned by the creator of the event, like the other properties.
 		/// </summary>
-		public PointerEventData EventData { get; }
+		public PointerEventData EventData { get; set; }
 
 		public IEquipmentActor View { get; set; }
 
