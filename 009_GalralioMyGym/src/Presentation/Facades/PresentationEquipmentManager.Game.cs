@@ -1059,7 +1059,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 				EquipmentPlacement initialPlacement = editingEquipment.placement;
 				Vector3 editingEquipmentLocalPosition = editingEquipment.localPosition;
-				Vector3 desiredPosition = editingEquipment.roomConductor.roomObject.transform.TransformPoint(eventData.pointerCurrentRaycast.worldPosition - editingStartDelta);
+				Vector3 desiredPosition = editingEquipment.roomConductor.roomObject.transform.InverseTransformPoint(eventData.pointerCurrentRaycast.worldPosition - editingStartDelta);
 				Vector3 localDesiredPosition = desiredPosition;
 
 				// The actor is re-placed only once the pointer has moved at least one full cell on
