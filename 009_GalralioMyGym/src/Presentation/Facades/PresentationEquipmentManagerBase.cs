@@ -280,7 +280,7 @@ namespace GalraLio.MyGym.Presentation.Facades
                 // GetStaticEquipmentList has built it) means no actor is bound and the id stays
                 // unregistered; the prefab looked up above is not used on this path.
                 IEquipmentActor equipmentActor;
-                if (staticEquipment.TryGetValue(staticEquipmentId, out equipmentActor))
+                if (staticEquipment != null && staticEquipment.TryGetValue(staticEquipmentId, out equipmentActor))
                 {
                     var roomView = clubInteractionProvider.GetRoom(equipmentInfo.roomName.ToString());
 
