@@ -60,13 +60,13 @@ namespace GalraLio.MyGym.Presentation.Facades {
         /// juice bar room.
         /// </summary>
         private void OnRoomActivatedEvent(string roomName) {
-            if (roomName == juiceBarRoomView.RoomName) {
+            if (juiceBarRoomView != null && roomName == juiceBarRoomView.RoomName) {
                 UpdateActorsDisplayMode(roomName);
             }
         }
 
         private void OnRoomDeactivatedEvent(string roomName) {
-            if (roomName == juiceBarRoomView.RoomName) {
+            if (juiceBarRoomView != null && roomName == juiceBarRoomView.RoomName) {
                 UpdateActorsDisplayMode(roomName);
             }
         }    
