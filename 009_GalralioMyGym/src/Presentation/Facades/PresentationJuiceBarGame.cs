@@ -319,19 +319,23 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         public void OnClickJuiceCloud()
         {
-            // For each ready type, ClaimOrder is called at the stored index once per ready order
-            // of that type, so every claim reuses the index of the first such order.
-            var ordersReadyInfo = GetOrdersReadyInfo();
-            foreach (var res in ordersReadyInfo)
-                for (int i = 0; i < res.Value.count; i++)
-                    logic.ClaimOrder(res.Key);
+            // ClaimOrder is called once for every ready order, from the highest index down, so
+            // earlier claims do not shift the indices of later ones.
+            var readyIndices = logic.Orders
+                .Select((o, i) => new {o, i})
+                .Where(oi => oi.o.Time != null && oi.o.Time.SecondsToFinish <= 0)
+                .Select(oi => oi.i)
+                .OrderByDescending(i => i)
+                .ToList();
+            foreach (var index in readyIndices)
+                logic.ClaimOrder(index);
         }
 
         public Logic.Storables.StorableType[] GetOrdersReadyAsResourceSequence()
         {
             // Only orders whose timer has reached zero or below count as ready, so one entry
             // appears per finished order with its type, duplicates included.
-            return logic.Orders.Where(order => order.Time.SecondsToFinish <= 0).Select((order) => order.Type).ToArray();
+            return logic.Orders.Where(order => order.Time != null && order.Time.SecondsToFinish <= 0).Select((order) => order.Type).ToArray();
         }
 
         public IEnumerable<KeyValuePair<int, StorageItemInfo>> GetOrdersReadyInfo()
