@@ -183,9 +183,9 @@ namespace GalraLio.MyGym.Presentation.Facades {
 
         public IRoomView GetRoomOfType(RoomType roomType)
         {
-            // Assumes every room has a conductor; returns null when no room has that type.
+            // Rooms without a conductor are skipped; returns null when no room has that type.
             return rooms.Values
-                .Where(room => room.RoomConductor.RoomSetupDataInfo.roomType == roomType)
+                .Where(room => room.RoomConductor != null && room.RoomConductor.RoomSetupDataInfo.roomType == roomType)
                 .FirstOrDefault();
         }
 
@@ -306,11 +306,15 @@ namespace GalraLio.MyGym.Presentation.Facades {
             var point = pointerEventData.pointerPressRaycast.worldPosition;
             // Uses the active room, not roomName, to map the hit point, so the click is expected
             // to land in the active room.
-            var transform = activeRoom.RoomObject.transform;
+            var currentRoom = activeRoom;
+            if (currentRoom == null || currentRoom.RoomConductor == null) {
+                return;
+            }
+            var transform = currentRoom.RoomObject.transform;
             var localPoint = transform.InverseTransformPoint(point);
             // The world hit point is turned into room-local space and then rounded to room
             // coordinates for the movement destination.
-            RoomCoordinates coords = activeRoom.RoomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded(localPoint); 
+            RoomCoordinates coords = currentRoom.RoomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded(localPoint); 
             CoordinatesDestination destination = new CoordinatesDestination(coords);
             
             InteractionHub.ReceiveEvent(new FloorClickedInteractionEvent()
