@@ -95,6 +95,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 			}
 			logic.onQuestsUpdated -= ScheduleUpdateQuestView;
 			logic.onRoomSizeUpdated -= OnRoomSizeUpdated;
+			logic.OnExerciseFinish -= OnLogicExerciseFinish;
 			// Logic is cleared after detaching, so callbacks must not run after Unsubscribe.
 			logic = null;
 		}
@@ -134,11 +135,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 			StaticEvent<CharacterBirthEvent.Delegate, Person, bool, Destination>.Event += OnCharacterBirthEvent;
 			StaticEvent<CharacterEnteredRoomEvent.Delegate, Person>.Event += OnCharacterEnteredRoomEvent;
 			StaticEvent<CharacterLeavingRoomEvent.Delegate, Person, bool>.Event += OnCharacterLeavingRoomEvent;
-			logic.OnExerciseFinish += () => 
-			{
-				UpdateBoardPlanks();
-				UpdateOverheadUI();
-			};
+			logic.OnExerciseFinish += OnLogicExerciseFinish;
 			// The logic finishes the cooldown state only while the board window is visible.
 			logic.SetAutoFinishCooldownCondition(() => gui.sportLaneQuest.isVisible); // Закрывать Лент Квест, если мы не запрашиваем информацию о его текущем стейте (оптимизация процессинга)
 
@@ -193,6 +190,12 @@ namespace GalraLio.MyGym.Presentation.Facades
 			StaticEvent<CharacterEnteredRoomEvent.Delegate, Person>.Event -= OnCharacterEnteredRoomEvent;
 			StaticEvent<CharacterLeavingRoomEvent.Delegate, Person, bool>.Event -= OnCharacterLeavingRoomEvent;
 			base.OnDestroy();
+		}
+
+		private void OnLogicExerciseFinish()
+		{
+			UpdateBoardPlanks();
+			UpdateOverheadUI();
 		}
 
 		private void OnGameStarted(bool isInitialSave)
