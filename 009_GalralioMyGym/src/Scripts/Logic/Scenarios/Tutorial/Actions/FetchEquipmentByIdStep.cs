@@ -41,6 +41,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
 							this.EquipmentManager.SelectEquipmentRequest(current.id);
 						}
 						base.Finish();
+						break;
 					}
 				}
 			}
