@@ -33,7 +33,10 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions.UI
 		public override void OnExit()
 		{
 			base.OnExit();
-			this.backHudButton.IsSuspended = false;
+			if (this.backHudButton != null)
+			{
+				this.backHudButton.IsSuspended = false;
+			}
 		}
 	}
 }
