@@ -27,7 +27,9 @@ namespace GalraLio.MyGym.Strange.Commands.Technical.Reloading
             // asynchronous unload is in progress.
             DisableMainSceneRootObjects();
             LeanTween.cancelAll();
-            await SceneManager.UnloadSceneAsync("City1");
+            var unloadOperation = SceneManager.UnloadSceneAsync(AppSettings.Data.MainSceneName);
+            if (unloadOperation != null)
+                await unloadOperation;
             Release();
         }
 
