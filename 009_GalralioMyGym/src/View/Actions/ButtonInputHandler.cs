@@ -51,6 +51,7 @@ namespace GalraLio.MyGym.View.Actions
 			{
 				foreach (var buttonName in buttonNames)
 				{
+					if (string.IsNullOrEmpty(buttonName)) continue;
 					if (Input.GetButton(buttonName))
 					{
 						onButtonHeld.Invoke();
@@ -63,6 +64,7 @@ namespace GalraLio.MyGym.View.Actions
 			{
 				foreach (var buttonName in buttonNames)
 				{
+					if (string.IsNullOrEmpty(buttonName)) continue;
 					if (Input.GetButtonDown(buttonName))
 					{
 						onButtonDown.Invoke();
@@ -75,6 +77,7 @@ namespace GalraLio.MyGym.View.Actions
 			{
 				foreach (var buttonName in buttonNames)
 				{
+					if (string.IsNullOrEmpty(buttonName)) continue;
 					if (Input.GetButtonUp(buttonName))
 					{
 						onButtonUp.Invoke();
