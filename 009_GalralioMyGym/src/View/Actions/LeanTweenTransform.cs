@@ -500,9 +500,8 @@ namespace GalraLio.MyGym.View.Actions
                 // The start is captured at run time, not the remembered original, so a restart
                 // continues from the current pose.
                 Quaternion origRotation = tween.mode == Mode.Rotate ? transform.rotation : transform.localRotation;
-                // This path always uses tween.targetTransform and ignores the customTransform
-                // passed as to.
-                Quaternion targetRotationQuaternion = Quaternion.Euler(tween.targetTransform);
+                // This path uses the target passed as to.
+                Quaternion targetRotationQuaternion = Quaternion.Euler(to);
                 // A 0-to-1 value tween serves as the progress driver. The update reads mode and
                 // rotationMode live from tweens, so inspector edits take effect mid-run.
                 newTween = LeanTween.value(gameObject, 0f, 1f, time);
@@ -519,10 +518,10 @@ namespace GalraLio.MyGym.View.Actions
                 (tween.mode == Mode.Rotate || tween.mode == Mode.RotateLocal ||
                  tween.mode == Mode.RotateX || tween.mode == Mode.RotateY || tween.mode == Mode.RotateZ))
             {
-                // RotateX/Y/Z also read from localRotation here, while the update writes world
-                // rotation.
-                Vector3 originalVector = tween.mode == Mode.Rotate ? transform.rotation.eulerAngles : transform.localRotation.eulerAngles;
-                Vector3 targetTransform = tween.targetTransform;
+                // RotateX/Y/Z read from world rotation here, matching the world rotation the
+                // update writes.
+                Vector3 originalVector = tween.mode == Mode.RotateLocal ? transform.localRotation.eulerAngles : transform.rotation.eulerAngles;
+                Vector3 targetTransform = to;
                 newTween = LeanTween.value(gameObject, 0f, 1f, time);
                 newTween.setOnUpdate((float value) =>
                 {
