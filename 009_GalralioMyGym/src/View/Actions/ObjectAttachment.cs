@@ -39,9 +39,9 @@ namespace GalraLio.MyGym.View.Actions
                 // attached one keeps its position offset and does not orbit.
                 translationDelta = attachedTransform.position - transform.position;
                 // Rotation that maps this object's rotation onto the attached one's. LateUpdate
-                // applies it as transform.rotation * delta, and that product matches the attached
-                // rotation only while both rotations are unchanged since capture.
-                rotationDelta = Quaternion.Inverse(attachedTransform.rotation) * transform.rotation;
+                // applies it as transform.rotation * delta, and that product reproduces the attached
+                // rotation relative to this object as captured here.
+                rotationDelta = Quaternion.Inverse(transform.rotation) * attachedTransform.rotation;
             }
         }
 
