@@ -88,7 +88,7 @@ public class ToggleGroupWithEvents : ToggleGroup
                     currentIndex = newIndex;
 					if (prevIndex != currentIndex)
 					{
-						if (prevIndex != -1)
+						if (prevIndex != -1 && prevIndex < toggles.Count)
 						{
 							// The group does not switch the previous toggle off by itself here, so
 							// it is done by hand.
