@@ -562,6 +562,12 @@ namespace GalraLio.MyGym.View.Actors
                     SetWrongPlacementMaterials(!placementState.IsValid);
                 }
             }
+
+            if (roomConductor != null && size.IsValidSize && !editingThisEquipment)
+            {
+                placementState = roomConductor.AddEquipmentToOccupationMap(this);
+                SetWrongPlacementMaterials(!placementState.IsValid);
+            }
         }
 
         public override void SetSelection(bool selected)
