@@ -246,6 +246,9 @@ namespace GalraLio.MyGym.View.Actors
                     yield return new WaitWhile(() => isBusy);
                 }
 
+                if (realFruitsCount >= numFruits)
+                    break;
+
                 isBusy = true;
                 fsm.SendEvent("AddFruit");
             }
