@@ -67,8 +67,8 @@ namespace GalraLio.MyGym.View.Actors.Helpers
             // pin around x axis
             if (wallMounted && (heading == 1 || heading == 3))
             {
-                minXMarker.SetActive(false);
-                maxXMarker.SetActive(false);
+                if (minXMarker != null) minXMarker.SetActive(false);
+                if (maxXMarker != null) maxXMarker.SetActive(false);
             }
             else
             {
@@ -98,8 +98,8 @@ namespace GalraLio.MyGym.View.Actors.Helpers
             // pin around y axis
             if (wallMounted && (heading == 0 || heading == 2))
             {
-                minYMarker.SetActive(false);
-                maxYMarker.SetActive(false);
+                if (minYMarker != null) minYMarker.SetActive(false);
+                if (maxYMarker != null) maxYMarker.SetActive(false);
             }
             else
             {
