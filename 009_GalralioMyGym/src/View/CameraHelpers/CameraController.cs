@@ -214,11 +214,11 @@ namespace GalraLio.MyGym.View.CameraHelpers
             // onto the sphere surface.
             Vector3 newPlayerRotation = defaultPos + delta;
             newPlayerRotation -= cameraOrigin;
+            float unclampedMagnitude = newPlayerRotation.magnitude;
             newPlayerRotation = Vector3.ClampMagnitude(newPlayerRotation, cameraMovementRadius);
 
-            // A clamped vector has a magnitude exactly equal to the radius, and that is what flags
-            // overflow.
-            if (newPlayerRotation.magnitude.Equals(cameraMovementRadius))
+            // A target at or beyond the radius before clamping is what flags overflow.
+            if (unclampedMagnitude >= cameraMovementRadius)
                 overflow = true;
 
             newPlayerRotation += cameraOrigin;
