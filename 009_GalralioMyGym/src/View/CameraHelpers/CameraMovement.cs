@@ -55,8 +55,8 @@ namespace GalraLio.MyGym.View.CameraHelpers
             if (Rotation != null)
             {
                 float currentRotation = camera.RotationAngle.NormalizedAngle();
-                float rotation = Rotation.Value.NormalizedAngle();
-                sequence.Insert(0, DOVirtual.Float(currentRotation, rotation, duration, value => camera.RotateTo(value, InputOrigin.AutoMove)));
+                float rotation = currentRotation + Mathf.DeltaAngle(currentRotation, Rotation.Value.NormalizedAngle());
+                sequence.Insert(0, DOVirtual.Float(currentRotation, rotation, duration, value => camera.RotateTo(value.NormalizedAngle(), InputOrigin.AutoMove)));
             }
 
             if (Zoom != null)
