@@ -15,6 +15,7 @@ namespace GalraLio.MyGym.View
         private AudioSource source;
         private bool isPlaying;
         private List<AudioClip> randomized;
+        private Coroutine playRoutine;
 
         private void Awake()
         {
@@ -29,7 +30,7 @@ namespace GalraLio.MyGym.View
         public void ShufflePlay()
         {
             isPlaying = true;
-            StartCoroutine(Play());
+            playRoutine = StartCoroutine(Play());
         }
 
         private IEnumerator Play()
@@ -45,9 +46,12 @@ namespace GalraLio.MyGym.View
 
         public void Stop()
         {
-            // StopCoroutine is given a new enumerator, not the one that StartCoroutine received,
-            // so it matches no running coroutine. The loop ends only because isPlaying is cleared.
-            StopCoroutine(Play());
+            // Stops the running loop, if any, so a later ShufflePlay starts from a single loop.
+            if (playRoutine != null)
+            {
+                StopCoroutine(playRoutine);
+                playRoutine = null;
+            }
             isPlaying = false;
             source.DOFade(0, 0.3f);
         }
