@@ -125,7 +125,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
         {
             // Steps whose old sprite was null are skipped, so tiles painted from empty stay
             // painted after a revert.
-            foreach (var step in stage.Where(step => step.From != null))
+            foreach (var step in stage.Where(step => step.From != null).Reverse())
             {
                 PaintTile(step.Coordinates, new Identifiable<Sprite>(step.From), false, false);
             }
