@@ -66,6 +66,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls
             if (sector == null)
             {
                 selection.IsVisible = false;
+                SelectedSector = null;
             }
             else
             {
@@ -89,7 +90,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls
         /// </summary>
         public void Revert()
         {
-            foreach (var step in stage.Where(step => step.From != null))
+            foreach (var step in stage.Where(step => step.From != null).Reverse())
             {
                 Paint(step.Sector, new Identifiable<Sprite>(step.From), false, false);
             }
@@ -221,9 +222,13 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls
         {
             foreach (var sector in wallsToRemove)
             {
-                // Every removed sector must have a spawned part. Sectors skipped at build time as
-                // forbidden or prefab-less make First throw.
-                var wall = walls.First(part => part.Sector == sector);
+                // Sectors skipped at build time as forbidden or prefab-less have no spawned part
+                // and are passed over.
+                var wall = walls.FirstOrDefault(part => part.Sector == sector);
+                if (wall == null)
+                {
+                    continue;
+                }
                 walls.Remove(wall);
 
                 if (animate)
