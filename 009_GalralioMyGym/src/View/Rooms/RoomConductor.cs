@@ -303,7 +303,7 @@ namespace GalraLio.MyGym.View.Rooms
                         coord = new EquipmentPlacement(pos, !placementOptions.NoRotate ? 0 : placementOptions.InitialHeading);
                     }
                 }
-                else
+                if (!coord.IsValid())
                 {
                     // Check no rotation is possible, therefore we need a non-square shape to rotate.
                     if (placementOptions.NoRotate ? placementOptions.InitialHeading % 2 != 0 : size.x != size.y)
@@ -315,7 +315,7 @@ namespace GalraLio.MyGym.View.Rooms
                             && (placementOptions.NoObjectsCollisions || !occupationMap.IsAnyOccupied(pos.x, pos.y, sizeRotated.x, sizeRotated.y))
                             && !unlockedCellsMap.IsAnyOccupied(pos.x, pos.y, sizeRotated.x, sizeRotated.y))
                         {
-                            coord = new EquipmentPlacement(pos, !placementOptions.NoRotate ? 2 : placementOptions.InitialHeading);
+                            coord = new EquipmentPlacement(pos, !placementOptions.NoRotate ? 1 : placementOptions.InitialHeading);
                         }
                     }
                 }
