@@ -121,7 +121,7 @@ namespace GalraLio.MyGym.View.Rooms
 			get
 			{
 				var s = roomConductor_.coordsMapper.ConvertPositionFromRoomCooordinates(roomConductor_.RoomSize);
-				return roomConductor_.roomObject.transform.position + s*0.5f;
+				return RoomObject.transform.position + s*0.5f;
 			}
 		}
 
