@@ -180,6 +180,7 @@ namespace GalraLio.MyGym.View.UI
             var buffer = OnConfirm;
             OnConfirm = null;
             OnOpenShop = null;
+            OnCancel = null;
             if (buffer != null)
                 buffer();
             // The callback may already have hidden or replaced the window, so it is only hidden if
