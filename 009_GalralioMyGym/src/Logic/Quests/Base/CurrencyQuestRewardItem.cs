@@ -134,9 +134,9 @@ namespace GalraLio.MyGym.Logic.Quests.Base
 
         public override ICurrency CalculateTotalReward()
         {
-            // Unity's integer Range excludes its maximum, so base 100 with bonus 5..15 grants 105
-            // to 114, and equal bounds grant exactly the minimum.
-            return Currency<T>.Create(BaseReward.Amount + UnityEngine.Random.Range(BonusMinReward, BonusMaxReward));
+            // Unity's integer Range excludes its maximum, so the bound is raised by one: base 100
+            // with bonus 5..15 grants 105 to 115, and equal bounds grant exactly the minimum.
+            return Currency<T>.Create(BaseReward.Amount + UnityEngine.Random.Range(BonusMinReward, BonusMaxReward + 1));
         }
 
         public override IQuestRewardItem CombineWith(IQuestRewardItem another)
