@@ -154,10 +154,10 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade
                 foreach( var objective in quest.Objectives )
                 {
                     int sportsmenCountToRemove = objective.IterationsGoal - objective.IterationsDone;
-                    // Throws when sportsmen are missing and there is no ignored shortage, or when
-                    // the ignored shortage listed for this type is smaller than what is missing; a
-                    // type missing from a non-null ignored shortage passes.
-                    if( sportsmenCountToRemove > 0 && ( ignoredShortage == null || ( ignoredShortage.Any( x => x.sportsmanType == objective.sportsmanType ) && ( sportsmenCountToRemove > ignoredShortage.First( x => x.sportsmanType == objective.sportsmanType ).count ) ) ) )
+                    // Throws when sportsmen are missing and there is no ignored shortage, when the
+                    // ignored shortage does not list this type, or when the count it lists for this
+                    // type is smaller than what is missing.
+                    if( sportsmenCountToRemove > 0 && ( ignoredShortage == null || !ignoredShortage.Any( x => x.sportsmanType == objective.sportsmanType ) || ( sportsmenCountToRemove > ignoredShortage.First( x => x.sportsmanType == objective.sportsmanType ).count ) ) )
                     { throw new NeedMoreSportsmensException(); }
                 };
                 // ToDictionary throws if two resource rewards share the same itemId.
