@@ -78,7 +78,7 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
             bool noInterrupt = false)
         {
             this.destination = destination;
-            this.movementSettingsInfo = new Data.Person.MovementSettings(movementSettingsInfo);
+            this.movementSettingsInfo = new Data.Person.MovementSettings(movementSettingsInfo.mode, movementSettingsInfo.blendAnimations, movementSettingsInfo.priorityDelta, numRetries, movementSettingsInfo.retryDelay);
             this.noInterrupt = noInterrupt;
 
             this.returnBackModeTimeLeft = 0.0f;
@@ -86,8 +86,7 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
             Init();
 
             currentMovementMode = mode;
-            // Applies only to the first attempt; Prepare and a destination update restore the
-            // count from the settings.
+            // Also stored in the settings, so Prepare and a destination update restore this count.
             numRetriesLeft = numRetries;
         }
 
@@ -98,7 +97,7 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
             bool noInterrupt = false)
         {
             this.destination = destination;
-            this.movementSettingsInfo = new Data.Person.MovementSettings(movementSettingsInfo);
+            this.movementSettingsInfo = new Data.Person.MovementSettings(movementSettingsInfo.mode, movementSettingsInfo.blendAnimations, movementSettingsInfo.priorityDelta, numRetries, movementSettingsInfo.retryDelay);
             this.noInterrupt = noInterrupt;
 
             this.returnBackModeTimeLeft = 0.0f;
