@@ -165,6 +165,15 @@ namespace MyGym.Tests.Jobs
             coins = Coins;
             presenter.dailyBonus.OnItemClick(gui.dailyBonus.items[day]);
             Assert.Equal(coins, Coins);
+
+            // The calendar is built once, at the level-up that opens it: a later level-up, as the
+            // profile announces it (LevelUpEvent; the player's level is left for the other tests),
+            // keeps it, with today's claim.
+            var items = logic.items;
+            StaticEvent<GalraLio.MyGym.Logic.PlayerProfile.Events.LevelUpEvent.Delegate, int>.Send(game.Get<IPlayerProfileManager>().level);
+            Assert.Same(items, logic.items);
+            Assert.Equal(day, logic.currentDay);
+            Assert.True(logic.items[day].data.claimed);
         }
 
         // Row 49: the HQ view's claim button on a completed task pays its bucks; claiming the
