@@ -81,10 +81,9 @@ namespace GalraLio.MyGym.Logic.JuiceBar
 
 		public DateTime EndTime => DateTime.UtcNow + TimeSpan.FromSeconds(TimeLeft);
 		/// <summary>
-		/// Per-fruit share of regenTime, e.g. 60s over 5 fruits gives 12s; this differs from the
-		/// per-fruit step used in RegenNextTimeLeft.
+		/// The time for one fruit, regenTime, the same per-fruit step used in RegenNextTimeLeft.
 		/// </summary>
-		public float TotalTime => (float) Definition.regenTime.TotalSeconds / Definition.maxFruits;
+		public float TotalTime => (float) Definition.regenTime.TotalSeconds;
 		public float TimeLeft => RegenNextTimeLeft;
 		public Cost SkipCost => LogicTutorial.IsTutorialRunning<TutorSequenceJuiceBar>() ? null : SkipStrategy.GetSkipCost(SkipSettings, TimeLeft);
 
