@@ -280,11 +280,14 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
             return Advertisements.instance.ShowRewardedAd((result, count, currencyName) =>
             {
                 // Reset first so a previous ad's reward type never leaks into this result. A null
-                // currency name returns without invoking the callback at all.
+                // currency name still invokes the callback, with a None cost that is not granted.
                 AdvertisementRewardType = CostType.BucksOnly;
 
                 if (currencyName == null)
+                {
+                    callback.Invoke(result == ShowResult.Finished, new Cost(CostType.None, 0));
                     return;
+                }
 
                 // Any currency name that is neither FitBucks nor Coins is treated as bucks.
                 if (currencyName.Contains("FitBucks"))
