@@ -397,8 +397,8 @@ namespace GalraLio.MyGym.Logic.Rooms
                 }
 
                 yield return new WaitForSeconds(numberOfPersonsSpawned < SetupData.autoFillUpQueueLimit
-                    ? spawnCheckRate
-                    : warmupSpawnCheckRate);
+                    ? warmupSpawnCheckRate
+                    : spawnCheckRate);
             }
         }
 
