@@ -351,6 +351,12 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 			if (idx < tasks.Count)
 			{
 				var task = tasks[idx];
+				// A task pays its reward only once, and only after it is completed.
+				if (task.claimed || !task.completed)
+				{
+					Debug.LogError("LogicRankAchievement::OnCliam task not claimable");
+					return;
+				}
 				task.claimed = true;
 				Rewarder.GiveReward(new CurrencyReward(task.reward.Of<Currencies.FitBucks>(),
 					new SpendingInfo("Achievement Complete", "task_" + idx)));
