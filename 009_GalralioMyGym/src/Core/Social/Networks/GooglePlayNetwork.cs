@@ -50,6 +50,7 @@ namespace GalraLio.MyGym.Core.Social.Networks
         public override void SignOut()
         {
             PlayGamesPlatform.Instance.SignOut();
+            base.SignOut();
         }
 
         public override async Task<UserData> GetUserDataAsync()
