@@ -139,7 +139,7 @@ namespace GalraLio.MyGym.Core.Network.Core {
 
 			// This is a substring match against every Content-Type value, so "application/json"
 			// also matches "application/json; charset=utf-8".
-			if (rh.contentType != null && request.Response.GetHeaderValues("Content-Type").All(s => !s.Contains(rh.contentType))) {
+			if (rh.contentType != null && (request.Response.GetHeaderValues("Content-Type")?.All(s => !s.Contains(rh.contentType)) ?? true)) {
 				Debug.LogError(
 					$"REST request {requestInfo}. Wrong response Content-Type header. Response code: {request.Response.StatusCode}. " +
 					$"Expected Content-Type: '{rh.contentType}', server returned: '{request.Response.GetFirstHeaderValue("Content-Type")}'.");
