@@ -169,9 +169,9 @@ namespace GalraLio.MyGym.Core.Network.Core
             {
                 try
                 {
-                    // Uses the current culture for conversion, e.g. a decimal separator may differ
-                    // by locale.
-                    responseData = System.Convert.ChangeType(request.Response.DataAsText, responseDataType);
+                    // Uses the invariant culture for conversion, so the decimal separator does not
+                    // depend on the locale.
+                    responseData = System.Convert.ChangeType(request.Response.DataAsText, responseDataType, System.Globalization.CultureInfo.InvariantCulture);
                     return (TStatus) (object) rhStatusCode;
                 }
                 catch (System.Exception e)
