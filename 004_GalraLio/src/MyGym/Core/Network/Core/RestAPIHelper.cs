@@ -184,9 +184,9 @@ namespace GalraLio.MyGym.Core.Network.Core {
 				}
 			} else if (responseDataType.IsPrimitive) {
 				try {
-					// Uses the current culture, so a decimal separator in the text can fail or
-					// misparse under some locales.
-					responseData = Convert.ChangeType(request.Response.DataAsText, responseDataType);
+					// Uses the invariant culture, so a decimal separator in the text parses the same
+					// under every locale.
+					responseData = Convert.ChangeType(request.Response.DataAsText, responseDataType, System.Globalization.CultureInfo.InvariantCulture);
 					status = rhStatusCode;
 				}
 				catch (Exception exception) {
