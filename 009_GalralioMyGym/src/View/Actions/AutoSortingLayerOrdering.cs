@@ -13,6 +13,10 @@ namespace GalraLio.MyGym.View.Actions
 		public int sortinglLayer;
 		public Renderer[] orderedRenderers;
 
+		private static int nextBlockStart;
+		[System.NonSerialized] private int blockStart = -1;
+		[System.NonSerialized] private int blockLength;
+
 		void OnEnable()
 		{
 			SetOrdering();
@@ -27,17 +31,21 @@ namespace GalraLio.MyGym.View.Actions
 		{
 			if (null != orderedRenderers && orderedRenderers.Length > 0)
 			{
-				// Instance IDs can be negative, so Abs keeps the base non-negative. For example,
-				// with ID 5 and 3 renderers the orders are 15, 16, 17, which keeps this object's
-				// block apart from the next ID's block. sortingOrder is a 16-bit value, so a large
-				// ID times the count can go past its range.
-				int me = Mathf.Abs(gameObject.GetInstanceID());
+				// Each object gets its own block of consecutive orders, taken after the blocks
+				// already handed out, so blocks never overlap and stay small. For example, a block
+				// starting at 15 with 3 renderers gives 15, 16, 17.
+				if (blockStart < 0 || blockLength < orderedRenderers.Length)
+				{
+					blockStart = nextBlockStart;
+					blockLength = orderedRenderers.Length;
+					nextBlockStart += blockLength;
+				}
 				for (int i = 0; i <orderedRenderers.Length; ++i)
 				{
 					Renderer rend = orderedRenderers[i];
 					rend.sortingLayerID = sortinglLayer;
 					// Renderers later in the array draw on top of earlier ones.
-					rend.sortingOrder = me * orderedRenderers.Length + i;
+					rend.sortingOrder = blockStart + i;
 				}	
 			}
 		}
