@@ -83,6 +83,15 @@ namespace GalraLio.MyGym.View.Rewards
 				}
 				return;
 			}
+			// With no icons to fly, the callback runs at once as well.
+			if (visualOptions.ParticlesCount <= 0)
+			{
+				if (onCompleted != null)
+				{
+					onCompleted(options);
+				}
+				return;
+			}
 			// OnAnimationStart clears every earlier subscriber. Subscribing must follow it, or
 			// this callback is dropped.
 			rewardGoal.OnAnimationStart();
@@ -93,8 +102,7 @@ namespace GalraLio.MyGym.View.Rewards
 					onCompleted(t);
 				}
 			};
-			// The index sets each icon's stagger delay, and only index 0 reports completion. A
-			// zero ParticlesCount creates no icons.
+			// The index sets each icon's stagger delay, and only index 0 reports completion.
 			for (int i = 0; i < visualOptions.ParticlesCount; i++)
 			{
 				// With worldPositionStays false, localPosition is in this canvas's space, which
