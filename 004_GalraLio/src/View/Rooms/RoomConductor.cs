@@ -380,10 +380,10 @@ namespace View.Rooms {
     /// Clamps a position to room's constraints, snapping wall mounted equipment to the nearest wall.
     /// </summary>
     public bool ClampToContraints(RoomCoordinates position, RoomCoordinates size, bool wallMounted, out RoomCoordinates result, ref int heading) {
-      // This is the size oriented by the incoming heading. It is used for the blocked-cell test
-      // and for clamping.
+      // This is the size oriented by the incoming heading. It is used for the bounds test, the
+      // blocked-cell test and for clamping.
       var wallSize = size.GetOrientedSize(heading);
-      if (!position.IsInConstraints(size, currentSize)) {
+      if (!position.IsInConstraints(wallSize, currentSize)) {
         result = new RoomCoordinates();
         return false;
       }
