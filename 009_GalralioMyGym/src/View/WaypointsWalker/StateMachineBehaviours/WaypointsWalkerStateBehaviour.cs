@@ -98,7 +98,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours
                 var newPosition = Vector3.MoveTowards(this.waypointsWalker.transform.position, 
 					targetWaypoint.position,
                     moveDelta);
-				var deltaPos = Vector3.Distance(newPosition, this.waypointsWalker.transform.position);
+				var deltaPos = Vector3.Distance(this.waypointsWalker.transform.position, targetWaypoint.position);
 				if (deltaPos > Mathf.Epsilon)
 				{
 					this.waypointsWalker.transform.position = newPosition;
