@@ -131,16 +131,16 @@ namespace GalraLio.MyGym.View.WaypointsWalker
             }
 
             var activeRoute = routes[currentRoute_];
-            if (activeRoute == null) return;
+            if (activeRoute == null || targetWaypointIndex_ >= activeRoute.waypointsList.Length) return;
 
             var prevWp = activeRoute.waypointsList[previousWaypointIndex_];
             var targetWp = activeRoute.waypointsList[targetWaypointIndex_];
 
-			if ((prevWp != null && targetWp != null && prevWp.transform.hasChanged) || targetWp.transform.hasChanged)
+			if (prevWp != null && targetWp != null && ((prevWp.transform != null && prevWp.transform.hasChanged) || (targetWp.transform != null && targetWp.transform.hasChanged)))
 			{
 
 				// Fix up route, change transforms right here, before move.
-				if (Vector3.Distance(targetWp.transform.position, this.transform.position) > Mathf.Epsilon) {
+				if (Vector3.Distance(targetWp.position, this.transform.position) > Mathf.Epsilon) {
 
                     var currentPos = this.transform.position;
                     var closestOnLinePos = FindClosestPointOnLine(prevWp.position, targetWp.position, currentPos);
@@ -162,7 +162,8 @@ namespace GalraLio.MyGym.View.WaypointsWalker
 				// Clear changes.
                 foreach (var item in routes[currentRoute_].waypointsList)
                 {
-					item.transform.hasChanged = false;
+					if (item.transform != null)
+						item.transform.hasChanged = false;
                 }
 			}
 
@@ -236,12 +237,13 @@ namespace GalraLio.MyGym.View.WaypointsWalker
 
 		void SetToStartWaypoint()
 		{
-            transform.position = routes[currentRoute_].waypointsList[previousWaypointIndex_].transform.position;
-            transform.rotation = routes[currentRoute_].waypointsList[targetWaypointIndex_].transform.rotation;
+            transform.position = routes[currentRoute_].waypointsList[previousWaypointIndex_].position;
+            transform.rotation = routes[currentRoute_].waypointsList[targetWaypointIndex_].rotation;
 
             foreach(var wp in routes[currentRoute_].waypointsList)
             {
-                wp.transform.hasChanged = false;
+                if (wp.transform != null)
+                    wp.transform.hasChanged = false;
             }
 		}
 
