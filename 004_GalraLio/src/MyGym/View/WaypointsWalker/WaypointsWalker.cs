@@ -76,7 +76,8 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
         }
 
         /// <summary>
-        /// A fix-up waypoint overrides the route; otherwise -1 indexes mean no waypoint.
+        /// A fix-up waypoint overrides the route; otherwise -1 indexes, and the target index past
+        /// the end of a single-waypoint route, mean no waypoint.
         /// </summary>
         public Waypoint previousWaypoint {
             get {
@@ -92,7 +93,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
                 if(fixupTargetWaypoint != null)
                     return fixupTargetWaypoint;
 
-                return (currentRoute_ < 0 || targetWaypointIndex_ < 0 ? null : routes[currentRoute_].waypointsList[targetWaypointIndex_]);
+                return (currentRoute_ < 0 || targetWaypointIndex_ < 0 || targetWaypointIndex_ >= routes[currentRoute_].waypointsList.Length ? null : routes[currentRoute_].waypointsList[targetWaypointIndex_]);
             }
         }
 
