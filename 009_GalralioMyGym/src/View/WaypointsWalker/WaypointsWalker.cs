@@ -79,7 +79,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker
 		{
 			get { 
 					return fixupTargetWaypoint != null ? fixupTargetWaypoint :
-					(currentRoute_ >= 0 && targetWaypointIndex_ >= 0) ?
+					(currentRoute_ >= 0 && targetWaypointIndex_ >= 0 && targetWaypointIndex_ < routes[currentRoute_].waypointsList.Length) ?
 						routes[currentRoute_].waypointsList[targetWaypointIndex_] : null; 
 			}
 		}
