@@ -83,8 +83,8 @@ namespace View.Actors.Helpers
 			}
 			else
 			{
-				// Assumes the head list was built; a null list from setup makes this throw.
-				var numHeadVariations = bodyParts[(int)PersonAppearance.BodyPart.PartType.Head].Length;
+				// A null list from setup counts as no variations.
+				var numHeadVariations = bodyParts[(int)PersonAppearance.BodyPart.PartType.Head] == null ? 0 : bodyParts[(int)PersonAppearance.BodyPart.PartType.Head].Length;
 				for (int vidx = 0; vidx < numHeadVariations; ++vidx)
 				{
 					var variation = bodyParts[(int)PersonAppearance.BodyPart.PartType.Head][vidx];
@@ -100,7 +100,7 @@ namespace View.Actors.Helpers
 					}
 				}
 				// ---
-				var numBodyTypeVariations = bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].Length;
+				var numBodyTypeVariations = bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso] == null ? 0 : bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].Length;
 				for (int vidx = 0; vidx < numBodyTypeVariations; ++vidx)
 				{
 					var variation = bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso][vidx];
@@ -113,7 +113,7 @@ namespace View.Actors.Helpers
 						variation.SetActive(vidx == (int)appearance.bodyType);
 					}
 				}
-				numBodyTypeVariations = bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].Length;
+				numBodyTypeVariations = bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs] == null ? 0 : bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].Length;
 				for (int vidx = 0; vidx < numBodyTypeVariations; ++vidx)
 				{
 					var variation = bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs][vidx];
@@ -155,7 +155,7 @@ namespace View.Actors.Helpers
 					var bounds = meshRenderer.bounds;
 					// Only the centre is moved into a position relative to this object; the size
 					// stays the renderer's world size.
-					bounds.center = meshRenderer.transform.localPosition - this.gameObject.transform.localPosition;
+					bounds.center = this.gameObject.transform.InverseTransformPoint(meshRenderer.transform.position);
 					return bounds;
 				}
 			}
