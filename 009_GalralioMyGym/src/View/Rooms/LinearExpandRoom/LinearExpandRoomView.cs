@@ -151,7 +151,7 @@ namespace GalraLio.MyGym.View.Rooms.LinearExpandRoom
                     var attachment = targetPartRoot.Find(iconAttachmentObjectName);
                     if (attachment != null)
                     {
-                        if (expandOverheadIcon != null)
+                        if (expandOverheadIcon != null && expandOverheadIcon.icon != null)
                         {
                             expandOverheadIcon.icon.worldPositionProvider =
                                 new DynamicWorldPositionProvider(attachment, true);
@@ -159,7 +159,7 @@ namespace GalraLio.MyGym.View.Rooms.LinearExpandRoom
                                 IsActivated || expandLevel == 0;
                         }
 
-                        if (expandPendingOverheadIcon != null)
+                        if (expandPendingOverheadIcon != null && expandPendingOverheadIcon.icon != null)
                         {
                             expandPendingOverheadIcon.icon.worldPositionProvider =
                                 new DynamicWorldPositionProvider(attachment, true);
