@@ -313,6 +313,58 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(free, equipment.FindEquipmentById(id).placement);
         }
 
+        /// <summary>
+        /// Job 34's search for a free place for a bought machine, from where the room view starts
+        /// it (the room's far corner): with the Club's floor locked but for its first column, a
+        /// one-cell machine is given a place in that column.
+        /// </summary>
+        [Fact]
+        public void FreePlaceSearchFromTheFarCornerReachesTheFirstColumn()
+        {
+            var conductor = game.Get<IRoomManager>().GetView(RoomType.Club).RoomConductor;
+            var size = conductor.RoomSize;
+            var rest = new RoomCoordinates(size.x - 1, size.y);
+            Assert.True(conductor.CheckUnlockedCellsMap(new RoomCoordinates(1, 0), rest));
+            conductor.ChangeSectorAvailability(new RoomCoordinates(1, 0), rest, true);
+            try
+            {
+                var free = conductor.FindFreeSpace(new RoomCoordinates(1, 1), new GalraLio.MyGym.View.Rooms.FindPlacementOptions { StartingSearchPosition = size });
+
+                Assert.True(free.Position.IsValid);
+                Assert.Equal(0, free.Position.x);
+            }
+            finally
+            {
+                conductor.ChangeSectorAvailability(new RoomCoordinates(1, 0), rest, false);
+            }
+        }
+
+        /// <summary>
+        /// The same search for a machine longer than the free part of the Club is deep (its back
+        /// half locked): a 1x9 machine fits there only turned, and is given that turned place.
+        /// </summary>
+        [Fact]
+        public void FreePlaceSearchTurnsAMachineThatFitsOnlyTurned()
+        {
+            var conductor = game.Get<IRoomManager>().GetView(RoomType.Club).RoomConductor;
+            var size = conductor.RoomSize;
+            var back = new RoomCoordinates(0, size.y / 2);
+            var backSize = new RoomCoordinates(size.x, size.y - size.y / 2);
+            Assert.True(conductor.CheckUnlockedCellsMap(back, backSize));
+            conductor.ChangeSectorAvailability(back, backSize, true);
+            try
+            {
+                var free = conductor.FindFreeSpace(new RoomCoordinates(1, size.y / 2 + 1), GalraLio.MyGym.View.Rooms.FindPlacementOptions.None);
+
+                Assert.True(free.Position.IsValid);
+                Assert.Equal(1, free.Heading);
+            }
+            finally
+            {
+                conductor.ChangeSectorAvailability(back, backSize, false);
+            }
+        }
+
         /// <summary>Job 37: a sport resource is bought into storage, then its cooldown is skipped for bucks.</summary>
         [Fact]
         public void BuySportResourceThenSkipItsCooldownWithBucks()
