@@ -532,9 +532,8 @@ namespace GalraLio.MyGym.View.UI
 		
 		void Update()
 		{
-			// GetKey is true on every frame the key is held. After the first frame the callbacks
-			// are already null, so repeats only call Hide.
-			if(Input.GetKey(KeyCode.Escape))
+			// GetKeyDown is true only on the frame the key goes down, so this fires once per press.
+			if(Input.GetKeyDown(KeyCode.Escape))
 			{
 				OnCancelClick();
 			}
