@@ -37,6 +37,15 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 			NewItemsCountUpdated.AddListener(OnNewItemsUpdated);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (NewItemsCountUpdated != null)
+			{
+				NewItemsCountUpdated.RemoveListener(OnNewItemsUpdated);
+			}
+		}
+
 		#endregion Overrides
 
 		#region Methods
