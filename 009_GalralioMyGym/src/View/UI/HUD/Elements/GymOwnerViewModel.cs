@@ -292,6 +292,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
             }
             else
             {
+                IsSocialNetworksFriend = false;
                 CanBeFollowed = FriendsManager.CanAddMoreFollowers;
                 CanBeUnfollowed = type == PlayerType.Followee;
             }
