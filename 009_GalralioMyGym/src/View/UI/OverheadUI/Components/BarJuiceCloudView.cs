@@ -128,11 +128,13 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
             var baseRect = ((RectTransform)transform).rect;
             var imRect0  = images[0].rect;
             int itemsCount = 0;
-            // Items still running their hide tween are still active and are counted here.
+            // Items still running their hide tween are still active, so the count is capped at
+            // the number of items shown.
             foreach (BarJuiceCloudViewItem item in images)
             {
                 if(item.gameObject.activeSelf) itemsCount++;
             }
+            itemsCount = Mathf.Min(itemsCount, prevItemsCount);
             // Равномерное распределение
             for (int i = 0; i < itemsCount; i++)
             {
