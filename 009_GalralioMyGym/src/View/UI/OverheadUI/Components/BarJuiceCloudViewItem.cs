@@ -16,6 +16,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
         [HideInInspector]
         public float idleTweenDelay;
         private LTDescr tween;
+        private bool visibilityRequested;
 
         private Image img {
             get
@@ -66,15 +67,17 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
 
         private void Start()
         {
-            // Items start hidden and are shown only through visibility.
-            gameObject.SetActive(false);
+            // Items start hidden and are shown only through visibility, unless already shown.
+            if (!visibilityRequested)
+                gameObject.SetActive(false);
         }
         private void SetVisibility(bool value)
         {
-            // Compares against activeSelf, so hiding an item whose hide tween is still running
-            // does not restart it.
-            if (visibility == value)
+            // Compares against the last request, so hiding an item whose hide tween is still
+            // running does not restart it, and showing it again is not ignored.
+            if (visibilityRequested == value)
 				return;
+            visibilityRequested = value;
 
             if (value)
                 VisibilityTurnedOn();
@@ -85,6 +88,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
         private void VisibilityTurnedOn()
         {
             // Activation happens at zero scale, then scale is set to one.
+            LeanTween.cancel(leanTweenTransform.gameObject);
             transform.localScale = Vector3.zero;
             gameObject.SetActive(true);
             transform.localScale = Vector3.one;
@@ -115,7 +119,8 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
 
         private void VisibilityTurnedOffAnimEnded()
         {
-            gameObject.SetActive(false);
+            if (!visibilityRequested)
+                gameObject.SetActive(false);
         }
 	}
 }
