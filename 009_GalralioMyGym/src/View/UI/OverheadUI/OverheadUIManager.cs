@@ -82,7 +82,11 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
 			{
 				Debug.LogFormat("Some icons are still active! Count: {0}.", _icons.Count);
 			}
-			instance = null;
+			// A destroyed duplicate leaves the shared instance to the manager in use.
+			if (instance == this)
+			{
+				instance = null;
+			}
 		}
 
 		private void Update()
