@@ -59,7 +59,7 @@ namespace GalraLio.MyGym.View.UI
         /// already has height.
         /// </summary>
         void Reset() {
-            foreach (Transform child in txtTemplate.transform)
+            foreach (Transform child in containerRect)
             {
                 Destroy(child.gameObject);
             }
