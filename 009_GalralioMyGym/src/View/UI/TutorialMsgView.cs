@@ -182,8 +182,7 @@ namespace GalraLio.MyGym.View.UI
 		private void UpdateShadowRect()
 		{
 			// This returns early unless the center or size changed since the last layout. The
-			// buffers start at zero, so a first target with zero center and zero size never lays
-			// the parts out.
+			// first check always lays the parts out, even for a zero center and zero size.
 			if(!shadowTargeter.WasUpdated())
 				return;
 
@@ -224,6 +223,7 @@ namespace GalraLio.MyGym.View.UI
 
 			Vector2 centerBuffer;
 			Vector2 sizeBuffer;
+			bool isBufferSet;
 
 			private TutorialShadowTargeter()
 			{}
@@ -345,12 +345,13 @@ namespace GalraLio.MyGym.View.UI
 				Vector2 center = rectScreenCenter;
 				Vector2 size = rectSize;
 
-				bool isDifferent = ((center != centerBuffer) || (size != sizeBuffer));
+				bool isDifferent = (!isBufferSet || (center != centerBuffer) || (size != sizeBuffer));
 
 				if(isDifferent)
 				{
 					centerBuffer = center;
 					sizeBuffer = size;
+					isBufferSet = true;
 					return true;
 				}
 				else
