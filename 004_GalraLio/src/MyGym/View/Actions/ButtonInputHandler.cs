@@ -52,6 +52,7 @@ namespace GalraLio.MyGym.View.Actions
 					{
 						// Break keeps each event to one call per frame even if several buttons
 						// match.
+						if (string.IsNullOrEmpty(buttonName)) continue;
 						if (Input.GetButton(buttonName))
 						{
 							onButtonHeld.Invoke();
@@ -64,6 +65,7 @@ namespace GalraLio.MyGym.View.Actions
 				{
 					foreach (var buttonName in buttonNames)
 					{
+						if (string.IsNullOrEmpty(buttonName)) continue;
 						if (Input.GetButtonDown(buttonName))
 						{
 							onButtonDown.Invoke();
@@ -76,6 +78,7 @@ namespace GalraLio.MyGym.View.Actions
 				{
 					foreach (var buttonName in buttonNames)
 					{
+						if (string.IsNullOrEmpty(buttonName)) continue;
 						if (Input.GetButtonUp(buttonName))
 						{
 							onButtonUp.Invoke();
