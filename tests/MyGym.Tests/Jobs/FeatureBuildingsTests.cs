@@ -87,6 +87,33 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Row 52, the juice cloud over the bar: two juices of one recipe ready in the orders show
+        /// two juice images in it, the second a copy of the first made for it.
+        /// </summary>
+        [Fact]
+        public void JuiceBar_TwoReadyJuicesShowTwoImagesInTheJuiceCloud()
+        {
+            var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            Give(new Cost(Cost.CostType.BucksOnly, 50));
+            var have = storage.GetResourcesCount(fruit);
+            if (have > 0) storage.SpendResource(fruit, Gift, have);
+            while (juiceBar.Orders.Count > 0) Assert.True(juiceBar.ClaimOrder(0));
+            game.Frames(40);
+            Assert.True(juiceBar.BuyShortageOfFruits(recipe));
+            Assert.True(juiceBar.BuyShortageOfFruits(recipe));
+            foreach (var o in juiceBar.Orders) o.Time.FastForward(o.Time.SecondsToFinish + 1);
+
+            // The cloud takes the ready orders once a second.
+            game.Frames(40);
+            var cloud = GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView.instance;
+            var shown = cloud.GetComponentsInChildren<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudViewItem>(true)
+                .Count(i => i.gameObject.activeSelf);
+            Assert.Equal(2, shown);
+        }
+
+        /// <summary>
         /// Row 52, the juice bar add-on's shop: the camera taken to the juice cafe (open from the
         /// start, as its data says), the cafe takes it in and is the active room; there the shop's
         /// customize paints the cafe's floor: a floor of that shop dragged onto a tapped tile of the
