@@ -406,7 +406,7 @@ namespace GalraLio.MyGym.Presentation.Base
 
             if (myView != null)
             {
-                myView.OnHideHandler.RemoveListener(GoBackToMyView);
+                gui.sportsmenAgency.OnHideHandler.RemoveListener(GoBackToMyView);
                 logicFacade.DelayedInvoke(() =>
                 {
                     // Here the view is shown again only while no window is open.
