@@ -427,14 +427,14 @@ namespace GalraLio.MyGym.Presentation.Facades
 		}
 		public void UpdateBoardPlanks()
 		{
-			if (LaneQuest == null)
+			if (LaneQuest == null || questPlanksOnBoard == null)
 				return;
 
 			var visible = logic.CanUseMyFeature;
 
 			var list = LaneQuest.GetQuestList();
-			// Assumes Start found a GameObjectsArray with at least one element on the tagged
-			// board; otherwise questPlanksOnBoard stays null.
+			// Without a GameObjectsArray with at least one element on the tagged board,
+			// questPlanksOnBoard stays null and nothing is updated.
 			for (int j = 0; j < questPlanksOnBoard.Length; j++)
 			{
 				var anim = questPlanksOnBoard[j];
