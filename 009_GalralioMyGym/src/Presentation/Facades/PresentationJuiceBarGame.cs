@@ -626,7 +626,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         private void OnRoomActivatedEvent(string roomName)
         {
-            if(roomName == juiceBarRoomView.RoomName)
+            if(juiceBarRoomView != null && roomName == juiceBarRoomView.RoomName)
             {
                 UpdateActorsDisplayMode(roomName);
                 // Refreshes the storage counter on entering the room, since updates could have
@@ -637,7 +637,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         private void OnRoomDeactivatedEvent(string roomName)
         {
-            if(roomName == juiceBarRoomView.RoomName)
+            if(juiceBarRoomView != null && roomName == juiceBarRoomView.RoomName)
             {
                 UpdateActorsDisplayMode(roomName);
                 SelectTree(null);
