@@ -349,6 +349,41 @@ namespace MyGym.Tests.Jobs
             game.Dispatch("WindowHideRequest");
         }
 
+        /// <summary>
+        /// The board's claim with sportsmen missing, the bucks window's shop button: the sport
+        /// agency's buy tab takes the screen, and once it is closed, no other window open, the
+        /// board comes back.
+        /// </summary>
+        [Fact]
+        public void SportLaneQuest_AgencyOpenedForTheMissingSportsmen_GivesTheBoardBackWhenClosed()
+        {
+            Unlocked<LogicSportsmen>(RoomType.SportClub, DataTables.instance.balanceData.Agency.startLevel);
+            var lane = game.Get<SportLaneQuestLogic>();
+            var gui = Object.FindObjectOfType<GUIRoot>();
+            var board = gui.sportLaneQuest;
+            Give(new Cost(Cost.CostType.BucksOnly, 300));
+            if (lane.CurrentStateSkippable != null) SkipLaneCooldown(lane, board);
+            game.Dispatch("WindowHideRequest");
+            // The camera's move to the unlocked club ended, so no room change closes the windows.
+            game.Frames(300);
+            Assert.NotEmpty(lane.CurrentLaneQuest.GetQuest(0).GetSporsmenShortage(game.Get<LogicSportsmen>()));
+            board.Show();
+            game.Frames(2);
+            board.genericView.GetComponent<Button>("claimButton").onClick.Invoke();
+            game.Frames(2);
+            gui.confirmWithBucks.genericView.GetComponent<Button>("btnShop").onClick.Invoke();
+            game.Frames(2);
+            Assert.True(gui.sportsmenAgency.isVisible);
+            Assert.False(board.isVisible);
+
+            gui.sportsmenAgency.Hide();
+            game.Frames(2);
+
+            Assert.True(board.isVisible);
+            game.Dispatch("WindowHideRequest");
+            game.Frames(2);
+        }
+
         [Fact]
         public void SportsmanTraining_TheExerciseSpendsItsResource_AndTheSportsmanEndsItOfTheHigherType()
         {
