@@ -114,6 +114,41 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// The juice cloud over the bar claims the finished orders, and only those: an order made
+        /// and finished before two more were made sorts after them, so once the first of those is
+        /// done too, the finished ones are the first and the last; the one still being made stays.
+        /// </summary>
+        [Fact]
+        public void JuiceBar_TheCloudClaimsTheFinishedOrders_AndLeavesTheOneStillBeingMade()
+        {
+            var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            int makeFrames = (int)(recipe.make_time.TotalSeconds * 30) + 30;
+            while (juiceBar.Orders.Count > 0) Assert.True(juiceBar.ClaimOrder(0));
+            while (juiceBar.orderSlotsAvailable < 3)
+            {
+                Give(new Cost(Cost.CostType.BucksOnly, juiceBar.GetOrderUnlockCost()));
+                juiceBar.OnOrderSlotUnlockClick();
+            }
+            storage.AddResource(fruit, 3 * recipe.ingredients[fruit], true, Gift);
+            int juices = storage.GetResourcesCount(recipe.id);
+            Assert.True(juiceBar.Make(recipe));
+            game.Frames(makeFrames);
+            Assert.True(juiceBar.Make(recipe));
+            Assert.True(juiceBar.Make(recipe));
+            var made = juiceBar.Orders.ToList();
+            game.Frames(makeFrames);
+            Assert.Equal(new[] { true, false, true }, made.Select(o => o.Time.SecondsToFinish <= 0));
+
+            Object.FindObjectOfType<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView>().btn.onClick.Invoke();
+            game.Frames(2);
+
+            Assert.Same(made[1], juiceBar.Orders.Single());
+            Assert.Equal(juices + 2, storage.GetResourcesCount(recipe.id));
+        }
+
+        /// <summary>
         /// Row 52, the juice bar add-on's shop: the camera taken to the juice cafe (open from the
         /// start, as its data says), the cafe takes it in and is the active room; there the shop's
         /// customize paints the cafe's floor: a floor of that shop dragged onto a tapped tile of the
