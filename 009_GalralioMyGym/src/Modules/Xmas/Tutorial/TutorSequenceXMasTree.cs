@@ -42,6 +42,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         [Inject] public WindowWithOptionsRequest WindowRequestSignal { get; set; }
         private TreeView christmasTreeView;
         private UnityEngine.UI.Button overheadUIButton;
+        private UnityEngine.UI.Button.ButtonClickedEvent originalOnClick;
 
         public override string ID => "TutorSequenceXmasTree_2018";
 
@@ -109,9 +110,10 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                     new UnityEngine.Vector2(0, 100))
                 .Do(() =>
                 {
-                    // RemoveAllListeners stops the tree's normal click handling, so during the
+                    // The tree's own click event is set aside until the tap, so during the
                     // tutorial only OnClickTreeIcon runs.
-                    overheadUIButton.onClick.RemoveAllListeners();
+                    originalOnClick = overheadUIButton.onClick;
+                    overheadUIButton.onClick = new UnityEngine.UI.Button.ButtonClickedEvent();
                     overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                 })
                 .Until(treeClicked)
@@ -144,13 +146,15 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         }
 
         /// <summary>
-        /// Signal the step first, then drop the handler and the reference so a second click cannot
-        /// fire it again.
+        /// Signal the step first, then drop the handler, give the icon back its own click event and
+        /// drop the reference so a second click cannot fire it again.
         /// </summary>
         private void OnClickTreeIcon()
         {
             treeClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             // With a zero delay TapOnTree runs on a later frame, after the step change has been
             // processed.
