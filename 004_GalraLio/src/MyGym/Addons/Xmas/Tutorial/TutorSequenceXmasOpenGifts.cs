@@ -39,6 +39,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 
         private TreeView christmasTreeView;
         private Button overheadUIButton;
+        private Button.ButtonClickedEvent originalOnClick;
 
         private readonly UnityEvent cameraMovementComplete = new UnityEvent();
         private readonly UnityEvent treeClicked = new UnityEvent();
@@ -109,9 +110,10 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
                 .ShowRect(() => (RectTransform) overheadUIButton.transform, false)
                 .Do(() =>
                 {
-                    // Replaces the icon's listeners so that a tap reports only to the tutorial;
-                    // the tree tap happens in OnClickTreeIcon.
-                    overheadUIButton.onClick.RemoveAllListeners();
+                    // Sets the icon's own click event aside until the tap, so that a tap reports
+                    // only to the tutorial; the tree tap happens in OnClickTreeIcon.
+                    originalOnClick = overheadUIButton.onClick;
+                    overheadUIButton.onClick = new Button.ButtonClickedEvent();
                     overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                 })
                 .Until(treeClicked);
@@ -123,6 +125,8 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
         {
             treeClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             // Unlike the other tree tutorials, the tap runs straight away inside the click handler
             // rather than being deferred.
