@@ -31,6 +31,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 
         private TreeView christmasTreeView;
         private Button overheadUIButton;
+        private Button.ButtonClickedEvent originalOnClick;
 
         private readonly UnityEvent cameraMovementComplete = new UnityEvent();
         private readonly UnityEvent treeClicked = new UnityEvent();
@@ -102,9 +103,11 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
                 .LockCameraForStep()
                 .Do(() =>
                 {
-                    // Clearing the icon's own listeners means a tutorial tap only fires
-                    // treeClicked; the tree's normal action is replayed later in OnClickTreeIcon.
-                    overheadUIButton.onClick.RemoveAllListeners();
+                    // Setting the icon's own click event aside until the tap means a tutorial tap
+                    // only fires treeClicked; the tree's normal action is replayed later in
+                    // OnClickTreeIcon, which then gives the icon its own event back.
+                    originalOnClick = overheadUIButton.onClick;
+                    overheadUIButton.onClick = new Button.ButtonClickedEvent();
                     overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                 })
                 .Until(treeClicked);
@@ -118,6 +121,8 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
             // The listener is dropped after one tap so further clicks do not fire treeClicked
             // again.
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             // The real tap is deferred through Coroutiner with zero delay rather than run inside
             // the click handler that is still executing.
