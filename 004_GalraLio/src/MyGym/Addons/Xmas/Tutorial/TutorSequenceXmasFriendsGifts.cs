@@ -41,6 +41,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 
         private TreeView christmasTreeView;
         private Button overheadUIButton;
+        private Button.ButtonClickedEvent originalOnClick;
 
         private readonly UnityEvent cameraMovementComplete = new UnityEvent();
         private readonly UnityEvent presentStageFinished = new UnityEvent();
@@ -221,7 +222,8 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
                     .LockCameraForStep()
                     .Do(() =>
                     {
-                        overheadUIButton.onClick.RemoveAllListeners();
+                        originalOnClick = overheadUIButton.onClick;
+                        overheadUIButton.onClick = new Button.ButtonClickedEvent();
                         overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                     })
                     .Until(treeClicked);
@@ -272,6 +274,8 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
         {
             treeClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             Coroutiner.DelayedInvoke(() => christmasTreeView.TapOnTree(), 0);
         }
