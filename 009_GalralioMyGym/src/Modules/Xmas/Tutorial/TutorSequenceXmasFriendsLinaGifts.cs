@@ -34,6 +34,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         
         private TreeView christmasTreeView;
         private UnityEngine.UI.Button overheadUIButton;
+        private UnityEngine.UI.Button.ButtonClickedEvent originalOnClick;
 
         public override string ID => "TutorSequenceXmasFriendsLinaGifts_2018";
 
@@ -89,7 +90,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                     new UnityEngine.Vector2(0, 100))
                 .Do(() =>
                 {
-                    overheadUIButton.onClick.RemoveAllListeners();
+                    originalOnClick = overheadUIButton.onClick;
+                    overheadUIButton.onClick = new UnityEngine.UI.Button.ButtonClickedEvent();
                     overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                 })
                 .Until(treeClicked)
@@ -119,6 +121,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         {
             treeClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             // The actual tree tap is put off by one frame, the same as in the main tree tutorial.
             Coroutiner.DelayedInvoke(() => { christmasTreeView.TapOnTree(); }, 0f);
