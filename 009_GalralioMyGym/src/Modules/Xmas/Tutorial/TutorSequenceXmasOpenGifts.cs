@@ -38,6 +38,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
 
         private TreeView christmasTreeView;
         private UnityEngine.UI.Button overheadUIButton;
+        private UnityEngine.UI.Button.ButtonClickedEvent originalOnClick;
 
         public override string ID => "TutorSequenceXmasOpenGifts_2018";
 
@@ -95,7 +96,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                     new UnityEngine.Vector2(0, 100))
                 .Do(() =>
                 {
-                    overheadUIButton.onClick.RemoveAllListeners();
+                    originalOnClick = overheadUIButton.onClick;
+                    overheadUIButton.onClick = new UnityEngine.UI.Button.ButtonClickedEvent();
                     overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                 })
                 .LockCameraForStep()
@@ -112,6 +114,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         {
             treeClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             christmasTreeView.TapOnTree();
         }
