@@ -34,6 +34,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
 
         private TreeView christmasTreeView;
         private UnityEngine.UI.Button overheadUIButton;
+        private UnityEngine.UI.Button.ButtonClickedEvent originalOnClick;
 
         public override string ID => "TutorSequenceXmasDailyRewards_2018";
 
@@ -98,7 +99,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                  .ShowRect(() => (RectTransform)overheadUIButton.transform, false)
                 .Do(() =>
                 {
-                    overheadUIButton.onClick.RemoveAllListeners();
+                    originalOnClick = overheadUIButton.onClick;
+                    overheadUIButton.onClick = new UnityEngine.UI.Button.ButtonClickedEvent();
                     overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                 })
                 .Until(treeClicked);
@@ -110,6 +112,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         {
             treeClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             Coroutiner.DelayedInvoke(() => { christmasTreeView.TapOnTree(); }, 0f);
         }
