@@ -110,6 +110,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 		private readonly UnityEvent santaClicked = new UnityEvent();
 
 		private UnityEngine.UI.Button overheadUIButton = null;
+		private UnityEngine.UI.Button.ButtonClickedEvent originalOnClick = null;
 
 		public override void Start()
 		{
@@ -134,9 +135,10 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 					 .ShowOverheadArrowAt(() => santaView.iconHolder.icon.worldPositionProvider, new Vector3(0f, -10f), new Vector3(0f, 0f, 180f))
 					 .ShowRect(() => (RectTransform)overheadUIButton.transform, false)
 					 .Do(() => {
-							// RemoveAllListeners also drops the icon's own click handling, so
+							// The icon's own click event is set aside until the tap, so
 							// OnClickSantaIcon has to call santaView.OnTap itself.
-							overheadUIButton.onClick.RemoveAllListeners();
+							originalOnClick = overheadUIButton.onClick;
+							overheadUIButton.onClick = new UnityEngine.UI.Button.ButtonClickedEvent();
 							overheadUIButton.onClick.AddListener(OnClickSantaIcon);
 						})
 					 .Until(santaClicked);
@@ -214,6 +216,8 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 			// Santa is passed on through a zero-delay DelayedInvoke.
 			santaClicked.Invoke();
 			overheadUIButton.onClick.RemoveListener(OnClickSantaIcon);
+			overheadUIButton.onClick = originalOnClick;
+			originalOnClick = null;
 			overheadUIButton = null;
 			Coroutiner.DelayedInvoke(() =>
 			{
