@@ -41,6 +41,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         private readonly UnityEvent santaClicked = new UnityEvent();
 
         private Button overheadUIButton;
+        private Button.ButtonClickedEvent originalOnClick;
 
         private SantaView santaView;
         private PersonVisitor visitorWithReward;
@@ -113,9 +114,10 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                 .ShowRect(() => (RectTransform)overheadUIButton.transform, false)
                 .Do(() =>
                 {
-                    // Existing listeners are cleared, so a tap during this step runs only
-                    // OnClickSantaIcon, which opens Santa itself.
-                    overheadUIButton.onClick.RemoveAllListeners();
+                    // Existing listeners are set aside until the tap, so a tap during this step
+                    // runs only OnClickSantaIcon, which opens Santa itself.
+                    originalOnClick = overheadUIButton.onClick;
+                    overheadUIButton.onClick = new Button.ButtonClickedEvent();
                     overheadUIButton.onClick.AddListener(OnClickSantaIcon);
                 })
                 .Until(santaClicked);
@@ -199,6 +201,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         {
             santaClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickSantaIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
 
             // Santa's tap runs through a zero-delay DelayedInvoke, outside this click callback,
