@@ -11,8 +11,8 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
     using GalraLio.MyGym.Logic.Scenarios.Tutorial;
 
     /// <summary>
-    /// Watches for a particular equipment type to be created, gives it custom skip pricing and then
-    /// triggers this tutorial.
+    /// Watches for the first new equipment of a particular type, gives it custom skip pricing and
+    /// then triggers this tutorial.
     /// </summary>
     public class SkipDeliveryTutorialSequence : TutorialSequence
     {
@@ -79,6 +79,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
                 SkipCostPerMinute = .5f,
             };
             this.equipment = equipment;
+            EquipmentBirthEvent.Event -= OnEquipmentBirth;
             // The field is set first, so IsNeeded is already true when the sequences are
             // evaluated.
             Logic.StartNeededSequences();
