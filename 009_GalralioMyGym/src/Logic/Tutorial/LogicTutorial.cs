@@ -430,7 +430,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
 
         /// <summary>
         /// Subscribing and then unsubscribing at once makes sure any unsubscribe action runs, even
-        /// when the step never reached its subscribe phase.
+        /// when the step never reached its subscribe phase. The step counts as complete afterwards,
+        /// so a pending start or wait stops there.
         /// </summary>
         public void Destroy()
         {
@@ -438,6 +439,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
             {
                 TrySubscribe();
                 TryUnsubscribe();
+                complete = true;
             }
         }
 
@@ -448,6 +450,11 @@ namespace GalraLio.MyGym.Logic.Tutorial
             if (startDelay > 0f)
             {
                 yield return new WaitForSeconds(startDelay);
+            }
+
+            if (complete)
+            {
+                yield break;
             }
 
             TrySubscribe();
@@ -475,7 +482,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
                 {
                     // Several Until(Func) conditions are combined into one delegate that returns
                     // true only when every added condition is true.
-                    yield return new WaitUntil(() => untilFuncs());
+                    yield return new WaitUntil(() => complete || untilFuncs());
                     Complete(false);
                 }
             }
