@@ -555,8 +555,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
         }
 
         /// <summary>
-        /// The listener is added by a start action and removed at finish. An event raised before
-        /// the step's start actions run does not complete it.
+        /// The listener is added by a start action and removed at finish or when the step is
+        /// destroyed. An event raised before the step's start actions run does not complete it.
         /// </summary>
         public TutorStepLogic Until(UnityEvent finishOnEvent)
         {
@@ -572,7 +572,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
                 {
                     finishOnEvent.AddListener(action);
                 });
-            DoAtFinish(() =>
+            Subscribe(() => { }, () =>
             {
                 finishOnEvent.RemoveListener(action);
             });
@@ -594,7 +594,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
                 {
                     finishOnEvent.AddListener(action);
                 });
-            DoAtFinish(() =>
+            Subscribe(() => { }, () =>
             {
                 finishOnEvent.RemoveListener(action);
             });
