@@ -26,6 +26,13 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
 
             var eq = GetTargetEquip();
             
+            // With no equipment that the visitor can use, the step finishes without a target.
+            if (eq == null)
+            {
+                Finish();
+                return;
+            }
+
             // The equipment actor is looked up by the chosen equipment's id.
             equip.Value = Presenter.equipmentInteractionProvider.GetEquipmentActor(eq.id).gameObject;
             
