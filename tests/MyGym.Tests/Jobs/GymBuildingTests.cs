@@ -237,6 +237,23 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Jobs 39 and 63: the first new machine of type 3 takes the skip delivery tutorial's own
+        /// skip pricing (no skip for an ad); a second one built in the same session keeps the
+        /// assembly's skip settings.
+        /// </summary>
+        [Fact]
+        public void OnlyTheFirstNewMachineOfTheSkipDeliveryTutorialsTypeTakesItsPricing()
+        {
+            var equipment = game.Get<IEquipmentManager>();
+            ((EquipmentManagerBase)equipment).CreateEquipment(3, new EquipmentPlacement(new RoomCoordinates(2, 1), 0));
+            game.FinishTutorials();
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(3, new EquipmentPlacement(new RoomCoordinates(3, 1), 0));
+            game.FinishTutorials();
+
+            Assert.Same(equipment.AssemblySkipSettings, equipment.FindEquipmentById(id).SkipSettings);
+        }
+
+        /// <summary>
         /// Jobs 38 and 39 as the player taps a machine: while it assembles, the HUD's skip panel
         /// ends its timer and goes; idle, the HUD's exercise selector comes
         /// with the machine's exercises and its upgrade badge; the badge opens the upgrade window,
