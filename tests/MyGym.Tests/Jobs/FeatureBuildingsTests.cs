@@ -87,6 +87,68 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Row 52, the juice cloud over the bar: two juices of one recipe ready in the orders show
+        /// two juice images in it, the second a copy of the first made for it.
+        /// </summary>
+        [Fact]
+        public void JuiceBar_TwoReadyJuicesShowTwoImagesInTheJuiceCloud()
+        {
+            var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            Give(new Cost(Cost.CostType.BucksOnly, 50));
+            var have = storage.GetResourcesCount(fruit);
+            if (have > 0) storage.SpendResource(fruit, Gift, have);
+            while (juiceBar.Orders.Count > 0) Assert.True(juiceBar.ClaimOrder(0));
+            game.Frames(40);
+            Assert.True(juiceBar.BuyShortageOfFruits(recipe));
+            Assert.True(juiceBar.BuyShortageOfFruits(recipe));
+            foreach (var o in juiceBar.Orders) o.Time.FastForward(o.Time.SecondsToFinish + 1);
+
+            // The cloud takes the ready orders once a second.
+            game.Frames(40);
+            var cloud = GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView.instance;
+            var shown = cloud.GetComponentsInChildren<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudViewItem>(true)
+                .Count(i => i.gameObject.activeSelf);
+            Assert.Equal(2, shown);
+        }
+
+        /// <summary>
+        /// The juice cloud over the bar claims the finished orders, and only those: an order made
+        /// and finished before two more were made sorts after them, so once the first of those is
+        /// done too, the finished ones are the first and the last; the one still being made stays.
+        /// </summary>
+        [Fact]
+        public void JuiceBar_TheCloudClaimsTheFinishedOrders_AndLeavesTheOneStillBeingMade()
+        {
+            var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            int makeFrames = (int)(recipe.make_time.TotalSeconds * 30) + 30;
+            while (juiceBar.Orders.Count > 0) Assert.True(juiceBar.ClaimOrder(0));
+            while (juiceBar.orderSlotsAvailable < 3)
+            {
+                Give(new Cost(Cost.CostType.BucksOnly, juiceBar.GetOrderUnlockCost()));
+                juiceBar.OnOrderSlotUnlockClick();
+            }
+            storage.AddResource(fruit, 3 * recipe.ingredients[fruit], true, Gift);
+            int juices = storage.GetResourcesCount(recipe.id);
+            Assert.True(juiceBar.Make(recipe));
+            game.Frames(makeFrames);
+            Assert.True(juiceBar.Make(recipe));
+            Assert.True(juiceBar.Make(recipe));
+            var made = juiceBar.Orders.ToList();
+            game.Frames(makeFrames);
+            Assert.Equal(new[] { true, false, true }, made.Select(o => o.Time.SecondsToFinish <= 0));
+
+            Object.FindObjectOfType<GalraLio.MyGym.View.UI.OverheadUI.Components.BarJuiceCloudView>().btn.onClick.Invoke();
+            game.Frames(2);
+
+            Assert.Same(made[1], juiceBar.Orders.Single());
+            Assert.Equal(juices + 2, storage.GetResourcesCount(recipe.id));
+        }
+
+        /// <summary>
         /// Row 52, the juice bar add-on's shop: the camera taken to the juice cafe (open from the
         /// start, as its data says), the cafe takes it in and is the active room; there the shop's
         /// customize paints the cafe's floor: a floor of that shop dragged onto a tapped tile of the
@@ -320,6 +382,41 @@ namespace MyGym.Tests.Jobs
             Assert.NotEmpty(lane.CurrentLaneQuest.GetQuestList());
             Assert.DoesNotContain(lane.CurrentLaneQuest.GetQuestList(), q => q.Claimed);
             game.Dispatch("WindowHideRequest");
+        }
+
+        /// <summary>
+        /// The board's claim with sportsmen missing, the bucks window's shop button: the sport
+        /// agency's buy tab takes the screen, and once it is closed, no other window open, the
+        /// board comes back.
+        /// </summary>
+        [Fact]
+        public void SportLaneQuest_AgencyOpenedForTheMissingSportsmen_GivesTheBoardBackWhenClosed()
+        {
+            Unlocked<LogicSportsmen>(RoomType.SportClub, DataTables.instance.balanceData.Agency.startLevel);
+            var lane = game.Get<SportLaneQuestLogic>();
+            var gui = Object.FindObjectOfType<GUIRoot>();
+            var board = gui.sportLaneQuest;
+            Give(new Cost(Cost.CostType.BucksOnly, 300));
+            if (lane.CurrentStateSkippable != null) SkipLaneCooldown(lane, board);
+            game.Dispatch("WindowHideRequest");
+            // The camera's move to the unlocked club ended, so no room change closes the windows.
+            game.Frames(300);
+            Assert.NotEmpty(lane.CurrentLaneQuest.GetQuest(0).GetSporsmenShortage(game.Get<LogicSportsmen>()));
+            board.Show();
+            game.Frames(2);
+            board.genericView.GetComponent<Button>("claimButton").onClick.Invoke();
+            game.Frames(2);
+            gui.confirmWithBucks.genericView.GetComponent<Button>("btnShop").onClick.Invoke();
+            game.Frames(2);
+            Assert.True(gui.sportsmenAgency.isVisible);
+            Assert.False(board.isVisible);
+
+            gui.sportsmenAgency.Hide();
+            game.Frames(2);
+
+            Assert.True(board.isVisible);
+            game.Dispatch("WindowHideRequest");
+            game.Frames(2);
         }
 
         [Fact]

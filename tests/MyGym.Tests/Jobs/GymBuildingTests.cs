@@ -237,6 +237,23 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Jobs 39 and 63: the first new machine of type 3 takes the skip delivery tutorial's own
+        /// skip pricing (no skip for an ad); a second one built in the same session keeps the
+        /// assembly's skip settings.
+        /// </summary>
+        [Fact]
+        public void OnlyTheFirstNewMachineOfTheSkipDeliveryTutorialsTypeTakesItsPricing()
+        {
+            var equipment = game.Get<IEquipmentManager>();
+            ((EquipmentManagerBase)equipment).CreateEquipment(3, new EquipmentPlacement(new RoomCoordinates(2, 1), 0));
+            game.FinishTutorials();
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(3, new EquipmentPlacement(new RoomCoordinates(3, 1), 0));
+            game.FinishTutorials();
+
+            Assert.Same(equipment.AssemblySkipSettings, equipment.FindEquipmentById(id).SkipSettings);
+        }
+
+        /// <summary>
         /// Jobs 38 and 39 as the player taps a machine: while it assembles, the HUD's skip panel
         /// ends its timer and goes; idle, the HUD's exercise selector comes
         /// with the machine's exercises and its upgrade badge; the badge opens the upgrade window,
@@ -311,6 +328,58 @@ namespace MyGym.Tests.Jobs
             actor.SetPlacement(free);
 
             Assert.Equal(free, equipment.FindEquipmentById(id).placement);
+        }
+
+        /// <summary>
+        /// Job 34's search for a free place for a bought machine, from where the room view starts
+        /// it (the room's far corner): with the Club's floor locked but for its first column, a
+        /// one-cell machine is given a place in that column.
+        /// </summary>
+        [Fact]
+        public void FreePlaceSearchFromTheFarCornerReachesTheFirstColumn()
+        {
+            var conductor = game.Get<IRoomManager>().GetView(RoomType.Club).RoomConductor;
+            var size = conductor.RoomSize;
+            var rest = new RoomCoordinates(size.x - 1, size.y);
+            Assert.True(conductor.CheckUnlockedCellsMap(new RoomCoordinates(1, 0), rest));
+            conductor.ChangeSectorAvailability(new RoomCoordinates(1, 0), rest, true);
+            try
+            {
+                var free = conductor.FindFreeSpace(new RoomCoordinates(1, 1), new GalraLio.MyGym.View.Rooms.FindPlacementOptions { StartingSearchPosition = size });
+
+                Assert.True(free.Position.IsValid);
+                Assert.Equal(0, free.Position.x);
+            }
+            finally
+            {
+                conductor.ChangeSectorAvailability(new RoomCoordinates(1, 0), rest, false);
+            }
+        }
+
+        /// <summary>
+        /// The same search for a machine longer than the free part of the Club is deep (its back
+        /// half locked): a 1x9 machine fits there only turned, and is given that turned place.
+        /// </summary>
+        [Fact]
+        public void FreePlaceSearchTurnsAMachineThatFitsOnlyTurned()
+        {
+            var conductor = game.Get<IRoomManager>().GetView(RoomType.Club).RoomConductor;
+            var size = conductor.RoomSize;
+            var back = new RoomCoordinates(0, size.y / 2);
+            var backSize = new RoomCoordinates(size.x, size.y - size.y / 2);
+            Assert.True(conductor.CheckUnlockedCellsMap(back, backSize));
+            conductor.ChangeSectorAvailability(back, backSize, true);
+            try
+            {
+                var free = conductor.FindFreeSpace(new RoomCoordinates(1, size.y / 2 + 1), GalraLio.MyGym.View.Rooms.FindPlacementOptions.None);
+
+                Assert.True(free.Position.IsValid);
+                Assert.Equal(1, free.Heading);
+            }
+            finally
+            {
+                conductor.ChangeSectorAvailability(back, backSize, false);
+            }
         }
 
         /// <summary>Job 37: a sport resource is bought into storage, then its cooldown is skipped for bucks.</summary>

@@ -354,14 +354,16 @@ namespace View.Rooms {
       }
 
       // #3 vertical
+      var wallMaxX = currentSize.x - wallSize.y;
+      var floorMaxX = currentSize.x - size.y;
       skip = true;
       for (var y = 0; y < currentSize.y - wallSize.y; y++) {
-        if (wallOccupationMap.IsOccupied(wallMaxY, y, wallSizeWithMarginRotated.x, wallSizeWithMarginRotated.y) == false) {
-          if (occupiesFloorSpace && occupationMap.IsOccupied(floorMaxY, y, sizeRotated.x, sizeRotated.y)) {
+        if (wallOccupationMap.IsOccupied(wallMaxX, y, wallSizeWithMarginRotated.x, wallSizeWithMarginRotated.y) == false) {
+          if (occupiesFloorSpace && occupationMap.IsOccupied(floorMaxX, y, sizeRotated.x, sizeRotated.y)) {
             skip = true;
             continue;
           }
-          result.position.x = floorMaxY;
+          result.position.x = floorMaxX;
           result.position.y = y + (skip ? 0 : sizeHalfDifference);
           result.heading = 3;
           return result;
@@ -378,10 +380,10 @@ namespace View.Rooms {
     /// Clamps a position to room's constraints, snapping wall mounted equipment to the nearest wall.
     /// </summary>
     public bool ClampToContraints(RoomCoordinates position, RoomCoordinates size, bool wallMounted, out RoomCoordinates result, ref int heading) {
-      // This is the size oriented by the incoming heading. It is used for the blocked-cell test
-      // and for clamping.
+      // This is the size oriented by the incoming heading. It is used for the bounds test, the
+      // blocked-cell test and for clamping.
       var wallSize = size.GetOrientedSize(heading);
-      if (!position.IsInConstraints(size, currentSize)) {
+      if (!position.IsInConstraints(wallSize, currentSize)) {
         result = new RoomCoordinates();
         return false;
       }

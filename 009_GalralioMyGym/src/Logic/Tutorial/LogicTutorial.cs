@@ -430,7 +430,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
 
         /// <summary>
         /// Subscribing and then unsubscribing at once makes sure any unsubscribe action runs, even
-        /// when the step never reached its subscribe phase.
+        /// when the step never reached its subscribe phase. The step counts as complete afterwards,
+        /// so a pending start or wait stops there.
         /// </summary>
         public void Destroy()
         {
@@ -438,6 +439,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
             {
                 TrySubscribe();
                 TryUnsubscribe();
+                complete = true;
             }
         }
 
@@ -448,6 +450,11 @@ namespace GalraLio.MyGym.Logic.Tutorial
             if (startDelay > 0f)
             {
                 yield return new WaitForSeconds(startDelay);
+            }
+
+            if (complete)
+            {
+                yield break;
             }
 
             TrySubscribe();
@@ -473,10 +480,9 @@ namespace GalraLio.MyGym.Logic.Tutorial
 
                 if (untilFuncs != null && !complete)
                 {
-                    // Several Until(Func) conditions are combined into one multicast delegate, and
-                    // calling it returns only the last condition's result, so only the most
-                    // recently added condition is waited on.
-                    yield return new WaitUntil(() => untilFuncs());
+                    // Several Until(Func) conditions are combined into one delegate that returns
+                    // true only when every added condition is true.
+                    yield return new WaitUntil(() => complete || untilFuncs());
                     Complete(false);
                 }
             }
@@ -549,8 +555,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
         }
 
         /// <summary>
-        /// The listener is added by a start action and removed at finish. An event raised before
-        /// the step's start actions run does not complete it.
+        /// The listener is added by a start action and removed at finish or when the step is
+        /// destroyed. An event raised before the step's start actions run does not complete it.
         /// </summary>
         public TutorStepLogic Until(UnityEvent finishOnEvent)
         {
@@ -566,7 +572,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
                 {
                     finishOnEvent.AddListener(action);
                 });
-            DoAtFinish(() =>
+            Subscribe(() => { }, () =>
             {
                 finishOnEvent.RemoveListener(action);
             });
@@ -588,7 +594,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
                 {
                     finishOnEvent.AddListener(action);
                 });
-            DoAtFinish(() =>
+            Subscribe(() => { }, () =>
             {
                 finishOnEvent.RemoveListener(action);
             });
@@ -608,7 +614,8 @@ namespace GalraLio.MyGym.Logic.Tutorial
             }
             else
             {
-                untilFuncs += condition;
+                var previous = untilFuncs;
+                untilFuncs = () => previous() && condition();
             }
 
             return this;

@@ -125,7 +125,7 @@ namespace GalraLio.MyGym.Core.Network.Core
 
             // Passes if any Content-Type value contains the expected one, so parameters like a
             // charset suffix are tolerated.
-            if (rh.contentType != null && request.Response.GetHeaderValues("Content-Type").All(s => !s.Contains(rh.contentType)))
+            if (rh.contentType != null && (request.Response.GetHeaderValues("Content-Type")?.All(s => !s.Contains(rh.contentType)) ?? true))
             {
                 Debug.LogError($"REST request {requestInfo}. Wrong response Content-Type header. Response code: {request.Response.StatusCode}. "
                                + $"Expected Content-Type: '{rh.contentType}', server returned: '{request.Response.GetFirstHeaderValue("Content-Type")}'.");
@@ -169,9 +169,9 @@ namespace GalraLio.MyGym.Core.Network.Core
             {
                 try
                 {
-                    // Uses the current culture for conversion, e.g. a decimal separator may differ
-                    // by locale.
-                    responseData = System.Convert.ChangeType(request.Response.DataAsText, responseDataType);
+                    // Uses the invariant culture for conversion, so the decimal separator does not
+                    // depend on the locale.
+                    responseData = System.Convert.ChangeType(request.Response.DataAsText, responseDataType, System.Globalization.CultureInfo.InvariantCulture);
                     return (TStatus) (object) rhStatusCode;
                 }
                 catch (System.Exception e)

@@ -34,6 +34,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
 
         private TreeView christmasTreeView;
         private UnityEngine.UI.Button overheadUIButton;
+        private UnityEngine.UI.Button.ButtonClickedEvent originalOnClick;
 
         public override string ID => "TutorSequenceXmasDailyRewards_2018";
 
@@ -58,7 +59,11 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         {
             // The plane is horizontal and passes through the world origin, at y = 0.
             var floorPlane = new UnityEngine.Plane(Vector3.up, Vector3.zero);
-            var projectedAnchorPos = Vector3.zero;
+            // MoveCamera takes its target when the step is built, so the anchor is computed here as well.
+            var initialRay = new Ray(christmasTreeView.transform.position + new Vector3(0, 0.2f, 0), Camera.main.transform.forward);
+            var projectedAnchorPos = floorPlane.Raycast(initialRay, out var initialDist)
+                ? initialRay.GetPoint(initialDist)
+                : christmasTreeView.iconAnchor.position;
             
             AddStep().DebugName("Camera Movement").ShowBlockRect(false)
                 .Do(() =>
@@ -94,7 +99,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
                  .ShowRect(() => (RectTransform)overheadUIButton.transform, false)
                 .Do(() =>
                 {
-                    overheadUIButton.onClick.RemoveAllListeners();
+                    originalOnClick = overheadUIButton.onClick;
+                    overheadUIButton.onClick = new UnityEngine.UI.Button.ButtonClickedEvent();
                     overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                 })
                 .Until(treeClicked);
@@ -106,6 +112,8 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         {
             treeClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             Coroutiner.DelayedInvoke(() => { christmasTreeView.TapOnTree(); }, 0f);
         }

@@ -41,6 +41,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 
         private TreeView christmasTreeView;
         private Button overheadUIButton;
+        private Button.ButtonClickedEvent originalOnClick;
 
         private readonly UnityEvent cameraMovementComplete = new UnityEvent();
         private readonly UnityEvent presentStageFinished = new UnityEvent();
@@ -59,7 +60,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
             {
                 // Outside the tree-tutorial period or outside main mode, it is needed only once
                 // the initial part is complete. Otherwise it needs the minimum level, a finished
-                // tree tutorial, and a stage of NotStarted or DemoModePartComplete.
+                // tree tutorial, and a stage of Initial or DemoModePartComplete.
                 return
                     !Timeline.ItsTimeToPresentChristmassTreeTutorial ||
                     !Game.IsInMainMode
@@ -68,7 +69,7 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
                         : PlayerProfile.level >= Config.MinLevelToParticipate &&
                           Logic.IsTutorialFinished<TutorSequenceXmasTree>() &&
                           (XMasTutorialSharedState.FriendsGiftsTutorialStage ==
-                            FriendsGiftsTutorialStage.NotStarted ||
+                            FriendsGiftsTutorialStage.Initial ||
                             XMasTutorialSharedState.FriendsGiftsTutorialStage ==
                             FriendsGiftsTutorialStage.DemoModePartComplete);
             }
@@ -98,12 +99,12 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
 
         public override void Start()
         {
-            // With NotStarted the visit-a-friend walkthrough is built; any other stage in main
+            // With Initial the visit-a-friend walkthrough is built; any other stage in main
             // mode gets only the step that re-enables saving.
             if (Game.IsInMainMode)
             {
                 if (XMasTutorialSharedState.FriendsGiftsTutorialStage ==
-                    FriendsGiftsTutorialStage.NotStarted)
+                    FriendsGiftsTutorialStage.Initial)
                 {
                     AddStep()
                         .DebugName("Greeting 1")
@@ -221,7 +222,8 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
                     .LockCameraForStep()
                     .Do(() =>
                     {
-                        overheadUIButton.onClick.RemoveAllListeners();
+                        originalOnClick = overheadUIButton.onClick;
+                        overheadUIButton.onClick = new Button.ButtonClickedEvent();
                         overheadUIButton.onClick.AddListener(OnClickTreeIcon);
                     })
                     .Until(treeClicked);
@@ -272,6 +274,8 @@ namespace GalraLio.MyGym.Addons.Xmas.Tutorial
         {
             treeClicked.Invoke();
             overheadUIButton.onClick.RemoveListener(OnClickTreeIcon);
+            overheadUIButton.onClick = originalOnClick;
+            originalOnClick = null;
             overheadUIButton = null;
             Coroutiner.DelayedInvoke(() => christmasTreeView.TapOnTree(), 0);
         }

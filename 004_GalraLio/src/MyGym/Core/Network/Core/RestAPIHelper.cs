@@ -139,7 +139,7 @@ namespace GalraLio.MyGym.Core.Network.Core {
 
 			// This is a substring match against every Content-Type value, so "application/json"
 			// also matches "application/json; charset=utf-8".
-			if (rh.contentType != null && request.Response.GetHeaderValues("Content-Type").All(s => !s.Contains(rh.contentType))) {
+			if (rh.contentType != null && (request.Response.GetHeaderValues("Content-Type")?.All(s => !s.Contains(rh.contentType)) ?? true)) {
 				Debug.LogError(
 					$"REST request {requestInfo}. Wrong response Content-Type header. Response code: {request.Response.StatusCode}. " +
 					$"Expected Content-Type: '{rh.contentType}', server returned: '{request.Response.GetFirstHeaderValue("Content-Type")}'.");
@@ -184,9 +184,9 @@ namespace GalraLio.MyGym.Core.Network.Core {
 				}
 			} else if (responseDataType.IsPrimitive) {
 				try {
-					// Uses the current culture, so a decimal separator in the text can fail or
-					// misparse under some locales.
-					responseData = Convert.ChangeType(request.Response.DataAsText, responseDataType);
+					// Uses the invariant culture, so a decimal separator in the text parses the same
+					// under every locale.
+					responseData = Convert.ChangeType(request.Response.DataAsText, responseDataType, System.Globalization.CultureInfo.InvariantCulture);
 					status = rhStatusCode;
 				}
 				catch (Exception exception) {
