@@ -94,11 +94,8 @@ namespace MyGym.Tests.Jobs
         public void JuiceBar_TwoReadyJuicesShowTwoImagesInTheJuiceCloud()
         {
             var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
-            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var recipe = RecipeOfOneFruitWithNoneInStorage();
             var fruit = recipe.ingredients.Keys.Single();
-            Give(new Cost(Cost.CostType.BucksOnly, 50));
-            var have = storage.GetResourcesCount(fruit);
-            if (have > 0) storage.SpendResource(fruit, Gift, have);
             while (juiceBar.Orders.Count > 0) Assert.True(juiceBar.ClaimOrder(0));
             game.Frames(40);
             Assert.True(juiceBar.BuyShortageOfFruits(recipe));
@@ -218,11 +215,8 @@ namespace MyGym.Tests.Jobs
         public void JuiceBar_RecipeShortOfFruitsIsRefused_AndTheShortageIsBoughtWithBucksIntoAnOrder()
         {
             var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
-            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var recipe = RecipeOfOneFruitWithNoneInStorage();
             var fruit = recipe.ingredients.Keys.Single();
-            Give(new Cost(Cost.CostType.BucksOnly, 50));
-            var have = storage.GetResourcesCount(fruit);
-            if (have > 0) storage.SpendResource(fruit, Gift, have);
             int orders = juiceBar.Orders.Count, bucks = wallet.GetAmountOf(CurrencyType.FitBucks);
 
             // The recipe dropped on the order panel without its fruits: refused, nothing spent.
@@ -635,6 +629,17 @@ namespace MyGym.Tests.Jobs
                 }
             }
             game.Dispatch("WindowHideRequest");
+        }
+
+        /// <summary>A juice recipe of one fruit, with bucks given and none of its fruit left in the storage.</summary>
+        private GalraLio.MyGym.Data.JuiceBar.JuiceRecipesTableData RecipeOfOneFruitWithNoneInStorage()
+        {
+            var recipe = DataTables.instance.juiceRecipes.First(r => r.ingredients.Count == 1);
+            var fruit = recipe.ingredients.Keys.Single();
+            Give(new Cost(Cost.CostType.BucksOnly, 50));
+            var have = storage.GetResourcesCount(fruit);
+            if (have > 0) storage.SpendResource(fruit, Gift, have);
+            return recipe;
         }
 
         private void Give(Cost cost)
