@@ -44,6 +44,12 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 			DailyQuestsCountUpdated.AddListener(OnDailyQuestsUpdated);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			DailyQuestsCountUpdated.RemoveListener(OnDailyQuestsUpdated);
+		}
+
 		#endregion Overrides
 
 		#region Methods
