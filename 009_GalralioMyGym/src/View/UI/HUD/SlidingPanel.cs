@@ -36,7 +36,7 @@ namespace GalraLio.MyGym.View.UI.HUD
             {
                 // Siblings are every SlidingPanel under the parent, including this one, which Show
                 // skips.
-                siblings = transform.parent.gameObject.GetComponentsInChildren<SlidingPanel>();
+                siblings = transform.parent.gameObject.GetComponentsInChildren<SlidingPanel>(true);
             }
         }
 
