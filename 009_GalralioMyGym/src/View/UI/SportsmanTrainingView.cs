@@ -18,7 +18,7 @@ namespace GalraLio.MyGym.View.UI
 			base.Awake();
 			// An array assigned in the Inspector wins; children are only scanned when none was
 			// assigned.
-			if (exerciceViews == null)
+			if (exerciceViews == null || exerciceViews.Length == 0)
 			{
 				exerciceViews = gameObject.GetComponentsInChildren<SportsmanTrainingExerciceView>();
 			}
