@@ -133,7 +133,7 @@ namespace GalraLio.MyGym.View.UI
         {
             // Uses the offset from the center to the min corner, then doubles it to get the full
             // size.
-            Vector3 min = rectTransform.TransformPoint(rectTransform.rect.center + rectTransform.rect.min);
+            Vector3 min = rectTransform.TransformPoint(rectTransform.rect.min);
             Vector3 center = rectTransform.TransformPoint(rectTransform.rect.center);
 
             Vector2 minScreen = RectTransformUtility.WorldToScreenPoint(guiCamera, min);
