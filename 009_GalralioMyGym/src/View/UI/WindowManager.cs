@@ -139,6 +139,14 @@ namespace GalraLio.MyGym.View.UI
 		    // A type not registered through AddWindow is built from its prefab on every request,
 		    // and that copy is tracked in openWindowsFromResources rather than in wnds.
 		    if (!wnds.ContainsKey(id)) {
+			    if (curType.Equals(id)) {
+				    var stale = openWindowsFromResources.Where(o => o.Type.Equals(id)).ToList();
+				    foreach (var old in stale) {
+					    old.BeforeClose();
+					    UnityEngine.Object.Destroy(old.gameObject);
+					    openWindowsFromResources.Remove(old);
+				    }
+			    }
 			    var window = WindowPrefabProvider.GetWindowById(id);
 
 			    Transform parent;
@@ -356,6 +364,12 @@ namespace GalraLio.MyGym.View.UI
 			    hud.modalModeConfirm = false;
 		    }	
 		    overheadUIOn = true;
+		    if (curType.Equals(type)) {
+			    curType = new NoWindow();
+			    hud.wndMode = false;
+			    OnWindowCloseEvent?.Invoke(type);
+			    WindowClosed.Dispatch(type);
+		    }
 		    // Destruction is delayed by 0.02 seconds. The loop walks the original list and removes
 		    // from a copy, so the list being iterated is never changed.
 		    DG.Tweening.DOVirtual.DelayedCall(0.02f, () => {
