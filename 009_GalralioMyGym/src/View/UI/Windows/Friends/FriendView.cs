@@ -373,6 +373,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Friends
 			// Friends tab.
 			AllFriends = AllFriends.Where(model => model.Player.IsLina).ToList();
 			CurrentCategory = CategoryByType(FriendsTabType.Friends);
+			CurrentCategory.PrepareWindow();
 		}
 
 		protected override void OnNetworkEnabled()
