@@ -38,10 +38,9 @@ namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours
             if (waypointsWalker != null)
 			{
 			    if (movementSpeeds == null) movementSpeeds = GetMovementSpeeds();
-                if (movementSpeeds != null && 
-					speedMultiplierParamId != 0)
+                if (movementSpeeds != null)
                 {
-                    UpdateSpeedMultiplierParam(animator, GetMovementSpeedMultiplier(0));
+                    if (speedMultiplierParamId != 0) UpdateSpeedMultiplierParam(animator, GetMovementSpeedMultiplier(0));
                     entered = true;
                 }
             }
@@ -79,7 +78,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours
                 switch (targetWaypoint.movementSwitchMode)
                 {
                     case Waypoint.MovementSwitchMode.Jump:
-                        moveDelta *= movementSpeeds.moveSpeed;
+                        moveDelta *= movementSpeeds.moveSpeed * targetWaypoint.movementSpeedMultiplier;
                         break;
                     case Waypoint.MovementSwitchMode.Interpolate:
 
@@ -122,7 +121,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours
 				{
                     if (targetWaypoint.atWaypointSignal && atWaypointParamId != 0) animator.SetBool(atWaypointParamId, true);
                     this.waypointsWalker.SetNextTargetWaypoint();
-                    UpdateSpeedMultiplierParam(animator, GetMovementSpeedMultiplier(0));
+                    if (speedMultiplierParamId != 0) UpdateSpeedMultiplierParam(animator, GetMovementSpeedMultiplier(0));
 				}
             }
         }
