@@ -226,7 +226,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker
 				}
 				else {
 					previousWaypointIndex_ = 0;
-					targetWaypointIndex_ = routes[currentRoute_].waypointsList.Length;
+					targetWaypointIndex_ = routes[currentRoute_].waypointsList.Length - 1;
 				}
 
 				return true;
