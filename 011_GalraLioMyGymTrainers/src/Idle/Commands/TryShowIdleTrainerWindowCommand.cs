@@ -28,6 +28,7 @@ namespace GalraLio.MyGym.Trainers.Idle.Commands
       if (LogicIdleTrainer.RewardCoins == null)
         return;
 
+      Retain();
       TryShowWindow();
     }
 
