@@ -38,6 +38,8 @@ namespace GalraLio.MyGym.View.WheelOfFortune
 
 		public void Spin()
 		{
+			if (this.spinning)
+				return;
 			randomTime = Random.Range(1, 1);
 			this.itemNumber = this.WheelOfFortune.Spin();
 			// Two backward turns per randomTime, then back by the slot index. With randomTime 1
