@@ -11,8 +11,8 @@ namespace Firebase.Plugins
     {
         public Task Init()
         {
-            // Returns null rather than a completed task, so awaiting this throws.
-            return null;
+            // Returns a completed task, so awaiting this succeeds.
+            return Task.CompletedTask;
         }
 
         public Task FetchAsync()
