@@ -111,14 +111,15 @@ namespace GalraLio.MyGym.View.UI
             genericView.SetButtonCallback("btnCancel", OnCancelClick);
             genericView.SetButtonCallback("btnConfirm", OnConfirmClick);
 
-            // Hiding the window counts as cancelling. OnCancel is cleared after its call so it
+            // Hiding the window counts as cancelling. OnCancel is cleared before its call so it
             // runs at most once.
             OnHide_Callback = () =>
             {
                 if(OnCancel!=null)
                 {
-                    OnCancel();
+                    var callback = OnCancel;
                     OnCancel = null;
+                    callback();
                 }
             };
         }
