@@ -271,7 +271,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
                 // against the follower limit.
                 if (player.Type == PlayerType.Followee)
                 {
-                    CanBeFollowed = FriendsManager.CanAddMoreFollowers;
+                    CanBeFollowed = !CanBeUnfollowed && FriendsManager.CanAddMoreFollowers;
                 }
             }
         }
@@ -293,7 +293,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
             else
             {
                 IsSocialNetworksFriend = false;
-                CanBeFollowed = FriendsManager.CanAddMoreFollowers;
+                CanBeFollowed = type != PlayerType.Followee && FriendsManager.CanAddMoreFollowers;
                 CanBeUnfollowed = type == PlayerType.Followee;
             }
         }
