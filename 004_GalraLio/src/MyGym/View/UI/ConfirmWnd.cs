@@ -72,13 +72,14 @@ namespace GalraLio.MyGym.View.UI
             this.genericView.SetButtonCallback("btnCancel", this.OnCancelClick);
             this.genericView.SetButtonCallback("btnConfirm", this.OnConfirmClick);
 
-			// Hiding the window in any other way counts as a cancel. The callback is cleared after
+			// Hiding the window in any other way counts as a cancel. The callback is cleared before
 			// it runs, so it fires at most once per showing.
 			OnHide_Callback = ()=>{
 				if(OnCancel != null)
 				{
-					OnCancel();
+					System.Action cached = OnCancel;
 					OnCancel = null;
+					cached();
 				}
 			};
 		}
