@@ -115,7 +115,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
             }
             else if (player.Type == PlayerType.Followee)
             {
-                CanBeFollowed = FriendsManager.CanAddMoreFollowers;
+                CanBeFollowed = !CanBeUnfollowed && FriendsManager.CanAddMoreFollowers;
             }
 
         }
@@ -135,7 +135,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
             else
             {
                 IsSocialNetworksFriend = false;
-                CanBeFollowed = FriendsManager.CanAddMoreFollowers;
+                CanBeFollowed = type != PlayerType.Followee && FriendsManager.CanAddMoreFollowers;
                 CanBeUnfollowed = type == PlayerType.Followee;
             }
         }
