@@ -42,6 +42,12 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
             DailyQuestsCountUpdated.AddListener(OnDailyQuestsUpdated);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            DailyQuestsCountUpdated.RemoveListener(OnDailyQuestsUpdated);
+        }
+
         private void OnDailyQuestsUpdated(int count)
         {
             // The count is capped at "3+", and at zero the badge parent is hidden.
