@@ -143,9 +143,9 @@ namespace GalraLio.MyGym.View.UI
 
 		private Rect RectTransformToScreenSpace(RectTransform rectTransform)
 		{
-			// With a centred pivot, center + min is the bottom-left corner, and doubling the
-			// corner-to-centre span gives the full size.
-			Vector3 p1 = rectTransform.TransformPoint(rectTransform.rect.center + rectTransform.rect.min);
+			// rect.min is the bottom-left corner, and doubling the corner-to-centre span gives the
+			// full size.
+			Vector3 p1 = rectTransform.TransformPoint(rectTransform.rect.min);
 			Vector3 p2 = rectTransform.TransformPoint(rectTransform.rect.center);
 
 			Vector2 s1 = RectTransformUtility.WorldToScreenPoint(guiCamera, p1);
