@@ -64,15 +64,15 @@ namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours {
                 if(movementSpeeds == null)
                     movementSpeeds = GetMovementSpeeds();
 
-                // entered stays false unless a walker, a speed set matching speedsTag and a speed
-                // parameter are all found, so updates do nothing without them.
-                if(movementSpeeds != null) 
-                    if(speedMultiplierParamId != 0) {
-                        // Found
+                // entered stays false unless a walker and a speed set matching speedsTag are
+                // found, so updates do nothing without them.
+                if(movementSpeeds != null) {
+                    // Found
+                    if(speedMultiplierParamId != 0)
                         UpdateSpeedMultiplierParam(animator, GetMovementSpeedMultiplier(0f));
 
-                        entered = true;
-                    }
+                    entered = true;
+                }
             }
 
             // Init atWaypointParamId parameter
@@ -102,10 +102,10 @@ namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours {
             if(target_w != null && previous_w != null) {
                 // Movement
                 float delta = Time.deltaTime;
-                // Jump uses moveSpeed alone; Interpolate blends the multiplier along the segment.
+                // Jump uses the target's multiplier; Interpolate blends the multiplier along the segment.
                 switch (target_w.movementSwitchMode) {
                     case Waypoint.MovementSwitchMode.Jump: 
-                        delta *= movementSpeeds.moveSpeed;
+                        delta *= movementSpeeds.moveSpeed * target_w.movementSpeedMultiplier;
                         break;
                     case Waypoint.MovementSwitchMode.Interpolate: {
                             // Progress factor is distance from previous over segment length, e.g.
@@ -159,7 +159,8 @@ namespace GalraLio.MyGym.View.WaypointsWalker.StateMachineBehaviours {
                     // the start of the new segment.
                     waypointsWalker.SetNextTargetWaypoint();
 
-                    UpdateSpeedMultiplierParam(animator, GetMovementSpeedMultiplier(0f));
+                    if(speedMultiplierParamId != 0)
+                        UpdateSpeedMultiplierParam(animator, GetMovementSpeedMultiplier(0f));
                 }
             }
         }
