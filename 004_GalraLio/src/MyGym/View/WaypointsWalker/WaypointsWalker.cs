@@ -76,8 +76,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
         }
 
         /// <summary>
-        /// A fix-up waypoint overrides the route; otherwise -1 indexes, and the target index past
-        /// the end of a single-waypoint route, mean no waypoint.
+        /// A fix-up waypoint overrides the route; otherwise -1 indexes mean no waypoint.
         /// </summary>
         public Waypoint previousWaypoint {
             get {
@@ -117,8 +116,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
                 // Starting at -1, Next mode selects route 0.
                 SelectNextRoute();
 
-                // Single-waypoint routes are not snapped, since their target index equals the list
-                // length and is out of range.
+                // Single-waypoint routes are not snapped; the walker walks to their only waypoint.
                 if(previousWaypointIndex_ >= 0 && targetWaypointIndex_ >= 0 && currentRoute_ >= 0)
                     if(routes[currentRoute_].waypointsList.Length > 1) {
                         if(setToStartWaypoint)
@@ -245,8 +243,8 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
                     targetWaypointIndex_ = 1;
                 } else {
                     previousWaypointIndex_ = 0;
-                    // A single-waypoint route gets target index 1, past the end of the list.
-                    targetWaypointIndex_ = routes[currentRoute_].waypointsList.Length;
+                    // A single-waypoint route targets its only waypoint, index 0.
+                    targetWaypointIndex_ = routes[currentRoute_].waypointsList.Length - 1;
                 }
 
                 return true;
