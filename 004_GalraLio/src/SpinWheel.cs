@@ -33,6 +33,8 @@ public class SpinWheel : MonoBehaviour
 
     public void Spin()
     {
+        if (spinning)
+            return;
         randomTime = Random.Range(1, 1);
         // Random.Range with int bounds excludes the upper bound, so itemNumber falls in
         // 0..wheelSize-1.
