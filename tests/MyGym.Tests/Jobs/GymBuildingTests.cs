@@ -608,6 +608,30 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// The storage window (drawn from its prefab, no updates) asked for again while it is open
+        /// is on screen once, not a second copy over the first.
+        /// </summary>
+        [Fact]
+        public void StorageWindowAskedForAgainWhileOpenIsOnScreenOnce()
+        {
+            var gui = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.GUIRoot>();
+            game.Dispatch("WindowRequestSignal", "Storage");
+            game.Frames(5);
+            game.Dispatch("WindowRequestSignal", "Storage");
+            game.Frames(5);
+            try
+            {
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<GalraLio.MyGym.Logic.Storables.Views.StorageWindow>());
+                Assert.IsType<GalraLio.MyGym.View.UI.WindowTypes.Storage>(gui.windows.GetCurrentType());
+            }
+            finally
+            {
+                game.Get<WindowHideRequest>().Dispatch();
+                game.Frames(5);
+            }
+        }
+
+        /// <summary>
         /// Job 42: the style window request (as the visitor quests' style tip sends it) opens the
         /// Style window, and its view model reads the Club's style, size and decor.
         /// </summary>
