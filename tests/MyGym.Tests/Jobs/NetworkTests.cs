@@ -392,6 +392,30 @@ namespace MyGym.Tests.Jobs
         }
 
         [Fact]
+        public void FriendsWindowLosingTheNetworkShowsTheFriendsTabsRows()
+        {
+            // The friends window open on its followers tab loses the network: it goes back to the
+            // friends tab, and its rows are that tab's (only the premade character is kept offline).
+            game.Get<WindowWithOptionsRequest>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.FriendsList(),
+                new FriendWindowOptions { Category = FriendsTabType.Followers });
+            game.Frames(5);
+            var window = UnityEngine.Object.FindObjectOfType<FriendsWindowViewModel>();
+            try
+            {
+                game.Get<NetworkStatusChanged>().Dispatch(GenericNetworkStatus.NetworkUnavailable);
+                game.Frames(2);
+                Assert.Equal((int)FriendsTabType.Friends, window.CurrentTab);
+                Assert.True(Assert.Single(window.VisibleItems).Player.IsLina);
+            }
+            finally
+            {
+                game.Get<NetworkStatusChanged>().Dispatch(GenericNetworkStatus.OK);
+                game.Dispatch("WindowHideRequest");
+                game.Frames(5);
+            }
+        }
+
+        [Fact]
         public void LeaderboardListsThePlayerOnceConnected()
         {
             // Row 20: the leaderboard window loads the global ranking; the player's own record
