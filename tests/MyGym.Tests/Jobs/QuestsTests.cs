@@ -701,6 +701,23 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(1, quest.IterationsDone);
         }
 
+        // The HUD's daily quests button destroyed (as a scene change does): the count signal lets
+        // go of it, so a later count does not reach the destroyed button.
+        [Fact]
+        public void DestroyedDailyQuestsButtonNoLongerHearsTheCount()
+        {
+            var original = UnityEngine.Object.FindObjectOfType<GUIRoot>().GetComponentsInChildren<GalraLio.MyGym.View.UI.HUD.Elements.Buttons.DailyQuestsHudButton>(true).First();
+            var button = UnityEngine.Object.Instantiate(original, original.transform.parent);
+            button.gameObject.SetActive(true);
+            game.Frames(2);
+            var signal = game.Get<DailyQuestsCountUpdated>();
+            Assert.Contains(signal.listener.GetInvocationList(), d => d.Target == (object)button);
+
+            UnityEngine.Object.Destroy(button.gameObject);
+            game.Frames(1);
+            Assert.DoesNotContain(signal.listener.GetInvocationList(), d => d.Target == (object)button);
+        }
+
         /// <summary>A player profile at level 8, the rest the game's own.</summary>
         public class LevelEight : System.Reflection.DispatchProxy
         {
