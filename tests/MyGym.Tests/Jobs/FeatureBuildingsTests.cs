@@ -95,7 +95,6 @@ namespace MyGym.Tests.Jobs
         {
             var juiceBar = Unlocked<LogicJuiceBar>(RoomType.JuiceBar, 3);
             var recipe = RecipeOfOneFruitWithNoneInStorage();
-            var fruit = recipe.ingredients.Keys.Single();
             while (juiceBar.Orders.Count > 0) Assert.True(juiceBar.ClaimOrder(0));
             game.Frames(40);
             Assert.True(juiceBar.BuyShortageOfFruits(recipe));
