@@ -79,7 +79,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker
 		{
 			get { 
 					return fixupTargetWaypoint != null ? fixupTargetWaypoint :
-					(currentRoute_ >= 0 && targetWaypointIndex_ >= 0 && targetWaypointIndex_ < routes[currentRoute_].waypointsList.Length) ?
+					(currentRoute_ >= 0 && targetWaypointIndex_ >= 0) ?
 						routes[currentRoute_].waypointsList[targetWaypointIndex_] : null; 
 			}
 		}
@@ -131,7 +131,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker
             }
 
             var activeRoute = routes[currentRoute_];
-            if (activeRoute == null || targetWaypointIndex_ >= activeRoute.waypointsList.Length) return;
+            if (activeRoute == null) return;
 
             var prevWp = activeRoute.waypointsList[previousWaypointIndex_];
             var targetWp = activeRoute.waypointsList[targetWaypointIndex_];
