@@ -74,17 +74,8 @@ namespace GalraLio.MyGym.View.Rewards
 								where candidate.CanAccept(reward)
 								select candidate).FirstOrDefault();
 			}
-			// With no goal, the callback runs at once so callers still go on.
-			if (rewardGoal == null)
-			{
-				if (onCompleted != null)
-				{
-					onCompleted(options);
-				}
-				return;
-			}
-			// With no icons to fly, the callback runs at once as well.
-			if (visualOptions.ParticlesCount <= 0)
+			// With no goal or no icons to fly, the callback runs at once so callers still go on.
+			if (rewardGoal == null || visualOptions.ParticlesCount <= 0)
 			{
 				if (onCompleted != null)
 				{
