@@ -60,13 +60,10 @@ namespace GalraLio.MyGym.Logic.Tutorial.CutScenes
             if (SwitchCameraOnStart)
             {
                 camera.CameraCullingMask = 0;
+                guiCameraOn = false;
             }
             // May be null if the child is missing; the transform copy at the end is then skipped.
             cameraTransitionTransform = transform.Find(CameraTransitionName);
-            if (SwitchCameraOnStart)
-            {
-                guiCameraOn = false;
-            }
             gameObject.SetActive(true);
             animator.enabled = true;
             // Rebind resets the animator so a replay starts from the first frame.
