@@ -21,16 +21,9 @@ namespace GalraLio.MyGym.Logic.Serialization.Converters
                 if ( fieldInfo != null )
                 {
                     object fieldValue = fieldInfo.GetValue(value);
-                    // A null field value is written as null, since a value must always follow
-                    // the property name.
-                    if (fieldValue != null || serializer.NullValueHandling != NullValueHandling.Ignore)
-                    {
-                        serializer.Serialize(writer, fieldValue);
-                    }
-                    else
-                    {
-                        writer.WriteNull();
-                    }
+                    // A null field value is written as null whatever NullValueHandling says, since
+                    // a value must always follow the property name.
+                    serializer.Serialize(writer, fieldValue);
                 }
                 else
                 {
