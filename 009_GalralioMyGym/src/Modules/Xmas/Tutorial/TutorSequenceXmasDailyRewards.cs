@@ -59,28 +59,19 @@ namespace GalraLio.MyGym.Modules.Xmas.Tutorial
         {
             // The plane is horizontal and passes through the world origin, at y = 0.
             var floorPlane = new UnityEngine.Plane(Vector3.up, Vector3.zero);
-            // MoveCamera takes its target when the step is built, so the anchor is computed here as well.
-            var initialRay = new Ray(christmasTreeView.transform.position + new Vector3(0, 0.2f, 0), Camera.main.transform.forward);
-            var projectedAnchorPos = floorPlane.Raycast(initialRay, out var initialDist)
-                ? initialRay.GetPoint(initialDist)
+            // MoveCamera takes its target when the step is built, so the anchor is computed here.
+            // A ray is cast from 0.2 above the tree along the camera's view direction to find the
+            // floor point the camera should centre on. If the ray misses the floor, for example
+            // when the camera looks up or runs parallel to it, the icon anchor position is used
+            // instead.
+            var ray = new Ray(christmasTreeView.transform.position + new Vector3(0, 0.2f, 0), Camera.main.transform.forward);
+            var projectedAnchorPos = floorPlane.Raycast(ray, out var raycastDist)
+                ? ray.GetPoint(raycastDist)
                 : christmasTreeView.iconAnchor.position;
             
             AddStep().DebugName("Camera Movement").ShowBlockRect(false)
                 .Do(() =>
                 {
-                    // A ray is cast from 0.2 above the tree along the camera's view direction to
-                    // find the floor point the camera should centre on.
-                    var ray = new Ray(christmasTreeView.transform.position + new Vector3(0, 0.2f, 0),  Camera.main.transform.forward);
-                    if (floorPlane.Raycast(ray, out var raycastDist))
-                    {
-                        projectedAnchorPos = ray.GetPoint(raycastDist);
-                    }
-                    else
-                    {
-                        // If the ray misses the floor, for example when the camera looks up or
-                        // runs parallel to it, the icon anchor position is used instead.
-                        projectedAnchorPos = christmasTreeView.iconAnchor.position;
-                    }
                     Debug.Log($"@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@@ {projectedAnchorPos}");
                 })
                 .MoveCamera(projectedAnchorPos, true, result => cameraMovementComplete.Invoke(), false)
