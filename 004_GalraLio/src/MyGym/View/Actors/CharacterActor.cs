@@ -645,28 +645,6 @@ namespace GalraLio.MyGym.View.Actors
 		{
 			yield return null;
 			IEquipmentActor equipmentActor = equipmentInteractionProvider.GetEquipmentActor(equipmentId);
-			if (equipmentActor == null)
-			{
-				if (runningExercise)
-				{
-					if (shadowRenderer != null)
-					{
-						shadowRenderer.gameObject.SetActive(true);
-					}
-					if (navMeshObstacle != null)
-					{
-						navMeshObstacle.enabled = false;
-					}
-					eventRedirectionTarget = null;
-					SetIdle();
-					if (navMeshAgent != null)
-					{
-						navMeshAgent.enabled = true;
-					}
-					runningExercise = false;
-				}
-				yield break;
-			}
 			// Order matters here: shadow, obstacle and redirect are undone before the actor walks
 			// off, and the agent is re-enabled only after the leaving interpolation and any
 			// animator transition finish.
@@ -683,6 +661,17 @@ namespace GalraLio.MyGym.View.Actors
 				navMeshObstacle.enabled = false;
 			}
 			eventRedirectionTarget = null;
+			// With the equipment gone there is nothing to leave, so the actor goes idle where it is.
+			if (equipmentActor == null)
+			{
+				SetIdle();
+				if (navMeshAgent != null)
+				{
+					navMeshAgent.enabled = true;
+				}
+				runningExercise = false;
+				yield break;
+			}
 			NavigationPoint navPoint = equipmentActor.GetLeavingPoint(base.transform.position, navigationAreaMask);
 			SetIdle();
 			equipmentActor.StopUsingEquipment();
