@@ -30,16 +30,9 @@ namespace Logic.Serialization.Converters
                 if (persistentField != null)
                 {
                     object persistentValue = persistentField.GetValue(value);
-                    // When the field is null and nulls are ignored, an explicit null is written so
-                    // the property that owns this object still gets a value.
-                    if (persistentValue != null || serializer.NullValueHandling == NullValueHandling.Include)
-                    {
-                        serializer.Serialize(writer, persistentValue);
-                    }
-                    else
-                    {
-                        writer.WriteNull();
-                    }
+                    // A null field is written as an explicit null, whatever NullValueHandling says,
+                    // so the property that owns this object still gets a value.
+                    serializer.Serialize(writer, persistentValue);
                 }
                 else throw new InvalidOperationException(
                     string.Format("{0}: Object of type \"{1}\" is missing field named \"{2}\".",
