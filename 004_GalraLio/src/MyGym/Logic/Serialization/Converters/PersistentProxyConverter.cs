@@ -22,14 +22,9 @@ namespace GalraLio.MyGym.Logic.Serialization.Converters
 				var persistentField = type.GetField(persistentProxyAttrib.persistentFieldName, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
 				if (persistentField != null) {
 					var persistentFieldValue = persistentField.GetValue(value);
-					// A null field value is written as a JSON null, because the property name
-					// may already have been written.
-					if (persistentFieldValue != null || serializer.NullValueHandling == NullValueHandling.Include) {
-						serializer.Serialize(writer, persistentFieldValue);
-					}
-					else {
-						writer.WriteNull();
-					}
+					// A null field value is written as a JSON null, whatever NullValueHandling says,
+					// because the property name may already have been written.
+					serializer.Serialize(writer, persistentFieldValue);
 				}
 				else {
 					throw new InvalidOperationException($"{GetType().Name}: Object of type \"{type.Name}\" is missing field named \"{persistentProxyAttrib.persistentFieldName}\".");
