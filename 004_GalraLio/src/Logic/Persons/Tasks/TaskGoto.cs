@@ -56,9 +56,6 @@ namespace Logic.Persons.Tasks
             this.returnBackModeTimeLeft = 0.0f;
 
             Prepare();
-
-            // Set after Prepare, which resets the current mode from the settings.
-            currentMovementMode = mode;
         }
 
         public TaskGoto(Person person, CharacterDestination destination, IMovementSettingsInfo movementSettingsInfo, MovementMode mode, int numRetries, bool noInterrupt = false)
@@ -70,9 +67,6 @@ namespace Logic.Persons.Tasks
             this.returnBackModeTimeLeft = 0.0f;
 
             Prepare();
-
-            currentMovementMode = mode;
-            numRetriesLeft = numRetries;
         }
 
         public TaskGoto(Person person, CharacterDestination destination, IMovementSettingsInfo movementSettingsInfo, int numRetries, bool noInterrupt = false)
@@ -84,8 +78,6 @@ namespace Logic.Persons.Tasks
             this.returnBackModeTimeLeft = 0.0f;
 
             Prepare();
-
-            numRetriesLeft = numRetries;
         }
 
 
