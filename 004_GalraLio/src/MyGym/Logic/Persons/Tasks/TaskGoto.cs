@@ -86,8 +86,6 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
             Init();
 
             currentMovementMode = mode;
-            // Also stored in the settings, so Prepare and a destination update restore this count.
-            numRetriesLeft = numRetries;
         }
 
         public TaskGoto(
@@ -103,8 +101,6 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks
             this.returnBackModeTimeLeft = 0.0f;
 
             Init();
-
-            numRetriesLeft = numRetries;
         }
 
         public Data.Person.MovementResult result { get; private set; }
