@@ -108,7 +108,7 @@ namespace Logic.Persons
             // Experience and release happen only after the base claim succeeds; a
             // null trainer throws here.
             var quest = visitorQuest;
-            if (quest == null || !base.ClaimQuestRequest())
+            if (!base.ClaimQuestRequest())
             {
                 return false;
             }
