@@ -292,6 +292,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
 
         public override bool CanSpend(Cost cost, bool forceFitBucks = false)
         {
+            // A null cost means the item is free.
             if (cost == null)
                 return true;
             // BucksOnly cannot be converted further, so combining it with forceFitBucks is
@@ -310,10 +311,6 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
             // GetExtraBucksPrice here.
             if (forceFitBucks)
                 return storage.GetExtraBucksPrice(cost, null, true).value <= persistentData.data.fitBucks;
-
-            // A null cost means the item is free.
-            if (cost == null)
-                return true;
 
             switch (cost.type)
             {
