@@ -266,6 +266,7 @@ namespace Logic.Quests.Juicer
             PersistentData? persistentData_ = obj as PersistentData?;
             if (persistentData_ != null) {
                 this.persistentData = persistentData_.Value;
+                if (this.persistentData.questsObjectiveData == null) this.persistentData.questsObjectiveData = new List<PersistentData.JuiceQuestObjectiveDataWrapper>(initialQuestsObjectivesCapacity);
                 if (this.persistentData.questsData != null) {
                     foreach (JuiceQuestData questData in this.persistentData.questsData) {
                         // Only logged; the quest is still restored.
@@ -282,7 +283,6 @@ namespace Logic.Quests.Juicer
                 } else {
                     // A missing quest list becomes empty so later adds and saves have a list.
                     this.persistentData.questsData = new List<JuiceQuestData>(initialQuestsCapacity);
-                    if (this.persistentData.questsObjectiveData == null) this.persistentData.questsObjectiveData = new List<PersistentData.JuiceQuestObjectiveDataWrapper>(initialQuestsObjectivesCapacity);
                 }
                 return true;
             }
