@@ -92,7 +92,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
                 if(fixupTargetWaypoint != null)
                     return fixupTargetWaypoint;
 
-                return (currentRoute_ < 0 || targetWaypointIndex_ < 0 || targetWaypointIndex_ >= routes[currentRoute_].waypointsList.Length ? null : routes[currentRoute_].waypointsList[targetWaypointIndex_]);
+                return (currentRoute_ < 0 || targetWaypointIndex_ < 0 ? null : routes[currentRoute_].waypointsList[targetWaypointIndex_]);
             }
         }
 
@@ -131,7 +131,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
             if(currentRoute_ >= 0 && previousWaypointIndex_ >= 0 && targetWaypointIndex_ >= 0) {
                 if(routes != null && routes.Length > 0) {
                     WaypointsRouteDefinition curRoute = routes[currentRoute_];
-                    if(curRoute != null && targetWaypointIndex_ < curRoute.waypointsList.Length) {
+                    if(curRoute != null) {
                         Waypoint p = curRoute.waypointsList[previousWaypointIndex_];
                         Waypoint t = curRoute.waypointsList[targetWaypointIndex_];
                         // Only a moved previous or target waypoint triggers the check; the walker
