@@ -69,15 +69,9 @@ namespace GalraLio.MyGym.View.Rewards
                 rewardGoal = hiddenGoals.FirstOrDefault(goal => goal.CanAccept(reward));
             }
 
-            // With no goal at all the reward is granted at once, with no animation.
-            if (rewardGoal == null)
-            {
-                reward.Give();
-                return;
-            }
-
-            // With no particles to fly the reward is granted at once, with no animation.
-            if (visuals.ParticlesCount <= 0)
+            // With no goal at all, or no particles to fly, the reward is granted at once, with no
+            // animation.
+            if (rewardGoal == null || visuals.ParticlesCount <= 0)
             {
                 reward.Give();
                 return;
