@@ -77,14 +77,15 @@ namespace View.Rooms.SideBySideExpandRoom
             _cellSize = cellSize;
             var size_ = new Vector2(size.x, size.y);
             if(_sizeCells != size_) {
-                if(animate) {
-                    // Cancels the running tween so two tweens never write sizes in turn. The new
-                    // tween starts from the current in-between size.
-                    if(sizeAnimationTweenId != 0) {
-                        LeanTween.cancel(sizeAnimationTweenId);
-                        sizeAnimationTweenId = 0;
-                    }
+                // Cancels the running tween so it never writes sizes in turn with a new tween or
+                // after an update without animation.
+                if(sizeAnimationTweenId != 0) {
+                    LeanTween.cancel(sizeAnimationTweenId);
+                    sizeAnimationTweenId = 0;
+                }
 
+                if(animate) {
+                    // The new tween starts from the current in-between size.
                     sizeAnimationTweenId = LeanTween.value(parent, (newSize) => {
                         UpdateSizes(newSize);
                     }, this._sizeCells, size_, sizeAnimationTime).setOnComplete(() => {
@@ -92,10 +93,6 @@ namespace View.Rooms.SideBySideExpandRoom
                     }).id;
                 } else {
                     // Without animation, both callbacks fire once, synchronously.
-                    if(sizeAnimationTweenId != 0) {
-                        LeanTween.cancel(sizeAnimationTweenId);
-                        sizeAnimationTweenId = 0;
-                    }
                     UpdateSizes(size_);
                     UpdateSizesComplete();
                 }
