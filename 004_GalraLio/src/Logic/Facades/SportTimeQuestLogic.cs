@@ -159,22 +159,22 @@ namespace GalraLio.MyGym.Logic.Facades
 
     private SportObjectiveData[] GenerateRandomQuestObjectivesData()
     {
-      var list = DataTables.instance.sportExercises.Where(e => e.leverRequired <= PlayerProfile.level).Select(e => e.trainTo).Distinct().ToList();
+      var sportsmanTypes = DataTables.instance.sportExercises.Where(e => e.leverRequired <= PlayerProfile.level).Select(e => e.trainTo).Distinct().ToList();
       // Sportsman_0 is always present, so the pool is never empty at the start.
-      list.Add(SportsmanType.Sportsman_0);
+      sportsmanTypes.Add(SportsmanType.Sportsman_0);
       var sportObjectiveDataList = new List<SportObjectiveData>();
       // Random.Range with ints excludes the max: 4 to 6 objectives, each with a goal of 1 to 5.
-      var num1 = UnityEngine.Random.Range(4, 7);
-      for (var index = 0; index < num1 && list.Any(); ++index)
+      var objectiveCount = UnityEngine.Random.Range(4, 7);
+      for (var index = 0; index < objectiveCount && sportsmanTypes.Any(); ++index)
       {
         var sportObjectiveData = new SportObjectiveData
         {
-          sportsmanType = list[UnityEngine.Random.Range(0, list.Count)],
+          sportsmanType = sportsmanTypes[UnityEngine.Random.Range(0, sportsmanTypes.Count)],
           iterationsGoal = UnityEngine.Random.Range(1, 6)
         };
         // Each sportsman type is used by at most one objective. The loop stops early once the pool
         // runs out.
-        list.Remove(sportObjectiveData.sportsmanType);
+        sportsmanTypes.Remove(sportObjectiveData.sportsmanType);
         sportObjectiveDataList.Add(sportObjectiveData);
       }
       return sportObjectiveDataList.ToArray();
@@ -183,13 +183,13 @@ namespace GalraLio.MyGym.Logic.Facades
     private SportTimeQuestData GenerateRandomQuestData()
     {
       var sportQuestRewardList = new List<SportQuestReward>();
-      List<SportQuestRewardType> list1 = new List<SportQuestRewardType>
+      List<SportQuestRewardType> rewardTypes = new List<SportQuestRewardType>
       {
         SportQuestRewardType.Experience,
         SportQuestRewardType.FitPoints,
         SportQuestRewardType.Resource
       };
-      var list2 = DataTables.instance.balanceData.Storage.Resources.Where(x =>
+      var resourceTypes = DataTables.instance.balanceData.Storage.Resources.Where(x =>
       {
         if (!x.Value.disabled)
           return x.Value.availableAsSportTimeQuestReward;
@@ -199,24 +199,24 @@ namespace GalraLio.MyGym.Logic.Facades
       // 3..5.
       for (var index = 0; index < UnityEngine.Random.Range(3, 6); ++index)
       {
-        var questRewardType = list1[UnityEngine.Random.Range(0, list1.Count)];
+        var questRewardType = rewardTypes[UnityEngine.Random.Range(0, rewardTypes.Count)];
         // Experience and FitPoints can be drawn at most once per quest.
         if (questRewardType != SportQuestRewardType.Resource)
-          list1.Remove(questRewardType);
+          rewardTypes.Remove(questRewardType);
         // Each reward amount is 1 to 3.
-        var num2 = UnityEngine.Random.Range(1, 4);
+        var rewardCount = UnityEngine.Random.Range(1, 4);
         var resourceType = Storable.Unknown;
         if (questRewardType == SportQuestRewardType.Resource)
         {
           // Each resource type is drawn once per quest. The Resource type itself stays in the
           // pool, so several different resources can appear.
-          resourceType = list2[UnityEngine.Random.Range(0, list2.Count)];
-          list2.Remove(resourceType);
+          resourceType = resourceTypes[UnityEngine.Random.Range(0, resourceTypes.Count)];
+          resourceTypes.Remove(resourceType);
         }
         sportQuestRewardList.Add(new SportQuestReward
         {
           rewardType = questRewardType,
-          count = num2,
+          count = rewardCount,
           itemId = resourceType
         });
       }
@@ -234,26 +234,25 @@ namespace GalraLio.MyGym.Logic.Facades
       var neededSportsmensCount = GetNeededSportsmensCount(quest);
       // Flat 10 bucks per missing sportsman, so 2 missing costs 20. With none missing the price is
       // 0.
-      var num1 = neededSportsmensCount * 10;
-      if (num1 > Wallet.GetAmountOf(CurrencyType.FitBucks))
+      var price = neededSportsmensCount * 10;
+      if (price > Wallet.GetAmountOf(CurrencyType.FitBucks))
         throw new NeedMoreBucksException();
       // Generated quests hold each resource type at most once, so ToDictionary meets no duplicate
       // keys.
-      var dictionary = quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Resource).ToDictionary(r => r.itemId, r => r.count);
+      var resourceRewards = quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Resource).ToDictionary(r => r.itemId, r => r.count);
       // Storage is checked before any sportsman is removed or any currency spent, so a full
       // storage leaves the player's state unchanged.
-      if (dictionary != null && dictionary.Count > 0 && !Storage.CanAcceptResourcesCompletely(dictionary))
+      if (resourceRewards != null && resourceRewards.Count > 0 && !Storage.CanAcceptResourcesCompletely(resourceRewards))
       {
         StaticEvent<StorageIsFull.Delegate, bool>.Send(false);
         throw new NeedMoreStorageException();
       }
       foreach (var questObjective in quest.Objectives)
         sportsmanManager.RemoveSportsmen(questObjective.sportsmanType, questObjective.IterationsGoal, new SpendingInfo("TimeQuest", questObjective.sportsmanType.ToString()));
-      if (!PlayerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, num1).ToItemPrice(), new SpendingInfo("TimeQuest", quest.questTypeId)))
+      if (!PlayerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, price).ToItemPrice(), new SpendingInfo("TimeQuest", quest.questTypeId)))
         throw new NoBucksException();
-      foreach (var sportQuestReward in quest.rewards)
+      foreach (var reward in quest.rewards)
       {
-        var reward = sportQuestReward;
         switch (reward.rewardType)
         {
           case SportQuestRewardType.Coin:
@@ -290,17 +289,16 @@ namespace GalraLio.MyGym.Logic.Facades
       if (GetNeededSportsmensCount(quest) > 0)
         throw new NeedMoreSportsmensException();
       // Same storage check as the purchase path, done before sportsmen are removed.
-      var dictionary = quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Resource).ToDictionary(r => r.itemId, r => r.count);
-      if (dictionary != null && dictionary.Count > 0 && !Storage.CanAcceptResourcesCompletely(dictionary))
+      var resourceRewards = quest.rewards.Where(r => r.rewardType == SportQuestRewardType.Resource).ToDictionary(r => r.itemId, r => r.count);
+      if (resourceRewards != null && resourceRewards.Count > 0 && !Storage.CanAcceptResourcesCompletely(resourceRewards))
       {
         StaticEvent<StorageIsFull.Delegate, bool>.Send(false);
         throw new NeedMoreStorageException();
       }
       foreach (var questObjective in quest.Objectives)
         sportsmanManager.RemoveSportsmen(questObjective.sportsmanType, questObjective.IterationsGoal, new SpendingInfo("TimeQuest", questObjective.sportsmanType.ToString()));
-      foreach (var q in quest.rewards)
+      foreach (var sportQuestReward in quest.rewards)
       {
-        var sportQuestReward = q;
         switch (sportQuestReward.rewardType)
         {
           case SportQuestRewardType.Coin:
@@ -349,7 +347,7 @@ namespace GalraLio.MyGym.Logic.Facades
     {
       if (!(obj is TimeQuestSaveModel))
         return false;
-      persistent = (TimeQuestSaveModel) obj;
+      persistent = obj;
       // Set through the setter so loading never triggers generation.
       quest = InitQuestFromPersistent();
       return true;
