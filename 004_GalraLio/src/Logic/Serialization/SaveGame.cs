@@ -178,9 +178,9 @@ namespace Logic.Serialization
 				this.saveOnThisFrame = false;
 				this.nextAutoSaveTime = 0f;
 				this.currentOperation = CurrentOperation.Saving;
-				bool num = DoSave(saveType.Value);
+				bool saved = DoSave(saveType.Value);
 				this.currentOperation = CurrentOperation.None;
-				if (num)
+				if (saved)
 				{
 					if (!this.saveGameExists)
 					{
@@ -208,7 +208,7 @@ namespace Logic.Serialization
 				Debug.Break();
 				return LoadResult.Failed;
 			}
-			bool flag = this.saveDisabled;
+			bool wasSaveDisabled = this.saveDisabled;
 			this.saveDisabled = false;
 			if (this.ekBytes == null)
 			{
@@ -219,19 +219,17 @@ namespace Logic.Serialization
 			this.currentOperation = CurrentOperation.None;
 			if (loadResult != LoadResult.Success)
 			{
-				this.saveDisabled = flag;
+				this.saveDisabled = wasSaveDisabled;
 			}
 			if (loadResult == LoadResult.Skipped)
 			{
-				IPersistent[] array = PersistentMultiIterator.Iterator(this.persistentList);
-				foreach (IPersistent persistent in array)
+				foreach (IPersistent persistent in PersistentMultiIterator.Iterator(this.persistentList))
 				{
 					persistent.InitDefaultData();
 				}
-				array = PersistentMultiIterator.Iterator(this.persistentList);
-				foreach (IPersistent persistent2 in array)
+				foreach (IPersistent persistent in PersistentMultiIterator.Iterator(this.persistentList))
 				{
-					persistent2.OnLoadSkipped();
+					persistent.OnLoadSkipped();
 				}
 			}
 			this.saveGameExists = (loadResult == LoadResult.Success);
@@ -319,9 +317,9 @@ namespace Logic.Serialization
 				return true;
 			}
 			this.currentOperation = CurrentOperation.Saving;
-			bool num = DoSave(onlyIfSaveQueued ? SaveType.ImmediateOptional : SaveType.Immediate);
+			bool saved = DoSave(onlyIfSaveQueued ? SaveType.ImmediateOptional : SaveType.Immediate);
 			this.currentOperation = CurrentOperation.None;
-			if (num)
+			if (saved)
 			{
 				this.saveOnThisFrame = false;
 				this.nextAutoSaveTime = 0f;
@@ -363,8 +361,7 @@ namespace Logic.Serialization
 			}
 			try
 			{
-				IPersistent[] array = PersistentMultiIterator.Iterator(this.persistentList);
-				foreach (IPersistent persistent in array)
+				foreach (IPersistent persistent in PersistentMultiIterator.Iterator(this.persistentList))
 				{
 					persistent.OnPreLoad();
 				}
@@ -380,11 +377,11 @@ namespace Logic.Serialization
 				}
 				using (FileStream fileStream = fileInfo.OpenRead())
 				{
-					using (CryptoStream input = EH.CD(this.ekBytes, (Stream)fileStream, SaveGame.encKeySize))
+					using (CryptoStream cryptoStream = EH.CD(this.ekBytes, (Stream)fileStream, SaveGame.encKeySize))
 					{
-						using (LZ4Stream input2 = new LZ4Stream((Stream)input, LZ4StreamMode.Decompress, LZ4StreamFlags.None, 1048576))
+						using (LZ4Stream lz4Stream = new LZ4Stream(cryptoStream, LZ4StreamMode.Decompress, LZ4StreamFlags.None, 1048576))
 						{
-							using (BsonReader jsonReader = new BsonReader((Stream)input2, false, DateTimeKind.Utc))
+							using (BsonReader jsonReader = new BsonReader(lz4Stream, false, DateTimeKind.Utc))
 							{
 								return DoLoad(jsonReader, dateTime, this.saveFileName, networkFileTimeStamps, ignoreTimePassed);
 							}
@@ -412,8 +409,7 @@ namespace Logic.Serialization
 			string path = ResourcePaths.Persistent.saveGamesResFolder + ResourcePaths.Persistent.saveGameDemoResource;
 			try
 			{
-				IPersistent[] array = PersistentMultiIterator.Iterator(this.persistentList);
-				foreach (IPersistent persistent in array)
+				foreach (IPersistent persistent in PersistentMultiIterator.Iterator(this.persistentList))
 				{
 					persistent.OnPreLoad();
 				}
@@ -425,7 +421,7 @@ namespace Logic.Serialization
 				}
 				using (StringReader textReader = new StringReader(textAsset.text))
 				{
-					using (JsonTextReader jsonReader = new JsonTextReader((TextReader)textReader))
+					using (JsonTextReader jsonReader = new JsonTextReader(textReader))
 					{
 						return DoLoad(jsonReader, DateTime.UtcNow, path, null, true);
 					}
@@ -452,8 +448,8 @@ namespace Logic.Serialization
 			{
 				return LoadResult.Failed;
 			}
-			bool flag = false;
-			bool flag2 = true;
+			bool isVersionCompatible = false;
+			bool loadingSucceed = true;
 			SaveGameDataHeader saveGameDataHeader = null;
 			Newtonsoft.Json.JsonSerializerSettings settings = new Newtonsoft.Json.JsonSerializerSettings
 			{
@@ -467,29 +463,28 @@ namespace Logic.Serialization
 				if (jsonReader.Read() && jsonReader.TokenType == Newtonsoft.Json.JsonToken.PropertyName && (string)jsonReader.Value == "header" && jsonReader.Read())
 				{
 					saveGameDataHeader = (SaveGameDataHeader)jsonSerializer.Deserialize(jsonReader, typeof(SaveGameDataHeader));
-					flag = (saveGameDataHeader.serializationVersion >= Data.Serialization.minSupportedSerializationVersion && saveGameDataHeader.serializationVersion <= Data.Serialization.currentSerializationVersion);
-					if (flag)
+					isVersionCompatible = (saveGameDataHeader.serializationVersion >= Data.Serialization.minSupportedSerializationVersion && saveGameDataHeader.serializationVersion <= Data.Serialization.currentSerializationVersion);
+					if (isVersionCompatible)
 					{
 						while (jsonReader.Read() && jsonReader.TokenType == Newtonsoft.Json.JsonToken.PropertyName)
 						{
-							string text = (string)jsonReader.Value;
-							bool flag3 = false;
-							IPersistent[] array = PersistentMultiIterator.Iterator(this.persistentList);
-							foreach (IPersistent persistent in array)
+							string persistentName = (string)jsonReader.Value;
+							bool processed = false;
+							foreach (IPersistent persistent in PersistentMultiIterator.Iterator(this.persistentList))
 							{
 								string propertyName = persistent.propertyName;
 								Type propertyType = persistent.propertyType;
-								if (propertyType != null && text == persistent.propertyName)
+								if (propertyType != null && persistentName == persistent.propertyName)
 								{
-									flag3 = true;
+									processed = true;
 									if (jsonReader.Read())
 									{
-										object obj = jsonSerializer.Deserialize(jsonReader, persistent.propertyType);
-										if (obj != null)
+										object persistentData = jsonSerializer.Deserialize(jsonReader, persistent.propertyType);
+										if (persistentData != null)
 										{
-											if (!persistent.Deserialize(obj))
+											if (!persistent.Deserialize(persistentData))
 											{
-												flag2 = false;
+												loadingSucceed = false;
 											}
 										}
 										else
@@ -499,16 +494,16 @@ namespace Logic.Serialization
 									}
 									else
 									{
-										flag2 = false;
+										loadingSucceed = false;
 									}
 									break;
 								}
 							}
-							if (!flag2)
+							if (!loadingSucceed)
 							{
 								break;
 							}
-							if (!flag3)
+							if (!processed)
 							{
 								jsonReader.Skip();
 							}
@@ -518,15 +513,14 @@ namespace Logic.Serialization
 					{
 						Debug.LogErrorFormat("Loading game from file/resource '{0}' failed. Unsupported savegame version (minimum supported version is {1}, current version is {2}, got {3}).", fileOrResourceName, Data.Serialization.minSupportedSerializationVersion, Data.Serialization.currentSerializationVersion, saveGameDataHeader.serializationVersion);
 					}
-					bool loadStatus = flag && flag2;
-					IPersistent[] array2 = PersistentMultiIterator.Iterator(this.persistentList);
-					foreach (IPersistent persistent2 in array2)
+					bool loadStatus = isVersionCompatible && loadingSucceed;
+					foreach (IPersistent persistent in PersistentMultiIterator.Iterator(this.persistentList))
 					{
 						if (!loadStatus)
 						{
-							persistent2.InitDefaultData();
+							persistent.InitDefaultData();
 						}
-						persistent2.OnLoaded(loadStatus);
+						persistent.OnLoaded(loadStatus);
 					}
 				}
 				else
@@ -540,9 +534,9 @@ namespace Logic.Serialization
 				Debug.LogErrorFormat("Loading game from file/resource '{0}' failed. Invalid start of savegame file.", fileOrResourceName);
 				return LoadResult.Failed;
 			}
-			if (flag)
+			if (isVersionCompatible)
 			{
-				if (flag2)
+				if (loadingSucceed)
 				{
 					TimeSpan stampDiff = TimeSpan.Zero;
 					if (!ignoreTimePassed)
@@ -554,26 +548,26 @@ namespace Logic.Serialization
 						}
 						if (networkFileTimeStamps != null && networkFileTimeStamps.fileTimeStamp == saveModificationTime)
 						{
-							TimeSpan timeSpan = networkFileTimeStamps.uploadClientTimeStamp - saveGameDataHeader.saveDate;
-							if (timeSpan < TimeSpan.Zero)
+							TimeSpan saveToUploadDelta = networkFileTimeStamps.uploadClientTimeStamp - saveGameDataHeader.saveDate;
+							if (saveToUploadDelta < TimeSpan.Zero)
 							{
-								Debug.LogWarningFormat("Remote file 'save to upload' time delta is negative, using zero time difference! Upload client's time: {0}, save game client's time: {1}, delta: {2}.", networkFileTimeStamps.uploadClientTimeStamp, saveGameDataHeader.saveDate, timeSpan);
-								timeSpan = TimeSpan.Zero;
+								Debug.LogWarningFormat("Remote file 'save to upload' time delta is negative, using zero time difference! Upload client's time: {0}, save game client's time: {1}, delta: {2}.", networkFileTimeStamps.uploadClientTimeStamp, saveGameDataHeader.saveDate, saveToUploadDelta);
+								saveToUploadDelta = TimeSpan.Zero;
 							}
-							TimeSpan timeSpan2 = networkFileTimeStamps.downloadServerTimeStamp - networkFileTimeStamps.uploadServerTimeStamp;
-							if (timeSpan2 < TimeSpan.Zero)
+							TimeSpan uploadToDownloadDelta = networkFileTimeStamps.downloadServerTimeStamp - networkFileTimeStamps.uploadServerTimeStamp;
+							if (uploadToDownloadDelta < TimeSpan.Zero)
 							{
-								Debug.LogWarningFormat("Remote file 'server upload to download' time delta is negative, using zero time difference! Upload server's time: {0}, Download server's time: {1}, delta: {2}.", networkFileTimeStamps.uploadServerTimeStamp, networkFileTimeStamps.downloadServerTimeStamp, timeSpan2);
-								timeSpan2 = TimeSpan.Zero;
+								Debug.LogWarningFormat("Remote file 'server upload to download' time delta is negative, using zero time difference! Upload server's time: {0}, Download server's time: {1}, delta: {2}.", networkFileTimeStamps.uploadServerTimeStamp, networkFileTimeStamps.downloadServerTimeStamp, uploadToDownloadDelta);
+								uploadToDownloadDelta = TimeSpan.Zero;
 							}
-							TimeSpan timeSpan3 = utcNow - networkFileTimeStamps.downloadClientTimeStamp;
-							if (timeSpan3 < TimeSpan.Zero)
+							TimeSpan downloadToNowDelta = utcNow - networkFileTimeStamps.downloadClientTimeStamp;
+							if (downloadToNowDelta < TimeSpan.Zero)
 							{
-								Debug.LogWarningFormat("Remote file 'download to now' time delta is negative, using zero time difference! Download local time: {0}, Time now: {1}, delta: {2}.", networkFileTimeStamps.downloadClientTimeStamp, utcNow, timeSpan3);
-								timeSpan3 = TimeSpan.Zero;
+								Debug.LogWarningFormat("Remote file 'download to now' time delta is negative, using zero time difference! Download local time: {0}, Time now: {1}, delta: {2}.", networkFileTimeStamps.downloadClientTimeStamp, utcNow, downloadToNowDelta);
+								downloadToNowDelta = TimeSpan.Zero;
 							}
-							stampDiff = timeSpan + timeSpan2 + timeSpan3;
-							Debug.LogFormat("Using remote file (downloaded) time differences. Save to upload delta: {0}, Server upload to download delta: {1}, Download to now delta: {2}, Total delta: {3}.", timeSpan, timeSpan2, timeSpan3, stampDiff);
+							stampDiff = saveToUploadDelta + uploadToDownloadDelta + downloadToNowDelta;
+							Debug.LogFormat("Using remote file (downloaded) time differences. Save to upload delta: {0}, Server upload to download delta: {1}, Download to now delta: {2}, Total delta: {3}.", saveToUploadDelta, uploadToDownloadDelta, downloadToNowDelta, stampDiff);
 						}
 						else
 						{
@@ -593,14 +587,13 @@ namespace Logic.Serialization
 					{
 						Debug.Log("Time passed ignored for this save, it's zero.");
 					}
-					IPersistent[] array3 = PersistentMultiIterator.Iterator(this.persistentList);
-					foreach (IPersistent persistent3 in array3)
+					foreach (IPersistent persistent in PersistentMultiIterator.Iterator(this.persistentList))
 					{
-						persistent3.OnPostLoad(stampDiff);
+						persistent.OnPostLoad(stampDiff);
 					}
 				}
 			}
-			if (flag && flag2)
+			if (isVersionCompatible && loadingSucceed)
 			{
 				Debug.LogFormat("Game Loaded from file/resource '{0}'.", fileOrResourceName);
 			}
@@ -609,7 +602,7 @@ namespace Logic.Serialization
 				Debug.LogErrorFormat("Loading game from file/resource '{0}' failed. Some error occurred on deserialization.", fileOrResourceName);
 			}
 			this.lastSaveFrame = Time.frameCount;
-			return (!flag || !flag2) ? LoadResult.Failed : LoadResult.Success;
+			return (!isVersionCompatible || !loadingSucceed) ? LoadResult.Failed : LoadResult.Success;
 		}
 
 		private bool DoSave(SaveType saveType)
@@ -656,11 +649,11 @@ namespace Logic.Serialization
 
 		private void CommitFiles(string fileName, string tmpFileName)
 		{
-			string text = string.Format(SaveGame.backupFileNameTemplate, fileName);
-			File.Delete(text);
+			string backupFileName = string.Format(SaveGame.backupFileNameTemplate, fileName);
+			File.Delete(backupFileName);
 			if (File.Exists(fileName))
 			{
-				File.Move(fileName, text);
+				File.Move(fileName, backupFileName);
 			}
 			try
 			{
@@ -668,9 +661,9 @@ namespace Logic.Serialization
 			}
 			catch (Exception)
 			{
-				if (File.Exists(text))
+				if (File.Exists(backupFileName))
 				{
-					File.Move(text, fileName);
+					File.Move(backupFileName, fileName);
 				}
 				throw;
 			}
@@ -678,14 +671,14 @@ namespace Logic.Serialization
 
 		private void SynchronousSave(SaveGameDataHeader saveHeader, string fileName)
 		{
-			string text = string.Format(SaveGame.tempFileNameTemplate, fileName);
-			using (FileStream output = File.Create(text))
+			string tempFileName = string.Format(SaveGame.tempFileNameTemplate, fileName);
+			using (FileStream fileStream = File.Create(tempFileName))
 			{
-				using (CryptoStream output2 = EH.CE(this.ekBytes, (Stream)output, SaveGame.encKeySize))
+				using (CryptoStream cryptoStream = EH.CE(this.ekBytes, (Stream)fileStream, SaveGame.encKeySize))
 				{
-					using (LZ4Stream output3 = new LZ4Stream((Stream)output2, LZ4StreamMode.Compress, LZ4StreamFlags.HighCompression, 1048576))
+					using (LZ4Stream lz4Stream = new LZ4Stream(cryptoStream, LZ4StreamMode.Compress, LZ4StreamFlags.HighCompression, 1048576))
 					{
-						using (BsonWriter jsonWriter = new BsonWriter((Stream)output3))
+						using (BsonWriter jsonWriter = new BsonWriter(lz4Stream))
 						{
 							jsonWriter.DateTimeKindHandling = DateTimeKind.Utc;
 							DoSerialize(jsonWriter, this, saveHeader);
@@ -693,7 +686,7 @@ namespace Logic.Serialization
 					}
 				}
 			}
-			CommitFiles(fileName, text);
+			CommitFiles(fileName, tempFileName);
 		}
 
 		private void DoSerialize(Newtonsoft.Json.JsonWriter jsonWriter, object contextObject, SaveGameDataHeader saveHeader)
@@ -709,18 +702,17 @@ namespace Logic.Serialization
 			jsonWriter.WriteStartObject();
 			jsonWriter.WritePropertyName("header");
 			jsonSerializer.Serialize(jsonWriter, saveHeader);
-			IPersistent[] array = PersistentMultiIterator.Iterator(this.persistentList);
-			foreach (IPersistent persistent in array)
+			foreach (IPersistent persistent in PersistentMultiIterator.Iterator(this.persistentList))
 			{
 				string propertyName = persistent.propertyName;
 				Type propertyType = persistent.propertyType;
 				if (propertyType != null && propertyName != null && !(propertyName == string.Empty))
 				{
-					object obj = persistent.Serialize();
-					if (obj != null)
+					object persistentData = persistent.Serialize();
+					if (persistentData != null)
 					{
 						jsonWriter.WritePropertyName(propertyName);
-						jsonSerializer.Serialize(jsonWriter, obj);
+						jsonSerializer.Serialize(jsonWriter, persistentData);
 					}
 				}
 			}
