@@ -522,17 +522,17 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
                         }
                         // Side length in cells needed to hold the saved size. Example: a
                         // saved size of 7x5 gives max(7,5) = 7 cells.
-                        int num = Mathf.Max(roomData.currentSize.x, roomData.currentSize.y);
+                        int sideInCells = Mathf.Max(roomData.currentSize.x, roomData.currentSize.y);
                         // Ceiling division of that side by blockSize gives the side in blocks,
                         // then it is squared into a block count. Example: 7 cells with blockSize 3
                         // gives 2 + 1 = 3 blocks per side, so 9 blocks.
-                        int num2 = num / setupInfo.Value.blockSize + ((num % setupInfo.Value.blockSize > 0) ? 1 : 0);
-                        num2 *= num2;
+                        int blockCount = sideInCells / setupInfo.Value.blockSize + ((sideInCells % setupInfo.Value.blockSize > 0) ? 1 : 0);
+                        blockCount *= blockCount;
                         // The unlocked block count is at least the initial expand level minus one,
                         // so a layout migrated from a saved size never has fewer blocks than a
                         // fresh room would. Blocks at or above this count stay locked.
-                        int num3 = Math.Max(GetInitialExpandLevel(setupInfo.Key) - 1, num2);
-                        for (int l = 0; l < num3; l++)
+                        int unlockedBlockCount = Math.Max(GetInitialExpandLevel(setupInfo.Key) - 1, blockCount);
+                        for (int l = 0; l < unlockedBlockCount; l++)
                         {
                             roomData.blocks[l] = new RoomData.RoomBlock();
                             roomData.blocks[l].unlocked = true;
@@ -540,7 +540,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
                         // In BlockGrid mode expandLevel is always the unlocked block count plus
                         // one. GetRoomSizeInCells relies on this when it subtracts one from the
                         // level.
-                        roomData.expandLevel = num3 + 1;
+                        roomData.expandLevel = unlockedBlockCount + 1;
                         // Block-grid rooms always keep the full cell size. Only the unlocked block
                         // flags limit the usable area.
                         roomData.currentSize = setupInfo.Value.maxSizeInCells;
