@@ -197,25 +197,25 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
             var completedExercise = false;
             // Each step counts for at most one Exercise objective and one Stats objective, the
             // first of each type that accepts the equipment and tier.
-            foreach (var obj in objectives)
+            foreach (var objective in objectives)
             {
                 if (completedStats && completedExercise)
                 {
                     break;
                 }
-                if (obj.Type == VisitorQuestType.Exercise && completedExercise == false)
+                if (objective.Type == VisitorQuestType.Exercise && completedExercise == false)
                 {
-                    if (obj.CanUseEquipment(exercise.equipment, exercise.tier))
+                    if (objective.CanUseEquipment(exercise.equipment, exercise.tier))
                     {
-                        obj.CompleteSteps(exercise, equipmentUpgradeLevel);
+                        objective.CompleteSteps(exercise, equipmentUpgradeLevel);
                         completedExercise = true;
                     }
                 }
-                else if (obj.Type == VisitorQuestType.Stats && completedStats == false)
+                else if (objective.Type == VisitorQuestType.Stats && completedStats == false)
                 {
-                    if (obj.CanUseEquipment(exercise.equipment, exercise.tier))
+                    if (objective.CanUseEquipment(exercise.equipment, exercise.tier))
                     {
-                        obj.CompleteSteps(exercise, equipmentUpgradeLevel);
+                        objective.CompleteSteps(exercise, equipmentUpgradeLevel);
                         completedStats = true;
                     }
                 }
@@ -230,9 +230,9 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
 
         public bool CanUseEquipment(EstateType estateType, int tier)
         {
-            foreach (var obj in objectives)
+            foreach (var objective in objectives)
             {
-                if(obj.CanUseEquipment(estateType, tier))
+                if(objective.CanUseEquipment(estateType, tier))
                     return true;
             }
             return false;
@@ -240,10 +240,10 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
 
         public bool CanUseEquipment(EstateType estateType)
         {
-            foreach (var obj in objectives)
+            foreach (var objective in objectives)
 
             {
-                if (obj.CanUseEquipment(estateType))
+                if (objective.CanUseEquipment(estateType))
                     return true;
             }
 
@@ -326,9 +326,9 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
             // completed.
             if (Completed == false)
             {
-                foreach (var obj in objectives)
+                foreach (var objective in objectives)
                 {
-                    var objBonus = obj.CalculateEstimatedBonusRewardsForEquipment(equipmentInfo);
+                    var objBonus = objective.CalculateEstimatedBonusRewardsForEquipment(equipmentInfo);
                     accumulatedResult = accumulatedResult + objBonus;
                 }
             }
@@ -436,11 +436,11 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
 
         private bool GetIsSimpleExercises()
         {
-            foreach (var obj in Objectives)
+            foreach (var objective in Objectives)
             {
-                if (obj.Type == VisitorQuestType.Exercise)
+                if (objective.Type == VisitorQuestType.Exercise)
                 {
-                    if (obj.Exercise.IsSimple() == false)
+                    if (objective.Exercise.IsSimple() == false)
                         return false;
                 }
             }
@@ -449,11 +449,11 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
 
         private bool GetIsSimpleEquip()
         {
-            foreach (var obj in Objectives)
+            foreach (var objective in Objectives)
             {
-                if (obj.Type == VisitorQuestType.Exercise)
+                if (objective.Type == VisitorQuestType.Exercise)
                 {
-                    if (obj.Exercise.IsEquipSimple() == false)
+                    if (objective.Exercise.IsEquipSimple() == false)
                         return false;
                 }
             }
@@ -475,18 +475,18 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
             // give (int)(1 + 5.5) + 9 = 15.
             double expGainedFromExercise = 1;
             int expGainedFromStats = 0;
-            foreach (var obj in Objectives)
+            foreach (var objective in Objectives)
             {
-                switch (obj.Type)
+                switch (objective.Type)
                 {
                     case VisitorQuestType.Exercise:
-                        expGainedFromExercise += obj.Exercise.duration.TotalMinutes;
+                        expGainedFromExercise += objective.Exercise.duration.TotalMinutes;
                         break;
                     case VisitorQuestType.Stats:
-                        int deltaObjStat = obj.IterationsGoal;
+                        int deltaObjStat = objective.IterationsGoal;
                         // All four stat types add the same amount. Any other type is logged and
                         // adds nothing.
-                        switch (obj.ExerciseType)
+                        switch (objective.ExerciseType)
                         {
                             case ExerciseType.Arms:
                                 expGainedFromStats += deltaObjStat;
