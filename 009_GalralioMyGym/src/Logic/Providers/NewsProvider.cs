@@ -77,9 +77,9 @@ namespace GalraLio.MyGym.Logic.Providers
                         
                 if (result.Any(b => b != 0))
                 {
-                    var text = new Texture2D(1, 1);
-                    text.LoadImage(result);
-                    var sprite = Sprite.Create(text, new Rect(0f, 0f, text.width, text.height), new Vector2(.5f, .5f));
+                    var texture = new Texture2D(1, 1);
+                    texture.LoadImage(result);
+                    var sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(.5f, .5f));
                     entry.Picture = sprite;
                 }
             }
