@@ -548,20 +548,20 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             if (sportsmanCount <= 0)
                 return 0;
 
-            var list = persons.Values.OfType<PersonSportsman>()
+            var sportsmenToQuit = persons.Values.OfType<PersonSportsman>()
                 .Where(p => p.state != PersonState.Sentenced && p.state != PersonState.Leaving
                                                              && p.state != PersonState.Workout &&
                                                              p.state != PersonState.WorkoutPending &&
                                                              p.sportsmanType == sportsmanType)
                 .Take(sportsmanCount).ToList();
-            foreach (var person in list)
+            foreach (var person in sportsmenToQuit)
             {
                 person.Quit();
             }
 
             // Quit only starts leaving. The person stays in persons until it is sentenced and
             // cleaned up.
-            return list.Count();
+            return sportsmenToQuit.Count();
         }
 
         /// <summary>
