@@ -715,11 +715,11 @@ namespace GalraLio.MyGym.Logic.Persons
             else
             {
                 var estateTypes = DataTables.instance.estateTypes;
-                var list = estateTypes.Select(o => o.Value)
+                var unlockEquipments = estateTypes.Select(o => o.Value)
                     .Where(o => o.trainerLevelRequirement == level + 1).ToList();
-                if (list.Count > 0)
+                if (unlockEquipments.Count > 0)
                 {
-                    var estateType = list.First();
+                    var estateType = unlockEquipments.First();
                     unlockInfoData.sprite =
                         Resources.Load<Sprite>(string.Format("Content/Equipments/{0}", estateType.locNameId));
                     unlockInfoData.text = Loc.Get("TrainerNewEquipment") + " " + Loc.Get(estateType.locNameId);
