@@ -295,12 +295,12 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
 			}
 			else
 			{
-				var list = DataTables.instance.sportResources;
+				var sportResources = DataTables.instance.sportResources;
 				float time = 0;
-				foreach (var v in list)
+				foreach (var sportResource in sportResources)
 				{
-					if (v.Id == item.StorableType)
-						time = v.UnlockTimeSeconds;
+					if (sportResource.Id == item.StorableType)
+						time = sportResource.UnlockTimeSeconds;
 				}
 
 				// A resource with no table entry, or one with an unlock time of 0, gets a 60

@@ -283,9 +283,9 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
             var timeInSecond = 0f;
 
             // If several configs share the id, the last one wins.
-            foreach (var scc in sportResConfig) {
-                if ((int)scc.Id == item.Id) {
-                    timeInSecond = scc.UnlockTimeSeconds;
+            foreach (var sportResource in sportResConfig) {
+                if ((int)sportResource.Id == item.Id) {
+                    timeInSecond = sportResource.UnlockTimeSeconds;
                 }
             }
 
