@@ -96,21 +96,21 @@ namespace GalraLio.MyGym.Logic.Shop.Items
 
         public override List<string> SaveRewards()
         {
-            var list = new List<string>();
+            var rewards = new List<string>();
             foreach (var currency in Currencies)
             {
-                list.Add(Rewarder.SaveDelayReward(new CurrencyReward(currency)));
+                rewards.Add(Rewarder.SaveDelayReward(new CurrencyReward(currency)));
             }
 
             if (Resources != null)
             {
                 foreach (var resource in Resources.Where(pair => pair.Value > 0))
                 {
-                    list.Add(Rewarder.SaveDelayReward(new ResourcesReward(resource.Key, resource.Value)));
+                    rewards.Add(Rewarder.SaveDelayReward(new ResourcesReward(resource.Key, resource.Value)));
                 }
             }
 
-            return list;
+            return rewards;
         }
 
         /// <summary>
