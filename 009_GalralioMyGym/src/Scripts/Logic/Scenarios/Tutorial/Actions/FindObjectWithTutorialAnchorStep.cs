@@ -19,22 +19,22 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
 		public override void OnUpdate()
 		{
 			base.OnUpdate();
-			var list = GameObject.FindObjectsOfType<TutorialAnchor>().Where(anchor => anchor.Type == Type).ToList();
-			if (!list.Any())
+			var anchors = GameObject.FindObjectsOfType<TutorialAnchor>().Where(anchor => anchor.Type == Type).ToList();
+			if (!anchors.Any())
 			{
 				return;
 			}
 
 			// With several matches and OrderBySiblingIndex set, the lowest sibling index wins.
 			// Otherwise the first object found is used.
-			if (list.Count > 1 && OrderBySiblingIndex.Value)
+			if (anchors.Count > 1 && OrderBySiblingIndex.Value)
 			{
-				this.Result.Value = list.OrderBy(anchor => anchor.transform.GetSiblingIndex()).First().gameObject;
+				this.Result.Value = anchors.OrderBy(anchor => anchor.transform.GetSiblingIndex()).First().gameObject;
 				this.Finish();
 			}
 			else
 			{
-				Result.Value = list.First().gameObject;
+				Result.Value = anchors.First().gameObject;
 				this.Finish();
 			}
 		}
