@@ -22,15 +22,15 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
 			base.OnUpdate();
 
 			var placeholders = GameObject.FindObjectsOfType<LazyCollectionPlaceholder>();
-			List<LazyCollectionPlaceholder> list = placeholders?.OrderBy(p => p.transform.localPosition.x).ToList();
+			List<LazyCollectionPlaceholder> items = placeholders?.OrderBy(p => p.transform.localPosition.x).ToList();
 
 			// With 3 placeholders, ItemIndex 2 passes the check and ItemIndex 3 waits.
-			if (list == null || list.Count < this.ItemIndex.Value + 1)
+			if (items == null || items.Count < this.ItemIndex.Value + 1)
 			{
 				return;
 			}
 
-			this.Goal.Value = list[this.ItemIndex.Value].gameObject;
+			this.Goal.Value = items[this.ItemIndex.Value].gameObject;
 			this.Fsm.Event(this.FinishEvent);
 		}
 	}
