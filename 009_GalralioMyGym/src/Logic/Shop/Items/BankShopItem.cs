@@ -67,13 +67,13 @@ namespace GalraLio.MyGym.Logic.Shop.Items
 
 		public override List<string> SaveRewards()
 		{
-			List<string> list = new List<string>();
+			List<string> rewards = new List<string>();
 			foreach(var currency in Currencies)
 			{
-				list.Add(Rewarder.SaveDelayReward(new CurrencyReward(currency)));
+				rewards.Add(Rewarder.SaveDelayReward(new CurrencyReward(currency)));
 			}
 
-			return list;
+			return rewards;
 		}
 
 		/// <summary>
