@@ -106,15 +106,15 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
             // Only rows with a "reward" column are used. The rewards array is indexed against
             // playerLevels from row 0, so reward rows are expected to come first and in level
             // order.
-            var list = DataTables.instance.playerLevels.Where(x => x.ContainsKey("reward")).Select(x => x.GetInt("reward", -1)).ToArray();
-            levelUpsReward = new Cost[list.Length];
-            for (int i = 0; i < list.Length; ++i)
+            var rewardValues = DataTables.instance.playerLevels.Where(x => x.ContainsKey("reward")).Select(x => x.GetInt("reward", -1)).ToArray();
+            levelUpsReward = new Cost[rewardValues.Length];
+            for (int i = 0; i < rewardValues.Length; ++i)
             {
                 var row = DataTables.instance.playerLevels[i];
                 levelUpsReward[i] = new Cost();
                 var cost = levelUpsReward[i];
 
-                cost.value = list[i];
+                cost.value = rewardValues[i];
                 // An empty resource name is passed through StrToResource like any other. A reward
                 // counts as ResourcesAndCoins only when at least one resource ends up in the cost.
                 cost.AddResource(StrToResource(row.GetString("resource_1", string.Empty)), 1);
