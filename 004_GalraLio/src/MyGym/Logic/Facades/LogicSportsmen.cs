@@ -160,10 +160,10 @@ namespace GalraLio.MyGym.Logic.Facades
 		{
 			// The manager may remove fewer than requested, so analytics and the return value use
 			// the actual count, not the requested one.
-			int num = manager.RemoveSportsmen(sportsmanType, count);
-			PersistentCore.instance.Analytics.SpendMoneyEvent("Sportsmen", num, info);
+			int removedCount = manager.RemoveSportsmen(sportsmanType, count);
+			PersistentCore.instance.Analytics.SpendMoneyEvent("Sportsmen", removedCount, info);
 			base.Presenter.UpdateHUD();
-			return num;
+			return removedCount;
 		}
 
 		public void KillCharacterRequest(int id, MoneyInfo info)
@@ -187,19 +187,19 @@ namespace GalraLio.MyGym.Logic.Facades
 		{
 			// Sentenced, Leaving and InQueue athletes are left out of the selection list. The
 			// ratio in countRatio still counts InQueue ones.
-			System.Collections.Generic.IEnumerable<PersonSportsman> iEnumerable = from m in members
+			System.Collections.Generic.IEnumerable<PersonSportsman> listedMembers = from m in members
 				where m.state != PersonState.Sentenced && m.state != PersonState.Leaving && m.state != PersonState.InQueue && (includeTraining || !m.isTraining)
 				select m;
 			// Rows are grouped first by training state and then by the current-or-next type. Each
 			// pair gives one entry, and pairs with no athletes give no entry.
-			var source = from m in iEnumerable
+			var typesByTraining = from m in listedMembers
 				select new
 				{
 					isTraining = m.isTraining,
 					type = m.currentOrNextSportsmanType
 				} into m
 				group m by m.isTraining;
-			System.Collections.Generic.List<SportsmenSelection> list = source.SelectMany(grouping => from m in grouping
+			return typesByTraining.SelectMany(grouping => from m in grouping
 				group m by m.type into p
 				select new SportsmenSelection
 				{
@@ -207,7 +207,6 @@ namespace GalraLio.MyGym.Logic.Facades
 					sportsmanType = p.Key,
 					count = p.Count()
 				}).ToList();
-			return list;
 		}
 
 		public PersonSportsman GetSportsman(SportsmanType? sportsmanType, string roomName = null, params PersonState[] states)
@@ -229,10 +228,10 @@ namespace GalraLio.MyGym.Logic.Facades
 		public bool CanExpand()
 		{
 			string roomNameOfType = gameCore.roomManager.GetRoomNameOfType(RoomType.SportClub);
-			bool flag = gameCore.roomManager.GetRoomExpandStage(roomNameOfType) > 0;
+			bool isClubExpanded = gameCore.roomManager.GetRoomExpandStage(roomNameOfType) > 0;
 			// Upgrades need the club room expanded at least once and a next row in the table. The
 			// last row is the maximum.
-			return flag && level + 1 < tableCapacity.Length;
+			return isClubExpanded && level + 1 < tableCapacity.Length;
 		}
 
 		private void OnCharacterCannotTransferEvent(Person person, string newRoom, System.Type newPersonType)
@@ -315,23 +314,23 @@ namespace GalraLio.MyGym.Logic.Facades
 		/// </summary>
 		public int SelectNextSportsman(SportsmanType type, int index, bool isTraining)
 		{
-			int num = 0;
+			int currentIndex = 0;
 			PersonSportsman personSportsman = null;
 			foreach (PersonSportsman member in members)
 			{
 				SportsmanType currentOrNextSportsmanType = member.currentOrNextSportsmanType;
 				if (currentOrNextSportsmanType == type && member.isTraining == isTraining)
 				{
-					if (num == 0)
+					if (currentIndex == 0)
 					{
 						personSportsman = member;
 					}
-					if (num >= index)
+					if (currentIndex >= index)
 					{
 						manager.SelectCharacterRequest(member.id);
-						return num + 1;
+						return currentIndex + 1;
 					}
-					num++;
+					currentIndex++;
 				}
 			}
 			if (personSportsman != null)
@@ -374,11 +373,11 @@ namespace GalraLio.MyGym.Logic.Facades
 			{
 				type = Cost.CostType.BucksOnly
 			};
-			foreach (SportsmanCostUnit obj in members)
+			foreach (SportsmanCostUnit member in members)
 			{
-				if (DataTables.instance.sportsmen.ContainsKey(obj.sportsmanType))
+				if (DataTables.instance.sportsmen.ContainsKey(member.sportsmanType))
 				{
-					int bucks = DataTables.instance.sportsmen[obj.sportsmanType].bucks;
+					int bucks = DataTables.instance.sportsmen[member.sportsmanType].bucks;
 					cost.value += bucks;
 				}
 				else
