@@ -177,11 +177,11 @@ namespace Logic.Facades
 
 		public int RemoveSportsmen(Data.Person.SportsmanType sportsmanType, int count, Analytics.MoneyInfo info)
 		{
-			int num = manager.RemoveSportsmen(sportsmanType, count);
+			int removedCount = manager.RemoveSportsmen(sportsmanType, count);
 			// Logs the count actually removed, which may be fewer than requested.
-			PersistentCore.instance.analytics.SpendMoneyEvent("Sportsmen", num, info.itemType, info.itemId);
+			PersistentCore.instance.analytics.SpendMoneyEvent("Sportsmen", removedCount, info.itemType, info.itemId);
 			presenter.UpdateHUD();
-			return num;
+			return removedCount;
 		}
 
 		public void KillCharacterRequest(int id, Analytics.MoneyInfo info)
@@ -251,10 +251,10 @@ namespace Logic.Facades
 
 		public bool CanAdd()
 		{
-			int num = GetSportsmanCount(null, null, Data.Person.PersonState.Leaving, Data.Person.PersonState.Sentenced);
+			int leavingCount = GetSportsmanCount(null, null, Data.Person.PersonState.Leaving, Data.Person.PersonState.Sentenced);
 			// Sentenced and leaving sportsmen don't hold a slot. With capacity 10, 12 members and
 			// 3 of them leaving, 9 < 10 and one more can be added.
-			return GetSportsmenCapacity() > members.Count() - num;
+			return GetSportsmenCapacity() > members.Count() - leavingCount;
 		}
 
 		public void WarnSportRoomFull()
@@ -329,7 +329,7 @@ namespace Logic.Facades
 		/// </summary>
 		public int SelectNextSportsman(Data.Person.SportsmanType type, int index, bool isTraining)
 		{
-			int num = 0;
+			int currentIndex = 0;
 			PersonSportsman personSportsman = null;
 			foreach (PersonSportsman current in members)
 			{
@@ -337,16 +337,16 @@ namespace Logic.Facades
 				{
 					continue;
 				}
-				if (num == 0)
+				if (currentIndex == 0)
 				{
 					personSportsman = current;
 				}
-				if (num >= index)
+				if (currentIndex >= index)
 				{
 					manager.SelectCharacterRequest(current.id);
-					return num + 1;
+					return currentIndex + 1;
 				}
-				num++;
+				currentIndex++;
 			}
 			if (personSportsman != null)
 			{
@@ -383,8 +383,7 @@ namespace Logic.Facades
 		{
 			Cost cost = new Cost();
 			cost.type = Cost.CostType.BucksOnly;
-			SportsmanCostUnit[] array = members;
-			foreach (SportsmanCostUnit sportsmanCostUnit in array)
+			foreach (SportsmanCostUnit sportsmanCostUnit in members)
 			{
 				if (DataTables.instance.sportsmen.ContainsKey(sportsmanCostUnit.sportsmanType))
 				{
