@@ -284,13 +284,13 @@ namespace GalraLio.MyGym.Logic.Tutorial
 		{
 			Do(() =>
 			{
-				var obj = targetGetter();
+				var targetTransform = targetGetter();
 				
 				// A missing target skips the camera move, but the camera lock still applies.
-				if (obj == null)
+				if (targetTransform == null)
 					return;
 				
-				Vector3 target = obj.position;
+				Vector3 target = targetTransform.position;
 				
 				View.CameraHelpers.CameraController.instance.FocusCameraOnWorldPosition(target, onComplete_);
 			});
@@ -337,12 +337,12 @@ namespace GalraLio.MyGym.Logic.Tutorial
 		{
 			Do(() =>
 			{
-				var obj = targetGetter();
+				var targetTransform = targetGetter();
 				
-				if (obj == null)
+				if (targetTransform == null)
 					return;
 				
-				Vector3 target = obj.position;
+				Vector3 target = targetTransform.position;
 				View.CameraHelpers.CameraController.instance.AutoMoveTo(target.x, target.z, onComplete_);
 			});
 
