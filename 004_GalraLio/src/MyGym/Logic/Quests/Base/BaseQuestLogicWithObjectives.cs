@@ -106,9 +106,9 @@ namespace GalraLio.MyGym.Logic.Quests.Base
         /// </summary>
         public void CompleteAllObjectives()
         {
-            foreach (var obj in Objectives)
+            foreach (var objective in Objectives)
             {
-                obj.CompleteAllSteps();
+                objective.CompleteAllSteps();
             }
         }
 
