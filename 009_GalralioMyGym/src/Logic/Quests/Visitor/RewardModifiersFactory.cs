@@ -12,18 +12,18 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
 	/// </summary>
 	public class RewardModifiersFactory<TQuestLogic> where TQuestLogic : IBaseQuestLogicTime
 	{
-		private readonly List<IQuestRewardModifier<TQuestLogic>> list = new List<IQuestRewardModifier<TQuestLogic>>();
+		private readonly List<IQuestRewardModifier<TQuestLogic>> modifiers = new List<IQuestRewardModifier<TQuestLogic>>();
 
 		public IQuestRewardModifier<TQuestLogic>[] CreateListFor(BaseQuestData questData)
 		{
 			// A new array is returned so callers cannot change the stored list; the modifiers
 			// themselves are shared.
-			return list.ToArray();
+			return modifiers.ToArray();
 		}
 
 		public void AddModifier(IQuestRewardModifier<TQuestLogic> modifier)
 		{
-			list.Add(modifier);
+			modifiers.Add(modifier);
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
     /// </summary>
     public class RewardModifiersFactory<TQuestLogic> where TQuestLogic : IBaseQuestLogicTime
     {
-        private readonly List<IQuestRewardModifier<TQuestLogic>> list = new List<IQuestRewardModifier<TQuestLogic>>();
+        private readonly List<IQuestRewardModifier<TQuestLogic>> modifiers = new List<IQuestRewardModifier<TQuestLogic>>();
 
         /// <summary>
         /// The quest data is not consulted; every caller receives all added modifiers, as a fresh
@@ -18,12 +18,12 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
         /// </summary>
         public IQuestRewardModifier<TQuestLogic>[] CreateListFor(BaseQuestData questData)
         {
-            return list.ToArray();
+            return modifiers.ToArray();
         }
 
         public void AddModifier(IQuestRewardModifier<TQuestLogic> modifier)
         {
-            list.Add(modifier);
+            modifiers.Add(modifier);
         }
     }
 }
