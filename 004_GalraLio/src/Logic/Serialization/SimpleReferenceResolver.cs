@@ -24,14 +24,14 @@ namespace Logic.Serialization
 
 		public string GetReference(object context, object value)
 		{
-			string text;
-			if (!this.mappings.TryGetBySecond(value, out text))
+			string reference;
+			if (!this.mappings.TryGetBySecond(value, out reference))
 			{
 				this._referenceCount++;
-				text = this._referenceCount.ToString(CultureInfo.InvariantCulture);
-				this.mappings.Add(text, value);
+				reference = this._referenceCount.ToString(CultureInfo.InvariantCulture);
+				this.mappings.Add(reference, value);
 			}
-			return text;
+			return reference;
 		}
 
 		public void AddReference(object context, string reference, object value)
@@ -41,8 +41,8 @@ namespace Logic.Serialization
 
 		public bool IsReferenced(object context, object value)
 		{
-			string text;
-			return this.mappings.TryGetBySecond(value, out text);
+			string reference;
+			return this.mappings.TryGetBySecond(value, out reference);
 		}
 	}
 }
