@@ -49,7 +49,7 @@ namespace GalraLio.MyGym.Logic.Serialization
 
         public bool IsReferenced(object context, object value)
         {
-            return mappings.TryGetBySecond(value, out string Unused);
+            return mappings.TryGetBySecond(value, out _);
         }
     }
 }
