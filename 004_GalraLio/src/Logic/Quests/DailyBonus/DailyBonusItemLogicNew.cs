@@ -30,7 +30,7 @@ namespace Logic.Quests.DailyBonus
 
         private Data.Cost.CostType RandomCostType()
         {
-            var array = new[] { 
+            var types = new[] { 
                 Data.Cost.CostType.BucksOnly,
                 Data.Cost.CostType.CoinsOnly,
                 Data.Cost.CostType.ResourcesOnly, 
@@ -40,8 +40,8 @@ namespace Logic.Quests.DailyBonus
             // Range with int arguments excludes the maximum, so this gives 0..4; ResourcesOnly
             // fills three of five slots, giving it a 3-in-5 chance against 1-in-5 each for bucks
             // and coins.
-            var random = UnityEngine.Random.Range(0, array.Length);
-            return array[random];
+            var random = UnityEngine.Random.Range(0, types.Length);
+            return types[random];
         }
 
         private ResourceType RandomResourceType()
