@@ -18,11 +18,10 @@ namespace Logic.Core
             if(id == -1)
                 return instance.equipmentManager.GetEquipmentsCount(id, type, null);
 
-            Dictionary<int, EstateType> list = DataTables.instance.estateTypes;
-            if(list.ContainsKey(id))
+            Dictionary<int, EstateType> estateTypes = DataTables.instance.estateTypes;
+            if(estateTypes.ContainsKey(id))
             {
-                int count = instance.equipmentManager.GetEquipmentsCount(id, type, null);
-                return count;
+                return instance.equipmentManager.GetEquipmentsCount(id, type, null);
             }
             return 0;
         }
