@@ -45,11 +45,11 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 		// toDoWhenExerciseBecomesAvailable should !!!NEVER!!! use us to sub/unsub something during its execution!!!
 		public void SubscribeToExercise(Exercise exercise, Action<IEquipmentInfo> toDoWhenExerciseBecomesAvailable, bool fireNowIfFree = false, int? preferableId = default)
 		{
-			var tuple = (exercise, toDoWhenExerciseBecomesAvailable);
-			addedSubscribers.Add(tuple);
+			var subscriber = (exercise, toDoWhenExerciseBecomesAvailable);
+			addedSubscribers.Add(subscriber);
 			// Re-subscribing cancels a pending unsubscribe of the same pair, and
 			// UnsubscribeFromExercise does the reverse.
-			removedSubscribers.Remove(tuple);
+			removedSubscribers.Remove(subscriber);
 
 			if (!fireNowIfFree)
 				return;
@@ -60,10 +60,10 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 
 			if (preferableId != null)
 			{
-				var compatibleAndPreferableValuePair = compatiblePairs.Select(pair => pair.Value).FirstOrDefault(pair => pair.id == preferableId);
-				if (compatibleAndPreferableValuePair != null)
+				var preferableEquip = compatiblePairs.Select(pair => pair.Value).FirstOrDefault(equip => equip.id == preferableId);
+				if (preferableEquip != null)
 				{
-					toDoWhenExerciseBecomesAvailable(compatibleAndPreferableValuePair);
+					toDoWhenExerciseBecomesAvailable(preferableEquip);
 					return;
 				}
 			}
@@ -76,9 +76,9 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 
 		public void UnsubscribeFromExercise(Exercise exercise, Action<IEquipmentInfo> toDoWhenExerciseBecomesAvailable)
 		{
-			var tuple = (exercise, toDoWhenExerciseBecomesAvailable);
-			removedSubscribers.Add(tuple);
-			addedSubscribers.Remove(tuple);
+			var subscriber = (exercise, toDoWhenExerciseBecomesAvailable);
+			removedSubscribers.Add(subscriber);
+			addedSubscribers.Remove(subscriber);
 		}
 	}
 }
