@@ -414,7 +414,7 @@ namespace Logic.Serialization
 					persistent.OnPreLoad();
 				}
 				TextAsset textAsset = Resources.Load(path) as TextAsset;
-				if (textAsset == (UnityEngine.Object)null)
+				if (textAsset == null)
 				{
 					Debug.LogErrorFormat("Cannot load SaveGame from resource '{0}', missing TextAsset resource.", path);
 					return LoadResult.Failed;
