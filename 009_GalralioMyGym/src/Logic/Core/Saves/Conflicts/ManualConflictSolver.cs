@@ -34,11 +34,11 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
             {
                 DeviceLevel = localMeta.Level,
                 DeviceExp = localMeta.Exp.ToString(),
-                DeviceExpRatio = (float)expLevels.GetExpRatio(localMeta.Exp, localMeta.Level),
+                DeviceExpRatio = expLevels.GetExpRatio(localMeta.Exp, localMeta.Level),
                 DeviceDateAgo = DateTime.UtcNow - localMeta.LastSave,
                 CloudLevel = remoteMeta.Level,
                 CloudExp = remoteMeta.Exp.ToString(),
-                CloudExpRatio = (float)expLevels.GetExpRatio(remoteMeta.Exp, remoteMeta.Level),
+                CloudExpRatio = expLevels.GetExpRatio(remoteMeta.Exp, remoteMeta.Level),
                 CloudDateAgo = DateTime.UtcNow - remoteMeta.LastSave
             }, () => tcs.SetResult(remote), () => tcs.SetResult(local));
             return tcs.Task;
