@@ -104,11 +104,11 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
             {
                 DeviceLevel = currentSave.Level,
                 DeviceExp = currentSave.Exp.ToString(),
-                DeviceExpRatio = (float)expLevels.GetExpRatio(currentSave.Exp, currentSave.Level),
+                DeviceExpRatio = expLevels.GetExpRatio(currentSave.Exp, currentSave.Level),
                 DeviceDateAgo = System.DateTime.UtcNow - currentSave.LastSave,
                 CloudLevel = conflictedSaveMeta.Level,
                 CloudExp = conflictedSaveMeta.Exp.ToString(),
-                CloudExpRatio = (float)expLevels.GetExpRatio(conflictedSaveMeta.Exp, conflictedSaveMeta.Level),
+                CloudExpRatio = expLevels.GetExpRatio(conflictedSaveMeta.Exp, conflictedSaveMeta.Level),
                 CloudDateAgo = System.DateTime.UtcNow - conflictedSaveMeta.LastSave
             }, OnUseCloud, OnUseDevice);
 
