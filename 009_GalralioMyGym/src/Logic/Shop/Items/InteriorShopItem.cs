@@ -53,7 +53,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
 		public override Lock GetLock()
 		{
 			return Price.Level > PlayerProfile.level ?
-					(Lock)new LevelLock(Price.Level) :
+					new LevelLock(Price.Level) :
 					new NoLock();
 		}
 

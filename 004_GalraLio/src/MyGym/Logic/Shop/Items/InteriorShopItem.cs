@@ -12,7 +12,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
         {
             // Locked only while the item's required level exceeds the player's level, so reaching
             // exactly that level unlocks it; the cast gives the conditional a common Lock type.
-            return Cost.level > PlayerProfile.level ? new LevelLock(Cost.level) : (Lock) new NoLock();
+            return Cost.level > PlayerProfile.level ? new LevelLock(Cost.level) : new NoLock();
         }
 
         /// <summary>
