@@ -533,7 +533,7 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
         private void OnRoomSizeUpdated(Room room)
         {
             // Only size changes of the sportsman building are forwarded to listeners.
-            if (room.Type == (RoomType) Data.Room.RoomType.SportClub)
+            if (room.Type == Data.Room.RoomType.SportClub)
             {
                 onRoomSizeUpdated?.Invoke(room);
             }
