@@ -32,12 +32,12 @@ namespace GalraLio.MyGym.Logic.Quests
         /// <summary>
         /// Tier percentages at fatigue 0, 0.5 and 1; RandomTier interpolates between them.
         /// </summary>
-        private static readonly float TEIR_1_PROBABILITY_FATIGUE_0   = 90f;
-        private static readonly float TEIR_2_PROBABILITY_FATIGUE_0   = 5f;
-        private static readonly float TEIR_1_PROBABILITY_FATIGUE_50  = 35f;
-        private static readonly float TEIR_2_PROBABILITY_FATIGUE_50  = 35f;
-        private static readonly float TEIR_1_PROBABILITY_FATIGUE_100 = 5f;
-        private static readonly float TEIR_2_PROBABILITY_FATIGUE_100 = 15f;
+        private static readonly float TIER_1_PROBABILITY_FATIGUE_0   = 90f;
+        private static readonly float TIER_2_PROBABILITY_FATIGUE_0   = 5f;
+        private static readonly float TIER_1_PROBABILITY_FATIGUE_50  = 35f;
+        private static readonly float TIER_2_PROBABILITY_FATIGUE_50  = 35f;
+        private static readonly float TIER_1_PROBABILITY_FATIGUE_100 = 5f;
+        private static readonly float TIER_2_PROBABILITY_FATIGUE_100 = 15f;
 
         private List<RandomEquipItem> equipmentRelevancy = new List<RandomEquipItem>(16);
 
@@ -272,13 +272,13 @@ namespace GalraLio.MyGym.Logic.Quests
 
             if (fatigue <= 0.5)
             {
-                pTier1 = Mathf.Lerp(TEIR_1_PROBABILITY_FATIGUE_0, TEIR_1_PROBABILITY_FATIGUE_50, fatigue * 2);
-                pTier2 = Mathf.Lerp(TEIR_2_PROBABILITY_FATIGUE_0, TEIR_2_PROBABILITY_FATIGUE_50, fatigue * 2);
+                pTier1 = Mathf.Lerp(TIER_1_PROBABILITY_FATIGUE_0, TIER_1_PROBABILITY_FATIGUE_50, fatigue * 2);
+                pTier2 = Mathf.Lerp(TIER_2_PROBABILITY_FATIGUE_0, TIER_2_PROBABILITY_FATIGUE_50, fatigue * 2);
             }
             else
             {
-                pTier1 = Mathf.Lerp(TEIR_1_PROBABILITY_FATIGUE_50, TEIR_1_PROBABILITY_FATIGUE_100, (fatigue - 0.5f) * 2);
-                pTier2 = Mathf.Lerp(TEIR_2_PROBABILITY_FATIGUE_50, TEIR_2_PROBABILITY_FATIGUE_100, (fatigue - 0.5f) * 2);
+                pTier1 = Mathf.Lerp(TIER_1_PROBABILITY_FATIGUE_50, TIER_1_PROBABILITY_FATIGUE_100, (fatigue - 0.5f) * 2);
+                pTier2 = Mathf.Lerp(TIER_2_PROBABILITY_FATIGUE_50, TIER_2_PROBABILITY_FATIGUE_100, (fatigue - 0.5f) * 2);
             }
 
             var rnd = UnityEngine.Random.Range(1, 100);

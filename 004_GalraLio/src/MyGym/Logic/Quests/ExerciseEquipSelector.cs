@@ -36,14 +36,14 @@ namespace GalraLio.MyGym.Logic.Quests
 		/// Tier weights in percent at fatigue 0, 50 and 100; whatever tiers 1 and 2 leave goes to
 		/// tier 3.
 		/// </summary>
-		private static readonly float TEIR_1_PROBABILITY_FATIGUE_0 = 90f;
-		private static readonly float TEIR_2_PROBABILITY_FATIGUE_0 = 5f;
+		private static readonly float TIER_1_PROBABILITY_FATIGUE_0 = 90f;
+		private static readonly float TIER_2_PROBABILITY_FATIGUE_0 = 5f;
 
-		private static readonly float TEIR_1_PROBABILITY_FATIGUE_50 = 35f;
-		private static readonly float TEIR_2_PROBABILITY_FATIGUE_50 = 35f;
+		private static readonly float TIER_1_PROBABILITY_FATIGUE_50 = 35f;
+		private static readonly float TIER_2_PROBABILITY_FATIGUE_50 = 35f;
 
-		private static readonly float TEIR_1_PROBABILITY_FATIGUE_100 = 5f;
-		private static readonly float TEIR_2_PROBABILITY_FATIGUE_100 = 15f;
+		private static readonly float TIER_1_PROBABILITY_FATIGUE_100 = 5f;
+		private static readonly float TIER_2_PROBABILITY_FATIGUE_100 = 15f;
 
 		#endregion
 
@@ -286,13 +286,13 @@ namespace GalraLio.MyGym.Logic.Quests
 			float teir2percent = 0f;
 			if (fatiguePercent <= 0.5)
 			{
-				teir1percent = Mathf.Lerp(TEIR_1_PROBABILITY_FATIGUE_0, TEIR_1_PROBABILITY_FATIGUE_50, fatiguePercent * 2f);
-				teir2percent = Mathf.Lerp(TEIR_2_PROBABILITY_FATIGUE_0, TEIR_2_PROBABILITY_FATIGUE_50, fatiguePercent * 2f);
+				teir1percent = Mathf.Lerp(TIER_1_PROBABILITY_FATIGUE_0, TIER_1_PROBABILITY_FATIGUE_50, fatiguePercent * 2f);
+				teir2percent = Mathf.Lerp(TIER_2_PROBABILITY_FATIGUE_0, TIER_2_PROBABILITY_FATIGUE_50, fatiguePercent * 2f);
 			}
 			else
 			{
-				teir1percent = Mathf.Lerp(TEIR_1_PROBABILITY_FATIGUE_50, TEIR_1_PROBABILITY_FATIGUE_100, (fatiguePercent - 0.5f) * 2f);
-				teir2percent = Mathf.Lerp(TEIR_2_PROBABILITY_FATIGUE_50, TEIR_2_PROBABILITY_FATIGUE_100, (fatiguePercent - 0.5f) * 2f);
+				teir1percent = Mathf.Lerp(TIER_1_PROBABILITY_FATIGUE_50, TIER_1_PROBABILITY_FATIGUE_100, (fatiguePercent - 0.5f) * 2f);
+				teir2percent = Mathf.Lerp(TIER_2_PROBABILITY_FATIGUE_50, TIER_2_PROBABILITY_FATIGUE_100, (fatiguePercent - 0.5f) * 2f);
 			}
 
 			// The int Range excludes 100, so random is 1..99; with 35/35, 1-35 gives tier 1, 36-70
