@@ -29,7 +29,7 @@ namespace GalraLio.MyGym.Logic.Quests.Juicer
         {
             // First throws if the juice has no recipe, so recipe is never null after construction,
             // and the null branches below cannot run.
-            recipe = DataTables.instance.juiceRecipes.First(obj => obj.id == data.juiceId);
+            recipe = DataTables.instance.juiceRecipes.First(juiceRecipe => juiceRecipe.id == data.juiceId);
             // The real juice count is in amount. Overwriting iterationsGoal means
             // CountJuiceInObjectives counts 1 per objective, whatever the amount.
             data.iterationsGoal = 1;    // always 1, number of juice testate in data

@@ -26,7 +26,7 @@ namespace GalraLio.MyGym.Logic.Quests.Juicer
 		{
 			// First throws if no recipe matches the juice id, so the recipe is never null after
 			// construction.
-			recipe = DataTables.instance.juiceRecipes.First(obj => obj.id == data.juiceId);
+			recipe = DataTables.instance.juiceRecipes.First(juiceRecipe => juiceRecipe.id == data.juiceId);
 			// Reward scales with amount, e.g. a recipe giving 10 coins and 5 exp with amount 3
 			// yields 30 coins and 15 exp.
 			cachedReward = new QuestReward(QuestRewardType.CoinsAndExperience, recipe.reward_coins * data.amount, recipe.reward_exp * data.amount);
