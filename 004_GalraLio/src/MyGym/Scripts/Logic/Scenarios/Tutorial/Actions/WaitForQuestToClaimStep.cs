@@ -18,7 +18,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
             VisitorQuestClaimedRequest.Event += OnVisitorQuestClaimed;
         }
 
-        private void OnVisitorQuestClaimed(Person obj)
+        private void OnVisitorQuestClaimed(Person person)
         {
             Fsm.Event(FinishEvent);
         }
