@@ -179,7 +179,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
 		/// <summary>
 		/// Any purchase counts, not only the highlighted item.
 		/// </summary>
-		private void OnBuyItem(ShopItem obj)
+		private void OnBuyItem(ShopItem item)
 		{
 			itemBought.Invoke();
 		}
