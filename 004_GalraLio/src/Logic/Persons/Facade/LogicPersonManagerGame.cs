@@ -309,7 +309,7 @@ namespace Logic.Persons.Facade
             }
         }
 
-        private void OnRoomDeactivatedEvent(string obj)
+        private void OnRoomDeactivatedEvent(string roomName)
         {
             // The room name is ignored, so any room deactivation deselects whoever is selected,
             // via the manager held by gameCore.

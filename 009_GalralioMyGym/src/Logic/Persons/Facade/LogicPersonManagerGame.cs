@@ -421,7 +421,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 			}
 		}
 
-		void OnRoomDeactivatedEvent(RoomType obj)
+		void OnRoomDeactivatedEvent(RoomType roomType)
 		{
 			DeselectCharacterIfSelectedRequest(selectedCharacterId);
 		}
