@@ -259,9 +259,9 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
                     // The upper bound is exclusive, and Unity returns the minimum when both bounds
                     // are equal. At level 12, ceil(2.4) = 3 gives 1 or 2. At level 5 or below it
                     // is always 1.
-                    var rand2 = UnityEngine.Random.Range(1, (int)Math.Ceiling(levelAccess * 0.2));
+                    var iterationsMultiplier = UnityEngine.Random.Range(1, (int)Math.Ceiling(levelAccess * 0.2));
 
-                    objectiveData.iterationsGoal = rand2 * RandomExerciseTypeIterations(levelAccess);
+                    objectiveData.iterationsGoal = iterationsMultiplier * RandomExerciseTypeIterations(levelAccess);
                 }
 
                 newQuest.AddObjective(objectiveData);
