@@ -522,15 +522,15 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 
 		void IPersistent.OnPostLoad(System.TimeSpan timePassedSinceSave, System.DateTime loadTimeUTC)
 		{
-			var data = this.data.tasksData;
+			var tasksData = this.data.tasksData;
 			// Rewrites saved HarvestFruits tasks at rank 5 from id 5 to id 4, in place on the save
 			// model.
 			if (currentRank == 5)
 			{
-				var data3 = data.Where(d => d.task.type == RankAchievementType.HarvestFruits && d.task.id == 5)
+				var brokenTasks = tasksData.Where(d => d.task.type == RankAchievementType.HarvestFruits && d.task.id == 5)
 					.ToArray();
 
-				foreach (var d in data3)
+				foreach (var d in brokenTasks)
 					d.task.id = 4;
 			}
 		}

@@ -593,11 +593,11 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 			// the LogicRankAchievementsTask objects hold.
 			if (currentRank == 5)
 			{
-				foreach (var taskd in tasksData)
+				foreach (var taskData in tasksData)
 				{
-					if (taskd.task.type == RankAchievementType.HarvestFruits && taskd.task.id == 5)
+					if (taskData.task.type == RankAchievementType.HarvestFruits && taskData.task.id == 5)
 					{
-						taskd.task.id = 4;
+						taskData.task.id = 4;
 					}
 				}
 			}
