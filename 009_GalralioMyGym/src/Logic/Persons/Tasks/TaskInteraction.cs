@@ -23,16 +23,16 @@ namespace GalraLio.MyGym.Logic.Persons.Tasks {
 
 		public static bool IsInteractionPossible(Person person, Person otherPerson) {
 			int selectedCharacterId = person.PersonManager.selectedCharacterId;
-			var state1 = person.state;
-			var state2 = otherPerson.state;
+			var state = person.state;
+			var otherState = otherPerson.state;
 			// Both persons must be in the same state and room and must not be the selected
 			// character. An idle partner must also accept a task.
-			return (state1 == PersonState.Idle || state1 == PersonState.InQueue)
+			return (state == PersonState.Idle || state == PersonState.InQueue)
 				&& (person.id != selectedCharacterId)
-				&& (state2 == PersonState.Idle || state2 == PersonState.InQueue)
+				&& (otherState == PersonState.Idle || otherState == PersonState.InQueue)
 				&& (otherPerson.id != selectedCharacterId)
-				&& (state1 == state2)
-				&& (state2 != PersonState.Idle || otherPerson.CanSetTask)
+				&& (state == otherState)
+				&& (otherState != PersonState.Idle || otherPerson.CanSetTask)
 				&& (person.roomName == otherPerson.roomName)
 				&& (person.CanPerformFullIdle || IsCloseEnough(person, otherPerson));
 		}
