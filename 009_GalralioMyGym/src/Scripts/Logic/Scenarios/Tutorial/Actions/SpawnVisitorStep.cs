@@ -83,9 +83,9 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
 
             // The visitor's first goto task is sent to the tutorial lobby zone; if there is none,
             // the visitor keeps its default route.
-            var goto1 = person.FindTask<TaskGoto>(true);
+            var task = person.FindTask<TaskGoto>(true);
             var destination = new ZoneDestination("visitor_lobby_tutorial");
-            goto1?.UpdateDestination(destination);
+            task?.UpdateDestination(destination);
 
             // The actor lookup uses the new person's id, so it depends on the actor existing right
             // after CreateVisitor.
