@@ -35,7 +35,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
         private void SetReadyToSkipOverhead(ICharacterActor actor)
         {
             // The id is copied so the click handler keeps the id and not the actor.
-            var id1 = actor.id;
+            var personId = actor.id;
             
             characterOverheadIcon = new OverheadIconInstanceHolder<AnimatedActionIcon>(characterOverheadFadingIconPrefab);
             var data = new OverheadUIDataCharacter
@@ -48,7 +48,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
             characterOverheadIcon.instance.onClick.RemoveAllListeners();
             characterOverheadIcon.instance.onClick.AddListener(() =>
             {
-                PersonManager.SelectCharacterRequest(id1);
+                PersonManager.SelectCharacterRequest(personId);
             });
             
             // Keeps this icon in front of other overhead icons.
