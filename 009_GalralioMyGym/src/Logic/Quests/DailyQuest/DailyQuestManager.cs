@@ -71,7 +71,7 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest
 
 		#endregion Start/OnDestroy
 
-		private void OnQuestSeen(DailyQuest dailyQuest1)
+		private void OnQuestSeen(DailyQuest dailyQuest)
 		{
 			CountUpdatedQuests();
 		}
