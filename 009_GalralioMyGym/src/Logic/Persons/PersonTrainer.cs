@@ -697,20 +697,20 @@ namespace GalraLio.MyGym.Logic.Persons
                 return unlockInfoData;
             }
 
-            var data1 = trainerLevels[level - 1];
-            var data2 = trainerLevels[level];
+            var currentLevelInfo = trainerLevels[level - 1];
+            var nextLevelInfo = trainerLevels[level];
             // Priority for what the next level unlocks: more slots first, then a larger coin
             // bonus, then new equipment.
-            if (data1.clients < data2.clients)
+            if (currentLevelInfo.clients < nextLevelInfo.clients)
             {
                 unlockInfoData.sprite = SingletonResource<GUICollections>.instance.commonIcons.array[6];
-                unlockInfoData.text = Loc.Get("TrainerNewMaxClients") + " " + data2.clients;
+                unlockInfoData.text = Loc.Get("TrainerNewMaxClients") + " " + nextLevelInfo.clients;
             }
-            else if (data1.coinsBonus < data2.coinsBonus)
+            else if (currentLevelInfo.coinsBonus < nextLevelInfo.coinsBonus)
             {
                 unlockInfoData.sprite = SingletonResource<GUICollections>.instance.rankAchievementIconList.items[2]
                     .sprite;
-                unlockInfoData.text = string.Format("{0} {1}%", Loc.Get("TrainerNewCoinsBonus"), data2.coinsBonus);
+                unlockInfoData.text = string.Format("{0} {1}%", Loc.Get("TrainerNewCoinsBonus"), nextLevelInfo.coinsBonus);
             }
             else
             {
