@@ -21,7 +21,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
             CharacterEndedExerciseEvent.Event += OnCharacterEndedExerciseEvent;
         }
 
-        private void OnCharacterEndedExerciseEvent(Person arg1, Equipment arg2, Exercise arg3, ExerciseInitiator arg4, ExerciseFlags arg5)
+        private void OnCharacterEndedExerciseEvent(Person person, Equipment equipment, Exercise exercise, ExerciseInitiator initiator, ExerciseFlags flags)
         {
             Fsm.Event(FinishEvent);
         }
