@@ -44,7 +44,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
         /// Finish is called for any character and any exercise. The event arguments are not
         /// checked.
         /// </summary>
-        private void OnCharacterStartExerciseEvent(Person arg1, Equipment arg2, Exercise arg3, ExerciseInitiator arg4, TimeSpan arg5, ExerciseFlags arg6, float arg7)
+        private void OnCharacterStartExerciseEvent(Person person, Equipment equipment, Exercise exercise, ExerciseInitiator initiator, TimeSpan duration, ExerciseFlags flags, float speed)
         {
             Finish();
         }
