@@ -19,7 +19,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
             SetSelectionEvent.Event += OnSelectionEvent;
         }
 
-        private void OnSelectionEvent(Person person, bool b1, bool arg3)
+        private void OnSelectionEvent(Person person, bool selected, bool focus)
         {
             Fsm.Event(FinishEvent);
         }

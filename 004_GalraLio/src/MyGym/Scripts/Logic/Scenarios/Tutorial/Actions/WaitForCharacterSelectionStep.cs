@@ -17,7 +17,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
             SetSelectionEvent.Event += OnSelectionEvent;
         }
 
-        private void OnSelectionEvent(Person person, bool arg2, bool arg3)
+        private void OnSelectionEvent(Person person, bool selected, bool focus)
         {
             Fsm.Event(FinishEvent);
         }
