@@ -26,7 +26,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
             EquipmentSelectionEvent.Event += OnSelectionEvent;
         }
 
-        private void OnSelectionEvent(Equipment eq, bool b1)
+        private void OnSelectionEvent(Equipment selectedEquipment, bool selected)
         {
             // The character object must hold an actor whose person is a PersonVisitor.
             var visitor = ((PersonVisitor)character.Value.GetComponent<ICharacterActor>().personInfo);

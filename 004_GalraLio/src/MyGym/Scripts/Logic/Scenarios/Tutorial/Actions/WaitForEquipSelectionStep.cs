@@ -22,7 +22,7 @@ namespace GalraLio.MyGym.Scripts.Logic.Scenarios.Tutorial.Actions
             EquipmentSelectionEvent.Event += OnSelectionEvent;
         }
 
-        private void OnSelectionEvent(Equipment arg1, bool arg2)
+        private void OnSelectionEvent(Equipment selectedEquipment, bool selected)
         {
             // character must hold a visitor's actor; the cast fails for any other kind of person.
             PersonVisitor personVisitor = (PersonVisitor) character.Value.GetComponent<ICharacterActor>().personInfo;
