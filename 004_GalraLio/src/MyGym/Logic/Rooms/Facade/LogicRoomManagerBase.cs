@@ -430,26 +430,26 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
             {
                 case RoomType.Club:
                     {
-                        int roomZonesCount3 = GetRoomZonesCount(rsdi.name, queueZoneNamePrefix);
+                        int queueZonesCount = GetRoomZonesCount(rsdi.name, queueZoneNamePrefix);
                         // A room with no queue zones, or one not in the saved data (count -1),
                         // falls through to 0 places.
-                        if (roomZonesCount3 > 0)
+                        if (queueZonesCount > 0)
                         {
                             // The queue is capped by the number of queue zones and the number of
                             // visitor quests. When autoFillLimit is set it is also capped by the
                             // auto-fill limit. Max keeps the result from going negative.
-                            return Math.Max(0, Math.Min(autoFillLimit ? rsdi.autoFillUpQueueLimit : int.MaxValue, Math.Min(roomZonesCount3, gameCore.quests.visitorQuests.quests.Count)));
+                            return Math.Max(0, Math.Min(autoFillLimit ? rsdi.autoFillUpQueueLimit : int.MaxValue, Math.Min(queueZonesCount, gameCore.quests.visitorQuests.quests.Count)));
                         }
                         break;
                     }
                 case RoomType.JuiceBar:
                     {
-                        int roomZonesCount2 = GetRoomZonesCount(rsdi.name, queueZoneNamePrefix);
-                        if (roomZonesCount2 > 0)
+                        int queueZonesCount = GetRoomZonesCount(rsdi.name, queueZoneNamePrefix);
+                        if (queueZonesCount > 0)
                         {
                             // Same capping as the club queue, except that the juice bar's maximum
                             // client count takes the place of the quest count.
-                            return Math.Max(0, Math.Min(autoFillLimit ? rsdi.autoFillUpQueueLimit : int.MaxValue, Math.Min(roomZonesCount2, gameCore.juiceBar.GetMaxClientsCount())));
+                            return Math.Max(0, Math.Min(autoFillLimit ? rsdi.autoFillUpQueueLimit : int.MaxValue, Math.Min(queueZonesCount, gameCore.juiceBar.GetMaxClientsCount())));
                         }
                         break;
                     }
@@ -564,23 +564,23 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
                         roomData.currentSize = setupInfo.Value.maxSizeInCells;
                     }
                 }
-                if (roomsSetupDataInfo.Count > 0 && persistentData.roomsData.TryGetValue(initialActiveRoomName, out RoomData roomData3))
+                if (roomsSetupDataInfo.Count > 0 && persistentData.roomsData.TryGetValue(initialActiveRoomName, out RoomData activeRoomData))
                 {
                     // This sets the active room directly, without events. RoomsPostInit later
                     // clears it and activates the room again so that the events are sent.
-                    _activeRoom = new KeyValuePair<string, RoomData>(initialActiveRoomName, roomData3);
+                    _activeRoom = new KeyValuePair<string, RoomData>(initialActiveRoomName, activeRoomData);
                 }
             }
-            foreach (KeyValuePair<string, RoomData> rooms2 in persistentData.roomsData)
+            foreach (KeyValuePair<string, RoomData> room in persistentData.roomsData)
             {
-                if (roomsSetupDataInfo.ContainsKey(rooms2.Key))
+                if (roomsSetupDataInfo.ContainsKey(room.Key))
                 {
-                    bool[] unlockedBlockFlags2 = (rooms2.Value.blocks != null) ? rooms2.Value.blocks.Select((RoomData.RoomBlock x) => x.unlocked).ToArray() : null;
+                    bool[] unlockedBlockFlags = (room.Value.blocks != null) ? room.Value.blocks.Select((RoomData.RoomBlock x) => x.unlocked).ToArray() : null;
                     // Sends the loaded layout to the presenter. The unlocked flags are null for
                     // rooms that are not block-grid rooms.
-                    Presenter.SetSize(rooms2.Key, rooms2.Value.expandLevel, rooms2.Value.currentSize, unlockedBlockFlags2, rescan: false);
-                    Presenter.SetWall(rooms2.Key, rooms2.Value.wallId);
-                    Presenter.SetFloor(rooms2.Key, rooms2.Value.floorId);
+                    Presenter.SetSize(room.Key, room.Value.expandLevel, room.Value.currentSize, unlockedBlockFlags, rescan: false);
+                    Presenter.SetWall(room.Key, room.Value.wallId);
+                    Presenter.SetFloor(room.Key, room.Value.floorId);
                 }
             }
         }
