@@ -73,10 +73,10 @@ namespace GalraLio.MyGym.Logic.Quests.DailyQuest.Types
             // Shuffling first makes both the non-training pick and the fallback random rather than
             // always the same person.
             visitors.Shuffle();
-            var visitor1 = visitors.FirstOrDefault(visitor => !visitor.isTraining);
+            var visitorToHint = visitors.FirstOrDefault(visitor => !visitor.isTraining);
             // If every candidate is training, falls back to the first shuffled visitor instead of
             // failing.
-            PersonManager.SelectCharacterRequest(visitor1?.id ?? visitors.First().id);
+            PersonManager.SelectCharacterRequest(visitorToHint?.id ?? visitors.First().id);
             WindowHideRequest.Dispatch();
             return QuestHintResult.Ok;
         }
