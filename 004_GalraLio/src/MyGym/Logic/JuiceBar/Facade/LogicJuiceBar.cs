@@ -477,10 +477,10 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
                             {
                                 // Skipping grants one fruit, so one regen period is taken off the
                                 // time until full. If nothing remains, the timer is cleared.
-                                float seconds1 = tree.maxFruitsRegenTimer.secondsToFinish - (float)treeDef.regenTime.TotalSeconds;
-                                if(seconds1 > 0)
+                                float secondsLeft = tree.maxFruitsRegenTimer.secondsToFinish - (float)treeDef.regenTime.TotalSeconds;
+                                if(secondsLeft > 0)
                                 {
-                                    tree.maxFruitsRegenTimer = new TimerFloat(seconds1);
+                                    tree.maxFruitsRegenTimer = new TimerFloat(secondsLeft);
                                 }
                                 else
                                 {
