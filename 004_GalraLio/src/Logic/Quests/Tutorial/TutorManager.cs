@@ -159,7 +159,7 @@ namespace Logic.Quests.Tutorial
             Debug.Log("TUTOR MANAGER DESTROYED");
         }
 
-        private void OnStorageUpdated(int i, int i1, float arg3)
+        private void OnStorageUpdated(int countTotal, int capacity, float capacityRatio)
         {
             this.StartNeededSequences();
         }
