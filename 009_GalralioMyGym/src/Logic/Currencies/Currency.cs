@@ -26,14 +26,12 @@ namespace GalraLio.MyGym.Logic.Currencies
 		public static Currency<TSelf> operator +(Currency<TSelf> left, Currency<TSelf> right)
 		{
 			// Sum is not checked for overflow; both operands must be the same currency type.
-			var result = new TSelf { Amount = left.Amount + right.Amount };
-			return result;
+			return new TSelf { Amount = left.Amount + right.Amount };
 		}
 
 		public static TSelf Create(int amount)
 		{
-			var result = new TSelf { Amount = amount };
-			return result;
+			return new TSelf { Amount = amount };
 		}
 
 		public override string ToString()

@@ -31,8 +31,7 @@ namespace GalraLio.MyGym.Logic.Currencies
     {
       // Builds a new instance and leaves both operands unchanged. In an unchecked context the int
       // sum wraps past int.MaxValue.
-      TSelf currency = new TSelf { Amount = left.Amount + right.Amount };
-      return currency;
+      return new TSelf { Amount = left.Amount + right.Amount };
     }
 
     public static TSelf Create(int amount)
