@@ -508,8 +508,7 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
                 }
             }
 
-            int exp = (int) expGainedFromExercise + expGainedFromStats;
-            return exp;
+            return (int) expGainedFromExercise + expGainedFromStats;
         }
 
         private static CurrencyQuestRewardItem<Coins> GetActiveCoinsReward(CurrencyQuestRewardItem<Coins> reward, float activeCoinsMultiplier)

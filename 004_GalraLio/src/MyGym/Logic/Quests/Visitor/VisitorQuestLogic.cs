@@ -285,8 +285,7 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor {
 					
 			}
 
-			int expValue = (int)estateExp + statsExp;
-			return expValue;
+			return (int)estateExp + statsExp;
 		}
 	}
 }
