@@ -171,8 +171,7 @@ namespace GalraLio.MyGym.Logic.Storables {
                 // A bucks-only price is added in full, not just the part the wallet cannot cover.
                 bucks += cost.FitBucks().Amount;
             }
-            Cost result = new Cost(Cost.CostType.BucksOnly, bucks);
-            return result;
+            return new Cost(Cost.CostType.BucksOnly, bucks);
         }
 
         private void IncreaseCapacity() {
