@@ -41,8 +41,7 @@ namespace Logic.Core
             {
                 RoomCapacity roomCapacity = instance.roomManager.roomCapacity;
                 // The style level comes from the total style points of the Club room only.
-                int result = roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(instance.roomManager.GetRoomNameOfType(Data.Room.RoomType.Club)));
-                return result;
+                return roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(instance.roomManager.GetRoomNameOfType(Data.Room.RoomType.Club)));
             }
 
             Debug.LogError("GameCore::GetRoomStyle called while not initialized");

@@ -187,8 +187,7 @@ namespace GalraLio.MyGym.Logic.Achievements
                     }
                     else
                     {
-                        int count = EquipmentManager.GetEquipmentsCount(id, type);
-                        return count;
+                        return EquipmentManager.GetEquipmentsCount(id, type);
                     }
                 }
                 else return 0;
@@ -202,8 +201,7 @@ namespace GalraLio.MyGym.Logic.Achievements
 
         private int GetRoomStyle(RoomType room) {
             RoomCapacity roomCapacity = RoomManager.RoomCapacity;
-            int level = roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(room));
-            return level;
+            return roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(room));
         }
 
         private int GetDailyBonusDay()
