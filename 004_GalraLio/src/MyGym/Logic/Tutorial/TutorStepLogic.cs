@@ -110,8 +110,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
 					// below does nothing because of the guard.
 					yield return new WaitUntil(() =>
 					{
-						var res = complete || untilFuncs();
-						return res;
+						return complete || untilFuncs();
 					});
 					Complete(false);
 				}
