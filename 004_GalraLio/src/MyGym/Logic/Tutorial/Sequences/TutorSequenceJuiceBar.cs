@@ -402,8 +402,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
         {
             if (fruitTreeActor != null)
             {
-                var provider = new View.Actors.OverheadUI.ActorPositionWorldPositionProvider<string>(fruitTreeActor, true, true);
-                return provider;
+                return new View.Actors.OverheadUI.ActorPositionWorldPositionProvider<string>(fruitTreeActor, true, true);
             }
 
             return null;
