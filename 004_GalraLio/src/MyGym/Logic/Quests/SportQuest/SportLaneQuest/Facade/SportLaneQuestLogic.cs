@@ -204,8 +204,7 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade
         {
             var costValue = DynamicPrice.GetSkipCost(
                 (int) questManager.GetCurrentLaneQuest().currentStateTimer.secondsToFinish);
-            var cost = new Cost(Cost.CostType.BucksOnly, costValue, 0);
-            return cost;
+            return new Cost(Cost.CostType.BucksOnly, costValue, 0);
         }
 
         public bool FinishCooldownStateIfCan()
