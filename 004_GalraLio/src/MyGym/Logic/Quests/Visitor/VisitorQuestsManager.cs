@@ -188,17 +188,15 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
 
             string currentRoomName = gameCore.roomManager.GetRoomNameOfType(RoomType.Club);
 
-            var equipments = gameCore.equipmentManager.GetEquipmentsCount
+            return gameCore.equipmentManager.GetEquipmentsCount
             (
                 equipId, EstateType.Subtype.Training, currentRoomName, null, stateArr
             );
-            return equipments;
         }
 
         private int GetVisitorsCountWantingThisEquip(int equipId)
         {
-            int _uncompletedQuestCounter = quests.Count (q => q.HasUncompletedExerciseOnEquipment (equipId) );
-            return _uncompletedQuestCounter;
+            return quests.Count (q => q.HasUncompletedExerciseOnEquipment (equipId) );
         }
 
         private bool IsEquipmentRelevant(EstateType equip)
@@ -373,8 +371,7 @@ namespace GalraLio.MyGym.Logic.Quests.Visitor
 
             // The exclusive upper bound makes the result 1 to exerciseIterations inclusive; with a
             // cap of 3 the result is 1, 2 or 3.
-            int randomIterations = UnityEngine.Random.Range(1, exerciseIterations + 1);
-            return randomIterations;
+            return UnityEngine.Random.Range(1, exerciseIterations + 1);
         }
 
         private void OnPersonBirthEvent(Person person, bool restored, CharacterDestination spawnDestination)
