@@ -145,8 +145,7 @@ namespace GalraLio.MyGym.Logic.Shop.Facade
             // An item counts as new only when its price level equals the player's current level
             // exactly, so skipped levels add nothing for the levels in between.
             var newEquipment = DefaultShop.GetItems<ShopItem>().Where(item => {
-                bool isTrueLvl = item.Price != null && item.Price.Level == lvl;
-                return isTrueLvl;
+                return item.Price != null && item.Price.Level == lvl;
             });
             
             foreach (var item in newEquipment)
