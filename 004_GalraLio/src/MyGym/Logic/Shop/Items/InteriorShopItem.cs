@@ -20,13 +20,12 @@ namespace GalraLio.MyGym.Logic.Shop.Items
         /// </summary>
         public static InteriorShopItem Prepare(InteriorShopTableData row)
         {
-            var item = new InteriorShopItem
+            return new InteriorShopItem
             {
                 Name = Loc.Get(row.name),
                 Id = row.id,
                 Cost = new Cost(row.price_type, row.price, row.level)
             };
-            return item;
         }
     }
 }
