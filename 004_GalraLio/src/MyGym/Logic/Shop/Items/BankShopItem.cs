@@ -105,13 +105,12 @@ namespace GalraLio.MyGym.Logic.Shop.Items
 			if (!PersistentCore.instance.iapManager.GetProductInfo(info_id,out productInfo)) {
 				UnityEngine.Debug.LogError("Can't get product info");
 			}
-			BankItemData result = new BankItemData() { 
+			return new BankItemData() { 
 				productInfo = productInfo, 
 				iapProductId = id, 
 				coins = row.GetInt("coins", -1),
 				bucks = row.GetInt("bucks", -1)
             };
-			return result;
 		}
 		#endregion
 	}
