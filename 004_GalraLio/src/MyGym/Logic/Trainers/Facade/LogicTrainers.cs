@@ -292,8 +292,7 @@ namespace GalraLio.MyGym.Logic.Trainers.Facade
 
             if (trainersCount < unlocks.Length)
             {
-                var unlock = unlocks[trainersCount];
-                return unlock;
+                return unlocks[trainersCount];
             }
             else
             { // max trainers
