@@ -34,7 +34,7 @@ namespace GalraLio.MyGym.Logic.Notifications
 {
     public class LogicNotifications : LogicComponent<PresentationNotifications, LogicNotifications>
     {
-        private PresentationNotifications Presenter => bms;
+        private PresentationNotifications Presenter => presenter;
 
         #region Public members
 

@@ -138,7 +138,7 @@ namespace GalraLio.MyGym.Logic.Facades
 				RoomType.SportClub, Person.EntranceMode.ImmediateEntranceFast, sportsmanType, gender, name, spawnZoneName);
 
 			//dont save it !!
-			bms.UpdateHUD();
+			presenter.UpdateHUD();
 			return sportsman.id;
 		}
 
@@ -148,7 +148,7 @@ namespace GalraLio.MyGym.Logic.Facades
 				RoomType.SportClub, Person.EntranceMode.ImmediateEntranceFast, sportsmanType, appearance, name, spawnZoneName);
 
 			//dont save it !!
-			bms.UpdateHUD();
+			presenter.UpdateHUD();
 			return sportsman.id;
 		}
 
@@ -162,7 +162,7 @@ namespace GalraLio.MyGym.Logic.Facades
 				var sportsman = PersonManager.BecameSportsman(
 					visitor, sportsmanType, RoomType.SportClub, Person.EntranceMode.ImmediateEntranceFast);
 				//dont save it !!
-				bms.UpdateHUD();
+				presenter.UpdateHUD();
 				return sportsman;
 			}
 			return null;
@@ -173,7 +173,7 @@ namespace GalraLio.MyGym.Logic.Facades
 			int removedCount = PersonManager.RemoveSportsmen(sportsmanType, count);
 			UserSpentSomething.Dispatch("Sportsmen", removedCount, info);
 			//dont save it !!
-			bms.UpdateHUD();
+			presenter.UpdateHUD();
 		}
 			
 		public PersonSportsman GetMember(int id)
@@ -248,13 +248,13 @@ namespace GalraLio.MyGym.Logic.Facades
 		{
 			if (person is PersonVisitor && newRoom == roomName && newPersonType == typeof(PersonSportsman))
 			{
-				bms.WarnSportRoomFull();
+				presenter.WarnSportRoomFull();
 			}
 		}
 
 		void OnExerciseFinish()
 		{
-			bms?.UpdateView();
+			presenter?.UpdateView();
 		}
 
 		private Cost GetExpandCost()
@@ -285,7 +285,7 @@ namespace GalraLio.MyGym.Logic.Facades
 
 		public void ShowExpandMembersLimit()
 		{
-			bms.ShowExpandMembersLimit();
+			presenter.ShowExpandMembersLimit();
 		}
 
 		/// <summary>
@@ -316,8 +316,8 @@ namespace GalraLio.MyGym.Logic.Facades
 	                );
 				}
 			}
-			bms.HideExpandWindow();
-			bms.UpdateHUD();
+			presenter.HideExpandWindow();
+			presenter.UpdateHUD();
 		}
 
 		private int ActualSportsmenCount()

@@ -95,15 +95,15 @@ namespace GalraLio.MyGym.Logic.FacadesBase
         /// <summary>
         /// Assigned only in Prepare(TPresenter), so it is valid from PreStart onward.
         /// </summary>
-        [NotNull] protected TPresenter bms;
+        [NotNull] protected TPresenter presenter;
 
         public void Prepare(TPresenter presenter)
         {
-            bms = presenter;
+            this.presenter = presenter;
             // PreStart runs before the two-way subscription, and Start after it.
             PreStart();
-            Subscribe(bms);
-            bms.Subscribe(this as TLogic);
+            Subscribe(this.presenter);
+            this.presenter.Subscribe(this as TLogic);
             Start();
             LogicComponentStartedSignal.Dispatch(this);
             Coroutiner.PerformOnUpdate(Update);

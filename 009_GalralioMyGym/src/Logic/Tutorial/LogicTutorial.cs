@@ -34,7 +34,7 @@ namespace GalraLio.MyGym.Logic.Tutorial
     /// </summary>
     public class LogicTutorial : LogicComponent<PresentationTutorial, LogicTutorial>, IPersistent<TutorialSaveModel>
     {
-        public PresentationTutorial Presenter => bms;
+        public PresentationTutorial Presenter => presenter;
 
         [Inject]
         public GameStarted GameStarted { get; set; }

@@ -260,12 +260,12 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 				var rankTable = DataTables.instance.rankReward;
 				// Indexes directly, so a rank without a rankReward entry throws here.
 				int value = rankTable[data.currentRank].reward;
-				bms.RankLevelUp(value, data.currentRank);
+				presenter.RankLevelUp(value, data.currentRank);
 				RankUpdated.Dispatch(data.currentRank);
 			}
 			else
 			{
-				bms.UpdateIfVisible();
+				presenter.UpdateIfVisible();
 			}
 		}
 
@@ -370,7 +370,7 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 			else
 				Debug.LogError("LogicRankAchievement::OnCliam wrong idx");
 			// Runs even for an invalid idx, so the view and listeners always refresh.
-			bms.UpdateIfVisible();
+			presenter.UpdateIfVisible();
 			AchievementClaimed.Dispatch();
 		}
 

@@ -583,7 +583,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
         {
             // Keys are static equipment ids and values are layout entries, giving the estate type,
             // placement, editability and show level.
-            var staticEquipments = bms.GetStaticEquipmentList();
+            var staticEquipments = presenter.GetStaticEquipmentList();
 
             // Iterates over a copy because RemoveAll below shrinks persistentData.Equipments
             // during the loop.
@@ -668,7 +668,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                 // CreateEquipmentRequest.
                 if (equipment.isStatic)
                 {
-                    bms?.BindStaticEquipmentRequest(equipment.id, equipment.staticEquipmentId, equipment);
+                    presenter?.BindStaticEquipmentRequest(equipment.id, equipment.staticEquipmentId, equipment);
                 }
                 else
                 {
@@ -683,27 +683,27 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 
         private void OnEquipmentBirthEvent(Equipment equipment, bool restored)
         {
-            bms.CreateEquipmentRequest(equipment.id, equipment);
+            presenter.CreateEquipmentRequest(equipment.id, equipment);
         }
 
         private void OnEquipmentDeathEvent(int id)
         {
-            bms.DestroyEquipmentRequest(id);
+            presenter.DestroyEquipmentRequest(id);
         }
 
         private void OnEquipmentSelectionEvent(Equipment equipment, bool selected)
         {
-            (bms as PresentationEquipmentManagerBase)?.OnSetSelectionEvent(equipment.id, selected);
+            (presenter as PresentationEquipmentManagerBase)?.OnSetSelectionEvent(equipment.id, selected);
         }
 
         private void OnEquipmentReselectionEvent(Equipment equipment)
         {
-            (bms as PresentationEquipmentManagerBase)?.OnReselectEvent(equipment.id);
+            (presenter as PresentationEquipmentManagerBase)?.OnReselectEvent(equipment.id);
         }
 
         private void OnEquipmentStateChangedEvent(Equipment equipment, EquipmentState oldState, EquipmentState newState)
         {
-            (bms as PresentationEquipmentManagerBase)?.OnEquipmentStateChangedEvent(equipment.id, oldState, newState);
+            (presenter as PresentationEquipmentManagerBase)?.OnEquipmentStateChangedEvent(equipment.id, oldState, newState);
         }
 
         private void OnEquipmentStartPendingExerciseEvent(Equipment equipment)
@@ -723,39 +723,39 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                 EditEquipmentRequest(EquipmentData.InvalidId);
             }
 
-            bms.EquipmentStartExerciseRequest(equipment.id, exerciseAnimation, speed);
+            presenter.EquipmentStartExerciseRequest(equipment.id, exerciseAnimation, speed);
         }
         
         private void OnEquipmentSwitchExerciseEvent(Equipment equipment, int exerciseAnimation, float speed)
         {
-            bms.EquipmentSwitchExerciseRequest(equipment.id, exerciseAnimation, speed);
+            presenter.EquipmentSwitchExerciseRequest(equipment.id, exerciseAnimation, speed);
         }
 
         private void OnEquipmentEndExerciseEvent(Equipment equipment)
         {
-            bms.EquipmentEndExerciseRequest(equipment.id);
+            presenter.EquipmentEndExerciseRequest(equipment.id);
             // The registry is told only after the exercise end has been forwarded.
             EquipmentRegistry.ExerciseCompleted(equipment);
         }
 
         private void OnEquipmentEditModeEvent(Equipment equipment, bool canSellOrStore)
         {
-            (bms as PresentationEquipmentManagerGame)?.OnSetEditModeEvent(equipment?.id ?? -1, canSellOrStore);
+            (presenter as PresentationEquipmentManagerGame)?.OnSetEditModeEvent(equipment?.id ?? -1, canSellOrStore);
         }
 
         private void OnEquipmentAssemblyStartEvent(Equipment equipment)
         {
-            (bms as PresentationEquipmentManagerBase)?.OnEquipmentAssemblyStartEvent(equipment.id);
+            (presenter as PresentationEquipmentManagerBase)?.OnEquipmentAssemblyStartEvent(equipment.id);
         }
 
         private void OnEquipmentAssemblyCompleteEvent(Equipment equipment, bool skipped)
         {
-            (bms as PresentationEquipmentManagerGame)?.OnEquipmentAssemblyCompleteEvent(equipment.id, skipped);
+            (presenter as PresentationEquipmentManagerGame)?.OnEquipmentAssemblyCompleteEvent(equipment.id, skipped);
         }
 
         private void OnEquipmentAssemblyCompleteConfirmedEvent(Equipment equipment)
         {
-            (bms as PresentationEquipmentManagerGame)?.OnEquipmentAssemblyCompleteConfirmedEvent(equipment.id);
+            (presenter as PresentationEquipmentManagerGame)?.OnEquipmentAssemblyCompleteConfirmedEvent(equipment.id);
             // The registry counts equipment as placed only when assembly completion is confirmed,
             // not when it is created.
             EquipmentRegistry.EquipmentPlaced(equipment);
@@ -763,27 +763,27 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 
         private void OnEquipmentRepairRequiredEvent(Equipment equipment)
         {
-            (bms as PresentationEquipmentManagerBase)?.OnEquipmentRepairRequiredEvent(equipment.id);
+            (presenter as PresentationEquipmentManagerBase)?.OnEquipmentRepairRequiredEvent(equipment.id);
         }
 
         private void OnEquipmentStartRepairEvent(Equipment equipment)
         {
-            (bms as PresentationEquipmentManagerGame)?.OnEquipmentStartRepairEvent(equipment.id);
+            (presenter as PresentationEquipmentManagerGame)?.OnEquipmentStartRepairEvent(equipment.id);
         }
 
         private void OnEquipmentEndRepairEvent(Equipment equipment)
         {
-            (bms as PresentationEquipmentManagerBase)?.OnEquipmentEndRepairEvent(equipment.id);
+            (presenter as PresentationEquipmentManagerBase)?.OnEquipmentEndRepairEvent(equipment.id);
         }
 
         private void OnEquipmentUnlockedEvent(Equipment equipment)
         {
-            (bms as PresentationEquipmentManagerBase)?.OnEquipmentStartUnlockingEvent(equipment.id);
+            (presenter as PresentationEquipmentManagerBase)?.OnEquipmentStartUnlockingEvent(equipment.id);
         }
 
         private void OnEquipmentUpgradedEvent(Equipment equipment, int upgradeLevel)
         {
-            (bms as PresentationEquipmentManagerBase)?.OnEquipmentUpgradedEvent(equipment.id, upgradeLevel);
+            (presenter as PresentationEquipmentManagerBase)?.OnEquipmentUpgradedEvent(equipment.id, upgradeLevel);
         }
 
         #endregion

@@ -658,7 +658,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                     {
                         // Preview mode ends before the real equipment is created, so the preview
                         // object and the new instance are not shown together.
-                        bms?.EquipmentEndPreviewModeRequest();
+                        presenter?.EquipmentEndPreviewModeRequest();
 
                         EventSystem.StaticEvent<EquipmentPreviewModeChangedEvent.Delegate, Equipment>
                             .Send(null);
@@ -686,7 +686,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                     if (PlayerProfile.SpendMoney(itemToBuy_.Price
                             , new Analytics.SpendingInfo(itemToBuy_.Category, itemToBuy_.Estate.locNameId)))
                     {
-                        bms?.EquipmentEndPreviewModeRequest();
+                        presenter?.EquipmentEndPreviewModeRequest();
 
                         EventSystem.StaticEvent<EquipmentPreviewModeChangedEvent.Delegate, Equipment>.Send(null);
                         
@@ -825,7 +825,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 
             // pendingEquipment and the callback are set only if placement mode actually starts. On
             // failure, nothing is left pending.
-            if (bms.EquipmentStartPreviewModeRequest(eq, OnEquipmentPreviewFinished))
+            if (presenter.EquipmentStartPreviewModeRequest(eq, OnEquipmentPreviewFinished))
             {
                 pendingEquipment = eq;
                 equipmentPreviewCallback = OnFinishedPreview;
@@ -857,7 +857,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 
                 PersonManager.SelectCharacterRequest(PersonData.InvalidId);
 
-                if (bms.EquipmentStartPreviewModeRequest(eq, OnEquipmentPreviewFinished))
+                if (presenter.EquipmentStartPreviewModeRequest(eq, OnEquipmentPreviewFinished))
                 {
                     pendingEquipment = eq;
                     equipmentPreviewCallback = OnFinishedPreview;
@@ -878,7 +878,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
                 pendingEquipment = null;
                 // pendingEquipment is nulled before preview mode ends, so any code reached from
                 // the end request already sees no pending item.
-                bms?.EquipmentEndPreviewModeRequest();
+                presenter?.EquipmentEndPreviewModeRequest();
 
                 EventSystem.StaticEvent<EquipmentPreviewModeChangedEvent.Delegate, Equipment>.Send(null);
 

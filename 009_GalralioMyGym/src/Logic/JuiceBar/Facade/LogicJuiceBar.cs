@@ -239,7 +239,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
             }
             else
             {
-                bms.BuyShortageOfFruits(recipe);
+                presenter.BuyShortageOfFruits(recipe);
                 return false;
             }
 
@@ -284,7 +284,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
                 new SpendingInfo("JuiceBarSlot", "Slot_" + (orderSlotsAvailable + 1))))
             {
                 data.orderSlotsAvailable++;
-                bms.UpdateMakeJuice();
+                presenter.UpdateMakeJuice();
             }
         }
 
@@ -445,12 +445,12 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
 
         public void SelectFruitTreeByIndex(int index)
         {
-            bms.SelectFruitTreeByIndex(index);
+            presenter.SelectFruitTreeByIndex(index);
         }
 
         public void ShowMakeJuiceUI()
         {
-            bms.ShowMakeJuiceUI();
+            presenter.ShowMakeJuiceUI();
         }
 
         bool IPersistent<JuiceBarSaveModel>.Deserialize(JuiceBarSaveModel obj)
@@ -551,7 +551,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
                 var def = ftl.Definition;
                 // A tree is offered for unlock only if it is still locked, the feature is usable
                 // and the player level reaches its unlock level.
-                bms.InitTree(def.name, ftl.Unlocked, !ftl.Unlocked && canUseFeature &&
+                presenter.InitTree(def.name, ftl.Unlocked, !ftl.Unlocked && canUseFeature &&
                                                      !(def.unlockLevel > this.PlayerProfile.level),
                     def.unlockLevel, def.Cost, ftl.NumFruits, def.maxFruits, def.regenTime,
                     TimeSpan.FromSeconds(ftl.RegenNextTimeLeft));
@@ -596,7 +596,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
         {
             if (person is PersonJuicer && roomName.ToString() == this.roomName)
             {
-                var pr = bms as PresentationJuiceBarGame;
+                var pr = presenter as PresentationJuiceBarGame;
                 pr?.OnJuicerTransfer(person.id);
             }
         }
@@ -693,7 +693,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
         private void OnFruitTreeUpdated(FruitTreeLogic fruitTreeLogic)
         {
             var ftd = fruitTreeLogic.Definition;
-            bms.UpdateFruitTree(ftd.name, fruitTreeLogic.Unlocked,
+            presenter.UpdateFruitTree(ftd.name, fruitTreeLogic.Unlocked,
                 !fruitTreeLogic.Unlocked && CanUseMyFeature.CanUse && !(ftd.unlockLevel > this.PlayerProfile.level),
                 fruitTreeLogic.NumFruits, ftd.regenTime, TimeSpan.FromSeconds(fruitTreeLogic.RegenNextTimeLeft));
         }
@@ -704,7 +704,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
             // The first objective's juice is the one shown as being drunk.
             if (juiceQuest != null && juiceQuest.Objectives != null && juiceQuest.ObjectivesCount > 0)
             {
-                bms.OnJuiceConsumeStarted(juicer.id, juicer.workoutEquipmentId,
+                presenter.OnJuiceConsumeStarted(juicer.id, juicer.workoutEquipmentId,
                     juiceQuest.Objectives[0].Juice);
                 OnJuiceConsumeStarted?.Invoke(juicer.id, juicer.workoutEquipmentId,
                     juiceQuest.Objectives[0].Juice);
@@ -716,7 +716,7 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
             var juiceQuest = juicer.juiceQuest;
             if (juiceQuest?.Objectives != null && juiceQuest.Objectives.Count > 0)
             {
-                bms.OnJuiceConsumeEnded(juicer.id, equipment.id);
+                presenter.OnJuiceConsumeEnded(juicer.id, equipment.id);
                 OnJuiceConsumeEnded?.Invoke(juicer.id, equipment.id);
             }
         }

@@ -221,7 +221,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             Binder.injector.Inject(person);
 
             persons.Add(id, person);
-            person.OnCreated(bms, spawnZoneName);
+            person.OnCreated(presenter, spawnZoneName);
             person.OnPostCreate(entranceMode);
 
             ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
@@ -244,7 +244,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             Binder.injector.Inject(person);
 
             persons.Add(id, person);
-            person.OnCreated(bms, spawnZoneName);
+            person.OnCreated(presenter, spawnZoneName);
             person.OnPostCreate(entranceMode);
 
             return person;
@@ -268,7 +268,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             Binder.injector.Inject(person);
 
             persons.Add(id, person);
-            person.OnCreated(bms, spawnZoneName);
+            person.OnCreated(presenter, spawnZoneName);
             person.OnPostCreate(entranceMode);
 
             ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
@@ -291,7 +291,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             Binder.injector.Inject(person);
 
             persons.Add(id, person);
-            person.OnCreated(bms, spawnZoneName);
+            person.OnCreated(presenter, spawnZoneName);
             person.OnPostCreate(entranceMode);
 
             ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
@@ -314,7 +314,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             Binder.injector.Inject(person);
 
             persons.Add(id, person);
-            person.OnCreated(bms, spawnZoneName);
+            person.OnCreated(presenter, spawnZoneName);
             person.OnPostCreate(entranceMode);
 
             ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
@@ -886,34 +886,34 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 
         private void OnSetSelectionEvent(Person person, bool selected, bool focus)
         {
-            (bms as PresentationCharacterManagerGame)?.OnCharacterSelectionEvent(person.id, selected, focus);
+            (presenter as PresentationCharacterManagerGame)?.OnCharacterSelectionEvent(person.id, selected, focus);
             CharacterSelectionEvent?.Invoke(person.id, selected, focus);
         }
 
         private void OnCharacterStateChangedEvent(Person person, PersonState oldState, PersonState newState)
         {
-            (bms as PresentationCharacterManagerBase)?.OnCharacterStateChangedEvent(person.id, oldState, newState);
+            (presenter as PresentationCharacterManagerBase)?.OnCharacterStateChangedEvent(person.id, oldState, newState);
             CharacterStateChangedEvent?.Invoke(person.id, oldState, newState);
         }
 
         private void OnCharacterDeathEvent(int id)
         {
-            bms?.DestroyCharacterRequest(id);
+            presenter?.DestroyCharacterRequest(id);
         }
 
         private void OnCharacterEnteredRoomEvent(Person person)
         {
-            (bms as PresentationCharacterManagerBase)?.OnCharacterEnteredRoomEvent(person.id);
+            (presenter as PresentationCharacterManagerBase)?.OnCharacterEnteredRoomEvent(person.id);
         }
 
         private void OnCharacterLeavingRoomEvent(Person person, bool kicked)
         {
-            (bms as PresentationCharacterManagerBase)?.OnCharacterLeavingRoomEvent(person.id, kicked);
+            (presenter as PresentationCharacterManagerBase)?.OnCharacterLeavingRoomEvent(person.id, kicked);
         }
 
         private void OnCharacterTypeChangedEvent(Person person)
         {
-            (bms as PresentationCharacterManagerBase)?.OnCharacterTypeChangedEvent(person.id, person);
+            (presenter as PresentationCharacterManagerBase)?.OnCharacterTypeChangedEvent(person.id, person);
         }
 
         private void OnCharacterSentencedEvent(Person person)
@@ -927,53 +927,53 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 
         private void OnCharacterTransferEvent(Person person, RoomType newRoomName)
         {
-            bms.TransferCharacterRequest(person.id, newRoomName);
+            presenter.TransferCharacterRequest(person.id, newRoomName);
         }
 
         private void OnMoveCharacterEvent(Person person, Destination destination, IMovementSettingsInfo movementSettingsInfo,
             Action<int, MovementResult> onComplete)
         {
-            bms.MoveCharacterRequest(person.id, destination, movementSettingsInfo, onComplete);
+            presenter.MoveCharacterRequest(person.id, destination, movementSettingsInfo, onComplete);
         }
 
         private void OnStopCharacterEvent(Person person)
         {
-            bms.StopCharacterRequest(person.id);
+            presenter.StopCharacterRequest(person.id);
         }
 
         private void OnTeleportCharacterEvent(Person person, Destination destination)
         {
-            bms.TeleportCharacterRequest(person.id, destination);
+            presenter.TeleportCharacterRequest(person.id, destination);
         }
 
         private void OnChangeCharacterMovementModeEvent(Person person, MovementMode mode)
         {
-            bms.ChangeCharacterMovementModeRequest(person.id, mode);
+            presenter.ChangeCharacterMovementModeRequest(person.id, mode);
         }
 
         private void OnCharacterSchedulePendingExerciseEvent(Person person, Equipment equipment, Exercise exercise,
             ExerciseInitiator initiator, TimeSpan duration)
         {
-            (bms as PresentationCharacterManagerGame)?.OnCharacterSchedulePendingExerciseEvent(person.id,
+            (presenter as PresentationCharacterManagerGame)?.OnCharacterSchedulePendingExerciseEvent(person.id,
                 equipment.id, exercise.id, initiator, duration);
         }
 
         private void OnCharacterSwitchPendingExerciseEvent(Person person, Exercise exercise,
             TimeSpan duration)
         {
-            (bms as PresentationCharacterManagerGame)?.OnCharacterSwitchPendingExerciseEvent(person.id,
+            (presenter as PresentationCharacterManagerGame)?.OnCharacterSwitchPendingExerciseEvent(person.id,
                 exercise.id, duration);
         }
 
         private void OnCharacterCancelPendingExerciseEvent(Person person, Equipment equipment)
         {
-            (bms as PresentationCharacterManagerGame)?.OnCharacterCancelPendingExerciseEvent(person.id, equipment.id);
+            (presenter as PresentationCharacterManagerGame)?.OnCharacterCancelPendingExerciseEvent(person.id, equipment.id);
         }
 
         private void OnCharacterStartExerciseEvent(Person person, Equipment equipment, Exercise exercise,
             ExerciseInitiator initiator, TimeSpan duration, ExerciseFlags flags, float speed)
         {
-            bms.StartExerciseRequest(person.id, equipment.id, exercise.tier, exercise.characterAnimation,
+            presenter.StartExerciseRequest(person.id, equipment.id, exercise.tier, exercise.characterAnimation,
                 initiator, duration, flags, speed);
             // Restored exercises, replayed after loading, are not reported to analytics again.
             if ((flags & ExerciseFlags.Restored) == 0)
@@ -986,7 +986,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
         private void OnCharacterSwitchExerciseEvent(Person person, Exercise exercise,
             float speed)
         {
-            bms.SwitchExerciseRequest(person.id, exercise.tier, exercise.characterAnimation, speed);
+            presenter.SwitchExerciseRequest(person.id, exercise.tier, exercise.characterAnimation, speed);
             Analytics.DetailedGameEvent("Switch Exercise", new GameEventParam("Exercise Name", exercise.locNameId));
         }
 
@@ -994,22 +994,22 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
             ExerciseInitiator initiator, ExerciseFlags flags)
         {
             // -1 is sent as the equipment id when the person had no equipment.
-            bms.EndExerciseRequest(person.id, equipment?.id ?? -1, exercise, initiator, flags);
+            presenter.EndExerciseRequest(person.id, equipment?.id ?? -1, exercise, initiator, flags);
         }
 
         private void OnPlayEmoteAnimationEvent(Person person, AnimationSocial animationId, int loopCount, bool rotateTowardsCamera, Action onComplete)
         {
-            bms.PlayEmoteAnimationRequest(person.id, animationId, loopCount, rotateTowardsCamera, onComplete);
+            presenter.PlayEmoteAnimationRequest(person.id, animationId, loopCount, rotateTowardsCamera, onComplete);
         }
 
         private void OnCharacterLookAtEvent(Person person, Destination lookAtDestination, Action onComplete)
         {
-            bms.PersonLookAtRequest(person.id, lookAtDestination, onComplete);
+            presenter.PersonLookAtRequest(person.id, lookAtDestination, onComplete);
         }
 
         private void OnCharacterRefusedExerciseEvent(Person person, Equipment equipment, Exercise exercise)
         {
-            (bms as PresentationCharacterManagerGame)?.OnCharacterRefusedExerciseEvent(person.id, equipment.id, exercise.id);
+            (presenter as PresentationCharacterManagerGame)?.OnCharacterRefusedExerciseEvent(person.id, equipment.id, exercise.id);
         }
 
         private void OnCharacterReadyToSkipExerciseEvent(Person person, Equipment equipment, Exercise exercise)
@@ -1024,12 +1024,12 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
                 return;
             }
 
-            (bms as PresentationCharacterManagerGame)?.OnCharacterReadyToSkipExerciseEvent(person.id, equipment.id, exercise.id);
+            (presenter as PresentationCharacterManagerGame)?.OnCharacterReadyToSkipExerciseEvent(person.id, equipment.id, exercise.id);
         }
 
         private void OnCharacterAppearanceChangedEvent(Person person)
         {
-            (bms as PresentationCharacterManagerBase)?.OnCharacterAppearanceChangedEvent(person.id);
+            (presenter as PresentationCharacterManagerBase)?.OnCharacterAppearanceChangedEvent(person.id);
         }
 
         private void OnSportsmanTypeChangedEvent(PersonSportsman sportsman, SportsmanType newSportsmanType)
@@ -1039,7 +1039,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 
         private void OnCharacterLevelUpEvent(Person person, int newLevel)
         {
-            (bms as PresentationCharacterManagerGame)?.OnCharacterLevelUpEvent(person.id, newLevel);
+            (presenter as PresentationCharacterManagerGame)?.OnCharacterLevelUpEvent(person.id, newLevel);
         }
 
         public virtual void DeselectCharacterIfSelectedRequest()

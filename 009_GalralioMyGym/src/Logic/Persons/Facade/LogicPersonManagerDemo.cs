@@ -50,7 +50,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 			Binder.injector.Inject(visitor);
 			persons.Add(newId, visitor);
 
-			visitor.OnCreated(bms, spawnZoneName);
+			visitor.OnCreated(presenter, spawnZoneName);
 			visitor.OnPostCreate(entranceMode);
 
 			SaveRequested.Dispatch(SaveType.OnThisFrame);
@@ -126,7 +126,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 			// Restore equipments state first
 			foreach (var person in persons.Values)
 			{
-				person.OnRestored(bms);
+				person.OnRestored(presenter);
 			}
 
 			// Now update persons

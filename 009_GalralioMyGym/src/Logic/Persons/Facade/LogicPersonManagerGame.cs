@@ -132,7 +132,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 			// any objectives passed in.
 			if (predefinedTasks.ContainsKey(newId))
 				visitor.PredefinedQuestObjectives = new List<VisitorQuestObjectiveData>{predefinedTasks[newId]};
-			visitor.OnCreated(bms, spawnZoneName);
+			visitor.OnCreated(presenter, spawnZoneName);
 			visitor.OnPostCreate(entranceMode);
 
 			SaveRequested.Dispatch(SaveType.OnThisFrame);
@@ -355,7 +355,7 @@ namespace GalraLio.MyGym.Logic.Persons.Facade
 			List<Person> personsList = persons.Values.ToList();
 			foreach (var person in personsList)
 			{
-				person.OnRestored(bms);
+				person.OnRestored(presenter);
 			}
 
 			var roomManager = Binder.GetInstance<IRoomManager>();

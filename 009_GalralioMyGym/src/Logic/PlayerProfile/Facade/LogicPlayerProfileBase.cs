@@ -487,7 +487,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
             PostLoadNotify();
 
             persistentData.adverticementsData?.SpendTime((float)timePassedSinceSave.TotalSeconds);
-            (bms as PresentationPlayerProfileGame)?.OnPostLoadEvent();
+            (presenter as PresentationPlayerProfileGame)?.OnPostLoadEvent();
         }
 
         /// <summary>
@@ -526,7 +526,7 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
         }
 
         protected void SendPlayerProfileUpdatedEvent() {
-            ((bms as PresentationPlayerProfileBase))?.OnPlayerProfileUpdatedEvent();
+            ((presenter as PresentationPlayerProfileBase))?.OnPlayerProfileUpdatedEvent();
         }
 
         protected void SendLevelUpEvent() {
@@ -534,11 +534,11 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade {
         }
 
         public void SendNotEnoughMoneyEvent(ItemPrice price, bool useFitbucks) {
-            (bms as PresentationPlayerProfileGame)?.OnNotEnoughMoneyEvent(price, useFitbucks);
+            (presenter as PresentationPlayerProfileGame)?.OnNotEnoughMoneyEvent(price, useFitbucks);
         }
 
         private void OnStorageIsFull(bool showWarningFirst) {
-            (bms as PresentationPlayerProfileBase)?.OnStorageIsFullEvent(showWarningFirst);
+            (presenter as PresentationPlayerProfileBase)?.OnStorageIsFullEvent(showWarningFirst);
         }
 
         public virtual void OnPropertyChanged(string propertyName) {

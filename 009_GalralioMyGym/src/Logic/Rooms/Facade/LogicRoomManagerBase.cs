@@ -122,7 +122,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 		}
 		
 		public IRoomView GetView(RoomType type){
-			return bms.GetRoom(type);
+			return presenter.GetRoom(type);
 		}
 
 		public IEnumerable<Room> AllRooms => Rooms.Values;
@@ -137,7 +137,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 					.Select(pair => pair.Key)
 					.FirstOrDefault();
 			} else {
-				return bms.RoomsSetupDataInfo
+				return presenter.RoomsSetupDataInfo
 				  .Where(rsdi => rsdi.roomType == roomType)
 				  .Select(rsdi => rsdi.name)
 				  .FirstOrDefault();
@@ -146,7 +146,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 
 		public void TryTransitTo(RoomType roomName)
 		{
-			bms.TransitionToRoomRequest(Get(roomName).Name);
+			presenter.TransitionToRoomRequest(Get(roomName).Name);
 		}
 
 		public void DeactivateRoomRequest(RoomType roomName)
@@ -200,7 +200,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 		{
 			// -1 marks an unknown room name, distinct from a known room with zero zones.
 			return Rooms.ContainsKey(roomName)
-				? bms.GetRoomZonesCount(roomName, zoneNamePrefix)
+				? presenter.GetRoomZonesCount(roomName, zoneNamePrefix)
 				: -1;
 		}
 
@@ -282,7 +282,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 		/// Prepare finishes.
 		/// </summary>
 		private async void PrepareRooom(RoomType type, RoomData data){
-			var rsdi = bms.RoomsSetupDataInfo.First(info => info.roomType == type);
+			var rsdi = presenter.RoomsSetupDataInfo.First(info => info.roomType == type);
 			var roomLogic = RoomFactory.CreateRoom(rsdi, data);
 			Binder.injector.Inject(roomLogic);
 			Rooms.Add(rsdi.name, roomLogic);
@@ -293,13 +293,13 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 			}
 			await roomLogic.Prepare();
 			// The view size is set only after Prepare, so it reflects the prepared room state.
-			bms.SetSize(type.ToString(), roomLogic.ExpandLevel, roomLogic.CurrentSize, roomLogic.Blocks);
+			presenter.SetSize(type.ToString(), roomLogic.ExpandLevel, roomLogic.CurrentSize, roomLogic.Blocks);
 			SendOnRoomsExpandAvailabilityUpdatedEvent();
 		}
 
 		protected virtual void BindRoomsData()
 		{
-			var rooms = bms.RoomsSetupDataInfo.ToArray();
+			var rooms = presenter.RoomsSetupDataInfo.ToArray();
 			var firstRoomLiId = rooms[0].name;
 			foreach(var rsdi in rooms){
 				// Skips room types that already have a prepared room, whatever their setup names.
@@ -403,14 +403,14 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 
 			// Re-run after rooms apply offline time so activation reflects the post-load state.
 			RoomsPostInit();
-			bms.UpdateStyle();
+			presenter.UpdateStyle();
 		}
 
 		async void IPersistent.OnLoadSkipped()
 		{
 			BindRoomsData();
 			RoomsPostInit();
-			bms.UpdateStyle();
+			presenter.UpdateStyle();
 		}
 		
 		#endregion

@@ -150,7 +150,7 @@ namespace GalraLio.MyGym.Logic.Rooms.Facade
 
 			StaticEvent<RoomSizeUpdatedEvent.Delegate, Room>.Send(room);
 
-			bms.SetSize(room.Name, room.ExpandLevel, room.CurrentSize, room.Blocks, true);
+			presenter.SetSize(room.Name, room.ExpandLevel, room.CurrentSize, room.Blocks, true);
 
 			SendOnRoomUnlockCompleteEvent(room.Type);
 

@@ -221,12 +221,12 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
             // sell sportsman
             slotData.Sell();
             // Selection is dropped before the sportsman is removed from the club.
-            bms.DropSelection();
+            presenter.DropSelection();
 
             LogicSportsmen.RemoveSportsmen(slotData.sportsmanType, 1, new SpendingInfo("SportAgency", slotData.sportsmanType.ToString()));
 
             // обновляем окно
-            Coroutiner.DelayedInvoke(bms.UpdateView, 0);
+            Coroutiner.DelayedInvoke(presenter.UpdateView, 0);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
                 slot.Unlock();
 
                 //обновляем окно
-                bms.UpdateView();
+                presenter.UpdateView();
             }
         }
 
@@ -274,7 +274,7 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
             slotData.Empty();
 
             //обновляем окно
-            bms.UpdateView();
+            presenter.UpdateView();
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
                 slotData.complete = true;
 
                 //обновляем окно
-                bms.UpdateView();
+                presenter.UpdateView();
             }
             else
                 Debug.LogError("SellTimeOut : wrong idx");
@@ -311,7 +311,7 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
                 data.RandomizeBuySlot(idx, this.PersonManager.GenerateRandomName, GetAvailableToBuySportsmans());
 
                 //обновляем окно
-                bms.UpdateView();
+                presenter.UpdateView();
             }
             else
                 Debug.LogError("BuyTimeOut : wrong idx");
@@ -339,13 +339,13 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
                             value = slotData.cost.value - Wallet.GetAmountOf(CurrencyType.Coins)
                     };
 
-                    bms.BuyCoinsForBucks(costToBuy,
+                    presenter.BuyCoinsForBucks(costToBuy,
                         new SpendingInfo("SportAgency", slotData.type.ToString()),
                         () => Buy_Click(idx));
                 }
             }
             else {
-                this.bms.CannotAddSportsmanMessage();
+                this.presenter.CannotAddSportsmanMessage();
             }
         }
 
@@ -367,7 +367,7 @@ namespace GalraLio.MyGym.Logic.SportAgency.Facade
             }
 
             //обновление окна
-            bms.UpdateView();
+            presenter.UpdateView();
         }
 
         /// <summary>

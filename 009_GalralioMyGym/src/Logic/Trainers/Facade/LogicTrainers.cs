@@ -282,7 +282,7 @@ namespace GalraLio.MyGym.Logic.Trainers.Facade
 		void OnCharacterExperienceUpdated(Person person, int xp) {
 			var trainer = person as PersonTrainer;
 			if (trainer != null) {
-				bms.OnXpUpdate(trainer, xp);
+				presenter.OnXpUpdate(trainer, xp);
 			}
 		}
 

@@ -302,14 +302,14 @@ namespace GalraLio.MyGym.Logic.Quests.SportQuest.SportLaneQuest.Facade
             // Waits one frame before starting the reward effect.
             yield return null;
 
-            bms.TakeRewardFX( seconds );
+            presenter.TakeRewardFX( seconds );
             yield return new WaitForSeconds( seconds );
 
             // The job reference is cleared so a later DestroyRewardInSeconds can start a new job.
             destroyRewardJob = null;
             SequenceReward = null;
 
-            bms?.UpdateReward();
+            presenter?.UpdateReward();
         }
 
         private void OnRoomSizeUpdated( Room room )
