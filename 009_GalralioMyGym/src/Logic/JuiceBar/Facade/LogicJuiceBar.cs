@@ -530,8 +530,8 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
             // against the stored room name.
             if (roomName.ToString() == this.roomName)
             {
-                foreach (var ftl in FruitTrees.Values)
-                    ftl.AutoUnlockOrUpdate();
+                foreach (var fruitTree in FruitTrees.Values)
+                    fruitTree.AutoUnlockOrUpdate();
 
                 Analytics.GameEvent($"Unlock {roomName.ToString()}",
                     new GameEventParam("Level", this.PlayerProfile.level));
@@ -546,15 +546,15 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
         {
             var canUseFeature = CanUseMyFeature.CanUse;
 
-            foreach (var ftl in FruitTrees.Values)
+            foreach (var fruitTree in FruitTrees.Values)
             {
-                var def = ftl.Definition;
+                var def = fruitTree.Definition;
                 // A tree is offered for unlock only if it is still locked, the feature is usable
                 // and the player level reaches its unlock level.
-                presenter.InitTree(def.name, ftl.Unlocked, !ftl.Unlocked && canUseFeature &&
+                presenter.InitTree(def.name, fruitTree.Unlocked, !fruitTree.Unlocked && canUseFeature &&
                                                      !(def.unlockLevel > this.PlayerProfile.level),
-                    def.unlockLevel, def.Cost, ftl.NumFruits, def.maxFruits, def.regenTime,
-                    TimeSpan.FromSeconds(ftl.RegenNextTimeLeft));
+                    def.unlockLevel, def.Cost, fruitTree.NumFruits, def.maxFruits, def.regenTime,
+                    TimeSpan.FromSeconds(fruitTree.RegenNextTimeLeft));
             }
 
             var persons = PersonManager.persons;
@@ -587,8 +587,8 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
         {
             if (CanUseMyFeature.CanUse)
             {
-                foreach (var ftl in FruitTrees.Values)
-                    ftl.AutoUnlockOrUpdate();
+                foreach (var fruitTree in FruitTrees.Values)
+                    fruitTree.AutoUnlockOrUpdate();
             }
         }
 
@@ -642,18 +642,18 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
                     data.fruitTrees.Add(def.name, saveData);
                 }
 
-                var ftl = new FruitTreeLogic(saveData, def);
-                Binder.injector.Inject(ftl);
-                ftl.OnFruitTreeUpdated += OnFruitTreeUpdated;
+                var fruitTree = new FruitTreeLogic(saveData, def);
+                Binder.injector.Inject(fruitTree);
+                fruitTree.OnFruitTreeUpdated += OnFruitTreeUpdated;
                 // Dictionary.Add throws on a repeated name, so this runs once per load path.
-                FruitTrees.Add(def.name, ftl);
+                FruitTrees.Add(def.name, fruitTree);
             }
         }
 
         private void UpdateTreesTimersAfterLoad(TimeSpan timePassedSinceSave)
         {
-            foreach (var ftl in FruitTrees.Values)
-                ftl.UpdateTimerAfterLoad(timePassedSinceSave);
+            foreach (var fruitTree in FruitTrees.Values)
+                fruitTree.UpdateTimerAfterLoad(timePassedSinceSave);
         }
 
         private IEnumerator RegenFruitsJob()
@@ -664,10 +664,10 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
             // This checks every tree each frame for as long as the coroutine runs.
             while (true)
             {
-                foreach (var ftl in FruitTrees.Values)
+                foreach (var fruitTree in FruitTrees.Values)
                 {
                     // A save is scheduled only on frames where some tree's state changed.
-                    if (ftl.UpdateTimerAndFruits())
+                    if (fruitTree.UpdateTimerAndFruits())
                         ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
                 }
 
@@ -677,13 +677,13 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
 
         public bool IsTreeAvailable(int idx)
         {
-            var definition = DataTables.instance.fruitTrees;
+            var definitions = DataTables.instance.fruitTrees;
             // idx indexes the data table order of fruit tree definitions, not the FruitTrees
             // dictionary.
-            if (idx < definition.Length)
+            if (idx < definitions.Length)
             {
-                var fruitTreeDef = definition[idx];
-                return FruitTrees.TryGetValue(fruitTreeDef.name, out var ftl) && ftl.Unlocked;
+                var fruitTreeDef = definitions[idx];
+                return FruitTrees.TryGetValue(fruitTreeDef.name, out var fruitTree) && fruitTree.Unlocked;
             }
 
             Debug.LogError("IsTreeAvailable : wrong idx");
@@ -692,10 +692,10 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
 
         private void OnFruitTreeUpdated(FruitTreeLogic fruitTreeLogic)
         {
-            var ftd = fruitTreeLogic.Definition;
-            presenter.UpdateFruitTree(ftd.name, fruitTreeLogic.Unlocked,
-                !fruitTreeLogic.Unlocked && CanUseMyFeature.CanUse && !(ftd.unlockLevel > this.PlayerProfile.level),
-                fruitTreeLogic.NumFruits, ftd.regenTime, TimeSpan.FromSeconds(fruitTreeLogic.RegenNextTimeLeft));
+            var fruitTreeDef = fruitTreeLogic.Definition;
+            presenter.UpdateFruitTree(fruitTreeDef.name, fruitTreeLogic.Unlocked,
+                !fruitTreeLogic.Unlocked && CanUseMyFeature.CanUse && !(fruitTreeDef.unlockLevel > this.PlayerProfile.level),
+                fruitTreeLogic.NumFruits, fruitTreeDef.regenTime, TimeSpan.FromSeconds(fruitTreeLogic.RegenNextTimeLeft));
         }
 
         private void StartJuiceConsume(PersonJuicer juicer)
