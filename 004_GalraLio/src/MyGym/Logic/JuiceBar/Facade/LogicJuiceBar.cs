@@ -736,21 +736,21 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
         {
             if(person is PersonJuicer)
             {
-                PersonJuicer pj = person as PersonJuicer;
-                JuiceQuestLogic jql = pj.juiceQuest;
-                if (jql != null)
+                PersonJuicer personJuicer = person as PersonJuicer;
+                JuiceQuestLogic juiceQuest = personJuicer.juiceQuest;
+                if (juiceQuest != null)
                 {
-                    if (person.workoutExercise.id == jql.ExerciseId)
+                    if (person.workoutExercise.id == juiceQuest.ExerciseId)
                     {
-                        StartJuiceConsume(pj);
+                        StartJuiceConsume(personJuicer);
                     }
-                    else if (person.workoutExercise.id == jql.ExerciseCompleteId)
+                    else if (person.workoutExercise.id == juiceQuest.ExerciseCompleteId)
                     {
                         // End is raised only when the person still has equipment, since its id is
                         // passed on.
                         if (person.workoutEquipment != null)
                         {
-                            EndJuiceConsume(pj, person.workoutEquipment);
+                            EndJuiceConsume(personJuicer, person.workoutEquipment);
                         }
                     }
                 }
@@ -934,22 +934,22 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
 
         private void StartJuiceConsume(PersonJuicer juicer)
         {
-            JuiceQuestLogic jql = juicer.juiceQuest;
+            JuiceQuestLogic juiceQuest = juicer.juiceQuest;
             // Consume start and end are raised only for quests that have at least one objective.
             // The first objective's juice is the one reported.
-            if (jql != null && jql.Objectives != null && jql.Objectives.Count > 0)
+            if (juiceQuest != null && juiceQuest.Objectives != null && juiceQuest.Objectives.Count > 0)
             {
                 if (OnJuiceConsumeStarted != null)
                 {
-                    OnJuiceConsumeStarted(juicer.id, juicer.workoutEquipmentId, jql.Objectives[0].Juice);
+                    OnJuiceConsumeStarted(juicer.id, juicer.workoutEquipmentId, juiceQuest.Objectives[0].Juice);
                 }
             }
         }
 
         private void EndJuiceConsume(PersonJuicer juicer, Equipment equipment)
         {
-            JuiceQuestLogic jql = juicer.juiceQuest;
-            if(jql != null && jql.Objectives != null && jql.Objectives.Count > 0)
+            JuiceQuestLogic juiceQuest = juicer.juiceQuest;
+            if(juiceQuest != null && juiceQuest.Objectives != null && juiceQuest.Objectives.Count > 0)
             {
                 if (OnJuiceConsumeEnded != null)
                 {
