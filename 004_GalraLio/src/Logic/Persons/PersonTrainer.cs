@@ -181,17 +181,17 @@ namespace Logic.Persons
         {
             if (client is PersonVisitor && client.canSetTask)
             {
-                var clinentSlot = GetFirstFreeSlot();
-                if (clinentSlot != null)
+                var clientSlot = GetFirstFreeSlot();
+                if (clientSlot != null)
                 {
-                    var ptc = personManager.BecameTrainerClient(client as PersonVisitor, client.roomName);
+                    var trainerClient = personManager.BecameTrainerClient(client as PersonVisitor, client.roomName);
                     // The visitor is replaced by the PersonTrainerClient returned from
-                    // BecameTrainerClient, so the old reference is dropped and only ptc is used
+                    // BecameTrainerClient, so the old reference is dropped and only trainerClient is used
                     // from here on.
                     client = null;
-                    ptc.trainer = this;
+                    trainerClient.trainer = this;
 
-                    clinentSlot.client = ptc;
+                    clientSlot.client = trainerClient;
 
                     // Starts trainer work if the current client is still InProgress, or if a next
                     // InProgress client can be selected, but only when the trainer can take a task
@@ -331,10 +331,10 @@ namespace Logic.Persons
         {
             var levelUpTable = DataTables.instance.trainerLevels;
             // Level is 1-based and the table is 0-based, so level 1 reads row 0.
-            var llvl         = level - 1;
-            if (llvl < levelUpTable.Length)
+            var rowIndex     = level - 1;
+            if (rowIndex < levelUpTable.Length)
             {
-                return levelUpTable[llvl].clients;
+                return levelUpTable[rowIndex].clients;
             }
             else
             {
