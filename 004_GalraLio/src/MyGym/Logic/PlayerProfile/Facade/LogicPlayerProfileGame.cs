@@ -531,18 +531,18 @@ namespace GalraLio.MyGym.Logic.PlayerProfile.Facade
                 storage.SpendResource(item.Key, MoneyInfo.Empty, item.Value, spendBucksIfNecessary, extraResources.ContainsKey(item.Key));
 
             //analytics SpentResources by resourceType
-            var pfs = cost.PlatinumCount();
+            var platinumCount = cost.PlatinumCount();
             var resourceCount = cost.ResourceCount();
-            if (pfs > 0)
+            if (platinumCount > 0)
             {
 
-                PersistentCore.instance.Analytics.SpendMoneyEvent("Platinum", pfs ,info);
+                PersistentCore.instance.Analytics.SpendMoneyEvent("Platinum", platinumCount ,info);
             }
             // Compares the number of resource entries, not the amounts, against the platinum
             // amount. The logged value uses the total resource count minus the platinum count.
-            if(cost.resources.Count > pfs)
+            if(cost.resources.Count > platinumCount)
             {
-                PersistentCore.instance.Analytics.SpendMoneyEvent("GameRes", resourceCount - pfs, info);
+                PersistentCore.instance.Analytics.SpendMoneyEvent("GameRes", resourceCount - platinumCount, info);
             }
 
             ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
