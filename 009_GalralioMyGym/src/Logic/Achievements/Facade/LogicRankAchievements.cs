@@ -304,7 +304,7 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 
 		private void SocialNetworkAchievement(int idx, float percent = 100f)
 		{
-			ISocialManager ssm = SocialManager;
+			ISocialManager socialManager = SocialManager;
 			var socialDataTable = DataTables.instance.rankAchievementsSocial;
 			if (idx < 0)
 				Debug.LogError("AchievementProgress : idx < 0");
@@ -317,9 +317,9 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 				
 				LogFormat("Going to report achievement id {0}, type {1}, id {2}, goal {3}", achievementId, taskData.type, taskData.id, taskData.goal);
 				
-				foreach (var ssn in ssm.GetAll(network => network.SupportsAchievements, onlyLoggedIn: true))
+				foreach (var socialNetwork in socialManager.GetAll(network => network.SupportsAchievements, onlyLoggedIn: true))
 				{
-					ssn.ReportAchievement(achievementId, percent);
+					socialNetwork.ReportAchievement(achievementId, percent);
 				}
 			}
 			else
