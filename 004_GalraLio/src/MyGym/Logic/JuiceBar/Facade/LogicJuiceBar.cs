@@ -677,8 +677,8 @@ namespace GalraLio.MyGym.Logic.JuiceBar.Facade
                 Presenter.InitTree(treeDef.name, tree.unlocked, !tree.unlocked && isJuiceBarExpanded && treeDef.unlockLevel <= gameCore.playerProfile.level,
                                     treeDef.unlockLevel, treeDef.cost, tree.numFruits, treeDef.maxFruits, treeDef.regenTime, CalculateRegenNextTimeLeft(treeDef, tree));
             }
-            IDictionary<int, Person> presonsList = gameCore.personManager.persons;
-            foreach (Person person in presonsList.Values)
+            IDictionary<int, Person> personsList = gameCore.personManager.persons;
+            foreach (Person person in personsList.Values)
             {
                 if (person is PersonJuicer && person.state == PersonState.Workout)
                 {
