@@ -317,15 +317,15 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 		/// </summary>
 		void IncrementTaskWithId(RankAchievementType type, int id, int value)   
 		{
-			var availibleTasks = tasks.Where(task => task.type == type && task.id == id).ToArray();
-			foreach (var task in availibleTasks)
+			var availableTasks = tasks.Where(task => task.type == type && task.id == id).ToArray();
+			foreach (var task in availableTasks)
 				task.CompleteSteps(value);
 		}
 
 		void IncrementTask(RankAchievementType type, int value)
 		{
-			var availibleTasks = tasks.Where(task => task.type == type).ToArray();
-			foreach (var task in availibleTasks)
+			var availableTasks = tasks.Where(task => task.type == type).ToArray();
+			foreach (var task in availableTasks)
 				task.CompleteSteps(value);
 		}
 
