@@ -26,7 +26,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
       // fields -----------------------------------------------------------------------------------
       private IPersonInfo targetPerson;
       private readonly UnityEvent onOverheadShown = new UnityEvent();
-      private readonly UnityEvent onExersiceFinished = new UnityEvent();
+      private readonly UnityEvent onExerciseFinished = new UnityEvent();
 
       // public -----------------------------------------------------------------------------------
       public override void OnDestroy()
@@ -46,7 +46,7 @@ namespace GalraLio.MyGym.Logic.Tutorial.Sequences
          // Only the person whose overhead appeared first counts; other characters finishing
          // exercises are ignored.
          if (targetPerson != null && person.id == targetPerson.id)
-            onExersiceFinished?.Invoke();
+            onExerciseFinished?.Invoke();
       }
 
       private void OnOverheadSpawned(IPersonInfo person)
