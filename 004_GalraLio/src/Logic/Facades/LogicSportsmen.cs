@@ -331,19 +331,19 @@ namespace Logic.Facades
 		{
 			int currentIndex = 0;
 			PersonSportsman personSportsman = null;
-			foreach (PersonSportsman current in members)
+			foreach (PersonSportsman member in members)
 			{
-				if (current.currentOrNextSportsmanType != type || current.isTraining != isTraining)
+				if (member.currentOrNextSportsmanType != type || member.isTraining != isTraining)
 				{
 					continue;
 				}
 				if (currentIndex == 0)
 				{
-					personSportsman = current;
+					personSportsman = member;
 				}
 				if (currentIndex >= index)
 				{
-					manager.SelectCharacterRequest(current.id);
+					manager.SelectCharacterRequest(member.id);
 					return currentIndex + 1;
 				}
 				currentIndex++;
