@@ -23,8 +23,8 @@ namespace GalraLio.MyGym.Logic.Quests.Base
 		
 		public virtual void OnDestroy ()
 		{
-		    foreach (QuestLogicT current in this.quests)
-		        current.UnSubscribe ();
+		    foreach (QuestLogicT quest in this.quests)
+		        quest.UnSubscribe ();
 		}
 		
 		public int UnclaimedQuestsCount ()
