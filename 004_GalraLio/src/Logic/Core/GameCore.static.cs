@@ -18,11 +18,10 @@ namespace Logic.Core
             if(id == -1)
                 return instance.equipmentManager.GetEquipmentsCount(id, type, null);
 
-            Dictionary<int, EstateType> list = DataTables.instance.estateTypes;
-            if(list.ContainsKey(id))
+            Dictionary<int, EstateType> estateTypes = DataTables.instance.estateTypes;
+            if(estateTypes.ContainsKey(id))
             {
-                int count = instance.equipmentManager.GetEquipmentsCount(id, type, null);
-                return count;
+                return instance.equipmentManager.GetEquipmentsCount(id, type, null);
             }
             return 0;
         }
@@ -42,8 +41,7 @@ namespace Logic.Core
             {
                 RoomCapacity roomCapacity = instance.roomManager.roomCapacity;
                 // The style level comes from the total style points of the Club room only.
-                int result = roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(instance.roomManager.GetRoomNameOfType(Data.Room.RoomType.Club)));
-                return result;
+                return roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(instance.roomManager.GetRoomNameOfType(Data.Room.RoomType.Club)));
             }
 
             Debug.LogError("GameCore::GetRoomStyle called while not initialized");

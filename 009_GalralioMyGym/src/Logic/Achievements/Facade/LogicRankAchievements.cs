@@ -260,12 +260,12 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 				var rankTable = DataTables.instance.rankReward;
 				// Indexes directly, so a rank without a rankReward entry throws here.
 				int value = rankTable[data.currentRank].reward;
-				bms.RankLevelUp(value, data.currentRank);
+				presenter.RankLevelUp(value, data.currentRank);
 				RankUpdated.Dispatch(data.currentRank);
 			}
 			else
 			{
-				bms.UpdateIfVisible();
+				presenter.UpdateIfVisible();
 			}
 		}
 
@@ -304,7 +304,7 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 
 		private void SocialNetworkAchievement(int idx, float percent = 100f)
 		{
-			ISocialManager ssm = SocialManager;
+			ISocialManager socialManager = SocialManager;
 			var socialDataTable = DataTables.instance.rankAchievementsSocial;
 			if (idx < 0)
 				Debug.LogError("AchievementProgress : idx < 0");
@@ -317,9 +317,9 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 				
 				LogFormat("Going to report achievement id {0}, type {1}, id {2}, goal {3}", achievementId, taskData.type, taskData.id, taskData.goal);
 				
-				foreach (var ssn in ssm.GetAll(network => network.SupportsAchievements, onlyLoggedIn: true))
+				foreach (var socialNetwork in socialManager.GetAll(network => network.SupportsAchievements, onlyLoggedIn: true))
 				{
-					ssn.ReportAchievement(achievementId, percent);
+					socialNetwork.ReportAchievement(achievementId, percent);
 				}
 			}
 			else
@@ -370,7 +370,7 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 			else
 				Debug.LogError("LogicRankAchievement::OnCliam wrong idx");
 			// Runs even for an invalid idx, so the view and listeners always refresh.
-			bms.UpdateIfVisible();
+			presenter.UpdateIfVisible();
 			AchievementClaimed.Dispatch();
 		}
 
@@ -522,15 +522,15 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 
 		void IPersistent.OnPostLoad(System.TimeSpan timePassedSinceSave, System.DateTime loadTimeUTC)
 		{
-			var data = this.data.tasksData;
+			var tasksData = this.data.tasksData;
 			// Rewrites saved HarvestFruits tasks at rank 5 from id 5 to id 4, in place on the save
 			// model.
 			if (currentRank == 5)
 			{
-				var data3 = data.Where(d => d.task.type == RankAchievementType.HarvestFruits && d.task.id == 5)
+				var brokenTasks = tasksData.Where(d => d.task.type == RankAchievementType.HarvestFruits && d.task.id == 5)
 					.ToArray();
 
-				foreach (var d in data3)
+				foreach (var d in brokenTasks)
 					d.task.id = 4;
 			}
 		}

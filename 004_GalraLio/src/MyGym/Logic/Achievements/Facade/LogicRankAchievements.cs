@@ -317,15 +317,15 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 		/// </summary>
 		void IncrementTaskWithId(RankAchievementType type, int id, int value)   
 		{
-			var availibleTasks = tasks.Where(task => task.type == type && task.id == id).ToArray();
-			foreach (var task in availibleTasks)
+			var availableTasks = tasks.Where(task => task.type == type && task.id == id).ToArray();
+			foreach (var task in availableTasks)
 				task.CompleteSteps(value);
 		}
 
 		void IncrementTask(RankAchievementType type, int value)
 		{
-			var availibleTasks = tasks.Where(task => task.type == type).ToArray();
-			foreach (var task in availibleTasks)
+			var availableTasks = tasks.Where(task => task.type == type).ToArray();
+			foreach (var task in availableTasks)
 				task.CompleteSteps(value);
 		}
 
@@ -593,11 +593,11 @@ namespace GalraLio.MyGym.Logic.Achievements.Facade
 			// the LogicRankAchievementsTask objects hold.
 			if (currentRank == 5)
 			{
-				foreach (var taskd in tasksData)
+				foreach (var taskData in tasksData)
 				{
-					if (taskd.task.type == RankAchievementType.HarvestFruits && taskd.task.id == 5)
+					if (taskData.task.type == RankAchievementType.HarvestFruits && taskData.task.id == 5)
 					{
-						taskd.task.id = 4;
+						taskData.task.id = 4;
 					}
 				}
 			}
