@@ -23,42 +23,38 @@ namespace GalraLio.MyGym.Data.PlayerProfile
     {
       if (level <= 0 || level >= this.levelUpsData.Length)
         return 0;
-      int num = this.levelUpsData[level - 1];
-      int levelUpsDatum = this.levelUpsData[level];
-      return levelUpsDatum - num;
+      int levelStart = this.levelUpsData[level - 1];
+      int levelEnd = this.levelUpsData[level];
+      return levelEnd - levelStart;
     }
 
-    public string GetExpRatioStr(int expValue_, int curLevel)
+    public string GetExpRatioStr(int expValue, int curLevel)
     {
       if (curLevel <= 0 || curLevel >= this.levelUpsData.Length)
         return string.Empty;
-      int expValue = expValue_;
-      int num1 = curLevel;
-      int levelUpsDatum1 = this.levelUpsData[num1 - 1];
-      int levelUpsDatum2 = this.levelUpsData[num1];
+      int levelStart = this.levelUpsData[curLevel - 1];
+      int levelEnd = this.levelUpsData[curLevel];
       // Clamped so experience below the level's start shows 0, not a negative value.
-      int num2 = Mathf.Max(0, expValue - levelUpsDatum1);
-      int num3 = levelUpsDatum2 - levelUpsDatum1;
-      return num2.ToString() + "/" + num3.ToString();
+      int expInLevel = Mathf.Max(0, expValue - levelStart);
+      int levelSpan = levelEnd - levelStart;
+      return expInLevel.ToString() + "/" + levelSpan.ToString();
     }
 
-    public float GetExpRatio(float expValue_, int curLevel)
+    public float GetExpRatio(float expValue, int curLevel)
     {
-      float num = (float) expValue_;
-      int index = curLevel;
       // Result 1 at or past the last level. The divisor comes from the experience, not from
       // curLevel, so experience and level must agree.
-      return index >= this.levelUpsData.Length ? 1f : (num - (float) this.GetPrevExpThreshold(index)) / ((float) this.GetCurrentExpThreshold((int) num) - (float) this.GetPrevExpThreshold(index));
+      return curLevel >= this.levelUpsData.Length ? 1f : (expValue - (float) this.GetPrevExpThreshold(curLevel)) / ((float) this.GetCurrentExpThreshold((int) expValue) - (float) this.GetPrevExpThreshold(curLevel));
     }
 
     public int GetPrevExpThreshold(int level)
     {
-      int num = 0;
+      int previousTotal = 0;
       for (int index = 0; index < this.levelUpsData.Length; ++index)
       {
         if (level == index)
-          return num;
-        num = this.levelUpsData[index];
+          return previousTotal;
+        previousTotal = this.levelUpsData[index];
       }
       return 0;
     }
