@@ -29,15 +29,15 @@ namespace Galralio.Base.Utils
         /// </summary>
         public T Get()
         {
-            T val;
+            T picked;
             
             do
             {
-                val = map.Get();
+                picked = map.Get();
             } 
-            while(excluded.Contains(val));
+            while(excluded.Contains(picked));
             
-            return val;
+            return picked;
         }
     }
 }

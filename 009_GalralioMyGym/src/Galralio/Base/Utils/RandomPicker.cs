@@ -29,12 +29,12 @@ namespace Galralio.Base.Utils
         /// </summary>
         public T Get()
         {
-            T t;
+            T picked;
             do
             {
-                t = map.Get();
-            } while (excluded.Contains(t));
-            return t;
+                picked = map.Get();
+            } while (excluded.Contains(picked));
+            return picked;
         }
     }
 }
