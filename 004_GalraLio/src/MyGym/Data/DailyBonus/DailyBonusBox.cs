@@ -21,14 +21,14 @@ namespace GalraLio.MyGym.Data.DailyBonus
 			int sum = 0;
 			foreach(DailyBonusReward reward in rewards)
 				sum += reward.dropRate;
-			// Random.Range with ints excludes the upper bound, so val lies in 0 to sum minus 1.
-			int val = UnityEngine.Random.Range(0, sum);
+			// Random.Range with ints excludes the upper bound, so roll lies in 0 to sum minus 1.
+			int roll = UnityEngine.Random.Range(0, sum);
 
 			int pos = 0;
 			foreach(DailyBonusReward reward in rewards)
 			{
 				pos += reward.dropRate;
-				if(pos > val)
+				if(pos > roll)
 					return reward;
 			}
 
