@@ -28,17 +28,17 @@ namespace GalraLio.MyGym.Core.Loader
         /// </summary>
         public static void DumpLeanTweenStats()
         {
-            int alltweens1 = LeanTween.tweensRunning;
-            if (alltweens1 > 0)
-                Debug.LogWarningFormat("LeanTween stats: {0}/{1}.", alltweens1, LeanTween.maxSimulataneousTweens);
+            int tweensRunning = LeanTween.tweensRunning;
+            if (tweensRunning > 0)
+                Debug.LogWarningFormat("LeanTween stats: {0}/{1}.", tweensRunning, LeanTween.maxSimulataneousTweens);
 
-            Type tp = typeof(LeanTween);
-            if (tp == null)
+            Type leanTweenType = typeof(LeanTween);
+            if (leanTweenType == null)
                 return;
 
             // Reads LeanTween's private static "tweens" array by reflection and returns quietly if
             // that field is not found.
-            FieldInfo fi = tp.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo fi = leanTweenType.GetField("tweens", BindingFlags.NonPublic | BindingFlags.Static);
             if (fi == null)
                 return;
 

@@ -21,36 +21,36 @@ namespace GalraLio.MyGym.Core.Loader
             {
                 Debug.LogWarningFormat("LeanTween stats: {0}/{1}.", tweensRunning, LeanTween.maxSimulataneousTweens);
             }
-            Type typeFromHandle = typeof(LeanTween);
-            if (typeFromHandle == null)
+            Type leanTweenType = typeof(LeanTween);
+            if (leanTweenType == null)
             {
                 return;
             }
-            FieldInfo field = typeFromHandle.GetField("tweens", BindingFlags.Static | BindingFlags.NonPublic);
+            FieldInfo field = leanTweenType.GetField("tweens", BindingFlags.Static | BindingFlags.NonPublic);
             if (field == null)
             {
                 return;
             }
-            LTDescr[] array = (LTDescr[])field.GetValue(null);
-            if (array == null)
+            LTDescr[] tweens = (LTDescr[])field.GetValue(null);
+            if (tweens == null)
             {
                 return;
             }
             for (int i = 0; i <= LeanTween.maxSearch; i++)
             {
-                if (array[i].toggle)
+                if (tweens[i].toggle)
                 {
-                    LTDescr ltdescr = array[i];
-                    string arg;
-                    if (ltdescr.trans != null)
+                    LTDescr tween = tweens[i];
+                    string path;
+                    if (tween.trans != null)
                     {
-                        arg = ltdescr.trans.GetScenePath();
+                        path = tween.trans.GetScenePath();
                     }
                     else
                     {
-                        arg = ((ltdescr.rectTransform != null) ? ltdescr.rectTransform.GetScenePath() : "<null>");
+                        path = ((tween.rectTransform != null) ? tween.rectTransform.GetScenePath() : "<null>");
                     }
-                    Debug.LogWarningFormat("LeanTween running: [{0}]: {1}", i, arg);
+                    Debug.LogWarningFormat("LeanTween running: [{0}]: {1}", i, path);
                 }
             }
         }
