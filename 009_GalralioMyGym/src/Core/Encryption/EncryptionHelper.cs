@@ -27,8 +27,7 @@ namespace GalraLio.MyGym.Core.Encryption
             stream.Flush();
             // Data is written out only when the CryptoStream is flushed or closed; disposing it
             // also writes the final padded block.
-            CryptoStream result = new CryptoStream(stream, aesManaged.CreateEncryptor(), CryptoStreamMode.Write);
-            return result;
+            return new CryptoStream(stream, aesManaged.CreateEncryptor(), CryptoStreamMode.Write);
         }
 
         public static CryptoStream Decryptor(byte[] key, Stream stream, int keySize)
@@ -43,12 +42,11 @@ namespace GalraLio.MyGym.Core.Encryption
 
             // Reads 16 bytes, one block, which must be the IV that Encryptor wrote ahead of the
             // data.
-            byte[] array = new byte[aesManaged.BlockSize / 8];
-            stream.Read(array, 0, array.Length);
-            aesManaged.IV = array;
+            byte[] iv = new byte[aesManaged.BlockSize / 8];
+            stream.Read(iv, 0, iv.Length);
+            aesManaged.IV = iv;
             aesManaged.Key = key;
-            CryptoStream result = new CryptoStream(stream, aesManaged.CreateDecryptor(), CryptoStreamMode.Read);
-            return result;
+            return new CryptoStream(stream, aesManaged.CreateDecryptor(), CryptoStreamMode.Read);
         }
 
         /// <summary>
@@ -57,8 +55,8 @@ namespace GalraLio.MyGym.Core.Encryption
         /// </summary>
         public static byte[] GK(byte[] keyData, byte[] saltData, int sizeBytes)
         {
-            Rfc2898DeriveBytes _rfc2898DeriveBytes = new Rfc2898DeriveBytes(keyData, saltData, 1000);
-            return _rfc2898DeriveBytes.GetBytes(sizeBytes);
+            Rfc2898DeriveBytes deriveBytes = new Rfc2898DeriveBytes(keyData, saltData, 1000);
+            return deriveBytes.GetBytes(sizeBytes);
         }
     }
 }

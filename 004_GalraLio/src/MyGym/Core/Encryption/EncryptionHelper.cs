@@ -57,8 +57,8 @@ namespace GalraLio.MyGym.Core.Encryption
         /// </summary>
         public static byte[] GK(byte[] keyData, byte[] saltData, int sizeBytes)
         {
-            var k1 = new Rfc2898DeriveBytes(keyData, saltData, 1000);
-            return k1.GetBytes(sizeBytes);
+            var deriveBytes = new Rfc2898DeriveBytes(keyData, saltData, 1000);
+            return deriveBytes.GetBytes(sizeBytes);
         }
     }
 }
