@@ -72,14 +72,14 @@ namespace GalraLio.MyGym.Core.Custom.impl
             var found = false;
             for (var i = 0; i < count; i++)
             {
-                var tmp = timeline[i];
-                if (tmp.Equals(timePoint))
+                var point = timeline[i];
+                if (point.Equals(timePoint))
                 {
                     found = true;
-                    elapsedTimePoint.TimeSince = tmp.TimeSince;
+                    elapsedTimePoint.TimeSince = point.TimeSince;
                 }
 
-                if (found) elapsedTimePoint.TimePause += tmp.TimePause;
+                if (found) elapsedTimePoint.TimePause += point.TimePause;
             }
 
             elapsedTimePoint.TimeSince = now.TimeSince - elapsedTimePoint.TimeSince;
