@@ -243,9 +243,7 @@ namespace GalraLio.MyGym.Core.Social.Networks
                 from item in list.Cast<Dictionary<string, object>>()
                 select new UserData(item["id"].ToString(), item["name"].ToString());
 
-            var array = mapped.ToArray();
-
-            return array;
+            return mapped.ToArray();
         }
 
         public override void SignOut()
