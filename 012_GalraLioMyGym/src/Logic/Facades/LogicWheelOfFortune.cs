@@ -243,7 +243,7 @@ namespace GalraLio.MyGym.Logic.Facades
         public void PostProcess(WheelOfFortuneSaveModel data, int spinsMax, int secondsToReset)
         {
             // Limit reached without a timer. With no unspent views a cooldown starts; otherwise
-            // both counters shift down by the surplus. With max 3, Views 5 and Spins 4, tmp is 2,
+            // both counters shift down by the surplus. With max 3, Views 5 and Spins 4, surplus is 2,
             // giving Views 3 and Spins 2.
             if (data.Timer == null && data.SpinsMade >= spinsMax)
             {
@@ -253,9 +253,9 @@ namespace GalraLio.MyGym.Logic.Facades
                 }
                 else
                 {
-                    int tmp = data.ViewsMade - spinsMax;
-                    data.ViewsMade -= tmp;
-                    data.SpinsMade -= tmp;
+                    int surplus = data.ViewsMade - spinsMax;
+                    data.ViewsMade -= surplus;
+                    data.SpinsMade -= surplus;
                     data.SpinsMade = Mathf.Max(0, data.SpinsMade);
                 }
             }
