@@ -161,18 +161,18 @@ namespace GalraLio.MyGym.Presentation.Facades
 					Debug.LogWarningFormat("{0}: Missing Overhead UI Icon prefab.", GetType().Name);
 				}
 
-				var array = board.GetComponent<GameObjectsArray>();
+				var questsArray = board.GetComponent<GameObjectsArray>();
 				// Entries without a LeanTweenTransform stay null in the array and are skipped when
 				// updating.
-				if (array != null && array.array.Length > 0)
+				if (questsArray != null && questsArray.array.Length > 0)
 				{
-					questPlanksOnBoard = new LeanTweenTransform[array.array.Length];
+					questPlanksOnBoard = new LeanTweenTransform[questsArray.array.Length];
 					for (int i = 0; i < questPlanksOnBoard.Length; i++)
 					{
-						var rot = array.array[i].GetComponent<LeanTweenTransform>();
-						if (rot != null)
+						var tween = questsArray.array[i].GetComponent<LeanTweenTransform>();
+						if (tween != null)
 						{
-							questPlanksOnBoard[i] = rot;
+							questPlanksOnBoard[i] = tween;
 						}
 					}
 				}
