@@ -39,6 +39,6 @@ namespace GalraLio.MyGym.Core.Offers
     /// <summary>
     /// Prints every field, the signature included.
     /// </summary>
-    public override string ToString() => string.Format("MomentId: {0}, Quantity: {1}, TransactionId: {2}, Signature: {3}", (object) this.MomentId, (object) this.Quantity, (object) this.TransactionId, (object) this.Signature);
+    public override string ToString() => string.Format("MomentId: {0}, Quantity: {1}, TransactionId: {2}, Signature: {3}", this.MomentId, this.Quantity, this.TransactionId, this.Signature);
   }
 }
