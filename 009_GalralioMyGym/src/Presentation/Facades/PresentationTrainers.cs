@@ -160,10 +160,10 @@ namespace GalraLio.MyGym.Presentation.Facades
 							{
 								// The delegate reads idx from the view item at click time, not the
 								// loop variable captured here.
-								var trainer1 = logic.AssignVisitorToTrainer(trainerViewItem.idx);
-								if (trainer1 != null)
+								var assignedClient = logic.AssignVisitorToTrainer(trainerViewItem.idx);
+								if (assignedClient != null)
 								{
-									characterInteractionProvider.SelectCharacter(trainer1.id);
+									characterInteractionProvider.SelectCharacter(assignedClient.id);
 									// The refresh is deferred with zero delay, after the
 									// assignment has been processed.
 									DelayedInvoke(UpdateTrainersView, 0f);

@@ -160,10 +160,10 @@ namespace GalraLio.MyGym.Presentation.Facades
 							{
 								// The closure reads trainerViewItem.idx at click time, which
 								// equals i because it was set above.
-								PersonTrainerClient cl = logic.AssignVisitorToTrainer(trainerViewItem.idx);
-								if (cl != null)
+								PersonTrainerClient assignedClient = logic.AssignVisitorToTrainer(trainerViewItem.idx);
+								if (assignedClient != null)
 								{
-									characterInteractionProvider.SelectCharacter(cl.id);
+									characterInteractionProvider.SelectCharacter(assignedClient.id);
 
 									// The refresh is deferred rather than run at once, and the
 									// list is only closed when assignment returned a client.
@@ -363,17 +363,17 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		private void SetOverheadUIRefused(PersonTrainer trainer)
 		{
-			var cl = characterInteractionProvider.GetCharacterActor(trainer.id);
-			if (cl != null)
+			var actor = characterInteractionProvider.GetCharacterActor(trainer.id);
+			if (actor != null)
 			{
-				cl.RemoveOverheadUIIcon();
+				actor.RemoveOverheadUIIcon();
 				// The id is captured so the closure looks the actor up again when it runs instead
 				// of keeping the actor reference.
-				int _id = cl.id;
+				int actorId = actor.id;
 				Action setIcon = null;
 				setIcon = () =>
 				{
-					ICharacterActor character = characterInteractionProvider.GetCharacterActor(_id);
+					ICharacterActor character = characterInteractionProvider.GetCharacterActor(actorId);
 					// The icon is only set while the character is still Refused; this != null uses
 					// Unity's destroyed-object check.
 					if (this != null && gameObject != null && character.personInfo.state == PersonState.Refused)
