@@ -20,7 +20,7 @@ namespace GalraLio.MyGym.Modules.Xmas.Gifts
         {
             // Matches by exact position equality, so a gift is removed only if its transform sits
             // precisely at box.Position. The search includes this object's own transform.
-            var neededGiftBox = GetComponentsInChildren<Transform>().FirstOrDefault(transform1 => transform1.position == box.Position);
+            var neededGiftBox = GetComponentsInChildren<Transform>().FirstOrDefault(child => child.position == box.Position);
             var neededGiftGameObject = neededGiftBox?.gameObject;
             if (neededGiftGameObject != null) {
                 Destroy(neededGiftGameObject);

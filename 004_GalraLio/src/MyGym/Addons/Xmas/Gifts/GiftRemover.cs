@@ -24,8 +24,8 @@ namespace GalraLio.MyGym.Addons.Xmas.Gifts
         {
             // Matches by position only, and this object's own transform is searched too. Unity's
             // Vector3 == allows a tiny tolerance. Only the first match is destroyed.
-            var nearTransform = GetComponentsInChildren<Transform>().FirstOrDefault(transform1 =>
-                transform1.position == box.Position);
+            var nearTransform = GetComponentsInChildren<Transform>().FirstOrDefault(child =>
+                child.position == box.Position);
             var nearObject = nearTransform != null ? nearTransform.gameObject : null;
             if (nearObject != null)
             {
