@@ -162,12 +162,12 @@ namespace GalraLio.MyGym.Presentation.Facades
             
             var arrow = GetUiArrow(arrowOwner);
             arrow.SetActive(true);
-            var transform1 = arrow.transform;
+            var arrowTransform = arrow.transform;
             // The target getter is called a second time here; parenting with worldPositionStays
             // false makes positionOffset and rotationEuler local to the target.
-            transform1.SetParent(target(), false);
-            transform1.localPosition = positionOffset;
-            transform1.localEulerAngles = rotationEuler;
+            arrowTransform.SetParent(target(), false);
+            arrowTransform.localPosition = positionOffset;
+            arrowTransform.localEulerAngles = rotationEuler;
         }
 
         //Hide arrow near hit ui element or map object
