@@ -72,14 +72,14 @@ namespace GalraLio.MyGym.Core.Network
                     {
                         using (FileStream fileStream = File.OpenRead(filePath))
                         {
-                            using (CryptoStream carryoStream = EncryptionHelper.Decryptor(ekBytes, fileStream, encKeySize))
+                            using (CryptoStream cryptoStream = EncryptionHelper.Decryptor(ekBytes, fileStream, encKeySize))
                             {
                                 using (var ms = new MemoryStream((int)fileStream.Length))
                                 {
-                                    int data1 = -1;
-                                    while ((data1 = carryoStream.ReadByte()) >= 0)
+                                    int nextByte = -1;
+                                    while ((nextByte = cryptoStream.ReadByte()) >= 0)
                                     {
-                                        ms.WriteByte((byte)data1);
+                                        ms.WriteByte((byte)nextByte);
                                     }
                                     ms.Seek(0, SeekOrigin.Begin);
                                     using (BsonReader bsonReader = new BsonReader(ms, false, DateTimeKind.Utc))
