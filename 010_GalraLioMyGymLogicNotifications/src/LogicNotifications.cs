@@ -519,8 +519,8 @@ namespace GalraLio.MyGym.Logic.Notifications
                 // restore is already counted in TimeTillNextRestore, so 5 - (2 + 1) = 2 more full
                 // restore periods are added. A careerist at MaxValue is filtered out above, so
                 // this count is never negative here.
-                var emptyCount1 = careerist.Energy.MaxValue - (careerist.Energy.Value + 1);
-                for (var i = 0; i < emptyCount1; i++)
+                var fullRestoresLeft = careerist.Energy.MaxValue - (careerist.Energy.Value + 1);
+                for (var i = 0; i < fullRestoresLeft; i++)
                 {
                     timeLeft += TimeSpan.FromSeconds(careerist.CareerConfig.Energy.RestoreEnergySeconds);
                 }
