@@ -145,38 +145,32 @@ namespace GalraLio.MyGym.Core.Network
 
         public async Task<ApiResponse<GetLeaderboardStatus, LeaderboardResponseData>> GetLeaderboardAsync(int index, bool friendsOnly)
         {
-            var response = await NetworkCore.SendAsync(new GetLeaderboardRequest(index, friendsOnly));
-            return response;
+            return await NetworkCore.SendAsync(new GetLeaderboardRequest(index, friendsOnly));
         }
 
         public async Task<ApiResponse<GenericResponseStatus, PossibleFriendsResponseData>> GetPossibleFriendsAsync()
         {
-            var reponse = await NetworkCore.SendAsync(new GetPossibleFriendsRequest());
-            return reponse;
+            return await NetworkCore.SendAsync(new GetPossibleFriendsRequest());
         }
 
         public async Task<ApiResponse<GenericResponseStatus>> FollowAsync(string followeeId)
         {
-            var response = await NetworkCore.SendAsync(new FollowRequest(followeeId));
-            return response;
+            return await NetworkCore.SendAsync(new FollowRequest(followeeId));
         }
 
         public async Task<ApiResponse<GenericResponseStatus>> UnfollowAsync(string followeeId)
         {
-            var response = await NetworkCore.SendAsync(new UnfollowRequest(followeeId));
-            return response;
+            return await NetworkCore.SendAsync(new UnfollowRequest(followeeId));
         }
 
         public async Task<ApiResponse<GenericResponseStatus, LikesResponseData>> GetLikesAsync(string profile)
         {
-            var response = await NetworkCore.SendAsync(new GetLikesRequest(profile));
-            return response;
+            return await NetworkCore.SendAsync(new GetLikesRequest(profile));
         }
 
         public async Task<ApiResponse<GenericResponseStatus, LikesResponseData>> LikeAsync(string profile)
         {
-            var response = await NetworkCore.SendAsync(new PostLikeRequest(profile));
-            return response;
+            return await NetworkCore.SendAsync(new PostLikeRequest(profile));
         }
 
         public async Task<ApiResponse<GenericResponseStatus, MessagesResponseData>> GetAllMessages(DateTime time)
@@ -190,32 +184,27 @@ namespace GalraLio.MyGym.Core.Network
                     Status = GenericResponseStatus.Error
                 };
             }
-            var response = await NetworkCore.SendAsync(new AllMessagesRequest(time));
-            return response;
+            return await NetworkCore.SendAsync(new AllMessagesRequest(time));
         }
 
         public async Task<ApiResponse<GenericResponseStatus, MessagesResponseData>> GetPublicMessages(DateTime time, string pid)
         {
-            var response = await NetworkCore.SendAsync(new PublicMessagesRequest(time, pid));
-            return response;
+            return await NetworkCore.SendAsync(new PublicMessagesRequest(time, pid));
         }
 
         public async Task<ApiResponse<GenericResponseStatus>> AskForHelpAsync(int eid)
         {
-            var response = await NetworkCore.SendAsync(new AksForHelpRequest(eid));
-            return response;
+            return await NetworkCore.SendAsync(new AksForHelpRequest(eid));
         }
 
         public async Task<ApiResponse<GenericResponseStatus>> ProvideHelpAsync(string friendId, int equipId)
         {
-            var response = await NetworkCore.SendAsync(new HelpFixEquipmentRequest(friendId, equipId));
-            return response;
+            return await NetworkCore.SendAsync(new HelpFixEquipmentRequest(friendId, equipId));
         }
 
         public async Task<ApiResponse<GenericResponseStatus>> RemoveMessageAsync(string messageId)
         {
-            var response = await NetworkCore.SendAsync(new RemoveMessageRequest(messageId));
-            return response;
+            return await NetworkCore.SendAsync(new RemoveMessageRequest(messageId));
         }
 
         public async Task<(GetFriendsStatus status, NetworkInfo[] networks, FriendInfo[] friends)> GetFriendsAsync(bool silentErrors)
@@ -555,8 +544,7 @@ namespace GalraLio.MyGym.Core.Network
                     .Analytics.GameEvent("Startup Sync: User Decision",
                         new GameEventParam("Decision", "Use Server"),
                         new GameEventParam("ProfileID", profileId));
-                var userDecidedResult = await SaveFromServerAsync(saveFile, false);
-                return userDecidedResult;
+                return await SaveFromServerAsync(saveFile, false);
             }
             else
             {
@@ -567,8 +555,7 @@ namespace GalraLio.MyGym.Core.Network
                         new GameEventParam("ProfileID", profileId));
                 // The upload can still return Conflict if another client is active, and
                 // SaveToServerAsync handles that case.
-                var userDecidedResult = await SaveToServerAsync(saveFile);
-                return userDecidedResult;
+                return await SaveToServerAsync(saveFile);
             }
         }
 
