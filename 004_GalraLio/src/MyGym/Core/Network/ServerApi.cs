@@ -85,8 +85,7 @@ namespace GalraLio.MyGym.Core.Network
         /// </summary>
         public async Task<ApiResponse<SendProfileDataStatus>> PostProfileAsync(string packedSave)
         {
-            ApiResponse<SendProfileDataStatus, ProfileApiPostResponseData> result = await NetworkCore.SendAsync(new PostProfileRequest(packedSave));
-            return result;
+            return await NetworkCore.SendAsync(new PostProfileRequest(packedSave));
         }
 
         public async Task<ApiResponse<GetProfileDataStatus, GetProfileResponseData>> GetProfileAsync() => await NetworkCore
