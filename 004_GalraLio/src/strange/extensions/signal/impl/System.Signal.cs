@@ -84,9 +84,7 @@ namespace strange.extensions.signal.impl
 
         public override List<Type> GetTypes()
         {
-            var result = new List<Type> {typeof(T)};
-
-            return result;
+            return new List<Type> {typeof(T)};
         }
 
         /// <summary>
