@@ -75,8 +75,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		public IRoomView GetClubView()
 		{
-			var clubView = clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club);
-			return clubView;
+			return clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club);
 		}
 
 		private void SelectVisitorById(int id)

@@ -97,8 +97,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         public IRoomView GetClubView()
         {
-            var clubView = clubInteractionProvider.GetRoomOfType(RoomType.Club);
-            return clubView;
+            return clubInteractionProvider.GetRoomOfType(RoomType.Club);
         }
 
         private void SelectVisitorById(int id)
