@@ -37,13 +37,11 @@ namespace GalraLio.MyGym.Presentation.Facades {
         }
 
         bool IAdsInteractionProvider.ShowRewardedVideo(System.Action<bool, Cost> callback, string placement){
-            bool showed = logic.ShowRewardedVideo(callback, placement);
-            return showed;
+            return logic.ShowRewardedVideo(callback, placement);
         }
 
         bool IAdsInteractionProvider.ShowRewardedVideo(System.Action<bool> callback, string placement) {
-            bool showed = logic.ShowRewardedVideo(callback, placement);
-            return showed;
+            return logic.ShowRewardedVideo(callback, placement);
         }
         
         void IAdsInteractionProvider.RequestRewardedVideo() {

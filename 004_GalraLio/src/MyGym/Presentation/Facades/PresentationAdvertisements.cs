@@ -38,14 +38,12 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		bool IAdsInteractionProvider.ShowRewardedVideo(System.Action<bool, Cost> callback, string placement)
 		{
-			var result = logic.ShowRewardedVideo(callback, placement);
-			return result;
+			return logic.ShowRewardedVideo(callback, placement);
 		}
 
 		bool IAdsInteractionProvider.ShowRewardedVideo(System.Action<bool> callback, string placement)
 		{
-			var result = logic.ShowRewardedVideo(callback, placement);
-			return result;
+			return logic.ShowRewardedVideo(callback, placement);
 		}
 
 		void IAdsInteractionProvider.RequestRewardedVideo()
