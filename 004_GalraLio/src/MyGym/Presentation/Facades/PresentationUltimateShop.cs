@@ -82,14 +82,12 @@ namespace GalraLio.MyGym.Presentation.Facades
 		}
 
 		bool IShopInteractionProvider.ShowRewardedAd(Action<bool, Cost> callback, string placement) {
-			bool result = logic.ShowRewardedAd(callback, placement);
-			return result;
+			return logic.ShowRewardedAd(callback, placement);
 		}
 
 		bool IShopInteractionProvider.ShowRewardedAd(Action<bool> callback, string placement)
 		{
-			bool result = logic.ShowRewardedAd(callback, placement);
-			return result;
+			return logic.ShowRewardedAd(callback, placement);
 		}
 
 		void IShopInteractionProvider.ConfirmAdReward(Cost reward) {
