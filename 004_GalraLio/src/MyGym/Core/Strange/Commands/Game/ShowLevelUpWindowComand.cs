@@ -89,8 +89,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
 
 		private List<InteriorShopItem> GetUnlockedWallFloor()
 		{
-			var wallpapers = Shop.AllShops.SelectMany(shop => shop.GetItems<InteriorShopItem>()).Where(paint => paint.Price.Level == Level).ToList();
-			return wallpapers;
+			return Shop.AllShops.SelectMany(shop => shop.GetItems<InteriorShopItem>()).Where(paint => paint.Price.Level == Level).ToList();
 		}
 
 		/// <summary>
