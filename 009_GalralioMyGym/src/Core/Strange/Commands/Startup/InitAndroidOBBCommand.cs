@@ -293,8 +293,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
                 IntPtr versionClass = AndroidJNI.FindClass("android/os/Build$VERSION");
                 IntPtr sdkIntFieldID = AndroidJNI.GetStaticFieldID(versionClass, "SDK_INT", "I");
 
-                int sdkInt = AndroidJNI.GetStaticIntField(versionClass, sdkIntFieldID);
-                return sdkInt;
+                return AndroidJNI.GetStaticIntField(versionClass, sdkIntFieldID);
             }
             catch (Exception exc)
             {

@@ -289,8 +289,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
             {
                 var buildClass = AndroidJNI.FindClass("android/os/Build$VERSION");
                 var sdkIntFieldID = AndroidJNI.GetStaticFieldID(buildClass, "SDK_INT", "I");
-                var sdkInt = AndroidJNI.GetStaticIntField(buildClass, sdkIntFieldID);
-                return sdkInt;
+                return AndroidJNI.GetStaticIntField(buildClass, sdkIntFieldID);
             }
             catch (Exception e)
             {
