@@ -88,8 +88,7 @@ namespace GalraLio.MyGym.Core.Network.Requests {
                 return TimeSpan.Zero;
             }
 
-            var difference = now - serverTime;
-            return difference;
+            return now - serverTime;
         }
     }
 }
