@@ -51,8 +51,7 @@ namespace GalraLio.MyGym.Core
         {
             var targetType = propertyInfo.PropertyType.GetElementType();
             var method = typeof(TestGeneric).GetMethod("MakeTArray", BindingFlags.Public | BindingFlags.Instance);
-            var parserMethod = method.MakeGenericMethod(targetType);
-            return parserMethod;
+            return method.MakeGenericMethod(targetType);
         }
 
         public SomeClass[] SomeClasses { get; set; }
