@@ -22,9 +22,7 @@ namespace GalraLio.MyGym.Utils
             var smll = Math.Min(maxSize.x - 1, big);
             var ndx = smll;
             var ndy = Math.Min(maxSize.y - 1, dyw);
-            var sum = ndx * ndx + ndy + (big - dxw) + (maxSize.x - 2) * (dyw - Math.Min(maxSize.x - 1, dyw));
-
-            return sum;
+            return ndx * ndx + ndy + (big - dxw) + (maxSize.x - 2) * (dyw - Math.Min(maxSize.x - 1, dyw));
         }
     }
 }
