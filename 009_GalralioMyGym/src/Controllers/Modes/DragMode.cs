@@ -43,8 +43,7 @@ namespace GalraLio.MyGym.Controllers.Modes
         /// </summary>
         protected Vector3 PointOnPlane(Vector2 screenPosition)
         {
-            var point = TouchUtils.HitPoint(screenPosition, LayerMask.GetMask("WorldFloor")).Value;
-            return point;
+            return TouchUtils.HitPoint(screenPosition, LayerMask.GetMask("WorldFloor")).Value;
         }
 
         public virtual void OnPinch(float delta) {}
