@@ -423,8 +423,7 @@ namespace GalraLio.MyGym.DataProcessing.CSV
 			    var asset = Resources.Load<TextAsset>(resourceName);
                 if (asset != null && asset.text != null && asset.text != string.Empty)
                 {
-                    var result = ParseStringToDictionary<TKey, T>(asset.text);
-                    return result;
+                    return ParseStringToDictionary<TKey, T>(asset.text);
                 }
                 else
                 {
@@ -448,8 +447,7 @@ namespace GalraLio.MyGym.DataProcessing.CSV
                 var asset = Resources.Load<TextAsset>(resourceName);
                 if (asset != null && asset.text != null && asset.text != string.Empty)
                 {
-                    var result = ParseStringToDictionaryWithCompositeKey<TKey, T>(asset.text);
-                    return result;
+                    return ParseStringToDictionaryWithCompositeKey<TKey, T>(asset.text);
                 }
                 else
                 {
