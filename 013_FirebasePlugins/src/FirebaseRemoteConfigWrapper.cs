@@ -51,8 +51,7 @@ namespace Firebase.Plugins
             Debug.Log("FBRC ApplyFetched called");
 	        // Fetched values stay invisible to GetValue until activation; returns false when there
 	        // was nothing new to activate.
-	        var result = Firebase.RemoteConfig.FirebaseRemoteConfig.ActivateFetched();
-	        return result;
+	        return Firebase.RemoteConfig.FirebaseRemoteConfig.ActivateFetched();
         }
 
         public virtual IEnumerable<string> GetKeys(string configNamespace)
