@@ -373,8 +373,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		private Equipment EquipForTrainerByState(IEnumerable<Equipment> equipments, PersonTrainerClient client, EquipmentState state)
 		{
-			var equipment = client.SelectSuitableEquipment(equipments, equip => equip.state == state);
-			return equipment;
+			return client.SelectSuitableEquipment(equipments, equip => equip.state == state);
 		}
 
 		private void FocusAndSelect(Equipment equip)
