@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using GalraLio.MyGym.Data.Sport;
 using GalraLio.MyGym.Data.Room;
 
 namespace GalraLio.MyGym.Data.Person
@@ -16,15 +17,15 @@ namespace GalraLio.MyGym.Data.Person
             : base(id, level, roomName)
         {
             this.sportsmanType = sportsmenType;
-            // -1 means no sport exercise is set yet. Both constructors start from this value.
-            this.currentSportExerciseId = -1;
+            // InvalidId: no sport exercise is set yet. Both constructors start from this value.
+            this.currentSportExerciseId = SportExercise.InvalidId;
         }
 
         public PersonSportsmanData(PersonData other, SportsmanType sportsmenType)
             : base(other)
         {
             this.sportsmanType = sportsmenType;
-            this.currentSportExerciseId = -1;
+            this.currentSportExerciseId = SportExercise.InvalidId;
         }
 
         /// <summary>

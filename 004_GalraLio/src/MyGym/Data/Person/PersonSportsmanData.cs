@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using GalraLio.MyGym.Data.Sport;
 
 namespace GalraLio.MyGym.Data.Person
 {
@@ -14,15 +15,15 @@ namespace GalraLio.MyGym.Data.Person
 		public PersonSportsmanData(int id, int level, string roomName, SportsmanType sportsmenType) : base(id, level, roomName)
 		{
 			this.sportsmanType = sportsmenType;
-			// -1 means no exercise is in progress yet.
-			this.currentSportExerciseId = -1;
+			// InvalidId means no exercise is in progress yet.
+			this.currentSportExerciseId = SportExercise.InvalidId;
 		}
 
 		//-------------------------------------------------------------------------------------------------------------
 		public PersonSportsmanData(PersonData other, SportsmanType sportsmenType) : base(other)
 		{
 			this.sportsmanType = sportsmenType;
-			this.currentSportExerciseId = -1;
+			this.currentSportExerciseId = SportExercise.InvalidId;
 		}
 
 
