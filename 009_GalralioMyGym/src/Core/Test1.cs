@@ -24,19 +24,19 @@ namespace GalraLio.MyGym.Core
             var parserMethod = GetParserMethodForTypeOf(info);
             // MakeTArray has no parameters, hence the empty argument array; for int it returns
             // five zeros.
-            var ParsedData = parserMethod.Invoke(test, new object[] {});
-            // ParsedData - результат выполнения. 
+            var parsedData = parserMethod.Invoke(test, new object[] {});
+            // parsedData - результат выполнения. 
 
-            info.SetValue(this, ParsedData);
+            info.SetValue(this, parsedData);
             
             Debug.Log("Should be empty: " + strArray[0]);
             Debug.Log("Should be null:" + SomeClasses?[0]);
 
-            var info2 = t.GetProperty("SomeClasses", BindingFlags.Instance | BindingFlags.Public);
-            var parserMethod2 = GetParserMethodForTypeOf(info2);
+            var someClassesInfo = t.GetProperty("SomeClasses", BindingFlags.Instance | BindingFlags.Public);
+            var someClassesParserMethod = GetParserMethodForTypeOf(someClassesInfo);
             // This yields five new SomeClass instances, each printing "12345".
-            var ParsedData2 = parserMethod2.Invoke(test, new object[] { });
-            info2.SetValue(this, ParsedData2);
+            var someClassesData = someClassesParserMethod.Invoke(test, new object[] { });
+            someClassesInfo.SetValue(this, someClassesData);
             Debug.Log("Should be 12345: " + SomeClasses[0]);
         }
 
