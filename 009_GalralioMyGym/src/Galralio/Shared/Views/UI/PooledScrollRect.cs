@@ -81,7 +81,7 @@ namespace GalraLio.Shared.Views.UI
             }
         }
 
-        private void ScrollIsMoving(Vector2 arg0)
+        private void ScrollIsMoving(Vector2 normalizedPosition)
         {
             ScrollChanged?.Invoke();
         }
