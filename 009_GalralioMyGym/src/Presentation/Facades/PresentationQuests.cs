@@ -87,9 +87,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 			{
 				// Shifts the focus so the visitor lands at the HUD's right-hand focus point rather
 				// than the screen centre.
-				var pixelOffset = camControl.GetWorldOffsetForNormalizedScreenPoint(gui.hud.focusPointRight025.anchorMin);
+				var worldOffset = camControl.GetWorldOffsetForNormalizedScreenPoint(gui.hud.focusPointRight025.anchorMin);
 
-				camControl.CenterCameraOn(actor.position + pixelOffset);
+				camControl.CenterCameraOn(actor.position + worldOffset);
 			}
 		}
 
