@@ -315,7 +315,7 @@ namespace GalraLio.MyGym.Presentation.Quests
                     return;
                 }
 
-                SelectVisitorById?.Invoke(int.Parse(item.idx.ToString()));
+                SelectVisitorById?.Invoke(item.idx);
             }
         }
 
