@@ -168,8 +168,8 @@ namespace GalraLio.MyGym.Presentation.Facades
             {
                 // The offset puts the sportsman at the HUD's right focus point instead of the
                 // screen centre.
-                var v = camControl.GetWorldOffsetForNormalizedScreenPoint(gui.hud.focusPointRight025.anchorMin);
-                camControl.AutoMoveTo(avatar.position.x + v.x, avatar.position.z + v.z);
+                var worldOffset = camControl.GetWorldOffsetForNormalizedScreenPoint(gui.hud.focusPointRight025.anchorMin);
+                camControl.AutoMoveTo(avatar.position.x + worldOffset.x, avatar.position.z + worldOffset.z);
             }
 
             lastSelectedType = sportsmanType;
@@ -251,8 +251,8 @@ namespace GalraLio.MyGym.Presentation.Facades
 
             var tRoom = clubInteractionProvider.GetRoomOfType(RoomType.SportClub);
 
-            var p = tRoom.homeFocusPosition;
-            CameraController.instance.AutoMoveTo(p.x, p.z, v =>
+            var homeFocus = tRoom.homeFocusPosition;
+            CameraController.instance.AutoMoveTo(homeFocus.x, homeFocus.z, v =>
             {
                 // The room transition starts only if the camera move finished successfully.
                 if (v) tRoom.StartTransitionToRoom();
