@@ -31,8 +31,8 @@ namespace GalraLio.MyGym.Core.Custom
                 if (modules.Any()) return;
 
                 emitterModule.HasStart = true;
-                var t = injectionBinder.GetInstance(emitterModule.Emitter) as Signal;
-                t?.Dispatch();
+                var signal = injectionBinder.GetInstance(emitterModule.Emitter) as Signal;
+                signal?.Dispatch();
                 return;
             }
 
@@ -46,8 +46,8 @@ namespace GalraLio.MyGym.Core.Custom
                 if (!FlowBinder.Modules.Any(entry => nextModule.IsSet(entry.Value.Id) && !entry.Value.Ready))
                 {
                     nextModule.HasStart = true;
-                    var t = injectionBinder.GetInstance(nextModule.Emitter) as Signal;
-                    t?.Dispatch();
+                    var signal = injectionBinder.GetInstance(nextModule.Emitter) as Signal;
+                    signal?.Dispatch();
                 }
             }
 
