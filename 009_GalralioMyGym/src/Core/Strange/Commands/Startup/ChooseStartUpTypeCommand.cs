@@ -91,9 +91,9 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
         {            
             // Blocks on the read. A stored save or an already known client ID means a returning
             // player.
-            var t = SaveWorker.Read(null);
-            t.Wait();
-            if (t.Result != null)
+            var readTask = SaveWorker.Read(null);
+            readTask.Wait();
+            if (readTask.Result != null)
             {
                 return false;
             }
