@@ -41,21 +41,21 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Dbg
 
             // The folders are deleted only after this finishes. A server exception stops the local
             // wipe and the quit.
-            await TryToRemoveAccountFromSevrver();
+            await TryToRemoveAccountFromServer();
 
-            var persistant = new DirectoryInfo(Application.persistentDataPath);
+            var persistentData = new DirectoryInfo(Application.persistentDataPath);
             // Recursive delete removes the folder and everything in it.
-            persistant.Delete(true);
+            persistentData.Delete(true);
 
-            var temp = new DirectoryInfo(Application.temporaryCachePath);
-            temp.Delete(true);
+            var temporaryCache = new DirectoryInfo(Application.temporaryCachePath);
+            temporaryCache.Delete(true);
 
             // Quits only after local data is removed, so the next launch starts with an empty
             // profile.
             QuitFromApp.Dispatch(false);
         }
 
-        private async Task TryToRemoveAccountFromSevrver()
+        private async Task TryToRemoveAccountFromServer()
         {
             // With DeleteFromServer false, only local data is removed.
             if (!DeleteFromServer)
