@@ -101,9 +101,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 		/// <summary>True while a blocking tutorial runs; false before injection.</summary>
 		bool IQuestsInteractionProvider.isTutorialRunning => LogicTutorial != null && LogicTutorial.IsAnyTutorialRunning;
 
-		JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int charactedId)
+		JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int characterId)
 		{
-			return logic.juiceQuests.GetQuest(charactedId);
+			return logic.juiceQuests.GetQuest(characterId);
 		}
 	}
 }

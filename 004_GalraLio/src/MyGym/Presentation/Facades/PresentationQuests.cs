@@ -118,9 +118,9 @@ namespace GalraLio.MyGym.Presentation.Facades
             return logic.visitorQuests.GetVisitorQuest(characterId);
         }
 
-        JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int charactedId)
+        JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int characterId)
         {
-            return logic.juiceQuests.GetQuest(charactedId);
+            return logic.juiceQuests.GetQuest(characterId);
         }
 
         bool IQuestsInteractionProvider.isTutorialRunning => logic.tutorial.isRunning;
