@@ -452,11 +452,11 @@ namespace GalraLio.MyGym.Presentation.Facades
 				var estateTypesNeeded = cl.client.SelectSuitableEstateType(usableEquipTypes);
 				if (estateTypesNeeded.Count > 0)
 				{
-					foreach (var cand in estateTypesNeeded)
+					foreach (var estateType in estateTypesNeeded)
 					{
-						if (logic.CanBuyEstateType(cand))
+						if (logic.CanBuyEstateType(estateType))
 						{
-							ConfirmBuyEquip(cand);
+							ConfirmBuyEquip(estateType);
 							return;
 						}
 					}
