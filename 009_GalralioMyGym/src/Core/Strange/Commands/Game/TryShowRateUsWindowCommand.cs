@@ -36,9 +36,9 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Game
             
             WindowClosed.AddListener(OnWindowClosed);
             
-            var constatns = DataTables.instance.balanceData;
+            var balanceData = DataTables.instance.balanceData;
             // Level comparison uses >=, so the window is eligible from showRateUsLevel itself.
-            if (PlayerProfile.level >= constatns.Constants.showRateUsLevel
+            if (PlayerProfile.level >= balanceData.Constants.showRateUsLevel
                 && !LogicTutorial.IsAnyTutorialRunning
                 && Game.HasStarted
                 && !PlayerProfile.alreadyRateUs)
