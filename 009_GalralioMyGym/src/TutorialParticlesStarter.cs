@@ -27,8 +27,8 @@ public class TutorialParticlesStarter : MonoBehaviour {
 			foreach (var psGo in particleSystems)
 			{
 				var ps = psGo.GetComponent<ParticleSystem>();
-				var emiter = ps.emission;
-				emiter.enabled = false;
+				var emission = ps.emission;
+				emission.enabled = false;
 			}
 		}
 		// Fires even when needStop is false.
