@@ -454,12 +454,12 @@ namespace GalraLio.MyGym.Presentation.Facades
 						if (currentQuest != null)
 						{
 							var shortage = logic.GetSportsmenShortage(currentQuest);
-							var isenough = shortage <= 0;
+							var isEnough = shortage <= 0;
 							// Tween state 1 means enough sportsmen, 2 means a shortage, 0 means no
 							// highlight. Highlights show only in Tutorial and
 							// ProgressAccumulation, and completed quests are never highlighted.
 							state = (LaneQuest.State == LaneQuestState.ProgressAccumulation || LaneQuest.State == LaneQuestState.Tutorial)
-								? isenough
+								? isEnough
 									? 1
 									: 2
 								: 0;
