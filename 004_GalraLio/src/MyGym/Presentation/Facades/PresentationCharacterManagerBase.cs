@@ -437,10 +437,10 @@ namespace GalraLio.MyGym.Presentation.Facades
                         // With no prefix the equipment's approaching point for the exercise tier
                         // is used, otherwise the nearest navigation point whose name matches the
                         // prefix.
-                        NavigationPoint nanpoin = npp == null
+                        NavigationPoint navigationPoint = npp == null
                                 ? targetActor.GetClosestApproachingPoint(actor.position, actor.navigationAreaMask, destination.exerciseTier)
                                 : targetActor.GetClosestNavigationPoint(actor.position, actor.navigationAreaMask, npp);
-                        worldPosition = nanpoin.position;
+                        worldPosition = navigationPoint.position;
 
                         if (destination.distanceMultiplier != 0f)
                         {
