@@ -252,9 +252,9 @@ namespace GalraLio.MyGym.Presentation.Facades
                 return;
 
             var tRoom = clubInteractionProvider.GetRoomOfType(RoomType.SportClub);
-            var tPossition = tRoom.HomeFocusPosition;
+            var homeFocus = tRoom.HomeFocusPosition;
 
-            CameraController.instance.CenterCameraOn(tPossition, v => {
+            CameraController.instance.CenterCameraOn(homeFocus, v => {
                 if (v) tRoom.StartTransitionToRoom();
             });
         }
