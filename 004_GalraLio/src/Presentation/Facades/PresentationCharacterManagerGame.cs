@@ -592,13 +592,13 @@ namespace Presentation.Facades
 										Vector3 mousePos = eventData.pointerPressRaycast.worldPosition;
 										Vector2 roomPos = new Vector2 (activeRoomView.roomObject.transform.position.x, activeRoomView.roomObject.transform.position.z);
 										Vector2 wp = new Vector2 (mousePos.x, mousePos.z);
-										Vector2 worldPositionOfflist = wp - roomPos;
+										Vector2 worldPositionOffset = wp - roomPos;
 
-										if (logic.MoveCharacterRequest (logic.selectedCharacterId, activeRoomView.roomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded (worldPositionOfflist))) {
+										if (logic.MoveCharacterRequest (logic.selectedCharacterId, activeRoomView.roomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded (worldPositionOffset))) {
 												// The cursor is placed only when the move request is
 												// accepted.
 												if (moveDestinationCursorInstance != null) {
-														Vector3 newPos = new Vector3 (worldPositionOfflist.x, 0, worldPositionOfflist.y);
+														Vector3 newPos = new Vector3 (worldPositionOffset.x, 0, worldPositionOffset.y);
 
 														// Toggling the cursor off and on re-runs
 														// OnDisable/OnEnable on its components even when it
