@@ -113,14 +113,14 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		private void UpdateSportsmen()
 		{
-			List<LogicSportsmen.SportsmenSelection> availibleTypes = LogicSportsmen.GetSportsmenTypes(false);
+			List<LogicSportsmen.SportsmenSelection> availableTypes = LogicSportsmen.GetSportsmenTypes(false);
 
-			view.UpdateItemsCount(availibleTypes.Count);
+			view.UpdateItemsCount(availableTypes.Count);
 
 			List<SportsmenViewItem> viewItems = view.items;
 
 			int idx = 0;
-			foreach (LogicSportsmen.SportsmenSelection type in availibleTypes)
+			foreach (LogicSportsmen.SportsmenSelection type in availableTypes)
 			{
 				SportsmenViewItem viewItem = viewItems[idx];
 
