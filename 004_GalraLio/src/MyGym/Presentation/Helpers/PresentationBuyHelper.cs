@@ -35,8 +35,8 @@ namespace GalraLio.MyGym.Presentation.Helpers {
 			}
 			int extraCost = 0;
 			if (coinPriceOn && coinsNeeded>0) {
-				int buksNeeded = Cost.CoinsToFitBucks(coinsNeeded);
-				extraCost += buksNeeded;
+				int bucksNeeded = Cost.CoinsToFitBucks(coinsNeeded);
+				extraCost += bucksNeeded;
 			}
 			// Per resource, only the shortfall is priced, so stock at or above the required amount
 			// adds nothing. For example, needing 10 with 7 in storage adds 3 times that resource's
