@@ -128,10 +128,10 @@ namespace GalraLio.MyGym.DataProcessing.CSV
 
                 // A mapping entry of -1 means the member has no matching column. At least one
                 // member must match, or the file is rejected.
-                var hasMappedFileds = (fieldsMapping != null && fieldsMapping.Any(x => x >= 0));
+                var hasMappedFields = (fieldsMapping != null && fieldsMapping.Any(x => x >= 0));
                 var hasMappedMethods = (methodsMapping != null && methodsMapping.Any(x => x >= 0));
 
-                if (!hasMappedFileds && !hasMappedMethods)
+                if (!hasMappedFields && !hasMappedMethods)
                 {
                     throw new ParseException(string.Format("No mapped fields or methods in a type '{0}.{1}', type cannot be parsed",
                         type.Namespace, type.Name));
@@ -251,10 +251,10 @@ namespace GalraLio.MyGym.DataProcessing.CSV
                 int[] fieldsMapping = PrepareFieldsMapping(keys, fieldsInfo);
                 int[] methodsMapping = PrepareMethodsMapping(keys, methodsInfo);
 
-                var hasMappedFileds = (fieldsMapping != null && fieldsMapping.Any(x => x >= 0));
+                var hasMappedFields = (fieldsMapping != null && fieldsMapping.Any(x => x >= 0));
                 var hasMappedMethods = (methodsMapping != null && methodsMapping.Any(x => x >= 0));
 
-                if (!hasMappedFileds && !hasMappedMethods)
+                if (!hasMappedFields && !hasMappedMethods)
                 {
                     throw new ParseException(string.Format("No mapped fields or methods in a type '{0}.{1}', type cannot be parsed",
                         type.Namespace, type.Name));
@@ -339,10 +339,10 @@ namespace GalraLio.MyGym.DataProcessing.CSV
                 int[] fieldsMapping = PrepareFieldsMapping(keys, fieldsInfo);
                 int[] methodsMapping = PrepareMethodsMapping(keys, methodsInfo);
 
-                var hasMappedFileds = (fieldsMapping != null && fieldsMapping.Any(x => x >= 0));
+                var hasMappedFields = (fieldsMapping != null && fieldsMapping.Any(x => x >= 0));
                 var hasMappedMethods = (methodsMapping != null && methodsMapping.Any(x => x >= 0));
 
-                if (!hasMappedFileds && !hasMappedMethods)
+                if (!hasMappedFields && !hasMappedMethods)
                 {
                     throw new ParseException(string.Format("No mapped fields or methods in a type '{0}.{1}', type cannot be parsed",
                         type.Namespace, type.Name));
