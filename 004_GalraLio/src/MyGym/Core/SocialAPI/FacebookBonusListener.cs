@@ -20,7 +20,7 @@ namespace GalraLio.MyGym.Core.SocialAPI
         /// Must be called after injection so the signal exists; calling it again adds the listener
         /// a second time.
         /// </summary>
-        public void Initiialize()
+        public void Initialize()
         {
             SocialNetworkStateChanged.AddListener(OnNetworkStateChanged);
         }

@@ -33,7 +33,7 @@ namespace GalraLio.MyGym.Core.Strange.Commands.Startup
             
             // These services are initialised before the mode initializer runs.
             LogicGuard.Init();
-            FacebookBonusListener.Initiialize();
+            FacebookBonusListener.Initialize();
             Messaging.Init();
 
             // Anything other than the main game gets the demo initializer, which does nothing.
