@@ -57,7 +57,7 @@ namespace GalraLio.MyGym.Presentation.Facades {
             // Event subscriptions live only while the view is shown, so updates never reach a
             // hidden view.
             view.OnHide_Callback += () => {
-                OnViewHided();
+                OnViewHidden();
                 EventSystem.StaticEvent<SportsmanTypeChangedEvent.Delegate, PersonSportsman, SportsmanType>.Event -= OnSportsmanTypeChangedEvent;
                 EventSystem.StaticEvent<CharacterBirthEvent.Delegate, Person, bool, Destination>.Event -= OnCharacterBirthEvent;
             };
@@ -190,7 +190,7 @@ namespace GalraLio.MyGym.Presentation.Facades {
             }, 0);
         }
         
-        private void OnViewHided() {
+        private void OnViewHidden() {
             if(selectedEquipment != null && !skipDeselectOnViewHide) {
                 equipmentInteractionProvider.DeselectEquipmentIfSelectedRequest(selectedEquipment.id);
             }

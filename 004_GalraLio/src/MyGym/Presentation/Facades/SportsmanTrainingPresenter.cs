@@ -50,7 +50,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             // refresh work and leave no subscriptions behind.
             view.OnHide_Callback += () =>
             {
-                OnViewHided();
+                OnViewHidden();
                 StaticEvent<SportsmanTypeChangedEvent.Delegate, PersonSportsman, SportsmanType>.Event -=
                     OnSportsmanTypeChangedEvent;
                 StaticEvent<CharacterBirthEvent.Delegate, Person, bool, CharacterDestination>.Event -=
@@ -238,7 +238,7 @@ namespace GalraLio.MyGym.Presentation.Facades
             });
         }
 
-        private void OnViewHided()
+        private void OnViewHidden()
         {
             if (selectedEquipment != null && !skipDeselectOnViewHide)
             {
