@@ -22,18 +22,18 @@ namespace MathHelpers
         {
             if (probabilities != null)
             {
-                float summ = 0f;
+                float sum = 0f;
 
                 for (int i = 0; i < probabilities.Length; ++i)
                 {
-                    summ += probabilities[i];
+                    sum += probabilities[i];
                 }
                 // When the weights sum above 1, they are relative, so the draw spans the whole
                 // sum. Otherwise they are absolute chances in the 0..1 range. Example: {0.2, 0.3}
                 // leaves a 0.5 chance of -1.
-                if (summ > 1)
+                if (sum > 1)
                 {
-                    float rnd = Random.Range(0f, summ);
+                    float rnd = Random.Range(0f, sum);
                     float accumulated = 0f;
 
                     for (int i = 0; i < probabilities.Length; i++)
@@ -77,15 +77,15 @@ namespace MathHelpers
         {
             if (probabilities != null)
             {
-                float summ = 0f;
+                float sum = 0f;
 
                 for (int i = 0; i < probabilities.Length; ++i)
                 {
-                    summ += probabilities[i] * multiplier;
+                    sum += probabilities[i] * multiplier;
                 }
-                if (summ > 1)
+                if (sum > 1)
                 {
-                    float rnd = Random.Range(0f, summ);
+                    float rnd = Random.Range(0f, sum);
                     float accumulated = 0f;
 
                     for (int i = 0; i < probabilities.Length; i++)
