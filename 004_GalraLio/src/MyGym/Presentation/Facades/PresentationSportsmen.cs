@@ -104,15 +104,15 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         public void UpdateView()
         {
-            var slist = logic.GetSportsmenTypes(true);
-            gui.sportsmen.UpdateItemsCount(slist.Count);
+            var sportsmenTypes = logic.GetSportsmenTypes(true);
+            gui.sportsmen.UpdateItemsCount(sportsmenTypes.Count);
 
             var viewItems = gui.sportsmen.items;
 
             // Items are filled in the order GetSportsmenTypes returns, so idx is the position
             // OnItemSelected later uses to index the same list.
             int idx = 0;
-            foreach (var type in slist)
+            foreach (var type in sportsmenTypes)
             {
                 SportsmenViewItem viewItem = viewItems[idx];
                 viewItem.idx = idx;
