@@ -92,8 +92,8 @@ namespace APIExtensions{
 						if(item.gameObject.CompareTag( tag ))
 							yield return item.gameObject;
 						
-						foreach(var sitem in item.EnumerateDeepChildsWithTag(tag))
-							yield return sitem;
+						foreach(var descendant in item.EnumerateDeepChildsWithTag(tag))
+							yield return descendant;
 					}
                 }
             }
@@ -106,10 +106,10 @@ namespace APIExtensions{
 			{
 				// This includes the tagged object itself, so a component under two nested tagged
 				// objects is added twice.
-				var comps = item.GetComponentsInChildren<T>();
-				if( comps != null )
+				var components = item.GetComponentsInChildren<T>();
+				if( components != null )
 				{
-					res.AddRange(comps);
+					res.AddRange(components);
 				}
 			}
 
