@@ -473,10 +473,10 @@ namespace GalraLio.MyGym.Presentation.Facades
 			// The preview mesh is loaded by name from Resources; the instance is passed to the
 			// confirm window before being scaled and activated.
 			GameObject prefab = Resources.Load<GameObject>("UI/EquipmentUI3dPrefabs/" + equipShopItem.MeshPrefab);
-			GameObject inst = UnityEngine.Object.Instantiate(prefab);
-			gui.confirmWnd.On3dObjectConfirm(Loc.Get("msgEquipForTrainHeader"), Loc.Get("msgEquipForTrainMessage"), inst);
-			inst.transform.localScale = Vector3.one;
-            inst.SetActive(true);
+			GameObject preview = UnityEngine.Object.Instantiate(prefab);
+			gui.confirmWnd.On3dObjectConfirm(Loc.Get("msgEquipForTrainHeader"), Loc.Get("msgEquipForTrainMessage"), preview);
+			preview.transform.localScale = Vector3.one;
+            preview.SetActive(true);
 			gui.confirmWnd.OnConfirm = () =>
 			{
 				WindowWithOptionsRequestSignal.Dispatch(WindowTypes.ShopWindow, new ShopWindowOptions()
