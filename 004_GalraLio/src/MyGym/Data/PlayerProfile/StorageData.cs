@@ -46,7 +46,7 @@ namespace GalraLio.MyGym.Data.PlayerProfile
 		/// </summary>
 		public Cost capacityUpgradeCost { get { return GetCapacityUpgradeCost(); } }
 
-		public bool canUpdgrade { get { return GetCanUpdgrade(); } }
+		public bool canUpdgrade { get { return GetCanUpgrade(); } }
 
 
 		//=============================================================================================================
@@ -224,7 +224,7 @@ namespace GalraLio.MyGym.Data.PlayerProfile
 		}
 
 		//-------------------------------------------------------------------------------------------------------------
-		private bool GetCanUpdgrade()
+		private bool GetCanUpgrade()
 		{
 			if (capacityIdx + 1 >= DataTables.instance.storageCapacity.Length)
 			{
