@@ -11,6 +11,6 @@ namespace GalraLio.MyGym.Presentation.Providers
     {
         bool isTutorialRunning { get; }
         VisitorQuestLogic GetVisitorQuest(int characterId);
-        JuiceQuestLogic GetJuiceQuest(int charactedId);
+        JuiceQuestLogic GetJuiceQuest(int characterId);
     }
 }
