@@ -29,10 +29,10 @@ namespace GalraLio.MyGym.View.WheelOfFortune
         protected override void PrepareClickHandler()
         {
             base.PrepareClickHandler();
-            var WOFview3d = gameObject.GetComponent<WheelOfFortuneView3d>();
+            var view3d = gameObject.GetComponent<WheelOfFortuneView3d>();
             // The 3D overhead button goes through the same checks as a click. OnClick does not
             // read the event data, so null is passed.
-            WOFview3d.overheadUiAction(()=>OnClick(null));
+            view3d.overheadUiAction(()=>OnClick(null));
         }
 
         //start wheel of fortune
