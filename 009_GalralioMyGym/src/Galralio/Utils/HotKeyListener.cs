@@ -13,6 +13,6 @@ namespace GalraLio.Utils
         [Inject] public WindowWithOptionsRequest Request { get; set; }
         [Inject] public IRewarder Rewarder { get; set; }
         [Inject] public ReloadGym ReloadGym { get; set; }
-        [Inject] public ReloadGameCompletely ReloadGameCompletly { get; set; }
+        [Inject] public ReloadGameCompletely ReloadGameCompletely { get; set; }
     }
 }
