@@ -28,7 +28,7 @@ namespace GalraLio.MyGym.Core.Analytics.EventRouters
 
         protected override void Subscribe()
         {
-            UserSpentSomething.AddListener(OnUserSpendingOccured);
+            UserSpentSomething.AddListener(OnUserSpendingOccurred);
             UserGainedSomething.AddListener(OnUserGainedSomething);
             LevelUpSignal.AddListener(OnLevelUp);
             LootboxOpened.AddListener(OnLootboxOpened);
@@ -63,14 +63,14 @@ namespace GalraLio.MyGym.Core.Analytics.EventRouters
             Analytics.AddMoneyEvent(cur, value, info, false);
         }
 
-        private void OnUserSpendingOccured(string cur, int value, SpendingInfo info)
+        private void OnUserSpendingOccurred(string cur, int value, SpendingInfo info)
         {
             Analytics.SpendMoneyEvent(cur, value, info);
         }
 
         protected override void Unsubscribe()
         {
-            UserSpentSomething?.RemoveListener(OnUserSpendingOccured);
+            UserSpentSomething?.RemoveListener(OnUserSpendingOccurred);
             UserGainedSomething?.RemoveListener(OnUserGainedSomething);
             LevelUpSignal?.RemoveListener(OnLevelUp);
             LootboxOpened?.RemoveListener(OnLootboxOpened);
