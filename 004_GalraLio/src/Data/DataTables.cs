@@ -47,7 +47,7 @@ namespace Data
         {
             equipmentShop = ParserCSV.Parse(ResourcePaths.BalanceTables.equipmentShop);
             // The same file is parsed twice. The raw TableData keeps the rows that
-            // BindShopDatatoEstates matches by id, and the typed array serves other readers.
+            // BindShopDataToEstates matches by id, and the typed array serves other readers.
             shopEquip = ParserCSV.ParseToArray<EquipDecorShopTableData>(ResourcePaths.BalanceTables.equipmentShop);
             decorShop = ParserCSV.Parse(ResourcePaths.BalanceTables.decorShop);
             shopDecor = ParserCSV.ParseToArray<EquipDecorShopTableData>(ResourcePaths.BalanceTables.decorShop);
@@ -176,7 +176,7 @@ namespace Data
 
             // Matches rows of the raw equipmentShop and decorShop tables against estate ids, so
             // those two must be loaded first.
-            BindShopDatatoEstates();
+            BindShopDataToEstates();
 
             BindSportExerciseNames();
 
@@ -603,7 +603,7 @@ namespace Data
         /// Copies price, currency and level requirement onto Equipment and Decor estate types.
         /// Other subtypes, ActiveDecor included, get no price from this method.
         /// </summary>
-        private void BindShopDatatoEstates()
+        private void BindShopDataToEstates()
         {
             foreach(var estatePair in estateTypes)
             {

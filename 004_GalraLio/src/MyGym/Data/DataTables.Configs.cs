@@ -69,7 +69,7 @@ namespace GalraLio.MyGym.Data
         {
             BindEstateTypesToExercises();
             BindExercisesToEstateTypes();
-            BindShopDatatoEstates();
+            BindShopDataToEstates();
             BindSportExerciseNames();
             PostDeserializeCurrencies();
         }

@@ -223,7 +223,7 @@ namespace GalraLio.MyGym.Data
             // every estate type its own exercises array.
             BindEstateTypesToExercises();
             BindExercisesToEstateTypes();
-            BindShopDatatoEstates();
+            BindShopDataToEstates();
             BindSportExerciseNames();
 
             // One experience threshold per player-level row, in table order.
@@ -289,7 +289,7 @@ namespace GalraLio.MyGym.Data
             }
         }
 
-        private void BindShopDatatoEstates()
+        private void BindShopDataToEstates()
         {
             foreach (KeyValuePair<int, EstateType> estateType in estateTypes)
             {
