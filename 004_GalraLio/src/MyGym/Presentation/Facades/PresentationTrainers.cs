@@ -218,7 +218,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 				Debug.LogError("UpdateTrainerInfoView trainer is NULL");
 				return;
 			}
-			var nu = trainer.nextUnlock;
+			var nextUnlock = trainer.nextUnlock;
 			viewTrainerInfo.OnNameEditFinishCallback = () => OnNameChanged(trainer as Person);
 			viewTrainerInfo.Show();
 			viewTrainerInfo.nameOfPerson = trainer.name;
@@ -231,8 +231,8 @@ namespace GalraLio.MyGym.Presentation.Facades
 			viewTrainerInfo.bestWorkstation = logic.BestWorkstationForTrainer(trainer);
 			viewTrainerInfo.coinsBonus = trainer.coinsBonus;
 
-			viewTrainerInfo.nextUnlockSprite = nu.sprite;
-			viewTrainerInfo.nextUnlockText = nu.text;
+			viewTrainerInfo.nextUnlockSprite = nextUnlock.sprite;
+			viewTrainerInfo.nextUnlockText = nextUnlock.text;
 		}
 
 		/// <summary>
