@@ -29,10 +29,10 @@ namespace GalraLio.MyGym.View.WheelOfFortune
         protected override void PrepareClickHandler()
         {
             base.PrepareClickHandler();
-            var view3d = gameObject.GetComponent<WheelOfFortuneView3d>();
+            var wheelOfFortuneView = gameObject.GetComponent<WheelOfFortuneView3d>();
             // The 3D overhead button goes through the same checks as a click. OnClick does not
             // read the event data, so null is passed.
-            view3d.overheadUiAction(()=>OnClick(null));
+            wheelOfFortuneView.overheadUiAction(()=>OnClick(null));
         }
 
         //start wheel of fortune
