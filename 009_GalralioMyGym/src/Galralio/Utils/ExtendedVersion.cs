@@ -27,12 +27,12 @@ namespace GalraLio.Utils {
     public Version ToVersion() => new Version(version);
 
     public long ToNumeric() {
-      var versionVersion = new Version(version);
+      var parsedVersion = new Version(version);
 
-      var build = versionVersion.Build == -1 ? 0 : versionVersion.Build;
+      var build = parsedVersion.Build == -1 ? 0 : parsedVersion.Build;
       // Major takes 2 digits, Minor 2 and Build 6, and Revision is ignored. For example, 1.2.3
       // becomes "0102000003", which parses to 102000003.
-      return int.Parse(string.Format("{0:00}{1:00}{2:000000}", versionVersion.Major, versionVersion.Minor, build));
+      return int.Parse(string.Format("{0:00}{1:00}{2:000000}", parsedVersion.Major, parsedVersion.Minor, build));
     }
   }
 }
