@@ -75,8 +75,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		public IRoomView GetClubView()
 		{
-			var clubView = clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club);
-			return clubView;
+			return clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club);
 		}
 
 		private void SelectVisitorById(int id)
@@ -88,9 +87,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 			{
 				// Shifts the focus so the visitor lands at the HUD's right-hand focus point rather
 				// than the screen centre.
-				var pixelOffset = camControl.GetWorldOffsetForNormalizedScreenPoint(gui.hud.focusPointRight025.anchorMin);
+				var worldOffset = camControl.GetWorldOffsetForNormalizedScreenPoint(gui.hud.focusPointRight025.anchorMin);
 
-				camControl.CenterCameraOn(actor.position + pixelOffset);
+				camControl.CenterCameraOn(actor.position + worldOffset);
 			}
 		}
 
@@ -102,9 +101,9 @@ namespace GalraLio.MyGym.Presentation.Facades
 		/// <summary>True while a blocking tutorial runs; false before injection.</summary>
 		bool IQuestsInteractionProvider.isTutorialRunning => LogicTutorial != null && LogicTutorial.IsAnyTutorialRunning;
 
-		JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int charactedId)
+		JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int characterId)
 		{
-			return logic.juiceQuests.GetQuest(charactedId);
+			return logic.juiceQuests.GetQuest(characterId);
 		}
 	}
 }

@@ -97,8 +97,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 
         public IRoomView GetClubView()
         {
-            var clubView = clubInteractionProvider.GetRoomOfType(RoomType.Club);
-            return clubView;
+            return clubInteractionProvider.GetRoomOfType(RoomType.Club);
         }
 
         private void SelectVisitorById(int id)
@@ -119,9 +118,9 @@ namespace GalraLio.MyGym.Presentation.Facades
             return logic.visitorQuests.GetVisitorQuest(characterId);
         }
 
-        JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int charactedId)
+        JuiceQuestLogic IQuestsInteractionProvider.GetJuiceQuest(int characterId)
         {
-            return logic.juiceQuests.GetQuest(charactedId);
+            return logic.juiceQuests.GetQuest(characterId);
         }
 
         bool IQuestsInteractionProvider.isTutorialRunning => logic.tutorial.isRunning;

@@ -160,10 +160,10 @@ namespace GalraLio.MyGym.Presentation.Facades
 							{
 								// The closure reads trainerViewItem.idx at click time, which
 								// equals i because it was set above.
-								PersonTrainerClient cl = logic.AssignVisitorToTrainer(trainerViewItem.idx);
-								if (cl != null)
+								PersonTrainerClient assignedClient = logic.AssignVisitorToTrainer(trainerViewItem.idx);
+								if (assignedClient != null)
 								{
-									characterInteractionProvider.SelectCharacter(cl.id);
+									characterInteractionProvider.SelectCharacter(assignedClient.id);
 
 									// The refresh is deferred rather than run at once, and the
 									// list is only closed when assignment returned a client.
@@ -218,7 +218,7 @@ namespace GalraLio.MyGym.Presentation.Facades
 				Debug.LogError("UpdateTrainerInfoView trainer is NULL");
 				return;
 			}
-			var nu = trainer.nextUnlock;
+			var nextUnlock = trainer.nextUnlock;
 			viewTrainerInfo.OnNameEditFinishCallback = () => OnNameChanged(trainer as Person);
 			viewTrainerInfo.Show();
 			viewTrainerInfo.nameOfPerson = trainer.name;
@@ -231,8 +231,8 @@ namespace GalraLio.MyGym.Presentation.Facades
 			viewTrainerInfo.bestWorkstation = logic.BestWorkstationForTrainer(trainer);
 			viewTrainerInfo.coinsBonus = trainer.coinsBonus;
 
-			viewTrainerInfo.nextUnlockSprite = nu.sprite;
-			viewTrainerInfo.nextUnlockText = nu.text;
+			viewTrainerInfo.nextUnlockSprite = nextUnlock.sprite;
+			viewTrainerInfo.nextUnlockText = nextUnlock.text;
 		}
 
 		/// <summary>
@@ -363,17 +363,17 @@ namespace GalraLio.MyGym.Presentation.Facades
 
 		private void SetOverheadUIRefused(PersonTrainer trainer)
 		{
-			var cl = characterInteractionProvider.GetCharacterActor(trainer.id);
-			if (cl != null)
+			var actor = characterInteractionProvider.GetCharacterActor(trainer.id);
+			if (actor != null)
 			{
-				cl.RemoveOverheadUIIcon();
+				actor.RemoveOverheadUIIcon();
 				// The id is captured so the closure looks the actor up again when it runs instead
 				// of keeping the actor reference.
-				int _id = cl.id;
+				int actorId = actor.id;
 				Action setIcon = null;
 				setIcon = () =>
 				{
-					ICharacterActor character = characterInteractionProvider.GetCharacterActor(_id);
+					ICharacterActor character = characterInteractionProvider.GetCharacterActor(actorId);
 					// The icon is only set while the character is still Refused; this != null uses
 					// Unity's destroyed-object check.
 					if (this != null && gameObject != null && character.personInfo.state == PersonState.Refused)
@@ -452,11 +452,11 @@ namespace GalraLio.MyGym.Presentation.Facades
 				var estateTypesNeeded = cl.client.SelectSuitableEstateType(usableEquipTypes);
 				if (estateTypesNeeded.Count > 0)
 				{
-					foreach (var cand in estateTypesNeeded)
+					foreach (var estateType in estateTypesNeeded)
 					{
-						if (logic.CanBuyEstateType(cand))
+						if (logic.CanBuyEstateType(estateType))
 						{
-							ConfirmBuyEquip(cand);
+							ConfirmBuyEquip(estateType);
 							return;
 						}
 					}
@@ -473,10 +473,10 @@ namespace GalraLio.MyGym.Presentation.Facades
 			// The preview mesh is loaded by name from Resources; the instance is passed to the
 			// confirm window before being scaled and activated.
 			GameObject prefab = Resources.Load<GameObject>("UI/EquipmentUI3dPrefabs/" + equipShopItem.MeshPrefab);
-			GameObject inst = UnityEngine.Object.Instantiate(prefab);
-			gui.confirmWnd.On3dObjectConfirm(Loc.Get("msgEquipForTrainHeader"), Loc.Get("msgEquipForTrainMessage"), inst);
-			inst.transform.localScale = Vector3.one;
-            inst.SetActive(true);
+			GameObject preview = UnityEngine.Object.Instantiate(prefab);
+			gui.confirmWnd.On3dObjectConfirm(Loc.Get("msgEquipForTrainHeader"), Loc.Get("msgEquipForTrainMessage"), preview);
+			preview.transform.localScale = Vector3.one;
+            preview.SetActive(true);
 			gui.confirmWnd.OnConfirm = () =>
 			{
 				WindowWithOptionsRequestSignal.Dispatch(WindowTypes.ShopWindow, new ShopWindowOptions()
