@@ -47,7 +47,7 @@ namespace GalraLio.MyGym.View.UI
         public Core.Strange.Signals.WindowClosed WindowClosed { get; set; }
         
         public event OnWindowOpened_Delegate OnWindowOpened_Callback;
-        public event OnWindowOpened_Delegate2 OnWindowOpenedEvent;
+        public event OnWindowViewOpened_Delegate OnWindowOpenedEvent;
         public event OnWindowClose_Delegate OnWindowCloseEvent;
         
         private Canvas _overheadUICanvas;

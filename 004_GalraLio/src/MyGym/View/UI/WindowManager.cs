@@ -283,8 +283,8 @@ namespace GalraLio.MyGym.View.UI
         //delegates
         public delegate void OnWindowOpened_Delegate(bool isModal, bool hideOverhead);
         public event OnWindowOpened_Delegate OnWindowOpened_Callback;
-        public delegate void OnWindowOpened_Delegate2( WindowTypes wt, UIBaseView wv );
-        public event OnWindowOpened_Delegate2 OnWindowOpenedEvent;
+        public delegate void OnWindowViewOpened_Delegate( WindowTypes wt, UIBaseView wv );
+        public event OnWindowViewOpened_Delegate OnWindowOpenedEvent;
         public delegate void OnWindowClose_Delegate( WindowTypes wt );
         public event OnWindowClose_Delegate OnWindowCloseEvent;
 

@@ -4,5 +4,5 @@ namespace GalraLio.MyGym.View.UI {
     /// <summary>
     /// Passes both the type and the opened view instance.
     /// </summary>
-    public delegate void OnWindowOpened_Delegate2(WindowType type, UIBaseView wnd);
+    public delegate void OnWindowViewOpened_Delegate(WindowType type, UIBaseView wnd);
 }
