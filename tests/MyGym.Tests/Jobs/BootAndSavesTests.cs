@@ -246,7 +246,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void ReloadLaunchesTheSaveThePlayerChooses()
         {
-            // Rows 6 and 11: a full reload reads the device's and the server's saves again; when
+            // A full reload reads the device's and the server's saves again; when
             // one has more experience and the other is newer, the conflict window asks which to
             // keep, and the game is launched from the one chosen, not before.
             var model = game.Get<Game>();
@@ -293,7 +293,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void LaunchFromASaveWhoseSeatedJuicerEndedItsExerciseWhileTheGameWasClosed()
         {
-            // Rows 3, 11 and 52: a juicer sat on a juice bar stool at the last quit, on its drink's
+            // A juicer sat on a juice bar stool at the last quit, on its drink's
             // end, which ran out while the game was closed; the next start ends it at the load,
             // launches the game, and the juicer leaves.
             var model = game.Get<Game>();
@@ -337,7 +337,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void UnreadableSavesHoldTheStartBehindTheSupportDialog()
         {
-            // Rows 11 and 25: when neither the device's save nor the server's copy can be read,
+            // When neither the device's save nor the server's copy can be read,
             // the start stops at the dialog whose button mails support; no save is launched.
             var model = game.Get<Game>();
             var behaviour = game.Get<ChangeSaveBehaviour>();
