@@ -33,7 +33,7 @@ using Object = UnityEngine.Object;
 namespace MyGym.Tests.Jobs
 {
     /// <summary>
-    /// The feature buildings of shared/JOBS.md (rows 52–57), played through the facades their
+    /// The feature buildings, played through the facades their
     /// presenters call, taken from the running game. A building is unlocked as the player does it:
     /// the level through experience, the room through the icons over it (GameFixture.UnlockThroughItsIcons).
     /// </summary>
@@ -87,7 +87,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Row 52, the juice cloud over the bar: two juices of one recipe ready in the orders show
+        /// The juice cloud over the bar: two juices of one recipe ready in the orders show
         /// two juice images in it, the second a copy of the first made for it.
         /// </summary>
         [Fact]
@@ -145,7 +145,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Row 52, the juice bar add-on's shop: the camera taken to the juice cafe (open from the
+        /// The juice bar add-on's shop: the camera taken to the juice cafe (open from the
         /// start, as its data says), the cafe takes it in and is the active room; there the shop's
         /// customize paints the cafe's floor: a floor of that shop dragged onto a tapped tile of the
         /// cafe is offered, paid and laid in the cafe's saved blocks, the window staying open.
@@ -569,7 +569,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Row 63: the juice bar's unlock starts its tutorial by itself, whose first step takes the
+        /// The juice bar's unlock starts its tutorial by itself, whose first step takes the
         /// camera over from the unlock's own move to the bar; it is played to its end as the
         /// player does: a juice made and skipped, the window closed, its juicer served, the tree
         /// picked, the juicer's reward claimed.
