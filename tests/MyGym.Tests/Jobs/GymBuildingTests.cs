@@ -30,7 +30,7 @@ using Xunit;
 namespace MyGym.Tests.Jobs
 {
     /// <summary>
-    /// Shop and gym building (JOBS.md 34–42): equipment, sport resources, interiors, room
+    /// Shop and gym building: equipment, sport resources, interiors, room
     /// expansion, storage and the style window, through the signals the shop's view models
     /// dispatch and the facades the presenters call.
     /// </summary>
@@ -65,7 +65,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 40: the unlock window of a locked room (the juice bar's, as its HUD button shows
+        /// The unlock window of a locked room (the juice bar's, as its HUD button shows
         /// it; no picture of the room is here) takes the room's title and price, and its unlock
         /// button asks for that room's unlock.
         /// </summary>
@@ -95,7 +95,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 34: the buy of the shop's equipment card (as the player taps it) takes the camera
+        /// The buy of the shop's equipment card (as the player taps it) takes the camera
         /// to the Club, the equipment presenter shows the item's actor in a free cell there, and
         /// the placement panel's confirm pays the price and builds the machine where the preview
         /// stood (its assembly starts).
@@ -138,7 +138,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 35: the sport equipment card's signal moves the camera to the sport club, the
+        /// The sport equipment card's signal moves the camera to the sport club, the
         /// equipment presenter previews the locked slot of that equipment (the Club's, where the
         /// logic looks), and the placement panel's confirm pays its coins and sport resources and
         /// unlocks the slot.
@@ -193,8 +193,8 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 39 on a machine built as a confirmed purchase builds it: its assembly, within the
-        /// ads' threshold, is skipped for a rewarded video (Job 29; from the ads' skip level)
+        /// A machine bought with a confirmed purchase is built: its assembly, within the ads'
+        /// threshold, is skipped for a rewarded video (from the ads' skip level)
         /// through the skippable the presenter hands the skip panel (the style reward's popup
         /// that follows has no view in this scene), and the upgrade waits for its level, then
         /// raises the tier for coins.
@@ -237,7 +237,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Jobs 39 and 63: the first new machine of type 3 takes the skip delivery tutorial's own
+        /// The first new machine of type 3 takes the skip delivery tutorial's own
         /// skip pricing (no skip for an ad); a second one built in the same session keeps the
         /// assembly's skip settings.
         /// </summary>
@@ -254,7 +254,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Jobs 38 and 39 as the player taps a machine: while it assembles, the HUD's skip panel
+        /// As the player taps a machine: while it assembles, the HUD's skip panel
         /// ends its timer and goes; idle, the HUD's exercise selector comes
         /// with the machine's exercises and its upgrade badge; the badge opens the upgrade window,
         /// whose button raises the tier for coins.
@@ -273,7 +273,7 @@ namespace MyGym.Tests.Jobs
             var actor = UnityEngine.Object.FindObjectsOfType<EquipmentActor>().Single(a => ((IEquipmentActor)a).id == id);
             ((UnityEngine.EventSystems.IPointerClickHandler)actor).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
             game.Frames(2);
-            // Row 39: the skip panel's button ends the machine's timer, and the panel goes.
+            // The skip panel's button ends the machine's timer, and the panel goes.
             gui.hud.skipPanel.transform.Find("SkipBtn").GetComponent<Button>().onClick.Invoke();
             game.Frames(2);
             Assert.Equal(EquipmentState.Idle, machine.state);
@@ -312,7 +312,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 38's move up to the HUD's edit mode (its panels have no art here): a machine's actor
+        /// A move without the HUD's edit mode (its panels have no art here): a machine's actor
         /// set down on a free cell hands its placement to the equipment manager, which keeps it.
         /// </summary>
         [Fact]
@@ -331,7 +331,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 34's search for a free place for a bought machine, from where the room view starts
+        /// The search for a free place for a bought machine, from where the room view starts
         /// it (the room's far corner): with the Club's floor locked but for its first column, a
         /// one-cell machine is given a place in that column.
         /// </summary>
@@ -382,7 +382,7 @@ namespace MyGym.Tests.Jobs
             }
         }
 
-        /// <summary>Job 37: a sport resource is bought into storage, then its cooldown is skipped for bucks.</summary>
+        /// <summary>A sport resource is bought into storage, then its cooldown is skipped for bucks.</summary>
         [Fact]
         public void BuySportResourceThenSkipItsCooldownWithBucks()
         {
@@ -412,7 +412,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 36 as the player paints the Club's floor: the shop's customize button opens the
+        /// As the player paints the Club's floor: the shop's customize button opens the
         /// customize window on its floor mode; a tap on the floor selects a tile, an unowned floor
         /// dragged out of the window's list onto it is offered, and the offer's confirm pays it once
         /// and lays it there. Owned, a tap on it lays it on another tapped tile with no offer and no
@@ -540,7 +540,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 40, the call the rooms presenter makes when the player confirms an expand: the
+        /// The call the rooms presenter makes when the player confirms an expand: the
         /// level gate holds it back, then the Club grows by a block for coins and a resource and
         /// its style rises.
         /// </summary>
@@ -574,7 +574,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 41: the storage window's upgrade opens the upgrade window, whose buy button raises
+        /// The storage window's upgrade opens the upgrade window, whose buy button raises
         /// the capacity one step for its resources; opened again, its button buys that one step
         /// again, and only that (the player has bucks for more).
         /// </summary>
@@ -632,7 +632,7 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
-        /// Job 42: the style window request (as the visitor quests' style tip sends it) opens the
+        /// The style window request (as the visitor quests' style tip sends it) opens the
         /// Style window, and its view model reads the Club's style, size and decor.
         /// </summary>
         [Fact]
