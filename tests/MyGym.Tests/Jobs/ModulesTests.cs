@@ -87,7 +87,7 @@ namespace MyGym.Tests.Jobs
             Assert.NotNull(game.Get<LogicIdleTrainer>().Configs);
         }
 
-        // Row 58: the hire is paid, then the NewTrainer cut scene runs (the scenario runner holds
+        // The hire is paid, then the NewTrainer cut scene runs (the scenario runner holds
         // it) and the saves go on again. The cut scene's state machine runs its step
         // (PerformLegacySequenceStep) for TutorSequenceNewTrainer, which runs the car's cut scene,
         // brings the trainer in and offers to rename him, and then finishes the scene; the car's
@@ -142,7 +142,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void TrainerWithTheExperienceForHisNextLevelIsLeveledUpFromHisOverheadIcon()
         {
-            // Row 58: a trainer gains experience with his clients; once it makes his next level,
+            // A trainer gains experience with his clients; once it makes his next level,
             // his overhead icon offers the level-up, and a tap on it raises his level.
             var trainer = AnyTrainer();
             int level = trainer.level;
@@ -333,7 +333,7 @@ namespace MyGym.Tests.Jobs
             }
         }
 
-        // Rows 69, 61: the remote config (GameFixture.RemoteConfig) moves the event's hard end a
+        // The remote config (GameFixture.RemoteConfig) moves the event's hard end a
         // week past the local default's (14 January): the game's ApplyFetchedConfigsCommand filled
         // the Xmas config from it, so on the 15th gifts are still unpacked.
         [Fact]
@@ -440,7 +440,7 @@ namespace MyGym.Tests.Jobs
             Assert.Matches("spend_virtual_currency.*Coins.*7", game.Output.Substring(from));
         }
 
-        // Row 58: a visitor comes in and is selected (the character presenter); its person panel's
+        // A visitor comes in and is selected (the character presenter); its person panel's
         // assign button remembers it and opens the trainers' list, whose assign button hands it to
         // a hired trainer: it becomes the trainer's client and trains with him.
         [Fact]
