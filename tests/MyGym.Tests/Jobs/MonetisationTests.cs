@@ -31,7 +31,7 @@ using Xunit;
 namespace MyGym.Tests.Jobs
 {
     /// <summary>
-    /// Monetisation (JOBS rows 26–33): the in-app store, bank purchases, pending purchases, ads,
+    /// Monetisation: the in-app store, bank purchases, pending purchases, ads,
     /// special offers, Kiip offers and buying a shortfall with bucks. The store has no billing: every
     /// purchase answers unpaid, and the server verifies no receipt, unless a test sets them so; every
     /// ad shown is watched.
@@ -389,7 +389,7 @@ namespace MyGym.Tests.Jobs
             }
         }
 
-        // Rows 5, 31: at level 8 the winter offer (Xmas currencies in its content) shows in the
+        // At level 8 the winter offer (Xmas currencies in its content) shows in the
         // offers window, and each offer's Close goes on to the next, then closes the window.
         [Fact]
         public void AtLevelEightTheWinterOfferShowsItsXmasCurrenciesAndItsCloseEndsTheWindow()
@@ -424,7 +424,7 @@ namespace MyGym.Tests.Jobs
             }
         }
 
-        // Row 29: the HUD's special offer button (of the generic offers) shows while such an offer
+        // The HUD's special offer button (of the generic offers) shows while such an offer
         // is available, and its tap asks for the offers window with that type.
         [Fact]
         public void TheHudsSpecialOfferButtonShowsWithAnOfferAndOpensTheOffersWindow()
@@ -501,7 +501,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void ALevelUpInPlayIsAGoodMomentSavedWithTheOffersNetwork()
         {
-            // Row 32: from the offers' start level, a level-up in play is a moment saved with the
+            // From the offers' start level, a level-up in play is a moment saved with the
             // offers network, which answers (with nothing unlocked here).
             var profile = game.Get<IPlayerProfileManager>();
             var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
@@ -531,7 +531,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void NotEnoughCoinsDialogConfirmOpensTheBank()
         {
-            // Row 27's way in from a shortfall: the not-enough-money dialog's confirm opens the bank
+            // From a shortfall, the not-enough-money dialog's confirm opens the bank
             // (and reports it to analytics).
             var gui = UnityEngine.Object.FindObjectOfType<GUIRoot>();
             gui.NeedMoneyMsg(new ItemPrice(new Coins(1000000)));
