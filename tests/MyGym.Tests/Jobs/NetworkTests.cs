@@ -42,7 +42,7 @@ using Xunit;
 namespace MyGym.Tests.Jobs
 {
     /// <summary>
-    /// Network, server and social jobs (shared/JOBS.md rows 13–25), played in the running game
+    /// The network, server and social features, played in the running game
     /// against the server stand-in. Other players are made through the game's own request
     /// classes, as another device would.
     /// </summary>
@@ -177,7 +177,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void BootGetsTheServersFromTheBootFile()
         {
-            // Row 13: InitNetworkCommand ran BootAsync at the start; the requests go to the server
+            // InitNetworkCommand ran BootAsync at the start; the requests go to the server
             // the boot file names.
             var core = game.Get<XNetworkCore>();
             Assert.Equal(GenericNetworkStatus.OK, core.CurrentStatus);
@@ -209,7 +209,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void OnlineSessionLogsInAndStartsMessagingAndFriends()
         {
-            // Row 14: the session command logs in, then starts the mailbox and the social layer.
+            // The session command logs in, then starts the mailbox and the social layer.
             StartSession();
             Assert.Equal(ProfileId, game.Get<Session>().Data.profileId);
             Assert.True(game.Get<ISocialManager>().IsInitialized);
@@ -218,7 +218,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void SessionLogsInAgainOnlyWhenItHasNoLogin()
         {
-            // Row 14's rule: a request that needs a login reuses the session's; after a logout
+            // A request that needs a login reuses the session's; after a logout
             // (a reload or another profile) the next one logs in anew, to the same profile.
             var session = game.Get<Session>();
             Assert.Equal(LoginStatus.OK, Wait(session.RefreshLogin()));
@@ -242,7 +242,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void ProfileIsPushedToTheServerAndPulledBack()
         {
-            // Row 15: the save goes to the server copy of the profile through the game's online
+            // The save goes to the server copy of the profile through the game's online
             // save worker (as WriteSaveCommand sends it) and comes back through the save pipeline
             // (as ProcessSavesCommand reads it at a usual start).
             // The running game's own saves are held meanwhile (and one on its way lands first),
@@ -268,7 +268,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void FacebookLoginLinksTheAccountToTheProfile()
         {
-            // Rows 16 and 17 (link): the Friends window's connect button logs in to Facebook and
+            // Linking: the Friends window's connect button logs in to Facebook and
             // links the account to this profile on the server.
             game.Get<ISocialManager>().SignOutEveryWhere();
             var facebook = ConnectFacebook();
@@ -282,7 +282,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void FacebookAccountOfAnotherProfileIsRelinkedWhenThePlayerKeepsTheDevice()
         {
-            // Row 17 (relink): the Facebook account is linked to another profile with a gym; the
+            // Relinking: the Facebook account is linked to another profile with a gym; the
             // login shows the save conflict, and keeping the device's progress moves the link to
             // this profile.
             var other = OtherPlayer();
@@ -329,7 +329,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void FollowAndUnfollowAnotherPlayer()
         {
-            // Row 19: a player with a gym and a social profile is suggested; following makes them
+            // A player with a gym and a social profile is suggested; following makes them
             // a followee on the server and in the friends list, unfollowing takes them out.
             var other = OtherPlayer();
             UploadGym(other);
@@ -364,7 +364,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void FindFriendsShowsEverySuggestedPlayer()
         {
-            // Row 19: the friends window's find tab holds a row for each player the server
+            // The friends window's find tab holds a row for each player the server
             // suggests (the window tells players apart by their social network id).
             for (int i = 0; i < 4; i++)
             {
@@ -418,7 +418,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void LeaderboardListsThePlayerOnceConnected()
         {
-            // Row 20: the leaderboard window loads the global ranking; the player's own record
+            // The leaderboard window loads the global ranking; the player's own record
             // comes with it.
             ConnectFacebook();
             var window = View<GalraLio.MyGym.View.UI.LeaderboardWindowViewModel>();
@@ -447,7 +447,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void MailboxDropsMessagesThatNeedNothingMore()
         {
-            // Row 24: a gift from a friend reaches the mailbox; the game reads it on refresh and
+            // A gift from a friend reaches the mailbox; the game reads it on refresh and
             // removes it from the server, as it needs nothing more.
             var messaging = StartSession();
             var friend = OtherPlayer();
@@ -463,7 +463,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void VisitAFriendsGymLikeItRepairForThemAndComeBack()
         {
-            // Rows 21, 22 and 23 (a friend's gym): a friend's gym opens read-only in demo mode
+            // A friend's gym opens read-only in demo mode
             // from their save on the server; the player likes it and repairs the equipment the
             // friend asked help for; then the player's own gym comes back.
             var model = game.Get<Game>();
@@ -484,7 +484,7 @@ namespace MyGym.Tests.Jobs
                 Assert.IsType<GalraLio.MyGym.Logic.PlayerProfile.Facade.LogicPlayerProfileDemo>(profile);
                 Assert.Equal(500, ((IPersistent<ProfileSaveModel>)profile).Serialize().data.coins);
 
-                // Row 22: the HUD's likes panel shows the gym's likes; the player's like is sent
+                // The HUD's likes panel shows the gym's likes; the player's like is sent
                 // as the panel goes with the friend's gym (below).
                 var likes = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.HUD.Elements.LikesPanelViewModel>();
                 WaitUntil(() => likes.LikesAvailable, "no likes shown");
@@ -492,7 +492,7 @@ namespace MyGym.Tests.Jobs
                 likes.GetComponentInChildren<UnityEngine.UI.Toggle>().isOn = true;
                 Assert.Equal(1, likes.Likes);
 
-                // Row 23: each tap on the friend's repair panel adds to the repair; at 100 % the
+                // Each tap on the friend's repair panel adds to the repair; at 100 % the
                 // help is sent and the friend gets the fix in their mailbox.
                 var repair = View<GalraLio.MyGym.View.UI.HUD.Repair.FriendRepairPanelViewModel>();
                 repair.EquipId = brokenId;
@@ -519,7 +519,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void OwnersRepairPanelAsksFriendsForHelpAndTheirFixComesBack()
         {
-            // Row 23 (the player's own gym): a machine worn out by its exercises breaks; tapped, it
+            // In the player's own gym, a machine worn out by its exercises breaks; tapped, it
             // brings the HUD's repair panel, whose "ask friends" posts the request and "share"
             // passes it on; a friend's repair answers it and the fix comes back in the mailbox.
             StartSession();
@@ -585,7 +585,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void DebugPanelsFastBreakageWearsAUsedMachineByItsFastCosts()
         {
-            // Row 23: the debug panel's fast equipment breakage makes each exercise cost the
+            // The debug panel's fast equipment breakage makes each exercise cost the
             // DebugHacks' fast costs (30–60 HP), so that a machine breaks within a few uses.
             var dbg = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.GUIRoot>().dbgView;
             var equipment = game.Get<IEquipmentManager>();
@@ -616,7 +616,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void ContactSupportOpensAMailWithTheProfileAndVersion()
         {
-            // Row 25: the settings window's mail button dispatches ContactSupportRequest.
+            // The settings window's mail button dispatches ContactSupportRequest.
             game.Get<ContactSupportRequest>().Dispatch(new SupportRequest { Topic = "Help me", Message = "Hello" });
             var line = game.Output.Split('\n').Last(l => l.StartsWith("Application.OpenURL: mailto:", StringComparison.Ordinal));
             Assert.Contains("mailto:" + game.Get<AppSettings>().Data.SupportEmail + "?subject=Help%20me", line);
@@ -627,7 +627,7 @@ namespace MyGym.Tests.Jobs
         [Fact]
         public void FirstFacebookConnectGivesTheBonusOnce()
         {
-            // Row 18: FacebookBonusListener pays the balance's fit bucks when Facebook first logs
+            // FacebookBonusListener pays the balance's fit bucks when Facebook first logs
             // in and syncs (the Friends window's button), and marks the profile so it pays once.
             var profile = game.Get<IPlayerProfileManager>();
             var wallet = game.Get<IWallet>();
