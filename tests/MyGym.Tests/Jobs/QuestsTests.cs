@@ -25,7 +25,7 @@ using Xunit;
 namespace MyGym.Tests.Jobs
 {
     /// <summary>
-    /// Visitors, quests and rewards (shared/JOBS.md rows 43–50), played in the running game.
+    /// Visitors, quests and rewards, played in the running game.
     /// </summary>
     [Collection("Game")]
     public class QuestsTests
@@ -95,7 +95,7 @@ namespace MyGym.Tests.Jobs
             return replacement;
         }
 
-        // Row 50: XP → LevelUpSignal → ShowLevelUpWindowComand shows the window; closing it pays
+        // XP → LevelUpSignal → ShowLevelUpWindowComand shows the window; closing it pays
         // the new level's reward.
         [Fact]
         public void LevelUpShowsTheWindowAndClosingItPaysTheLevelReward()
@@ -115,7 +115,7 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(coins + reward, Coins);
         }
 
-        // Rows 50, 29: the level-up window offers its video; watched to its end (a later frame),
+        // The level-up window offers its video; watched to its end (a later frame),
         // it pays the level's reward doubled and closes the window.
         [Fact]
         public void LevelUpRewardIsDoubledForARewardedVideoWatched()
@@ -134,7 +134,7 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(coins + 2 * reward, Coins);
         }
 
-        // Row 46: a tap on today's item of the daily bonus calendar credits its reward once.
+        // A tap on today's item of the daily bonus calendar credits its reward once.
         [Fact]
         public void DailyBonusTapOnTodayCreditsTheRewardOnce()
         {
@@ -176,7 +176,7 @@ namespace MyGym.Tests.Jobs
             Assert.True(logic.items[day].data.claimed);
         }
 
-        // Row 49: the HQ view's claim button on a completed task pays its bucks; claiming the
+        // The HQ view's claim button on a completed task pays its bucks; claiming the
         // rank's last task raises the rank, and the rank-up window's claim pays the rank reward.
         [Fact]
         public void RankTaskClaimPaysBucksAndTheLastClaimRaisesTheRank()
@@ -224,7 +224,7 @@ namespace MyGym.Tests.Jobs
             gui.rankAchievements.Hide();
         }
 
-        // Row 45: a daily quest done while the daily quests window is open shows as done in it;
+        // A daily quest done while the daily quests window is open shows as done in it;
         // the panel's tap claims its reward; the skip of the cooldown that follows (bucks) brings
         // a new quest in its place.
         [Fact]
@@ -253,7 +253,7 @@ namespace MyGym.Tests.Jobs
             SkipCooldown(quest);
         }
 
-        // Row 48: the backpack fills with the other daily quests' claims; its claim puts its
+        // The backpack fills with the other daily quests' claims; its claim puts its
         // resources into storage.
         [Fact]
         public void BackpackFillsWithDailyClaimsAndItsClaimStoresItsResources()
@@ -472,7 +472,7 @@ namespace MyGym.Tests.Jobs
             }
         }
 
-        // Row 44: the HUD skip panel's skip of a person's exercise (bucks) → ExerciseSkipRequested
+        // The HUD skip panel's skip of a person's exercise (bucks) → ExerciseSkipRequested
         // → SkipExerciseCommand leaves two seconds of it. The person is made from saved data, as
         // the person manager loads one.
         [Fact]
@@ -530,7 +530,7 @@ namespace MyGym.Tests.Jobs
             return visitor;
         }
 
-        // Row 43: a visitor comes in with its character; the player selects it (the character
+        // A visitor comes in with its character; the player selects it (the character
         // presenter) and sends it to machines that fit its objectives (the exercise selector's
         // request to the equipment manager; each machine's assembly and exercise are skipped for
         // bucks); its quest completes, its panel offers the claim, and the presenter's claim pays
@@ -593,7 +593,7 @@ namespace MyGym.Tests.Jobs
             // The machines bought for it may start the equipment tutorial.
             game.FinishTutorials();
         }
-            // Row 47: a juicer comes into the juice bar with its character (as the bar's queue job
+            // A juicer comes into the juice bar with its character (as the bar's queue job
         // brings one, once the player's level opens a recipe) and sits on a stool with its order;
         // the player selects it (the character presenter) and drags the order onto its icon: the
         // order's juices leave the storage; the presenter's claim pays the order's coins.
@@ -640,7 +640,7 @@ namespace MyGym.Tests.Jobs
             game.FinishTutorials();
         }
 
-        // Row 48: a claimed daily quest's cooldown skipped draws a new quest at random; from level 6
+        // A claimed daily quest's cooldown skipped draws a new quest at random; from level 6
         // on, the draw must not take the enum's old DailyQuest type (009 renamed it BackPack; it has
         // no quest class), which threw in DailyQuest.Create and left the claimed quest in place.
         [Fact]
@@ -677,7 +677,7 @@ namespace MyGym.Tests.Jobs
             }
         }
 
-        // Row 48: the starter "Equipment" daily quest (StartedQuestConfigs: its machine given as
+        // The starter "Equipment" daily quest (StartedQuestConfigs: its machine given as
         // Data) counts an exercise ended on a machine of that kind; its related id, which the
         // quest compares with the machine's, was left 0, so it never counted.
         [Fact]
