@@ -162,7 +162,7 @@ namespace MyGym.Tests.Jobs
             }
         }
 
-        // Rows 43, 63: below level 3 the room manager leaves the visitors' queues to the
+        // Below level 3 the room manager leaves the visitors' queues to the
         // tutorials; the first start's tutorial (tutorials on, level 1) starts them and runs until
         // the level's end, so visitors come by themselves and wait in the Club's queue (no test
         // sends one there), at a second start at level 1 it runs again and new ones come, and the
