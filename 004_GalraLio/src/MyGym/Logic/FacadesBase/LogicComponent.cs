@@ -1,64 +1,108 @@
 using System;
-
-using GalraLio.MyGym.Logic.FacadesBase;
-
 using UnityEngine;
+
+using GalraLio.MyGym.Core.Strange;
+using GalraLio.MyGym.Core.Strange.Signals;
+using GalraLio.MyGym.Logic.Serialization;
+using GalraLio.MyGym.Logic.Facades;
+using GalraLio.MyGym.Logic.Core;
+using GalraLio.MyGym.Logic.PlayerProfile;
+
+using System.Collections;
+using GalraLio.MyGym.Logic.Quests.Tutorial;
 
 namespace GalraLio.MyGym.Logic.FacadesBase
 {
+	
 	/// <summary>
-	/// Ties a logic facade to its presenter; the presenter drives its lifetime.
+	/// Base for logic facades: it finds the game core lazily and runs Prepare, which calls
+	/// PreStart, then Start, then dispatches the started signal.
 	/// </summary>
-	public abstract class LogicComponent<TPresenter, TLogic> : LogicComponent, ILogic<TLogic, TPresenter>
-		where TPresenter : class, IPresenter<TLogic, TPresenter>
-		where TLogic : class, ILogic<TLogic, TPresenter>
-	{
-		#region Cached References
-		protected TPresenter Presenter;
-		#endregion
-
+	public abstract class LogicComponent : ILogic
+	{	
+        private IGameCore _gameCore;
+        [Inject] public GameModeContextRemoved GameModeContextRemoved { get; set; }
+        [Inject] public LogicComponentStartedSignal LogicComponentStartedSignal { get; set; }
+		[Inject] public ICoroutineProvider Coroutiner { get; set; }
+		public IPlayerProfileManager playerProfile => gameCore.playerProfile;
+		public GameInfo gameInfo => gameCore.gameInfo;
+		public LogicSportsmen sportsmen => gameCore.sportsmen;
 		/// <summary>
-		/// Order matters: PreStart runs before the subscriptions are made and Start runs after
-		/// them, so Start can use the presenter.
+		/// The core is found by FindObjectOfType on first use and then cached; it stays null if no
+		/// GameCoreBase is in the scene.
 		/// </summary>
-		public void Prepare(TPresenter presenter)
+		protected IGameCore gameCore => GetGameCore();
+		public bool isAnyTutorialRunning => gameCore.quests.tutorial.isRunning;
+
+		protected LogicComponent()
 		{
-			Presenter = presenter;
+			
+		}
+
+		public void DelayedInvoke( Action action )
+		{
+			Coroutiner.StartCoroutine(DelayedInvokeCoroutine(action));
+		}
+
+		public bool IsTutorialRunning<T>() where T : TutorSequenceBase
+		{
+			return gameCore.quests.tutorial.IsTutorialRunning<T>();
+		}
+
+		private IGameCore GetGameCore()
+        {
+            if (_gameCore != null)
+            {
+                return _gameCore;
+            }
+
+            _gameCore = UnityEngine.Object.FindObjectOfType<GameCoreBase>();
+            return _gameCore;
+		}
+
+        [PostConstruct]
+        public void Init()
+        {
+            // CleanUp runs once, when the game mode context is removed.
+            GameModeContextRemoved.AddOnce(Deconstruct);
+        }
+
+		private IEnumerator DelayedInvokeCoroutine(Action action)
+		{
+			// Waits one frame before invoking; a null action is skipped.
+			yield return null;
+			action?.Invoke();
+		}
+		
+		public virtual void Prepare()
+		{
 			PreStart();
-
-			Subscribe(Presenter);
-			Presenter.Subscribe(this as TLogic);
 			Start();
-
 			LogicComponentStartedSignal.Dispatch(this);
-			Coroutiner.PerformOnUpdate(Update);
-			Coroutiner.PerformOnLateUpdate(LateUpdate);
+		}
+		
+		protected virtual void CleanUp()
+		{
 		}
 
-		protected override void Deconstruct()
+		protected virtual void PreStart()
 		{
-			//nothing to do, facades are destroyed on scene unload
+
 		}
 
-		/// <summary>
-		/// Undoes Prepare: stops the update callbacks, removes both subscriptions, then calls
-		/// CleanUp.
-		/// </summary>
-		public void OnPresenterDestroyed(TPresenter presenter)
-		{
-			Coroutiner.StopAction(Update);
-			Coroutiner.StopAction(LateUpdate);
-			Unsubscribe(presenter);
-			presenter.Unsubscribe(this as TLogic);
+		protected virtual void Start()
+        {
+            
+        }
+
+        protected virtual void Deconstruct()
+        {
 			CleanUp();
 		}
 
-		protected virtual void Update() { }
-		
-		protected virtual void LateUpdate() { }
-
-		protected virtual void Subscribe(TPresenter t) { }
-
-		protected virtual void Unsubscribe(TPresenter t) { }
+        protected void ScheduleSave(ScheduledSaveType type = ScheduledSaveType.SaveOnThisFrame)
+        {
+            gameCore.ScheduleSave(type);
+        }
 	}
 }
