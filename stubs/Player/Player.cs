@@ -1323,11 +1323,6 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField(value.Item1, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setup, value.Item2);
         }
 
-        /// <summary>
-        /// An icon shown over a machine (a hint, the tap to confirm its assembly), a prefab (an
-        /// asset, blank from Resources): its overhead icon, the parts it is found with and its
-        /// own blank parts.
-        /// </summary>
         /// <summary>A trainer's client slot: its view's named parts and its three task marks, to do and done.</summary>
         private static void ClientSlot(GameObject slot)
         {
@@ -1340,6 +1335,11 @@ namespace HeadlessPlayer
             slot.AddComponent<GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView>();
         }
 
+        /// <summary>
+        /// An icon shown over a machine (a hint, the tap to confirm its assembly), a prefab (an
+        /// asset, blank from Resources): its overhead icon, the parts it is found with and its
+        /// own blank parts.
+        /// </summary>
         private static T Icon<T>(string name, params Type[] parts) where T : Component
         {
             var prefab = Resources.Load<GameObject>("Player/" + name);
