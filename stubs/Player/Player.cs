@@ -661,7 +661,7 @@ namespace HeadlessPlayer
                         Child(task.transform, "tier" + star).AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericViewItem>();
                     task.AddComponent<GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDGenericCharacterPanelIcon>();
                 }
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < GalraLio.MyGym.Data.Person.PersonTrainerData.maxClients; i++)
                 {
                     ClientSlot(Child(panel.transform.Find("trainer"), "TrainerClientSlot_" + i));
                 }
@@ -1432,7 +1432,7 @@ namespace HeadlessPlayer
             }
             // A trainer's row of the trainers' list holds its four client slots, as the HUD's trainer panel.
             if (item == typeof(GalraLio.MyGym.View.UI.Trainers.TrainersViewItem))
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < GalraLio.MyGym.Data.Person.PersonTrainerData.maxClients; i++)
                 {
                     ClientSlot(Child(prefab.transform, "TrainerClientSlot_" + i));
                 }
