@@ -907,7 +907,7 @@ namespace HeadlessPlayer
                     if (field.FieldType == typeof(GameObject) && field.GetValue(component) as GameObject == null)
                         field.SetValue(component, Child(component, field.Name));
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(component) as Component == null)
-                        field.SetValue(component, typeof(Transform).IsAssignableFrom(field.FieldType) ? (object)Child(component, field.Name).transform : Child(component, field.Name).AddComponent(field.FieldType));
+                        field.SetValue(component, typeof(Transform).IsAssignableFrom(field.FieldType) ? Child(component, field.Name).transform : Child(component, field.Name).AddComponent(field.FieldType));
                 }
         }
 
@@ -1386,7 +1386,7 @@ namespace HeadlessPlayer
                 if (actor == null)
                 {
                     actor = subtype == GalraLio.MyGym.Data.Estate.EstateType.Subtype.Decor
-                        ? (GalraLio.MyGym.View.Actors.EquipmentActor)prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentDecorActor>()
+                        ? prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentDecorActor>()
                         : prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentWorkstationActor>();
                     actor.size = new GalraLio.MyGym.Rooms.RoomCoordinates(1, 1);
                     prefab.AddComponent<MeshRenderer>();
@@ -1854,7 +1854,7 @@ namespace HeadlessPlayer
                         {
                             // A [Serializable] class or struct, and what it holds, as Unity's loading gives them.
                             var data = field.GetValue(component) ?? Activator.CreateInstance(field.FieldType, true);
-                            FillEmptyFields.Invoke(null, new[] { data, (object)1 });
+                            FillEmptyFields.Invoke(null, new[] { data, 1 });
                             field.SetValue(component, data);
                             continue;
                         }
