@@ -432,7 +432,7 @@ namespace HeadlessPlayer
         private static Vector2 ScreenPoint(GameObject go)
         {
             var camera = Camera.main;
-            return IsUi(go) || camera == null ? (Vector2)go.transform.position : (Vector2)camera.WorldToScreenPoint(go.transform.position);
+            return IsUi(go) || camera == null ? go.transform.position : camera.WorldToScreenPoint(go.transform.position);
         }
 
         // ------------------------------------------------------------------ the finger
