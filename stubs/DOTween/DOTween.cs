@@ -104,8 +104,8 @@ namespace DG.Tweening
 
         public static Sequence Append(this Sequence s, Tween t)
         {
-            s.LastAppendedAt = s.Duration0;
-            s.AddTween(s.Duration0, t);
+            s.LastAppendedAt = s.TimeLineEnd;
+            s.AddTween(s.TimeLineEnd, t);
             return s;
         }
 
@@ -113,7 +113,7 @@ namespace DG.Tweening
 
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) { s.AddTween(atPosition, t); return s; }
 
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback) { s.AddCallback(s.Duration0, callback); return s; }
+        public static Sequence AppendCallback(this Sequence s, TweenCallback callback) { s.AddCallback(s.TimeLineEnd, callback); return s; }
 
 
     }

@@ -246,7 +246,7 @@ namespace DG.Tweening
             if (at > duration) duration = at;
         }
 
-        internal float Duration0 => duration;
+        internal float TimeLineEnd => duration;
         internal float LastAppendedAt { get => lastAppendedAt; set => lastAppendedAt = value; }
 
         internal override void Apply(float eased, int incrementalLoop)
