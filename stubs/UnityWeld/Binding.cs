@@ -1,6 +1,6 @@
 // Stand-in for Unity-Weld (UnityWeld.Binding): the parts of the data-binding library
 // that the game's own UnityWeld files (BindingAttribute, ObservableList, ViewModelEventBinding,
-// EventWatcher, MethodFinder) and their users still lack: the binding base class with its end-point
+// EventWatcher, MethodFinder) and their users lack: the binding base class with its end-point
 // lookup, one-way and two-way property bindings, the member descriptor, the collection-change
 // event types and the Template component.
 using System;
