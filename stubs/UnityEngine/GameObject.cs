@@ -86,8 +86,8 @@ namespace UnityEngine
                 return m_Transform;
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (rt != null && GetComponent(rt) == null && !rt.IsAbstract) AddComponent(rt);
+                foreach (var required in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (required != null && GetComponent(required) == null && !required.IsAbstract) AddComponent(required);
             var c = Engine.CreateComponent(componentType);
             c.m_GameObject = this;
             m_Components.Add(c);
