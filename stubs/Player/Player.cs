@@ -661,7 +661,7 @@ namespace HeadlessPlayer
                         Child(task.transform, "tier" + star).AddComponent<GalraLio.MyGym.View.UI.Base.UIGenericViewItem>();
                     task.AddComponent<GalraLio.MyGym.View.UI.HUD.PersonPanel.HUDGenericCharacterPanelIcon>();
                 }
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < GalraLio.MyGym.Data.Person.PersonTrainerData.maxClients; i++)
                 {
                     ClientSlot(Child(panel.transform.Find("trainer"), "TrainerClientSlot_" + i));
                 }
@@ -907,7 +907,7 @@ namespace HeadlessPlayer
                     if (field.FieldType == typeof(GameObject) && field.GetValue(component) as GameObject == null)
                         field.SetValue(component, Child(component, field.Name));
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(component) as Component == null)
-                        field.SetValue(component, typeof(Transform).IsAssignableFrom(field.FieldType) ? (object)Child(component, field.Name).transform : Child(component, field.Name).AddComponent(field.FieldType));
+                        field.SetValue(component, typeof(Transform).IsAssignableFrom(field.FieldType) ? Child(component, field.Name).transform : Child(component, field.Name).AddComponent(field.FieldType));
                 }
         }
 
@@ -1323,11 +1323,6 @@ namespace HeadlessPlayer
                 typeof(GalraLio.MyGym.Data.Room.RoomSetupData).GetField(value.Item1, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setup, value.Item2);
         }
 
-        /// <summary>
-        /// An icon shown over a machine (a hint, the tap to confirm its assembly), a prefab (an
-        /// asset, blank from Resources): its overhead icon, the parts it is found with and its
-        /// own blank parts.
-        /// </summary>
         /// <summary>A trainer's client slot: its view's named parts and its three task marks, to do and done.</summary>
         private static void ClientSlot(GameObject slot)
         {
@@ -1340,6 +1335,11 @@ namespace HeadlessPlayer
             slot.AddComponent<GalraLio.MyGym.View.UI.Trainers.TrainerClientInfoView>();
         }
 
+        /// <summary>
+        /// An icon shown over a machine (a hint, the tap to confirm its assembly), a prefab (an
+        /// asset, blank from Resources): its overhead icon, the parts it is found with and its
+        /// own blank parts.
+        /// </summary>
         private static T Icon<T>(string name, params Type[] parts) where T : Component
         {
             var prefab = Resources.Load<GameObject>("Player/" + name);
@@ -1386,7 +1386,7 @@ namespace HeadlessPlayer
                 if (actor == null)
                 {
                     actor = subtype == GalraLio.MyGym.Data.Estate.EstateType.Subtype.Decor
-                        ? (GalraLio.MyGym.View.Actors.EquipmentActor)prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentDecorActor>()
+                        ? prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentDecorActor>()
                         : prefab.AddComponent<GalraLio.MyGym.View.Actors.EquipmentWorkstationActor>();
                     actor.size = new GalraLio.MyGym.Rooms.RoomCoordinates(1, 1);
                     prefab.AddComponent<MeshRenderer>();
@@ -1432,7 +1432,7 @@ namespace HeadlessPlayer
             }
             // A trainer's row of the trainers' list holds its four client slots, as the HUD's trainer panel.
             if (item == typeof(GalraLio.MyGym.View.UI.Trainers.TrainersViewItem))
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < GalraLio.MyGym.Data.Person.PersonTrainerData.maxClients; i++)
                 {
                     ClientSlot(Child(prefab.transform, "TrainerClientSlot_" + i));
                 }
@@ -1854,7 +1854,7 @@ namespace HeadlessPlayer
                         {
                             // A [Serializable] class or struct, and what it holds, as Unity's loading gives them.
                             var data = field.GetValue(component) ?? Activator.CreateInstance(field.FieldType, true);
-                            FillEmptyFields.Invoke(null, new[] { data, (object)1 });
+                            FillEmptyFields.Invoke(null, new[] { data, 1 });
                             field.SetValue(component, data);
                             continue;
                         }
