@@ -427,25 +427,24 @@ namespace GalraLio.MyGym.View.Actors
 
 		private void UpdateVisibility()
 		{
-			int num;
+			int layer;
 			// Queued, N00 and leaving characters stay on their own layer regardless of display
 			// mode; others move to the Hidden layer when not visible. The portrait subtree keeps
 			// its own layer.
 			if (personInfo != null && (personInfo.state == PersonState.InQueue || personInfo.state == PersonState.N00 || personInfo.state == PersonState.Leaving))
 			{
-				num = originalLayer;
+				layer = originalLayer;
 			}
 			else
 			{
-				num = ((displayMode == DisplayMode.Hidden) ? LayerMask.NameToLayer("Hidden") : originalLayer);
+				layer = ((displayMode == DisplayMode.Hidden) ? LayerMask.NameToLayer("Hidden") : originalLayer);
 			}
-			int num2 = num;
-			base.gameObject.layer = num2;
+			base.gameObject.layer = layer;
 			foreach (Transform transform in base.transform)
 			{
 				if (!(portrait != null) || !object.ReferenceEquals(transform, portrait.transform))
 				{
-					transform.SetLayerRecursive(num2);
+					transform.SetLayerRecursive(layer);
 				}
 			}
 		}
