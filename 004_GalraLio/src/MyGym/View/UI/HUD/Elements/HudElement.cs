@@ -63,18 +63,18 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
         public void TryShow(bool value)
         {
             Check();
-            bool flag = value;
-            flag &= ((hudModes & Hud.Mode) != 0);
-            flag &= ((gameModes & PersistentCore.gameMode) != 0);
-            flag &= !IsSuspended;
-            flag &= !(hideWhenSlidingPanelActive && Hud.IsSomeBottomSlidingPanelActive);
+            bool show = value;
+            show &= ((hudModes & Hud.Mode) != 0);
+            show &= ((gameModes & PersistentCore.gameMode) != 0);
+            show &= !IsSuspended;
+            show &= !(hideWhenSlidingPanelActive && Hud.IsSomeBottomSlidingPanelActive);
             // CanBeEnabled is read only after the cheap checks pass, since subclasses may do work
             // in it.
-            if (flag)
+            if (show)
             {
-                flag &= CanBeEnabled;
+                show &= CanBeEnabled;
             }
-            ForceShow(flag);
+            ForceShow(show);
         }
 
         public void ForceShow(bool value)
