@@ -1047,9 +1047,9 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
                         }
                         break;
                     case FindRoomBlockMode.LockedSideOnly:
-                        for (int i1 = 0; i1 < SiblingBlocksSide.Length; ++i1)
+                        for (int sideIdx = 0; sideIdx < SiblingBlocksSide.Length; ++sideIdx)
                         {
-                            RoomCoordinates side = GetCoordinatesForSide(rtd.blockCoords, SiblingBlocksSide[i1]);
+                            RoomCoordinates side = GetCoordinatesForSide(rtd.blockCoords, SiblingBlocksSide[sideIdx]);
                             if (!rtd.unlocked && side.IsInConstraints(maxDimensions) && blocksRuntimeData[GetBlockIdxForRoomCoordinates(maxDimensions, side)].unlocked)
                             {
                                 isMatch = true;
