@@ -64,8 +64,8 @@ namespace GalraLio.MyGym.View.UI
         {
             get
             {
-                Text versionText = genericView.GetComponent<Text>("txtVersion");
-                return versionText != null ? versionText.text : string.Empty;
+                Text versionLabel = genericView.GetComponent<Text>("txtVersion");
+                return versionLabel != null ? versionLabel.text : string.Empty;
             }
             set
             {
@@ -115,13 +115,13 @@ namespace GalraLio.MyGym.View.UI
                 // from an earlier job can still land late.
                 StartCoroutine(SetRandomSplashTipJob());
 
-                LeanTweenTransform action = genericView.GetComponent<LeanTweenTransform>("splashBG");
-                if (!forceImmediate && action != null)
+                LeanTweenTransform splashTween = genericView.GetComponent<LeanTweenTransform>("splashBG");
+                if (!forceImmediate && splashTween != null)
                 {
                     // Stops a running hide tween before fading in.
-                    action.CancelTween(0);
+                    splashTween.CancelTween(0);
                     state = State.Showing;
-                    action.RunTween(1, 
+                    splashTween.RunTween(1, 
                         () => {
                             DoShow(onComplete);
                         }
@@ -148,12 +148,12 @@ namespace GalraLio.MyGym.View.UI
                 progressOn = false;
                 tipOn = false;
 
-                LeanTweenTransform action = genericView.GetComponent<LeanTweenTransform>("splashBG");
-                if (!forceImmediate && action != null)
+                LeanTweenTransform splashTween = genericView.GetComponent<LeanTweenTransform>("splashBG");
+                if (!forceImmediate && splashTween != null)
                 {
-                    action.CancelTween(1);
+                    splashTween.CancelTween(1);
                     state = State.Hiding;
-                    action.RunTween(0, 
+                    splashTween.RunTween(0, 
                         () => {
                             DoHide(onComplete);
                         }

@@ -48,9 +48,9 @@ namespace GalraLio.MyGym.View.UI
     {
       get
       {
-        Text component = this.genericView.GetComponent<Text>("txtVersion");
+        Text versionLabel = this.genericView.GetComponent<Text>("txtVersion");
         // Empty when the version label is absent, so the format call in Awake still gets a string.
-        return !((UnityEngine.Object) component != (UnityEngine.Object) null) ? string.Empty : component.text;
+        return versionLabel == null ? string.Empty : versionLabel.text;
       }
       set
       {
@@ -74,7 +74,7 @@ namespace GalraLio.MyGym.View.UI
     /// The label's own text serves as the format, e.g. "v{0}" becomes "v" plus the application
     /// version.
     /// </summary>
-    private void Awake() => this.versionText = string.Format(this.versionText, (object) Application.version);
+    private void Awake() => this.versionText = string.Format(this.versionText, Application.version);
 
     private void Start()
     {
@@ -92,23 +92,21 @@ namespace GalraLio.MyGym.View.UI
         this.gameObject.SetActive(true);
         this.transform.parent.gameObject.SetActive(true);
         this.StartCoroutine(this.SetRandomSplashTipJob());
-        LeanTweenTransform component = this.genericView.GetComponent<LeanTweenTransform>("splashBG");
-        if (!forceImmediate && (UnityEngine.Object) component != (UnityEngine.Object) null)
+        LeanTweenTransform splashTween = this.genericView.GetComponent<LeanTweenTransform>("splashBG");
+        if (!forceImmediate && splashTween != null)
         {
           // Cancels a running hide tween so it cannot deactivate the object after this show.
-          component.CancelTween(0);
+          splashTween.CancelTween(0);
           this.state = SplashScreenView.State.Showing;
-          component.RunTween(1, (Action) (() => this.DoShow(onComplete)));
+          splashTween.RunTween(1, () => this.DoShow(onComplete));
         }
         else
           this.DoShow(onComplete);
       }
       else
       {
-        Action action = onComplete;
-        if (action == null)
-          return;
-        action();
+        if (onComplete != null)
+          onComplete();
       }
     }
 
@@ -120,32 +118,28 @@ namespace GalraLio.MyGym.View.UI
       {
         this.progressOn = false;
         this.tipOn = false;
-        LeanTweenTransform component = this.genericView.GetComponent<LeanTweenTransform>("splashBG");
-        if (!forceImmediate && (UnityEngine.Object) component != (UnityEngine.Object) null)
+        LeanTweenTransform splashTween = this.genericView.GetComponent<LeanTweenTransform>("splashBG");
+        if (!forceImmediate && splashTween != null)
         {
-          component.CancelTween(1);
+          splashTween.CancelTween(1);
           this.state = SplashScreenView.State.Hiding;
-          component.RunTween(0, (Action) (() => this.DoHide(onComplete)));
+          splashTween.RunTween(0, () => this.DoHide(onComplete));
         }
         else
           this.DoHide(onComplete);
       }
       else
       {
-        Action action = onComplete;
-        if (action == null)
-          return;
-        action();
+        if (onComplete != null)
+          onComplete();
       }
     }
 
     private void DoShow(Action onComplete)
     {
       this.state = SplashScreenView.State.Shown;
-      Action action = onComplete;
-      if (action == null)
-        return;
-      action();
+      if (onComplete != null)
+        onComplete();
     }
 
     private void DoHide(Action onComplete)
@@ -154,20 +148,18 @@ namespace GalraLio.MyGym.View.UI
       // Hidden and runs.
       this.gameObject.SetActive(false);
       this.state = SplashScreenView.State.Hidden;
-      Action action = onComplete;
-      if (action == null)
-        return;
-      action();
+      if (onComplete != null)
+        onComplete();
     }
 
     private IEnumerator SetRandomSplashTipJob()
     {
-      this.tipText = (string) null;
+      this.tipText = null;
       this.tipOn = true;
       // Waits one frame so the default tip text is shown before a random one replaces it.
-      yield return (object) null;
-      if ((double) this.splashScreenTipDelay > 0.0)
-        yield return (object) new WaitForSeconds(this.splashScreenTipDelay);
+      yield return null;
+      if (this.splashScreenTipDelay > 0f)
+        yield return new WaitForSeconds(this.splashScreenTipDelay);
       string tip = this.SelectRandomTip("LoadingTipFormat", "LoadingTipMessage");
       // SelectRandomTip returns an empty string, not null, when there are no messages, so the tip
       // text is then set to empty.
@@ -177,10 +169,10 @@ namespace GalraLio.MyGym.View.UI
 
     private string SelectRandomTip(string formatLocKey, string messageLocKeyPrefix)
     {
-      int num = GalraLio.MyGym.Data.Loc.CountWithPrefix(messageLocKeyPrefix);
-      // Picks one of num prefixed messages, index 0 to num-1, and inserts it into the format
+      int count = GalraLio.MyGym.Data.Loc.CountWithPrefix(messageLocKeyPrefix);
+      // Picks one of count prefixed messages, index 0 to count-1, and inserts it into the format
       // string.
-      return num <= 0 ? string.Empty : GalraLio.MyGym.Data.Loc.Get(formatLocKey, (object) GalraLio.MyGym.Data.Loc.GetWithPrefix(messageLocKeyPrefix, UnityEngine.Random.Range(0, num)));
+      return count <= 0 ? string.Empty : GalraLio.MyGym.Data.Loc.Get(formatLocKey, GalraLio.MyGym.Data.Loc.GetWithPrefix(messageLocKeyPrefix, UnityEngine.Random.Range(0, count)));
     }
 
     [Tooltip("Delay after which initial hint message is replaced with a random hint.")]
