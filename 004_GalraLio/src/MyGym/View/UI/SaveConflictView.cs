@@ -78,12 +78,12 @@ namespace GalraLio.MyGym.View.UI
       Action onUseDevice)
     {
       // Only the strictly higher level is colored; equal levels both stay plain.
-      this.txtCloudLevel = cloudLevel <= deviceLevel ? Loc.Get("SaveConflictViewPanelLevel", (object) cloudLevel) : Loc.Get("SaveConflictViewPanelLevel", (object) string.Format("<color=#{0}>{1}</color>", (object) ColorUtility.ToHtmlStringRGBA(this.newerColor), (object) cloudLevel));
+      this.txtCloudLevel = cloudLevel <= deviceLevel ? Loc.Get("SaveConflictViewPanelLevel", cloudLevel) : Loc.Get("SaveConflictViewPanelLevel", string.Format("<color=#{0}>{1}</color>", ColorUtility.ToHtmlStringRGBA(this.newerColor), cloudLevel));
       this.txtCloudExperience = cloudExperience;
-      this.txtCloudSaveTime = Loc.Get("SaveConflictViewPanelSaved", (object) cloudDateAgo.ToShortTimeString());
-      this.txtDeviceLevel = deviceLevel <= cloudLevel ? Loc.Get("SaveConflictViewPanelLevel", (object) deviceLevel) : Loc.Get("SaveConflictViewPanelLevel", (object) string.Format("<color=#{0}>{1}</color>", (object) ColorUtility.ToHtmlStringRGBA(this.newerColor), (object) deviceLevel));
+      this.txtCloudSaveTime = Loc.Get("SaveConflictViewPanelSaved", cloudDateAgo.ToShortTimeString());
+      this.txtDeviceLevel = deviceLevel <= cloudLevel ? Loc.Get("SaveConflictViewPanelLevel", deviceLevel) : Loc.Get("SaveConflictViewPanelLevel", string.Format("<color=#{0}>{1}</color>", ColorUtility.ToHtmlStringRGBA(this.newerColor), deviceLevel));
       this.txtDeviceExperience = deviceExperience;
-      this.txtDeviceSaveTime = Loc.Get("SaveConflictViewPanelSaved", (object) deviceDateAgo.ToShortTimeString());
+      this.txtDeviceSaveTime = Loc.Get("SaveConflictViewPanelSaved", deviceDateAgo.ToShortTimeString());
       this.onUseCloud = onUseCloud;
       this.onUseDevice = onUseDevice;
       // Disabled before showing; DelayedButtonsEnableJob turns them on again.
@@ -113,17 +113,17 @@ namespace GalraLio.MyGym.View.UI
     public void Hide()
     {
       this.gameObject.SetActive(false);
-      this.onUseCloud = (Action) null;
-      this.onUseDevice = (Action) null;
+      this.onUseCloud = null;
+      this.onUseDevice = null;
     }
 
     private IEnumerator DelayedButtonsEnableJob()
     {
       // Counts the delay from the frame after Show, so a tap on the frame the dialog opens cannot
       // reach an active button.
-      yield return (object) null;
-      if ((double) this.waitUntilButtonsEnabledTime > 0.0)
-        yield return (object) new WaitForSeconds(this.waitUntilButtonsEnabledTime);
+      yield return null;
+      if (this.waitUntilButtonsEnabledTime > 0f)
+        yield return new WaitForSeconds(this.waitUntilButtonsEnabledTime);
       this.btnUseCloud = true;
       this.btnUseDevice = true;
     }
@@ -133,8 +133,8 @@ namespace GalraLio.MyGym.View.UI
       // Both callbacks are cleared before the chosen one runs, so a second click does nothing and
       // the callback may reopen the dialog safely.
       Action onUseCloud = this.onUseCloud;
-      this.onUseCloud = (Action) null;
-      this.onUseDevice = (Action) null;
+      this.onUseCloud = null;
+      this.onUseDevice = null;
       this.Hide();
       if (onUseCloud == null)
         return;
@@ -144,8 +144,8 @@ namespace GalraLio.MyGym.View.UI
     private void OnUseDeviceClick()
     {
       Action onUseDevice = this.onUseDevice;
-      this.onUseCloud = (Action) null;
-      this.onUseDevice = (Action) null;
+      this.onUseCloud = null;
+      this.onUseDevice = null;
       this.Hide();
       if (onUseDevice == null)
         return;
