@@ -30,7 +30,7 @@ namespace GalraLio.MyGym.View.UI.Windows {
         public TryToBuySportResourceSignal TryToBuySignal {
             get { return tryToBuySignal; }
             set {
-                if (object.Equals((object)tryToBuySignal, (object)value))
+                if (object.Equals(tryToBuySignal, value))
                     return;
                 this.tryToBuySignal = value;
                 this.OnPropertyChanged("TryToBuySignal");
@@ -41,7 +41,7 @@ namespace GalraLio.MyGym.View.UI.Windows {
         public TryToSkipSportResourceSignal TryToSkipSignal {
             get { return tryToSkipSignal; }
             set {
-                if (object.Equals((object)tryToSkipSignal, (object)value))
+                if (object.Equals(tryToSkipSignal, value))
                     return;
                 this.tryToSkipSignal = value;
                 this.OnPropertyChanged("TryToSkipSignal");
@@ -52,7 +52,7 @@ namespace GalraLio.MyGym.View.UI.Windows {
         public LogicUltimateShop Shop {
             get { return shop; }
             set {
-                if (object.Equals((object)shop, (object)value))
+                if (object.Equals(shop, value))
                     return;
                 this.shop = value;
                 this.OnPropertyChanged("Shop");
@@ -74,7 +74,7 @@ namespace GalraLio.MyGym.View.UI.Windows {
         public Sprite Icon {
             get { return icon; }
             set {
-                if (object.Equals((object)icon, (object)value))
+                if (object.Equals(icon, value))
                     return;
                 this.icon = value;
                 this.OnPropertyChanged("Icon");
