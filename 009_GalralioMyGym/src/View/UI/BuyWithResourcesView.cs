@@ -64,10 +64,10 @@ namespace GalraLio.MyGym.View.UI
 		{
 			// Hides every known header before showing the one asked for. An alias not in this list
 			// is shown next to whatever is already visible.
-			var headerAlaises = new[] { "expandStorage", "expandGym", "expandSportsmenLimit" };
-			foreach (var aliase in headerAlaises)
+			var headerAliases = new[] { "expandStorage", "expandGym", "expandSportsmenLimit" };
+			foreach (var headerAlias in headerAliases)
 			{
-				genericView.SetActive(aliase, false);
+				genericView.SetActive(headerAlias, false);
 			}
 
 			genericView.SetActive(alias, true);

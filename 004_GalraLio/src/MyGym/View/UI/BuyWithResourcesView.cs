@@ -16,7 +16,7 @@ namespace GalraLio.MyGym.View.UI
         public Transform btnBuyTransform { get { return genericView.GetTransform("btnBuy", false); } }
 
         //Content
-        public string header { set { genericView.SetText("header", ((object)value).ToString()); }}
+        public string header { set { genericView.SetText("header", value.ToString()); }}
         public int priceTotal { set { genericView.SetText("btnBuyPriceText", value.ToString()); } }
         public bool extraPriceOn { set { SetExtraPrice(value); } }
         public string actionButtonPrefixText { set { genericView.SetText("actionButtonPrefix", value); } }
@@ -45,12 +45,12 @@ namespace GalraLio.MyGym.View.UI
         /// </summary>
         public UIGenericView IsolateHeader(string alias)
         {
-            string[] ViewElements = new string[] { "expandStorage",
+            string[] headerAliases = new string[] { "expandStorage",
                                                    "expandGym",
                                                    "expandSportsmenLimit" };
-            foreach(var each in ViewElements)
+            foreach(var headerAlias in headerAliases)
             {
-                genericView.SetActive(each, false);
+                genericView.SetActive(headerAlias, false);
             }
             genericView.SetActive(alias, true);
             return genericView.GetSubView(alias);
