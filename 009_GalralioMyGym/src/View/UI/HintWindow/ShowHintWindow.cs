@@ -26,14 +26,14 @@ namespace GalraLio.MyGym.View.UI.HintWindow
 		{
 			if (this.canvas != null && this.hintWindow != null)
 			{
-				var obj = (GameObject) Instantiate(this.hintWindow);
+				var newHintWindow = Instantiate(this.hintWindow);
 
-				if (obj != null)
+				if (newHintWindow != null)
 				{
 					// SetParent with false keeps the prefab's local layout under the canvas.
-					obj.transform.SetParent(this.canvas.transform, false);
+					newHintWindow.transform.SetParent(this.canvas.transform, false);
 
-					var text = obj.GetComponent<Text>();
+					var text = newHintWindow.GetComponent<Text>();
 					if (text != null)
 					{
 						text.text = this.message;
