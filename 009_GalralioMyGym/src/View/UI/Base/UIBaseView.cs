@@ -81,9 +81,9 @@ namespace GalraLio.MyGym.View.UI.Base
 
     private static GUIRoot guiRoot_ = null;
 
-    public void PreventWindowClose(bool val)
+    public void PreventWindowClose(bool prevent)
     {
-      guiRoot.windows.PreventWindowClose(val);
+      guiRoot.windows.PreventWindowClose(prevent);
     }
 
     /// <summary>
@@ -260,7 +260,7 @@ namespace GalraLio.MyGym.View.UI.Base
     /// </summary>
     public static GameObject InstantiatePrefab(GameObject prefab, Transform parent, string name, float scale = 1)
     {
-      var clone = (GameObject)UnityEngine.Object.Instantiate(prefab);
+      var clone = UnityEngine.Object.Instantiate(prefab);
       clone.transform.SetParent(parent, false);
       clone.transform.localScale = Vector3.one * scale;
       clone.name = name;
@@ -288,21 +288,21 @@ namespace GalraLio.MyGym.View.UI.Base
       return clone.GetComponent<T>();
     }
 
-    public void CenterScrollToItem(RectTransform obj)
+    public void CenterScrollToItem(RectTransform item)
     {
       var scroll = GetComponentInChildren<ScrollRect>();
       if (scroll)
       {
         var root = (scroll.transform as RectTransform);
-        // Example: with 10 children, norm is 1/10/1.15, about 0.087.
-        var norm = 1f / scroll.content.transform.childCount / 1.15f;
-        var normPos = root.anchorMin.y - obj.anchoredPosition.y;
+        // Example: with 10 children, itemHeight is 1/10/1.15, about 0.087.
+        var itemHeight = 1f / scroll.content.transform.childCount / 1.15f;
+        var normPos = root.anchorMin.y - item.anchoredPosition.y;
         // Adds the item's fraction of the list, for example sibling 5 of 10 gives 0.5.
-        normPos += (float)obj.transform.GetSiblingIndex() / scroll.content.transform.childCount;
+        normPos += (float)item.transform.GetSiblingIndex() / scroll.content.transform.childCount;
         normPos /= 1000;
         // Inverted and clamped, because a vertical normalized position of 1 is the top of the
         // list.
-        normPos = Mathf.Clamp01(1 - normPos + norm);
+        normPos = Mathf.Clamp01(1 - normPos + itemHeight);
         ScrollToNormalizedPos(normPos);
       }
     }

@@ -95,9 +95,9 @@ namespace GalraLio.MyGym.View.UI.Base
             }
         }
 
-        public void PreventWindowClose(bool val)
+        public void PreventWindowClose(bool prevent)
         {
-            guiRoot.windows.PreventWindowClose(val);
+            guiRoot.windows.PreventWindowClose(prevent);
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace GalraLio.MyGym.View.UI.Base
 
         public static GameObject InstantiatePrefab(GameObject prefab, Transform parent, string name, float scale = 1.0f)
         {
-            GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            GameObject go = UnityEngine.Object.Instantiate(prefab);
             go.transform.SetParent(parent, false);
             go.transform.localScale = Vector3.one*scale;
             go.name = name;
@@ -316,7 +316,7 @@ namespace GalraLio.MyGym.View.UI.Base
             Hide();
         }
 
-        public void CenterScrollToItem(RectTransform obj)
+        public void CenterScrollToItem(RectTransform item)
         {
             UnityEngine.UI.ScrollRect sr = GetComponentInChildren<UnityEngine.UI.ScrollRect>();
             if (sr)
@@ -325,10 +325,10 @@ namespace GalraLio.MyGym.View.UI.Base
                 // Example: with 10 children this is 1 / 10 / 1.15, about 0.087, used as an offset
                 // in normalized units.
                 float itemHeight = 1f / sr.content.transform.childCount / 1.15f;
-                float normalizedPos = maskRect.anchorMin.y - obj.anchoredPosition.y;
+                float normalizedPos = maskRect.anchorMin.y - item.anchoredPosition.y;
                 // Sibling index over child count puts the item's share of the list on the same
                 // scale, e.g. index 3 of 10 adds 0.3.
-                normalizedPos += (float)obj.transform.GetSiblingIndex() / (float)sr.content.transform.childCount;
+                normalizedPos += (float)item.transform.GetSiblingIndex() / sr.content.transform.childCount;
                 normalizedPos /= 1000f;
                 // One minus the value because a vertical normalized position of 1 is the top;
                 // clamping keeps it within the scroll range.
