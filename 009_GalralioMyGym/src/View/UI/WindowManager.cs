@@ -480,9 +480,9 @@ namespace GalraLio.MyGym.View.UI
 		    }
 	    }
 
-	    public void PreventWindowClose(bool val)
+	    public void PreventWindowClose(bool prevent)
 	    {
-		    preventWindowClose = val;
+		    preventWindowClose = prevent;
 	    }
     }
 }

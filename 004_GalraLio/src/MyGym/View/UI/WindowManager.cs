@@ -288,9 +288,9 @@ namespace GalraLio.MyGym.View.UI
         public delegate void OnWindowClose_Delegate( WindowTypes wt );
         public event OnWindowClose_Delegate OnWindowCloseEvent;
 
-        public void PreventWindowClose(bool val)
+        public void PreventWindowClose(bool prevent)
         {
-            preventWindowClose = val;
+            preventWindowClose = prevent;
         }
     } // class WindowManager
 } // namespace GalraLio.MyGym.View.UI
