@@ -113,20 +113,20 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
         private void AddNewItem()
         {
             var baseRect = ((RectTransform)transform).rect;
-            var obj      = images[0].gameObject;
-            var newObj   = Instantiate(obj, obj.transform.parent);
+            var template = images[0].gameObject;
+            var newItem  = Instantiate(template, template.transform.parent);
             // Clones start active even if the template is hidden; SetItemsCount sets the final
             // visibility right after.
-            newObj.SetActive(true);
-            newObj.name = "item" + images.Count;
-            var image   = newObj.GetComponent<BarJuiceCloudViewItem>();
-            images.Add(image);
+            newItem.SetActive(true);
+            newItem.name = "item" + images.Count;
+            var item    = newItem.GetComponent<BarJuiceCloudViewItem>();
+            images.Add(item);
         }
 
         private void UpdatePositions()
         {
             var baseRect = ((RectTransform)transform).rect;
-            var imRect0  = images[0].rect;
+            var firstItemRect = images[0].rect;
             int itemsCount = 0;
             // Items still running their hide tween are still active, so the count is capped at
             // the number of items shown.
@@ -140,7 +140,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
             {
                 // Spacing is half an image width. Example: width 100 with 3 items gives x = -75,
                 // -25, 25.
-                var x = i * imRect0.width / 2f - imRect0.width / 2f * itemsCount / 2f;
+                var x = i * firstItemRect.width / 2f - firstItemRect.width / 2f * itemsCount / 2f;
                 var y = 0;
                 var z = 0;
                 images[i].transform.localPosition = new Vector3(x, y, z);

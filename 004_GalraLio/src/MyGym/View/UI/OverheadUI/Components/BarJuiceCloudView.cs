@@ -97,7 +97,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
             {
                 // Staggers the idle animation by half a second per slot, e.g. the fourth image
                 // starts 1.5 s late.
-                images[i].idleTweenDelay = (float)(i) *0.5f;
+                images[i].idleTweenDelay = i * 0.5f;
                 images[i].visibility = i<count;
                 if(changed && i < count)
                     images[i].ResetIdleAnimation();
@@ -114,8 +114,8 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
             var newItem = Instantiate(template,template.transform.parent);
             newItem.SetActive(true);
             newItem.name = "item" + images.Count;
-            var i = newItem.GetComponent<BarJuiceCloudViewItem>();
-            images.Add(i);
+            var item = newItem.GetComponent<BarJuiceCloudViewItem>();
+            images.Add(item);
         }
 
         /// <summary>
@@ -125,19 +125,19 @@ namespace GalraLio.MyGym.View.UI.OverheadUI.Components
         private void UpdatePositions()
         {
             var thisRect = ((RectTransform)transform).rect;
-            var item0 = images[0].rect;
+            var firstItemRect = images[0].rect;
 
             int itemsToShow = 0;
-            foreach (var i in images)
+            foreach (var item in images)
             {
-                if (i.gameObject.activeSelf)
+                if (item.gameObject.activeSelf)
                     itemsToShow++;
             }
             itemsToShow = Mathf.Min(itemsToShow, prevItemsCount);
 
             for (int i = 0; i < itemsToShow; i++)
             {
-                float posX = i * item0.width / 2 - item0.width / 2 * itemsToShow / 2;
+                float posX = i * firstItemRect.width / 2 - firstItemRect.width / 2 * itemsToShow / 2;
                 int posY = 0;
                 images[i].transform.localPosition = new Vector3(posX, posY, 0);
             }
