@@ -34,7 +34,7 @@ namespace GalraLio.MyGym.View.Rewards
 		public virtual void Apply(RewardVisualOptions options, Logic.Rewards.Reward reward)
 		{
 			// Amount 30 with MaxExplosionWhen 60 gives 0.5. Amounts above the maximum clamp to 1.
-			options.NormalizedAmount = Mathf.Clamp01((float)reward.Amount / (float)MaxExplosionWhen);
+			options.NormalizedAmount = Mathf.Clamp01((float)reward.Amount / MaxExplosionWhen);
 			options.ParticlesMaterial = Particles;
 			switch (ParticlesCountType)
 			{
@@ -73,7 +73,7 @@ namespace GalraLio.MyGym.View.Rewards
 			if (reward.Type == Logic.Rewards.RewardType.Resources)
 			{
 				// The cast requires every Resources-type reward to be a ResourcesReward.
-				options.Icon = Storable.GetIcon(((ResourcesReward)(object)reward).Resource);
+				options.Icon = Storable.GetIcon(((ResourcesReward)reward).Resource);
 			}
 			else
 			{
@@ -92,7 +92,7 @@ namespace GalraLio.MyGym.View.Rewards
 			base.Apply(options, reward);
 			// Reached only for CurrencyReward, because the view picks currency items only for that
 			// type.
-			options.Icon = Icons.Currencies.IconByType(((CurrencyReward)(object)reward).CurrencyType);
+			options.Icon = Icons.Currencies.IconByType(((CurrencyReward)reward).CurrencyType);
 		}
 	}
 }
