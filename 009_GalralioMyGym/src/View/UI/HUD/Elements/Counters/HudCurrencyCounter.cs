@@ -87,9 +87,9 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Counters
                 LeanTween.cancel(gameObject);
 
                 LeanTween.value(gameObject,
-                        val =>
+                        tweenedValue =>
                         {
-                            value = (int) val;
+                            value = (int) tweenedValue;
                             counter.text = value.ToString();
                         },
                         value,
