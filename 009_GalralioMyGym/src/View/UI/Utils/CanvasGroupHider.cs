@@ -24,9 +24,9 @@ namespace GalraLio.MyGym.View.UI.Utils
 			{
 				// The stored flag is already inverted, so isHidden holds the real visibility
 				// state.
-				bool val = inverted ? !value : value;
+				bool hide = inverted ? !value : value;
 				
-				if (isHidden == val) return;
+				if (isHidden == hide) return;
 				// A running fade is killed so two tweens never drive alpha at once.
 				if (tween != null && !tween.IsComplete())
 				{
@@ -34,12 +34,12 @@ namespace GalraLio.MyGym.View.UI.Utils
 				}
 
 				var cg = GetComponent<CanvasGroup>();
-				tween = DOTween.To(() => cg.alpha, alpha => cg.alpha = alpha, val ? 0 : 1, duration);
+				tween = DOTween.To(() => cg.alpha, alpha => cg.alpha = alpha, hide ? 0 : 1, duration);
 				if (deactivate)
 				{
 					// Deactivation waits for the fade-out to finish, or the fade would not be
 					// seen.
-					if (val)
+					if (hide)
 					{
 						tween.OnComplete(() => gameObject.SetActive(false));
 					}
@@ -50,7 +50,7 @@ namespace GalraLio.MyGym.View.UI.Utils
 					}
 				}
 
-				isHidden = val;
+				isHidden = hide;
 			}
 			get => isHidden;
 		}
