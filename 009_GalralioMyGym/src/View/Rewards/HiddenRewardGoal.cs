@@ -37,8 +37,7 @@ namespace GalraLio.MyGym.View.Rewards
 			{
 				// Already shown: extend by minimumShowTime, but at most 3 s from now. For example,
 				// at time 10 with hideTime 11 the result is 13; with hideTime 12.5 it is still 13.
-				float val = Time.time + 3f;
-				this.hideTime = Math.Min(val, this.hideTime + this.minimumShowTime);
+				this.hideTime = Math.Min(Time.time + 3f, this.hideTime + this.minimumShowTime);
 				return;
 			}
 			this.hideTime = Time.time + this.minimumShowTime;
