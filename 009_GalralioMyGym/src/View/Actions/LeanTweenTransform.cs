@@ -507,11 +507,11 @@ namespace GalraLio.MyGym.View.Actions
                 newTween = LeanTween.value(gameObject, 0f, 1f, time);
                 newTween.setOnUpdate((float value) =>
                 {
-                    Quaternion val = tweens[tweenIdx].rotationMode == RotationMode.QuaternionLerp ?
+                    Quaternion tweenedRotation = tweens[tweenIdx].rotationMode == RotationMode.QuaternionLerp ?
                         Quaternion.LerpUnclamped(origRotation, targetRotationQuaternion, value) :
                         Quaternion.SlerpUnclamped(origRotation, targetRotationQuaternion, value);
-                    if (tweens[tweenIdx].mode == Mode.Rotate) transform.rotation = val;
-                    else if (tweens[tweenIdx].mode == Mode.RotateLocal) transform.localRotation = val;
+                    if (tweens[tweenIdx].mode == Mode.Rotate) transform.rotation = tweenedRotation;
+                    else if (tweens[tweenIdx].mode == Mode.RotateLocal) transform.localRotation = tweenedRotation;
                 });
             }
             else if (tween.rotationMode == RotationMode.EulerAnglesLongest &&
