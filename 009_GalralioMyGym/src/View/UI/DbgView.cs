@@ -589,13 +589,13 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _twistThreshold.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
             // Parsing uses the current culture. Invalid input restores the text to the live value
             // instead of leaving a stale entry in the field.
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraMove.twistThreshold = val;
+                camCtrl.cameraMove.twistThreshold = parsed;
             }
             else
             {
@@ -605,11 +605,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _pinchThreshold.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraMove.pinchThreshold = val;
+                camCtrl.cameraMove.pinchThreshold = parsed;
             }
             else
             {
@@ -619,11 +619,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _moveMultiplier.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraMove.moveMultiplier = val;
+                camCtrl.cameraMove.moveMultiplier = parsed;
             }
             else
             {
@@ -638,11 +638,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _moveThreshold.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraMove.moveThreshold = val;
+                camCtrl.cameraMove.moveThreshold = parsed;
             }
             else
             {
@@ -652,11 +652,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _zoomMultiplier.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraZoom.zoomMultiplier = val;
+                camCtrl.cameraZoom.zoomMultiplier = parsed;
             }
             else
             {
@@ -666,11 +666,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _rotationSpeed.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraRotation.rotationSpeed = val;
+                camCtrl.cameraRotation.rotationSpeed = parsed;
             }
             else
             {
