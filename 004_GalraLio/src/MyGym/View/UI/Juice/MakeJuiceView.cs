@@ -68,11 +68,11 @@ namespace GalraLio.MyGym.View.UI.Juice
             // given its own alias.
             for (int i = 2; i <= 8; ++i)
             {
-                var obj = Instantiate(recipeTemplate.gameObject, recipeTemplate.transform.parent);
-                obj.name = $"{"Recipe"}{i}";
-                var jirawr = obj.GetComponent<JuiceRecipeItemView>();
-                jirawr.genericView.alias = $"{"recipe"}{i}";
-                recipes.Add(jirawr);
+                var recipeObject = Instantiate(recipeTemplate.gameObject, recipeTemplate.transform.parent);
+                recipeObject.name = $"Recipe{i}";
+                var recipeView = recipeObject.GetComponent<JuiceRecipeItemView>();
+                recipeView.genericView.alias = $"recipe{i}";
+                recipes.Add(recipeView);
             }
             
             UIGenericView orderRecipeTemplate = genericView.GetSubView("order1");
@@ -81,10 +81,10 @@ namespace GalraLio.MyGym.View.UI.Juice
             // 0..5.
             for (int i = 1; i < 6; ++i)
             {
-                var obj = Instantiate(orderRecipeTemplate.gameObject, orderRecipeTemplate.transform.parent);
-                MakeJuiceOrderItemView jirawr = obj.GetComponent<MakeJuiceOrderItemView>();
-                jirawr.idx = i;
-                orderViews.Add(jirawr);
+                var orderObject = Instantiate(orderRecipeTemplate.gameObject, orderRecipeTemplate.transform.parent);
+                MakeJuiceOrderItemView orderView = orderObject.GetComponent<MakeJuiceOrderItemView>();
+                orderView.idx = i;
+                orderViews.Add(orderView);
             }
 
             recipeDetails = GetComponentInChildren<JuiceRecipeDetailsView>();
@@ -217,11 +217,11 @@ namespace GalraLio.MyGym.View.UI.Juice
         /// <summary>
         /// Returns -1 when the object is not a recipe image.
         /// </summary>
-        public int GetIndexOfDraggable(GameObject obj)
+        public int GetIndexOfDraggable(GameObject draggable)
         {
             for (int i = 0; i < recipes.Count; i++)
             {
-                if(recipes[i].imgObj == obj)
+                if(recipes[i].imgObj == draggable)
                 {
                     return i;
                 }
@@ -229,10 +229,10 @@ namespace GalraLio.MyGym.View.UI.Juice
             return -1;
         }
 
-        public void SubscribeOnDrop(Action val)
+        public void SubscribeOnDrop(Action onDrop)
         {
             JuiceDropHandler dropHandler = GetComponentInChildren<JuiceDropHandler>(true);
-            dropHandler.OnDropCallback = val;
+            dropHandler.OnDropCallback = onDrop;
         }
 
         public void SubscribeOnDrag(Action begin, Action end)
@@ -316,13 +316,13 @@ namespace GalraLio.MyGym.View.UI.Juice
         public void OnClaimJuice(int index)
         {
             flyJuice.sprite = orderViews[index].icon.sprite;
-            var obj = flyJuice.gameObject;
-            obj.SetActive(true);
-            obj.transform.position = orderViews[index].transform.position;
+            var flyJuiceObject = flyJuice.gameObject;
+            flyJuiceObject.SetActive(true);
+            flyJuiceObject.transform.position = orderViews[index].transform.position;
             var targetTransform = genericView.GetTransform("btnStorageHud", false);
-            LeanTween.move(obj, targetTransform, 1f).setEase(LeanTweenType.easeInCubic).setOnComplete(() =>
+            LeanTween.move(flyJuiceObject, targetTransform, 1f).setEase(LeanTweenType.easeInCubic).setOnComplete(() =>
                 {
-                    obj.SetActive(false);
+                    flyJuiceObject.SetActive(false);
                     genericView.SetText("storageText", storageInfoGetter());
                 });
         }
