@@ -145,13 +145,13 @@ namespace GalraLio.MyGym.View.UI
 		{
 			// rect.min is the bottom-left corner, and doubling the corner-to-centre span gives the
 			// full size.
-			Vector3 p1 = rectTransform.TransformPoint(rectTransform.rect.min);
-			Vector3 p2 = rectTransform.TransformPoint(rectTransform.rect.center);
+			Vector3 worldMin = rectTransform.TransformPoint(rectTransform.rect.min);
+			Vector3 worldCenter = rectTransform.TransformPoint(rectTransform.rect.center);
 
-			Vector2 s1 = RectTransformUtility.WorldToScreenPoint(guiCamera, p1);
-			Vector2 s2 = RectTransformUtility.WorldToScreenPoint(guiCamera, p2);
+			Vector2 screenMin = RectTransformUtility.WorldToScreenPoint(guiCamera, worldMin);
+			Vector2 screenCenter = RectTransformUtility.WorldToScreenPoint(guiCamera, worldCenter);
 
-			return new Rect(s1, (s2 - s1) * 2);
+			return new Rect(screenMin, (screenCenter - screenMin) * 2);
 		}
 
 		private void UpdateMagnet()
