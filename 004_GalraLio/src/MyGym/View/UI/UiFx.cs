@@ -356,15 +356,15 @@ namespace GalraLio.MyGym.View.UI
             {
                 Debug.LogError("Sprite is NULL");
             }
-            GameObject obj = new GameObject("spriteObject", typeof(Image), typeof(CanvasGroup));
-            Image image = obj.GetComponent<Image>();
+            GameObject spriteObject = new GameObject("spriteObject", typeof(Image), typeof(CanvasGroup));
+            Image image = spriteObject.GetComponent<Image>();
             image.rectTransform.sizeDelta = new Vector2(sizeOfImage, sizeOfImage);
             image.raycastTarget = false;
             image.sprite = sprite;
-            obj.transform.SetParent(this.transform, false);
-            obj.transform.localPosition = Vector3.zero;
-            obj.SetActive(false);
-            return obj;
+            spriteObject.transform.SetParent(this.transform, false);
+            spriteObject.transform.localPosition = Vector3.zero;
+            spriteObject.SetActive(false);
+            return spriteObject;
         }
 
         private string coinsValue { set { genericView.SetActive("coinsValue", true); } }
