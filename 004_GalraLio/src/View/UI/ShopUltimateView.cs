@@ -96,11 +96,11 @@ namespace View.UI
 
             for (int i = 2; i < 6; i++)
             {
-                GameObject obj = Instantiate(list.gameObject);
-                obj.transform.SetParent(list.transform.parent, false);
-                ShopUltimateViewList l = obj.GetComponent<ShopUltimateViewList>();
-                Rename(l, i);
-                lists.Add(l);
+                GameObject listObject = Instantiate(list.gameObject);
+                listObject.transform.SetParent(list.transform.parent, false);
+                ShopUltimateViewList newList = listObject.GetComponent<ShopUltimateViewList>();
+                Rename(newList, i);
+                lists.Add(newList);
             }
         }
 
