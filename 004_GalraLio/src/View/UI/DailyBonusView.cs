@@ -30,7 +30,7 @@ namespace View.UI
 
 			daysParent = transform.Find("Days");
 			// Removes placeholder children. Destroy is deferred to the end of the frame.
-			foreach (Transform obj in daysParent) Destroy(obj.gameObject);
+			foreach (Transform child in daysParent) Destroy(child.gameObject);
 			// Builds exactly five days, labeled 1 to 5. SetCurrentDay assumes this count.
 			for (int i = 0; i < 5; i++) {
 				var day = NewDayItem();
