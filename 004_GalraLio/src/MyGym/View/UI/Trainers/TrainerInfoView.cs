@@ -101,11 +101,11 @@ namespace GalraLio.MyGym.View.UI.Trainers
 			}
 		}
 
-		public void SetInputMode(bool val)
+		public void SetInputMode(bool on)
 		{
-			inputMode = val;
+			inputMode = on;
 
-			inputSympol.gameObject.SetActive(val);
+			inputSympol.gameObject.SetActive(on);
 
 			if(inputMode)
 			{
