@@ -195,12 +195,12 @@ namespace GalraLio.MyGym.View.Actors
 
 		void ICharacterActor.Move(Destination destination, IMovementSettingsInfo movementSettingsInfo, Action<int, MovementResult> onMovementComplete)
 		{
-			Vector3 a;
-			if (navMeshAgent != null && navigationController != null && sharedDataProvider.GetWorldPositionForDestination(this, destination, out a))
+			Vector3 worldPos;
+			if (navMeshAgent != null && navigationController != null && sharedDataProvider.GetWorldPositionForDestination(this, destination, out worldPos))
 			{
 				movementDestination = destination;
-				movementWorldPosition = a;
-				a = CorrectMovementDestination(a, 0f);
+				movementWorldPosition = worldPos;
+				worldPos = CorrectMovementDestination(worldPos, 0f);
 				dynamicPositionUpdateTimeLeft = dynamicPositionUpdateRate;
 				PersonState state = personInfo.state;
 				NavigationController.LinkTraverseMode linkTraverseMode;
@@ -216,8 +216,8 @@ namespace GalraLio.MyGym.View.Actors
 					linkTraverseMode = NavigationController.LinkTraverseMode.Manual;
 					break;
 				}
-				int num = SelectNavMeshAgentAreaMask(state);
-				jobsQueue.QueueJob(StartMovementJob(a, movementSettingsInfo, linkTraverseMode, num, onMovementComplete));
+				int areaMask = SelectNavMeshAgentAreaMask(state);
+				jobsQueue.QueueJob(StartMovementJob(worldPos, movementSettingsInfo, linkTraverseMode, areaMask, onMovementComplete));
 			}
 			else
 			{
@@ -386,9 +386,9 @@ namespace GalraLio.MyGym.View.Actors
 			// both radii times the multiplier along the direction to position.
 			if (distanceMultiplier != 0f)
 			{
-				Vector3 vector = position - base.transform.position;
-				float d = otherAgentRadius * distanceMultiplier + navigationAgentRadius * distanceMultiplier;
-				result = base.transform.position + vector.normalized * d;
+				Vector3 direction = position - base.transform.position;
+				float distance = otherAgentRadius * distanceMultiplier + navigationAgentRadius * distanceMultiplier;
+				result = base.transform.position + direction.normalized * distance;
 			}
 			return result;
 		}
@@ -440,11 +440,11 @@ namespace GalraLio.MyGym.View.Actors
 				layer = ((displayMode == DisplayMode.Hidden) ? LayerMask.NameToLayer("Hidden") : originalLayer);
 			}
 			base.gameObject.layer = layer;
-			foreach (Transform transform in base.transform)
+			foreach (Transform child in base.transform)
 			{
-				if (!(portrait != null) || !object.ReferenceEquals(transform, portrait.transform))
+				if (portrait == null || !object.ReferenceEquals(child, portrait.transform))
 				{
-					transform.SetLayerRecursive(layer);
+					child.SetLayerRecursive(layer);
 				}
 			}
 		}
@@ -732,8 +732,8 @@ namespace GalraLio.MyGym.View.Actors
 							if (direction != Vector3.zero)
 							{
 								Quaternion toRotation = Quaternion.LookRotation(direction);
-								float num = Quaternion.Angle(toRotation, base.transform.rotation);
-								if (num > 0f)
+								float angle = Quaternion.Angle(toRotation, base.transform.rotation);
+								if (angle > 0f)
 								{
 									// The agent's own rotation is paused so it does not fight the
 									// tween; it is restored unconditionally below, even on
@@ -741,7 +741,7 @@ namespace GalraLio.MyGym.View.Actors
 									navMeshAgent.updateRotation = false;
 									// Duration scales with the angle to turn; for example at 180
 									// degrees per second a 90 degree turn takes 0.5 seconds.
-									float time = 1f / actorSettings.moveStartRotationSpeed * num;
+									float time = 1f / actorSettings.moveStartRotationSpeed * angle;
 									rotateTweenId = LeanTween.rotate(base.gameObject, toRotation.eulerAngles, time).id;
 								}
 							}
@@ -982,20 +982,20 @@ namespace GalraLio.MyGym.View.Actors
 
 		private void DoLookAt(Vector3 worldLookAtPosition, float rotationSpeed, Action onComplete = null)
 		{
-			Vector3 a = worldLookAtPosition - base.transform.position;
-			a.y = 0f;
-			if (a != Vector3.zero)
+			Vector3 direction = worldLookAtPosition - base.transform.position;
+			direction.y = 0f;
+			if (direction != Vector3.zero)
 			{
-				a.Normalize();
-				Quaternion toRotation = Quaternion.LookRotation(a);
+				direction.Normalize();
+				Quaternion toRotation = Quaternion.LookRotation(direction);
 				// A speed of zero or less turns instantly; otherwise the turn is queued as a job
 				// and onComplete is passed to it instead of being called here.
 				if (rotationSpeed > 0f)
 				{
-					float num = Quaternion.Angle(toRotation, base.transform.rotation);
-					if (num > 0f)
+					float angle = Quaternion.Angle(toRotation, base.transform.rotation);
+					if (angle > 0f)
 					{
-						float time = 1f / rotationSpeed * num;
+						float time = 1f / rotationSpeed * angle;
 						jobsQueue.QueueJob(LookAtJob(time, toRotation.eulerAngles, onComplete));
 						return;
 					}
@@ -1035,8 +1035,8 @@ namespace GalraLio.MyGym.View.Actors
 		{
 			// The mode index is clamped into the speeds array, so an out-of-range mode uses the
 			// first or last speed; an empty array still throws.
-			int num = Math.Min(actorSettings.movementSpeeds.Length - 1, Math.Max(0, (int)mode));
-			return actorSettings.movementSpeeds[num];
+			int speedIdx = Math.Min(actorSettings.movementSpeeds.Length - 1, Math.Max(0, (int)mode));
+			return actorSettings.movementSpeeds[speedIdx];
 		}
 
         /// <summary>
