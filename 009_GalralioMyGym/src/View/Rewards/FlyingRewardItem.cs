@@ -35,7 +35,7 @@ namespace GalraLio.MyGym.View.Rewards
 
 		private RewardGoal goal;
 
-		private int n;
+		private int index;
 
 		private RewardOptions _rewardOptions;
 
@@ -44,10 +44,10 @@ namespace GalraLio.MyGym.View.Rewards
 			this.icon.sprite = sprite;
 		}
 
-		public void Init(RewardGoal goal, int n, RewardOptions rewardOptions)
+		public void Init(RewardGoal goal, int index, RewardOptions rewardOptions)
 		{
 			this.goal = goal;
-			this.n = n;
+			this.index = index;
 			this._rewardOptions = rewardOptions;
 		}
 
@@ -74,7 +74,7 @@ namespace GalraLio.MyGym.View.Rewards
 					target
 				}),
 					time)
-				.setDelay(delay * n)
+				.setDelay(delay * index)
 				.setEase(moveCurve)
 				.setOnComplete(delegate ()
 				{
@@ -82,7 +82,7 @@ namespace GalraLio.MyGym.View.Rewards
 					Destroy(this.gameObject);
 					// Only the first icon reports completion, and it has no delay, so this fires
 					// before later icons land. Clearing the options prevents a second report.
-					if (n == 0)
+					if (index == 0)
 					{
 						if (this._rewardOptions == null)
 							return;

@@ -25,7 +25,7 @@ namespace GalraLio.MyGym.View.Rewards
 
         private RewardGoal goal;
         private Reward reward;
-        private int n;
+        private int index;
 
         public void SetSprite(Sprite sprite)
         {
@@ -38,12 +38,12 @@ namespace GalraLio.MyGym.View.Rewards
         }
 
         /// <summary>
-        /// Call before Go; n multiplies delay to stagger the start.
+        /// Call before Go; index multiplies delay to stagger the start.
         /// </summary>
-        public void Init(RewardGoal goal, int n)
+        public void Init(RewardGoal goal, int index)
         {
             this.goal = goal;
-            this.n = n;
+            this.index = index;
         }
 
         public void Go()
@@ -59,9 +59,9 @@ namespace GalraLio.MyGym.View.Rewards
             var mid = from + new Vector3(deviation.x, deviation.y);
             
             // LTSpline treats the end points as control points, so from and to are doubled to be
-            // passed through. A delay of 0.05 with n 4 starts 0.2 s late.
+            // passed through. A delay of 0.05 with index 4 starts 0.2 s late.
             LeanTween.move(gameObject, new LTSpline(new Vector3[] { from, from, mid, to, to }), time)
-                .setDelay(delay * n)
+                .setDelay(delay * index)
                 .setEase(moveCurve)
                 .setOnComplete(() =>
                 {
