@@ -205,10 +205,10 @@ namespace GalraLio.MyGym.View.UI
 
         private void SetIcon(ModalConfirmWindow.IconType iconType)
         {
-            int num = (int)iconType;
-            if (icons != null && num < icons.Length && icons[num] != null)
+            int iconIdx = (int)iconType;
+            if (icons != null && iconIdx < icons.Length && icons[iconIdx] != null)
             {
-                spriteIcon = icons[num];
+                spriteIcon = icons[iconIdx];
             }
         }
 
