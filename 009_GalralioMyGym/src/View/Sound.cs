@@ -38,7 +38,7 @@ namespace GalraLio.MyGym.View
         private static readonly string soundSettingsProperty = "SoundEnabled";
 
         static readonly string mixerGroupSound = "Sound";
-        static readonly string mixerGropuMusic = "Music";
+        static readonly string mixerGroupMusic = "Music";
 
         private bool isMusicEnabled;
         private bool isSoundEnabled;
@@ -91,7 +91,7 @@ namespace GalraLio.MyGym.View
         /// </summary>
         public void Mute()
         {
-            EnableMixerGroup(mixerGropuMusic, false);
+            EnableMixerGroup(mixerGroupMusic, false);
             EnableMixerGroup(mixerGroupSound, false);
             temporaryMuted = true;
         }
@@ -103,7 +103,7 @@ namespace GalraLio.MyGym.View
             if (temporaryMuted)
             {
                 temporaryMuted = false;
-                EnableMixerGroup(mixerGropuMusic, isMusicEnabled);
+                EnableMixerGroup(mixerGroupMusic, isMusicEnabled);
                 EnableMixerGroup(mixerGroupSound, isSoundEnabled);
             }
         }
@@ -180,7 +180,7 @@ namespace GalraLio.MyGym.View
             // During a temporary mute only the preference is stored, and the mixer stays silent
             // until UnMute applies it.
             if (!temporaryMuted)
-                EnableMixerGroup(mixerGropuMusic, value);
+                EnableMixerGroup(mixerGroupMusic, value);
 
             isMusicEnabled = value;
             PlayerPrefs.SetInt(musicSettingsProperty, value ? 1 : 0);

@@ -38,7 +38,7 @@ namespace GalraLio.MyGym.View
         private static readonly string soundSettingsProperty = "SoundEnabled";
 
         private static readonly string mixerGroupSound = "Sound";
-        private static readonly string mixerGropuMusic = "Music";
+        private static readonly string mixerGroupMusic = "Music";
       
         public bool MusicOn
         {
@@ -86,7 +86,7 @@ namespace GalraLio.MyGym.View
 
         public void Mute()
         {
-            EnableMixerGroup(mixerGropuMusic, false);
+            EnableMixerGroup(mixerGroupMusic, false);
             EnableMixerGroup(mixerGroupSound, false);
             temporaryMuted = true;
         }
@@ -100,7 +100,7 @@ namespace GalraLio.MyGym.View
                 temporaryMuted = false;
 
                 // Restores the saved player choices rather than forcing both groups on.
-                EnableMixerGroup(mixerGropuMusic, MusicOn);
+                EnableMixerGroup(mixerGroupMusic, MusicOn);
                 EnableMixerGroup(mixerGroupSound, SoundOn);
             }
         }
@@ -187,7 +187,7 @@ namespace GalraLio.MyGym.View
             // UnMute applies it.
             if (temporaryMuted == false)
             {
-                EnableMixerGroup(mixerGropuMusic, value);
+                EnableMixerGroup(mixerGroupMusic, value);
             }
 
             // Persisted on every call, including the load in Start, which writes back the value
