@@ -722,7 +722,7 @@ namespace View.Actors
             // Both branches pass -1 as the selector index. Only the category depends on
             // useExtendedIdleAnimation.
             var isComplete = personInfo.useExtendedIdleAnimation;
-            SetAnimation(isComplete ? animCategoryIdleComplete : animCategoryIdlePassive, isComplete ? -1 : -1, 1.0f);
+            SetAnimation(isComplete ? animCategoryIdleComplete : animCategoryIdlePassive, -1, 1.0f);
         }
 
         /// <summary>

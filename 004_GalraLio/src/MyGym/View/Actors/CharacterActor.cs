@@ -500,7 +500,7 @@ namespace GalraLio.MyGym.View.Actors
 		{
 			bool useExtendedIdleAnimation = personInfo.useExtendedIdleAnimation;
 			// Both branches pass -1 as the animation index.
-			SetAnimation(useExtendedIdleAnimation ? CharacterBodyController.animCategoryIdleComplete : CharacterBodyController.animCategoryIdlePassive, useExtendedIdleAnimation ? -1 : -1, 1f);
+			SetAnimation(useExtendedIdleAnimation ? CharacterBodyController.animCategoryIdleComplete : CharacterBodyController.animCategoryIdlePassive, -1, 1f);
 		}
 
 		/// <summary>
