@@ -384,21 +384,21 @@ namespace GalraLio.MyGym.View.UI.Base
     {
       base.Awake();
 
-      foreach (var aliase in tabsGenericAliases)
+      foreach (var tabAlias in tabsGenericAliases)
       {
         // The lambda captures each alias separately, because a foreach variable is scoped per
         // iteration.
-        genericView.SetToggleCallback(aliase, (state) => { if(state) OnTabSwitched(aliase); });
+        genericView.SetToggleCallback(tabAlias, (state) => { if(state) OnTabSwitched(tabAlias); });
       }
     }
 
-    private void OnTabSwitched(string tabAliase)
+    private void OnTabSwitched(string tabAlias)
     {
       // An alias that is not in the list leaves the index at -1.
       var tabIndex = -1;
       for (int i = 0; i < tabsGenericAliases.Length; i++)
       {
-        if (tabsGenericAliases[i] == tabAliase)
+        if (tabsGenericAliases[i] == tabAlias)
           tabIndex = i;
       }
       activeTab = tabIndex;

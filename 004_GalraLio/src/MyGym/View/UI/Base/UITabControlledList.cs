@@ -22,28 +22,28 @@ namespace GalraLio.MyGym.View.UI.Base
         protected new void Awake()
         {
             base.Awake();
-            foreach (var aliase in tabsGenericAliases)
+            foreach (var tabAlias in tabsGenericAliases)
             {
                 // Toggles also fire when switched off; only the one turning on counts as a tab
                 // switch.
-                genericView.SetToggleCallback(aliase, (a) =>
+                genericView.SetToggleCallback(tabAlias, (a) =>
                 {
                     if (a)
                     {
-                        OnTabSwitched(aliase);
+                        OnTabSwitched(tabAlias);
                     }
                 });
             }
         }
 
-        private void OnTabSwitched(string tabAliase)
+        private void OnTabSwitched(string tabAlias)
         {
             // Stays -1 when the alias is not in the array. If an alias appears twice, the last
             // match wins.
             int index = -1;
             for (int i = 0; i < tabsGenericAliases.Length; i++)
             {
-                if (tabsGenericAliases[i] == tabAliase)
+                if (tabsGenericAliases[i] == tabAlias)
                 {
                     index = i;
                 }
