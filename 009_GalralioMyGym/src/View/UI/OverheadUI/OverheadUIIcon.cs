@@ -403,23 +403,23 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
         /// </summary>
         int IComparer<IIconManage>.Compare(IIconManage icon1, IIconManage icon2)
         {
-            var the1 = (OverheadUIIcon) icon1;
-            var the2 = (OverheadUIIcon) icon2;
+            var first = (OverheadUIIcon) icon1;
+            var second = (OverheadUIIcon) icon2;
 
-            if (the1._sortingLayerIndex == the2._sortingLayerIndex)
+            if (first._sortingLayerIndex == second._sortingLayerIndex)
             {
                 // Whose is closer to camera.
                 // The smaller z value in front of.
-                var comparision = (the1.FrontIcon == the2.FrontIcon)
-                                      ? (the2.transform.position.z - the1.transform.position.z)
-                                      : (the1.FrontIcon
+                var comparison = (first.FrontIcon == second.FrontIcon)
+                                      ? (second.transform.position.z - first.transform.position.z)
+                                      : (first.FrontIcon
                                              ? 1.0f
                                              : -1.0f);
 
-                return Math.Sign(comparision);
+                return Math.Sign(comparison);
             }
 
-            return Math.Sign(the1._sortingLayerIndex - the2._sortingLayerIndex);
+            return Math.Sign(first._sortingLayerIndex - second._sortingLayerIndex);
         }
     }
 }
