@@ -189,10 +189,10 @@ namespace GalraLio.MyGym.View.UI
 		    }
 
 		    var w = wnds[id];
-		    var wnd2 = w as Window;
-		    if (wnd2 != null)
+		    var optionsWindow = w as Window;
+		    if (optionsWindow != null)
 		    {
-			    wnd2.ShowWithOptions(options);
+			    optionsWindow.ShowWithOptions(options);
 		    }
 		    else
 		    {
