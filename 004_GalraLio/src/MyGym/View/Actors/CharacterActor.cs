@@ -704,8 +704,8 @@ namespace GalraLio.MyGym.View.Actors
 			// The target counts as reached when it lies within the agent's stopping distance;
 			// Mathf.Epsilon keeps the test strict when stoppingDistance is zero, so a target at
 			// the current position never starts navigation.
-			float distaneMagnitude = distanceVector.magnitude;
-			if (distaneMagnitude > Math.Max(navMeshAgent.stoppingDistance, Mathf.Epsilon))
+			float distance = distanceVector.magnitude;
+			if (distance > Math.Max(navMeshAgent.stoppingDistance, Mathf.Epsilon))
 			{
 				float speed = GetMovementSpeed(movementSettingsInfo.mode);
 				NavigationController.NavigationResult startNavigationResult = navigationController.StartNavigation(targetWorldPos, speed, linkTraverseMode, movementSettingsInfo.priorityDelta, areaMask);
@@ -805,7 +805,7 @@ namespace GalraLio.MyGym.View.Actors
 				// Close targets skip pathfinding; when quickInterpolationDistance is positive and
 				// the gap still exceeds it, the actor glides there instead of snapping or standing
 				// still, then always reports Complete.
-				if (runtimeCharacterSetupData.csd.quickInterpolationDistance > Mathf.Epsilon && distaneMagnitude > runtimeCharacterSetupData.csd.quickInterpolationDistance)
+				if (runtimeCharacterSetupData.csd.quickInterpolationDistance > Mathf.Epsilon && distance > runtimeCharacterSetupData.csd.quickInterpolationDistance)
 				{
 					NavigationPoint navPoint = new NavigationPoint(targetWorldPos, base.transform.rotation, runtimeCharacterSetupData.csd.quickInterpolationTime, runtimeCharacterSetupData.csd.quickInterpolationTime);
 					yield return navPoint.InterpolateTo(base.gameObject, null, null);
