@@ -289,14 +289,13 @@ namespace GalraLio.MyGym.View.CameraHelpers
                 Vector2 delta = screenPos - screenCenter;
                 float normalizedDistance = new Vector2(delta.x / screenCenter.x, delta.y / screenCenter.y).magnitude;
                 if (normalizedDistance > centrationRadius) {
-                    float centrationRadius = 0.5f;
+                    float stopShortDistance = 0.5f;
                     var cameraPosition = LookAtPoint;
-                    var position1 = position;
-                    var raduis = (position1 - cameraPosition).normalized;
+                    var direction = (position - cameraPosition).normalized;
                     // The target stops 0.5 units short of position, on the side facing the current
                     // pivot.
-                    var newpos = position1 - raduis * centrationRadius;
-                    CenterCameraOn(newpos, onComplete);
+                    var newPosition = position - direction * stopShortDistance;
+                    CenterCameraOn(newPosition, onComplete);
                     return;
                 }
             }

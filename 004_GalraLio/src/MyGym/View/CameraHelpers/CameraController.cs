@@ -505,14 +505,13 @@ namespace GalraLio.MyGym.View.CameraHelpers
         {
             Ray ray = Camera.main.ScreenPointToRay(
                 new Vector3(Screen.width * screenPoint.x, Screen.height * screenPoint.y, 0));
-            Ray ray2 = Camera.main.ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0));
-            float enter, enter2;
-            if (groundPlane.Raycast(ray, out enter) && groundPlane.Raycast(ray2, out enter2))
+            Ray centerRay = Camera.main.ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0));
+            float enter, centerEnter;
+            if (groundPlane.Raycast(ray, out enter) && groundPlane.Raycast(centerRay, out centerEnter))
             {
                 Vector3 inPoint = ray.GetPoint(enter);
-                Vector3 inPoint2 = ray2.GetPoint(enter2);
-                Vector3 result = inPoint2 - inPoint;
-                return result;
+                Vector3 centerInPoint = centerRay.GetPoint(centerEnter);
+                return centerInPoint - inPoint;
             }
 
             return Vector3.zero;
@@ -540,13 +539,12 @@ namespace GalraLio.MyGym.View.CameraHelpers
                 Vector2 focus = new Vector2(tempVector.x, tempVector.y) - screenCenter;
 
                 float radius;
-                Vector2 o2od, p;
+                Vector2 normalizedFocus;
 
                 // This is the focus offset normalised so the screen edges lie at ±1, and compared
                 // against centrationRadius.
-                o2od = new Vector2(focus.x / screenCenter.x, focus.y / screenCenter.y);
-                p = o2od - new Vector2(0.0f, 0.0f);
-                radius = p.magnitude;
+                normalizedFocus = new Vector2(focus.x / screenCenter.x, focus.y / screenCenter.y);
+                radius = normalizedFocus.magnitude;
 
                 if (radius > centrationRadius)
                 {
@@ -624,14 +622,14 @@ namespace GalraLio.MyGym.View.CameraHelpers
 
             if (wasRotationAngle != cameraRotation.rotationAngle)
             {
-                float delta2 = cameraRotation.rotationAngle - wasRotationAngle;
-                if (Mathf.Abs(delta2) > 180)
+                float angleDelta = cameraRotation.rotationAngle - wasRotationAngle;
+                if (Mathf.Abs(angleDelta) > 180)
                 {
                     // Picks the shorter way round the circle. For example, going from 350 to 10
                     // gives a raw delta of -340, which becomes +20.
-                    delta2 = (360 - Mathf.Abs(delta2)) * -Mathf.Sign(delta2);
+                    angleDelta = (360 - Mathf.Abs(angleDelta)) * -Mathf.Sign(angleDelta);
                 }
-                RotateBy(delta2);
+                RotateBy(angleDelta);
             }
             wasRotationAngle = cameraRotation.rotationAngle;
         }
