@@ -569,8 +569,8 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
         {
             int minX = Math.Min(maxSize.x-1, coords.x);
             int minY = Math.Min(maxSize.y-1, coords.y);
-            int mm = Math.Max(minX, minY);
-            int controlIdx = Math.Min(maxSize.x-1, mm) * Math.Min(maxSize.x-1, mm) + Math.Min(maxSize.y-1, coords.y) + (mm - coords.x) + (maxSize.x - 2) * (coords.y - Math.Min(maxSize.x-1, coords.y));
+            int ring = Math.Max(minX, minY);
+            int controlIdx = Math.Min(maxSize.x-1, ring) * Math.Min(maxSize.x-1, ring) + Math.Min(maxSize.y-1, coords.y) + (ring - coords.x) + (maxSize.x - 2) * (coords.y - Math.Min(maxSize.x-1, coords.y));
             return controlIdx;
         }
 
@@ -821,17 +821,17 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
                         // sides
                         for (int sideInRotDirection = 0; sideInRotDirection < 4; ++sideInRotDirection)
                         {
-                            BlockSide blockTmp = SiblingBlocksSide[sideInRotDirection];
-                            BlockSide blockTmpCorner = siblingBlocksCorners[sideInRotDirection];
+                            BlockSide sideDirection = SiblingBlocksSide[sideInRotDirection];
+                            BlockSide cornerDirection = siblingBlocksCorners[sideInRotDirection];
 
-                            // For side i, idxTmp1 is the previous side in clockwise order, with
+                            // For side i, prevSideIdx is the previous side in clockwise order, with
                             // North preceded by West. The corner is the diagonal between them, for
                             // example NorthWest for North.
-                            int idxTmp0 = sideInRotDirection % 4;
-                            int idxTmp1 = (sideInRotDirection + 3) % 4;
-                            RoomCoordinates side = GetCoordinatesForSide(blockCoords, SiblingBlocksSide[idxTmp0]);
-                            RoomCoordinates sideAlter = GetCoordinatesForSide(blockCoords, SiblingBlocksSide[idxTmp1]);
-                            RoomCoordinates corner = GetCoordinatesForSide(blockCoords, siblingBlocksCorners[idxTmp0]);
+                            int sideIdx = sideInRotDirection % 4;
+                            int prevSideIdx = (sideInRotDirection + 3) % 4;
+                            RoomCoordinates side = GetCoordinatesForSide(blockCoords, SiblingBlocksSide[sideIdx]);
+                            RoomCoordinates sideAlter = GetCoordinatesForSide(blockCoords, SiblingBlocksSide[prevSideIdx]);
+                            RoomCoordinates corner = GetCoordinatesForSide(blockCoords, siblingBlocksCorners[sideIdx]);
 
                             // A neighbour outside the grid counts as locked, so the room's outer
                             // border always gets walls.
@@ -841,66 +841,66 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
 
                             // center walls
                             var wallCenter = roomPartWallCenterPrefabs.GetVariation((idx * 4) + sideInRotDirection);
-                            if (wallCenter != null && (currSetup.PremadeSides == null || !currSetup.PremadeSides.Contains(blockTmp)))
+                            if (wallCenter != null && (currSetup.PremadeSides == null || !currSetup.PremadeSides.Contains(sideDirection)))
                             {
                                 // A centre wall is placed only where the neighbouring side block
                                 // is locked.
                                 if (!sideData.unlocked)
                                 {
-                                    var ncobj = Instantiate(wallCenter);
-                                    ncobj.name = string.Format("{0} ({1})", wallCenter.name, blockTmp);
-                                    SetNoSaveFlags(ncobj);
-                                    ncobj.transform.SetParent(blockGo.transform, false);
-                                    ncobj.transform.localRotation = Rotation.Angles[sideInRotDirection];
+                                    var wallPiece = Instantiate(wallCenter);
+                                    wallPiece.name = string.Format("{0} ({1})", wallCenter.name, sideDirection);
+                                    SetNoSaveFlags(wallPiece);
+                                    wallPiece.transform.SetParent(blockGo.transform, false);
+                                    wallPiece.transform.localRotation = Rotation.Angles[sideInRotDirection];
                                 }
                             }
 
                             // side walls
                             var wallSide = roomPartWallSidePrefabs.GetVariation((idx * 4) + sideInRotDirection);
-                            if (wallSide != null && (currSetup.PremadeSides == null || !currSetup.PremadeSides.Contains(blockTmpCorner)))
+                            if (wallSide != null && (currSetup.PremadeSides == null || !currSetup.PremadeSides.Contains(cornerDirection)))
                             {
                                 // Side wall pieces stand where this side is closed but the
                                 // previous side is open and the diagonal is closed, so the wall
                                 // ends next to an open neighbour.
                                 if (!sideData.unlocked && sideAlterData.unlocked && !cornerData.unlocked)
                                 {
-                                    var ncobj = Instantiate(wallSide);
-                                    ncobj.name = string.Format("{0} ({1})", wallSide.name, blockTmp);
-                                    SetNoSaveFlags(ncobj);
-                                    ncobj.transform.SetParent(blockGo.transform, false);
-                                    ncobj.transform.localRotation = Rotation.Angles[sideInRotDirection];
+                                    var wallPiece = Instantiate(wallSide);
+                                    wallPiece.name = string.Format("{0} ({1})", wallSide.name, sideDirection);
+                                    SetNoSaveFlags(wallPiece);
+                                    wallPiece.transform.SetParent(blockGo.transform, false);
+                                    wallPiece.transform.localRotation = Rotation.Angles[sideInRotDirection];
                                 }
                             }
 
                             // outer corners
                             var cornerOutWalls = roomPartCornerOutwardPrefabs.GetVariation((idx * 4) + sideInRotDirection);
-                            if (cornerOutWalls != null && (currSetup.PremadeSides == null || !currSetup.PremadeSides.Contains(blockTmpCorner)))
+                            if (cornerOutWalls != null && (currSetup.PremadeSides == null || !currSetup.PremadeSides.Contains(cornerDirection)))
                             {
                                 // An outward corner is placed where both adjacent sides are
                                 // closed.
                                 if (!sideData.unlocked && !sideAlterData.unlocked)
                                 {
-                                    var ncobj = Instantiate(cornerOutWalls);
-                                    ncobj.name = string.Format("{0} ({1})", cornerOutWalls.name, blockTmpCorner);
-                                    SetNoSaveFlags(ncobj);
-                                    ncobj.transform.SetParent(blockGo.transform, false);
-                                    ncobj.transform.localRotation = Rotation.Angles[sideInRotDirection];
+                                    var wallPiece = Instantiate(cornerOutWalls);
+                                    wallPiece.name = string.Format("{0} ({1})", cornerOutWalls.name, cornerDirection);
+                                    SetNoSaveFlags(wallPiece);
+                                    wallPiece.transform.SetParent(blockGo.transform, false);
+                                    wallPiece.transform.localRotation = Rotation.Angles[sideInRotDirection];
                                 }
                             }
 
                             // inner corners
                             var cornerInWalls = roomPartCornerInwardPrefabs.GetVariation((idx * 4) + sideInRotDirection);
-                            if (cornerInWalls != null && (currSetup.PremadeSides == null || !currSetup.PremadeSides.Contains(blockTmpCorner)))
+                            if (cornerInWalls != null && (currSetup.PremadeSides == null || !currSetup.PremadeSides.Contains(cornerDirection)))
                             {
                                 // An inward corner is placed where both adjacent sides are open
                                 // but the diagonal block between them is locked.
                                 if (sideData.unlocked && sideAlterData.unlocked && !cornerData.unlocked)
                                 {
-                                    var ncobj = Instantiate(cornerInWalls);
-                                    ncobj.name = string.Format("{0} ({1})", cornerInWalls.name, blockTmpCorner);
-                                    SetNoSaveFlags(ncobj);
-                                    ncobj.transform.SetParent(blockGo.transform, false);
-                                    ncobj.transform.localRotation = Rotation.Angles[sideInRotDirection];
+                                    var wallPiece = Instantiate(cornerInWalls);
+                                    wallPiece.name = string.Format("{0} ({1})", cornerInWalls.name, cornerDirection);
+                                    SetNoSaveFlags(wallPiece);
+                                    wallPiece.transform.SetParent(blockGo.transform, false);
+                                    wallPiece.transform.localRotation = Rotation.Angles[sideInRotDirection];
                                 }
                             }
                         }
