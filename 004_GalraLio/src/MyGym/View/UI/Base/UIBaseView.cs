@@ -160,17 +160,17 @@ namespace GalraLio.MyGym.View.UI.Base
                 // each time it opens.
                 RectTransform rt = gameObject.GetComponent<RectTransform>();
                 rt.localScale = Vector3.zero;
-                var windowByApeareanceType = GetComponent<Window>();
+                var window = GetComponent<Window>();
                 LeanTweenType tweenType;
                 // A Window component with an undefined tween type falls back to the shared opening
                 // type on GUIRoot.
-                if (windowByApeareanceType == null || windowByApeareanceType.TweenType == LeanTweenType.undefined)
+                if (window == null || window.TweenType == LeanTweenType.undefined)
                 {
                     tweenType = guiRoot.windowOpeningType;
                 }
                 else
                 {
-                    tweenType = windowByApeareanceType.TweenType;
+                    tweenType = window.TweenType;
                 }
                 // An undefined tween type gives a zero-length tween, so the window snaps straight
                 // to full size.
