@@ -46,9 +46,9 @@ namespace GalraLio.MyGym.View.UI.Shop
                 wallFloor.imgWallIconTall.sprite = wallSprite;
                 // Square wall sprites use the square image; any other aspect uses the clipped tall
                 // image.
-                bool bSquarish = wallSprite.rect.width == wallSprite.rect.height;
-                wallFloor.imgWallIconTall.gameObject.SetActive(!bSquarish);
-                wallFloor.imgWallIconSq.gameObject.SetActive(bSquarish);
+                bool isSquare = wallSprite.rect.width == wallSprite.rect.height;
+                wallFloor.imgWallIconTall.gameObject.SetActive(!isSquare);
+                wallFloor.imgWallIconSq.gameObject.SetActive(isSquare);
                 wallFloor.imgFloorIcon.sprite = floorSprite;
             }
             else
