@@ -197,8 +197,8 @@ namespace GalraLio.MyGym.View.UI
 				// @iconSize100@
 				int firstTagEnd = subString.IndexOf('@', 1);
 				string iconSizeTag = subString.Substring(0, firstTagEnd + 1);
-				string findedSize = Regex.Match(iconSizeTag, @"\d+").Value;
-				imageSize = (int.Parse(findedSize)) / 100f;
+				string sizeDigits = Regex.Match(iconSizeTag, @"\d+").Value;
+				imageSize = (int.Parse(sizeDigits)) / 100f;
 
 				return iconSizeTag.Length;
 			}
