@@ -39,8 +39,8 @@ namespace GalraLio.MyGym.View.UI.Trainers
         public Text trainerName          { get { return genericView.GetComponent<Text>("name"); } }
 
 		bool inputMode = false;
-		Text inputSympol = null;
-		Outline outlineSympol = null;
+		Text inputSymbol = null;
+		Outline outlineSymbol = null;
 		Color nameColor;
 
         Action OnTrainerRenameClick { set { genericView.SetButtonCallback("rename", value); } }
@@ -51,9 +51,9 @@ namespace GalraLio.MyGym.View.UI.Trainers
 
 			portraitHolder = this.genericView.GetTransform("portrait");
 
-			inputSympol = genericView.GetComponent<Text>("inputSympol");
+			inputSymbol = genericView.GetComponent<Text>("inputSympol");
 			genericView.SetActive("inputSympol", false);
-			outlineSympol = genericView.GetComponent<Outline>("inputSympol");
+			outlineSymbol = genericView.GetComponent<Outline>("inputSympol");
 			nameColor = trainerName.color;
 
             // Taps while already editing are ignored, so the input is not opened twice.
@@ -74,11 +74,11 @@ namespace GalraLio.MyGym.View.UI.Trainers
 			{
 				float deltaAlpha = (float)Math.Abs(Math.Sin(Time.realtimeSinceStartup * 5));
 				Color c = new Color(nameColor.r, nameColor.g, nameColor.b, deltaAlpha);
-				inputSympol.color = c;
+				inputSymbol.color = c;
 
-				c = outlineSympol.effectColor;
+				c = outlineSymbol.effectColor;
 				c.a = deltaAlpha;
-				outlineSympol.effectColor = c;
+				outlineSymbol.effectColor = c;
 			}
 		}
 
@@ -105,7 +105,7 @@ namespace GalraLio.MyGym.View.UI.Trainers
 		{
 			inputMode = on;
 
-			inputSympol.gameObject.SetActive(on);
+			inputSymbol.gameObject.SetActive(on);
 
 			if(inputMode)
 			{
@@ -133,9 +133,9 @@ namespace GalraLio.MyGym.View.UI.Trainers
 		{
 			// Half the preferred text width puts the cursor at the right edge of the name,
 			// assuming the name text is centred.
-			float widt = LayoutUtility.GetPreferredWidth(trainerName.rectTransform);
-			Vector3 shiftSymPol = new Vector3(widt/2, 0, 0);
-			inputSympol.transform.localPosition = shiftSymPol;
+			float nameWidth = LayoutUtility.GetPreferredWidth(trainerName.rectTransform);
+			Vector3 cursorShift = new Vector3(nameWidth/2, 0, 0);
+			inputSymbol.transform.localPosition = cursorShift;
 		}
 
 		private void InputCallback(string data)
