@@ -34,17 +34,17 @@ namespace GalraLio.MyGym.View.UI.Windows.Friends.Categories
         {
             get
             {
-                var nextRefreshtime = Window.FriendsManager.NextRefreshTime;
+                var nextRefresh = Window.FriendsManager.NextRefreshTime;
                 // After the refresh time has passed, "..." is shown until the manager reports a
                 // new time.
-                if (nextRefreshtime < DateTime.UtcNow)
+                if (nextRefresh < DateTime.UtcNow)
                 {
                     return "...";
                 }
 
                 // The remaining span is always positive here, because a past time returned
                 // earlier.
-                return string.Format("{0} {1}", Loc.Get("sportAgencyRefresh"), PrintHelper.ToShortTimeString(nextRefreshtime - DateTime.UtcNow));
+                return string.Format("{0} {1}", Loc.Get("sportAgencyRefresh"), PrintHelper.ToShortTimeString(nextRefresh - DateTime.UtcNow));
             }
         }
 
