@@ -142,16 +142,16 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
 
                                 Vector3 closest = FindClosestPointOnLine(p.position, t.position, tPos);
 
-                                Vector3 closestCLess = closest - tPos;
+                                Vector3 toClosest = closest - tPos;
                                 // If the walker already lies on the segment no fix-up is made.
-                                if(closestCLess != Vector3.zero && closestCLess.sqrMagnitude > Mathf.Epsilon) {
+                                if(toClosest != Vector3.zero && toClosest.sqrMagnitude > Mathf.Epsilon) {
                                     // Fix-up route
                                     fixupPreviousWaypoint = new Waypoint(tPos, transform.rotation);
                                     fixupPreviousWaypoint.rotationSpeed = p.rotationSpeed;
 
                                     // The fix-up target faces from the walker toward the closest
                                     // point on the segment.
-                                    fixupTargetWaypoint = new Waypoint(closest, Quaternion.LookRotation(closestCLess.normalized));
+                                    fixupTargetWaypoint = new Waypoint(closest, Quaternion.LookRotation(toClosest.normalized));
                                     fixupTargetWaypoint.rotationSpeed = t.rotationSpeed;
 
                                     // Init fix-up param
