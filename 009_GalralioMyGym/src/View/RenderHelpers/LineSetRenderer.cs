@@ -155,23 +155,23 @@ public class LineSetRenderer : MonoBehaviour
 	void SetCapacities(int reserveQuads)
 	{
 		// Each quad takes 4 vertices and 6 indices. Capacity only ever grows.
-		int reserveVerticies = reserveQuads * 4;
+		int reserveVertices = reserveQuads * 4;
 		if (vertices == null) {
-			vertices = new List<Vector3>(reserveVerticies);
+			vertices = new List<Vector3>(reserveVertices);
 		} else {
-			if (reserveVerticies > vertices.Capacity) vertices.Capacity = reserveVerticies;
+			if (reserveVertices > vertices.Capacity) vertices.Capacity = reserveVertices;
 		}
 		if (uvs == null) {
-			uvs = new List<Vector2>(reserveVerticies);
+			uvs = new List<Vector2>(reserveVertices);
 		} else {
-			if (reserveVerticies > uvs.Capacity) uvs.Capacity = reserveVerticies;
+			if (reserveVertices > uvs.Capacity) uvs.Capacity = reserveVertices;
 		}
 
-		int reserveIndicies = reserveQuads * 6;
+		int reserveIndices = reserveQuads * 6;
 		if (indices == null) {
-			indices = new List<int>(reserveIndicies);
+			indices = new List<int>(reserveIndices);
 		} else {
-			if (reserveIndicies > indices.Capacity) indices.Capacity = reserveIndicies;
+			if (reserveIndices > indices.Capacity) indices.Capacity = reserveIndices;
 		}
 	}
 
