@@ -353,9 +353,9 @@ namespace GalraLio.MyGym.View.Rooms
             // Margin is split evenly on both sides, e.g. width 4 with margin width 6 gives a pad
             // of 1 per side.
             var pad = (wallSizeWithMargin.x - wallSize.x) / 2;
-            var l = size.SizeRotated;
-            var wl = wallSize.SizeRotated;
-            var wls = wallSizeWithMargin.SizeRotated;
+            var rotatedSize = size.SizeRotated;
+            var rotatedWallSize = wallSize.SizeRotated;
+            var rotatedWallSizeWithMargin = wallSizeWithMargin.SizeRotated;
 
             var startingPos = placementOptions.StartingSearchPosition.HasValue ?
                 new RoomCoordinates(Math.Max(0, Math.Min(currentSize.x - 1, placementOptions.StartingSearchPosition.Value.x)), Math.Max(0, Math.Min(currentSize.y - 1, placementOptions.StartingSearchPosition.Value.y))) :
@@ -389,13 +389,13 @@ namespace GalraLio.MyGym.View.Rooms
                             }
                             break;
                         case 1:
-                            if (pos.x + l.x <= currentSize.x && pos.y + l.y <= currentSize.y
+                            if (pos.x + rotatedSize.x <= currentSize.x && pos.y + rotatedSize.y <= currentSize.y
                                 // ReSharper disable PossiblyImpureMethodCallOnReadonlyVariable
-                                                             && (placementOptions.NoObjectsCollisions || !wallOccupationMap.IsAnyOccupied(pos.x, pos.y - pad, wls.x, wls.y))
-                                                             && (placementOptions.NoObjectsCollisions || !occupiesFloorSpace || !occupationMap.IsAnyOccupied(pos.x, pos.y, l.x, l.y))
-                                                             && !unlockedCellsMap.IsAnyOccupied(pos.x, pos.y, wl.x, wl.y)
+                                                             && (placementOptions.NoObjectsCollisions || !wallOccupationMap.IsAnyOccupied(pos.x, pos.y - pad, rotatedWallSizeWithMargin.x, rotatedWallSizeWithMargin.y))
+                                                             && (placementOptions.NoObjectsCollisions || !occupiesFloorSpace || !occupationMap.IsAnyOccupied(pos.x, pos.y, rotatedSize.x, rotatedSize.y))
+                                                             && !unlockedCellsMap.IsAnyOccupied(pos.x, pos.y, rotatedWallSize.x, rotatedWallSize.y)
                                                              && (pos.x == 0 || 
-                                                                 unlockedCellsMap.IsAllOccupied(pos.x - 1, pos.y, 1, wl.y)))
+                                                                 unlockedCellsMap.IsAllOccupied(pos.x - 1, pos.y, 1, rotatedWallSize.y)))
                             {
                                 return new EquipmentPlacement(pos.x, pos.y, heading);
                             }
@@ -403,14 +403,14 @@ namespace GalraLio.MyGym.View.Rooms
                         case 2:
                             // Heading 2 backs onto the far row, so the wall strip sits at the top
                             // of the footprint, e.g. pos.y 2, depth 3, wall depth 1 gives row 4.
-                            var put = pos.y + (size.y - wallSize.y);
+                            var wallRow = pos.y + (size.y - wallSize.y);
                             if (pos.x + size.x <= currentSize.x && pos.y + size.y <= currentSize.y
                                 // ReSharper disable PossiblyImpureMethodCallOnReadonlyVariable
                                                                 && (placementOptions.NoObjectsCollisions || !wallOccupationMap.IsAnyOccupied(pos.x - pad, pos.y, wallSizeWithMargin.x, wallSizeWithMargin.y))
                                                                 && (placementOptions.NoObjectsCollisions || !occupiesFloorSpace || !occupationMap.IsAnyOccupied(pos.x, pos.y, size.x, size.y))
-                                                                && !unlockedCellsMap.IsAnyOccupied(pos.x, put, wallSize.x, wallSize.y)
-                                                                && (put + 1 >= currentSize.y || 
-                                                                    unlockedCellsMap.IsAllOccupied(pos.x, put + 1, wallSize.x, 1)))
+                                                                && !unlockedCellsMap.IsAnyOccupied(pos.x, wallRow, wallSize.x, wallSize.y)
+                                                                && (wallRow + 1 >= currentSize.y || 
+                                                                    unlockedCellsMap.IsAllOccupied(pos.x, wallRow + 1, wallSize.x, 1)))
                             {
                                 return new EquipmentPlacement(pos.x, pos.y, heading);
                             }
@@ -418,14 +418,14 @@ namespace GalraLio.MyGym.View.Rooms
                         case 3:
                             // Heading 3 mirrors heading 2 along x, putting the wall strip at the
                             // right end of the rotated footprint.
-                            var put3 = pos.x + (l.x - wl.x);
-                            if (pos.x + l.x <= currentSize.x && pos.y + l.y <= currentSize.y
+                            var wallColumn = pos.x + (rotatedSize.x - rotatedWallSize.x);
+                            if (pos.x + rotatedSize.x <= currentSize.x && pos.y + rotatedSize.y <= currentSize.y
                                 // ReSharper disable PossiblyImpureMethodCallOnReadonlyVariable
-                                                             && (placementOptions.NoObjectsCollisions || !wallOccupationMap.IsAnyOccupied(pos.x, pos.y - pad, wls.x, wls.y))
-                                                             && (placementOptions.NoObjectsCollisions || !occupiesFloorSpace || !occupationMap.IsAnyOccupied(pos.x, pos.y, l.x, l.y))
-                                                             && !unlockedCellsMap.IsAnyOccupied(put3, pos.y, wl.x, wl.y)
-                                                             && (put3 + 1 >= currentSize.x || 
-                                                                 unlockedCellsMap.IsAllOccupied(put3 + 1, pos.y, 1, wl.y)))
+                                                             && (placementOptions.NoObjectsCollisions || !wallOccupationMap.IsAnyOccupied(pos.x, pos.y - pad, rotatedWallSizeWithMargin.x, rotatedWallSizeWithMargin.y))
+                                                             && (placementOptions.NoObjectsCollisions || !occupiesFloorSpace || !occupationMap.IsAnyOccupied(pos.x, pos.y, rotatedSize.x, rotatedSize.y))
+                                                             && !unlockedCellsMap.IsAnyOccupied(wallColumn, pos.y, rotatedWallSize.x, rotatedWallSize.y)
+                                                             && (wallColumn + 1 >= currentSize.x || 
+                                                                 unlockedCellsMap.IsAllOccupied(wallColumn + 1, pos.y, 1, rotatedWallSize.y)))
                             {
                                 return new EquipmentPlacement(pos.x, pos.y, heading);
                             }
