@@ -191,10 +191,10 @@ namespace GalraLio.MyGym.View.UI.Windows.Offers
         {
             // The version lets UnityWebRequest serve the bundle from its cache. A CRC of 0 skips
             // the checksum check.
-            UnityWebRequest aWww = UnityWebRequestAssetBundle.GetAssetBundle(offerStorage.FirebaseStorageLink, offerStorage.OfferVersion, 0);
-            await aWww.SendWebRequest();
+            UnityWebRequest request = UnityWebRequestAssetBundle.GetAssetBundle(offerStorage.FirebaseStorageLink, offerStorage.OfferVersion, 0);
+            await request.SendWebRequest();
             Debug.Log("[Special Offer Remote]: Downloaded asset bundle");
-            AssetBundle assetBundle = DownloadHandlerAssetBundle.GetContent(aWww);
+            AssetBundle assetBundle = DownloadHandlerAssetBundle.GetContent(request);
             
             AssetBundleRequest loadedWindow = assetBundle.LoadAssetAsync<UnityEngine.Object>(offerStorage.WindowName);
             
