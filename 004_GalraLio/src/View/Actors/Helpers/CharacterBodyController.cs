@@ -298,21 +298,21 @@ namespace View.Actors.Helpers
 					partInstance.transform.localPosition = Vector3.zero;
 
 					// Meshes setup.
-					var instanceMeshRenderer = partPrefab.GetComponent<SkinnedMeshRenderer>();
-					if (instanceMeshRenderer != null)
+					var sourceMeshRenderer = partPrefab.GetComponent<SkinnedMeshRenderer>();
+					if (sourceMeshRenderer != null)
 					{
-						var mesh = instanceMeshRenderer.sharedMesh;
+						var mesh = sourceMeshRenderer.sharedMesh;
 						// ---
-						var instanceMeshRenderer2 = partInstance.AddComponent<SkinnedMeshRenderer>();
+						var targetMeshRenderer = partInstance.AddComponent<SkinnedMeshRenderer>();
 						// Keeps the renderer updating while off screen, so its bounds stay current
 						// for GetBodyPartBounds.
-						instanceMeshRenderer2.updateWhenOffscreen = true;
-						instanceMeshRenderer2.sharedMesh = mesh;
-						instanceMeshRenderer2.sharedMaterial = material != null ? material : instanceMeshRenderer.sharedMaterial;
-						instanceMeshRenderer2.localBounds = instanceMeshRenderer.localBounds;
+						targetMeshRenderer.updateWhenOffscreen = true;
+						targetMeshRenderer.sharedMesh = mesh;
+						targetMeshRenderer.sharedMaterial = material != null ? material : sourceMeshRenderer.sharedMaterial;
+						targetMeshRenderer.localBounds = sourceMeshRenderer.localBounds;
 						if (customMaterialPropertyBlock != null)
 						{
-							instanceMeshRenderer2.SetPropertyBlock(customMaterialPropertyBlock);
+							targetMeshRenderer.SetPropertyBlock(customMaterialPropertyBlock);
 						}
 						// ---
 						partInstance.transform.SetParent(this.gameObject.transform, false);
