@@ -44,12 +44,12 @@ namespace GalraLio.MyGym.View.UI.Windows.Locks
         /// </summary>
         public override bool StillLocked(ShopItem item, ShoppingProvider shop)
         {
-            var sri = item as SportResourceShopItem;
-            if (sri == null)
+            var resourceItem = item as SportResourceShopItem;
+            if (resourceItem == null)
             {
                 return false;
             }
-            return shop.GetTimerForItem(sri) != null;
+            return shop.GetTimerForItem(resourceItem) != null;
         }
 
         private ISkippable skippable;
