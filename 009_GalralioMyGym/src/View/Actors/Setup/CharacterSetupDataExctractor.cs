@@ -96,8 +96,8 @@ namespace GalraLio.MyGym.View.Actors.Setup
                 rbp.partSets = new GameObject[bp.appearanceSets.Length][];
                 for (int idx = 0; idx < bp.appearanceSets.Length; idx++)
                 {
-                    GameObjectsList gol = bp.appearanceSets[idx];
-                    rbp.partSets[idx] = gol != null ? gol.array : null;
+                    GameObjectsList appearanceSet = bp.appearanceSets[idx];
+                    rbp.partSets[idx] = appearanceSet != null ? appearanceSet.array : null;
                 }
             }
 
