@@ -137,9 +137,9 @@ namespace GalraLio.MyGym.View.Inputs
             GameObject topmostGo = ((MonoBehaviour)prioritizedTappables.First()).gameObject;
             IEnumerable<ITappable> topmostTappables = prioritizedTappables.Where(tappable => ((MonoBehaviour)tappable).gameObject == topmostGo);
 
-            foreach (var tappable1 in topmostTappables)
+            foreach (var topmostTappable in topmostTappables)
             {
-                bool wasHandled = tappable1.OnTap();
+                bool wasHandled = topmostTappable.OnTap();
                 if (!wasHandled) return true;
             }
 
