@@ -160,9 +160,9 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize
 					    previousPoint != floorCoords)
 					{
 						//Fill in line between these points
-						foreach (var point1 in floorCoords.LineFrom(previousPoint))
+						foreach (var linePoint in floorCoords.LineFrom(previousPoint))
 						{
-							painter.PaintTile(point1, new Identifiable<Sprite>(interiorShopItem.Id, sprite), true);
+							painter.PaintTile(linePoint, new Identifiable<Sprite>(interiorShopItem.Id, sprite), true);
 						}
 					}
 					else
