@@ -948,11 +948,11 @@ namespace GalraLio.MyGym.View.Actors
 			// within the current room.
 			if (onCharacterActorPositionUpdated != null)
 			{
-                RoomCoordinates arg = roomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded(base.transform.localPosition);
-				float arg2 = base.transform.localRotation.eulerAngles.y;
+                RoomCoordinates coords = roomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded(base.transform.localPosition);
+				float eulerY = base.transform.localRotation.eulerAngles.y;
 				if (onCharacterActorPositionUpdated != null)
 				{
-					onCharacterActorPositionUpdated(id, arg, arg2);
+					onCharacterActorPositionUpdated(id, coords, eulerY);
 				}
 			}
 		}
@@ -970,10 +970,10 @@ namespace GalraLio.MyGym.View.Actors
 			{
 				// The cursor is handed back to its remembered parent before being hidden, since it
 				// came from a shared pool.
-				RememberParent component = assignedCursor.GetComponent<RememberParent>();
-				if (component != null)
+				RememberParent rememberParent = assignedCursor.GetComponent<RememberParent>();
+				if (rememberParent != null)
 				{
-					component.ResetParent(false);
+					rememberParent.ResetParent(false);
 				}
 				assignedCursor.SetActive(false);
 				assignedCursor = null;
