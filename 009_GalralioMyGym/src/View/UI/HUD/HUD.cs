@@ -187,9 +187,9 @@ namespace GalraLio.MyGym.View.UI.HUD
 			}
 		}
 
-		private void BindBackgroundClick(string component)
+		private void BindBackgroundClick(string alias)
 		{
-			var trigger = genericView.GetComponent<EventTrigger>(component);
+			var trigger = genericView.GetComponent<EventTrigger>(alias);
 			var entry = new EventTrigger.Entry {eventID = EventTriggerType.PointerClick};
 			entry.callback.AddListener(eventData => { BackgroundClick(); });
 			trigger.triggers.Add(entry);

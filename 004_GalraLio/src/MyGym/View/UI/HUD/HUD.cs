@@ -81,9 +81,9 @@ namespace GalraLio.MyGym.View.UI.HUD
             ModeSelectStrategy = new HudModeSelectStrategy(this);
         }
 
-	    private void BindBackgroundClick(string component)
+	    private void BindBackgroundClick(string alias)
 	    {
-	        EventTrigger imgModalBkgEventTrigger = this.genericView.GetComponent<EventTrigger>(component);
+	        EventTrigger imgModalBkgEventTrigger = this.genericView.GetComponent<EventTrigger>(alias);
 	        EventTrigger.Entry entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
             entry.callback.AddListener((eventData) => { BackgroundClick(); });
             imgModalBkgEventTrigger.triggers.Add(entry);
