@@ -100,7 +100,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements.Buttons
 			costValid = false;
 		}
 
-		private void OnLevelLoadedEvent(int obj)
+		private void OnLevelLoadedEvent(int level)
 		{
 			costValid = false;
 			levelLoaded = true;
