@@ -222,7 +222,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
 			BackpackInitialized.Invoke(BackpackQuest, (float) BackpackQuest.IterationsDone / BackpackQuest.IterationsGoal);
 		}
 
-		private void NewDayHandler(int obj)
+		private void NewDayHandler(int daysPassed)
 		{
 			BackpackInitialized.Invoke(BackpackQuest, (float) BackpackQuest.IterationsDone / BackpackQuest.IterationsGoal);
 		}
