@@ -53,11 +53,11 @@ namespace GalraLio.MyGym.View.Actors.OverheadUI
             {
                 // The height comes from this object's renderer, otherwise from the first direct
                 // child that has one. Deeper descendants are not searched.
-                if (!GetBoundsFromMeshRenderers(gameObject, out var b))
+                if (!GetBoundsFromMeshRenderers(gameObject, out var bounds))
                 {
                     for (var i = 0; i < transform.childCount; i++)
                     {
-                        if (GetBoundsFromMeshRenderers(transform.GetChild(i).gameObject, out b))
+                        if (GetBoundsFromMeshRenderers(transform.GetChild(i).gameObject, out bounds))
                         {
                             break;
                         }
@@ -66,7 +66,7 @@ namespace GalraLio.MyGym.View.Actors.OverheadUI
 
                 // If no renderer was found, the bounds are default and the height is 0. The
                 // world-space bounds are read once in Start, so later scaling is not followed.
-                cachedHeight = b.size.y;
+                cachedHeight = bounds.size.y;
             }
         }
 
@@ -82,17 +82,17 @@ namespace GalraLio.MyGym.View.Actors.OverheadUI
             return position;
         }
 
-        private bool GetBoundsFromMeshRenderers(GameObject obj, out Bounds bounds)
+        private bool GetBoundsFromMeshRenderers(GameObject owner, out Bounds bounds)
         {
             // A MeshRenderer is checked before a SkinnedMeshRenderer.
-            var meshRenderer = obj.GetComponent<MeshRenderer>();
+            var meshRenderer = owner.GetComponent<MeshRenderer>();
             if (meshRenderer != null)
             {
                 bounds = meshRenderer.bounds;
                 return true;
             }
 
-            var skinnedMeshRenderer = obj.GetComponent<SkinnedMeshRenderer>();
+            var skinnedMeshRenderer = owner.GetComponent<SkinnedMeshRenderer>();
             if (skinnedMeshRenderer != null)
             {
                 bounds = skinnedMeshRenderer.bounds;
