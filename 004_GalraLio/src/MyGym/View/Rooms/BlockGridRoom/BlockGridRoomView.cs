@@ -169,8 +169,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
                     int blockIdx = FindRoomBlockClosestToPosition(point, FindRoomBlockMode.Unlocked);
                     if (blockIdx >= 0)
                     {
-                        Vector3 position = GetBlockCenterWorldPosition(blockIdx);
-                        return position;
+                        return GetBlockCenterWorldPosition(blockIdx);
                     }
                 }
 
@@ -570,8 +569,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
             int minX = Math.Min(maxSize.x-1, coords.x);
             int minY = Math.Min(maxSize.y-1, coords.y);
             int ring = Math.Max(minX, minY);
-            int controlIdx = Math.Min(maxSize.x-1, ring) * Math.Min(maxSize.x-1, ring) + Math.Min(maxSize.y-1, coords.y) + (ring - coords.x) + (maxSize.x - 2) * (coords.y - Math.Min(maxSize.x-1, coords.y));
-            return controlIdx;
+            return Math.Min(maxSize.x-1, ring) * Math.Min(maxSize.x-1, ring) + Math.Min(maxSize.y-1, coords.y) + (ring - coords.x) + (maxSize.x - 2) * (coords.y - Math.Min(maxSize.x-1, coords.y));
         }
 
         /// <summary>
@@ -1091,9 +1089,7 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
                 RoomCoordinates blockCenterOffset = new RoomCoordinates(roomConductor.roomSetupDataInfo.blockSize / 2, roomConductor.roomSetupDataInfo.blockSize / 2);
 
                 var targetPosition = (new RoomCoordinates(blocksRuntimeData[blockIndex].blockCoords.x * roomConductor.roomSetupDataInfo.blockSize, blocksRuntimeData[blockIndex].blockCoords.y * roomConductor.roomSetupDataInfo.blockSize) + blockCenterOffset);
-                Vector3 position = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(targetPosition));
-
-                return position;
+                return roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(targetPosition));
             }
             return roomConductor != null ? roomConductor.roomObject.transform.position : gameObject.transform.position;
         }
