@@ -333,8 +333,7 @@ namespace GalraLio.MyGym.View.UI
             Vector2 movePos;
             var rect = this.transform as RectTransform;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, cam, out movePos);
-            var startPos = new Vector3(movePos.x, movePos.y, 0);
-            return startPos;
+            return new Vector3(movePos.x, movePos.y, 0);
         }
 
         /// <summary>
