@@ -265,8 +265,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker
 			if (t >= d)
 				return vB;
 			var vVector3 = vVector2 * t;
-			var vClosestPoint = vA + vVector3;
-			return vClosestPoint;
+			return vA + vVector3;
         }
 	}
 

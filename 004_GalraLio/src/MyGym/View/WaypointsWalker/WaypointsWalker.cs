@@ -285,9 +285,7 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
             if(t >= d) return vB;
 
             Vector3 vVector3 = vVector2 * t;
-            Vector3 vClosestPoint = vA + vVector3;
-
-            return vClosestPoint;
+            return vA + vVector3;
         }
 
         #endregion
