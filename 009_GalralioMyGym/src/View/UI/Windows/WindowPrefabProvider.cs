@@ -67,8 +67,7 @@ namespace GalraLio.MyGym.View.UI.Windows
                 var selectedWindow = windowExtracts.FirstOrDefault(extract => extract.Type.Equals(id) && extract.Key == key);
                 if (selectedWindow != null)
                 {
-                    var cachedWindow = Resources.Load<Window>($"{pathPrefix}/{selectedWindow.PrefabName}");
-                    return cachedWindow;
+                    return Resources.Load<Window>($"{pathPrefix}/{selectedWindow.PrefabName}");
                 }
                 else
                 {
@@ -89,8 +88,7 @@ namespace GalraLio.MyGym.View.UI.Windows
             var defaultWindow = windowExtracts.FirstOrDefault(extract => extract.Type.Equals(id) && extract.IsDefaultVariant);
             if (defaultWindow != null)
             {
-                var cachedWindow = Resources.Load<Window>($"{pathPrefix}/{defaultWindow.PrefabName}");
-                return cachedWindow;
+                return Resources.Load<Window>($"{pathPrefix}/{defaultWindow.PrefabName}");
             }
             else
             {
