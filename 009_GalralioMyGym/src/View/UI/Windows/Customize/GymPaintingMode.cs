@@ -58,8 +58,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
         }
 
         protected Vector3 WorldToScreenPoint(Vector3 point) {
-            var worldToScreenPoint = CameraController.instance.UiCamera.WorldToScreenPoint(point);
-            return worldToScreenPoint;
+            return CameraController.instance.UiCamera.WorldToScreenPoint(point);
         }
 
         protected void CenterCameraIfNeeded() {
@@ -78,8 +77,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
             // Raycasts against the ground plane y = 0; a ray parallel to or pointing away from it
             // misses.
             if (plane.Raycast(ray, out distance)) {
-                var pointFromCamera = ray.GetPoint(distance);
-                return pointFromCamera;
+                return ray.GetPoint(distance);
             }
 
             // Sentinel for a missed ray; callers receive it as a real position unless they check
