@@ -18,9 +18,8 @@ namespace GalraLio.MyGym.View.Actors.DestinationConverters
         {
             // The returned getter is expected to be a handler whose type matches the destination.
             var positionGetter = Factory.GetterFor(destination);
-            var res = positionGetter.GetSpawnPositionFor(
+            return positionGetter.GetSpawnPositionFor(
                 destination, forActor, room);
-            return res;
         }
     }
 }
