@@ -22,12 +22,11 @@ namespace GalraLio.MyGym.View.Actors.DestinationConverters
             // The target is looked up by character id on every call, so the result follows the
             // target's current position.
             var targetActor = ActorsProvider.Value.GetCharacterActorBy(personDestination.CharacterId);
-            var res = GetNearestWorldPoint(
+            return GetNearestWorldPoint(
                 forActor, 
                 targetActor.position,
                 forActor.NavigationAgentRadius,
                 personDestination.DistanceMultiplier);
-            return res;
         }
 
         /// <summary>
