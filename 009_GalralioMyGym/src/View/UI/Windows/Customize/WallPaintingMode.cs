@@ -101,7 +101,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
         }
 
         protected override void ProcessItemDrag(IUiDragGoal uiDragGoal, InteriorShopItem item, Vector3 screenPoint) {
-            var walls = GetWallsUnderScrrenPoint(screenPoint);
+            var walls = GetWallsUnderScreenPoint(screenPoint);
             if (!walls.Any()) return;
 
             // Painting starts only once the drag has passed over the selected sector; every sector
@@ -116,7 +116,7 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
         }
 
         public override void OnScreenTap(Gesture gesture) {
-            var walls = GetWallsUnderScrrenPoint(gesture.position);
+            var walls = GetWallsUnderScreenPoint(gesture.position);
             // RaycastAll order is not sorted by distance, so the first wall found is not always
             // the nearest.
             var wall = walls.FirstOrDefault();
@@ -126,12 +126,11 @@ namespace GalraLio.MyGym.View.UI.Windows.Customize {
             }
         }
 
-        private List<WallSector> GetWallsUnderScrrenPoint(Vector2 screenPoint) {
+        private List<WallSector> GetWallsUnderScreenPoint(Vector2 screenPoint) {
             var ray = Camera.main.ScreenPointToRay(screenPoint);
-            List<WallSector> walls = Physics.RaycastAll(ray)
+            return Physics.RaycastAll(ray)
                 .Select(hit => hit.transform.GetComponent<WallSector>())
                 .Where(comp => comp != null).ToList();
-            return walls;
         }
 
         public override void CleanUp() {
