@@ -37,10 +37,8 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
                 // Block (3,1) with blockSize 4 gives cell (12,4), centre cell (14,6).
                 var gridCenter = new RoomCoordinates(blockCoords.x * RoomConductor.RoomSetupDataInfo.blockSize,
                     blockCoords.y * RoomConductor.RoomSetupDataInfo.blockSize) + relativeCenter;
-                var result =
-                    RoomConductor.roomObject.transform.TransformPoint(
+                return RoomConductor.roomObject.transform.TransformPoint(
                         RoomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(gridCenter));
-                return result;
             }
         }
 
@@ -65,9 +63,8 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
         {
             get
             {
-                var result = new RoomCoordinates(blockCoords.x * RoomConductor.RoomSetupDataInfo.blockSize,
+                return new RoomCoordinates(blockCoords.x * RoomConductor.RoomSetupDataInfo.blockSize,
                     blockCoords.y * RoomConductor.RoomSetupDataInfo.blockSize);
-                return result;
             }
         }
     }
