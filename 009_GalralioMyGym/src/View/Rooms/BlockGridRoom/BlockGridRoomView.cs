@@ -862,10 +862,9 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
 
             // Integer division maps tile coordinates to a block, e.g. tile (9,2) with 4 tiles per
             // side is block (2,0).
-            var blockPosition = new RoomCoordinates(
+            return new RoomCoordinates(
                 position.x / RoomConductor.RoomSetupDataInfo.FloorTilesCount,
                 position.y / RoomConductor.RoomSetupDataInfo.FloorTilesCount);
-            return blockPosition;
         }
 
         private BlockRuntimeData FindRoomBlockClosestToPosition(Vector3 worldPosition, FindRoomBlockMode findMode)
