@@ -80,7 +80,7 @@ namespace GalraLio.MyGym.View.UI.Windows
         protected override ShopItemViewModel CreateViewModel(ShoppingProvider shop, EquipShopItem data)
         {
             // The equipment count and cap together let the card show how many more can be owned.
-            var model = new EquipmentShopItemViewModel
+            return new EquipmentShopItemViewModel
             {
                 Data = data,
                 Title = data.Name,
@@ -92,7 +92,6 @@ namespace GalraLio.MyGym.View.UI.Windows
                 Lock = data.GetLock(),
                 IsNew = shop.GetNew().Any(info => info.category == ShopItemType.Equipment && info.id == data.Id)
             };
-            return model;
         }
     }
 
@@ -104,7 +103,7 @@ namespace GalraLio.MyGym.View.UI.Windows
 
         protected override ShopItemViewModel CreateViewModel(ShoppingProvider shop, DecorShopItem data)
         {
-            var model = new DecorShopItemViewModel
+            return new DecorShopItemViewModel
             {
                 Data = data,
                 Title = data.Name,
@@ -114,7 +113,6 @@ namespace GalraLio.MyGym.View.UI.Windows
                 IsNew = shop.GetNew().Any(info => info.category == Type && info.id == data.Id),
                 Likes = data.Style
             };
-            return model;
         }
     }
 
@@ -126,7 +124,7 @@ namespace GalraLio.MyGym.View.UI.Windows
 
         protected override ShopItemViewModel CreateViewModel(ShoppingProvider shop, SportEquipShopItem data)
         {
-            var model = new SportEquipmentShopItemViewModel
+            return new SportEquipmentShopItemViewModel
             {
                 Data = data,
                 Title = data.Name,
@@ -137,7 +135,6 @@ namespace GalraLio.MyGym.View.UI.Windows
                 InStorage = data.Count,
                 CantPlaceMore = !data.CanPlaceMore()
             };
-            return model;
         }
     }
 
@@ -149,7 +146,7 @@ namespace GalraLio.MyGym.View.UI.Windows
 
         protected override ShopItemViewModel CreateViewModel(ShoppingProvider shop, SportResourceShopItem data)
         {
-            var model = new SportResourcesShopItemViewModel
+            return new SportResourcesShopItemViewModel
             {
                 Data = data,
                 Title = data.Name,
@@ -160,7 +157,6 @@ namespace GalraLio.MyGym.View.UI.Windows
                 Icon = data.Icon,
                 ForceShowSkip = true
             };
-            return model;
         }
     }
 }
