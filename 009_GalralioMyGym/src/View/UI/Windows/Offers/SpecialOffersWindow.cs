@@ -21,14 +21,13 @@ namespace GalraLio.MyGym.View.UI.Windows.Offers
         {
             get
             {
-                var options = new SpecialOffersWindowOptions
+                return new SpecialOffersWindowOptions
                 {
                     Offers = new[]
                     {
                         OfferType.Season, OfferType.Generic, OfferType.Promo, OfferType.UnityPromo, OfferType.Remote
                     }
                 };
-                return options;
             }
         }
 
