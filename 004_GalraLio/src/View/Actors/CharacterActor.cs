@@ -735,9 +735,9 @@ namespace View.Actors
             // The field is cleared before the call, so a report made from inside the callback
             // cannot invoke the same callback again. The optional second callback is invoked with
             // the same result and is never stored.
-            var method = onMovementComplete;
+            var pendingCallback = onMovementComplete;
             onMovementComplete = null;
-            method?.Invoke(id, result);
+            pendingCallback?.Invoke(id, result);
             newOnMovementComplete?.Invoke(id, result);
         }
 

@@ -509,11 +509,11 @@ namespace GalraLio.MyGym.View.Actors
 		/// </summary>
 		private void ReportMovementCompleteResult(MovementResult result, Action<int, MovementResult> newOnMovementComplete = null)
 		{
-			Action<int, MovementResult> action = onMovementComplete;
+			Action<int, MovementResult> pendingCallback = onMovementComplete;
 			onMovementComplete = null;
-			if (action != null)
+			if (pendingCallback != null)
 			{
-				action(id, result);
+				pendingCallback(id, result);
 			}
 			if (newOnMovementComplete != null)
 			{
@@ -786,7 +786,7 @@ namespace GalraLio.MyGym.View.Actors
 						// earlier move with UpdatedDestination, then chains the new callback so it
 						// fires once OnNavigationComplete or a stop reports the final result.
 						ReportMovementCompleteResult(MovementResult.UpdatedDestination, null);
-						this.onMovementComplete = (Action<int, MovementResult>)Delegate.Combine(this.onMovementComplete, onMovementComplete);
+						this.onMovementComplete += onMovementComplete;
 					}
 				}
 				else if (startNavigationResult == NavigationController.NavigationResult.Failed)
