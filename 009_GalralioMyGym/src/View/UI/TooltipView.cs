@@ -166,10 +166,10 @@ namespace GalraLio.MyGym.View.UI
 
             var position = new Vector2 { x = x, y = y };
 
-            SetPositionInSreenSpace((RectTransform)transform, position);
+            SetPositionInScreenSpace((RectTransform)transform, position);
         }
 
-        private static void SetPositionInSreenSpace(RectTransform transform, Vector2 position)
+        private static void SetPositionInScreenSpace(RectTransform transform, Vector2 position)
         {
             var canvasSize = ((RectTransform)transform.GetComponentInParent<Canvas>().transform).rect.size;
 

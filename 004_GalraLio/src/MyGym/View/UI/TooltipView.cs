@@ -180,11 +180,11 @@ namespace GalraLio.MyGym.View.UI
 
 			Vector2 newPos = new Vector2(x, y);
 
-			SetPositionInSreenSpace(transform as RectTransform, newPos);
+			SetPositionInScreenSpace(transform as RectTransform, newPos);
 
 		}
 
-		private static void SetPositionInSreenSpace(RectTransform transform, Vector2 position)
+		private static void SetPositionInScreenSpace(RectTransform transform, Vector2 position)
 		{
 			Vector2 canvasRect = (transform.GetComponentInParent<Canvas>().transform as RectTransform).rect.size;
 
