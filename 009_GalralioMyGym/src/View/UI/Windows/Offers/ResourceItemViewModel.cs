@@ -61,8 +61,8 @@ namespace GalraLio.MyGym.View.UI.Windows.Offers
         {
             // Compare-exchange retry loop: a concurrent add or remove is retried until it applies,
             // so no subscription is lost.
-            add { PropertyChangedEventHandler handler2, handler = propertyChanged; do { handler2 = handler; PropertyChangedEventHandler handler3 = (PropertyChangedEventHandler) Delegate.Combine(handler2, value); handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, handler3, handler2); } while (handler != handler2); }
-            remove { PropertyChangedEventHandler handler2, handler = propertyChanged; do { handler2 = handler; PropertyChangedEventHandler handler3 = (PropertyChangedEventHandler) Delegate.Remove(handler2, value); handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, handler3, handler2); } while (handler != handler2); }
+            add { PropertyChangedEventHandler expected, current = propertyChanged; do { expected = current; PropertyChangedEventHandler updated = (PropertyChangedEventHandler) Delegate.Combine(expected, value); current = System.Threading.Interlocked.CompareExchange(ref propertyChanged, updated, expected); } while (current != expected); }
+            remove { PropertyChangedEventHandler expected, current = propertyChanged; do { expected = current; PropertyChangedEventHandler updated = (PropertyChangedEventHandler) Delegate.Remove(expected, value); current = System.Threading.Interlocked.CompareExchange(ref propertyChanged, updated, expected); } while (current != expected); }
         }
 
         /// <summary>
