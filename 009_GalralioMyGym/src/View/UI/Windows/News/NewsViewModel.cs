@@ -132,7 +132,7 @@ namespace GalraLio.MyGym.View.UI.Windows.News
                     var currencyReward = new CurrencyReward(currency, null, false);
                     Rewarder.GiveReward(currencyReward);
                     // The callback is optional, and a null callback is skipped.
-                    collectingCalback?.Invoke(currencyReward);
+                    collectingCallback?.Invoke(currencyReward);
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace GalraLio.MyGym.View.UI.Windows.News
                 IsAcquired = news.IsAcquired,
                 entry = news,
                 Rewarder = rewarder,
-                collectingCalback=collectingCallback,
+                collectingCallback=collectingCallback,
             };
         }
 
@@ -214,7 +214,7 @@ namespace GalraLio.MyGym.View.UI.Windows.News
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private ItemPriceViewModel currenciesRewards;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private IRewarder rewarder;
         private NewsEntry entry;
-        private Action<CurrencyReward> collectingCalback;
+        private Action<CurrencyReward> collectingCallback;
         #endregion
     }
 
