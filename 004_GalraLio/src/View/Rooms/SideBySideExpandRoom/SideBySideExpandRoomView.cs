@@ -185,9 +185,9 @@ namespace View.Rooms.SideBySideExpandRoom
             }
 
             if(this.floor != null) {
-                var _floorCollirder = this.floor.transform.Find("_Collider");
-                if(!ReferenceEquals(_floorCollirder, this.floorCollider_)) {
-                    this.floorCollider_ = _floorCollirder;
+                var foundCollider = this.floor.transform.Find("_Collider");
+                if(!ReferenceEquals(foundCollider, this.floorCollider_)) {
+                    this.floorCollider_ = foundCollider;
                     changed = true;
                 }
 
