@@ -99,11 +99,11 @@ namespace GalraLio.MyGym.View.UI
                 if (textPointer < 0)
                     break;
 
-                string cuttedText = txtTemplate.text.Substring(textPointer);
+                string remainingText = txtTemplate.text.Substring(textPointer);
 
                 // A size modifier emits nothing itself; the text before it is flushed so the
                 // pieces keep their order.
-                int modifierSize = DefineIconSize(cuttedText);
+                int modifierSize = DefineIconSize(remainingText);
                 if (modifierSize > 0) {
                     if (textPointer > textCur)
                         PrintText(txtTemplate.text.Substring(textCur, textPointer - textCur), containerRect);
@@ -112,7 +112,7 @@ namespace GalraLio.MyGym.View.UI
                     textPointer = textCur;
                 }
                 else {
-                    int index = textIconsLibrary.GetIconIndex(cuttedText);
+                    int index = textIconsLibrary.GetIconIndex(remainingText);
                     if (index >= 0)
                     {
                         if (textPointer > textCur)
