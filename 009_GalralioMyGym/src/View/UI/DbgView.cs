@@ -120,7 +120,7 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
     private Transform dailyQuestNotificationTransform => genericView.GetTransform("notificationPanel_dailyQuestNotification");
     private Transform equipAssemblyNotificationTransform => genericView.GetTransform("notificationPanel_equipAssemblyNotification");
-    private Transform visitorFininshExerciseNotificationTransform => genericView.GetTransform("notificationPanel_visitorFininshExerciseNotification");
+    private Transform visitorFinishExerciseNotificationTransform => genericView.GetTransform("notificationPanel_visitorFininshExerciseNotification");
     private Transform resourceCooldownFinishNotificationTransform => genericView.GetTransform("notificationPanel_resourceCooldownFinishNotification");
     private Transform laneQuestCooldownFinishNotificationTransform => genericView.GetTransform("notificationPanel_laneQuestCooldownFinishNotification");
     private Transform laneQuestPrepareFinishNotificationTransform => genericView.GetTransform("notificationPanel_laneQuestPrepareFinishNotification");
@@ -229,7 +229,7 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
         // lookup runs on every change.
         dailyQuestNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => dailyQuestNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
         equipAssemblyNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => equipAssemblyNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
-        visitorFininshExerciseNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => visitorFininshExerciseNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
+        visitorFinishExerciseNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => visitorFinishExerciseNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
         resourceCooldownFinishNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => resourceCooldownFinishNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
         laneQuestCooldownFinishNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => laneQuestCooldownFinishNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
         laneQuestPrepareFinishNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => laneQuestPrepareFinishNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
