@@ -256,16 +256,15 @@ namespace GalraLio.MyGym.View.WaypointsWalker
 		/// <param name="vPoint">Point to find closest point.</param>
 		static Vector3 FindClosestPointOnLine(Vector3 vA, Vector3 vB, Vector3 vPoint)
         {
-			var vVector1 = vPoint - vA;
-            var vVector2 = (vB - vA).normalized;
-			var d = Vector3.Distance(vA, vB);
-			var t = Vector3.Dot(vVector2, vVector1);
+			var toPoint = vPoint - vA;
+            var direction = (vB - vA).normalized;
+			var length = Vector3.Distance(vA, vB);
+			var t = Vector3.Dot(direction, toPoint);
 			if (t <= 0)
 				return vA;
-			if (t >= d)
+			if (t >= length)
 				return vB;
-			var vVector3 = vVector2 * t;
-			return vA + vVector3;
+			return vA + direction * t;
         }
 	}
 

@@ -274,18 +274,17 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
         /// </summary>
         static Vector3 FindClosestPointOnLine(Vector3 vA, Vector3 vB, Vector3 vPoint) {
             // Linear algebra
-            Vector3 vVector1 = vPoint - vA;
-            Vector3 vVector2 = (vB - vA).normalized;
+            Vector3 toPoint = vPoint - vA;
+            Vector3 direction = (vB - vA).normalized;
 
-            float d = Vector3.Distance(vA, vB);
-            float t = Vector3.Dot(vVector2, vVector1);
+            float length = Vector3.Distance(vA, vB);
+            float t = Vector3.Dot(direction, toPoint);
 
             // Check to see if the point is outside line segment
             if(t <= 0) return vA;
-            if(t >= d) return vB;
+            if(t >= length) return vB;
 
-            Vector3 vVector3 = vVector2 * t;
-            return vA + vVector3;
+            return vA + direction * t;
         }
 
         #endregion
