@@ -126,7 +126,7 @@ namespace GalraLio.MyGym.View.UI.Base
             this.endHint.RemoveAllListeners();
         }
 
-        private void OnPointerDown(BaseEventData arg0)
+        private void OnPointerDown(BaseEventData eventData)
         {
             // A second press restarts the delay instead of running two waits that would both raise
             // startHint.
@@ -136,7 +136,7 @@ namespace GalraLio.MyGym.View.UI.Base
             this.StartCoroutine(this.waitCoroutine);
         }
 
-        private void OnPointerUp(BaseEventData arg0)
+        private void OnPointerUp(BaseEventData eventData)
         {
             this.StopWaitCoroutine();
 
@@ -150,7 +150,7 @@ namespace GalraLio.MyGym.View.UI.Base
             this.isPressed = false;
         }
 
-        private void OnPointerExit(BaseEventData arg0)
+        private void OnPointerExit(BaseEventData eventData)
         {
             this.StopWaitCoroutine();
 
