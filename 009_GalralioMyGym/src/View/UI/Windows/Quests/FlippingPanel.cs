@@ -46,24 +46,24 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
                 return;
             }
    
-            var seq = DOTween.Sequence();
+            var moveSequence = DOTween.Sequence();
             // Relative push by offsetValue, then an absolute return to local Z 0, so the panel
             // always ends at 0.
-            seq.Append(transform.DOLocalMoveZ(offsetValue, moveSpeed).SetRelative().SetEase(moveEase));
-            seq.Append(transform.DOLocalMoveZ(0, moveSpeed).SetEase(moveEase));
-            seq.Play();
+            moveSequence.Append(transform.DOLocalMoveZ(offsetValue, moveSpeed).SetRelative().SetEase(moveEase));
+            moveSequence.Append(transform.DOLocalMoveZ(0, moveSpeed).SetEase(moveEase));
+            moveSequence.Play();
             
-            var seq2 = DOTween.Sequence();
-            seq2.Append(transform.DORotate(Vector3.up * 90f, flipSpeed).SetEase(ease));
-            seq2.AppendCallback(() =>
+            var flipSequence = DOTween.Sequence();
+            flipSequence.Append(transform.DORotate(Vector3.up * 90f, flipSpeed).SetEase(ease));
+            flipSequence.AppendCallback(() =>
             {
                 // At 90 degrees the panel is edge-on, so the 180-degree jump and content change
                 // through callback are not seen; the relative 90 that follows completes the turn.
                 transform.Rotate(Vector3.up, 180f);
                 callback();
             });
-            seq2.Append(transform.DORotate(Vector3.up * 90f, flipSpeed).SetRelative().SetEase(ease2));
-            seq2.Play();
+            flipSequence.Append(transform.DORotate(Vector3.up * 90f, flipSpeed).SetRelative().SetEase(ease2));
+            flipSequence.Play();
         }
     }
 }

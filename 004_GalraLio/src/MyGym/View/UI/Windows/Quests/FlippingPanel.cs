@@ -31,18 +31,18 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
                 return;
             }
             // The Z bounce and the rotation run as two independent sequences, side by side.
-            Sequence seq = DOTween.Sequence();
+            Sequence moveSequence = DOTween.Sequence();
             // Relative move, so the first leg shifts Z by offsetValue from the current position;
             // the second leg returns to absolute Z 0.
-            seq.Append(transform.DOLocalMoveZ(offsetValue, moveSpeed).SetRelative(true)
+            moveSequence.Append(transform.DOLocalMoveZ(offsetValue, moveSpeed).SetRelative(true)
                 .SetEase(moveEase));
-            seq.Append(transform.DOLocalMoveZ(0, moveSpeed).SetEase(moveEase));
-            seq.Play();
-            Sequence seq2 = DOTween.Sequence();
+            moveSequence.Append(transform.DOLocalMoveZ(0, moveSpeed).SetEase(moveEase));
+            moveSequence.Play();
+            Sequence flipSequence = DOTween.Sequence();
             // Turns to 90 degrees on Y, edge-on to the camera, so the content swap in the callback
             // is not visible.
-            seq2.Append(transform.DORotate(Vector3.up * 90, flipSpeed).SetEase(ease));
-            seq2.AppendCallback(()=>
+            flipSequence.Append(transform.DORotate(Vector3.up * 90, flipSpeed).SetEase(ease));
+            flipSequence.AppendCallback(()=>
             {
                 // The extra 180 degrees puts the panel at 270; the relative 90 that follows ends
                 // at 360, facing front again rather than showing its back.
@@ -51,8 +51,8 @@ namespace GalraLio.MyGym.View.UI.Windows.Quests
                 // here.
                 callback();
             });
-            seq2.Append(transform.DORotate(Vector3.up * 90, flipSpeed).SetEase(ease2).SetRelative(true));
-            seq2.Play();
+            flipSequence.Append(transform.DORotate(Vector3.up * 90, flipSpeed).SetEase(ease2).SetRelative(true));
+            flipSequence.Play();
         }
     }
 }
