@@ -279,11 +279,11 @@ namespace GalraLio.MyGym.View.Rooms
 
             var result = EquipmentPlacement.Invalid;
             var distance = float.MaxValue;
-            foreach (var result2d in Spiral2DIterator.Iterate(x, y))
+            foreach (var offset in Spiral2DIterator.Iterate(x, y))
             {
                 var coord = EquipmentPlacement.Invalid;
 
-                var pos = new RoomCoordinates(result2d.x + startingPos.x, result2d.y + startingPos.y);
+                var pos = new RoomCoordinates(offset.x + startingPos.x, offset.y + startingPos.y);
                 // The spiral also yields offsets that land at negative coordinates; those are
                 // skipped.
                 if (!pos.IsValid)
