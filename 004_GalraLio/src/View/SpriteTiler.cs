@@ -49,15 +49,14 @@ namespace View
 
             // The rounded bounds set the number of copies. A sprite 8 high with copies 2 high
             // gives 4 rows.
-            int width = (int)Mathf.Round(sprite.bounds.size.y);
-            for (int h = 0; h * size.y < width; h++)
+            int totalHeight = (int)Mathf.Round(sprite.bounds.size.y);
+            for (int row = 0; row * size.y < totalHeight; row++)
             {
-                int height = (int)Mathf.Round(sprite.bounds.size.x);
-                for (int w = 0; w * size.x < height; w++)
+                int totalWidth = (int)Mathf.Round(sprite.bounds.size.x);
+                for (int column = 0; column * size.x < totalWidth; column++)
                 {
-                    GameObject clone;
-                    clone = Instantiate(copy) as GameObject;
-                    clone.transform.position = transform.position - new Vector3(size.x * w, size.y * h, 0);
+                    GameObject clone = Instantiate(copy);
+                    clone.transform.position = transform.position - new Vector3(size.x * column, size.y * row, 0);
                     clone.transform.localScale = newScale;
                     // Assigning parent keeps world position and scale, so newScale acts as each
                     // copy's world scale.
