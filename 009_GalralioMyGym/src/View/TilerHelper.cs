@@ -80,27 +80,27 @@ namespace GalraLio.MyGym.View
                 sprite_size.y = gy;
             }
 
-            GameObject g = new GameObject();
-            SpriteRenderer r = g.AddComponent<SpriteRenderer>();
-            g.transform.position = transform.position;
-            r.sprite = sprite.sprite;
+            GameObject template = new GameObject();
+            SpriteRenderer templateRenderer = template.AddComponent<SpriteRenderer>();
+            template.transform.position = transform.position;
+            templateRenderer.sprite = sprite.sprite;
 
             // The loop counts are based on the rounded world bounds, so non-integer sizes may gain
             // or lose a final row or column.
             for (int i = 0, max_i = (int) Mathf.Round(sprite.bounds.size.y); i*sprite_size.y < max_i; i++)
                 for (int j = 0, max_j = (int) Mathf.Round(sprite.bounds.size.x); j*sprite_size.x < max_j; j++)
                 {
-                    GameObject el = Instantiate(g) as GameObject;
+                    GameObject tile = Instantiate(template);
 
-                    el.transform.position = transform.position -
+                    tile.transform.position = transform.position -
                                             new Vector3(sprite_size.x*j, sprite_size.y*i, 0);
-                    el.transform.localScale = tile_scale;
-                    el.transform.parent = transform;
+                    tile.transform.localScale = tile_scale;
+                    tile.transform.parent = transform;
                 }
 
             // Only the template object is destroyed; the copies stay as children, and the original
             // renderer is hidden so it does not draw under them.
-            Destroy(g); //Cleanup
+            Destroy(template); //Cleanup
             sprite.enabled = false;
         }
     }
