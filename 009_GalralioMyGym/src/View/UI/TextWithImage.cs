@@ -246,7 +246,7 @@ namespace GalraLio.MyGym.View.UI
             GameObject textObject = new GameObject("Text");
             textObject.AddComponent<RectTransform>();
 
-            GameObject text_GO = Instantiate(textObject, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject text_GO = Instantiate(textObject, Vector3.zero, Quaternion.identity);
             Destroy(textObject);
 
             RectTransform textRect = text_GO.GetComponent<RectTransform>();
@@ -293,7 +293,7 @@ namespace GalraLio.MyGym.View.UI
             GameObject imageObject = new GameObject("Image");
             imageObject.AddComponent<RectTransform>();
 
-            GameObject image_GO = Instantiate(imageObject, new Vector3(posX, containerTransform.position.y, 0), Quaternion.identity) as GameObject;
+            GameObject image_GO = Instantiate(imageObject, new Vector3(posX, containerTransform.position.y, 0), Quaternion.identity);
             Destroy(imageObject);
 
             RectTransform imageRect = image_GO.GetComponent<RectTransform>();
