@@ -851,11 +851,9 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
 
         public override RoomCoordinates GetBlockIndex(RoomCoordinates coords)
         {
-            var position = coords;
-
             // Negative coordinates are rejected since integer division rounds toward zero and
             // would send them to block 0.
-            if (position.x < 0 || position.y < 0)
+            if (coords.x < 0 || coords.y < 0)
             {
                 return RoomCoordinates.InvalidPosition;
             }
@@ -863,8 +861,8 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
             // Integer division maps tile coordinates to a block, e.g. tile (9,2) with 4 tiles per
             // side is block (2,0).
             return new RoomCoordinates(
-                position.x / RoomConductor.RoomSetupDataInfo.FloorTilesCount,
-                position.y / RoomConductor.RoomSetupDataInfo.FloorTilesCount);
+                coords.x / RoomConductor.RoomSetupDataInfo.FloorTilesCount,
+                coords.y / RoomConductor.RoomSetupDataInfo.FloorTilesCount);
         }
 
         private BlockRuntimeData FindRoomBlockClosestToPosition(Vector3 worldPosition, FindRoomBlockMode findMode)
