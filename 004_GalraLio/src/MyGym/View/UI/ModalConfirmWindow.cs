@@ -128,25 +128,25 @@ namespace GalraLio.MyGym.View.UI
 
         public void OnCancelClick()
         {
-            Action action = onCancel;
+            Action callback = onCancel;
             onCancel = null;
             onConfirm = null;
             Hide();
-            if (action != null)
+            if (callback != null)
             {
-                action();
+                callback();
             }
         }
 
         public void OnConfirmClick()
         {
-            Action action = onConfirm;
+            Action callback = onConfirm;
             onCancel = null;
             onConfirm = null;
             Hide();
-            if (action != null)
+            if (callback != null)
             {
-                action();
+                callback();
             }
         }
 
