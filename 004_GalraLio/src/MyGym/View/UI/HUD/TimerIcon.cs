@@ -181,10 +181,10 @@ namespace GalraLio.MyGym.View.UI.HUD
                 return;
             }
 
-            var action = onTimeout;
+            var callback = onTimeout;
             onTimeout = null;
             
-            action();
+            callback();
         }
 
         /// <summary>
