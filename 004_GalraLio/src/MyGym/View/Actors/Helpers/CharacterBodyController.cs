@@ -41,31 +41,31 @@ namespace GalraLio.MyGym.View.Actors.Helpers {
             // Reuse path: only the variation matching the current mood or body type gets its
             // material refreshed and stays active, and every other variation is hidden.
             if (this.bodyParts != null) {
-                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head].Length, k = 0; k < j; k++) {
-                    GameObject headVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head][k];
+                for (int variationCount = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head].Length, variationIdx = 0; variationIdx < variationCount; variationIdx++) {
+                    GameObject headVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head][variationIdx];
                     if (headVariation != null) {
-                        if (k == (int)appearance.visibleMood) {
+                        if (variationIdx == (int)appearance.visibleMood) {
                             UpdateBodyPartVariation(headVariation, PersonAppearance.BodyPart.PartType.Head);
                         }
-                        headVariation.SetActive(k == (int)appearance.visibleMood);
+                        headVariation.SetActive(variationIdx == (int)appearance.visibleMood);
                     }
                 }
-                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].Length, k = 0; k < j; k++) {
-                    GameObject torsoVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso][k];
+                for (int variationCount = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].Length, variationIdx = 0; variationIdx < variationCount; variationIdx++) {
+                    GameObject torsoVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso][variationIdx];
                     if (torsoVariation != null) {
-                        if (k == (int)appearance.bodyType) {
+                        if (variationIdx == (int)appearance.bodyType) {
                             UpdateBodyPartVariation(torsoVariation, PersonAppearance.BodyPart.PartType.Torso);
                         }
-                        torsoVariation.SetActive(k == (int)appearance.bodyType);
+                        torsoVariation.SetActive(variationIdx == (int)appearance.bodyType);
                     }
                 }
-                for (int j = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].Length, k = 0; k < j; k++) {
-                    GameObject legsVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs][k];
+                for (int variationCount = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs] == null ? 0 : this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].Length, variationIdx = 0; variationIdx < variationCount; variationIdx++) {
+                    GameObject legsVariation = this.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs][variationIdx];
                     if (legsVariation != null) {
-                        if (k == (int)appearance.bodyType) {
+                        if (variationIdx == (int)appearance.bodyType) {
                             UpdateBodyPartVariation(legsVariation, PersonAppearance.BodyPart.PartType.Legs);
                         }
-                        legsVariation.SetActive(k == (int)appearance.bodyType);
+                        legsVariation.SetActive(variationIdx == (int)appearance.bodyType);
                     }
                 }
             } else {
