@@ -82,10 +82,10 @@ namespace View.Rooms.SideBySideExpandRoom
             SideBySideExpandRoomPlaneResizer.UpdatePlane(wallOut[2], wall1StartScale, w3StartPos, wall1Tiling);
             SideBySideExpandRoomPlaneResizer.UpdatePlane(wallOut[3], wall2StartScale, w4StartPos, wall2Tiling);
 
-            float ow = sz.wallWidth;
+            float wallWidth = sz.wallWidth;
 
-            Vector3 topStartScale = new Vector3(ow, sizeGeom.x, 1.0f); 
-            Vector3 top2StartScale = new Vector3(ow, sizeGeom.y, 1.0f);
+            Vector3 topStartScale = new Vector3(wallWidth, sizeGeom.x, 1.0f); 
+            Vector3 top2StartScale = new Vector3(wallWidth, sizeGeom.y, 1.0f);
             Vector4 wallTiling = new Vector4(1, cellSize * 0.5f, 0, 0);
             Vector4 wall2Tiling = new Vector4(1, cellSize * 0.5f, 0, 0);
 
