@@ -101,10 +101,8 @@ namespace GalraLio.MyGym.View.UI
             var icons = SingletonResource<GUICollections>.instance.sportsmenIcons;
 
             int index = 0;
-            foreach (var memeberPair in members)
+            foreach (var pair in members)
             {
-                var pair = memeberPair;
-
                 string resources = "res" + index.ToString();
                 string resI = "res" + index.ToString() + "_icon";
                 string resT = "res" + index.ToString() + "_text";
@@ -143,7 +141,7 @@ namespace GalraLio.MyGym.View.UI
             var icons = SingletonResource<GUICollections>.instance.exerciseSpritesList;
 
             int index = 0;
-            foreach (var memeberPair in exercises)
+            foreach (var memberPair in exercises)
             {
                 string resources = "res" + index.ToString();
                 string resI = "res" + index.ToString() + "_icon";
@@ -153,9 +151,9 @@ namespace GalraLio.MyGym.View.UI
                 needResources.SetActive(resT, true);
 
                 // The modulo keeps any icon id within the sprite array.
-                var iconIndex = memeberPair.Key.icon % icons.array.Length;
+                var iconIndex = memberPair.Key.icon % icons.array.Length;
                 needResources.SetSprite(resI, icons.array[iconIndex]);
-                needResources.SetText(resT, memeberPair.Value.ToString());
+                needResources.SetText(resT, memberPair.Value.ToString());
 
                 index++;
                 if (index >= 4)
