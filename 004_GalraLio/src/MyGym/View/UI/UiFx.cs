@@ -169,8 +169,8 @@ namespace GalraLio.MyGym.View.UI
                         prefabs[i].GetComponent<Image>().sprite = sprite;
                     }
                     // Blocks further Custom calls until the last icon lands.
-                    var dealy = AddFx(type, list.Length, GetMousePos(), true);
-                    timePermission[type] = Time.time + dealy;
+                    var fxDuration = AddFx(type, list.Length, GetMousePos(), true);
+                    timePermission[type] = Time.time + fxDuration;
                 }
                 catch(Exception e)
                 {
@@ -196,8 +196,8 @@ namespace GalraLio.MyGym.View.UI
                     {
                         prefabs[i].GetComponent<Image>().sprite = sprite;
                     }
-                    var dealy = AddFx(type, count, GetMousePos(), true);
-                    timePermission[type] = Time.time + dealy;
+                    var fxDuration = AddFx(type, count, GetMousePos(), true);
+                    timePermission[type] = Time.time + fxDuration;
                 }
                 catch(Exception e)
                 {
@@ -247,8 +247,8 @@ namespace GalraLio.MyGym.View.UI
             {
                 startPos = GetMousePos();
             }
-            var dealy = AddFx(type, count, startPos, !startPosAtHeader);
-            timePermission[type] = Time.time + dealy;
+            var fxDuration = AddFx(type, count, startPos, !startPosAtHeader);
+            timePermission[type] = Time.time + fxDuration;
         }
 
         /// <summary>
