@@ -224,11 +224,11 @@ namespace GalraLio.MyGym.View
 
         private bool IsEnabledMixerGroup(string groupName)
         {
-            var v = 0f;
+            var value = 0f;
 
             if (audioMixer != null)
             {
-                audioMixer.GetFloat(groupName, out v);
+                audioMixer.GetFloat(groupName, out value);
             }
             else
             {
@@ -237,7 +237,7 @@ namespace GalraLio.MyGym.View
 
             // Treats the group as enabled only at exactly 0 dB; any other level, including -80,
             // counts as off.
-            return Mathf.Abs(v) < Mathf.Epsilon;
+            return Mathf.Abs(value) < Mathf.Epsilon;
         }
     }
 }
