@@ -257,9 +257,9 @@ namespace GalraLio.MyGym.View.UI
             {
                 // Cleared before invoking so a handler that reopens the window and sets a new
                 // callback is not wiped afterwards.
-                var on = OnOpenShop;
+                var callback = OnOpenShop;
                 OnOpenShop = null;
-                on();
+                callback();
             }
             else
             {
@@ -271,14 +271,14 @@ namespace GalraLio.MyGym.View.UI
         {
             // Shop and cancel are cleared too, so a confirmed prompt cannot later trigger a stale
             // shop or cancel action.
-            var on = OnConfirm;
+            var callback = OnConfirm;
             OnConfirm = null;
             OnOpenShop = null;
             OnCancel = null;
 
-            if (on != null)
+            if (callback != null)
             {
-                on();
+                callback();
             }
 
             // The handler may already have hidden or replaced the window; hide only if it is still
@@ -297,11 +297,11 @@ namespace GalraLio.MyGym.View.UI
         {
             OnConfirm = null;
             OnOpenShop = null;
-            var on = OnCancel;
+            var callback = OnCancel;
             OnCancel = null;
-            if (on != null)
+            if (callback != null)
             {
-                on();
+                callback();
             }
             Hide();
         }
