@@ -212,13 +212,13 @@ namespace GalraLio.MyGym.View.UI
 		    // Registered windows stay inactive unless they have no Window component or ask to be
 		    // preloaded on start.
 		    go.SetActive(w == null || w.NeedPreloadOnStart);
-		    var v = go.GetComponent<UIBaseView>();
-		    if (v != null) {
-					v.OnShow_WndManager = () =>
+		    var view = go.GetComponent<UIBaseView>();
+		    if (view != null) {
+					view.OnShow_WndManager = () =>
 					{
-						OnShow (v);
+						OnShow (view);
 					};
-					v.OnHide_WndManager = () =>
+					view.OnHide_WndManager = () =>
 					{
 						OnShowDefault ();
 					};
@@ -227,7 +227,7 @@ namespace GalraLio.MyGym.View.UI
 					if (wnds.ContainsKey (id)) {
 						Debug.LogError (String.Format ("Cannot have two windows with same type {0}. The first one is {1}, second: {2}", id, wnds[id].gameObject.name, mb.gameObject.name));
 					} else {
-						wnds.Add (id, v);
+						wnds.Add (id, view);
 					}
 		    } else {
 				Debug.LogError("WindowManager: object not inherited from UIBaseView");
