@@ -770,15 +770,15 @@ namespace GalraLio.MyGym.View.CameraHelpers
             if (eventSystem == null || ignoreMovementOverLayers.value == 0)
                 return false;
 
-            var d = new PointerEventData(eventSystem);
-            d.position = new Vector2(x, y);
+            var eventData = new PointerEventData(eventSystem);
+            eventData.position = new Vector2(x, y);
 
-            eventSystem.RaycastAll(d, ignoreCameraMovementHitsCache);
-            foreach (var c in ignoreCameraMovementHitsCache)
+            eventSystem.RaycastAll(eventData, ignoreCameraMovementHitsCache);
+            foreach (var hit in ignoreCameraMovementHitsCache)
             {
                 // Blocks a drag only when the UI hit is on one of ignoreMovementOverLayers. A zero
                 // mask disables the check.
-                if (c.isValid && c.gameObject != null && (1 << c.gameObject.layer & ignoreMovementOverLayers.value) != 0)
+                if (hit.isValid && hit.gameObject != null && (1 << hit.gameObject.layer & ignoreMovementOverLayers.value) != 0)
                     return true;
             }
 
