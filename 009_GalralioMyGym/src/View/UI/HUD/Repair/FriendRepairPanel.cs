@@ -35,7 +35,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
         protected override void Start()
         {
             base.Start();
-            EquipmentDeselected.AddListener(OnEquipDeselcted);
+            EquipmentDeselected.AddListener(OnEquipDeselected);
             EquipmentSelected.AddListener(OnEquipSelected);
         }
 
@@ -57,7 +57,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
             }
         }
 
-        private void OnEquipDeselcted(IEquipmentActor equipmentActor)
+        private void OnEquipDeselected(IEquipmentActor equipmentActor)
         {
             // Hides even when the deselected equipment is null.
             Hide();

@@ -22,7 +22,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
         protected override void Start()
         {
             base.Start();
-            EquipmentDeselected.AddListener(OnEquipDeselcted);
+            EquipmentDeselected.AddListener(OnEquipDeselected);
             EquipmentSelected.AddListener(OnEquipSelected);
         }
 
@@ -41,7 +41,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
             }
         }
 
-        private void OnEquipDeselcted(IEquipmentActor equipmentActor)
+        private void OnEquipDeselected(IEquipmentActor equipmentActor)
         {
             // Any deselection hides the panel whatever equipment it showed.
             Hide();

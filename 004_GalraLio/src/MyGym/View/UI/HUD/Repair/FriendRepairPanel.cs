@@ -38,7 +38,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
         {
             base.Start();
 
-            EquipmentDeselected.AddListener(OnEquipDeselcted);
+            EquipmentDeselected.AddListener(OnEquipDeselected);
             EquipmentSelected.AddListener(OnEquipSelected);
         }
 
@@ -61,7 +61,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
             }
         }
 
-        private void OnEquipDeselcted(IEquipmentActor equipmentActor)
+        private void OnEquipDeselected(IEquipmentActor equipmentActor)
         {
             // Hide runs on every deselect, even for equipment this panel never showed.
             Hide();

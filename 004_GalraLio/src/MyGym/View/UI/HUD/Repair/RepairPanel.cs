@@ -31,7 +31,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
         protected override void Start()
         {
             base.Start();
-            EquipmentDeselected.AddListener(OnEquipDeselcted);
+            EquipmentDeselected.AddListener(OnEquipDeselected);
             EquipmentSelected.AddListener(OnEquipSelected);
         }
 
@@ -57,7 +57,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Repair
         /// <summary>
         /// Hides for any deselected equipment, not only the one the panel was opened for.
         /// </summary>
-        private void OnEquipDeselcted(IEquipmentActor equipmentActor)
+        private void OnEquipDeselected(IEquipmentActor equipmentActor)
         {
             Hide();
         }
