@@ -143,9 +143,9 @@ namespace GalraLio.MyGym.View.UI.HUD.Skip
                 enabled = false;
                 OnTimeout();
             }
-            UpdateProgresssBar();
+            UpdateProgressBar();
         }
-        private void UpdateProgresssBar()
+        private void UpdateProgressBar()
         {
             // Endless or unknown totals, zero totals and time left above the total all give an
             // empty bar, which also avoids dividing by zero.
