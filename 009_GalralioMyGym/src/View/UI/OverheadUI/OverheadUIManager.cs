@@ -165,7 +165,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
 			{
 				// A sorting layer in the exceptions list takes the opposite of the default display
 				// mode.
-				var displayIcon = icon.IsVisible && CheckSortingLayervisibility(icon.SortingLayer);
+				var displayIcon = icon.IsVisible && CheckSortingLayerVisibility(icon.SortingLayer);
 
 				// update position and scale
 				if (displayIcon)
@@ -245,7 +245,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
 		/// </summary>
 		/// <param name="sortingLayerID"></param>
 		/// <returns></returns>
-		private bool CheckSortingLayervisibility(int sortingLayerID)
+		private bool CheckSortingLayerVisibility(int sortingLayerID)
 		{
 			return _sortingLayerExceptions.Contains(sortingLayerID) ? !_defaultDisplayMode : _defaultDisplayMode;
 		}

@@ -128,7 +128,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
                 {
                     // First check if current icon is visible currently
                     var visible = icon.IsVisible &&
-                                  CheckSortingLayervisibility(icon.SortingLayer);
+                                  CheckSortingLayerVisibility(icon.SortingLayer);
 
                     // Then compute its position
                     if (visible)
@@ -208,7 +208,7 @@ namespace GalraLio.MyGym.View.UI.OverheadUI
             forceUpdatePosition = true;
         }
 
-        private bool CheckSortingLayervisibility(int sortingLayerID)
+        private bool CheckSortingLayerVisibility(int sortingLayerID)
         {
             // An exception layer takes the opposite of the default: hidden when icons show by
             // default, shown when they are hidden.
