@@ -109,16 +109,16 @@ namespace View.Rooms.SideBySideExpandRoom
         /// </summary>
         public void UpdateVisibility(bool[] visibility)
         {
-            SetVisibible(0, visibility[0] || visibility[3]);
-            SetVisibible(1, visibility[0] || visibility[1]);
-            SetVisibible(2, visibility[1] || visibility[2]);
-            SetVisibible(3, visibility[2] || visibility[3]);
+            SetVisible(0, visibility[0] || visibility[3]);
+            SetVisible(1, visibility[0] || visibility[1]);
+            SetVisible(2, visibility[1] || visibility[2]);
+            SetVisible(3, visibility[2] || visibility[3]);
         }
 
         /// <summary>
         /// Base-top corners are never toggled and always stay visible.
         /// </summary>
-        private void SetVisibible(int idx, bool visibility)
+        private void SetVisible(int idx, bool visibility)
         {
             this.topCorner[idx].SetActive(visibility);
             for (int i = 0; i < 4; ++i)
