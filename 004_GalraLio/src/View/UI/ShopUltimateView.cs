@@ -67,7 +67,7 @@ namespace View.UI
         {
             // The close button calls the base hide directly and skips the back-button check in
             // HideByUserClick.
-            genericView.SetButtonCallback("btnClose", HideImmediotrnalyByUserClick);
+            genericView.SetButtonCallback("btnClose", HideImmediatelyByUserClick);
 
             itemsView = genericView.GetSubView("items");
 
@@ -296,11 +296,11 @@ namespace View.UI
             }
             else
             {
-                HideImmediotrnalyByUserClick();
+                HideImmediatelyByUserClick();
             }
         }
 
-        private void HideImmediotrnalyByUserClick()
+        private void HideImmediatelyByUserClick()
         {
             base.HideByUserClick();
         }
