@@ -38,7 +38,7 @@ namespace GalraLio.MyGym.View.UI.Base
         public void SetSelectedItem(T item, bool needUpdate = false)
         {
             selectedItem = item;
-            UpdateSelectection(needUpdate);
+            UpdateSelection(needUpdate);
         }
         /// <summary>
         /// Returns early if the count is unchanged, keeping current items and selection. Otherwise
@@ -89,7 +89,7 @@ namespace GalraLio.MyGym.View.UI.Base
             SetSelectedItem(item as T, true);
         }
 
-        protected void UpdateSelectection(bool needUpdate)
+        protected void UpdateSelection(bool needUpdate)
         {
             SetSelected(selectedItem);
             if (needUpdate)
