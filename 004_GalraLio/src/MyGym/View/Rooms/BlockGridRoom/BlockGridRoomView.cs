@@ -256,11 +256,11 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
         {
             if (wallSpriteRenderers != null && sprite != null)
             {
-                foreach (TiledSpriteRenderer tiledSprRendere in wallSpriteRenderers)
+                foreach (TiledSpriteRenderer tiledRenderer in wallSpriteRenderers)
                 {
                     // Keeps each renderer's size, anchor and offset. This preserves the per-block
                     // half-tile floor offset set in RebuildRoom.
-                    tiledSprRendere.SetTiling(tiledSprRendere.size, sprite, tiledSprRendere.tileAnchor, tiledSprRendere.tileOffset);
+                    tiledRenderer.SetTiling(tiledRenderer.size, sprite, tiledRenderer.tileAnchor, tiledRenderer.tileOffset);
                 }
                 lastWallSprite = sprite;
             }
@@ -269,9 +269,9 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
         {
             if (floorSpriteRenderers != null && sprite != null)
             {
-                foreach (TiledSpriteRenderer tiledSprRendere in floorSpriteRenderers)
+                foreach (TiledSpriteRenderer tiledRenderer in floorSpriteRenderers)
                 {
-                    tiledSprRendere.SetTiling(tiledSprRendere.size, sprite, tiledSprRendere.tileAnchor, tiledSprRendere.tileOffset);
+                    tiledRenderer.SetTiling(tiledRenderer.size, sprite, tiledRenderer.tileAnchor, tiledRenderer.tileOffset);
                 }
                 lastFloorSprite = sprite;
             }
