@@ -63,8 +63,8 @@ namespace GalraLio.MyGym.View.UI
 
             // Rows from the previous opening are hidden first; only the rows filled here become
             // visible again.
-            var needReources = genericView.GetSubView("needResources");
-            needReources.HideItems();
+            var needResources = genericView.GetSubView("needResources");
+            needResources.HideItems();
 
             var sportsmenIconsList = SingletonResource<GUICollections>.instance.sportsmenIcons;
 
@@ -75,14 +75,14 @@ namespace GalraLio.MyGym.View.UI
                 var resIconTag = resTag + "_icon";
                 var resTextTag = resTag + "_text";
 				
-                needReources.SetActive(resTag, true);
-                needReources.SetActive(resIconTag, true);
-                needReources.SetActive(resTextTag, true);
+                needResources.SetActive(resTag, true);
+                needResources.SetActive(resIconTag, true);
+                needResources.SetActive(resTextTag, true);
 				
                 // The sportsman type's numeric value is used as the index into the icon list.
                 var gymItem = sportsmenIconsList.items[(int)unit.sportsmanType];
-                needReources.SetSprite(resIconTag, gymItem.sprite);
-                needReources.SetText(resTextTag, "x" + unit.count);
+                needResources.SetSprite(resIconTag, gymItem.sprite);
+                needResources.SetText(resTextTag, "x" + unit.count);
 
                 resId++;
                 // At most four rows, res0 to res3, exist, so any extra members are dropped.
@@ -120,8 +120,8 @@ namespace GalraLio.MyGym.View.UI
                 header = Loc.Get("confirmNotEnoughRes");
             }
 
-            var needReources = genericView.GetSubView("needResources");
-            needReources.HideItems();
+            var needResources = genericView.GetSubView("needResources");
+            needResources.HideItems();
 
             var resId = 0;
 
@@ -133,12 +133,12 @@ namespace GalraLio.MyGym.View.UI
                 var resIconTag = resTag + "_icon";
                 var resTextTag = resTag + "_text";
                 
-                needReources.SetActive(resTag, true);
-                needReources.SetActive(resIconTag, true);
-                needReources.SetActive(resTextTag, true);
+                needResources.SetActive(resTag, true);
+                needResources.SetActive(resIconTag, true);
+                needResources.SetActive(resTextTag, true);
                 
-                needReources.SetSprite(resIconTag, Icons.Currencies.IconByType(currency.Type));
-                needReources.SetText(resTextTag, currency.Amount.ToString());
+                needResources.SetSprite(resIconTag, Icons.Currencies.IconByType(currency.Type));
+                needResources.SetText(resTextTag, currency.Amount.ToString());
 
                 resId++;
             }
@@ -149,12 +149,12 @@ namespace GalraLio.MyGym.View.UI
                 var resIconTag = resTag + "_icon";
                 var resTextTag = resTag + "_text";
 				
-                needReources.SetActive(resTag, true);
-                needReources.SetActive(resIconTag, true);
-                needReources.SetActive(resTextTag, true);
+                needResources.SetActive(resTag, true);
+                needResources.SetActive(resIconTag, true);
+                needResources.SetActive(resTextTag, true);
 
-                needReources.SetSprite(resIconTag, Storable.GetIcon(res.Type));
-                needReources.SetText(resTextTag, "x" + res.Amount);
+                needResources.SetSprite(resIconTag, Storable.GetIcon(res.Type));
+                needResources.SetText(resTextTag, "x" + res.Amount);
 
                 resId++;
                 if (resId >= 4) break;
