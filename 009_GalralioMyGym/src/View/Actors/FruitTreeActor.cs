@@ -34,7 +34,7 @@ namespace GalraLio.MyGym.View.Actors
 
         #endregion Fields
 
-        #region Implementaion
+        #region Implementation
 
         #region IFruitTreeActor
 
@@ -68,7 +68,7 @@ namespace GalraLio.MyGym.View.Actors
         /// </summary>
         private int realFruitsCount => fsm != null ? fsm.FsmVariables.GetFsmInt("FruitCount").Value : 0;
 
-        #endregion Implementaion
+        #endregion Implementation
 
         #region Public
 
