@@ -22,7 +22,7 @@ namespace GalraLio.MyGym.View.UI
         /// Builds display data for each exercise. The needs for one resource unit and one sportsman
         /// are hard-coded as "/1".
         /// </summary>
-        public SportTrainingViewData(List<SportExercise> exercises, IStorage storage, LogicSportsmen sportmanManager,
+        public SportTrainingViewData(List<SportExercise> exercises, IStorage storage, LogicSportsmen sportsmanManager,
 			LogicSportAgency sportAgencyLogic)
 		{
 			exercisesCount = exercises.Count;
@@ -35,7 +35,7 @@ namespace GalraLio.MyGym.View.UI
 				var resourceCount = storage.GetResourcesCount(exercise.needResource);
 
 				// Only sportsmen of the source type in these states count as ready to train.
-				var baseSportsmanCount = sportmanManager.GetSportsmanCount(exercise.trainFrom, null,
+				var baseSportsmanCount = sportsmanManager.GetSportsmanCount(exercise.trainFrom, null,
 						PersonState.Idle, PersonState.Entering, PersonState.ExerciseComplete );
 
 				var isSportsmanReadyToTrain = baseSportsmanCount > 0;
