@@ -67,7 +67,7 @@ namespace View.UI
         {
             // The close button calls the base hide directly and skips the back-button check in
             // HideByUserClick.
-            genericView.SetButtonCallback("btnClose", HideImmediotrnalyByUserClick);
+            genericView.SetButtonCallback("btnClose", HideImmediatelyByUserClick);
 
             itemsView = genericView.GetSubView("items");
 
@@ -96,11 +96,11 @@ namespace View.UI
 
             for (int i = 2; i < 6; i++)
             {
-                GameObject obj = Instantiate(list.gameObject);
-                obj.transform.SetParent(list.transform.parent, false);
-                ShopUltimateViewList l = obj.GetComponent<ShopUltimateViewList>();
-                Rename(l, i);
-                lists.Add(l);
+                GameObject listObject = Instantiate(list.gameObject);
+                listObject.transform.SetParent(list.transform.parent, false);
+                ShopUltimateViewList newList = listObject.GetComponent<ShopUltimateViewList>();
+                Rename(newList, i);
+                lists.Add(newList);
             }
         }
 
@@ -296,11 +296,11 @@ namespace View.UI
             }
             else
             {
-                HideImmediotrnalyByUserClick();
+                HideImmediatelyByUserClick();
             }
         }
 
-        private void HideImmediotrnalyByUserClick()
+        private void HideImmediatelyByUserClick()
         {
             base.HideByUserClick();
         }

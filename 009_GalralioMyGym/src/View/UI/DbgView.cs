@@ -120,7 +120,7 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
     private Transform dailyQuestNotificationTransform => genericView.GetTransform("notificationPanel_dailyQuestNotification");
     private Transform equipAssemblyNotificationTransform => genericView.GetTransform("notificationPanel_equipAssemblyNotification");
-    private Transform visitorFininshExerciseNotificationTransform => genericView.GetTransform("notificationPanel_visitorFininshExerciseNotification");
+    private Transform visitorFinishExerciseNotificationTransform => genericView.GetTransform("notificationPanel_visitorFininshExerciseNotification");
     private Transform resourceCooldownFinishNotificationTransform => genericView.GetTransform("notificationPanel_resourceCooldownFinishNotification");
     private Transform laneQuestCooldownFinishNotificationTransform => genericView.GetTransform("notificationPanel_laneQuestCooldownFinishNotification");
     private Transform laneQuestPrepareFinishNotificationTransform => genericView.GetTransform("notificationPanel_laneQuestPrepareFinishNotification");
@@ -229,7 +229,7 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
         // lookup runs on every change.
         dailyQuestNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => dailyQuestNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
         equipAssemblyNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => equipAssemblyNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
-        visitorFininshExerciseNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => visitorFininshExerciseNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
+        visitorFinishExerciseNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => visitorFinishExerciseNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
         resourceCooldownFinishNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => resourceCooldownFinishNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
         laneQuestCooldownFinishNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => laneQuestCooldownFinishNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
         laneQuestPrepareFinishNotificationTransform.GetComponentInChildren<Slider>().onValueChanged.AddListener((float v) => laneQuestPrepareFinishNotificationTransform.Find("DenominatorValue").GetComponent<Text>().text = v.ToString());
@@ -589,13 +589,13 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _twistThreshold.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
             // Parsing uses the current culture. Invalid input restores the text to the live value
             // instead of leaving a stale entry in the field.
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraMove.twistThreshold = val;
+                camCtrl.cameraMove.twistThreshold = parsed;
             }
             else
             {
@@ -605,11 +605,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _pinchThreshold.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraMove.pinchThreshold = val;
+                camCtrl.cameraMove.pinchThreshold = parsed;
             }
             else
             {
@@ -619,11 +619,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _moveMultiplier.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraMove.moveMultiplier = val;
+                camCtrl.cameraMove.moveMultiplier = parsed;
             }
             else
             {
@@ -638,11 +638,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _moveThreshold.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraMove.moveThreshold = val;
+                camCtrl.cameraMove.moveThreshold = parsed;
             }
             else
             {
@@ -652,11 +652,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _zoomMultiplier.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraZoom.zoomMultiplier = val;
+                camCtrl.cameraZoom.zoomMultiplier = parsed;
             }
             else
             {
@@ -666,11 +666,11 @@ public class DbgView : UIGenericMonoBehaviour, IDragHandler, IBeginDragHandler
 
         _rotationSpeed.onEndEdit.AddListener(value =>
         {
-            float val;
+            float parsed;
 
-            if (float.TryParse(value, out val))
+            if (float.TryParse(value, out parsed))
             {
-                camCtrl.cameraRotation.rotationSpeed = val;
+                camCtrl.cameraRotation.rotationSpeed = parsed;
             }
             else
             {

@@ -195,12 +195,12 @@ namespace GalraLio.MyGym.View.Actors
 
 		void ICharacterActor.Move(Destination destination, IMovementSettingsInfo movementSettingsInfo, Action<int, MovementResult> onMovementComplete)
 		{
-			Vector3 a;
-			if (navMeshAgent != null && navigationController != null && sharedDataProvider.GetWorldPositionForDestination(this, destination, out a))
+			Vector3 worldPos;
+			if (navMeshAgent != null && navigationController != null && sharedDataProvider.GetWorldPositionForDestination(this, destination, out worldPos))
 			{
 				movementDestination = destination;
-				movementWorldPosition = a;
-				a = CorrectMovementDestination(a, 0f);
+				movementWorldPosition = worldPos;
+				worldPos = CorrectMovementDestination(worldPos, 0f);
 				dynamicPositionUpdateTimeLeft = dynamicPositionUpdateRate;
 				PersonState state = personInfo.state;
 				NavigationController.LinkTraverseMode linkTraverseMode;
@@ -216,8 +216,8 @@ namespace GalraLio.MyGym.View.Actors
 					linkTraverseMode = NavigationController.LinkTraverseMode.Manual;
 					break;
 				}
-				int num = SelectNavMeshAgentAreaMask(state);
-				jobsQueue.QueueJob(StartMovementJob(a, movementSettingsInfo, linkTraverseMode, num, onMovementComplete));
+				int areaMask = SelectNavMeshAgentAreaMask(state);
+				jobsQueue.QueueJob(StartMovementJob(worldPos, movementSettingsInfo, linkTraverseMode, areaMask, onMovementComplete));
 			}
 			else
 			{
@@ -386,9 +386,9 @@ namespace GalraLio.MyGym.View.Actors
 			// both radii times the multiplier along the direction to position.
 			if (distanceMultiplier != 0f)
 			{
-				Vector3 vector = position - base.transform.position;
-				float d = otherAgentRadius * distanceMultiplier + navigationAgentRadius * distanceMultiplier;
-				result = base.transform.position + vector.normalized * d;
+				Vector3 direction = position - base.transform.position;
+				float distance = otherAgentRadius * distanceMultiplier + navigationAgentRadius * distanceMultiplier;
+				result = base.transform.position + direction.normalized * distance;
 			}
 			return result;
 		}
@@ -427,25 +427,24 @@ namespace GalraLio.MyGym.View.Actors
 
 		private void UpdateVisibility()
 		{
-			int num;
+			int layer;
 			// Queued, N00 and leaving characters stay on their own layer regardless of display
 			// mode; others move to the Hidden layer when not visible. The portrait subtree keeps
 			// its own layer.
 			if (personInfo != null && (personInfo.state == PersonState.InQueue || personInfo.state == PersonState.N00 || personInfo.state == PersonState.Leaving))
 			{
-				num = originalLayer;
+				layer = originalLayer;
 			}
 			else
 			{
-				num = ((displayMode == DisplayMode.Hidden) ? LayerMask.NameToLayer("Hidden") : originalLayer);
+				layer = ((displayMode == DisplayMode.Hidden) ? LayerMask.NameToLayer("Hidden") : originalLayer);
 			}
-			int num2 = num;
-			base.gameObject.layer = num2;
-			foreach (Transform transform in base.transform)
+			base.gameObject.layer = layer;
+			foreach (Transform child in base.transform)
 			{
-				if (!(portrait != null) || !object.ReferenceEquals(transform, portrait.transform))
+				if (portrait == null || !object.ReferenceEquals(child, portrait.transform))
 				{
-					transform.SetLayerRecursive(num2);
+					child.SetLayerRecursive(layer);
 				}
 			}
 		}
@@ -501,7 +500,7 @@ namespace GalraLio.MyGym.View.Actors
 		{
 			bool useExtendedIdleAnimation = personInfo.useExtendedIdleAnimation;
 			// Both branches pass -1 as the animation index.
-			SetAnimation(useExtendedIdleAnimation ? CharacterBodyController.animCategoryIdleComplete : CharacterBodyController.animCategoryIdlePassive, useExtendedIdleAnimation ? -1 : -1, 1f);
+			SetAnimation(useExtendedIdleAnimation ? CharacterBodyController.animCategoryIdleComplete : CharacterBodyController.animCategoryIdlePassive, -1, 1f);
 		}
 
 		/// <summary>
@@ -510,11 +509,11 @@ namespace GalraLio.MyGym.View.Actors
 		/// </summary>
 		private void ReportMovementCompleteResult(MovementResult result, Action<int, MovementResult> newOnMovementComplete = null)
 		{
-			Action<int, MovementResult> action = onMovementComplete;
+			Action<int, MovementResult> pendingCallback = onMovementComplete;
 			onMovementComplete = null;
-			if (action != null)
+			if (pendingCallback != null)
 			{
-				action(id, result);
+				pendingCallback(id, result);
 			}
 			if (newOnMovementComplete != null)
 			{
@@ -705,8 +704,8 @@ namespace GalraLio.MyGym.View.Actors
 			// The target counts as reached when it lies within the agent's stopping distance;
 			// Mathf.Epsilon keeps the test strict when stoppingDistance is zero, so a target at
 			// the current position never starts navigation.
-			float distaneMagnitude = distanceVector.magnitude;
-			if (distaneMagnitude > Math.Max(navMeshAgent.stoppingDistance, Mathf.Epsilon))
+			float distance = distanceVector.magnitude;
+			if (distance > Math.Max(navMeshAgent.stoppingDistance, Mathf.Epsilon))
 			{
 				float speed = GetMovementSpeed(movementSettingsInfo.mode);
 				NavigationController.NavigationResult startNavigationResult = navigationController.StartNavigation(targetWorldPos, speed, linkTraverseMode, movementSettingsInfo.priorityDelta, areaMask);
@@ -733,8 +732,8 @@ namespace GalraLio.MyGym.View.Actors
 							if (direction != Vector3.zero)
 							{
 								Quaternion toRotation = Quaternion.LookRotation(direction);
-								float num = Quaternion.Angle(toRotation, base.transform.rotation);
-								if (num > 0f)
+								float angle = Quaternion.Angle(toRotation, base.transform.rotation);
+								if (angle > 0f)
 								{
 									// The agent's own rotation is paused so it does not fight the
 									// tween; it is restored unconditionally below, even on
@@ -742,7 +741,7 @@ namespace GalraLio.MyGym.View.Actors
 									navMeshAgent.updateRotation = false;
 									// Duration scales with the angle to turn; for example at 180
 									// degrees per second a 90 degree turn takes 0.5 seconds.
-									float time = 1f / actorSettings.moveStartRotationSpeed * num;
+									float time = 1f / actorSettings.moveStartRotationSpeed * angle;
 									rotateTweenId = LeanTween.rotate(base.gameObject, toRotation.eulerAngles, time).id;
 								}
 							}
@@ -787,7 +786,7 @@ namespace GalraLio.MyGym.View.Actors
 						// earlier move with UpdatedDestination, then chains the new callback so it
 						// fires once OnNavigationComplete or a stop reports the final result.
 						ReportMovementCompleteResult(MovementResult.UpdatedDestination, null);
-						this.onMovementComplete = (Action<int, MovementResult>)Delegate.Combine(this.onMovementComplete, onMovementComplete);
+						this.onMovementComplete += onMovementComplete;
 					}
 				}
 				else if (startNavigationResult == NavigationController.NavigationResult.Failed)
@@ -806,7 +805,7 @@ namespace GalraLio.MyGym.View.Actors
 				// Close targets skip pathfinding; when quickInterpolationDistance is positive and
 				// the gap still exceeds it, the actor glides there instead of snapping or standing
 				// still, then always reports Complete.
-				if (runtimeCharacterSetupData.csd.quickInterpolationDistance > Mathf.Epsilon && distaneMagnitude > runtimeCharacterSetupData.csd.quickInterpolationDistance)
+				if (runtimeCharacterSetupData.csd.quickInterpolationDistance > Mathf.Epsilon && distance > runtimeCharacterSetupData.csd.quickInterpolationDistance)
 				{
 					NavigationPoint navPoint = new NavigationPoint(targetWorldPos, base.transform.rotation, runtimeCharacterSetupData.csd.quickInterpolationTime, runtimeCharacterSetupData.csd.quickInterpolationTime);
 					yield return navPoint.InterpolateTo(base.gameObject, null, null);
@@ -949,11 +948,11 @@ namespace GalraLio.MyGym.View.Actors
 			// within the current room.
 			if (onCharacterActorPositionUpdated != null)
 			{
-                RoomCoordinates arg = roomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded(base.transform.localPosition);
-				float arg2 = base.transform.localRotation.eulerAngles.y;
+                RoomCoordinates coords = roomConductor.coordsMapper.ConvertPositionToRoomCoordinatesRounded(base.transform.localPosition);
+				float eulerY = base.transform.localRotation.eulerAngles.y;
 				if (onCharacterActorPositionUpdated != null)
 				{
-					onCharacterActorPositionUpdated(id, arg, arg2);
+					onCharacterActorPositionUpdated(id, coords, eulerY);
 				}
 			}
 		}
@@ -971,10 +970,10 @@ namespace GalraLio.MyGym.View.Actors
 			{
 				// The cursor is handed back to its remembered parent before being hidden, since it
 				// came from a shared pool.
-				RememberParent component = assignedCursor.GetComponent<RememberParent>();
-				if (component != null)
+				RememberParent rememberParent = assignedCursor.GetComponent<RememberParent>();
+				if (rememberParent != null)
 				{
-					component.ResetParent(false);
+					rememberParent.ResetParent(false);
 				}
 				assignedCursor.SetActive(false);
 				assignedCursor = null;
@@ -983,20 +982,20 @@ namespace GalraLio.MyGym.View.Actors
 
 		private void DoLookAt(Vector3 worldLookAtPosition, float rotationSpeed, Action onComplete = null)
 		{
-			Vector3 a = worldLookAtPosition - base.transform.position;
-			a.y = 0f;
-			if (a != Vector3.zero)
+			Vector3 direction = worldLookAtPosition - base.transform.position;
+			direction.y = 0f;
+			if (direction != Vector3.zero)
 			{
-				a.Normalize();
-				Quaternion toRotation = Quaternion.LookRotation(a);
+				direction.Normalize();
+				Quaternion toRotation = Quaternion.LookRotation(direction);
 				// A speed of zero or less turns instantly; otherwise the turn is queued as a job
 				// and onComplete is passed to it instead of being called here.
 				if (rotationSpeed > 0f)
 				{
-					float num = Quaternion.Angle(toRotation, base.transform.rotation);
-					if (num > 0f)
+					float angle = Quaternion.Angle(toRotation, base.transform.rotation);
+					if (angle > 0f)
 					{
-						float time = 1f / rotationSpeed * num;
+						float time = 1f / rotationSpeed * angle;
 						jobsQueue.QueueJob(LookAtJob(time, toRotation.eulerAngles, onComplete));
 						return;
 					}
@@ -1036,8 +1035,8 @@ namespace GalraLio.MyGym.View.Actors
 		{
 			// The mode index is clamped into the speeds array, so an out-of-range mode uses the
 			// first or last speed; an empty array still throws.
-			int num = Math.Min(actorSettings.movementSpeeds.Length - 1, Math.Max(0, (int)mode));
-			return actorSettings.movementSpeeds[num];
+			int speedIdx = Math.Min(actorSettings.movementSpeeds.Length - 1, Math.Max(0, (int)mode));
+			return actorSettings.movementSpeeds[speedIdx];
 		}
 
         /// <summary>

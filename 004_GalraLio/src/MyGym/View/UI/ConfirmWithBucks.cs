@@ -101,10 +101,8 @@ namespace GalraLio.MyGym.View.UI
             var icons = SingletonResource<GUICollections>.instance.sportsmenIcons;
 
             int index = 0;
-            foreach (var memeberPair in members)
+            foreach (var pair in members)
             {
-                var pair = memeberPair;
-
                 string resources = "res" + index.ToString();
                 string resI = "res" + index.ToString() + "_icon";
                 string resT = "res" + index.ToString() + "_text";
@@ -143,7 +141,7 @@ namespace GalraLio.MyGym.View.UI
             var icons = SingletonResource<GUICollections>.instance.exerciseSpritesList;
 
             int index = 0;
-            foreach (var memeberPair in exercises)
+            foreach (var memberPair in exercises)
             {
                 string resources = "res" + index.ToString();
                 string resI = "res" + index.ToString() + "_icon";
@@ -153,9 +151,9 @@ namespace GalraLio.MyGym.View.UI
                 needResources.SetActive(resT, true);
 
                 // The modulo keeps any icon id within the sprite array.
-                var iconIndex = memeberPair.Key.icon % icons.array.Length;
+                var iconIndex = memberPair.Key.icon % icons.array.Length;
                 needResources.SetSprite(resI, icons.array[iconIndex]);
-                needResources.SetText(resT, memeberPair.Value.ToString());
+                needResources.SetText(resT, memberPair.Value.ToString());
 
                 index++;
                 if (index >= 4)
@@ -259,9 +257,9 @@ namespace GalraLio.MyGym.View.UI
             {
                 // Cleared before invoking so a handler that reopens the window and sets a new
                 // callback is not wiped afterwards.
-                var on = OnOpenShop;
+                var callback = OnOpenShop;
                 OnOpenShop = null;
-                on();
+                callback();
             }
             else
             {
@@ -273,14 +271,14 @@ namespace GalraLio.MyGym.View.UI
         {
             // Shop and cancel are cleared too, so a confirmed prompt cannot later trigger a stale
             // shop or cancel action.
-            var on = OnConfirm;
+            var callback = OnConfirm;
             OnConfirm = null;
             OnOpenShop = null;
             OnCancel = null;
 
-            if (on != null)
+            if (callback != null)
             {
-                on();
+                callback();
             }
 
             // The handler may already have hidden or replaced the window; hide only if it is still
@@ -299,11 +297,11 @@ namespace GalraLio.MyGym.View.UI
         {
             OnConfirm = null;
             OnOpenShop = null;
-            var on = OnCancel;
+            var callback = OnCancel;
             OnCancel = null;
-            if (on != null)
+            if (callback != null)
             {
-                on();
+                callback();
             }
             Hide();
         }

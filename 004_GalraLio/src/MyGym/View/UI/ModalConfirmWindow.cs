@@ -128,25 +128,25 @@ namespace GalraLio.MyGym.View.UI
 
         public void OnCancelClick()
         {
-            Action action = onCancel;
+            Action callback = onCancel;
             onCancel = null;
             onConfirm = null;
             Hide();
-            if (action != null)
+            if (callback != null)
             {
-                action();
+                callback();
             }
         }
 
         public void OnConfirmClick()
         {
-            Action action = onConfirm;
+            Action callback = onConfirm;
             onCancel = null;
             onConfirm = null;
             Hide();
-            if (action != null)
+            if (callback != null)
             {
-                action();
+                callback();
             }
         }
 
@@ -205,10 +205,10 @@ namespace GalraLio.MyGym.View.UI
 
         private void SetIcon(ModalConfirmWindow.IconType iconType)
         {
-            int num = (int)iconType;
-            if (icons != null && num < icons.Length && icons[num] != null)
+            int iconIdx = (int)iconType;
+            if (icons != null && iconIdx < icons.Length && icons[iconIdx] != null)
             {
-                spriteIcon = icons[num];
+                spriteIcon = icons[iconIdx];
             }
         }
 

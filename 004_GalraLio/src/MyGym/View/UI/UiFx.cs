@@ -169,8 +169,8 @@ namespace GalraLio.MyGym.View.UI
                         prefabs[i].GetComponent<Image>().sprite = sprite;
                     }
                     // Blocks further Custom calls until the last icon lands.
-                    var dealy = AddFx(type, list.Length, GetMousePos(), true);
-                    timePermission[type] = Time.time + dealy;
+                    var fxDuration = AddFx(type, list.Length, GetMousePos(), true);
+                    timePermission[type] = Time.time + fxDuration;
                 }
                 catch(Exception e)
                 {
@@ -196,8 +196,8 @@ namespace GalraLio.MyGym.View.UI
                     {
                         prefabs[i].GetComponent<Image>().sprite = sprite;
                     }
-                    var dealy = AddFx(type, count, GetMousePos(), true);
-                    timePermission[type] = Time.time + dealy;
+                    var fxDuration = AddFx(type, count, GetMousePos(), true);
+                    timePermission[type] = Time.time + fxDuration;
                 }
                 catch(Exception e)
                 {
@@ -247,8 +247,8 @@ namespace GalraLio.MyGym.View.UI
             {
                 startPos = GetMousePos();
             }
-            var dealy = AddFx(type, count, startPos, !startPosAtHeader);
-            timePermission[type] = Time.time + dealy;
+            var fxDuration = AddFx(type, count, startPos, !startPosAtHeader);
+            timePermission[type] = Time.time + fxDuration;
         }
 
         /// <summary>
@@ -333,8 +333,7 @@ namespace GalraLio.MyGym.View.UI
             Vector2 movePos;
             var rect = this.transform as RectTransform;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, cam, out movePos);
-            var startPos = new Vector3(movePos.x, movePos.y, 0);
-            return startPos;
+            return new Vector3(movePos.x, movePos.y, 0);
         }
 
         /// <summary>
@@ -356,15 +355,15 @@ namespace GalraLio.MyGym.View.UI
             {
                 Debug.LogError("Sprite is NULL");
             }
-            GameObject obj = new GameObject("spriteObject", typeof(Image), typeof(CanvasGroup));
-            Image image = obj.GetComponent<Image>();
+            GameObject spriteObject = new GameObject("spriteObject", typeof(Image), typeof(CanvasGroup));
+            Image image = spriteObject.GetComponent<Image>();
             image.rectTransform.sizeDelta = new Vector2(sizeOfImage, sizeOfImage);
             image.raycastTarget = false;
             image.sprite = sprite;
-            obj.transform.SetParent(this.transform, false);
-            obj.transform.localPosition = Vector3.zero;
-            obj.SetActive(false);
-            return obj;
+            spriteObject.transform.SetParent(this.transform, false);
+            spriteObject.transform.localPosition = Vector3.zero;
+            spriteObject.SetActive(false);
+            return spriteObject;
         }
 
         private string coinsValue { set { genericView.SetActive("coinsValue", true); } }

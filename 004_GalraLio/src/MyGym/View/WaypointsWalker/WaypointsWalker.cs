@@ -142,16 +142,16 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
 
                                 Vector3 closest = FindClosestPointOnLine(p.position, t.position, tPos);
 
-                                Vector3 closestCLess = closest - tPos;
+                                Vector3 toClosest = closest - tPos;
                                 // If the walker already lies on the segment no fix-up is made.
-                                if(closestCLess != Vector3.zero && closestCLess.sqrMagnitude > Mathf.Epsilon) {
+                                if(toClosest != Vector3.zero && toClosest.sqrMagnitude > Mathf.Epsilon) {
                                     // Fix-up route
                                     fixupPreviousWaypoint = new Waypoint(tPos, transform.rotation);
                                     fixupPreviousWaypoint.rotationSpeed = p.rotationSpeed;
 
                                     // The fix-up target faces from the walker toward the closest
                                     // point on the segment.
-                                    fixupTargetWaypoint = new Waypoint(closest, Quaternion.LookRotation(closestCLess.normalized));
+                                    fixupTargetWaypoint = new Waypoint(closest, Quaternion.LookRotation(toClosest.normalized));
                                     fixupTargetWaypoint.rotationSpeed = t.rotationSpeed;
 
                                     // Init fix-up param
@@ -274,20 +274,17 @@ namespace GalraLio.MyGym.View.WaypointsWalker {
         /// </summary>
         static Vector3 FindClosestPointOnLine(Vector3 vA, Vector3 vB, Vector3 vPoint) {
             // Linear algebra
-            Vector3 vVector1 = vPoint - vA;
-            Vector3 vVector2 = (vB - vA).normalized;
+            Vector3 toPoint = vPoint - vA;
+            Vector3 direction = (vB - vA).normalized;
 
-            float d = Vector3.Distance(vA, vB);
-            float t = Vector3.Dot(vVector2, vVector1);
+            float length = Vector3.Distance(vA, vB);
+            float t = Vector3.Dot(direction, toPoint);
 
             // Check to see if the point is outside line segment
             if(t <= 0) return vA;
-            if(t >= d) return vB;
+            if(t >= length) return vB;
 
-            Vector3 vVector3 = vVector2 * t;
-            Vector3 vClosestPoint = vA + vVector3;
-
-            return vClosestPoint;
+            return vA + direction * t;
         }
 
         #endregion

@@ -132,7 +132,7 @@ namespace GalraLio.MyGym.View.UI.Windows.News
                     var currencyReward = new CurrencyReward(currency, null, false);
                     Rewarder.GiveReward(currencyReward);
                     // The callback is optional, and a null callback is skipped.
-                    collectingCalback?.Invoke(currencyReward);
+                    collectingCallback?.Invoke(currencyReward);
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace GalraLio.MyGym.View.UI.Windows.News
                 IsAcquired = news.IsAcquired,
                 entry = news,
                 Rewarder = rewarder,
-                collectingCalback=collectingCallback,
+                collectingCallback=collectingCallback,
             };
         }
 
@@ -185,8 +185,8 @@ namespace GalraLio.MyGym.View.UI.Windows.News
         {
             // Compare-exchange retry loop: a subscription made concurrently is retried rather than
             // lost.
-            add { PropertyChangedEventHandler handler2, handler = propertyChanged; do { handler2 = handler; PropertyChangedEventHandler handler3 = (PropertyChangedEventHandler) Delegate.Combine(handler2, value); handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, handler3, handler2); } while (handler != handler2); }
-            remove { PropertyChangedEventHandler handler2, handler = propertyChanged; do { handler2 = handler; PropertyChangedEventHandler handler3 = (PropertyChangedEventHandler) Delegate.Remove(handler2, value); handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, handler3, handler2); } while (handler != handler2); }
+            add { PropertyChangedEventHandler expected, current = propertyChanged; do { expected = current; PropertyChangedEventHandler updated = (PropertyChangedEventHandler) Delegate.Combine(expected, value); current = System.Threading.Interlocked.CompareExchange(ref propertyChanged, updated, expected); } while (current != expected); }
+            remove { PropertyChangedEventHandler expected, current = propertyChanged; do { expected = current; PropertyChangedEventHandler updated = (PropertyChangedEventHandler) Delegate.Remove(expected, value); current = System.Threading.Interlocked.CompareExchange(ref propertyChanged, updated, expected); } while (current != expected); }
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace GalraLio.MyGym.View.UI.Windows.News
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private ItemPriceViewModel currenciesRewards;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private IRewarder rewarder;
         private NewsEntry entry;
-        private Action<CurrencyReward> collectingCalback;
+        private Action<CurrencyReward> collectingCallback;
         #endregion
     }
 
