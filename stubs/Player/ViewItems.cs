@@ -249,7 +249,7 @@ namespace HeadlessPlayer
 
         /// <summary>
         /// The components looked up by a method that passes its first text parameter, as the alias,
-        /// to a UIGenericView alias method (e.g. BindBackgroundClick(string component)); null if
+        /// to a UIGenericView alias method (e.g. BindBackgroundClick(string alias)); null if
         /// it does not.
         /// </summary>
         private static List<Type> PassedOn(MethodBase method)
