@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using MyGym.Tests.Jobs;
+using MyGym.Tests.Gameplay;
 using Xunit;
 
 namespace MyGym.Tests.Start

@@ -27,7 +27,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-namespace MyGym.Tests.Jobs
+namespace MyGym.Tests.Gameplay
 {
     /// <summary>
     /// Shop and gym building: equipment, sport resources, interiors, room

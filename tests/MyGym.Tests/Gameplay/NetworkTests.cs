@@ -39,7 +39,7 @@ using strange.extensions.injector.api;
 using UnityEngine;
 using Xunit;
 
-namespace MyGym.Tests.Jobs
+namespace MyGym.Tests.Gameplay
 {
     /// <summary>
     /// The network, server and social features, played in the running game
@@ -172,7 +172,7 @@ namespace MyGym.Tests.Jobs
 
         private string ProfileId => game.Get<LocallySavedData>().ProfileId;
 
-        // ------------------------------------------------------------------ jobs
+        // ------------------------------------------------------------------ tests
 
         [Fact]
         public void BootGetsTheServersFromTheBootFile()

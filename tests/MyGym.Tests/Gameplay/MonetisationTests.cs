@@ -28,7 +28,7 @@ using UnityEngine.Purchasing;
 using GalraLio.Utils;
 using Xunit;
 
-namespace MyGym.Tests.Jobs
+namespace MyGym.Tests.Gameplay
 {
     /// <summary>
     /// Monetisation: the in-app store, bank purchases, pending purchases, ads,

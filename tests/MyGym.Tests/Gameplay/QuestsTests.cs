@@ -22,7 +22,7 @@ using GalraLio.Utils;
 using GalraLio.MyGym.View.UI;
 using Xunit;
 
-namespace MyGym.Tests.Jobs
+namespace MyGym.Tests.Gameplay
 {
     /// <summary>
     /// Visitors, quests and rewards, played in the running game.

@@ -30,7 +30,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-namespace MyGym.Tests.Jobs
+namespace MyGym.Tests.Gameplay
 {
     /// <summary>
     /// The feature buildings, played through the facades their
