@@ -11,7 +11,7 @@ namespace GalraLio.MyGym.Logic.Shop.Items
         public override Lock GetLock()
         {
             // Locked only while the item's required level exceeds the player's level, so reaching
-            // exactly that level unlocks it; the cast gives the conditional a common Lock type.
+            // exactly that level unlocks it; the Lock return type types the conditional.
             return Cost.level > PlayerProfile.level ? new LevelLock(Cost.level) : new NoLock();
         }
 
