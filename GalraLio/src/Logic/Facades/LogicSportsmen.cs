@@ -251,10 +251,10 @@ namespace Logic.Facades
 
 		public bool CanAdd()
 		{
-			int leavingCount = GetSportsmanCount(null, null, Data.Person.PersonState.Leaving, Data.Person.PersonState.Sentenced);
+			int beyondFilterCount = GetSportsmanCount(null, null, Data.Person.PersonState.Leaving, Data.Person.PersonState.Sentenced);
 			// Sentenced and leaving sportsmen don't hold a slot. With capacity 10, 12 members and
 			// 3 of them leaving, 9 < 10 and one more can be added.
-			return GetSportsmenCapacity() > members.Count() - leavingCount;
+			return GetSportsmenCapacity() > members.Count() - beyondFilterCount;
 		}
 
 		public void WarnSportRoomFull()
