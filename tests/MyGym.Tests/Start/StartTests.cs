@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using MyGym.Tests.Gameplay;
+using MyGym.Tests.Jobs;
 using Xunit;
 
 namespace MyGym.Tests.Start

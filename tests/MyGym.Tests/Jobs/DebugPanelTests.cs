@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// The debug panel of the development build (DbgView, opened by the HUD's cheats button),

@@ -27,7 +27,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// Shop and gym building: equipment, sport resources, interiors, room

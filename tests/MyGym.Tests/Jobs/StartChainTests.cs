@@ -29,7 +29,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// The game scene's start and the chain after the launch (legal check, splash, tutorials,

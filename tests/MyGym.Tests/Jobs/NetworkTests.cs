@@ -39,7 +39,7 @@ using strange.extensions.injector.api;
 using UnityEngine;
 using Xunit;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// The network, server and social features, played in the running game

@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 // The game, the engine stand-in and the data tables are one per process: the tests run in turn.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// The game started once, in this process, as the README's start does (the Player stand-in's

@@ -22,7 +22,7 @@ using GalraLio.Utils;
 using GalraLio.MyGym.View.UI;
 using Xunit;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// Visitors, quests and rewards, played in the running game.

@@ -36,7 +36,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using GameStartedData = Logic.FacadesBase.GameStartedData;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// The add-ons (juice bar, trainers, wheel of fortune, Xmas), notifications and the SDK glue,

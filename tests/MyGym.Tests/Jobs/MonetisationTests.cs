@@ -28,7 +28,7 @@ using UnityEngine.Purchasing;
 using GalraLio.Utils;
 using Xunit;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// Monetisation: the in-app store, bank purchases, pending purchases, ads,

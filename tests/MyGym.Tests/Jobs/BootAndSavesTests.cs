@@ -26,7 +26,7 @@ using MyGym.Tests.Start;
 using UnityEngine.Headless;
 using Xunit;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// Boot and saves: the application's start chain, the launch from a save, the reload after a

@@ -30,7 +30,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-namespace MyGym.Tests.Gameplay
+namespace MyGym.Tests.Jobs
 {
     /// <summary>
     /// The feature buildings, played through the facades their
