@@ -47,7 +47,7 @@ namespace GalraLio.MyGym.Addons.Xmas.UI.Windows
                 
                 switch (value)
                 {
-                    case WarningReason.TimeIsNotEnough:
+                    case WarningReason.NotYetTimeToUnpack:
                         textToSet = Loc.Get("XmasNotYetTimeToUnpack");
                         break;
                     case WarningReason.AlreadyGivenToThisFriend:
