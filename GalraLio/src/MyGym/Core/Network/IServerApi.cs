@@ -54,6 +54,6 @@ namespace GalraLio.MyGym.Core.Network
 		/// Both pid and key go to the server. The result is wrapped in GetClientIdResponseData.
 		/// </summary>
 		Task<ApiResponse<GenericResponseStatus, GetClientIdResponseData>> GetCidAsync(string pid, string key);
-		Task<ApiResponse<SendFriendsStatus, PostFriendsResponseData>> SendFriends(UserSocialInfo info);
+		Task<ApiResponse<SendFriendsStatus>> SendFriends(UserSocialInfo info);
 	}
 }

@@ -53,8 +53,8 @@ namespace GalraLio.MyGym.Core.Network
 
         // PUBLIC METHODS ------------------------------------------------------
 
-        public async Task<ApiResponse<SendFriendsStatus, PostFriendsResponseData>> SendFriends(UserSocialInfo info) => await NetworkCore
-            .SendAsync(new PostFriendsRequest(info));
+        public async Task<ApiResponse<SendFriendsStatus>> SendFriends(UserSocialInfo info) => await NetworkCore
+            .SendAsync(new PostFriendsRequest(info.Network.ToString(), info.Id, info.Name, info.Email, info.Friends?.ToArray()));
         public async Task<ApiResponse<GetLeaderboardStatus, LeaderboardResponseData>> GetLeaderboardAsync(int index, bool friendsOnly, string id) => await NetworkCore
             .SendAsync(new GetLeaderboardRequest(index,friendsOnly,id));
         public async Task<ApiResponse<GenericResponseStatus, PossibleFriendsResponseData>> GetPossibleFriendsAsync() => await NetworkCore
