@@ -1,11 +1,11 @@
 namespace GalraLio.MyGym.Logic.Quests.Tutorial.CutScenes {
     
 	/// <summary>
-	/// This property is not an override, so code reading the base member does not see "Camera".
+	/// Cut scene that uses the camera transition named "Camera".
 	/// </summary>
 	public class IntroCutScene : BaseCutScene {
 		
-		protected string cameraTransitionName
+		protected override string cameraTransitionName
 		{
 			get { return "Camera"; }
 		}
