@@ -301,6 +301,22 @@ namespace MyGym.Tests.Jobs
             Assert.Equal(3, wallet.GetAmountOf(CurrencyType.Xmas18Candies));
         }
 
+        // The unpack window (the tree's tap in the unpack phase opens it) hides the HUD while it is
+        // open and gives it back as it was when it closes.
+        [Fact]
+        public void XmasGiftWindowHidesTheHudUntilItCloses()
+        {
+            var hud = UnityEngine.Object.FindObjectOfType<GalraLio.MyGym.View.UI.HUD.HUD>();
+            var before = hud.Mode;
+            Assert.NotEqual(GalraLio.MyGym.View.UI.HUD.HUDMode.None, before);
+            game.Get<WindowRequestSignal>().Dispatch(new GalraLio.MyGym.View.UI.WindowTypes.ChristmasGift());
+            game.Frames(2);
+            Assert.Equal(GalraLio.MyGym.View.UI.HUD.HUDMode.None, hud.Mode);
+            game.Dispatch("WindowHideRequest");
+            game.Frames(2);
+            Assert.Equal(before, hud.Mode);
+        }
+
         [Fact]
         public void XmasTreeFollowsTheEventTimeline()
         {

@@ -157,9 +157,9 @@ namespace GalraLio.MyGym.Modules.Xmas.UI.Windows
             var hud = GameObject.FindObjectOfType<MyGym.View.UI.HUD.HUD>();
 
             if (enable)
-                hud.ModeSelectStrategy.TryToBlatanlySetHudModeTo(MyGym.View.UI.HUD.HUDMode.None);
-            else
                 hud.ModeSelectStrategy.SetPreviousMode();
+            else
+                hud.ModeSelectStrategy.TryToBlatanlySetHudModeTo(MyGym.View.UI.HUD.HUDMode.None);
 
             var openers = GameObject.FindObjectsOfType<MyGym.View.UI.HUD.Elements.Buttons.HudWindowOpener>();
             foreach (var opener in openers)
