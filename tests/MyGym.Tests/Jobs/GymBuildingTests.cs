@@ -540,6 +540,32 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// A floor builder of the Club's (on a canvas of its own) reset again after a tile was
+        /// painted: the tile painted again is laid under the new floor root.
+        /// </summary>
+        [Fact]
+        public void FloorBuilderResetAgainLaysATileAgainUnderItsNewRoot()
+        {
+            var view = game.Get<IRoomManager>().GetView(RoomType.Club);
+            var canvas = new GameObject("FloorCanvas").AddComponent<Canvas>();
+            try
+            {
+                var builder = new GalraLio.MyGym.View.Rooms.BlockGridRoom.FloorBuilder(canvas, view.RoomConductor, view.RoomObject.transform);
+                var floor = new GalraLio.Shared.Utils.Identifiable<Sprite>(Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero));
+                builder.Reset();
+                builder.PaintTile(new RoomCoordinates(0, 0), floor);
+                builder.Reset();
+                builder.PaintTile(new RoomCoordinates(0, 0), floor);
+
+                Assert.Same(floor.Thing, Assert.Single(builder.FloorParent.GetComponentsInChildren<Image>(true)).sprite);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(canvas.gameObject);
+            }
+        }
+
+        /// <summary>
         /// The call the rooms presenter makes when the player confirms an expand: the
         /// level gate holds it back, then the Club grows by a block for coins and a resource and
         /// its style rises.

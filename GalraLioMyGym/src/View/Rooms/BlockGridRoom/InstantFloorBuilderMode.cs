@@ -24,7 +24,8 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
         
         /// <summary>
         /// Reuses an existing "Instant" child so repeated resets do not stack containers; a new one
-        /// gets the WorldFloor layer.
+        /// gets the WorldFloor layer and an empty tile cache, as the old tiles went with the old
+        /// root.
         /// </summary>
         public override void Reset() 
         {
@@ -34,12 +35,13 @@ namespace GalraLio.MyGym.View.Rooms.BlockGridRoom
                 parent = new GameObject(parentName).AddComponent<RectTransform>();
                 parent.transform.SetParent(Builder.FloorParent, false);
                 parent.gameObject.layer = LayerMask.NameToLayer(layerName); 
+                tiles.Clear();
             }
         }
 
         /// <summary>
-        /// Cache of created tiles; entries are never removed here, so a coordinate keeps its Image
-        /// once created.
+        /// Cache of created tiles; a coordinate keeps its Image until a reset makes a new
+        /// container.
         /// </summary>
         private System.Collections.Generic.IDictionary<RoomCoordinates, Image> tiles = new System.Collections.Generic.Dictionary<RoomCoordinates, Image>();
 
