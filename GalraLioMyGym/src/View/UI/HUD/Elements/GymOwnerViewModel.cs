@@ -256,12 +256,12 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
         }
 
         /// <summary>
-        /// Handles any follower change, not only this owner's. Player is read without a null check,
-        /// so a signal before Setup would throw.
+        /// Handles any follower change, not only this owner's. Before Setup there is no owner yet, so
+        /// only the follow button is re-checked.
         /// </summary>
         private void OnFollowerChanged(Player player)
         {
-            if (player.NetworkId == Player.NetworkId)
+            if (Player != null && player.NetworkId == Player.NetworkId)
             {
                 SetPlayerType(player.Type);
             }

@@ -109,7 +109,7 @@ namespace GalraLio.MyGym.View.UI.HUD.Elements
 
             // A change for this owner updates the buttons. A new followee elsewhere can use up
             // follow capacity, so only CanBeFollowed is rechecked.
-            if (player.NetworkId == Player.NetworkId)
+            if (Player != null && player.NetworkId == Player.NetworkId)
             {
                 SetPlayerType(player.Type);
             }
