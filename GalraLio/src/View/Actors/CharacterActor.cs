@@ -1080,6 +1080,12 @@ namespace View.Actors
                     // Navigation starts before the turn tween, so the character already moves
                     // while it turns toward the first steering target.
                     navigationController.NavigateTo(path, movementSpeed, movementSettingsInfo.priorityDelta, areaMask);
+
+                    // Any previous callback receives UpdatedDestination, and the new one is stored
+                    // before the turn to receive the final result from OnNavigationComplete or
+                    // StopMovement, also when a short move ends while the character still turns.
+                    ReportMovementCompleteResult(MovementResult.UpdatedDestination);
+                    this.onMovementComplete = onMovementComplete;
                     if (actorSettings.moveStartRotationSpeed > 0f)
                     {
                         var walkingDirection = (navMeshAgent.steeringTarget - transform.position).normalized;
@@ -1105,11 +1111,6 @@ namespace View.Actors
                             }
                         }
                     }
-
-                    // Any previous callback receives UpdatedDestination, and the new one is stored
-                    // to receive the final result from OnNavigationComplete or StopMovement.
-                    ReportMovementCompleteResult(MovementResult.UpdatedDestination);
-                    this.onMovementComplete = onMovementComplete;
                 }
                 else
                 {
