@@ -27,6 +27,10 @@ namespace UnityEngine.Events
         internal Delegate[] Snapshot() { return m_Calls.ToArray(); }
 
         public void RemoveAllListeners() { m_Calls.Clear(); }
+
+        // The calls set up in the editor: this build has no scene files, and a scene's calls are
+        // added at run time (the Player adds a prefab's so), so the calls added are counted.
+        public int GetPersistentEventCount() { return m_Calls.Count; }
     }
 
     [Serializable]

@@ -312,6 +312,36 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Two sliding panels side by side whose hide event has no call set up (as the editor
+        /// leaves it): the second one shown hides the first, which goes off.
+        /// </summary>
+        [Fact]
+        public void SlidingPanelWithNoHideCallGoesOffWhenItsSiblingShows()
+        {
+            var parent = new GameObject("Panels");
+            try
+            {
+                var panels = new[] { "First", "Second" }.Select(name =>
+                {
+                    var panel = new GameObject(name).AddComponent<GalraLio.MyGym.View.UI.HUD.ExerciseSelector.ExerciseSelectorPanel>();
+                    panel.transform.SetParent(parent.transform, false);
+                    panel.onHide = new UnityEngine.Events.UnityEvent();
+                    return panel;
+                }).ToArray();
+                game.Frames(1);
+                panels[0].Show();
+                panels[1].Show();
+
+                Assert.True(panels[1].IsShown);
+                Assert.False(panels[0].gameObject.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(parent);
+            }
+        }
+
+        /// <summary>
         /// A move without the HUD's edit mode (its panels have no art here): a machine's actor
         /// set down on a free cell hands its placement to the equipment manager, which keeps it.
         /// </summary>

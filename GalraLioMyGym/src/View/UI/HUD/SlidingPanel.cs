@@ -73,16 +73,17 @@ namespace GalraLio.MyGym.View.UI.HUD
         {
             if (IsShown)
             {
-                // When onHide exists it must deactivate the object itself; only a missing handler
-                // triggers the direct SetActive(false).
+                // When onHide has a call set up in the editor, that call must deactivate the object
+                // itself; without one the object is deactivated here.
                 enabled = false;
-                if (onHide != null)
+                if (onHide != null && onHide.GetPersistentEventCount() > 0)
                 {
                     onHide.Invoke();
                 }
                 else
                 {
                     gameObject.SetActive(false);
+                    onHide?.Invoke();
                 }
             }
         }
