@@ -312,6 +312,36 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Two sliding panels side by side whose hide event has no call set up (as the editor
+        /// leaves it): the second one shown hides the first, which goes off.
+        /// </summary>
+        [Fact]
+        public void SlidingPanelWithNoHideCallGoesOffWhenItsSiblingShows()
+        {
+            var parent = new GameObject("Panels");
+            try
+            {
+                var panels = new[] { "First", "Second" }.Select(name =>
+                {
+                    var panel = new GameObject(name).AddComponent<GalraLio.MyGym.View.UI.HUD.ExerciseSelector.ExerciseSelectorPanel>();
+                    panel.transform.SetParent(parent.transform, false);
+                    panel.onHide = new UnityEngine.Events.UnityEvent();
+                    return panel;
+                }).ToArray();
+                game.Frames(1);
+                panels[0].Show();
+                panels[1].Show();
+
+                Assert.True(panels[1].IsShown);
+                Assert.False(panels[0].gameObject.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(parent);
+            }
+        }
+
+        /// <summary>
         /// A move without the HUD's edit mode (its panels have no art here): a machine's actor
         /// set down on a free cell hands its placement to the equipment manager, which keeps it.
         /// </summary>
@@ -537,6 +567,32 @@ namespace MyGym.Tests.Jobs
             // The wall paint the Club keeps (and saves) for a sector of its walls.
             int WallOf(GalraLio.MyGym.View.Rooms.BlockGridRoom.Walls.WallSector sector) =>
                 rooms.Get(RoomType.Club).Blocks.Single(b => b.Coordinates == sector.Id.RoomBlock).Serialize().walls[sector.Id.SerializedValue()];
+        }
+
+        /// <summary>
+        /// A floor builder of the Club's (on a canvas of its own) reset again after a tile was
+        /// painted: the tile painted again is laid under the new floor root.
+        /// </summary>
+        [Fact]
+        public void FloorBuilderResetAgainLaysATileAgainUnderItsNewRoot()
+        {
+            var view = game.Get<IRoomManager>().GetView(RoomType.Club);
+            var canvas = new GameObject("FloorCanvas").AddComponent<Canvas>();
+            try
+            {
+                var builder = new GalraLio.MyGym.View.Rooms.BlockGridRoom.FloorBuilder(canvas, view.RoomConductor, view.RoomObject.transform);
+                var floor = new GalraLio.Shared.Utils.Identifiable<Sprite>(Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero));
+                builder.Reset();
+                builder.PaintTile(new RoomCoordinates(0, 0), floor);
+                builder.Reset();
+                builder.PaintTile(new RoomCoordinates(0, 0), floor);
+
+                Assert.Same(floor.Thing, Assert.Single(builder.FloorParent.GetComponentsInChildren<Image>(true)).sprite);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(canvas.gameObject);
+            }
         }
 
         /// <summary>
