@@ -331,6 +331,39 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// A machine a visitor is on the way to is taken into edit mode; the visitor's exercise is
+        /// then cancelled: the machine is free again and stays in edit mode (only a start ends it).
+        /// </summary>
+        [Fact]
+        public void CancelledPendingExerciseLeavesTheMachineInEditMode()
+        {
+            Give(100.Of<FitBucks>());
+            var equipment = game.Get<IEquipmentManager>();
+            var free = game.Get<IRoomManager>().GetView(RoomType.Club).RoomConductor.FindFreeSpace(new RoomCoordinates(1, 1), GalraLio.MyGym.View.Rooms.FindPlacementOptions.None);
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(1, free);
+            var machine = equipment.FindEquipmentById(id);
+            machine.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+            equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
+            Assert.True(machine.SchedulePendingExercise());
+            try
+            {
+                Assert.True(equipment.EditEquipmentRequest(id));
+
+                Assert.True(machine.CancelPendingExercise());
+
+                Assert.Equal(EquipmentState.Idle, machine.state);
+                Assert.Equal(id, equipment.editingEquipmentId);
+            }
+            finally
+            {
+                machine.CancelPendingExercise();
+                equipment.EditEquipmentRequest(EquipmentData.InvalidId);
+                game.Frames(2);
+            }
+        }
+
+        /// <summary>
         /// The search for a free place for a bought machine, from where the room view starts
         /// it (the room's far corner): with the Club's floor locked but for its first column, a
         /// one-cell machine is given a place in that column.

@@ -257,7 +257,7 @@ namespace Logic.Estate
 
                 if ( !abort )
                 {
-                    StaticEvent<EquipmentStartPendingExerciseEvent.Delegate, Equipment>.Send( this );
+                    StaticEvent<EquipmentCancelPendingExerciseEvent.Delegate, Equipment>.Send( this );
                 }
             }
         }

@@ -443,9 +443,7 @@ namespace GalraLio.MyGym.Logic.Estate
 			{
 				ChangeState(EquipmentState.Idle);
 
-				// Sends the start-pending event again here, so listeners tell start and cancel
-				// apart by the state.
-				EquipmentStartPendingExerciseEvent.Send(this);
+				EquipmentCancelPendingExerciseEvent.Send(this);
 				return true;
 			}
 			return false;
@@ -652,7 +650,7 @@ namespace GalraLio.MyGym.Logic.Estate
 			public delegate void Delegate(Equipment equipment);
 		}
 
-		public class EquipmentCancelPendingExerciseEvent : StaticEvent<EquipmentStartPendingExerciseEvent.Delegate, Equipment>
+		public class EquipmentCancelPendingExerciseEvent : StaticEvent<EquipmentCancelPendingExerciseEvent.Delegate, Equipment>
 		{
 			public delegate void Delegate(Equipment equipment);
 		}

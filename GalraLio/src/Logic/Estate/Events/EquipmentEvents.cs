@@ -17,7 +17,7 @@ namespace Logic.Estate.Events
 
     public class EquipmentStartPendingExerciseEvent : StaticEvent<EquipmentStartPendingExerciseEvent.Delegate, Equipment> { public delegate void Delegate( Equipment equipment ); }
     public class EquipmentSwitchPendingExerciseEvent : StaticEvent<EquipmentSwitchPendingExerciseEvent.Delegate, Equipment> { public delegate void Delegate( Equipment equipment ); }
-    public class EquipmentCancelPendingExerciseEvent : StaticEvent<EquipmentStartPendingExerciseEvent.Delegate, Equipment> { public delegate void Delegate( Equipment equipment ); }
+    public class EquipmentCancelPendingExerciseEvent : StaticEvent<EquipmentCancelPendingExerciseEvent.Delegate, Equipment> { public delegate void Delegate( Equipment equipment ); }
     /// <summary>
     /// restored is true when a workout resumes after load. Equipment always sends a speed of 1.0.
     /// </summary>

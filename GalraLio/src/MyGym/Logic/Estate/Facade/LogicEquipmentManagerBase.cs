@@ -229,7 +229,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 			StaticEvent<Events.EquipmentStateChangedEvent.Delegate, Equipment, EquipmentState, EquipmentState>.Event += OnEquipmentStateChangedEvent;
 			StaticEvent<Events.EquipmentStartPendingExerciseEvent.Delegate, Equipment>.Event += OnEquipmentStartPendingExerciseEvent;
 			StaticEvent<Events.EquipmentSwitchPendingExerciseEvent.Delegate, Equipment>.Event += OnEquipmentSwitchPendingExerciseEvent;
-			StaticEvent<Events.EquipmentStartPendingExerciseEvent.Delegate, Equipment>.Event += OnEquipmentCancelPendingExerciseEvent;
+			StaticEvent<Events.EquipmentCancelPendingExerciseEvent.Delegate, Equipment>.Event += OnEquipmentCancelPendingExerciseEvent;
 			StaticEvent<EquipmentStartExerciseEvent.Delegate, Equipment, int, float>.Event += OnEquipmentStartExerciseEvent;
 			StaticEvent<EquipmentSwitchExerciseEvent.Delegate, Equipment, int, float>.Event += OnEquipmentSwitchExerciseEvent;
 			StaticEvent<EquipmentEndExerciseEvent.Delegate, Equipment>.Event += OnEquipmentEndExerciseEvent;
@@ -255,7 +255,7 @@ namespace GalraLio.MyGym.Logic.Estate.Facade
 			StaticEvent<Events.EquipmentStateChangedEvent.Delegate, Equipment, EquipmentState, EquipmentState>.Event -= OnEquipmentStateChangedEvent;
 			StaticEvent<Events.EquipmentStartPendingExerciseEvent.Delegate, Equipment>.Event -= OnEquipmentStartPendingExerciseEvent;
 			StaticEvent<Events.EquipmentSwitchPendingExerciseEvent.Delegate, Equipment>.Event -= OnEquipmentSwitchPendingExerciseEvent;
-			StaticEvent<Events.EquipmentStartPendingExerciseEvent.Delegate, Equipment>.Event -= OnEquipmentCancelPendingExerciseEvent;
+			StaticEvent<Events.EquipmentCancelPendingExerciseEvent.Delegate, Equipment>.Event -= OnEquipmentCancelPendingExerciseEvent;
 			StaticEvent<EquipmentStartExerciseEvent.Delegate, Equipment, int, float>.Event -= OnEquipmentStartExerciseEvent;
 			StaticEvent<EquipmentSwitchExerciseEvent.Delegate, Equipment, int, float>.Event -= OnEquipmentSwitchExerciseEvent;
 			StaticEvent<EquipmentEndExerciseEvent.Delegate, Equipment>.Event -= OnEquipmentEndExerciseEvent;
