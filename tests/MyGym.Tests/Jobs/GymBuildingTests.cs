@@ -364,6 +364,22 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// A repair given on a friend's machine (the signal their repair panel sends at 100 %) is
+        /// reported to analytics as help provided, not as help requested.
+        /// </summary>
+        [Fact]
+        public void HelpProvidedOnAFriendsMachineIsReportedAsProvided()
+        {
+            int from = game.Output.Length;
+
+            game.Get<FixHelpProvided>().Dispatch(7);
+
+            var output = game.Output.Substring(from);
+            Assert.Contains("event Fix Help Provided {Equipment ID=7}", output);
+            Assert.DoesNotContain("Fix Help Requested", output);
+        }
+
+        /// <summary>
         /// The search for a free place for a bought machine, from where the room view starts
         /// it (the room's far corner): with the Club's floor locked but for its first column, a
         /// one-cell machine is given a place in that column.

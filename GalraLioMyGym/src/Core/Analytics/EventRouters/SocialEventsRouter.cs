@@ -57,8 +57,7 @@ namespace GalraLio.MyGym.Core.Analytics.EventRouters
 
         private void OnFixHelpProvided(int id)
         {
-            // Sends the same event name as OnFixHelpRequested but without the Level parameter.
-            Analytics.GameEvent("Fix Help Requested", new GameEventParam("Equipment ID", id));
+            Analytics.GameEvent("Fix Help Provided", new GameEventParam("Equipment ID", id));
         }
 
         private void OnFixHelpRequested(int id)

@@ -78,13 +78,9 @@ namespace GalraLio.MyGym.Core.Analytics.EventRouters
                                 new GameEventParam("Level", PlayerProfile.level));
         }
 
-        /// <summary>
-        /// The event name is the same as OnFixHelpRequested, so the two are told apart only by the
-        /// missing Level parameter.
-        /// </summary>
         void OnFixHelpProvided(int id)
         {
-            Analytics.GameEvent("Fix Help Requested",
+            Analytics.GameEvent("Fix Help Provided",
                                 new GameEventParam("Equipment ID", id));
         }
 
