@@ -5,6 +5,7 @@ using GalraLio.MyGym.Data.Estate;
 using GalraLio.MyGym.DataProcessing.CSV;
 using GalraLio.MyGym.Logic.Currencies;
 using GalraLio.MyGym.Logic.Shop.Items;
+using GalraLio.MyGym.Logic.SpecialOffers;
 using GalraLio.MyGym.Logic.Storables;
 using Newtonsoft.Json;
 using Xunit;
@@ -110,6 +111,20 @@ namespace MyGym.Tests.Data
             Assert.Equal(2, resource.Amount);
             Assert.Equal(3, price.Level);
             Assert.False(price.IsFree);
+        }
+
+        [Fact]
+        public void SpecialOfferJsonWithAContentsListKeepsOneContentPerInApp()
+        {
+            var offer = JsonConvert.DeserializeObject<SpecialOfferInfo>(
+                "{\"id\":\"two\",\"inapps\":[\"a\",\"b\"],\"contents\":[{\"coins\":1},{\"coins\":2}]}");
+
+            Assert.Equal(new[] { "a", "b" }, offer.InAppIds);
+            Assert.Equal(new[] { 1, 2 }, offer.Contents.Select(c => c.Coins));
+
+            // An offer with neither content field holds one empty content.
+            offer = JsonConvert.DeserializeObject<SpecialOfferInfo>("{\"id\":\"none\",\"inapp\":\"a\"}");
+            Assert.Equal(0, Assert.Single(offer.Contents).Coins);
         }
     }
 }

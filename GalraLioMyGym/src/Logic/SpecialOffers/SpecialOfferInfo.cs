@@ -50,11 +50,10 @@ namespace GalraLio.MyGym.Logic.SpecialOffers
         #endregion
 
         /// <summary>
-        /// Defaults keep Limit, Conditions and Content non-null when the JSON omits them.
+        /// Defaults keep Limit and Conditions non-null when the JSON omits them.
         /// </summary>
         public SpecialOfferInfo()
         {
-            Content = new SpecialOfferContent();
             Limit = new TimeTrigger();
             Conditions = new List<Trigger>();
         }
@@ -73,7 +72,8 @@ namespace GalraLio.MyGym.Logic.SpecialOffers
             InAppId = inAppId;
             InAppIds = inAppIds;
 
-            var content = Content;
+            // With neither content field given, the offer holds one empty content.
+            var content = Content ?? (Contents == null ? new SpecialOfferContent() : null);
             var contents = Contents;
             MoveOneToMany(ref content, ref contents);
             Content = content;
