@@ -657,6 +657,28 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// A storage filled up to its capacity says that one more resource does not fit.
+        /// </summary>
+        [Fact]
+        public void FullStorageDoesNotAcceptAnotherResource()
+        {
+            var storage = game.Get<IStorage>();
+            var wrench = Storable.OfType<Wrench>();
+            int room = storage.CapacityAvailable;
+            Profile.AddResource(wrench, room, new SpendingInfo("Test", "Test"), true);
+            try
+            {
+                Assert.True(storage.IsFull);
+
+                Assert.False(storage.CanAcceptResourcesCompletely(new System.Collections.Generic.Dictionary<StorableType, int> { { wrench, 1 } }));
+            }
+            finally
+            {
+                storage.SpendResource(wrench, new SpendingInfo("Test", "Test"), room);
+            }
+        }
+
+        /// <summary>
         /// The storage window (drawn from its prefab, no updates) asked for again while it is open
         /// is on screen once, not a second copy over the first.
         /// </summary>

@@ -96,9 +96,7 @@ namespace GalraLio.MyGym.Logic.Storables {
                 return true;
             }
             int resourcesCount = 0;
-            // Returns true when collection is blocked, so callers are not stopped by this check in
-            // that state.
-            if (!CanCollect) return true;
+            if (!CanCollect) return false;
 
             foreach (KeyValuePair<StorableType, int> resource in requiredResources) {
                 StorageBalance.ResourceBalance resourceBalance;
