@@ -361,6 +361,55 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// A machine a visitor is on the way to is taken into edit mode; the visitor's exercise is
+        /// then cancelled: the machine is free again and stays in edit mode (only a start ends it).
+        /// </summary>
+        [Fact]
+        public void CancelledPendingExerciseLeavesTheMachineInEditMode()
+        {
+            Give(100.Of<FitBucks>());
+            var equipment = game.Get<IEquipmentManager>();
+            var free = game.Get<IRoomManager>().GetView(RoomType.Club).RoomConductor.FindFreeSpace(new RoomCoordinates(1, 1), GalraLio.MyGym.View.Rooms.FindPlacementOptions.None);
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(1, free);
+            var machine = equipment.FindEquipmentById(id);
+            machine.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+            equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
+            Assert.True(machine.SchedulePendingExercise());
+            try
+            {
+                Assert.True(equipment.EditEquipmentRequest(id));
+
+                Assert.True(machine.CancelPendingExercise());
+
+                Assert.Equal(EquipmentState.Idle, machine.state);
+                Assert.Equal(id, equipment.editingEquipmentId);
+            }
+            finally
+            {
+                machine.CancelPendingExercise();
+                equipment.EditEquipmentRequest(EquipmentData.InvalidId);
+                game.Frames(2);
+            }
+        }
+
+        /// <summary>
+        /// A repair given on a friend's machine (the signal their repair panel sends at 100 %) is
+        /// reported to analytics as help provided, not as help requested.
+        /// </summary>
+        [Fact]
+        public void HelpProvidedOnAFriendsMachineIsReportedAsProvided()
+        {
+            int from = game.Output.Length;
+
+            game.Get<FixHelpProvided>().Dispatch(7);
+
+            var output = game.Output.Substring(from);
+            Assert.Contains("event Fix Help Provided {Equipment ID=7}", output);
+            Assert.DoesNotContain("Fix Help Requested", output);
+        }
+
+        /// <summary>
         /// The search for a free place for a bought machine, from where the room view starts
         /// it (the room's far corner): with the Club's floor locked but for its first column, a
         /// one-cell machine is given a place in that column.
@@ -660,6 +709,28 @@ namespace MyGym.Tests.Jobs
                 gui.buyWithResources.Hide();
                 gui.confirmWnd.Hide();
                 game.Frames(2);
+            }
+        }
+
+        /// <summary>
+        /// A storage filled up to its capacity says that one more resource does not fit.
+        /// </summary>
+        [Fact]
+        public void FullStorageDoesNotAcceptAnotherResource()
+        {
+            var storage = game.Get<IStorage>();
+            var wrench = Storable.OfType<Wrench>();
+            int room = storage.CapacityAvailable;
+            Profile.AddResource(wrench, room, new SpendingInfo("Test", "Test"), true);
+            try
+            {
+                Assert.True(storage.IsFull);
+
+                Assert.False(storage.CanAcceptResourcesCompletely(new System.Collections.Generic.Dictionary<StorableType, int> { { wrench, 1 } }));
+            }
+            finally
+            {
+                storage.SpendResource(wrench, new SpendingInfo("Test", "Test"), room);
             }
         }
 
