@@ -8,6 +8,8 @@ using GalraLio.MyGym.Core.Legal;
 using GalraLio.MyGym.Core.Network;
 using GalraLio.MyGym.Core.Network.Core;
 using GalraLio.MyGym.Core.Network.Friends;
+using GalraLio.MyGym.Core.Network.Requests;
+using GalraLio.MyGym.Core.Network.Requests.Social;
 using GalraLio.MyGym.Core.Social;
 using GalraLio.MyGym.Core.Social.Networks;
 using GalraLio.MyGym.Core.Strange.Signals;
@@ -324,6 +326,55 @@ namespace MyGym.Tests.Jobs
                 else Wait(device.Write(null, deviceSave));
             }
             Assert.Equal(ProfileId, Wait(game.Get<IServerApi>().GetSocialStatus(SocialNetworkType.Facebook, id)).Result.Id);
+        }
+
+        /// <summary>The game's server api, whose status request with the linked profile's save fails (a server error).</summary>
+        public class DetailedStatusFails : System.Reflection.DispatchProxy
+        {
+            public IServerApi Server;
+
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+            {
+                if (method.Name == nameof(IServerApi.GetSocialStatus) && (bool)args[2])
+                    return Task.FromResult(new ApiResponse<GenericResponseStatus, GetSocialStatusResponseData>
+                        { GenericStatus = GenericNetworkStatus.ConnectionFailed });
+                return method.Invoke(Server, args);
+            }
+        }
+
+        [Fact]
+        public void FacebookLoginEndsUnsyncedWhenTheLinkedSaveDoesNotCome()
+        {
+            // The Facebook account is linked to another profile and the server fails the second
+            // status request, the one with that profile's save: the login ends signed in but not
+            // synced, so the next login is not blocked.
+            var other = OtherPlayer();
+            UploadGym(other);
+            var facebook = game.Get<ISocialManager>().Get<FacebookNetwork>();
+            var api = game.Get<IServerApi>();
+            var id = Wait(facebook.GetUserDataAsync()).userId;
+            Assert.True(Wait(other.RelinkSocialNetworkAsync(SocialNetworkType.Facebook, id)).IsOk);
+            var failing = System.Reflection.DispatchProxy.Create<IServerApi, DetailedStatusFails>();
+            ((DetailedStatusFails)(object)failing).Server = api;
+            var legal = GiveConsent();
+            game.Get<IPlayerProfileManager>().wasFBConnected = true;
+            facebook.ServerApi = failing;
+            try
+            {
+                var login = facebook.LoginAndSync(game.Get<IUserLegal>());
+                WaitUntil(() => login.IsCompleted, "the login did not end");
+                Assert.Null(login.Exception);
+                Assert.Equal(SocialNetworkState.LoggedIn, facebook.State);
+            }
+            finally
+            {
+                facebook.ServerApi = api;
+                Assert.True(Wait(api.RelinkSocialNetworkAsync(SocialNetworkType.Facebook, id)).IsOk);
+                var again = facebook.LoginAndSync(game.Get<IUserLegal>());
+                WaitUntil(() => again.IsCompleted, "the next login did not end");
+                RestoreLegal(legal);
+            }
+            Assert.Equal(SocialNetworkState.LoggedInAndSynced, facebook.State);
         }
 
         [Fact]

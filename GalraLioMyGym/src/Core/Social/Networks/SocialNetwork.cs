@@ -174,6 +174,13 @@ namespace GalraLio.MyGym.Core.Social.Networks
             // conflict solver can choose between the two saves.
             var detailedResponse = await ServerApi.GetSocialStatus(Type, idInNetwork, detailedResponse: true);
 
+            if (!detailedResponse.IsOk)
+            {
+                UnityEngine.Debug.LogWarning($"Failed to sync {Type} with server, aborting");
+                State = SocialNetworkState.LoggedIn;
+                return;
+            }
+
             await SocialConflictSolver.SolveSocialConflict(Type, detailedResponse.Result.RawSave, idInNetwork);
 
             CompleteSyncing();
