@@ -217,6 +217,82 @@ namespace MyGym.Tests.Jobs
             Assert.True(game.Get<ISocialManager>().IsInitialized);
         }
 
+        /// <summary>A command binder that counts the releases of the commands it runs.</summary>
+        private class ReleaseCounter : strange.extensions.command.impl.CommandBinder
+        {
+            public int Releases;
+
+            public override void ReleaseCommand(strange.extensions.command.api.ICommand command)
+            {
+                Releases++;
+                base.ReleaseCommand(command);
+            }
+        }
+
+        [Fact]
+        public void SessionCommandIsReleasedOnceWhileTheLoginKeepsFailing()
+        {
+            // No server answers the session command's logins: the first failure releases the
+            // command, so the start goes on offline, and the retries five seconds apart release it
+            // no more.
+            const string host = "http://127.0.0.1:9";
+            var settings = new NetworkSettings();
+            settings.Prepare();
+            // The game's settings, with the host, as a copy: the loaded asset is the game's own.
+            var data = UnityEngine.Object.Instantiate(settings.Data);
+            data.hosts = new List<string> { host };
+            typeof(GalraLio.MyGym.Core.Strange.Entities.InspectorSettings<NetworkCoreSettings>).GetProperty("Data").SetValue(settings, data);
+            var model = new Game
+            {
+                SwitchGameState = new SwitchGameState(), ApplicationPausedSignal = new ApplicationPausedSignal(),
+                ReloadGym = new ReloadGym(), ReloadGameCompletely = new ReloadGameCompletely(),
+            };
+            model.Init();
+            model.SwitchGameState.Dispatch(GameState.Game);
+            var saved = new LocallySavedData { Game = model };
+            saved.InitWithClientId("offline-" + Guid.NewGuid().ToString("N"));
+            var session = new Session { LocallySavedData = saved };
+            session.NetworkCore = new XNetworkCore
+            {
+                NetworkStatusChanged = new NetworkStatusChanged(), NetworkSettings = settings,
+                JsonSerializerSettings = game.Get<JsonSerializerSettings>(), Session = session, Game = model, LocallySavedData = saved,
+            };
+            session.Controller = new ServerApi { NetworkCore = session.NetworkCore, Session = session, LocallySavedData = saved, NetworkSettings = settings };
+
+            var command = new TryToStartNetworkSessionCommand();
+            game.Get<IInjectionBinder>().injector.Inject(command);
+            command.Session = session;
+            command.Game = model;
+            var binder = new ReleaseCounter();
+            command.commandBinder = binder;
+            int Failures() => game.Output.Split('\n').Count(l => l.StartsWith("Login request result: ConnectionFailed", StringComparison.Ordinal));
+            int failures = Failures();
+            // Frames on the clock: the attempts are five seconds apart.
+            void Run(double seconds, Func<bool> done)
+            {
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+                {
+                    game.Frames(1);
+                    Thread.Sleep(50);
+                }
+            }
+            command.Execute();
+            try
+            {
+                Run(15, () => Failures() == failures + 2);
+                Assert.Equal(failures + 2, Failures());
+                game.Frames(2);
+                Assert.Equal(1, binder.Releases);
+            }
+            finally
+            {
+                // The loop ends at its check after the wait.
+                model.Mode = GameMode.DemoLevel;
+                Run(5.5, () => false);
+            }
+        }
+
         [Fact]
         public void SessionLogsInAgainOnlyWhenItHasNoLogin()
         {

@@ -38,8 +38,9 @@ namespace GalraLio.MyGym.Strange.Commands.Technical
                 Messaging.Init();
                 return;
             }
-            // Retained because the loop awaits across frames; each failed attempt calls Release,
-            // so the loop may go on after the command is released.
+            // Retained because the loop awaits across frames; the first failed attempt releases it,
+            // so the start goes on offline while the loop keeps trying, and no later attempt
+            // releases it again.
             Retain();
             while (Application.isPlaying && Game.IsInMainMode && Game.HasStarted)
             {
@@ -56,10 +57,10 @@ namespace GalraLio.MyGym.Strange.Commands.Technical
                     {
                         await AutoLoginToSocialNetworks();
                     }
-                    Release();
+                    if (retain) Release();
                     return;
                 }
-                Release();
+                if (retain) Release();
                 // Wait five seconds between login attempts so a failing server is not hit in a
                 // tight loop.
                 await Task.Delay(5000);
