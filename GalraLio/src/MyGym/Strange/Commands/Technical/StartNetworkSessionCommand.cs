@@ -22,7 +22,8 @@ namespace GalraLio.MyGym.Strange.Commands.Technical
                 Task<LoginStatus> task = Session.TryStartSession();
                 await task;
                 
-                Release();
+                // The first attempt releases the command, so the start goes on while it retries.
+                if (retain) Release();
                 if (task.Result == LoginStatus.OK)
                 {
                     Messaging.Init();
