@@ -2,8 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using GalraLio.MyGym.Core.Network;
+using GalraLio.MyGym.Core.Network.Requests;
+using GalraLio.MyGym.Core.Social;
+using GalraLio.MyGym.Core.Strange.Signals;
 using GalraLio.MyGym.Data.PlayerProfile;
 using GalraLio.MyGym.Logic;
+using GalraLio.MyGym.Logic.Core;
 using GalraLio.MyGym.Logic.Core.Saves;
 using GalraLio.MyGym.Logic.Core.Saves.Conflicts;
 using GalraLio.MyGym.Logic.Core.Saves.Converters;
@@ -11,6 +16,7 @@ using GalraLio.MyGym.Logic.Core.Saves.Data;
 using GalraLio.MyGym.Logic.Core.Saves.Data.Components;
 using GalraLio.MyGym.Logic.Core.Saves.Packers;
 using GalraLio.MyGym.Logic.Core.Saves.Parsers;
+using GalraLio.MyGym.Logic.Serialization;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using Serialization = GalraLio.MyGym.Data.Serialization;
@@ -85,6 +91,51 @@ namespace MyGym.Tests.Saves
             // One side missing: the other wins.
             var onlyLocal = new LocalSaveData(Model(older, 1));
             Assert.Same(onlyLocal, solver.Solve(onlyLocal, new RemoteSaveData(SaveParsingResult.Empty)).Result);
+        }
+
+        /// <summary>The server's social link requests, each noted by name and answered as done a moment later.</summary>
+        public class LinkServer : System.Reflection.DispatchProxy
+        {
+            public readonly List<string> Calls = new List<string>();
+
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+            {
+                lock (Calls) Calls.Add(method.Name);
+                return Task.Delay(20).ContinueWith(_ => new ApiResponse<GenericResponseStatus> { GenericStatus = GenericNetworkStatus.OK, Status = GenericResponseStatus.Ok });
+            }
+        }
+
+        private static (ManualSocialConflictSolver, LinkServer) SocialSolver(ChangeSaveBehaviour behaviour, bool firstSession)
+        {
+            var server = System.Reflection.DispatchProxy.Create<IServerApi, LinkServer>();
+            var solver = new ManualSocialConflictSolver
+            {
+                SavePipeline = Pipeline(), ServerApi = server, ChangeSaveBehaviour = behaviour, SaveHolder = new SaveHolder(),
+                Session = new Session(), RestoreMyGym = new RestoreMyGym(), Game = new Game { IsFirstSession = firstSession },
+            };
+            return (solver, (LinkServer)(object)server);
+        }
+
+        /// <summary>The save of the profile linked to the account, as the server sends it.</summary>
+        private static string CloudSave() => Convert.ToBase64String(new SavePacker().Pack(Json(Model(DateTime.UtcNow, 50))));
+
+        [Fact]
+        public void SocialConflictSolverTurnsSavingOffBeforeTheCallerGoesOnWithTheCloudSave()
+        {
+            // The cloud save of the account's profile is taken (on a first session without asking)
+            // and the restore succeeds: saving is off before the waiting caller goes on, so nothing
+            // it saves can overwrite the cloud save during the reload.
+            var behaviour = new ChangeSaveBehaviour();
+            bool savingOff = false;
+            behaviour.AddListener((b, context) => savingOff = b == SaveBehaviour.SaveDisabled);
+            var (solver, server) = SocialSolver(behaviour, firstSession: true);
+            bool? savingOffWhenDone = null;
+            // Off the test's context, the caller goes on as soon as the solver sets its result.
+            var done = Task.Run(() => solver.SolveSocialConflict(SocialNetworkType.Facebook, CloudSave(), "fb-1")
+                .ContinueWith(t => savingOffWhenDone = savingOff, TaskContinuationOptions.ExecuteSynchronously));
+            Assert.True(done.Wait(5000));
+            Assert.Equal(new[] { nameof(IServerApi.RestoreAccountFromSocialNetworkAsync) }, server.Calls);
+            Assert.True(savingOffWhenDone);
         }
 
         [Fact]

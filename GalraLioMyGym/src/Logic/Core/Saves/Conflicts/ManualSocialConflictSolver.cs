@@ -136,10 +136,11 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
 
             if (!response.IsOk) return;
 
-            // Saving is disabled before the snapshot and logout so the current device state cannot
-            // overwrite the restored cloud save during reload.
-            tcs.SetResult(true);
+            // Saving is disabled before the waiting caller goes on and before the snapshot and
+            // logout, so the current device state cannot overwrite the restored cloud save during
+            // reload.
             ChangeSaveBehaviour.Dispatch(Serialization.SaveBehaviour.SaveDisabled, SaveBlockingContext.Reloading);
+            tcs.SetResult(true);
 
             SaveHolder.MakeSnapshot(new RemoteSaveData(conflictedSaveModel));
 
