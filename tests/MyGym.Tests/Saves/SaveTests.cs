@@ -139,6 +139,16 @@ namespace MyGym.Tests.Saves
         }
 
         [Fact]
+        public async Task SocialConflictSolverKeepsTheDeviceWhenTheLinkedProfileHasNoSave()
+        {
+            // The account is linked to a profile that never saved: with no cloud progress to
+            // choose, the device's is kept and the account is linked to this profile.
+            var (solver, server) = SocialSolver(new ChangeSaveBehaviour(), firstSession: false);
+            Assert.True(await solver.SolveSocialConflict(SocialNetworkType.Facebook, "", "fb-1"));
+            Assert.Equal(new[] { nameof(IServerApi.RelinkSocialNetworkAsync) }, server.Calls);
+        }
+
+        [Fact]
         public async Task SaveFromANewerBuildIsFlaggedAndLosesItsContent()
         {
             var json = Json(Model(DateTime.UtcNow, 42));

@@ -81,9 +81,14 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
                     return await tcs.Task;
                 }
             }
+            else
+            {
+                // The linked profile has no save, so there is no cloud progress to choose and the
+                // device progress is kept.
+                OnUseDevice();
+                return await tcs.Task;
+            }
 
-            // Needs conflictedSaveModel set above; with an empty conflictedSave it still holds
-            // whatever an earlier call left.
             var conflictedSaveMeta = conflictedSaveModel.Meta();
 
             // On the first session there is no device progress worth keeping, so the cloud save is
