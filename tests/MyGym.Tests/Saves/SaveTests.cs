@@ -97,11 +97,13 @@ namespace MyGym.Tests.Saves
         public class LinkServer : System.Reflection.DispatchProxy
         {
             public readonly List<string> Calls = new List<string>();
+            /// <summary>When set, the answer waits for it.</summary>
+            public Task Answer;
 
             protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
             {
                 lock (Calls) Calls.Add(method.Name);
-                return Task.Delay(20).ContinueWith(_ => new ApiResponse<GenericResponseStatus> { GenericStatus = GenericNetworkStatus.OK, Status = GenericResponseStatus.Ok });
+                return (Answer ?? Task.Delay(20)).ContinueWith(_ => new ApiResponse<GenericResponseStatus> { GenericStatus = GenericNetworkStatus.OK, Status = GenericResponseStatus.Ok });
             }
         }
 
@@ -146,6 +148,24 @@ namespace MyGym.Tests.Saves
             var (solver, server) = SocialSolver(new ChangeSaveBehaviour(), firstSession: false);
             Assert.True(await solver.SolveSocialConflict(SocialNetworkType.Facebook, "", "fb-1"));
             Assert.Equal(new[] { nameof(IServerApi.RelinkSocialNetworkAsync) }, server.Calls);
+        }
+
+        [Fact]
+        public async Task SocialConflictSolverWaitsForTheRestoreAtEachConflict()
+        {
+            // Two accounts linked to other profiles, one after the other, for the game's one
+            // solver: each conflict waits for its own restore request.
+            var (solver, server) = SocialSolver(new ChangeSaveBehaviour(), firstSession: true);
+            foreach (var network in new[] { SocialNetworkType.GooglePlay, SocialNetworkType.Facebook })
+            {
+                var answer = new TaskCompletionSource<bool>();
+                server.Answer = answer.Task;
+                var solved = solver.SolveSocialConflict(network, CloudSave(), "id-1");
+                Assert.False(solved.IsCompleted);
+                answer.SetResult(true);
+                Assert.True(await solved);
+            }
+            Assert.Equal(2, server.Calls.Count);
         }
 
         [Fact]

@@ -52,10 +52,10 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
         private string idInNetwork;
 
         /// <summary>
-        /// Created once per instance, so SetResult can succeed only once; a second resolution on
-        /// the same instance would throw.
+        /// Made anew for each conflict (the solver is one for the game), so each one waits for its
+        /// own resolution.
         /// </summary>
-        private readonly TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
+        private TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
 
         public async Task<bool> SolveSocialConflict(
             SocialNetworkType conflictedSocialNetwork,
@@ -63,6 +63,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
             string idInNetwork
         )
         {
+            tcs = new TaskCompletionSource<bool>();
             this.idInNetwork = idInNetwork;
             socialNetwork = conflictedSocialNetwork;
             if (!string.IsNullOrEmpty(conflictedSave))
