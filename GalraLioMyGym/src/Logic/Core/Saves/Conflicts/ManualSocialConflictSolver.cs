@@ -52,10 +52,10 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
         private string idInNetwork;
 
         /// <summary>
-        /// Created once per instance, so SetResult can succeed only once; a second resolution on
-        /// the same instance would throw.
+        /// Made anew for each conflict (the solver is one for the game), so each one waits for its
+        /// own resolution.
         /// </summary>
-        private readonly TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
+        private TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
 
         public async Task<bool> SolveSocialConflict(
             SocialNetworkType conflictedSocialNetwork,
@@ -63,6 +63,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
             string idInNetwork
         )
         {
+            tcs = new TaskCompletionSource<bool>();
             this.idInNetwork = idInNetwork;
             socialNetwork = conflictedSocialNetwork;
             if (!string.IsNullOrEmpty(conflictedSave))
@@ -81,9 +82,14 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
                     return await tcs.Task;
                 }
             }
+            else
+            {
+                // The linked profile has no save, so there is no cloud progress to choose and the
+                // device progress is kept.
+                OnUseDevice();
+                return await tcs.Task;
+            }
 
-            // Needs conflictedSaveModel set above; with an empty conflictedSave it still holds
-            // whatever an earlier call left.
             var conflictedSaveMeta = conflictedSaveModel.Meta();
 
             // On the first session there is no device progress worth keeping, so the cloud save is
@@ -136,10 +142,11 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
 
             if (!response.IsOk) return;
 
-            // Saving is disabled before the snapshot and logout so the current device state cannot
-            // overwrite the restored cloud save during reload.
-            tcs.SetResult(true);
+            // Saving is disabled before the waiting caller goes on and before the snapshot and
+            // logout, so the current device state cannot overwrite the restored cloud save during
+            // reload.
             ChangeSaveBehaviour.Dispatch(Serialization.SaveBehaviour.SaveDisabled, SaveBlockingContext.Reloading);
+            tcs.SetResult(true);
 
             SaveHolder.MakeSnapshot(new RemoteSaveData(conflictedSaveModel));
 
