@@ -312,6 +312,36 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// Two sliding panels side by side whose hide event has no call set up (as the editor
+        /// leaves it): the second one shown hides the first, which goes off.
+        /// </summary>
+        [Fact]
+        public void SlidingPanelWithNoHideCallGoesOffWhenItsSiblingShows()
+        {
+            var parent = new GameObject("Panels");
+            try
+            {
+                var panels = new[] { "First", "Second" }.Select(name =>
+                {
+                    var panel = new GameObject(name).AddComponent<GalraLio.MyGym.View.UI.HUD.ExerciseSelector.ExerciseSelectorPanel>();
+                    panel.transform.SetParent(parent.transform, false);
+                    panel.onHide = new UnityEngine.Events.UnityEvent();
+                    return panel;
+                }).ToArray();
+                game.Frames(1);
+                panels[0].Show();
+                panels[1].Show();
+
+                Assert.True(panels[1].IsShown);
+                Assert.False(panels[0].gameObject.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(parent);
+            }
+        }
+
+        /// <summary>
         /// A move without the HUD's edit mode (its panels have no art here): a machine's actor
         /// set down on a free cell hands its placement to the equipment manager, which keeps it.
         /// </summary>
@@ -328,6 +358,55 @@ namespace MyGym.Tests.Jobs
             actor.SetPlacement(free);
 
             Assert.Equal(free, equipment.FindEquipmentById(id).placement);
+        }
+
+        /// <summary>
+        /// A machine a visitor is on the way to is taken into edit mode; the visitor's exercise is
+        /// then cancelled: the machine is free again and stays in edit mode (only a start ends it).
+        /// </summary>
+        [Fact]
+        public void CancelledPendingExerciseLeavesTheMachineInEditMode()
+        {
+            Give(100.Of<FitBucks>());
+            var equipment = game.Get<IEquipmentManager>();
+            var free = game.Get<IRoomManager>().GetView(RoomType.Club).RoomConductor.FindFreeSpace(new RoomCoordinates(1, 1), GalraLio.MyGym.View.Rooms.FindPlacementOptions.None);
+            int id = ((EquipmentManagerBase)equipment).CreateEquipment(1, free);
+            var machine = equipment.FindEquipmentById(id);
+            machine.Skippable.TrySkipAsync(null);
+            game.Frames(2);
+            equipment.SelectEquipmentRequest(EquipmentData.InvalidId);
+            Assert.True(machine.SchedulePendingExercise());
+            try
+            {
+                Assert.True(equipment.EditEquipmentRequest(id));
+
+                Assert.True(machine.CancelPendingExercise());
+
+                Assert.Equal(EquipmentState.Idle, machine.state);
+                Assert.Equal(id, equipment.editingEquipmentId);
+            }
+            finally
+            {
+                machine.CancelPendingExercise();
+                equipment.EditEquipmentRequest(EquipmentData.InvalidId);
+                game.Frames(2);
+            }
+        }
+
+        /// <summary>
+        /// A repair given on a friend's machine (the signal their repair panel sends at 100 %) is
+        /// reported to analytics as help provided, not as help requested.
+        /// </summary>
+        [Fact]
+        public void HelpProvidedOnAFriendsMachineIsReportedAsProvided()
+        {
+            int from = game.Output.Length;
+
+            game.Get<FixHelpProvided>().Dispatch(7);
+
+            var output = game.Output.Substring(from);
+            Assert.Contains("event Fix Help Provided {Equipment ID=7}", output);
+            Assert.DoesNotContain("Fix Help Requested", output);
         }
 
         /// <summary>
@@ -540,6 +619,32 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>
+        /// A floor builder of the Club's (on a canvas of its own) reset again after a tile was
+        /// painted: the tile painted again is laid under the new floor root.
+        /// </summary>
+        [Fact]
+        public void FloorBuilderResetAgainLaysATileAgainUnderItsNewRoot()
+        {
+            var view = game.Get<IRoomManager>().GetView(RoomType.Club);
+            var canvas = new GameObject("FloorCanvas").AddComponent<Canvas>();
+            try
+            {
+                var builder = new GalraLio.MyGym.View.Rooms.BlockGridRoom.FloorBuilder(canvas, view.RoomConductor, view.RoomObject.transform);
+                var floor = new GalraLio.Shared.Utils.Identifiable<Sprite>(Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero));
+                builder.Reset();
+                builder.PaintTile(new RoomCoordinates(0, 0), floor);
+                builder.Reset();
+                builder.PaintTile(new RoomCoordinates(0, 0), floor);
+
+                Assert.Same(floor.Thing, Assert.Single(builder.FloorParent.GetComponentsInChildren<Image>(true)).sprite);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(canvas.gameObject);
+            }
+        }
+
+        /// <summary>
         /// The call the rooms presenter makes when the player confirms an expand: the
         /// level gate holds it back, then the Club grows by a block for coins and a resource and
         /// its style rises.
@@ -604,6 +709,28 @@ namespace MyGym.Tests.Jobs
                 gui.buyWithResources.Hide();
                 gui.confirmWnd.Hide();
                 game.Frames(2);
+            }
+        }
+
+        /// <summary>
+        /// A storage filled up to its capacity says that one more resource does not fit.
+        /// </summary>
+        [Fact]
+        public void FullStorageDoesNotAcceptAnotherResource()
+        {
+            var storage = game.Get<IStorage>();
+            var wrench = Storable.OfType<Wrench>();
+            int room = storage.CapacityAvailable;
+            Profile.AddResource(wrench, room, new SpendingInfo("Test", "Test"), true);
+            try
+            {
+                Assert.True(storage.IsFull);
+
+                Assert.False(storage.CanAcceptResourcesCompletely(new System.Collections.Generic.Dictionary<StorableType, int> { { wrench, 1 } }));
+            }
+            finally
+            {
+                storage.SpendResource(wrench, new SpendingInfo("Test", "Test"), room);
             }
         }
 
