@@ -86,12 +86,8 @@ namespace MyGym.Tests.Jobs
         }
 
         /// <summary>Another device: the game's network pieces joined as the application context joins them.</summary>
-        private ServerApi OtherPlayer()
+        private ServerApi Device(NetworkSettings settings, Game model)
         {
-            var settings = new NetworkSettings();
-            settings.Prepare();
-            settings.Data.hosts = game.Get<NetworkSettings>().Data.hosts.ToList();
-            var model = new Game();
             var saved = new LocallySavedData { Game = model };
             saved.InitWithClientId("other-" + Guid.NewGuid().ToString("N"));
             var session = new Session { LocallySavedData = saved };
@@ -107,7 +103,17 @@ namespace MyGym.Tests.Jobs
             session.NetworkCore = core;
             var api = new ServerApi { NetworkCore = core, Session = session, LocallySavedData = saved, NetworkSettings = settings };
             session.Controller = api;
-            Assert.Equal(LoginStatus.OK, Wait(session.Login()));
+            return api;
+        }
+
+        /// <summary>Another player, logged in to the game's server.</summary>
+        private ServerApi OtherPlayer()
+        {
+            var settings = new NetworkSettings();
+            settings.Prepare();
+            settings.Data.hosts = game.Get<NetworkSettings>().Data.hosts.ToList();
+            var api = Device(settings, new Game());
+            Assert.Equal(LoginStatus.OK, Wait(api.Session.Login()));
             return api;
         }
 
@@ -249,15 +255,7 @@ namespace MyGym.Tests.Jobs
             };
             model.Init();
             model.SwitchGameState.Dispatch(GameState.Game);
-            var saved = new LocallySavedData { Game = model };
-            saved.InitWithClientId("offline-" + Guid.NewGuid().ToString("N"));
-            var session = new Session { LocallySavedData = saved };
-            session.NetworkCore = new XNetworkCore
-            {
-                NetworkStatusChanged = new NetworkStatusChanged(), NetworkSettings = settings,
-                JsonSerializerSettings = game.Get<JsonSerializerSettings>(), Session = session, Game = model, LocallySavedData = saved,
-            };
-            session.Controller = new ServerApi { NetworkCore = session.NetworkCore, Session = session, LocallySavedData = saved, NetworkSettings = settings };
+            var session = Device(settings, model).Session;
 
             var command = new TryToStartNetworkSessionCommand();
             game.Get<IInjectionBinder>().injector.Inject(command);

@@ -55,7 +55,7 @@ namespace GalraLio.MyGym.Logic.Core.Saves.Conflicts
         /// Made anew for each conflict (the solver is one for the game), so each one waits for its
         /// own resolution.
         /// </summary>
-        private TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
+        private TaskCompletionSource<bool> tcs;
 
         public async Task<bool> SolveSocialConflict(
             SocialNetworkType conflictedSocialNetwork,
