@@ -16,13 +16,4 @@ namespace GalraLio.MyGym.Logic.Quests.Base
         [EnumAlias("becameSportsmen")]
         BecameSportsmen
     }
-
-    /// <summary>
-    /// Items that merge: check MayBeCombinedWith before calling CombineWith.
-    /// </summary>
-    public interface IQuestRewardItem
-    {
-        bool MayBeCombinedWith(IQuestRewardItem another);
-        IQuestRewardItem CombineWith(IQuestRewardItem another);
-    }
 }

@@ -8,6 +8,7 @@ using UnityEngine;
 namespace GalraLio.MyGym.Logic.Quests.Base
 {
     /// <summary>
+    /// Items that merge: check MayBeCombinedWith before calling CombineWith.
     /// Merge contract: CombineWith may throw when MayBeCombinedWith returns false.
     /// </summary>
     public interface IQuestRewardItem
