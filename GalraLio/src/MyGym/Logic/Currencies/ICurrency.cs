@@ -1,14 +1,5 @@
 namespace GalraLio.MyGym.Logic.Currencies
 {
-  public interface ICurrency
-  {
-    int Amount { get; }
-
-    CurrencyType Type { get; }
-
-    float BucksExchangeRate { get; }
-  }
-
   /// <summary>
   /// TSelf lets + and Create return the concrete type; new() is needed to build it.
   /// </summary>
