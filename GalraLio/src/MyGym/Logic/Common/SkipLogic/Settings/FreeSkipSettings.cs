@@ -15,7 +15,7 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic.Settings
 
         /// <summary>
         /// With float.MaxValue every positive timeLeft is under the free threshold, and SkipRatio 1
-        /// makes the result Skipped, never RandomSkipped, with no charge.
+        /// makes the result Skipped, never SkippedPartly, with no charge.
         /// </summary>
         public float FreeSkipThreshold => float.MaxValue;
         public float AdvertisementSkipThreshold => 0f;

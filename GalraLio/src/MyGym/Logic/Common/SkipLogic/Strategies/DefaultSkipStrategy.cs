@@ -28,12 +28,12 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic.Strategies
             switch (skipMode)
             {
                 case SkipMode.CostOrFree:
-                    // With a ratio below 1 every successful path reports RandomSkipped instead of
+                    // With a ratio below 1 every successful path reports SkippedPartly instead of
                     // Skipped.
                     var willNotRandomize = skipSettings.SkipRatio >= 1f;
                     if (timeLeft <= 0.0f || timeLeft <= skipSettings.FreeSkipThreshold)
                     {
-                        return willNotRandomize ? SkipResult.Skipped : SkipResult.RandomSkipped;
+                        return willNotRandomize ? SkipResult.Skipped : SkipResult.SkippedPartly;
                     }
                     // The ad path needs all of: ads allowed, player level at least skipsStartLevel
                     // from balance data, time within the ad threshold, and a rewarded video
@@ -45,7 +45,7 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic.Strategies
                         // The callback completes the task. If ShowRewardedVideo returns false,
                         // flow falls through to paying; if the callback never fires, the await
                         // never completes.
-                        if (LogicAdvertisements.ShowRewardedVideo((result, cost) => taskCompletionSource.SetResult(result ? (willNotRandomize ? SkipResult.Skipped : SkipResult.RandomSkipped) : SkipResult.Failed), placement: skipSettings.AdvertisementPlacement))
+                        if (LogicAdvertisements.ShowRewardedVideo((result, cost) => taskCompletionSource.SetResult(result ? (willNotRandomize ? SkipResult.Skipped : SkipResult.SkippedPartly) : SkipResult.Failed), placement: skipSettings.AdvertisementPlacement))
                         {
                             return await taskCompletionSource.Task;
                         }
@@ -58,7 +58,7 @@ namespace GalraLio.MyGym.Logic.Common.SkipLogic.Strategies
                     if (costToSkipTime == null || costToSkipTime.isFree ||
                         this.PlayerProfile.SpendMoney(costToSkipTime.ToItemPrice(), new MoneyInfo("Skip", contextTag)))
                     {
-                        return willNotRandomize ? SkipResult.Skipped : SkipResult.RandomSkipped;
+                        return willNotRandomize ? SkipResult.Skipped : SkipResult.SkippedPartly;
                     }
                     break;
             }
